@@ -1,0 +1,952 @@
+using System;
+using System.Data;
+using System.Text;
+using System.Web;
+using LordaTor.CMS;
+
+namespace LordaTor.CMSTemplate.Web
+{
+    public class waparticlechannel : IDisposable
+    {
+        public System.Text.StringBuilder Result = new System.Text.StringBuilder (8537);
+        public string QueryStringsiteid;
+        public string QueryStringchannelid;
+        public string QueryStringpageno;
+        public string[] Formpageno;
+
+        private string _requestpageno;
+        private string _sitePath;
+        private string _applicationPath;
+
+        private bool _isStaticMode;
+        private bool _hasBaseFileName;
+        private string _generateBaseFileName;
+        private string _generateFileExtension;
+
+        private DataRow _dataRow1;
+        private DataRow _dataRow2;
+        private DataRow _dataRow3;
+        private DataTable _dataTable1;
+        private string _dataTable1Order;
+        private int _dataTable1Rows1RowIndex;
+        private double _for1;
+        private double _for2;
+        public DataPaging _dataPaging1;
+        private string _dataPaging1Order;
+        private DataRow _dataRow4;
+        private DataTable _dataTable2;
+        private string _dataTable2Order;
+        private int _dataTable2Rows1RowIndex;
+        private int _dataPaging1PagingNo1BeginNo;
+        private int _dataPaging1PagingNo1EndNo;
+        private int _dataPaging1PagingNo1PL1No;
+        private int _dataPaging1PagingNo1PR1No;
+        private int _dataPaging1Rows1RowIndex;
+        private LordaTor.CMS.DateTime _dateFormat1;
+        private DataRow _dataRow5;
+
+        public waparticlechannel (string sitePath , string applicationPath)
+        {
+            _sitePath = sitePath;
+            _applicationPath = applicationPath;
+        }
+
+        ~waparticlechannel ()
+        {
+            Dispose (false);
+        }
+
+        /// <summary>
+        /// Each section disposes its table and nulls its field as soon as it finishes. This method
+        /// therefore releases only what is still held when rendering stopped part-way with an
+        /// exception.
+        /// </summary>
+        protected virtual void Dispose (bool isDisposing)
+        {
+            if (_dataRow1 != null)
+            {
+                _dataRow1.Table.Dispose ();
+                _dataRow1 = null;
+            }
+
+            if (_dataRow2 != null)
+            {
+                _dataRow2.Table.Dispose ();
+                _dataRow2 = null;
+            }
+
+            if (_dataRow3 != null)
+            {
+                _dataRow3.Table.Dispose ();
+                _dataRow3 = null;
+            }
+
+            if (_dataTable1 != null)
+            {
+                _dataTable1.Dispose ();
+                _dataTable1 = null;
+            }
+
+            if (_dataPaging1 != null)
+            {
+                _dataPaging1.Dispose ();
+                _dataPaging1 = null;
+            }
+
+            if (_dataRow4 != null)
+            {
+                _dataRow4.Table.Dispose ();
+                _dataRow4 = null;
+            }
+
+            if (_dataTable2 != null)
+            {
+                _dataTable2.Dispose ();
+                _dataTable2 = null;
+            }
+
+            if (_dataRow5 != null)
+            {
+                _dataRow5.Table.Dispose ();
+                _dataRow5 = null;
+            }
+        }
+
+        public void Dispose ()
+        {
+            this.Dispose (true);
+            System.GC.SuppressFinalize (this);
+        }
+
+        public StringBuilder GenerateActivePage ()
+        {
+            _isStaticMode = false;
+            Load ();
+            return Result;
+        }
+
+        public StringBuilder GenerateStaticPage(out string fileName, string baseFileName, string extension)
+        {
+            _isStaticMode = true;
+            // A null baseFileName switches to names built from the class name plus every
+            // parameter.
+            if (baseFileName != null)
+            {
+                _hasBaseFileName = true;
+                _generateBaseFileName = baseFileName;
+            }
+            else
+            {
+                _hasBaseFileName = false;
+                _generateBaseFileName = "waparticlechannel";
+            }
+            _generateFileExtension = extension;
+            Load ();
+            // Runs after Load so the name reflects the page number Load chose. A null key gives
+            // the full name with extension.
+            fileName = GetUrl (null, null);
+            return Result;
+        }
+
+        /// <summary>
+        /// A posted pageno overrides the query string, and several posted values are joined with
+        /// commas. Only GetUrl reads _requestpageno; the title and the paging query read
+        /// QueryStringpageno.
+        /// </summary>
+        private void Load ()
+        {
+            if (QueryStringpageno != null)
+            {
+                _requestpageno = QueryStringpageno;
+            }
+            if (Formpageno != null)
+            {
+                _requestpageno = string.Join (",", Formpageno);
+            }
+            // Result is cleared first so one instance can render more than once without
+            // concatenating pages.
+            StringBuilder result = Result;
+            if (result.Length > 0)
+            {
+                result.Remove (0, result.Length);
+            }
+            DataRow1 (result);
+        }
+
+        /// <summary>
+        /// Builds a link to this page with one parameter replaced. A null value drops that
+        /// parameter, and a null key gives the page's own name. In static mode the result is a file
+        /// name. Otherwise it is only a query string beginning with "?", to be resolved against the
+        /// current path.
+        /// </summary>
+        private string GetUrl (string key, string value)
+        {
+            if (_isStaticMode)
+            {
+                string url = _generateBaseFileName;
+                if (_hasBaseFileName)
+                {
+                    //pageno
+                    if (key == "pageno")
+                    {
+                        if (value != null && value != "1")
+                        {
+                            if (_generateBaseFileName == "" || _generateBaseFileName [_generateBaseFileName.Length - 1] == '/')
+                            {
+                                url += "index";
+                            }
+                            url += "pageno" + value;
+                        }
+                    }
+                    else if (!string.IsNullOrEmpty (QueryStringpageno) && QueryStringpageno != "1")
+                    {
+                        if (_generateBaseFileName == "" || _generateBaseFileName [_generateBaseFileName.Length - 1] == '/')
+                        {
+                            url += "index";
+                        }
+                        url += "pageno" + QueryStringpageno;
+                    }
+
+                    //index
+                    if (key == null)
+                    {
+                        if (url == "" || url [url.Length - 1] == '/')
+                        {
+                            url += "index";
+                        }
+                        url += _generateFileExtension;
+                    }
+                    else
+                    {
+                        // A null value is used for the jump form's action. The name gets no
+                        // extension here because the form's script appends "pageno" + N and
+                        // ".shtml" itself.
+                        if (value == null)
+                        {
+                            if (url == "" || url [url.Length - 1] == '/')
+                            {
+                                url += "index";
+                            }
+                        }
+                        else
+                        {
+                            if (url == "")
+                            {
+                                url = "."; 
+                            }
+                            else if (url [url.Length - 1] != '/')
+                            {
+                                url += _generateFileExtension;
+                            }
+                        }
+                    }
+                }
+                else
+                {
+                    //siteid
+                    if (key == "siteid")
+                    {
+                        if (value != null)
+                        {
+                            url += "siteid" + value;
+                        }
+                    }
+                    else if (!string.IsNullOrEmpty (QueryStringsiteid))
+                    {
+                        url += "siteid" + QueryStringsiteid;
+                    }
+
+                    //channelid
+                    if (key == "channelid")
+                    {
+                        if (value != null)
+                        {
+                            url += "channelid" + value;
+                        }
+                    }
+                    else if (!string.IsNullOrEmpty (QueryStringchannelid))
+                    {
+                        url += "channelid" + QueryStringchannelid;
+                    }
+
+                    //pageno
+                    if (key == "pageno")
+                    {
+                        if (value != null && value != "1")
+                        {
+                            url += "pageno" + value;
+                        }
+                    }
+                    else if (!string.IsNullOrEmpty (_requestpageno) && _requestpageno != "1")
+                    {
+                        url += "pageno" + _requestpageno;
+                    }
+
+                    // The extension is left off only for a key with a null value, which is the
+                    // form-action case handled by the script.
+                    if (key == null || value != null)
+                    {
+                        url += _generateFileExtension;
+                    }
+                }
+                return url;
+            }
+            else
+            {
+                // "first" decides whether the next pair needs a leading "&". Site 1, channel 5,
+                // page "3" gives "?siteid=1&channelid=5&pageno=3". Unlike static mode, page 1 is
+                // kept here. If nothing is set, the result is just "?".
+                string arg = "?";
+                bool first = true;
+
+                //siteid
+                if (key == "siteid")
+                {
+                    if (value != null)
+                    {
+                        first = false;
+                        arg += "siteid=" + value;
+                    }
+                }
+                else if (QueryStringsiteid != null)
+                {
+                    first = false;
+                    arg += "siteid=" + QueryStringsiteid;
+                }
+
+                //channelid
+                if (key == "channelid")
+                {
+                    if (value != null)
+                    {
+                        if (first)
+                        {
+                            first = false;
+                            arg += "channelid=" + value;
+                        }
+                        else
+                        {
+                            arg += "&channelid=" + value;
+                        }
+                    }
+                }
+                else if (QueryStringchannelid != null)
+                {
+                    if (first)
+                    {
+                        first = false;
+                        arg += "channelid=" + QueryStringchannelid;
+                    }
+                    else
+                    {
+                        arg += "&channelid=" + QueryStringchannelid;
+                    }
+                }
+
+                //pageno
+                if (key == "pageno")
+                {
+                    if (value != null)
+                    {
+                        if (first)
+                        {
+                            first = false;
+                            arg += "pageno=" + value;
+                        }
+                        else
+                        {
+                            arg += "&pageno=" + value;
+                        }
+                    }
+                }
+                else if (_requestpageno != null)
+                {
+                    if (first)
+                    {
+                        first = false;
+                        arg += "pageno=" + _requestpageno;
+                    }
+                    else
+                    {
+                        arg += "&pageno=" + _requestpageno;
+                    }
+                }
+
+                return arg;
+            }
+        }
+
+        /// <summary>
+        /// Precondition: QueryStringsiteid and QueryStringchannelid must be integer strings,
+        /// because int.Parse throws on null or non-numeric text. If the channel is not found,
+        /// nothing is written and Result stays empty.
+        /// </summary>
+        private void DataRow1 (StringBuilder result)
+        {
+            _dataRow1 = Data.GetChannel (int.Parse (QueryStringsiteid) , int.Parse (QueryStringchannelid));
+            if (_dataRow1 != null)
+            {
+                result.Append ("\r\n<!DOCTYPE HTML PUBLIC \"-//W3C//DTD HTML 4.01 Transitional//EN\" \"http://www.w3.org/TR/html4/loose.dtd\">\r\n<html>\r\n<head>\r\n<title>");
+                result.Append (HtmlEncode1 ());
+                result.Append ("</title>\r\n<meta name=\"keywords\" content=\"");
+                result.Append (HtmlEncode2 ());
+                result.Append ("\"/>\r\n<meta name=\"description\" content=\"");
+                result.Append (HtmlEncode3 ());
+                result.Append ("\"/>\r\n<link rel=\"shortcut icon\" href=\"");
+                result.Append (_sitePath);
+                result.Append ("images/logo.ico\"/>\r\n<link rel=\"stylesheet\" href=\"");
+                result.Append (_applicationPath);
+                result.Append ("css/utility.css\"/>\r\n</head>\r\n<body class=\"upbody\">\r\n<table width=\"100%\" border=\"0\" class=\"maintab\">\r\n\r\n<tr>\r\n<td colspan=\"2\">\r\n<table id=\"header\">\r\n<tr>\r\n<td>");
+                DataRow2 (result);
+                result.Append ("</td>\r\n<td align=\"right\">\r\n<form method=\"post\" action=\"");
+                result.Append (_applicationPath);
+                result.Append ("wapsearcharticle.ashx?siteid=");
+                result.Append (QueryStringsiteid);
+                result.Append ("\">\r\n<input type=\"text\" name=\"keyword\" size=\"14\"/><button type=\"submit\">搜索</button>\r\n</form>\r\n</td>\r\n</tr>\r\n</table>\r\n</td>\r\n</tr>\r\n\r\n<tr>\r\n<td class=\"maintd\" valign=\"top\">\r\n\r\n<table align=\"left\" border=\"0\" class=\"menu\">\r\n");
+                DataRow3 (result);
+                result.Append ("\r\n");
+                DataTable1 (result);
+                result.Append ("\r\n<tr><td class=\"other\"></td></tr>\r\n<tr><td class=\"sbutton\"></td></tr>\r\n<tr><td class=\"bottoma\"></td></tr>\r\n<tr><td class=\"bottomb\"></td></tr>    \t\r\n</table>\r\n<br/><br/><br/>\r\n\r\n</td>\r\n<td class=\"maintd2\" valign=\"top\">\r\n\r\n");
+                // The channel banner is shown only when the channel has an image. It links to the
+                // channel's WapUrl.
+                if (_dataRow1 ["ImageUrl"].ToString () != "")
+                {
+                    result.Append ("<p class=\"banner\"><a href=\"");
+                    result.Append (_dataRow1 ["WapUrl"].ToString ());
+                    result.Append ("\"><img src=\"");
+                    result.Append (_dataRow1 ["ImageUrl"].ToString ());
+                    result.Append ("\"/></a></p>");
+                }
+                result.Append ("\r\n \r\n");
+                // The channel summary is written as stored, without encoding.
+                if (_dataRow1 ["Summary"].ToString () != "")
+                {
+                    result.Append ("<h1 class=\"summary\">");
+                    result.Append (_dataRow1 ["Summary"].ToString ());
+                    result.Append ("</h1>");
+                }
+                result.Append ("\r\n\r\n");
+                DataPaging1 (result);
+                result.Append ("\r\n\r\n</td>\r\n</tr>\r\n\r\n<tr>\r\n<td></td>\r\n<td>\r\n<hr/>\r\n");
+                DataRow5 (result);
+                result.Append ("\r\n</td>\r\n</tr>\r\n\r\n</table>\r\n</body>\r\n</html>\r\n");
+
+                _dataRow1.Table.Dispose ();
+                _dataRow1 = null;
+            }
+        }
+
+        private string HtmlEncode1 ()
+        {
+            StringBuilder sb = new StringBuilder ();
+            // Pages after the first get a page-number prefix in the title, so paged titles differ
+            // from each other. int.Parse throws if pageno is not numeric.
+            if (QueryStringpageno != null && int.Parse (QueryStringpageno) > 1)
+            {
+                sb.Append ("第");
+                sb.Append (QueryStringpageno);
+                sb.Append ("页 - ");
+            }
+            // SeoTitle falls back to FullName when empty.
+            if (_dataRow1 ["SeoTitle"].ToString () != "")
+            {
+                sb.Append (_dataRow1 ["SeoTitle"].ToString ());
+            }
+            if (_dataRow1 ["SeoTitle"].ToString () == "")
+            {
+                sb.Append (_dataRow1 ["FullName"].ToString ());
+            }
+            // HtmlEncode also turns quotes into entities. That matters for the meta tags, where
+            // this text sits inside a double-quoted attribute.
+            return HttpUtility.HtmlEncode (sb.ToString ());
+        }
+
+        private string HtmlEncode2 ()
+        {
+            StringBuilder sb = new StringBuilder ();
+            // SeoKeywords falls back to Tags when empty.
+            if (_dataRow1 ["SeoKeywords"].ToString () != "")
+            {
+                sb.Append (_dataRow1 ["SeoKeywords"].ToString ());
+            }
+            if (_dataRow1 ["SeoKeywords"].ToString () == "")
+            {
+                sb.Append (_dataRow1 ["Tags"].ToString ());
+            }
+            return HttpUtility.HtmlEncode (sb.ToString ());
+        }
+
+        private string HtmlEncode3 ()
+        {
+            StringBuilder sb = new StringBuilder ();
+            sb.Append (_dataRow1 ["SeoDescription"].ToString ());
+            return HttpUtility.HtmlEncode (sb.ToString ());
+        }
+
+        private void DataRow2 (StringBuilder result)
+        {
+            // Each header, menu, breadcrumb and footer section fetches its own site row and
+            // disposes that row's table when it is done.
+            _dataRow2 = Data.GetSite (int.Parse (QueryStringsiteid));
+            if (_dataRow2 != null)
+            {
+                result.Append ("<a href=\"");
+                result.Append (_dataRow2 ["WapUrl"].ToString ());
+                result.Append ("\">");
+                // Falls back to the application's default logo when the site has no image. The two
+                // conditions are exact opposites, so exactly one image tag is written.
+                if (_dataRow2 ["ImageUrl"].ToString () == "")
+                {
+                    result.Append ("<img src=\"");
+                    result.Append (_applicationPath);
+                    result.Append ("images/logo.gif\"/>");
+                }
+                if (_dataRow2 ["ImageUrl"].ToString () != "")
+                {
+                    result.Append ("<img src=\"");
+                    result.Append (_dataRow2 ["ImageUrl"].ToString ());
+                    result.Append ("\"/>");
+                }
+                result.Append ("</a>");
+
+                _dataRow2.Table.Dispose ();
+                _dataRow2 = null;
+            }
+        }
+
+        private void DataRow3 (StringBuilder result)
+        {
+            _dataRow3 = Data.GetSite (int.Parse (QueryStringsiteid));
+            if (_dataRow3 != null)
+            {
+                result.Append ("<tr><td class=\"button\"><a href=\"");
+                result.Append (_dataRow3 ["WapUrl"].ToString ());
+                result.Append ("\">&nbsp;&nbsp;首页</a></td></tr>");
+
+                _dataRow3.Table.Dispose ();
+                _dataRow3 = null;
+            }
+        }
+
+        private void DataTable1 (StringBuilder result)
+        {
+            _dataTable1Order = "";
+            _dataTable1 = Data.GetChannelTree (3, int.Parse (QueryStringsiteid), 0, int.Parse (QueryStringchannelid) , true);
+            if (_dataTable1 != null && _dataTable1.Rows.Count > 0)
+            {
+                result.Append ("\r\n");
+                // Each row's HtmlEncode helper reads _dataTable1Rows1RowIndex, so the index must
+                // remain a field rather than a local variable.
+                for (_dataTable1Rows1RowIndex = 0; _dataTable1.Rows.Count > _dataTable1Rows1RowIndex; _dataTable1Rows1RowIndex ++)
+                {
+                    DataTable1Rows1Row1 (result);
+                }
+                result.Append ("\r\n");
+            }
+            if (_dataTable1 != null)
+            {
+                _dataTable1.Dispose ();
+                _dataTable1 = null;
+            }
+        }
+
+        private void DataTable1Rows1Row1 (StringBuilder result)
+        {
+            result.Append ("\r\n");
+            // The current channel gets the extra "buttonselected" class. Every other channel goes
+            // through the mirrored branch below.
+            if (Convert.ToInt32 (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["ID"]) == int.Parse (QueryStringchannelid))
+            {
+                result.Append ("\r\n");
+                // Depth 1 is a top-level button. Deeper rows are sub-buttons indented by four
+                // spaces per level, so depth 3 gets twelve. Rows with depth below 1 produce no
+                // menu entry.
+                if (Convert.ToInt32 (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["Depth"]) == 1)
+                {
+                    result.Append ("\r\n<tr><td class=\"button buttonselected\"><a href=\"");
+                    result.Append (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["WapUrl"].ToString ());
+                    result.Append ("\">&nbsp;&nbsp;");
+                    result.Append (HtmlEncode4 ());
+                    result.Append ("</a></td></tr>\r\n");
+                }
+                result.Append ("\r\n");
+                if (Convert.ToInt32 (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["Depth"]) > 1)
+                {
+                    result.Append ("\r\n<tr><td class=\"subbutton buttonselected\"><a href=\"");
+                    result.Append (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["WapUrl"].ToString ());
+                    result.Append ("\">");
+                    for (_for1 = 1; _for1 <= Convert.ToInt32 (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["Depth"]); _for1 ++)
+                    {
+                        result.Append ("&nbsp;&nbsp;&nbsp;&nbsp;");
+                    }
+                    result.Append (HtmlEncode5 ());
+                    result.Append ("</a></td></tr>\r\n");
+                }
+                result.Append ("\r\n");
+            }
+            result.Append ("\r\n");
+            if (Convert.ToInt32 (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["ID"]) != int.Parse (QueryStringchannelid))
+            {
+                result.Append ("\r\n");
+                if (Convert.ToInt32 (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["Depth"]) == 1)
+                {
+                    result.Append ("\r\n<tr><td class=\"button\"><a href=\"");
+                    result.Append (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["WapUrl"].ToString ());
+                    result.Append ("\">&nbsp;&nbsp;");
+                    result.Append (HtmlEncode6 ());
+                    result.Append ("</a></td></tr>\r\n");
+                }
+                result.Append ("\r\n");
+                if (Convert.ToInt32 (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["Depth"]) > 1)
+                {
+                    result.Append ("\r\n<tr><td class=\"subbutton\"><a href=\"");
+                    result.Append (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["WapUrl"].ToString ());
+                    result.Append ("\">");
+                    for (_for2 = 1; _for2 <= Convert.ToInt32 (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["Depth"]); _for2 ++)
+                    {
+                        result.Append ("&nbsp;&nbsp;&nbsp;&nbsp;");
+                    }
+                    result.Append (HtmlEncode7 ());
+                    result.Append ("</a></td></tr>\r\n");
+                }
+                result.Append ("\r\n");
+            }
+            result.Append ("\r\n");
+        }
+
+        private string HtmlEncode4 ()
+        {
+            StringBuilder sb = new StringBuilder ();
+            sb.Append (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["FullName"].ToString ());
+            return HttpUtility.HtmlEncode (sb.ToString ());
+        }
+
+        private string HtmlEncode5 ()
+        {
+            StringBuilder sb = new StringBuilder ();
+            sb.Append (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["FullName"].ToString ());
+            return HttpUtility.HtmlEncode (sb.ToString ());
+        }
+
+        private string HtmlEncode6 ()
+        {
+            StringBuilder sb = new StringBuilder ();
+            sb.Append (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["FullName"].ToString ());
+            return HttpUtility.HtmlEncode (sb.ToString ());
+        }
+
+        private string HtmlEncode7 ()
+        {
+            StringBuilder sb = new StringBuilder ();
+            sb.Append (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["FullName"].ToString ());
+            return HttpUtility.HtmlEncode (sb.ToString ());
+        }
+
+        private void DataPaging1 (StringBuilder result)
+        {
+            // Twenty articles per page. A missing page number means page 1; a non-numeric one
+            // makes int.Parse throw.
+            _dataPaging1 = Data.GetArticlePaging (int.Parse (QueryStringsiteid), int.Parse (QueryStringchannelid) , false , (string) null , 20 , QueryStringpageno == null ? 1 : int.Parse (QueryStringpageno));
+            _dataPaging1Order = "";
+            // The breadcrumb, pager and article list are written only when the channel has at
+            // least one article. An empty channel shows none of them.
+            if (_dataPaging1 != null && _dataPaging1.RowsCount > 0)
+            {
+                result.Append ("\r\n<table class=\"bar\">\r\n<tr>\r\n<td>\r\n<span class=\"location\">\r\n");
+                DataRow4 (result);
+                DataTable2 (result);
+                result.Append ("\r\n</span>\r\n");
+                DataPaging1PagingNo1 (result);
+                result.Append ("\r\n</td>\r\n</tr>\r\n</table>\r\n");
+                for (_dataPaging1Rows1RowIndex = 0; _dataPaging1.Value.Rows.Count > _dataPaging1Rows1RowIndex; _dataPaging1Rows1RowIndex ++)
+                {
+                    DataPaging1Rows1Row1 (result);
+                }
+                result.Append ("\r\n");
+            }
+            // The paging object is disposed here but the field is not nulled, and it remains
+            // reachable through the public field.
+            if (_dataPaging1 != null)
+            {
+                _dataPaging1.Dispose ();
+            }
+        }
+
+        private void DataRow4 (StringBuilder result)
+        {
+            _dataRow4 = Data.GetSite (int.Parse (QueryStringsiteid));
+            if (_dataRow4 != null)
+            {
+                result.Append ("<a href=\"");
+                result.Append (_dataRow4 ["WapUrl"].ToString ());
+                result.Append ("\">首页</a>");
+
+                _dataRow4.Table.Dispose ();
+                _dataRow4 = null;
+            }
+        }
+
+        private void DataTable2 (StringBuilder result)
+        {
+            _dataTable2Order = "";
+            _dataTable2 = Data.GetChannelLocation (int.Parse (QueryStringsiteid) , int.Parse (QueryStringchannelid));
+            if (_dataTable2 != null && _dataTable2.Rows.Count > 0)
+            {
+                for (_dataTable2Rows1RowIndex = 0; _dataTable2.Rows.Count > _dataTable2Rows1RowIndex; _dataTable2Rows1RowIndex ++)
+                {
+                    // Prints every breadcrumb row but the last as a link and the last as plain
+                    // text. The inner loop advances the shared index, so the outer loop runs only
+                    // once. With 3 rows, linkEnd = 0 + 2 = 2: rows 0 and 1 become links, row 2 is
+                    // text, then the index reaches 3 and both loops end. With a single row,
+                    // linkEnd is 0, so no links are printed.
+                    int linkEnd = _dataTable2Rows1RowIndex + (_dataTable2.Rows.Count - 1);
+                    if (linkEnd > _dataTable2.Rows.Count)
+                    {
+                        linkEnd = _dataTable2.Rows.Count;
+                    }
+                    for (; _dataTable2Rows1RowIndex < linkEnd; _dataTable2Rows1RowIndex ++)
+                    {
+                        DataTable2Rows1Row1 (result);
+                    }
+                    DataTable2Rows1Row2 (result);
+                }
+            }
+            if (_dataTable2 != null)
+            {
+                _dataTable2.Dispose ();
+                _dataTable2 = null;
+            }
+        }
+
+        private void DataTable2Rows1Row1 (StringBuilder result)
+        {
+            result.Append (" &gt; <a href=\"");
+            result.Append (_dataTable2.Rows[_dataTable2Rows1RowIndex] ["WapUrl"].ToString ());
+            result.Append ("\">");
+            result.Append (HtmlEncode8 ());
+            result.Append ("</a>");
+        }
+
+        private string HtmlEncode8 ()
+        {
+            StringBuilder sb = new StringBuilder ();
+            sb.Append (_dataTable2.Rows[_dataTable2Rows1RowIndex] ["FullName"].ToString ());
+            return HttpUtility.HtmlEncode (sb.ToString ());
+        }
+
+        private void DataTable2Rows1Row2 (StringBuilder result)
+        {
+            result.Append (" &gt; ");
+            result.Append (HtmlEncode9 ());
+        }
+
+        private string HtmlEncode9 ()
+        {
+            StringBuilder sb = new StringBuilder ();
+            sb.Append (_dataTable2.Rows[_dataTable2Rows1RowIndex] ["FullName"].ToString ());
+            return HttpUtility.HtmlEncode (sb.ToString ());
+        }
+
+        private void DataPaging1PagingNo1 (StringBuilder result)
+        {
+            // Picks a window of at most ten page numbers: four before the current page and five
+            // after. For 30 pages and page 12 the window is 8..17. For page 27, 27 + 5 is not
+            // below 30, so the window is pinned to 21..30. Pages 1..5 always show 1..10. With ten
+            // pages or fewer, every page is listed.
+            if (_dataPaging1.PageCount > 10)
+            {
+                if (_dataPaging1.PageNo > 5)
+                {
+                    if (_dataPaging1.PageNo + 5 < _dataPaging1.PageCount)
+                    {
+                        _dataPaging1PagingNo1BeginNo = _dataPaging1.PageNo - 4;
+                        _dataPaging1PagingNo1EndNo = _dataPaging1PagingNo1BeginNo + 9;
+                    }
+                    else
+                    {
+                        _dataPaging1PagingNo1EndNo = _dataPaging1.PageCount;
+                        _dataPaging1PagingNo1BeginNo = _dataPaging1PagingNo1EndNo - 9;
+                    }
+                }
+                else
+                {
+                    _dataPaging1PagingNo1BeginNo = 1;
+                    _dataPaging1PagingNo1EndNo = 10;
+                }
+            }
+            else
+            {
+                _dataPaging1PagingNo1BeginNo = 1;
+                _dataPaging1PagingNo1EndNo = _dataPaging1.PageCount;
+            }
+            // No pager is written for a single page, or for no pages.
+            if (_dataPaging1.PageCount > 1)
+            {
+                result.Append ("\r\n<span>\r\n翻页:\r\n");
+                // First/previous and next/last links appear only when there are more than ten
+                // pages. With ten or fewer, every page is already listed in the window.
+                if (_dataPaging1.PageNo != 1 && _dataPaging1.PageCount > 10)
+                {
+                    result.Append ("<a href=\"");
+                    result.Append (GetUrl ("pageno", "1"));
+                    result.Append ("\">首页</a>&nbsp;<a href=\"");
+                    result.Append (GetUrl ("pageno", _dataPaging1.PrevPageNo.ToString ()));
+                    result.Append ("\">上一页</a>&nbsp;");
+                }
+                result.Append ("\r\n");
+                for (_dataPaging1PagingNo1PL1No = _dataPaging1PagingNo1BeginNo; _dataPaging1PagingNo1PL1No < _dataPaging1.PageNo; _dataPaging1PagingNo1PL1No ++)
+                {
+                    result.Append ("<a href=\"");
+                    result.Append (GetUrl ("pageno" , _dataPaging1PagingNo1PL1No.ToString ()));
+                    result.Append ("\">");
+                    result.Append (_dataPaging1PagingNo1PL1No.ToString ());
+                    result.Append ("</a>&nbsp;");
+                }
+                result.Append (_dataPaging1.PageNo.ToString ());
+                result.Append ("&nbsp;");
+                for (_dataPaging1PagingNo1PR1No = _dataPaging1.PageNo + 1; _dataPaging1PagingNo1PR1No <= _dataPaging1PagingNo1EndNo; _dataPaging1PagingNo1PR1No ++)
+                {
+                    result.Append ("<a href=\"");
+                    result.Append (GetUrl ("pageno", _dataPaging1PagingNo1PR1No.ToString ()));
+                    result.Append ("\">");
+                    result.Append (_dataPaging1PagingNo1PR1No.ToString ());
+                    result.Append ("</a>&nbsp;");
+                }
+                result.Append ("\r\n");
+                if (_dataPaging1.PageCount != _dataPaging1.PageNo && _dataPaging1.PageCount > 10)
+                {
+                    result.Append ("<a href=\"");
+                    result.Append (GetUrl ("pageno", _dataPaging1.NextPageNo.ToString ()));
+                    result.Append ("\">下一页</a>&nbsp;<a href=\"");
+                    result.Append (GetUrl ("pageno" , _dataPaging1.PageCount.ToString ()));
+                    result.Append ("\">尾页</a>&nbsp;");
+                }
+                result.Append ("\r\n");
+                // The jump form is offered only above ten pages. Its script accepts a value
+                // greater than 0, at most PageCount and different from the current page; otherwise
+                // it cancels the submit. Page 1 keeps the bare action, so it maps to the base
+                // file.
+                if (_dataPaging1.PageCount > 10)
+                {
+                    result.Append ("<form id=\"");
+                    result.Append ("pageno");
+                    result.Append ("\" action=\"");
+                    // A null value strips pageno from the action, so the script or the posted
+                    // field supplies it.
+                    result.Append (GetUrl ("pageno" , null));
+                    result.Append ("\" method=\"post\" onsubmit=\"if(document.getElementById('");
+                    result.Append ("pageno");
+                    result.Append ("').");
+                    result.Append ("pageno");
+                    result.Append (".value>0&&document.getElementById('");
+                    result.Append ("pageno");
+                    result.Append ("').");
+                    result.Append ("pageno");
+                    result.Append (".value<=");
+                    result.Append (_dataPaging1.PageCount.ToString ());
+                    result.Append ("&&document.getElementById('");
+                    result.Append ("pageno");
+                    result.Append ("').");
+                    result.Append ("pageno");
+                    result.Append (".value!=");
+                    result.Append (_dataPaging1.PageNo.ToString ());
+                    result.Append ("){if(document.getElementById('");
+                    result.Append ("pageno");
+                    result.Append ("').");
+                    result.Append ("pageno");
+                    result.Append (".value>1){document.getElementById('");
+                    result.Append ("pageno");
+                    result.Append ("').action+='pageno'+document.getElementById('");
+                    result.Append ("pageno");
+                    result.Append ("').");
+                    result.Append ("pageno");
+                    result.Append (".value;}document.getElementById('");
+                    result.Append ("pageno");
+                    result.Append ("').action+='.shtml';}else{return false;}\"><input name=\"");
+                    result.Append ("pageno");
+                    result.Append ("\" type=\"text\" value=\"");
+                    result.Append (_dataPaging1.PageCount.ToString ());
+                    result.Append ("\" size=\"5\"/><button type=\"submit\">跳页</button></form>");
+                }
+                result.Append ("\r\n</span>\r\n");
+            }
+        }
+
+        private void DataPaging1Rows1Row1 (StringBuilder result)
+        {
+            result.Append ("\r\n<table class=\"row\" width=\"100%\" border=\"0\" cellpadding=\"4\" cellspacing=\"0\">\r\n<tr>\r\n");
+            // The thumbnail cell is added only when the article has an image, so rows without one
+            // use the full width.
+            if (_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex] ["ImageUrl"].ToString () != "")
+            {
+                result.Append ("<td width=\"10\"><a href=\"");
+                result.Append (_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex] ["WapUrl"].ToString ());
+                result.Append ("\" target=\"_blank\"><img src=\"");
+                result.Append (_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex] ["ImageUrl"].ToString ());
+                result.Append ("\"/></a></td>");
+            }
+            result.Append ("\r\n<td>\r\n<a href=\"");
+            result.Append (_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex] ["WapUrl"].ToString ());
+            result.Append ("\" target=\"_blank\">");
+            result.Append (HtmlEncode10 ());
+            result.Append ("</a><font class=\"datetime\"><nobr>");
+            // The date is printed only when the conversion returns a value; otherwise the date
+            // element stays empty.
+            _dateFormat1 = LordaTor.CMS.DateTime.ConvertTimeZone (Convert.ToDateTime (_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex] ["CreateDate"]) , "+08:00" , "");
+            if (_dateFormat1 != null)
+            {
+                result.Append (_dateFormat1.Value.Year.ToString ());
+                result.Append ("-");
+                result.Append (_dateFormat1.GetMonth (2));
+                result.Append ("-");
+                result.Append (_dateFormat1.GetDay (2));
+            }
+            result.Append ("</nobr></font>\r\n");
+            if (_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex] ["Summary"].ToString () != "")
+            {
+                result.Append ("<p>");
+                result.Append (HtmlEncode11 ());
+                result.Append ("</p>");
+            }
+            result.Append ("\r\n</td>\r\n</tr>\r\n</table>\r\n");
+        }
+
+        private string HtmlEncode10 ()
+        {
+            StringBuilder sb = new StringBuilder ();
+            sb.Append (_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex] ["Title"].ToString ());
+            return HttpUtility.HtmlEncode (sb.ToString ());
+        }
+
+        private string HtmlEncode11 ()
+        {
+            StringBuilder sb = new StringBuilder ();
+            sb.Append (_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex] ["Summary"].ToString ());
+            return HttpUtility.HtmlEncode (sb.ToString ());
+        }
+
+        private void DataRow5 (StringBuilder result)
+        {
+            _dataRow5 = Data.GetSite (int.Parse (QueryStringsiteid));
+            if (_dataRow5 != null)
+            {
+                result.Append ("\r\n<table border=\"0\" width=\"100%\">\r\n<tr>\r\n<td valign=top>\r\n<p class=\"tplain\">\r\n");
+                result.Append (_dataRow5 ["CopyRight"].ToString ());
+                result.Append ("\r\n");
+                // The ICP link appears only when the site has an ICP value.
+                if (_dataRow5 ["ICP"].ToString () != "")
+                {
+                    result.Append ("&nbsp;&nbsp;<a href=\"http://www.miibeian.gov.cn/\" target=\"_blank\">");
+                    result.Append (_dataRow5 ["ICP"].ToString ());
+                    result.Append ("</a>");
+                }
+                result.Append ("\r\n</p>\r\n</td>\r\n<td align=\"right\">");
+                result.Append (_dataRow5 ["TrackingCodes"].ToString ());
+                result.Append ("</td>\r\n</tr>\r\n</table>\r\n");
+
+                _dataRow5.Table.Dispose ();
+                _dataRow5 = null;
+            }
+        }
+    }
+}

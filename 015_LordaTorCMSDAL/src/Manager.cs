@@ -1,0 +1,259 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Data;
+using System.Threading;
+using LordaTor.DBUtility;
+
+namespace LordaTor.CMS.DAL
+{
+    /// <summary>
+    /// 后台管理数据访问层
+    /// </summary>
+    public class Manager
+    {
+        /// <summary>
+        /// Zero means no transaction: GetConnection then asks the pool for a plain connection
+        /// instead of the transaction's one.
+        /// </summary>
+        private int _transactionID;
+
+        /// <summary>
+        /// 数据访问层构造函数
+        /// </summary>
+        public Manager()
+        {
+
+        }
+
+        /// <summary>
+        /// 数据访问层构造函数
+        /// </summary>
+        public Manager(int transactionID)
+        {
+            _transactionID = transactionID;
+        }
+
+        private static object _dataLock = new object();
+        /// <summary>
+        /// Cache of account IDs per site, shared by every Manager instance; it is filled once per
+        /// site by Load and then kept in step by Add, Delete and DeleteBySiteID.
+        /// </summary>
+        private static Dictionary<int, List<int>> _dataIndex = new Dictionary<int, List<int>>();
+        private static Site _site = new Site();
+
+        /// <summary>
+        /// With a transaction ID the connection is looked up under that ID, so writes made here
+        /// take part in the transaction opened through Utilty.
+        /// </summary>
+        private Connection GetConnection(int siteID)
+        {
+            if (_transactionID == 0)
+            {
+                return ConnectionPool.GetConnection(_site.GetConnectionName(siteID));
+            }
+            return ConnectionPool.GetConnection(_site.GetConnectionName(siteID), _transactionID);
+        }
+
+        private void Load(int siteID)
+        {
+            // Checked once without the lock to skip locking when the site is already cached, then
+            // again inside the lock so two threads cannot both load the same site.
+            if (_dataIndex.ContainsKey(siteID) == false)
+            {
+                Monitor.Enter(_dataLock);
+                try
+                {
+                    // A site that Site.Exists rejects is never cached, so callers that index
+                    // _dataIndex afterwards throw KeyNotFoundException for it.
+                    if (_dataIndex.ContainsKey(siteID) == false && _site.Exists(siteID))
+                    {
+                        Connection conn = this.GetConnection(siteID);
+                        string commandText = SqlString.SelectTop(conn.Type, "Manager" + siteID, "AccountID", null, null, false, 0, "AccountID");
+                        try
+                        {
+                            DataTable table = conn.SelectTop(commandText);
+                            // The list is added before the rows are read, so an empty table still
+                            // leaves an empty cached list rather than a missing key.
+                            _dataIndex.Add(siteID, new List<int>());
+                            if (table != null)
+                            {
+                                for (int i = 0; i < table.Rows.Count; i++)
+                                {
+                                    _dataIndex[siteID].Add(Convert.ToInt32(table.Rows[i]["AccountID"]));
+                                }
+                                table.Dispose();
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            // The select failing may mean the per-site table does not exist yet;
+                            // flag becomes true only when no listed table name matches "manager"
+                            // plus the site ID, compared in lower case.
+                            bool flag = false;
+                            string[] tableNames = conn.ShowTablesAndViews();
+                            if (tableNames == null)
+                            {
+                                flag = true;
+                            }
+                            else
+                            {
+                                for (int i = 0; i < tableNames.Length; i++)
+                                {
+                                    if (tableNames[i].ToLower() == "manager" + siteID)
+                                    {
+                                        break;
+                                    }
+                                    // Reaching the last name without a match sets flag; an empty
+                                    // name list never enters the loop and leaves flag false, so
+                                    // the original error is rethrown.
+                                    if (i == (tableNames.Length - 1))
+                                    {
+                                        flag = true;
+                                    }
+                                }
+                            }
+                            #region 建表&索引
+                            // The table is created with AccountID as primary key, so inserting the
+                            // same account twice fails in the database. For an engine not listed
+                            // here no table is created but an empty list is still cached.
+                            if (flag == true)
+                            {
+                                #region sqlcommand="CREATE TABLE Manager({0}) primary key(AccountID))";
+                                if (conn.Type == ConnectionType.SqlServer2000 || conn.Type == ConnectionType.SqlServer2005)
+                                {
+                                    StringBuilder sqlCommand = new StringBuilder();
+                                    sqlCommand.Append("CREATE TABLE Manager" + siteID + "(");
+                                    sqlCommand.Append("AccountID integer not null,");
+                                    sqlCommand.Append("PRIMARY KEY(AccountID)");
+                                    sqlCommand.Append(")");
+                                    conn.CreateTable(sqlCommand.ToString());
+                                }
+                                #endregion
+                                #region sqlcommand="CREATE TABLE Manager({0}))";
+                                else if (conn.Type == ConnectionType.Access)
+                                {
+                                    StringBuilder sqlCommand = new StringBuilder();
+                                    sqlCommand.Append("CREATE TABLE Manager" + siteID + "(");
+                                    sqlCommand.Append("AccountID int primary key");
+                                    sqlCommand.Append(")");
+                                    conn.CreateTable(sqlCommand.ToString());
+                                }
+                                #endregion
+                                #region sqlcommand="CREATE TABLE Manager({0}) primary key(AccountID))";
+                                else if (conn.Type == ConnectionType.MySQL)
+                                {
+                                    StringBuilder sqlCommand = new StringBuilder();
+                                    sqlCommand.Append("CREATE TABLE Manager" + siteID + "(");
+                                    sqlCommand.Append("AccountID int(11) not null,");
+                                    sqlCommand.Append("PRIMARY KEY(AccountID)");
+                                    sqlCommand.Append(")");
+                                    conn.CreateTable(sqlCommand.ToString());
+                                }
+                                #endregion
+                                #region sqlcommand="CREATE TABLE Manager({0}) primary key(AccountID))";
+                                else if (conn.Type == ConnectionType.Oracle)
+                                {
+                                    StringBuilder sqlCommand = new StringBuilder();
+                                    sqlCommand.Append("CREATE TABLE Manager" + siteID + "(");
+                                    sqlCommand.Append("AccountID number(10,0) primary key");
+                                    sqlCommand.Append(")");
+                                    conn.CreateTable(sqlCommand.ToString());
+                                }
+                                #endregion
+
+                                // After creating the table the site starts with no managers
+                                // cached.
+                                _dataIndex.Add(siteID, new List<int>());
+                            }
+                            else
+                            {
+                                // The select failed while the table does exist, so the error is
+                                // passed on to the caller.
+                                throw ex;
+                            }
+                            #endregion
+                        }
+                    }
+                }
+                finally
+                {
+                    Monitor.Exit(_dataLock);
+                }
+            }
+        }
+
+        /// <summary>
+        /// 增加一条记录
+        /// </summary>
+        public void Add(int siteID, int accountID)
+        {
+            // Load runs first so the cached list exists before it is updated below.
+            this.Load(siteID);
+            Connection conn = this.GetConnection(siteID);
+            ConnectionType type = conn.Type;
+            string tableName = "Manager" + siteID;
+            string[] columns = new string[]{
+                "AccountID"
+            };
+            string[] values = new string[]{
+                FieldValue.Int(conn.Type, accountID)
+            };
+            string commandText = SqlString.Insert(type, tableName, columns, values);
+            conn.Insert(commandText);
+            // The cache is updated only after the insert returns, so a failed insert leaves it
+            // unchanged.
+            _dataIndex[siteID].Add(accountID);
+        }
+
+        /// <summary>
+        /// 删除一条记录
+        /// </summary>
+        public int Delete(int siteID, int accountID)
+        {
+            this.Load(siteID);
+            Connection conn = this.GetConnection(siteID);
+            string commandText = SqlString.Delete(conn.Type, "Manager" + siteID, "AccountID=" + FieldValue.Int(conn.Type, accountID));
+            int result = conn.Delete(commandText);
+            // The cache entry is removed whatever the database reports as the affected row count.
+            _dataIndex[siteID].Remove(accountID);
+            return result;
+        }
+
+        /// <summary>
+        /// 根据SiteID删除记录
+        /// </summary>
+        public void DeleteBySiteID(int siteID)
+        {
+            this.Load(siteID);
+            Connection conn = this.GetConnection(siteID);
+            string commandText = SqlString.DropTable(conn.Type, "Manager" + siteID);
+            conn.DropTable(commandText);
+            // Dropping the key makes the next Load for this site go through table creation again.
+            _dataIndex.Remove(siteID);
+        }
+
+        /// <summary>
+        /// 判断相关记录是否已经存在
+        /// </summary>
+        public bool Exists(int siteID, int accountID)
+        {
+            this.Load(siteID);
+            return _dataIndex[siteID].Contains(accountID);
+        }
+
+        /// <summary>
+        /// 获取帐号ID集
+        /// </summary>
+        public int[] GetAccountIDs(int siteID)
+        {
+            this.Load(siteID);
+            // An empty list gives null, not an empty array, so callers must check for null.
+            if (_dataIndex[siteID].Count > 0)
+            {
+                return _dataIndex[siteID].ToArray();
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,468 @@
+using LordaTor;
+using LordaTor.CMS.DAL;
+using LordaTor.DBUtility;
+using LordaTor.FileServer.DAL;
+using System;
+namespace LordaTor.CMSArticle.DAL
+{
+    public partial class Article
+    {
+        /// <summary>
+        /// Returns one page of articles for a single channel, or for that channel and its
+        /// sub-channels, filtered by the four state flags. Each row's Url, WapUrl and ImageUrl are
+        /// rewritten in place into complete addresses before the page is returned.
+        /// </summary>
+        public DataPaging GetPaging(int siteID, int channelID, bool isReadChildChannel, bool isDeleted, bool isChecked, bool isPassed, bool isPublished, string order, int pageSize, int pageNo)
+        {
+            this.Load(siteID);
+            if (string.IsNullOrEmpty(order))
+            {
+                // Default order puts rows with a lower TopNumber first, then the newest rows. ID
+                // breaks ties so that paging stays stable.
+                order = "TopNumber asc,CreateDate desc,ID desc";
+            }
+            LordaTor.DBUtility.Connection connection = this.GetConnection(siteID);
+            string where = null;
+            if (isReadChildChannel)
+            {
+                where = "ChannelID in(" + FieldValue.Ints(connection.Type, Article._channel.GetChildIDs(siteID, channelID)) + ")";
+            }
+            else
+            {
+                where = "ChannelID=" + FieldValue.Int(connection.Type, channelID);
+            }
+            where = string.Concat(new string[]
+			{
+				where,
+				" and IsDeleted=",
+				FieldValue.Bool(connection.Type, isDeleted),
+				" and IsChecked=",
+				FieldValue.Bool(connection.Type, isChecked),
+				" and IsPassed=",
+				FieldValue.Bool(connection.Type, isPassed),
+				" and IsPublished=",
+				FieldValue.Bool(connection.Type, isPublished)
+			});
+            // The total is counted with the same where clause before paging, because SelectPaging
+            // needs totalCount to compute the page.
+            string sql = SqlString.SelectValue(connection.Type, "Article" + siteID, "count(ID)", where, "", "ID");
+            int totalCount = connection.SelectInt(sql);
+            // Each site has its own table, named "Article" plus siteID.
+            sql = SqlString.SelectPaging(connection.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, totalCount, "ID");
+            DataPaging result = connection.SelectPaging(sql, pageSize, pageNo, totalCount);
+            if (null != result)
+            {
+                string strImageUrl = null;
+                string[] array = null;
+                string[] array2 = null;
+                string[] array3 = null;
+                for (int i = 0; i < result.Value.Rows.Count; i++)
+                {
+                    // An empty Url means no link was stored, so both links are built from
+                    // CreateDate and ID. For CreateDate 2015-03-07 09:05:08 and ID 42 the path is
+                    // "2015/3-7/3_958_42.shtml": the date parts and the time parts are written
+                    // without leading zeros.
+                    if (string.IsNullOrEmpty(result.Value.Rows[i]["Url"].ToString()))
+                    {
+                        DateTime dateTime = Convert.ToDateTime(result.Value.Rows[i]["CreateDate"]);
+                        result.Value.Rows[i]["Url"] = string.Concat(new object[]
+						{
+							Article._site.GetUrl(siteID),
+							dateTime.Year,
+							"/",
+							dateTime.Month,
+							"-",
+							dateTime.Day,
+							"/3_",
+							dateTime.Hour,
+							dateTime.Minute,
+							dateTime.Second,
+							"_",
+							result.Value.Rows[i]["ID"].ToString(),
+							".shtml"
+						});
+                        // WapUrl is built here even if a WapUrl was stored, because this branch
+                        // depends only on Url being empty.
+                        result.Value.Rows[i]["WapUrl"] = string.Concat(new object[]
+						{
+							Article._site.GetWapUrl(siteID),
+							dateTime.Year,
+							"/",
+							dateTime.Month,
+							"-",
+							dateTime.Day,
+							"/3_",
+							dateTime.Hour,
+							dateTime.Minute,
+							dateTime.Second,
+							"_",
+							result.Value.Rows[i]["ID"].ToString(),
+							".shtml"
+						});
+                    }
+                    else
+                    {
+                        // A stored Url may begin with a site placeholder, as in
+                        // "{$site12}/a/b.shtml". Splitting on "{$site" and "}" and dropping empty
+                        // pieces gives ["12", "/a/b.shtml"]. Site 12's address then replaces the
+                        // placeholder.
+                        array3 = result.Value.Rows[i]["Url"].ToString().Split(new string[]
+						{
+							"{$site",
+							"}"
+						}, StringSplitOptions.RemoveEmptyEntries);
+                        // The link is rewritten only when the split gives exactly two pieces. Any
+                        // other stored value is returned as it is. int.Parse throws if the first
+                        // piece is not a number.
+                        if (array3.Length == 2)
+                        {
+                            result.Value.Rows[i]["Url"] = Article._site.GetUrl(int.Parse(array3[0])) + array3[1];
+                        }
+                        // WapUrl is resolved separately from Url, so it may point to a different
+                        // site or be left unchanged.
+                        array3 = result.Value.Rows[i]["WapUrl"].ToString().Split(new string[]
+						{
+							"{$site",
+							"}"
+						}, StringSplitOptions.RemoveEmptyEntries);
+                        if (array3.Length == 2)
+                        {
+                            result.Value.Rows[i]["WapUrl"] = Article._site.GetWapUrl(int.Parse(array3[0])) + array3[1];
+                        }
+                    }
+                    strImageUrl = result.Value.Rows[i]["ImageUrl"].ToString();
+                    if (!string.IsNullOrEmpty(strImageUrl))
+                    {
+                        // ImageUrl is expected in the form "{$file3-7}/img.jpg". This gives
+                        // ["3-7", "/img.jpg"], then ["3", "7"], and the file server's address for
+                        // 3 and 7 replaces the placeholder. Every non-empty value is parsed this
+                        // way with no length check.
+                        array = strImageUrl.Split(new string[]
+						{
+							"{$file",
+							"}"
+						}, StringSplitOptions.RemoveEmptyEntries);
+                        array2 = array[0].Split(new char[]
+						{
+							'-'
+						}, StringSplitOptions.RemoveEmptyEntries);
+                        result.Value.Rows[i]["ImageUrl"] = Article._server.GetUrl(int.Parse(array2[0]), int.Parse(array2[1])) + array[1];
+                    }
+                }
+            }
+            return result;
+        }
+        /// <summary>
+        /// Same as the overload above, with an optional keyword and creation-date range.
+        /// DateTime.MinValue means a date bound is unset.
+        /// </summary>
+        public DataPaging GetPaging(int siteID, int channelID, bool isReadChildChannel, bool isDeleted, bool isChecked, bool isPassed, bool isPublished, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int pageSize, int pageNo)
+        {
+            // With no keyword and no date bounds, the filter is identical to the simpler overload,
+            // so the work is passed to it.
+            if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+            {
+                return this.GetPaging(siteID, channelID, isReadChildChannel, isDeleted, isChecked, isPassed, isPublished, order, pageSize, pageNo);
+            }
+            this.Load(siteID);
+            if (string.IsNullOrEmpty(order))
+            {
+                order = "TopNumber asc,CreateDate desc,ID desc";
+            }
+            LordaTor.DBUtility.Connection connection = this.GetConnection(siteID);
+            string where = null;
+            if (isReadChildChannel)
+            {
+                where = "ChannelID in(" + FieldValue.Ints(connection.Type, Article._channel.GetChildIDs(siteID, channelID)) + ")";
+            }
+            else
+            {
+                where = "ChannelID=" + FieldValue.Int(connection.Type, channelID);
+            }
+            where = string.Concat(new string[]
+			{
+				where,
+				" and IsDeleted=",
+				FieldValue.Bool(connection.Type, isDeleted),
+				" and IsChecked=",
+				FieldValue.Bool(connection.Type, isChecked),
+				" and IsPassed=",
+				FieldValue.Bool(connection.Type, isPassed),
+				" and IsPublished=",
+				FieldValue.Bool(connection.Type, isPublished)
+			});
+            if (!string.IsNullOrEmpty(keyword))
+            {
+                // A keyword containing a comma is treated as a list of terms. A row matches if any
+                // term appears in Title, Author, Tags or Content.
+                if (keyword.IndexOf(',') > -1)
+                {
+                    string[] array = keyword.Split(new char[]
+					{
+						','
+					}, StringSplitOptions.RemoveEmptyEntries);
+                    // Splitting a keyword made only of commas, such as ",,", gives an empty array.
+                    // In that case no keyword condition is added.
+                    if (array != null && array.Length > 0)
+                    {
+                        where += " and (";
+                        for (int i = 0; i < array.Length; i++)
+                        {
+                            if (i == 0)
+                            {
+                                where = where + "Title like " + FieldValue.String(connection.Type, "%" + FieldValue.Format(connection.Type, array[i]) + "%");
+                            }
+                            else
+                            {
+                                where = where + " or Title like " + FieldValue.String(connection.Type, "%" + FieldValue.Format(connection.Type, array[i]) + "%");
+                            }
+                        }
+                        for (int i = 0; i < array.Length; i++)
+                        {
+                            where = where + " or Author like " + FieldValue.String(connection.Type, "%" + FieldValue.Format(connection.Type, array[i]) + "%");
+                        }
+                        for (int i = 0; i < array.Length; i++)
+                        {
+                            where = where + " or Tags like " + FieldValue.String(connection.Type, "%" + FieldValue.Format(connection.Type, array[i]) + "%");
+                        }
+                        for (int i = 0; i < array.Length; i++)
+                        {
+                            where = where + " or Content like " + FieldValue.String(connection.Type, "%" + FieldValue.Format(connection.Type, array[i].Replace("<", "&lt;").Replace(">", "&gt;")) + "%");
+                        }
+                        where += ")";
+                    }
+                }
+                else
+                {
+                    where = string.Concat(new string[]
+					{
+						where,
+						" and (Title like ",
+						FieldValue.String(connection.Type, "%" + FieldValue.Format(connection.Type, keyword) + "%"),
+						" or Author like ",
+						FieldValue.String(connection.Type, "%" + FieldValue.Format(connection.Type, keyword) + "%"),
+						" or Tags like ",
+						FieldValue.String(connection.Type, "%" + FieldValue.Format(connection.Type, keyword) + "%"),
+						" or Content like ",
+						FieldValue.String(connection.Type, "%" + FieldValue.Format(connection.Type, keyword.Replace("<", "&lt;").Replace(">", "&gt;")) + "%"),
+						")"
+					});
+                }
+            }
+            // When both bounds are set, BETWEEN includes both ends. When only one is set, the
+            // range is open on the other side.
+            if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+            {
+                where = string.Concat(new string[]
+				{
+					where,
+					" and CreateDate between ",
+					FieldValue.DateTime(connection.Type, minCreateDate),
+					" and ",
+					FieldValue.DateTime(connection.Type, maxCreateDate)
+				});
+            }
+            else
+            {
+                if (minCreateDate != DateTime.MinValue)
+                {
+                    where = where + " and CreateDate>=" + FieldValue.DateTime(connection.Type, minCreateDate);
+                }
+                else
+                {
+                    if (maxCreateDate != DateTime.MinValue)
+                    {
+                        where = where + " and CreateDate<=" + FieldValue.DateTime(connection.Type, maxCreateDate);
+                    }
+                }
+            }
+            string sql = SqlString.SelectValue(connection.Type, "Article" + siteID, "count(ID)", where, "", "ID");
+            int totalCount = connection.SelectInt(sql);
+            sql = SqlString.SelectPaging(connection.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, totalCount, "ID");
+            DataPaging result = connection.SelectPaging(sql, pageSize, pageNo, totalCount);
+            if (null != result)
+            {
+                string strImageUrl = null;
+                string[] array2 = null;
+                string[] array3 = null;
+                string[] array4 = null;
+                for (int j = 0; j < result.Value.Rows.Count; j++)
+                {
+                    if (string.IsNullOrEmpty(result.Value.Rows[j]["Url"].ToString()))
+                    {
+                        DateTime dateTime = Convert.ToDateTime(result.Value.Rows[j]["CreateDate"]);
+                        result.Value.Rows[j]["Url"] = string.Concat(new object[]
+						{
+							Article._site.GetUrl(siteID),
+							dateTime.Year,
+							"/",
+							dateTime.Month,
+							"-",
+							dateTime.Day,
+							"/3_",
+							dateTime.Hour,
+							dateTime.Minute,
+							dateTime.Second,
+							"_",
+							result.Value.Rows[j]["ID"].ToString(),
+							".shtml"
+						});
+                        result.Value.Rows[j]["WapUrl"] = string.Concat(new object[]
+						{
+							Article._site.GetWapUrl(siteID),
+							dateTime.Year,
+							"/",
+							dateTime.Month,
+							"-",
+							dateTime.Day,
+							"/3_",
+							dateTime.Hour,
+							dateTime.Minute,
+							dateTime.Second,
+							"_",
+							result.Value.Rows[j]["ID"].ToString(),
+							".shtml"
+						});
+                    }
+                    else
+                    {
+                        array4 = result.Value.Rows[j]["Url"].ToString().Split(new string[]
+						{
+							"{$site",
+							"}"
+						}, StringSplitOptions.RemoveEmptyEntries);
+                        if (array4.Length == 2)
+                        {
+                            result.Value.Rows[j]["Url"] = Article._site.GetUrl(int.Parse(array4[0])) + array4[1];
+                        }
+                        array4 = result.Value.Rows[j]["WapUrl"].ToString().Split(new string[]
+						{
+							"{$site",
+							"}"
+						}, StringSplitOptions.RemoveEmptyEntries);
+                        if (array4.Length == 2)
+                        {
+                            result.Value.Rows[j]["WapUrl"] = Article._site.GetWapUrl(int.Parse(array4[0])) + array4[1];
+                        }
+                    }
+                    strImageUrl = result.Value.Rows[j]["ImageUrl"].ToString();
+                    if (!string.IsNullOrEmpty(strImageUrl))
+                    {
+                        array2 = strImageUrl.Split(new string[]
+						{
+							"{$file",
+							"}"
+						}, StringSplitOptions.RemoveEmptyEntries);
+                        array3 = array2[0].Split(new char[]
+						{
+							'-'
+						}, StringSplitOptions.RemoveEmptyEntries);
+                        result.Value.Rows[j]["ImageUrl"] = Article._server.GetUrl(int.Parse(array3[0]), int.Parse(array3[1])) + array2[1];
+                    }
+                }
+            }
+            return result;
+        }
+        /// <summary>
+        /// Returns one page of articles for exactly the listed channels. Sub-channels are not
+        /// added, and IsPublished is not filtered here, so published and unpublished rows are both
+        /// returned.
+        /// </summary>
+        public DataPaging GetPaging(int siteID, int[] channelIDs, bool isDeleted, bool isChecked, bool isPassed, string order, int pageSize, int pageNo)
+        {
+            this.Load(siteID);
+            if (string.IsNullOrEmpty(order))
+            {
+                order = "TopNumber asc,CreateDate desc,ID desc";
+            }
+            LordaTor.DBUtility.Connection connection = this.GetConnection(siteID);
+            string where = "ChannelID in(" + FieldValue.Ints(connection.Type, channelIDs) + ") and IsDeleted=" + FieldValue.Bool(connection.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(connection.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(connection.Type, isPassed);
+            string sql = SqlString.SelectValue(connection.Type, "Article" + siteID, "count(ID)", where, "", "ID");
+            int totalCount = connection.SelectInt(sql);
+            sql = SqlString.SelectPaging(connection.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, totalCount, "ID");
+            DataPaging result = connection.SelectPaging(sql, pageSize, pageNo, totalCount);
+            if (null != result)
+            {
+                string strImageUrl = null;
+                string[] array = null;
+                string[] array2 = null;
+                string[] array3 = null;
+                for (int i = 0; i < result.Value.Rows.Count; i++)
+                {
+                    if (string.IsNullOrEmpty(result.Value.Rows[i]["Url"].ToString()))
+                    {
+                        DateTime dateTime = Convert.ToDateTime(result.Value.Rows[i]["CreateDate"]);
+                        result.Value.Rows[i]["Url"] = string.Concat(new object[]
+						{
+							Article._site.GetUrl(siteID),
+							dateTime.Year,
+							"/",
+							dateTime.Month,
+							"-",
+							dateTime.Day,
+							"/3_",
+							dateTime.Hour,
+							dateTime.Minute,
+							dateTime.Second,
+							"_",
+							result.Value.Rows[i]["ID"].ToString(),
+							".shtml"
+						});
+                        result.Value.Rows[i]["WapUrl"] = string.Concat(new object[]
+						{
+							Article._site.GetWapUrl(siteID),
+							dateTime.Year,
+							"/",
+							dateTime.Month,
+							"-",
+							dateTime.Day,
+							"/3_",
+							dateTime.Hour,
+							dateTime.Minute,
+							dateTime.Second,
+							"_",
+							result.Value.Rows[i]["ID"].ToString(),
+							".shtml"
+						});
+                    }
+                    else
+                    {
+                        array3 = result.Value.Rows[i]["Url"].ToString().Split(new string[]
+						{
+							"{$site",
+							"}"
+						}, StringSplitOptions.RemoveEmptyEntries);
+                        if (array3.Length == 2)
+                        {
+                            result.Value.Rows[i]["Url"] = Article._site.GetUrl(int.Parse(array3[0])) + array3[1];
+                        }
+                        array3 = result.Value.Rows[i]["WapUrl"].ToString().Split(new string[]
+						{
+							"{$site",
+							"}"
+						}, StringSplitOptions.RemoveEmptyEntries);
+                        if (array3.Length == 2)
+                        {
+                            result.Value.Rows[i]["WapUrl"] = Article._site.GetWapUrl(int.Parse(array3[0])) + array3[1];
+                        }
+                    }
+                    strImageUrl = result.Value.Rows[i]["ImageUrl"].ToString();
+                    if (!string.IsNullOrEmpty(strImageUrl))
+                    {
+                        array = strImageUrl.Split(new string[]
+						{
+							"{$file",
+							"}"
+						}, StringSplitOptions.RemoveEmptyEntries);
+                        array2 = array[0].Split(new char[]
+						{
+							'-'
+						}, StringSplitOptions.RemoveEmptyEntries);
+                        result.Value.Rows[i]["ImageUrl"] = Article._server.GetUrl(int.Parse(array2[0]), int.Parse(array2[1])) + array[1];
+                    }
+                }
+            }
+            return result;
+        }
+    }
+}

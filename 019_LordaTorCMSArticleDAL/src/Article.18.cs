@@ -1,0 +1,284 @@
+using System;
+using LordaTor.DBUtility;
+using LordaTor.FileServer.DAL;
+using LordaTor.CMS.DAL;
+
+namespace LordaTor.CMSArticle.DAL
+{
+    /// <summary>
+    /// Article:数据层
+    /// </summary>
+    public partial class Article
+    {
+        private static Site _site;
+        private static Server _server;
+
+        #region GetImagePaging 图片信息
+        /// <summary>
+        /// 取得图片信息集
+        /// </summary>
+        /// <param name="siteID">站点ID</param>
+        /// <param name="channelIDs">栏目ID集</param>
+        /// <param name="isDeleted">是否删除</param>
+        /// <param name="isChecked">是否审核</param>
+        /// <param name="isPassed">内容是否通过</param>
+        /// <param name="order">排序</param>
+        /// <param name="pageSize">每页记录数</param>
+        /// <param name="pageNo">当前页号</param>
+        /// <returns>图片信息集</returns>
+        public DataPaging GetImagePaging(int siteID, int[] channelIDs, bool isDeleted, bool isChecked, bool isPassed, string order, int pageSize, int pageNo)
+        {
+            Load(siteID);
+            if (string.IsNullOrEmpty(order))
+            {
+                order = "TopNumber asc,CreateDate desc,ID desc";
+            }
+            Connection conn = GetConnection(siteID);
+            //条件
+            string sqlWhere = "IsImage=" + FieldValue.Bool(conn.Type, true) + " and ChannelID in(" + FieldValue.Ints(conn.Type, channelIDs) + ") and IsDeleted=" + FieldValue.Bool(conn.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(conn.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(conn.Type, isPassed);
+            //根据条件,读取满足条件的记录数
+            string SQL = SqlString.SelectValue(conn.Type, "Article" + siteID, "count(ID)", sqlWhere, "", "ID");
+            int count = conn.SelectInt(SQL);
+            //按条件取得数据集
+            SQL = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlWhere, order, false, pageSize, pageNo, count, "ID");
+            DataPaging dp = conn.SelectPaging(SQL, pageSize, pageNo, count);
+            //格式化链接
+            if (dp != null)
+            {
+                string str = null;
+                string[] strs = null; string[] strs1 = null; string[] strs2 = null;
+                for (int i = 0; i < dp.Value.Rows.Count; i++)
+                {
+                    if (string.IsNullOrEmpty(dp.Value.Rows[i]["Url"].ToString()))
+                    {
+                        DateTime createDate = Convert.ToDateTime(dp.Value.Rows[i]["CreateDate"]);//创建日期
+                        dp.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + createDate.Year + "/" + createDate.Month + "-" + createDate.Day + "/3_" + createDate.Hour + createDate.Minute + createDate.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + createDate.Year + "/" + createDate.Month + "-" + createDate.Day + "/3_" + createDate.Hour + createDate.Minute + createDate.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
+                    }
+                    else//格式化链接
+                    {
+                        strs2 = dp.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (strs2.Length == 2)
+                        {
+                            dp.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(strs2[0])) + strs2[1];
+                        }
+                        strs2 = dp.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (strs2.Length == 2)
+                        {
+                            dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(strs2[0])) + strs2[1];
+                        }
+                    }
+                    //格式化资源文件URL
+                    str = dp.Value.Rows[i]["ImageUrl"].ToString();
+                    if (!string.IsNullOrEmpty(str))
+                    {
+                        strs = str.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        strs1 = strs[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        dp.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(strs1[0]), int.Parse(strs1[1])) + strs[1];
+                    }
+                }
+            }
+            return dp;
+        }
+        #endregion
+
+        #region GetImagePaging 图片信息
+        /// <summary>
+        /// 取得图片信息集
+        /// </summary>
+        /// <param name="siteID">站点ID</param>
+        /// <param name="channelIDs">栏目ID集</param>
+        /// <param name="isDeleted">是否删除</param>
+        /// <param name="isChecked">是否审核</param>
+        /// <param name="isPassed">内容是否通过</param>
+        /// <param name="keyword">关键词</param>
+        /// <param name="minCreateDate">最小创建日期</param>
+        /// <param name="maxCreateDate">最大创建日期</param>
+        /// <param name="order">排序</param>
+        /// <param name="pageSize">每页记录数</param>
+        /// <param name="pageNo">当前页号</param>
+        /// <returns>图片信息集</returns>
+        public DataPaging GetImagePaging(int siteID, int[] channelIDs, bool isDeleted, bool isChecked, bool isPassed, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int pageSize, int pageNo)
+        {
+            if (string.IsNullOrEmpty(keyword) && minCreateDate == default(DateTime) && maxCreateDate == default(DateTime))
+            {
+                return GetImagePaging(siteID, channelIDs, isDeleted, isChecked, isPassed, order, pageSize, pageNo);
+            }
+            Load(siteID);
+            if (string.IsNullOrEmpty(order))
+            {
+                order = "TopNumber asc,CreateDate desc,ID desc";
+            }
+            Connection conn = GetConnection(siteID);
+            //原始条件
+            string sqlWhere = "IsImage=" + FieldValue.Bool(conn.Type, true) + " and ChannelID in(" + FieldValue.Ints(conn.Type, channelIDs) + ") and IsDeleted=" + FieldValue.Bool(conn.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(conn.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(conn.Type, isPassed);
+            //关键词条件
+            if (!string.IsNullOrEmpty(keyword))
+            {
+                if (keyword.IndexOf(',') > -1)
+                {
+                    string[] keywords = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                    if (keywords != null && keywords.Length > 0)
+                    {
+                        sqlWhere += " and (";
+                        for (int k = 0; k < keywords.Length; k++)
+                        {
+                            if (k == 0)
+                            {
+                                sqlWhere += "Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[k]) + "%");
+                            }
+                            else
+                            {
+                                sqlWhere += " or Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[k]) + "%");
+                            }
+                        }
+                        for (int k = 0; k < keywords.Length; k++)
+                        {
+                            sqlWhere += " or Author like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[k]) + "%");
+                        }
+                        for (int k = 0; k < keywords.Length; k++)
+                        {
+                            sqlWhere += " or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[k]) + "%");
+                        }
+                        for (int k = 0; k < keywords.Length; k++)
+                        {
+                            sqlWhere += " or Content like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[k].Replace("<", "&lt;").Replace(">", "&gt;")) + "%");
+                        }
+                        sqlWhere += ")";
+                    }
+                }
+                else
+                {
+                    sqlWhere += " and (Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Author like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Content like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword.Replace("<", "&lt;").Replace(">", "&gt;")) + "%") + ")";
+                }
+            }
+            //日期条件
+            if (minCreateDate != default(DateTime) && maxCreateDate != default(DateTime))
+            {
+                sqlWhere += " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
+            }
+            else if (minCreateDate != default(DateTime))
+            {
+                sqlWhere += " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
+            }
+            else if (maxCreateDate != default(DateTime))
+            {
+                sqlWhere += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
+            }
+            //根据条件,读取满足条件的记录数
+            string SQL = SqlString.SelectValue(conn.Type, "Article" + siteID, "count(ID)", sqlWhere, "", "ID");
+            int count = conn.SelectInt(SQL);
+            //按条件取得数据集
+            SQL = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlWhere, order, false, pageSize, pageNo, count, "ID");
+            DataPaging dp = conn.SelectPaging(SQL, pageSize, pageNo, count);
+            //格式化链接
+            if (dp != null)
+            {
+                string str = null;
+                string[] strs = null; string[] strs1 = null; string[] strs2 = null;
+                for (int i = 0; i < dp.Value.Rows.Count; i++)
+                {
+                    if (string.IsNullOrEmpty(dp.Value.Rows[i]["Url"].ToString()))
+                    {
+                        DateTime createDate = Convert.ToDateTime(dp.Value.Rows[i]["CreateDate"]);//创建日期
+                        dp.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + createDate.Year + "/" + createDate.Month + "-" + createDate.Day + "/3_" + createDate.Hour + createDate.Minute + createDate.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + createDate.Year + "/" + createDate.Month + "-" + createDate.Day + "/3_" + createDate.Hour + createDate.Minute + createDate.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
+                    }
+                    else//格式化链接
+                    {
+                        strs2 = dp.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (strs2.Length == 2)
+                        {
+                            dp.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(strs2[0])) + strs2[1];
+                        }
+                        strs2 = dp.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (strs2.Length == 2)
+                        {
+                            dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(strs2[0])) + strs2[1];
+                        }
+                    }
+                    //格式化资源文件URL
+                    str = dp.Value.Rows[i]["ImageUrl"].ToString();
+                    if (!string.IsNullOrEmpty(str))
+                    {
+                        strs = str.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        strs1 = strs[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        dp.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(strs1[0]), int.Parse(strs1[1])) + strs[1];
+                    }
+                }
+            }
+            return dp;
+        }
+        #endregion
+
+        #region GetImagePaging 图片信息
+        /// <summary>
+        /// 取得图片信息集
+        /// </summary>
+        /// <param name="siteID">站点ID</param>
+        /// <param name="channelIDs">栏目ID集</param>
+        /// <param name="isDeleted">是否删除</param>
+        /// <param name="isChecked">是否审核</param>
+        /// <param name="isPassed">内容是否通过</param>
+        /// <param name="isPublished">是否发布</param>
+        /// <param name="order">排序</param>
+        /// <param name="pageSize">每页记录数</param>
+        /// <param name="pageNo">当前页号</param>
+        /// <returns>图片信息集</returns>
+        public DataPaging GetImagePaging(int siteID, int[] channelIDs, bool isDeleted, bool isChecked, bool isPassed, bool isPublished, string order, int pageSize, int pageNo)
+        {
+            Load(siteID);
+            if (string.IsNullOrEmpty(order))
+            {
+                order = "TopNumber asc,CreateDate desc,ID desc";
+            }
+            Connection conn = GetConnection(siteID);
+            //条件
+            string sqlWhere = "IsImage=" + FieldValue.Bool(conn.Type, true) + " and ChannelID in(" + FieldValue.Ints(conn.Type, channelIDs) + ") and IsDeleted=" + FieldValue.Bool(conn.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(conn.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(conn.Type, isPassed) + " and IsPublished=" + FieldValue.Bool(conn.Type, isPublished);
+            //根据条件,读取满足条件的记录数
+            string SQL = SqlString.SelectValue(conn.Type, "Article" + siteID, "count(ID)", sqlWhere, "", "ID");
+            int count = conn.SelectInt(SQL);
+            //按条件取得数据集
+            SQL = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlWhere, order, false, pageSize, pageNo, count, "ID");
+            DataPaging dp = conn.SelectPaging(SQL, pageSize, pageNo, count);
+            //格式化链接
+            if (dp != null)
+            {
+                string str = null;
+                string[] strs = null; string[] strs1 = null; string[] strs2 = null;
+                for (int i = 0; i < dp.Value.Rows.Count; i++)
+                {
+                    if (string.IsNullOrEmpty(dp.Value.Rows[i]["Url"].ToString()))
+                    {
+                        DateTime createDate = Convert.ToDateTime(dp.Value.Rows[i]["CreateDate"]);//创建日期
+                        dp.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + createDate.Year + "/" + createDate.Month + "-" + createDate.Day + "/3_" + createDate.Hour + createDate.Minute + createDate.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + createDate.Year + "/" + createDate.Month + "-" + createDate.Day + "/3_" + createDate.Hour + createDate.Minute + createDate.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
+                    }
+                    else//格式化链接
+                    {
+                        strs2 = dp.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (strs2.Length == 2)
+                        {
+                            dp.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(strs2[0])) + strs2[1];
+                        }
+                        strs2 = dp.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (strs2.Length == 2)
+                        {
+                            dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(strs2[0])) + strs2[1];
+                        }
+                    }
+                    //格式化资源文件URL
+                    str = dp.Value.Rows[i]["ImageUrl"].ToString();
+                    if (!string.IsNullOrEmpty(str))
+                    {
+                        strs = str.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        strs1 = strs[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        dp.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(strs1[0]), int.Parse(strs1[1])) + strs[1];
+                    }
+                }
+            }
+            return dp;
+        }
+        #endregion
+    }
+}

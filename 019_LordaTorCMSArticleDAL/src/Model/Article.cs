@@ -1,0 +1,7 @@
+namespace LordaTor.CMSArticle.DAL.Model
+{
+    class Article
+    {
+        public int ID;
+    }
+}

@@ -1,0 +1,10 @@
+namespace LordaTor.CMSQuote.DAL.Model
+{
+	/// <summary>
+	/// Model holding only the record ID.
+	/// </summary>
+	internal class Quote
+	{
+		public int ID;
+	}
+}
