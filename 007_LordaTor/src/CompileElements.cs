@@ -166,9 +166,8 @@ namespace LordaTor
                             }
                         }
                     }
-                    // pageNo counts from 1. A number beyond the pages built throws from the List
-                    // indexer.
-                    return builderList[pageNo - 1].ToString();
+                    // pageNo counts from 1. A number beyond the pages built gives null.
+                    return pageNo > builderList.Count ? null : builderList[pageNo - 1].ToString();
                 }
             }
             return value;

@@ -44,7 +44,7 @@ namespace LordaTor
             }
             if (value.GetType() == _dateTimeType)
             {
-                return new DateTime(((System.DateTime)value).Ticks);
+                return new DateTime((System.DateTime)value);
             }
             return DateTime.Parse(value.ToString());
         }

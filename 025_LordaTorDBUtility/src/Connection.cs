@@ -2064,10 +2064,10 @@ namespace LordaTor.DBUtility
         }
         /// <summary>执行SQL语句返回数据分页实例</summary>
         /// <param name="sql">SQL语句</param>
-        /// <param name="pageSize">每页大小</param>
-        /// <param name="pageNo">当前页数</param>
         /// <param name="rowsCount">总行数</param>
-        public DataPaging SelectPaging(string sql, int pageSize, int pageNo, int rowsCount)
+        /// <param name="pageNo">当前页数</param>
+        /// <param name="pageSize">每页大小</param>
+        public DataPaging SelectPaging(string sql, int rowsCount, int pageNo, int pageSize)
         {
             // There is no paging object when there are no rows or no SQL, so callers must expect
             // null here.

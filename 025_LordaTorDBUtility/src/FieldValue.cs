@@ -112,7 +112,7 @@ namespace LordaTor.DBUtility
         /// <param name="connectionType">数据库连接类型</param>
         /// <param name="value">日期时间型</param>
         /// <returns></returns>
-        public static string DateTime(ConnectionType connectionType, DateTime value)
+        public static string DateTime(ConnectionType connectionType, System.DateTime value)
         {
             // Access and Excel take date literals between # signs, Oracle gets a to_date call, and
             // every other kind gets a quoted string. The date text comes from DateTime.ToString()
@@ -380,7 +380,7 @@ namespace LordaTor.DBUtility
             }
             else
             {
-                DateTime dateTimeValue;
+                System.DateTime dateTimeValue;
                 if (value.IndexOf(",") > -1)
                 {
                     string dateTimeValues = null;
@@ -594,7 +594,7 @@ namespace LordaTor.DBUtility
         /// <param name="connectionType">数据库连接类型</param>
         /// <param name="value">日期时间类型格式的数组</param>
         /// <returns></returns>
-        public static string DateTimes(ConnectionType connectionType, DateTime[] value)
+        public static string DateTimes(ConnectionType connectionType, System.DateTime[] value)
         {
             if (value == null)
             {

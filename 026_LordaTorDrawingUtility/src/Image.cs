@@ -117,6 +117,14 @@ namespace LordaTor.DrawingUtility
             return ChangeSize(image, width, height);
         }
 
+        /// <summary>
+        /// 从流读取图片并按比例缩小到指定范围内（不放大）。
+        /// </summary>
+        public static System.Drawing.Image DownSize(System.IO.Stream stream, Int32 width, Int32 height)
+        {
+            return DownSize(System.Drawing.Image.FromStream(stream), width, height);
+        }
+
         public static System.Drawing.Image AddWatermarkImage(System.Drawing.Image image, System.Drawing.Image watermark, Int32 watermarkPointX, Int32 watermarkPointY, Int32 watermarkWidth, Int32 watermarkHeight)
         {
             ColorMap colorMap = new ColorMap();
@@ -276,6 +284,19 @@ namespace LordaTor.DrawingUtility
             ImageCodecInfo imageCodecInfo = GetCodecInfo(imageFormat);
             //使用参数集合保存图片：			
             image.Save(stream, imageCodecInfo, encoderParameters);
+        }
+
+        /// <summary>
+        /// 把图片保存到文件，格式由扩展名决定（.jpg/.jpeg、.png、.bmp，其他为 GIF）。
+        /// </summary>
+        public static void Save(String physicalPath, System.Drawing.Image image)
+        {
+            String extension = System.IO.Path.GetExtension(physicalPath).ToLower();
+            ImageFormat imageFormat = extension == ".jpg" || extension == ".jpeg" ? ImageFormat.Jpeg : extension == ".png" ? ImageFormat.Png : extension == ".bmp" ? ImageFormat.Bmp : ImageFormat.Gif;
+            using (System.IO.FileStream fileStream = new System.IO.FileStream(physicalPath, System.IO.FileMode.Create))
+            {
+                Save(image, fileStream, imageFormat);
+            }
         }
 
         private static ImageCodecInfo GetCodecInfo(ImageFormat imageFormat)

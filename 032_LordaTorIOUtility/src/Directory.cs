@@ -236,7 +236,7 @@ namespace LordaTor.IOUtility {
 			}
 			DirectoryInfo	directoryInfo	= new DirectoryInfo(physicalPath);
 			// 获取文件放入数据表
-			FileInfo[]		files			= directoryInfo.GetFiles();
+			System.IO.FileInfo[]		files			= directoryInfo.GetFiles();
 			// 获取目录放入数据表
 			DirectoryInfo[]	directories		= directoryInfo.GetDirectories();
 			// 数据行
@@ -430,7 +430,7 @@ namespace LordaTor.IOUtility {
 		private static void ReadTopOrder2( DataTable data, string physicalPath, string path, bool isReadChild, bool isGetDirectoryInfo, bool isGetFileInfo, string name, string content, string extension, DateTime minCreationTime, DateTime maxCreationTime, DateTime minLastWriteTime, DateTime maxLastWriteTime, DateTime minLastAccessTime, DateTime maxLastAccessTime, int minLength, int maxLength ) {
 			DirectoryInfo	directoryInfo	= new DirectoryInfo(physicalPath);
 			// 获取文件放入数据表
-			FileInfo[]		files			= directoryInfo.GetFiles();
+			System.IO.FileInfo[]		files			= directoryInfo.GetFiles();
 			// 获取目录放入数据表
 			DirectoryInfo[]	directories		= directoryInfo.GetDirectories();
 			// 数据行
@@ -724,7 +724,7 @@ namespace LordaTor.IOUtility {
 		private static void ReadPagingNoOrder2( DataPaging data, string physicalPath, string path, bool isReadChild, bool isGetDirectoryInfo, bool isGetFileInfo, string name, string content, string extension, DateTime minCreationTime, DateTime maxCreationTime, DateTime minLastWriteTime, DateTime maxLastWriteTime, DateTime minLastAccessTime, DateTime maxLastAccessTime, int minLength, int maxLength, int begin, int end ) {
 			DirectoryInfo	directoryInfo	= new DirectoryInfo(physicalPath);
 			// 获取文件放入数据表
-			FileInfo[]		files			= directoryInfo.GetFiles();
+			System.IO.FileInfo[]		files			= directoryInfo.GetFiles();
 			// 获取目录放入数据表
 			DirectoryInfo[]	directories		= directoryInfo.GetDirectories();
 			// 数据行
@@ -906,7 +906,7 @@ namespace LordaTor.IOUtility {
 		private static void ReadPagingOrder2( DataTable data, string physicalPath, string path, bool isReadChild, bool isGetDirectoryInfo, bool isGetFileInfo, string name, string content, string extension, DateTime minCreationTime, DateTime maxCreationTime, DateTime minLastWriteTime, DateTime maxLastWriteTime, DateTime minLastAccessTime, DateTime maxLastAccessTime, int minLength, int maxLength ) {
 			DirectoryInfo	directoryInfo	= new DirectoryInfo(physicalPath);
 			// 获取文件放入数据表
-			FileInfo[]		files			= directoryInfo.GetFiles();
+			System.IO.FileInfo[]		files			= directoryInfo.GetFiles();
 			// 获取目录放入数据表
 			DirectoryInfo[]	directories		= directoryInfo.GetDirectories();
 			// 数据行

@@ -898,7 +898,7 @@ namespace LordaTor.NetUtility
                         // the listing, so their bounds are not applied.
                         if (minLastWriteTime != default(DateTime) || maxLastWriteTime != default(DateTime))
                         {
-                            DateTime queryTime = time;
+                            DateTime queryTime = new DateTime(time);
                             if ((minLastWriteTime != default(DateTime) && queryTime < minLastWriteTime) || (maxLastWriteTime != default(DateTime) && queryTime > maxLastWriteTime))
                             {
                                 continue;
@@ -967,7 +967,7 @@ namespace LordaTor.NetUtility
                         }
                         if (minLastWriteTime != default(DateTime) || maxLastWriteTime != default(DateTime))
                         {
-                            DateTime queryTime = time;
+                            DateTime queryTime = new DateTime(time);
                             if ((minLastWriteTime != default(DateTime) && queryTime < minLastWriteTime) || (maxLastWriteTime != default(DateTime) && queryTime > maxLastWriteTime))
                             {
                                 continue;
@@ -1167,7 +1167,7 @@ namespace LordaTor.NetUtility
                         name2  = arr[1].Substring(arr[1].IndexOf(' ')).Trim();
                         if (minLastWriteTime != default(DateTime) || maxLastWriteTime != default(DateTime))
                         {
-                            DateTime queryTime = time;
+                            DateTime queryTime = new DateTime(time);
                             if ((minLastWriteTime != default(DateTime) && queryTime < minLastWriteTime) || (maxLastWriteTime != default(DateTime) && queryTime > maxLastWriteTime))
                             {
                                 continue;
@@ -1217,7 +1217,7 @@ namespace LordaTor.NetUtility
                         }
                         if (minLastWriteTime != default(DateTime) || maxLastWriteTime != default(DateTime))
                         {
-                            DateTime queryTime=time;
+                            DateTime queryTime = new DateTime(time);
                             if ((minLastWriteTime != default(DateTime) && queryTime < minLastWriteTime) || (maxLastWriteTime != default(DateTime) && queryTime > maxLastWriteTime))
                             {
                                 continue;
@@ -1507,7 +1507,7 @@ namespace LordaTor.NetUtility
                         name2 = arr[1].Substring(arr[1].IndexOf(' ')).Trim();
                         if (minLastWriteTime != default(DateTime) || maxLastWriteTime != default(DateTime))
                         {
-                            DateTime queryTime = time;
+                            DateTime queryTime = new DateTime(time);
                             if ((minLastWriteTime != default(DateTime) && queryTime < minLastWriteTime) || (maxLastWriteTime != default(DateTime) && queryTime > maxLastWriteTime))
                             {
                                 continue;
@@ -1565,7 +1565,7 @@ namespace LordaTor.NetUtility
                         }
                         if (minLastWriteTime != default(DateTime) || maxLastWriteTime != default(DateTime))
                         {
-                            DateTime queryTime = time;
+                            DateTime queryTime = new DateTime(time);
                             if ((minLastWriteTime != default(DateTime) && queryTime < minLastWriteTime) || (maxLastWriteTime != default(DateTime) && queryTime > maxLastWriteTime))
                             {
                                 continue;
@@ -1746,7 +1746,7 @@ namespace LordaTor.NetUtility
                         name2 = arr[1].Substring(arr[1].IndexOf(' ')).Trim();
                         if (minLastWriteTime != default(DateTime) || maxLastWriteTime != default(DateTime))
                         {
-                            DateTime queryTime = time;
+                            DateTime queryTime = new DateTime(time);
                             if ((minLastWriteTime != default(DateTime) && queryTime < minLastWriteTime) || (maxLastWriteTime != default(DateTime) && queryTime > maxLastWriteTime))
                             {
                                 continue;
@@ -1796,7 +1796,7 @@ namespace LordaTor.NetUtility
                         }
                         if (minLastWriteTime != default(DateTime) || maxLastWriteTime != default(DateTime))
                         {
-                            DateTime queryTime = time;
+                            DateTime queryTime = new DateTime(time);
                             if ((minLastWriteTime != default(DateTime) && queryTime < minLastWriteTime) || (maxLastWriteTime != default(DateTime) && queryTime > maxLastWriteTime))
                             {
                                 continue;

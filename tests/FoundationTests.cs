@@ -1,0 +1,137 @@
+using System;
+using System.Data;
+using System.IO;
+using LordaTor.DBUtility;
+using LordaTor.IOUtility;
+using Xunit;
+
+namespace LordaTor.Tests
+{
+    /// <summary>
+    /// 共用库的规则：MySql 的 SqlString/FieldValue 与分页（MariaDB 上的真实行）、AES、Validator、Text、ConfigFile 缓存
+    /// </summary>
+    [Collection("db")]
+    public class FoundationTests : IDisposable
+    {
+        private const ConnectionType My = ConnectionType.MySql;
+        private readonly Connection _connection;
+
+        public FoundationTests()
+        {
+            TestDb.Start();
+            _connection = ConnectionPool.GetConnection("hailiuserserver");
+            _connection.ExecuteNonQuery("drop table if exists foundationtest");
+            _connection.CreateTable("create table foundationtest(ID int auto_increment primary key, Name varchar(50), CreateDate datetime, IsOpened tinyint(1))");
+        }
+
+        public void Dispose()
+        {
+            _connection.ExecuteNonQuery("drop table if exists foundationtest");
+        }
+
+        [Fact]
+        public void FieldValue_literals_go_into_MariaDB_and_come_back_unchanged()
+        {
+            string name = "O'Brien\\x";
+            LordaTor.DateTime date = new LordaTor.DateTime(2026, 12, 13, 10, 5, 6);
+            _connection.Insert(SqlString.Insert(My, "foundationtest", new string[] { "Name", "CreateDate", "IsOpened" },
+                new string[] { FieldValue.String(My, name), FieldValue.DateTime(My, date), FieldValue.Bool(My, true) }));
+            _connection.Insert(SqlString.Insert(My, "foundationtest", new string[] { "Name", "CreateDate", "IsOpened" },
+                new string[] { FieldValue.String(My, null), FieldValue.DateTime(My, (LordaTor.DateTime)null), FieldValue.Bool(My, false) }));
+
+            DataRow row = _connection.SelectRow(SqlString.SelectRow(My, "foundationtest", "Name,CreateDate,IsOpened", "Name=" + FieldValue.String(My, name), "", "ID"));
+            Assert.Equal(name, row["Name"]);
+            Assert.Equal(date.Value, LordaTor.Convert.ToDateTime(row["CreateDate"]).Value);
+            Assert.True(LordaTor.Convert.ToBool(row["IsOpened"]));
+            Assert.Equal(1, _connection.SelectInt(SqlString.SelectValue(My, "foundationtest", "count(ID)", "Name is null and CreateDate is null and IsOpened=0", "", "")));
+            // LIKE：% 和 _ 按字面匹配
+            Assert.Equal(1, _connection.SelectInt(SqlString.SelectValue(My, "foundationtest", "count(ID)", "Name like " + FieldValue.String(My, "%" + FieldValue.Format(My, "'Br") + "%"), "", "")));
+            Assert.Equal(0, _connection.SelectInt(SqlString.SelectValue(My, "foundationtest", "count(ID)", "Name like " + FieldValue.String(My, "%" + FieldValue.Format(My, "_") + "%"), "", "")));
+        }
+
+        [Fact]
+        public void SelectPaging_returns_each_page_of_real_rows()
+        {
+            for (int i = 1; i <= 95; i++)
+            {
+                _connection.Insert(SqlString.Insert(My, "foundationtest", new string[] { "Name" }, new string[] { FieldValue.String(My, "n" + i) }));
+            }
+            int rowsCount = _connection.SelectInt(SqlString.SelectValue(My, "foundationtest", "count(ID)", "", "", ""));
+            // 第 1、2 页，前后半段的分界（5、6），最后一页（10，只有 5 行），页码 0 和越界都取最后一页
+            int[][] cases = { new[] { 1, 95, 10 }, new[] { 2, 85, 10 }, new[] { 5, 55, 10 }, new[] { 6, 45, 10 }, new[] { 9, 15, 10 }, new[] { 10, 5, 5 }, new[] { 0, 5, 5 }, new[] { 99, 5, 5 } };
+            foreach (int[] c in cases)
+            {
+                string sql = SqlString.SelectPaging(My, "foundationtest", "ID,Name", "", "ID desc", false, 10, c[0], rowsCount, "ID");
+                DataPaging paging = _connection.SelectPaging(sql, rowsCount, c[0], 10);
+                Assert.Equal(10, paging.PageCount);
+                Assert.Equal(c[2], paging.Value.Rows.Count);
+                Assert.Equal(c[1], (int)paging.Value.Rows[0]["ID"]);
+                Assert.Equal(c[1] - c[2] + 1, (int)paging.Value.Rows[c[2] - 1]["ID"]);
+            }
+            Assert.Null(_connection.SelectPaging(SqlString.SelectPaging(My, "foundationtest", "ID", "ID<0", "ID desc", false, 10, 1, 0, "ID"), 0, 1, 10));
+        }
+
+        [Fact]
+        public void AES_round_trip_and_one_way_hash()
+        {
+            string encrypted = LordaTor.Security.AESEncrypt("账户,密码,2026", "key", "vector", true);
+            Assert.Equal("账户,密码,2026", LordaTor.Security.AESDecrypt(encrypted, "key", "vector"));
+            Assert.NotEqual(encrypted, LordaTor.Security.AESEncrypt("账户,密码,2026", "key2", "vector", true));
+            string hash = LordaTor.Security.AESEncrypt("password", "key", "vector", false);
+            Assert.DoesNotContain(" ", hash);
+            Assert.Equal(hash, LordaTor.Security.AESEncrypt("password", "key", "vector", false));
+        }
+
+        [Fact]
+        public void Validator_accepts_and_rejects()
+        {
+            Assert.True(Validator.IsValidAccountName("张三_abc1"));
+            Assert.False(Validator.IsValidAccountName("a b"));
+            Assert.False(Validator.IsValidAccountName(null));
+            Assert.True(Validator.IsValidAccountPassword("abc_123"));
+            Assert.False(Validator.IsValidAccountPassword("abc 123"));
+            Assert.True(Validator.IsQQ("12345"));
+            Assert.False(Validator.IsQQ("1234"));
+            Assert.True(Validator.IsUrl("http://www.example.com/userserver/login.ashx?a=1"));
+            Assert.False(Validator.IsUrl("javascript:alert(1)"));
+            Assert.True(Validator.IsEmail("a.b@example.com"));
+            Assert.False(Validator.IsEmail("a@b"));
+        }
+
+        [Fact]
+        public void Text_Join_Contains_and_Paging()
+        {
+            Assert.Null(Text.Join(null, ","));
+            Assert.Equal("a,b", Text.Join(new string[] { "a", "b" }, ","));
+            Assert.False(Text.Contains(null, "a"));
+            Assert.True(Text.Contains("abc", "bc"));
+
+            StringPaging paging = Text.Paging("one<eqml:pagebreak></eqml:pagebreak>two<eqml:pagebreak></eqml:pagebreak>three", "<eqml:pagebreak></eqml:pagebreak>", 2);
+            Assert.Equal("two", paging.Value);
+            Assert.Equal(3, paging.PageCount);
+            Assert.Equal(1, paging.PrevPageNo);
+            Assert.Equal(3, paging.NextPageNo);
+
+            string html = "<p>aaaaaa</p>\r\n<p>bbbbbb</p>\r\n<p>cccccc</p>\r\n";
+            paging = Text.Paging(html, 10, 2);
+            Assert.Equal(3, paging.PageCount);
+            Assert.Contains("<p>bbbbbb</p>", paging.Value);
+            Assert.DoesNotContain("aaaaaa", paging.Value);
+            Assert.Equal(html, Text.Paging(html, 1000, 1).Value);
+            Assert.Equal("plain", Text.Paging("plain", 2, 5).Value);
+            Assert.Null(Text.Paging(null, 10, 1));
+        }
+
+        [Fact]
+        public void ConfigFile_is_cached_until_ClearCache()
+        {
+            string path = TestDb.NewFolder() + "application.config";
+            System.IO.File.WriteAllText(path, "<configuration><userserver serverurl=\"a\"/></configuration>");
+            Assert.Equal("a", ConfigFile.Read(path).DocumentElement.FirstChild.Attributes["serverurl"].Value);
+            System.IO.File.WriteAllText(path, "<configuration><userserver serverurl=\"b\"/></configuration>");
+            Assert.Equal("a", ConfigFile.Read(path).DocumentElement.FirstChild.Attributes["serverurl"].Value);
+            ConfigFile.ClearCache();
+            Assert.Equal("b", ConfigFile.Read(path).DocumentElement.FirstChild.Attributes["serverurl"].Value);
+        }
+    }
+}
