@@ -99,7 +99,7 @@ namespace LordaTor.UserServer.BLL
 				#region 添加账户
 
 				string accountPassword = LordaTor.Random.NextCode(8);
-				System.DateTime? createDate = LordaTor.DateTime.GetNow();
+				LordaTor.DateTime createDate = LordaTor.DateTime.GetNow();
 
 				int id = dal.Add(accountName, LordaTor.Security.AESEncrypt(accountPassword, key, vector, false), createDate, introduction, true, true, true, true, null, null, LordaTor.Random.NextCode(10), 0, 0, null, null, null, qq, sex);
 				#endregion
@@ -270,7 +270,7 @@ namespace LordaTor.UserServer.BLL
 
 				#region 添加账户
 
-				System.DateTime? createDate = LordaTor.DateTime.GetNow();
+				LordaTor.DateTime createDate = LordaTor.DateTime.GetNow();
 
 				int id = dal.Add(accountName, LordaTor.Security.AESEncrypt(accountPassword, key, vector, false), createDate, introduction, true, !isCheck, true, true, null, null, LordaTor.Random.NextCode(10), 0, 0, null, null, LordaTor.Security.AESEncrypt(protectCode, key, vector, false), qq, sex);
 				#endregion
@@ -369,7 +369,7 @@ namespace LordaTor.UserServer.BLL
 				#region 修改头像
 				if (photoStream != null && photoStream.Length > 0)
 				{
-					System.DateTime? createDate = dal.GetCreateDate(id);
+					LordaTor.DateTime createDate = dal.GetCreateDate(id);
 					String photoPath = physicalApplicatonPath + "upload\\" + createDate.Value.Year + "\\" + createDate.Value.Month + "-" + createDate.Value.Day + "\\";
 					if (!LordaTor.IOUtility.Directory.Exists(photoPath))
 					{
@@ -452,7 +452,7 @@ namespace LordaTor.UserServer.BLL
 				#region 修改头像
 				if (photoStream != null && photoStream.Length > 0)
 				{
-					System.DateTime? createDate = dal.GetCreateDate(id);
+					LordaTor.DateTime createDate = dal.GetCreateDate(id);
 					String photoPath = physicalApplicatonPath + "upload\\" + createDate.Value.Year + "\\" + createDate.Value.Month + "-" + createDate.Value.Day + "\\";
 					if (!LordaTor.IOUtility.Directory.Exists(photoPath))
 					{
@@ -917,7 +917,7 @@ namespace LordaTor.UserServer.BLL
 				id = System.Convert.ToInt32(dr["ID"]);
 
 				int passwordErrorCount = System.Convert.ToInt32(dr["PasswordErrorCount"]);
-				System.DateTime? passwordErrorDate = Convert.ToDateTime(dr["PasswordErrorDate"]);
+				LordaTor.DateTime passwordErrorDate = Convert.ToDateTime(dr["PasswordErrorDate"]);
 				if (passwordErrorCount > 10 && passwordErrorDate > LordaTor.DateTime.GetNow().AddHours(-1))
 				{
 					message = "为保障帐号安全,我们限制短时间内多次尝试登陆,请稍后再试";
@@ -1006,7 +1006,7 @@ namespace LordaTor.UserServer.BLL
 				id = System.Convert.ToInt32(dr["ID"]);
 
 				int passwordErrorCount = System.Convert.ToInt32(dr["PasswordErrorCount"]);
-				System.DateTime? passwordErrorDate = Convert.ToDateTime(dr["PasswordErrorDate"]);
+				LordaTor.DateTime passwordErrorDate = Convert.ToDateTime(dr["PasswordErrorDate"]);
 				if (passwordErrorCount > 10 && passwordErrorDate > LordaTor.DateTime.GetNow().AddHours(-1))
 				{
 					message = "为保障帐号安全,我们限制短时间内多次尝试登陆,请稍后再试";

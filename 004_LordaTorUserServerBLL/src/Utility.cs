@@ -13,7 +13,7 @@ namespace LordaTor.UserServer.BLL
 			LordaTor.UserServer.DAL.Account dal = new LordaTor.UserServer.DAL.Account();
 			if (dal.Exists(id))
 			{
-				System.DateTime? createDate = dal.GetCreateDate(id);
+				LordaTor.DateTime createDate = dal.GetCreateDate(id);
 				String photo = physicalApplicatonPath + "upload\\" + createDate.Value.Year + "\\" + createDate.Value.Month + "-" + createDate.Value.Day + "\\" + id + ".gif";
 				if (File.Exists(photo))
 				{

@@ -168,7 +168,7 @@ namespace LordaTor
         }
 
         /// <summary>
-        /// 把文件名、目录名转换为可作命名空间、类名、文件名的字符串：保留字母、数字、“.”和“_”，其他字符换成“_”。
+        /// 把文件名、目录名转换为可作命名空间、类名、文件名的字符串：汉字取小写拼音首字母（GB2312 一级汉字按拼音排序），保留字母、数字、“.”和“_”，去掉其他字符。
         /// </summary>
         /// <param name="name">名称</param>
         /// <returns></returns>
@@ -178,10 +178,30 @@ namespace LordaTor
             {
                 return null;
             }
+            int[] bounds = { 0xB0A1, 0xB0C5, 0xB2C1, 0xB4EE, 0xB6EA, 0xB7A2, 0xB8C1, 0xB9FE, 0xBBF7, 0xBFA6, 0xC0AC, 0xC2E8, 0xC4C3, 0xC5B6, 0xC5BE, 0xC6DA, 0xC8BB, 0xC8F6, 0xCBFA, 0xCDDA, 0xCEF4, 0xD1B9, 0xD4D1, 0xD7FA };
+            string letters = "abcdefghjklmnopqrstwxyz";
+            Encoding gb2312 = Encoding.GetEncoding("gb2312");
             StringBuilder builder = new StringBuilder(name.Length);
             foreach (char c in name)
             {
-                builder.Append(char.IsLetterOrDigit(c) || c == '.' || c == '_' ? c : '_');
+                if (c < 128)
+                {
+                    if (char.IsLetterOrDigit(c) || c == '_' || c == '.')
+                    {
+                        builder.Append(c);
+                    }
+                    continue;
+                }
+                byte[] bytes = gb2312.GetBytes(c.ToString());
+                int code = bytes.Length == 2 ? bytes[0] * 256 + bytes[1] : 0;
+                for (int i = 0; i < letters.Length; i++)
+                {
+                    if (code >= bounds[i] && code < bounds[i + 1])
+                    {
+                        builder.Append(letters[i]);
+                        break;
+                    }
+                }
             }
             return builder.ToString();
         }

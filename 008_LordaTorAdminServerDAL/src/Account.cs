@@ -55,6 +55,26 @@ namespace LordaTor.AdminServer.DAL
             return _connection.Update(sql);
         }
 
+        /// <summary>
+        /// 添加账号(B版:姓名+邮箱)
+        /// </summary>
+        public void Add(string fullName, string email, string accountPassword, DateTime createDate, bool isOpened, DateTime lastLoginDate, string lastLoginIP, string loginCode, int loginCount, int passwordErrorCount, DateTime passwordErrorDate)
+        {
+            string[] names = new string[] { "FullName", "Email", "AccountPassword", "CreateDate", "IsOpened", "LastLoginDate", "LastLoginIP", "LoginCode", "LoginCount", "PasswordErrorCount", "PasswordErrorDate" };
+            string[] values = new string[] { FieldValue.String(_connection.Type, fullName), FieldValue.String(_connection.Type, email), FieldValue.String(_connection.Type, accountPassword), FieldValue.DateTime(_connection.Type, createDate), FieldValue.Bool(_connection.Type, isOpened), FieldValue.DateTime(_connection.Type, lastLoginDate), FieldValue.String(_connection.Type, lastLoginIP), FieldValue.String(_connection.Type, loginCode), FieldValue.Int(_connection.Type, loginCount), FieldValue.Int(_connection.Type, passwordErrorCount), FieldValue.DateTime(_connection.Type, passwordErrorDate) };
+            _connection.Insert(SqlString.Insert(_connection.Type, "Account", names, values));
+        }
+
+        /// <summary>
+        /// 更新姓名和邮箱(B版)
+        /// </summary>
+        public int Update(int id, string fullName, string email)
+        {
+            string[] names = new string[] { "FullName", "Email" };
+            string[] values = new string[] { FieldValue.String(_connection.Type, fullName), FieldValue.String(_connection.Type, email) };
+            return _connection.Update(SqlString.Update(_connection.Type, "Account", names, values, "ID=" + FieldValue.Int(_connection.Type, id)));
+        }
+
         public int UpdateAccountPassword(int id, string accountPassword)
         {
             ConnectionType connectionType = _connection.Type;
@@ -117,11 +137,14 @@ namespace LordaTor.AdminServer.DAL
             return _connection.Delete(sql);
         }
 
+        /// <summary>
+        /// 账号名称(A版)或邮箱(B版)是否存在
+        /// </summary>
         public Boolean Exists(string accountName)
        	{
             // Only whether any ID comes back matters. A missing name gives a null result, so
             // Exists returns false.
-            string sql = SqlString.SelectValue(_connection.Type, "Account", "ID", "AccountName=" + FieldValue.String(_connection.Type, accountName), "", "ID");
+            string sql = SqlString.SelectValue(_connection.Type, "Account", "ID", "AccountName=" + FieldValue.String(_connection.Type, accountName) + " or Email=" + FieldValue.String(_connection.Type, accountName), "", "ID");
             object obj  = _connection.SelectObject(sql);
             if (obj != null) return true;
             return false;
@@ -133,9 +156,12 @@ namespace LordaTor.AdminServer.DAL
             return _connection.SelectString(sql);
         }
 
+        /// <summary>
+        /// 按账号名称(A版)或邮箱(B版)取得ID
+        /// </summary>
         public int GetID(string accountName)
         {
-            string sql = SqlString.SelectValue(_connection.Type, "Account", "ID", "AccountName=" + FieldValue.String(_connection.Type, accountName), "", "ID");
+            string sql = SqlString.SelectValue(_connection.Type, "Account", "ID", "AccountName=" + FieldValue.String(_connection.Type, accountName) + " or Email=" + FieldValue.String(_connection.Type, accountName), "", "ID");
             // Use Exists first when the name may be absent, because this returns whatever
             // SelectInt gives for an empty result.
             return _connection.SelectInt(sql);
@@ -148,5 +174,109 @@ namespace LordaTor.AdminServer.DAL
             string sql = SqlString.SelectRow(_connection.Type, "Account", "AccountName,AccountPassword,CreateDate,ID,IsOpened,LastLoginDate,LastLoginIP,LoginCode,LoginCount,PasswordErrorCount,PasswordErrorDate", "AccountName=" + FieldValue.String(_connection.Type, accountName), null, "ID");
             return _connection.SelectRow(sql);
         }
+
+        /// <summary>
+        /// 按ID取得账号(B版),不存在时为null
+        /// </summary>
+        public DataRow GetRow(int id)
+        {
+            string sql = SqlString.SelectRow(_connection.Type, "Account", "AccountName,AccountPassword,CreateDate,Email,FullName,ID,IsOpened,LastLoginDate,LastLoginIP,LoginCode,LoginCount,PasswordErrorCount,PasswordErrorDate", "ID=" + FieldValue.Int(_connection.Type, id), null, "ID");
+            return _connection.SelectRow(sql);
+        }
+
+        #region 分页
+
+        public DataPaging GetPaging(string order, int pageSize, int pageNo)
+        {
+            return GetPaging(null, null, null, order, pageSize, pageNo);
+        }
+
+        public DataPaging GetPaging(string keyword, string order, int pageSize, int pageNo)
+        {
+            return GetPaging(null, null, keyword, order, pageSize, pageNo);
+        }
+
+        public DataPaging GetPaging(bool isOpened, string order, int pageSize, int pageNo)
+        {
+            return GetPaging(null, isOpened, null, order, pageSize, pageNo);
+        }
+
+        public DataPaging GetPaging(bool isOpened, string keyword, string order, int pageSize, int pageNo)
+        {
+            return GetPaging(null, isOpened, keyword, order, pageSize, pageNo);
+        }
+
+        public DataPaging GetPaging(int[] ids, string order, int pageSize, int pageNo)
+        {
+            return GetPaging(ids, null, null, order, pageSize, pageNo);
+        }
+
+        public DataPaging GetPaging(int[] ids, string keyword, string order, int pageSize, int pageNo)
+        {
+            return GetPaging(ids, null, keyword, order, pageSize, pageNo);
+        }
+
+        public DataPaging GetPaging(int[] ids, bool isOpened, string order, int pageSize, int pageNo)
+        {
+            return GetPaging(ids, isOpened, null, order, pageSize, pageNo);
+        }
+
+        /// <summary>
+        /// 账号分页(B版列)。ids为null时不按ID筛选,为空数组时没有数据(返回null);
+        /// keyword匹配姓名或邮箱;order为空或含有列表以外的列时按"CreateDate asc"
+        /// </summary>
+        public DataPaging GetPaging(int[] ids, bool? isOpened, string keyword, string order, int pageSize, int pageNo)
+        {
+            if (ids != null && ids.Length == 0)
+            {
+                return null;
+            }
+            ConnectionType connectionType = _connection.Type;
+            string where = "";
+            if (ids != null)
+            {
+                where = "ID in(" + FieldValue.Ints(connectionType, ids) + ")";
+            }
+            if (isOpened != null)
+            {
+                where += (where == "" ? "" : " and ") + "IsOpened=" + FieldValue.Bool(connectionType, isOpened.Value);
+            }
+            if (keyword != null && keyword.Trim() != "")
+            {
+                string like = FieldValue.String(connectionType, "%" + FieldValue.Format(connectionType, keyword.Trim()) + "%");
+                where += (where == "" ? "" : " and ") + "(FullName like " + like + " or Email like " + like + ")";
+            }
+            if (!IsValidOrder(order))
+            {
+                order = "CreateDate asc";
+            }
+            string sql = SqlString.SelectValue(connectionType, "Account", "count(ID)", where, "", "");
+            int rowsCount = _connection.SelectInt(sql);
+            sql = SqlString.SelectPaging(connectionType, "Account", "ID,FullName,Email,CreateDate,LoginCount,LastLoginDate,LastLoginIP,IsOpened", where, SqlString.FormatOrder(connectionType, order), false, pageSize, pageNo, rowsCount, "ID");
+            return _connection.SelectPaging(sql, rowsCount, pageNo, pageSize);
+        }
+
+        /// <summary>
+        /// 排序只能是列表中的列,每项为"列"或"列 asc|desc"
+        /// </summary>
+        private static bool IsValidOrder(string order)
+        {
+            if (string.IsNullOrEmpty(order))
+            {
+                return false;
+            }
+            string columns = ",id,fullname,email,createdate,logincount,lastlogindate,lastloginip,isopened,";
+            foreach (string item in order.Split(','))
+            {
+                string[] parts = item.Trim().Split(' ');
+                if (parts.Length > 2 || !columns.Contains("," + parts[0].ToLower() + ",") || (parts.Length == 2 && parts[1].ToLower() != "asc" && parts[1].ToLower() != "desc"))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        #endregion
 	}
 }

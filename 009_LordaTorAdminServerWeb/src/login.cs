@@ -9,6 +9,7 @@ using LordaTor.WebUtility;
 using LordaTor.IOUtility;
 namespace LordaTor.AdminServer.Web
 {
+    using DateTime = System.DateTime;
     public class login
     {
         string _physicalApplicationPath;

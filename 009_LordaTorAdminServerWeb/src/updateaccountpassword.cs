@@ -10,6 +10,7 @@ using LordaTor.AdminServer.BLL;
 
 namespace LordaTor.AdminServer.Web
 {
+    using DateTime = System.DateTime;
 	public class updateaccountpassword
 	{
 		public string QueryString_action;
@@ -220,7 +221,7 @@ namespace LordaTor.AdminServer.Web
 					string name = data[0];
 					string pw = data[1];
 
-					if(LordaTor.AdminServer.BLL.Action.ReLogin(out accountName, out accountID, name, pw))
+					if(LordaTor.AdminServer.BLL.Action.ReLogin(ref accountName, ref accountID, name, pw))
 					{
 						HttpContext.Current.Session["adminserveraccountid"] = accountID;
 						HttpContext.Current.Session["adminserveraccountname"] = name;
@@ -260,7 +261,7 @@ namespace LordaTor.AdminServer.Web
  } else {  
 			// The session id is cast straight to int; this holds because Control2 has already
 			// either set it or redirected to the login page.
-			_actionResult = LordaTor.AdminServer.BLL.Action.UpdateAccountPassword(out _message, (int)CurrentContext.GetSession("adminserveraccountid"), Text.Join(Formoldaccountpassword, ","), Text.Join(Formnewaccountpassword, ","), Text.Join(Formnewaccountpassword2, ","), CurrentContext.GetApplicationString("adminserveraccountkey"), CurrentContext.GetApplicationString("adminserveraccountvector")); 
+			_actionResult = LordaTor.AdminServer.BLL.Action.UpdateAccountPassword(ref _message, (int)CurrentContext.GetSession("adminserveraccountid"), Text.Join(Formoldaccountpassword, ","), Text.Join(Formnewaccountpassword, ","), Text.Join(Formnewaccountpassword2, ","), CurrentContext.GetApplicationString("adminserveraccountkey"), CurrentContext.GetApplicationString("adminserveraccountvector")); 
  }
 			// The stored captcha is cleared after every submit, right or wrong, so each code
 			// answers one attempt only; a retry needs a fresh image from the captcha handler.

@@ -61,7 +61,7 @@ namespace LordaTor.AdvertisementServer.Web
             return this.Result;
         }
 
-        public System.Text.StringBuilder GenerateStaticPage(out string fileName, string extension)
+        public System.Text.StringBuilder GenerateStaticPage(ref string fileName, string extension)
         {
             this._isStaticMode = true;
             this._generateFileExtension = extension;

@@ -236,6 +236,8 @@ namespace LordaTor.AdvertisementServer.Web
 
         /* 应用程序级变量赋值 */
         HttpContext.Current.Application["advertisementserverurl"] = serverurl;
+        string baseurl = xmlDoc.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
+        HttpContext.Current.Application["advertisementserverbaseurl"] = baseurl == "" ? serverurl : baseurl;
       }
     }
 
@@ -337,7 +339,7 @@ namespace LordaTor.AdvertisementServer.Web
     private void DataTable2Rows1Row1(StringBuilder result)
     {
       result.Append("\r\n");
-      if(!Convert.ToBoolean(_dataTable2.Rows[_dataTable2Rows1RowIndex]["IsCustom"]))
+      if(!System.Convert.ToBoolean(_dataTable2.Rows[_dataTable2Rows1RowIndex]["IsCustom"]))
       {
         result.Append("\r\n<div class=\"localadvertisement\">\r\n");
         if(_dataTable2.Rows[_dataTable2Rows1RowIndex]["LinkUrl"].ToString() == "")
@@ -499,7 +501,7 @@ namespace LordaTor.AdvertisementServer.Web
         result.Append("\r\n</div>\r\n");
       }
       result.Append("\r\n");
-      if(Convert.ToBoolean(_dataTable2.Rows[_dataTable2Rows1RowIndex]["IsCustom"]))
+      if(System.Convert.ToBoolean(_dataTable2.Rows[_dataTable2Rows1RowIndex]["IsCustom"]))
       {
         result.Append("<div class=\"codeadvertisement\">");
         result.Append(_dataTable2.Rows[_dataTable2Rows1RowIndex]["Content"].ToString());

@@ -48,13 +48,13 @@ namespace LordaTor.Region.DAL
 						string SQLString= LordaTor.DBUtility.SqlString.SelectTop(conn.Type,"City","*","","",false,0,"ID");
 						_data=conn.SelectTop(SQLString);
 
-						// Counts 30 provinces and 371 cities are fixed; ProvinceID must fall in
-						// 1..30 and the table must hold at least 371 rows, or indexing throws.
+						// The count of 30 provinces is fixed; ProvinceID must fall in
+						// 1..30; every row of the table is read.
 						_cityIDs=new short[30][];
 						byte []cityCount=new byte[30];
 						// First pass counts cities per province so each ID array can be sized
 						// exactly; byte counts assume no province exceeds 255 cities.
-						for(short i=0;i<371;i++)
+						for(short i=0;i<_data.Rows.Count;i++)
 						{
 							cityCount[byte.Parse(_data.Rows[i]["ProvinceID"].ToString())-1]++;
 						}
@@ -73,7 +73,7 @@ namespace LordaTor.Region.DAL
 						byte tempIndex;
 						// Second pass fills IDs and list rows in ID order, so each province's
 						// cities keep ascending ID order.
-						for(short i=0;i<371;i++)
+						for(short i=0;i<_data.Rows.Count;i++)
 						{
 							tempIndex=byte.Parse(_data.Rows[i]["ProvinceID"].ToString());
 							_cityIDs[tempIndex-1][cityCount[tempIndex-1]]=short.Parse(_data.Rows[i]["ID"].ToString());
@@ -102,7 +102,7 @@ namespace LordaTor.Region.DAL
 			Load();
 			// Row position id-1 equals city ID only if IDs run 1..N without gaps, as sorted by the
 			// load query.
-			return Convert.ToByte(_data.Rows[id-1]["ProvinceID"]);
+			return System.Convert.ToByte(_data.Rows[id-1]["ProvinceID"]);
 		}
 
 		public DataRow GetRow(short id)

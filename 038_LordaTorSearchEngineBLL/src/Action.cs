@@ -423,13 +423,13 @@ namespace LordaTor.SearchEngine.BLL
 
                     if (numTop <= 2000000000)
                     {
-                        Utilty.BeginTransaction(transactionID);
+                        SearchEngine.DAL.Utilty.BeginTransaction(transactionID);
                         info.UpdateTopNumber(id, int.MaxValue);
                         if (info.ExistsTopNumber(2000000000))
                         {
                             info.DecTopNumber(numTop + 1, info.GetMaxTopNumber(2000000000));
                         }
-                        Utilty.CommitTransaction(transactionID);
+                        SearchEngine.DAL.Utilty.CommitTransaction(transactionID);
                     }
 
                     message = "操作成功";
@@ -437,7 +437,7 @@ namespace LordaTor.SearchEngine.BLL
                 }
                 catch (Exception e)
                 {
-                    Utilty.RollbackTransaction(transactionID);
+                    SearchEngine.DAL.Utilty.RollbackTransaction(transactionID);
                     message = e.Message;
                     return false;
                 }
@@ -470,10 +470,10 @@ namespace LordaTor.SearchEngine.BLL
                             return false;
                         }
 
-                        Utilty.BeginTransaction(transactionID);
+                        SearchEngine.DAL.Utilty.BeginTransaction(transactionID);
                         info.DecTopNumber(info.GetID(numTop + 1));
                         info.IncTopNumber(id);
-                        Utilty.CommitTransaction(transactionID);
+                        SearchEngine.DAL.Utilty.CommitTransaction(transactionID);
                     }
 
                     message = "操作成功";
@@ -481,7 +481,7 @@ namespace LordaTor.SearchEngine.BLL
                 }
                 catch (Exception e)
                 {
-                    Utilty.RollbackTransaction(transactionID);
+                    SearchEngine.DAL.Utilty.RollbackTransaction(transactionID);
                     message = e.Message;
                     return false;
                 }
@@ -513,10 +513,10 @@ namespace LordaTor.SearchEngine.BLL
 
                     if (numTop <= 2000000000)
                     {
-                        Utilty.BeginTransaction(transactionID);
+                        SearchEngine.DAL.Utilty.BeginTransaction(transactionID);
                         info.IncTopNumber(info.GetID(numTop - 1));
                         info.DecTopNumber(id);
-                        Utilty.CommitTransaction(transactionID);
+                        SearchEngine.DAL.Utilty.CommitTransaction(transactionID);
                     }
 
                     message = "操作成功";
@@ -524,7 +524,7 @@ namespace LordaTor.SearchEngine.BLL
                 }
                 catch (Exception e)
                 {
-                    Utilty.RollbackTransaction(transactionID);
+                    SearchEngine.DAL.Utilty.RollbackTransaction(transactionID);
                     message = e.Message;
                     return false;
                 }
@@ -700,7 +700,7 @@ namespace LordaTor.SearchEngine.BLL
                     }
                 }
                 info.Delete(id);
-                Utilty.CommitTransaction(transactionID);
+                SearchEngine.DAL.Utilty.CommitTransaction(transactionID);
 
                 message = "删除成功";
                 return true;
@@ -737,7 +737,7 @@ namespace LordaTor.SearchEngine.BLL
                     }  
                 }
                 info.Delete(ids);
-                Utilty.CommitTransaction(transactionID);
+                SearchEngine.DAL.Utilty.CommitTransaction(transactionID);
 
                 message = "删除成功";
                 return true;
@@ -800,7 +800,7 @@ namespace LordaTor.SearchEngine.BLL
 
                 BlackList blackList = new BlackList();
                 blackList.Add(linkUrl);
-                Utilty.CommitTransaction(transactionID);
+                SearchEngine.DAL.Utilty.CommitTransaction(transactionID);
 
                 message = "加入黑名单成功";
                 return true;
@@ -1173,7 +1173,7 @@ namespace LordaTor.SearchEngine.BLL
                 && fullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase);
         }
 
-        private static Random _transactionID = new Random();
+        private static System.Random _transactionID = new System.Random();
         private static object _setTopNumberLock = new object();
         private static object _importLock = new object();
     }

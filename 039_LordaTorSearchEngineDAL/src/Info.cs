@@ -105,7 +105,7 @@ namespace LordaTor.SearchEngine.DAL
                                 // Only the first row decides whether province and city grouping is
                                 // built at all. If its ProvinceID is 0 or less, both grouped
                                 // arrays stay all null.
-                                if (System.Convert.ToByte(dt.Rows[0]["ProvinceID"]) <= 0)
+                                if (count > 0 && System.Convert.ToByte(dt.Rows[0]["ProvinceID"]) <= 0)
                                 {
                                     isProvince = false;
                                 }

@@ -17,7 +17,7 @@ using System.Web.UI.HtmlControls;
 using System.Text;
 namespace LordaTor.SearchEngine.Web
 {
-	public class SearchPageGenerator : IDisposable
+	public class sc : IDisposable
 	{
 		public StringBuilder Result = new StringBuilder(9945);
 		
@@ -31,7 +31,7 @@ namespace LordaTor.SearchEngine.Web
 		private bool _isStaticMode;
 		private string _generateFileExtension;
 		
-		public SearchPageGenerator(string physicalApplicationPath, string directoryPath)
+		public sc(string physicalApplicationPath, string directoryPath)
 		{
 			_physicalApplicationPath = physicalApplicationPath;
 			_directoryPath = directoryPath;
@@ -40,7 +40,7 @@ namespace LordaTor.SearchEngine.Web
 		/// <summary>
 		/// The finalizer releases the paging object if the caller never called Dispose.
 		/// </summary>
-		~SearchPageGenerator()
+		~sc()
 		{
 			this.Dispose(false);
 		}

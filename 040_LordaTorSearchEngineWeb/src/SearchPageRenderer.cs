@@ -15,7 +15,7 @@ using LordaTor.NetUtility;
 namespace LordaTor.SearchEngine.Web
 {
 
-public class SearchPageRenderer : IDisposable
+public class s : IDisposable
 {
 
 public StringBuilder Result = new StringBuilder(10413);
@@ -59,13 +59,13 @@ private DataRow _dataRow7;
 private string _backUrl;
 private string _keyword;
 
-public SearchPageRenderer(string physicalApplicationPath, string directoryPath)
+public s(string physicalApplicationPath, string directoryPath)
 {
 	_physicalApplicationPath = physicalApplicationPath;
 	_directoryPath = directoryPath;
 }
 
-~SearchPageRenderer()
+~s()
 {
 	Dispose(false);
 }

@@ -9,7 +9,7 @@ using LordaTor.SearchEngine.BLL;
 
 namespace LordaTor.SearchEngine.Web
 {
-	public class SearchPageRenderer2 : IDisposable
+	public class sp : IDisposable
 	{
 		public string QueryStringpid;
 		public string QueryStringpageno;
@@ -100,13 +100,13 @@ namespace LordaTor.SearchEngine.Web
 		
 		private bool _isSearch = true;
 		
-		public SearchPageRenderer2(string physicalApplicationPath, string directoryPath)
+		public sp(string physicalApplicationPath, string directoryPath)
 		{
 			this._physicalApplicationPath = physicalApplicationPath;
 			this._directoryPath = directoryPath;
 		}
 		
-		~SearchPageRenderer2()
+		~sp()
 		{
 			this.Dispose(false);
 		}
@@ -428,7 +428,7 @@ namespace LordaTor.SearchEngine.Web
 			if (CurrentContext.GetSession("userserveraccountid") == null && CurrentContext.GetCookie("userserveraccount", "data") != null)
 			{
 				string accountName = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data"), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"));
-				string accountInfo = Security.AESEncrypt(accountName + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
+				string accountInfo = Security.AESEncrypt(accountName + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
 				string result1;
 				HttpCookie accountCookie;
 				try
@@ -443,7 +443,7 @@ namespace LordaTor.SearchEngine.Web
 					{
 						accountCookie = new HttpCookie("userserveraccount");
 						accountCookie.Path = HttpContext.Current.Request.ApplicationPath;
-						accountCookie.Expires = DateTime.Now.AddDays(1.0);
+						accountCookie.Expires = System.DateTime.Now.AddDays(1.0);
 						accountCookie.HttpOnly = true;
 						HttpContext.Current.Response.Cookies.Add(accountCookie);
 					}
@@ -452,7 +452,7 @@ namespace LordaTor.SearchEngine.Web
 				{
 					accountCookie = new HttpCookie("userserveraccount");
 					accountCookie.Path = HttpContext.Current.Request.ApplicationPath;
-					accountCookie.Expires = DateTime.Now.AddDays(1.0);
+					accountCookie.Expires = System.DateTime.Now.AddDays(1.0);
 					accountCookie.HttpOnly = true;
 					HttpContext.Current.Response.Cookies.Add(accountCookie);
 				}
@@ -964,9 +964,9 @@ namespace LordaTor.SearchEngine.Web
 			{
 				result.Append(((DateTime)this._dateFormat1).GetYear(4));
 				result.Append("-");
-				result.Append(((DateTime)this._dateFormat1).Month.ToString());
+				result.Append(this._dateFormat1.Value.Month.ToString());
 				result.Append("-");
-				result.Append(((DateTime)this._dateFormat1).Day.ToString());
+				result.Append(this._dateFormat1.Value.Day.ToString());
 			}
 			result.Append("</font>\r\n</td>\r\n</tr>\r\n</table><br/>\r\n");
 		}

@@ -11,7 +11,7 @@ namespace LordaTor.SearchEngineRobot.BLL
     /// </summary>
     public class Action
     {
-        private static Random _transactionID = new Random();
+        private static System.Random _transactionID = new System.Random();
 
         private static object _collectInfosLock = new object();
 

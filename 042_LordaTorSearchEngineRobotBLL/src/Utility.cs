@@ -10,6 +10,9 @@ using LordaTor.DBUtility;
 
 namespace LordaTor.SearchEngineRobot.BLL
 {
+    using DateTime = System.DateTime;
+    using Convert = System.Convert;
+
     public class Utility
     {
         private static BlackList _blackList;
@@ -176,7 +179,7 @@ namespace LordaTor.SearchEngineRobot.BLL
                             {
                                 DateTime? dtValidity = new DateTime?(DateTime.Now.AddDays(-validityDays));
                                 _info.DeleteBefore(dt.Rows[i]["Author"].ToString()
-                                , dtValidity, Convert.ToInt16(dt.Rows[i]["CityID"]), Convert.ToByte(dt.Rows[i]["ProvinceID"]));
+                                , new LordaTor.DateTime(dtValidity.Value), Convert.ToInt16(dt.Rows[i]["CityID"]), Convert.ToByte(dt.Rows[i]["ProvinceID"]));
                             }
                         }
                         catch (Exception ex)
@@ -707,7 +710,7 @@ namespace LordaTor.SearchEngineRobot.BLL
             if (!string.IsNullOrEmpty(content) && content.Length > 255)
                 content = content.Substring(0,255);
 
-            _info.Add(null, author, cityID, content, createDate, imageUrl, true, linkUrl, provinceID, title, int.MaxValue);
+            _info.Add(null, author, cityID, content, createDate == null ? null : new LordaTor.DateTime(createDate.Value), imageUrl, true, linkUrl, provinceID, title, int.MaxValue);
         }
     }
 }

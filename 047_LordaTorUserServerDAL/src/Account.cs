@@ -75,7 +75,7 @@ namespace LordaTor.UserServer.DAL
                             for (int i = 0; i < dt.Rows.Count; i++)
                             {
                                 _dataIndex.Add((int)dt.Rows[i]["ID"],
-                                    (System.DateTime)dt.Rows[i]["CreateDate"]);
+                                    new DateTime((System.DateTime)dt.Rows[i]["CreateDate"]));
                             }
                             dt.Dispose();
                         }

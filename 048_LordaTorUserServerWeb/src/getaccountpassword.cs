@@ -9,6 +9,7 @@ using System.Xml;
 
 namespace LordaTor.UserServer.Web
 {
+    using Action = LordaTor.UserServer.BLL.Action;
 	public class getaccountpassword
 	{
 		public string QueryString_action;

@@ -8,6 +8,8 @@ using System.Xml;
 
 namespace LordaTor.UserServer.Web
 {
+    using Action = LordaTor.UserServer.BLL.Action;
+    using DateTime = System.DateTime;
 	public class login
 	{
 		public string QueryString_action;

@@ -20,7 +20,7 @@ public class registeraccount
     public string[] Formaccountpassword2;
     public string[] Formintroduction;
     public string[] Formprotectcode;
-    public string[] QqValues;
+    public string[] Formqq;
     public string[] Formsex;
     private string _physicalApplicationPath;
     private string _directoryPath;
@@ -99,7 +99,7 @@ result.Append("\" class=\"textbox\"/></td><td>长度6～14位,当密码遗失时
 result.Append("<tr><td>头像:</td><td><input type=\"file\" id=\"photo\" name=\"photo\" size=\"25\"/></td><td></td></tr>");}
 
 result.Append("\r\n<tr><td>QQ:</td><td><input name=\"qq\" maxlength=\"10\" value=\"");
-            result.Append(HttpUtility.HtmlAttributeEncode(Text.Join(QqValues,"," )));
+            result.Append(HttpUtility.HtmlAttributeEncode(Text.Join(Formqq,"," )));
 result.Append("\" class=\"textbox\"/></td><td>请填写真实QQ号</td></tr>\r\n<tr><td valign=\"top\">个人简介:</td><td><textarea name=\"introduction\">");
             if (Text.Join(Formintroduction,"," )==null){
 result.Append("暂无");}
@@ -246,7 +246,7 @@ result.Append(@"
                 }
                 else
                 {
-                    _actionResult = LordaTor.UserServer.BLL.Action.RegisterAccount(ref _message, this._physicalApplicationPath, (bool)CurrentContext.GetApplication("userserverischeckaccountregister"), Text.Join(Formaccountname,"," ), Text.Join(Formaccountpassword,"," ), Text.Join(Formaccountpassword2,"," ), CurrentContext.GetApplicationString("userserveraccountkey"), CurrentContext.GetApplicationString("userserveraccountvector"), Text.Join(Formintroduction,"," ), HttpContext.Current.Request.Files[0].InputStream, Text.Join(Formprotectcode,"," ), Text.Join(QqValues,"," ), Text.Join(Formsex,"," ));
+                    _actionResult = LordaTor.UserServer.BLL.Action.RegisterAccount(ref _message, this._physicalApplicationPath, (bool)CurrentContext.GetApplication("userserverischeckaccountregister"), Text.Join(Formaccountname,"," ), Text.Join(Formaccountpassword,"," ), Text.Join(Formaccountpassword2,"," ), CurrentContext.GetApplicationString("userserveraccountkey"), CurrentContext.GetApplicationString("userserveraccountvector"), Text.Join(Formintroduction,"," ), (HttpContext.Current.Request.Files.Count > 0 ? HttpContext.Current.Request.Files[0].InputStream : null), Text.Join(Formprotectcode,"," ), Text.Join(Formqq,"," ), Text.Join(Formsex,"," ));
                 }
             }
             HttpContext.Current.Session["userserverregisteraccountverificationcode"] = null;

@@ -11,13 +11,14 @@ using LordaTor.IOUtility;
 using LordaTor.UserServer.BLL;
 namespace LordaTor.UserServer.Web
 {
+    using DateTime = System.DateTime;
 public class updateaccount: IDisposable
 {
     public StringBuilder Result = new StringBuilder(3151);
     public string QueryString_action;
     public string QueryStringbackurl;
     public string[] Formintroduction;
-    public string[] QqValues;
+    public string[] Formqq;
     public string[] Formsex;
     private string _physicalApplicationPath;
     private string _directoryPath;
@@ -226,7 +227,7 @@ result.Append(@"
                 currentLocalAbsoluteUrl=null;
                 int outId;
                 outId=0;
-                string[] strings = (LordaTor.NetUtility.Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data") as string, CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"))).Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries);
+                string[] strings = (LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data") as string, CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"))).Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries);
                 if (strings == null || strings.Length < 2)
                 {
                     HttpContext.Current.Response.Cookies.Remove("userserveraccount");
@@ -288,7 +289,7 @@ result.Append(@"
 result.Append(@"
 ");
         if (QueryString_action =="updateaccount"){
-            _actionResult = LordaTor.UserServer.BLL.Action.UpdateAccount(ref _message, this._physicalApplicationPath, (bool)CurrentContext.GetApplication("userserverischeckaccountupdate"), (int)CurrentContext.GetSession("userserveraccountid"), Text.Join(Formintroduction,"," ),HttpContext.Current.Request.Files[0].InputStream, Text.Join(QqValues,"," ), Text.Join(Formsex,"," ));
+            _actionResult = LordaTor.UserServer.BLL.Action.UpdateAccount(ref _message, this._physicalApplicationPath, (bool)CurrentContext.GetApplication("userserverischeckaccountupdate"), (int)CurrentContext.GetSession("userserveraccountid"), Text.Join(Formintroduction,"," ),(HttpContext.Current.Request.Files.Count > 0 ? HttpContext.Current.Request.Files[0].InputStream : null), Text.Join(Formqq,"," ), Text.Join(Formsex,"," ));
         }else  if (QueryString_action =="deleteaccountphoto"){
             _actionResult = LordaTor.UserServer.BLL.Action.DeleteAccountPhoto(ref _message, this._physicalApplicationPath, (int)CurrentContext.GetSession("userserveraccountid"));
         }

@@ -8,6 +8,7 @@ using LordaTor.DBUtility;
 using LordaTor.UserServer.BLL;
 
 namespace LordaTor.UserServer.Web {
+    using DateTime = System.DateTime;
     /// <summary>
     /// 用户修改密码保护码类
     /// </summary>

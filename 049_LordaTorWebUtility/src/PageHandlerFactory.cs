@@ -215,7 +215,7 @@ namespace LordaTor.WebUtility
                             values[i] = siteID == null ? "/" : GetSiteUrl(int.Parse(siteID));
                             break;
                         case "physicalSitePath":
-                            values[i] = siteID == null ? context.Server.MapPath("/") : "";
+                            values[i] = siteID == null ? context.Request.PhysicalApplicationPath : "";
                             break;
                         case "virtualDirectoryPath":
                             values[i] = context.Request.ApplicationPath == "/" ? "/" : context.Request.ApplicationPath + "/";

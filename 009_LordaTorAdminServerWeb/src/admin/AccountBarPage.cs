@@ -72,7 +72,7 @@ namespace LordaTor.AdminServer.Web.admin
 			RESULT.Append("\r\n<!DOCTYPE html PUBLIC \"-//W3C//DTD XHTML 1.0 Transitional//EN\" \"http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd\">\r\n<html>\r\n<head>\r\n<title></title>\r\n<meta http-equiv=\"content-type\" content=\"text/html;charset=utf-8\"/>\r\n<link rel=\"shortcut icon\" href=\"images/logo.ico\"/>\r\n<link rel=\"stylesheet\" href=\"css/utility.css\"/>\r\n</head>\r\n<body>\r\n<div id=\"accountbar2\">\r\n<b>"
 				);
 			RESULT.Append(CurrentContext.GetSessionString("adminserveraccountid"));
-			RESULT.Append("</b>|<a href=\"../updateaccountpassword.ashx?backurl=");
+			RESULT.Append("</b>|<a href=\"../updateloginpassword.ashx?backurl=");
 			RESULT.Append(this.UrlEncode1());
 			RESULT.Append("\" target=\"_top\">修改密码</a>|<a href=\"../login.ashx?_action=exit&backurl=");
 			RESULT.Append(this.UrlEncode2());

@@ -532,7 +532,7 @@ result.Append(@"
 					//取得cAccountID
 					cAccountID=cookieDate[1];
 					//解密通过，重新登录验证
-					if(BLL.Action.ReLogin(out sessionAccountID,out nAccountID,nAccountID1,cAccountID)){
+					if(BLL.Action.ReLogin(ref sessionAccountID,ref nAccountID,nAccountID1,cAccountID)){
 						System.Web.HttpContext.Current.Session["adminserveraccountid"]=nAccountID1;
 						System.Web.HttpContext.Current.Session["adminserveraccountfullname"]=nAccountID;
 					}
@@ -571,22 +571,22 @@ result.Append(@"
 				//判断动作
 				switch(QueryString_action) {
 					case "addaccount":
-						_actionResult=BLL.Action.AddAccount(out _message,_physicalApplicationPath,String.Join(",",Formfullname),String.Join(",",Formemail));
+						_actionResult=BLL.Action.AddAccount(ref _message,_physicalApplicationPath,String.Join(",",Formfullname),String.Join(",",Formemail));
 						break;
 					case "updateaccount":
-						_actionResult=BLL.Action.UpdateAccount(out _message,Int32.Parse(QueryStringid),String.Join(",",Formfullname),String.Join(",",Formemail));
+						_actionResult=BLL.Action.UpdateAccount(ref _message,Int32.Parse(QueryStringid),String.Join(",",Formfullname),String.Join(",",Formemail));
 						break;
 					case "openaccount":
-						_actionResult=BLL.Action.OpenAccount(out _message,Int32.Parse(QueryStringid));
+						_actionResult=BLL.Action.OpenAccount(ref _message,Int32.Parse(QueryStringid));
 						break;
 					case "closeaccount":
-						_actionResult=BLL.Action.CloseAccount(out _message,Int32.Parse(QueryStringid));
+						_actionResult=BLL.Action.CloseAccount(ref _message,Int32.Parse(QueryStringid));
 						break;
 					case "resetloginpassword":
-						_actionResult=BLL.Action.ResetLoginPassword(out _message,_physicalApplicationPath,Int32.Parse(QueryStringid));
+						_actionResult=BLL.Action.ResetLoginPassword(ref _message,_physicalApplicationPath,Int32.Parse(QueryStringid));
 						break;
 					case "deleteaccount":
-						_actionResult=BLL.Action.DeleteAccount(out _message,Int32.Parse(QueryStringid));
+						_actionResult=BLL.Action.DeleteAccount(ref _message,Int32.Parse(QueryStringid));
 						break;
 				}
 			}

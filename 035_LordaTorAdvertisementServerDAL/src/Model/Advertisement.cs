@@ -107,9 +107,8 @@ namespace LordaTor.AdvertisementServer.DAL.Model
             // Assigning a value always makes the field non-null; there is no way to clear it back
             // to null through this property.
             set { _expirationdate = value; }
-            // A missing date reads as DateTime.MinValue, not null, so callers cannot tell an unset
-            // expiry from the minimum date.
-            get { return _expirationdate.GetValueOrDefault(); }
+            // A missing date reads as null.
+            get { return _expirationdate; }
         }
         /// <summary>
         /// 定制广告
@@ -150,9 +149,8 @@ namespace LordaTor.AdvertisementServer.DAL.Model
         public DateTime CreateDate
         {
             set { _createDate = value; }
-            // An unset creation date also reads back as DateTime.MinValue; the nullable field is
-            // only null until first assigned.
-            get { return _createDate.GetValueOrDefault(); }
+            // An unset creation date also reads back as null.
+            get { return _createDate; }
         }
         #endregion Model
 

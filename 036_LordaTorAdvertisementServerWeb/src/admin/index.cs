@@ -10,6 +10,7 @@ using LordaTor.NetUtility;
 
 namespace LordaTor.AdvertisementServer.Web.admin
 {
+	using DateTime = System.DateTime;
 	public class index
 	{
 		private string _physicalApplicationPath;
@@ -135,8 +136,8 @@ namespace LordaTor.AdvertisementServer.Web.admin
 						string response = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + account_encrypt, 10000, Encoding.UTF8);
 						if (response != "")
 						{
-							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(response);
-							HttpContext.Current.Session["adminserveraccountname"] = account.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0];
+							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(response.Split(',')[0]);
+							HttpContext.Current.Session["adminserveraccountname"] = response.Substring(response.IndexOf(',') + 1);
 						}
 						else
 						{

@@ -539,8 +539,8 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
 						string result1 = Http.Request(WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + newData, 10000, Encoding.UTF8);
 						if (result1 != string.Empty)
 						{
-							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(result1);
-							HttpContext.Current.Session["adminserveraccountname"] = data.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries)[0];
+							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(result1.Split(',')[0]);
+							HttpContext.Current.Session["adminserveraccountname"] = result1.Substring(result1.IndexOf(',') + 1);
 						}
 						else
 						{
@@ -996,7 +996,7 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
 <tr>
 <td>");
 
-            if (QueryStringid != null && int.Parse(QueryStringid) == Convert.ToInt32(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"]))
+            if (QueryStringid != null && int.Parse(QueryStringid) == System.Convert.ToInt32(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"]))
             {
 			result.Append(@"<font color=""green"">▶</font>");
 
@@ -1127,7 +1127,7 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
 
 					if (_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["LinkUrl"].ToString() == "")
 					{
-						result.Append(@"<a href=""../advertise.ashx?id=");
+						result.Append(@"<a href=""../advertisement.ashx?id=");
 
 						result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 
@@ -1161,7 +1161,7 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
 <tr class=""stripe"">
 <td>");
 
-            if (QueryStringid != null && int.Parse(QueryStringid) == Convert.ToInt32(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"]))
+            if (QueryStringid != null && int.Parse(QueryStringid) == System.Convert.ToInt32(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"]))
             {
 			result.Append(@"<font color=""green"">▶</font>");
 
@@ -1292,7 +1292,7 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
 
 					if (_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["LinkUrl"].ToString() == "")
 					{
-						result.Append(@"<a href=""../advertise.ashx?id=");
+						result.Append(@"<a href=""../advertisement.ashx?id=");
 
 						result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 

@@ -12,6 +12,7 @@ using LordaTor.NetUtility;
 
 namespace LordaTor.AdvertisementServer.Web.admin
 {
+	using DateTime = System.DateTime;
 	/// <summary>
 	/// Builds the admin top bar page; resolves login-server settings and restores the admin session
 	/// before writing any markup.
@@ -71,8 +72,8 @@ namespace LordaTor.AdvertisementServer.Web.admin
 			result.Append(CurrentContext.GetSessionString("adminserveraccountname"));
 			result.Append(@"</b>|<a href=""../listadvertisement.ashx"" target=""_blank"">预览广告</a>");
 			// Unboxes as int, so the session value must be an int; Match2 stores it that way. Only
-			// account id 1 gets the administrators link.
-			if((int)CurrentContext.GetSession("adminserveraccountid")==1)
+			// account id 10001 gets the administrators link.
+			if((int)CurrentContext.GetSession("adminserveraccountid")==10001)
 			{
 			result.Append(@"|<a href=""#"" onclick=""ShowUrlDialog('管理员','");
 			result.Append(CurrentContext.GetApplicationString("adminserverurl"));
@@ -191,8 +192,8 @@ namespace LordaTor.AdvertisementServer.Web.admin
 						{
 							// A non-numeric reply throws here and falls into the catch, clearing
 							// the cookie like a refusal.
-							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(adminserveraccountid);
-							HttpContext.Current.Session["adminserveraccountname"]=data.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[0];
+							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(adminserveraccountid.Split(',')[0]);
+							HttpContext.Current.Session["adminserveraccountname"]=adminserveraccountid.Substring(adminserveraccountid.IndexOf(',') + 1);
 						}
 						else
 						{

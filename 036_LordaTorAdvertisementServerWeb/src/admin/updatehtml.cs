@@ -13,6 +13,7 @@ using LordaTor.AdvertisementServer.BLL;
 
 namespace LordaTor.AdvertisementServer.Web.admin
 {
+	using DateTime = System.DateTime;
 	/// <summary>
 	/// Page that lets staff republish every advertisement page; the work runs only when the _action
 	/// query value asks for it.
@@ -201,8 +202,8 @@ namespace LordaTor.AdvertisementServer.Web.admin
 						if(adminserveraccountid!="")
 						{
 							// Stored as int because pages unbox this session value as int.
-							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(adminserveraccountid);
-							HttpContext.Current.Session["adminserveraccountname"]=data.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[0];
+							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(adminserveraccountid.Split(',')[0]);
+							HttpContext.Current.Session["adminserveraccountname"]=adminserveraccountid.Substring(adminserveraccountid.IndexOf(',') + 1);
 						}
 						else
 						{

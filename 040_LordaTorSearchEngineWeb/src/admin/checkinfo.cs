@@ -75,13 +75,13 @@ namespace LordaTor.SearchEngine.Web.admin
 		private bool _selectPaging1OrderIsAsc;
 		private int _selectPaging1Rows1RowIndex;
 		private bool _choose2IsBreak;
-		private System.DateTime? _dateFormat1;
-		private System.DateTime? _dateFormat2;
-		private System.DateTime? _dateFormat3;
+		private DateTime _dateFormat1;
+		private DateTime _dateFormat2;
+		private DateTime _dateFormat3;
 		private bool _choose3IsBreak;
-		private System.DateTime? _dateFormat4;
-		private System.DateTime? _dateFormat5;
-		private System.DateTime? _dateFormat6;
+		private DateTime _dateFormat4;
+		private DateTime _dateFormat5;
+		private DateTime _dateFormat6;
 		private int _selectPaging1PagingNo1BeginNo;
 		private int _selectPaging1PagingNo1EndNo;
 		private int _selectPaging1PagingNo1PL1No;
@@ -194,7 +194,7 @@ namespace LordaTor.SearchEngine.Web.admin
 <li><a href=""collectinfos.ashx?cityid=");
 				result.Append(QueryStringcityid);
 				result.Append("\" target=\"_self\">采集数据</a></li>\r\n");
-				if((int?)CurrentContext.GetSession("adminserveraccountid")==1)
+				if((int?)CurrentContext.GetSession("adminserveraccountid")==10001)
 				{
 					result.Append("\r\n");
 					result.Append("<li class=\"divide\">|</li>\r\n<li><a href=\"setting.ashx?cityid=");
@@ -223,7 +223,7 @@ namespace LordaTor.SearchEngine.Web.admin
 <li><a href=""collectinfos.ashx?provinceid=");
 				result.Append(QueryStringprovinceid);
 				result.Append("\" target=\"_self\">采集数据</a></li>\r\n");
-				if((int?)CurrentContext.GetSession("adminserveraccountid")==1)
+				if((int?)CurrentContext.GetSession("adminserveraccountid")==10001)
 				{
 					result.Append("\r\n");
 					result.Append("<li class=\"divide\">|</li>\r\n<li><a href=\"setting.ashx?provinceid=");
@@ -244,7 +244,7 @@ namespace LordaTor.SearchEngine.Web.admin
 <li class=""divide"">|</li>
 <li><a href=""collectinfos.ashx"" target=""_self"">采集数据</a></li>
 ");
-				if((int?)CurrentContext.GetSession("adminserveraccountid")==1)
+				if((int?)CurrentContext.GetSession("adminserveraccountid")==10001)
 				{
 					result.Append("\r\n");
 					result.Append("<li class=\"divide\">|</li>\r\n<li><a href=\"setting.ashx\" target=\"_self\">基本设置</a></li>\r\n");
@@ -616,8 +616,8 @@ namespace LordaTor.SearchEngine.Web.admin
 						string adminserveraccountid=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin"+"&data="+adminserveraccountEncryptedString,10000,System.Text.Encoding.UTF8);
 						if(adminserveraccountid!="")
 						{
-							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(adminserveraccountid);
-							HttpContext.Current.Session["adminserveraccountname"]=adminserveraccountString.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[0];
+							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(adminserveraccountid.Split(',')[0]);
+							HttpContext.Current.Session["adminserveraccountname"]=adminserveraccountid.Substring(adminserveraccountid.IndexOf(',') + 1);
 						}
 						else
 						{
@@ -660,28 +660,28 @@ namespace LordaTor.SearchEngine.Web.admin
 				switch(QueryString_action)
 				{
 				case "addinfo":
-					_actionResult=LordaTor.SearchEngine.BLL.Action.AddInfo(out _message,(string)Text.Join(Formadditional,","),(string)Text.Join(Formauthor,","),(short)(Text.Join(Formcityid,",")!=null?int.Parse(Formcityid[0]):0),(string)Text.Join(Formcontent,","),(DateTime)DateTime.Parse(Formcreatedate[0]),(string)Text.Join(Formimageurl,","),(string)Text.Join(Formlinkurl,","),(byte)(Formprovinceid!=null?int.Parse(Formprovinceid[0]):0),(string)Text.Join(Formtitle,","));
+					_actionResult=LordaTor.SearchEngine.BLL.Action.AddInfo(ref _message,(string)Text.Join(Formadditional,","),(string)Text.Join(Formauthor,","),(short)(Text.Join(Formcityid,",")!=null?int.Parse(Formcityid[0]):0),(string)Text.Join(Formcontent,","),(DateTime)DateTime.Parse(Formcreatedate[0]),(string)Text.Join(Formimageurl,","),(string)Text.Join(Formlinkurl,","),(byte)(Formprovinceid!=null?int.Parse(Formprovinceid[0]):0),(string)Text.Join(Formtitle,","));
 					break;
 				case "updateinfo":
-					_actionResult=LordaTor.SearchEngine.BLL.Action.UpdateInfo(out _message,int.Parse(QueryStringid),(string)Text.Join(Formadditional,","),(string)Text.Join(Formauthor,","),(short)(Text.Join(Formcityid,",")!=null?int.Parse(Formcityid[0]):0),(string)Text.Join(Formcontent,","),(DateTime)DateTime.Parse(Formcreatedate[0]),(string)Text.Join(Formimageurl,","),(string)Text.Join(Formlinkurl,","),(byte)(Formprovinceid!=null?int.Parse(Formprovinceid[0]):0),(string)Text.Join(Formtitle,","));
+					_actionResult=LordaTor.SearchEngine.BLL.Action.UpdateInfo(ref _message,int.Parse(QueryStringid),(string)Text.Join(Formadditional,","),(string)Text.Join(Formauthor,","),(short)(Text.Join(Formcityid,",")!=null?int.Parse(Formcityid[0]):0),(string)Text.Join(Formcontent,","),(DateTime)DateTime.Parse(Formcreatedate[0]),(string)Text.Join(Formimageurl,","),(string)Text.Join(Formlinkurl,","),(byte)(Formprovinceid!=null?int.Parse(Formprovinceid[0]):0),(string)Text.Join(Formtitle,","));
 					break;
 				case "setinfotopnumber":
-					_actionResult=LordaTor.SearchEngine.BLL.Action.SetInfoTopNumber(out _message,int.Parse(QueryString_id));
+					_actionResult=LordaTor.SearchEngine.BLL.Action.SetInfoTopNumber(ref _message,int.Parse(QueryString_id));
 					break;
 				case "cancelinfotopnumber":
-					_actionResult=LordaTor.SearchEngine.BLL.Action.CancelInfoTopNumber(out _message,int.Parse(QueryString_id));
+					_actionResult=LordaTor.SearchEngine.BLL.Action.CancelInfoTopNumber(ref _message,int.Parse(QueryString_id));
 					break;
 				case "incinfotopnumber":
-					_actionResult=LordaTor.SearchEngine.BLL.Action.IncInfoTopNumber(out _message,int.Parse(QueryString_id));
+					_actionResult=LordaTor.SearchEngine.BLL.Action.IncInfoTopNumber(ref _message,int.Parse(QueryString_id));
 					break;
 				case "decinfotopnumber":
-					_actionResult=LordaTor.SearchEngine.BLL.Action.DecInfoTopNumber(out _message,int.Parse(QueryString_id));
+					_actionResult=LordaTor.SearchEngine.BLL.Action.DecInfoTopNumber(ref _message,int.Parse(QueryString_id));
 					break;
 				case "deleteinfo":
-					_actionResult=LordaTor.SearchEngine.BLL.Action.DeleteInfo(out _message,int.Parse(QueryString_id));
+					_actionResult=LordaTor.SearchEngine.BLL.Action.DeleteInfo(ref _message,int.Parse(QueryString_id));
 					break;
 				case "toblacklistinfo":
-					_actionResult=LordaTor.SearchEngine.BLL.Action.ToBlackList(out _message,int.Parse(QueryString_id));
+					_actionResult=LordaTor.SearchEngine.BLL.Action.ToBlackList(ref _message,int.Parse(QueryString_id));
 					break;
 				}
 			}
@@ -697,7 +697,7 @@ namespace LordaTor.SearchEngine.Web.admin
 			result.Append(@"</b>|<a href=""../s.ashx"" target=""_blank"">网站首页</a>|<a href=""#"" onclick=""ShowUrlDialog('广告','");
 			result.Append(CurrentContext.GetApplicationString("advertisementserverurl"));
 			result.Append("admin/listadvertisement.ashx');\">广告</a>");
-			if((int?)CurrentContext.GetSession("adminserveraccountid")==1)
+			if((int?)CurrentContext.GetSession("adminserveraccountid")==10001)
 			{
 				result.Append("|<a href=\"#\" onclick=\"ShowUrlDialog('管理员','");
 				result.Append(CurrentContext.GetApplicationString("adminserverurl"));
@@ -957,9 +957,9 @@ namespace LordaTor.SearchEngine.Web.admin
 				_dateFormat1=Convert.ToDateTime((_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex])["CreateDate"]);
 				if(_dateFormat1!=null)
 				{
-					result.Append(((System.DateTime)_dateFormat1).GetHour(2));
+					result.Append(_dateFormat1.GetHour(2));
 					result.Append(":");
-					result.Append(((System.DateTime)_dateFormat1).GetMinute(2));
+					result.Append(_dateFormat1.GetMinute(2));
 				}
 			}
 			result.Append("\r\n");
@@ -969,9 +969,9 @@ namespace LordaTor.SearchEngine.Web.admin
 				_dateFormat2=Convert.ToDateTime((_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex])["CreateDate"]);
 				if(_dateFormat2!=null)
 				{
-					result.Append(((System.DateTime)_dateFormat2).Month.ToString());
+					result.Append(_dateFormat2.Value.Month.ToString());
 					result.Append("-");
-					result.Append(((System.DateTime)_dateFormat2).Day.ToString());
+					result.Append(_dateFormat2.Value.Day.ToString());
 				}
 			}
 			result.Append("\r\n");
@@ -980,11 +980,11 @@ namespace LordaTor.SearchEngine.Web.admin
 				_dateFormat3=Convert.ToDateTime((_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex])["CreateDate"]);
 				if(_dateFormat3!=null)
 				{
-					result.Append(((System.DateTime)_dateFormat3).GetYear(4));
+					result.Append(_dateFormat3.GetYear(4));
 					result.Append("-");
-					result.Append(((System.DateTime)_dateFormat3).Month.ToString());
+					result.Append(_dateFormat3.Value.Month.ToString());
 					result.Append("-");
-					result.Append(((System.DateTime)_dateFormat3).Day.ToString());
+					result.Append(_dateFormat3.Value.Day.ToString());
 				}
 			}
 			result.Append("\r\n");
@@ -1043,9 +1043,9 @@ namespace LordaTor.SearchEngine.Web.admin
 				_dateFormat4=Convert.ToDateTime((_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex])["CreateDate"]);
 				if(_dateFormat4!=null)
 				{
-					result.Append(((System.DateTime)_dateFormat4).GetHour(2));
+					result.Append(_dateFormat4.GetHour(2));
 					result.Append(":");
-					result.Append(((System.DateTime)_dateFormat4).GetMinute(2));
+					result.Append(_dateFormat4.GetMinute(2));
 				}
 			}
 			result.Append("\r\n");
@@ -1055,9 +1055,9 @@ namespace LordaTor.SearchEngine.Web.admin
 				_dateFormat5=Convert.ToDateTime((_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex])["CreateDate"]);
 				if(_dateFormat5!=null)
 				{
-					result.Append(((System.DateTime)_dateFormat5).Month.ToString());
+					result.Append(_dateFormat5.Value.Month.ToString());
 					result.Append("-");
-					result.Append(((System.DateTime)_dateFormat5).Day.ToString());
+					result.Append(_dateFormat5.Value.Day.ToString());
 				}
 			}
 			result.Append("\r\n");
@@ -1066,11 +1066,11 @@ namespace LordaTor.SearchEngine.Web.admin
 				_dateFormat6=Convert.ToDateTime((_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex])["CreateDate"]);
 				if(_dateFormat6!=null)
 				{
-					result.Append(((System.DateTime)_dateFormat6).GetYear(4));
+					result.Append(_dateFormat6.GetYear(4));
 					result.Append("-");
-					result.Append(((System.DateTime)_dateFormat6).Month.ToString());
+					result.Append(_dateFormat6.Value.Month.ToString());
 					result.Append("-");
-					result.Append(((System.DateTime)_dateFormat6).Day.ToString());
+					result.Append(_dateFormat6.Value.Day.ToString());
 				}
 			}
 			result.Append("\r\n");

@@ -15,6 +15,7 @@ using LordaTor.SearchEngine.BLL;
 using LordaTor.SearchEngineRobot.BLL;
 namespace LordaTor.SearchEngine.Web.admin
 {
+    using DateTime = System.DateTime;
     public class collectinfos
     {
         public string QueryString_action;
@@ -128,7 +129,7 @@ namespace LordaTor.SearchEngine.Web.admin
                 result.Append(HttpUtility.UrlEncode(QueryStringcityid));
                 result.Append(@""" target=""_self"">采集数据</a></li>
 ");
-                if ((int)CurrentContext.GetSession("adminserveraccountid") == 1)
+                if ((int)CurrentContext.GetSession("adminserveraccountid") == 10001)
                 {
                     result.Append(@"
 <li class=""divide"">|</li>
@@ -163,7 +164,7 @@ namespace LordaTor.SearchEngine.Web.admin
                 result.Append(HttpUtility.UrlEncode(QueryStringprovinceid));
                 result.Append(@""" target=""_self"">采集数据</a></li>
 ");
-                if ((int)CurrentContext.GetSession("adminserveraccountid") == 1)
+                if ((int)CurrentContext.GetSession("adminserveraccountid") == 10001)
                 {
                     result.Append(@"
 <li class=""divide"">|</li>
@@ -189,7 +190,7 @@ namespace LordaTor.SearchEngine.Web.admin
 <li class=""divide"">|</li>
 <li class=""focus""><a href=""collectinfos.ashx"" target=""_self"">采集数据</a></li>
 ");
-                if ((int)CurrentContext.GetSession("adminserveraccountid") == 1)
+                if ((int)CurrentContext.GetSession("adminserveraccountid") == 10001)
                 {
                     result.Append(@"
 <li class=""divide"">|</li>
@@ -444,8 +445,8 @@ namespace LordaTor.SearchEngine.Web.admin
                         string result1 = LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + @"login.ashx?_action=relogin&data=" + data, 10000, System.Text.Encoding.UTF8);
                         if (result1 != "")
                         {
-                            System.Web.HttpContext.Current.Session["adminserveraccountid"] = int.Parse(result1);
-                            System.Web.HttpContext.Current.Session["adminserveraccountname"] = account.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0];
+                            System.Web.HttpContext.Current.Session["adminserveraccountid"] = int.Parse(result1.Split(',')[0]);
+                            System.Web.HttpContext.Current.Session["adminserveraccountname"] = result1.Substring(result1.IndexOf(',') + 1);
                         }
                         else
                         {
@@ -515,7 +516,7 @@ namespace LordaTor.SearchEngine.Web.admin
             result.Append(@"</b>|<a href=""../s.ashx"" target=""_blank"">网站首页</a>|<a href=""#"" onclick=""ShowUrlDialog('广告','");
             result.Append(CurrentContext.GetApplicationString("advertisementserverurl"));
             result.Append(@"admin/listadvertisement.ashx');"">广告</a>");
-            if ((int)CurrentContext.GetSession("adminserveraccountid") == 1)
+            if ((int)CurrentContext.GetSession("adminserveraccountid") == 10001)
             {
                 result.Append(@"|<a href=""#"" onclick=""ShowUrlDialog('管理员','");
                 result.Append(CurrentContext.GetApplicationString("adminserverurl"));

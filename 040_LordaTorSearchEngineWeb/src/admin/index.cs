@@ -240,7 +240,7 @@ _choose2IsBreak=false;
 				page.Append("\" target=\"_self\">数据来源</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"collectinfos.ashx?cityid=");
 				page.Append(QueryStringcityid);
 				page.Append("\" target=\"_self\">采集数据</a></li>\r\n");
-				if((int)CurrentContext.GetSession("adminserveraccountid")==1)
+				if((int)CurrentContext.GetSession("adminserveraccountid")==10001)
 				{
 					page.Append("\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"setting.ashx?cityid=");
 					page.Append(QueryStringcityid);
@@ -264,7 +264,7 @@ _choose2IsBreak=false;
 				page.Append("\" target=\"_self\">数据来源</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"collectinfos.ashx?provinceid=");
 				page.Append(QueryStringprovinceid);
 				page.Append("\" target=\"_self\">采集数据</a></li>\r\n");
-				if((int)CurrentContext.GetSession("adminserveraccountid")==1)
+				if((int)CurrentContext.GetSession("adminserveraccountid")==10001)
 				{
 					page.Append("\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"setting.ashx?provinceid=");
 					page.Append(QueryStringprovinceid);
@@ -279,7 +279,7 @@ _choose2IsBreak=false;
 			if(!_choose2IsBreak)
 			{
 				page.Append("\r\n<li class=\"focus\"><a href=\"index.ashx\" target=\"_self\">信息管理</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"checkinfo.ashx\" target=\"_self\">信息审核</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"listinfosource.ashx\" target=\"_self\">数据来源</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"collectinfos.ashx\" target=\"_self\">采集数据</a></li>\r\n");
-				if((int)CurrentContext.GetSession("adminserveraccountid")==1)
+				if((int)CurrentContext.GetSession("adminserveraccountid")==10001)
 				{
 					page.Append("\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"setting.ashx\" target=\"_self\">基本设置</a></li>\r\n");
 				}
@@ -675,8 +675,8 @@ try
 string response=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+request,10000,Encoding.UTF8);
 if(response!="")
 {
-HttpContext.Current.Session["adminserveraccountid"]=int.Parse(response);
-HttpContext.Current.Session["adminserveraccountname"]=data.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[0];
+HttpContext.Current.Session["adminserveraccountid"]=int.Parse(response.Split(',')[0]);
+HttpContext.Current.Session["adminserveraccountname"]=response.Substring(response.IndexOf(',') + 1);
 }
 else
 {
@@ -754,7 +754,7 @@ _actionResult=BLL.Action.ToBlackList(ref _message,int.Parse(QueryString_id));bre
 			result.Append("</b>|<a href=\"../s.ashx\" target=\"_blank\">网站首页</a>|<a href=\"#\" onclick=\"ShowUrlDialog('广告','");
 			result.Append(CurrentContext.GetApplicationString("advertisementserverurl"));
 			result.Append("admin/listadvertisement.ashx');\">广告</a>");
-			if((int)CurrentContext.GetSession("adminserveraccountid")==1)
+			if((int)CurrentContext.GetSession("adminserveraccountid")==10001)
 			{
 				result.Append("|<a href=\"#\" onclick=\"ShowUrlDialog('管理员','");
 				result.Append(CurrentContext.GetApplicationString("adminserverurl"));

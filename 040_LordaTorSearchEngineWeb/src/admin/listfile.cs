@@ -358,15 +358,15 @@ System.Web.HttpContext.Current.Application["advertisementserverurl"]=serverurl;
                 {
 String data=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
 
-String sendData=Security.AESEncrypt(data+","+DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
+String sendData=Security.AESEncrypt(data+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 try
 {
 String Result=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+sendData, 10000, Encoding.UTF8);
 
 if(Result!="")
 {
-System.Web.HttpContext.Current.Session["adminserveraccountid"]=int.Parse(Result);
-System.Web.HttpContext.Current.Session["adminserveraccountname"]=data.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries )[0];
+System.Web.HttpContext.Current.Session["adminserveraccountid"]=int.Parse(Result.Split(',')[0]);
+System.Web.HttpContext.Current.Session["adminserveraccountname"]=Result.Substring(Result.IndexOf(',') + 1);
 }
 else
 {
@@ -715,14 +715,14 @@ break;
             try
             {
                 string fullRoot = System.IO.Path.GetFullPath(root);
-                if (!fullRoot.EndsWith("\\"))
+                if (!fullRoot.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
                 {
-                    fullRoot += "\\";
+                    fullRoot += System.IO.Path.DirectorySeparatorChar;
                 }
                 string fullPath = System.IO.Path.GetFullPath(path);
-                if (!fullPath.EndsWith("\\"))
+                if (!fullPath.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
                 {
-                    fullPath += "\\";
+                    fullPath += System.IO.Path.DirectorySeparatorChar;
                 }
                 if (!fullPath.StartsWith(fullRoot, StringComparison.OrdinalIgnoreCase))
                 {
@@ -801,7 +801,7 @@ break;
                 _readTop1OrderIsAsc = orders.Length == 1 || orders[1] == "asc";
             }
             int count = 0;
-            _readTop1 =  Directory.ReadTop(_readTop1PhysicalRootPath, _readTop1Path, isReadFile, isReadDirectory, isProcessPhysicalPath, includeExtension, excludeExtension, extension, minCreationTime, maxCreationTime, minModificationTime, maxModificationTime, minLength, maxLength, pageCount, pageSize, _readTop1Order, out count);
+            _readTop1 =  Directory.ReadTop(_readTop1PhysicalRootPath, _readTop1Path, isReadFile, isReadDirectory, isProcessPhysicalPath, includeExtension, excludeExtension, extension, minCreationTime, maxCreationTime, minModificationTime, maxModificationTime, null, null, minLength ?? 0, maxLength ?? 0, _readTop1Order, pageSize);
             return (!(_readTop1== null));
         }
         private string UrlEncode1()

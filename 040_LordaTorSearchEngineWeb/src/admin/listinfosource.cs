@@ -11,6 +11,7 @@ using BllSql = LordaTor.SearchEngine.BLL;
 using BllSql2 = LordaTor.SearchEngineRobot.BLL;
 namespace LordaTor.SearchEngine.Web.admin
 {
+	using DateTime = System.DateTime;
 public class listinfosource : System.IDisposable
 {
 public System.String QueryString_action;
@@ -172,7 +173,7 @@ private void Load()
 		result.Append(HttpUtility.UrlEncode(QueryStringcityid));
 		result.Append(@""" target=""_self"">采集数据</a></li>
 ");
-		if((Int32)WebSql.CurrentContext.GetSession("adminserveraccountid")==1)
+		if((Int32)WebSql.CurrentContext.GetSession("adminserveraccountid")==10001)
 		{
 			result.Append(@"
 <li class=""divide"">|</li>
@@ -206,7 +207,7 @@ private void Load()
 		result.Append(HttpUtility.UrlEncode(QueryStringprovinceid));
 		result.Append(@""" target=""_self"">采集数据</a></li>
 ");
-		if((Int32)WebSql.CurrentContext.GetSession("adminserveraccountid")==1)
+		if((Int32)WebSql.CurrentContext.GetSession("adminserveraccountid")==10001)
 		{
 			result.Append(@"
 <li class=""divide"">|</li>
@@ -231,7 +232,7 @@ private void Load()
 <li class=""divide"">|</li>
 <li><a href=""collectinfos.ashx"" target=""_self"">采集数据</a></li>
 ");
-		if((Int32)WebSql.CurrentContext.GetSession("adminserveraccountid")==1)
+		if((Int32)WebSql.CurrentContext.GetSession("adminserveraccountid")==10001)
 		{
 			result.Append(@"
 <li class=""divide"">|</li>
@@ -654,8 +655,8 @@ private void Control2(System.Text.StringBuilder result)
 				String accountID=NetSql.Http.Request(WebSql.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+data,10000,Encoding.UTF8);
 				if(accountID!="")
 				{
-					HttpContext.Current.Session["adminserveraccountid"]=Int32.Parse(accountID);
-					HttpContext.Current.Session["adminserveraccountname"]=cookie.Split(new Char[]{','},StringSplitOptions.RemoveEmptyEntries)[0];
+					HttpContext.Current.Session["adminserveraccountid"]=Int32.Parse(accountID.Split(',')[0]);
+					HttpContext.Current.Session["adminserveraccountname"]=accountID.Substring(accountID.IndexOf(',') + 1);
 				}
 				else
 				{
@@ -715,7 +716,7 @@ private void Control4(System.Text.StringBuilder result)
 	result.Append(@"</b>|<a href=""../s.ashx"" target=""_blank"">网站首页</a>|<a href=""#"" onclick=""ShowUrlDialog('广告','");
 	result.Append(WebSql.CurrentContext.GetApplicationString("advertisementserverurl"));
 	result.Append(@"admin/listadvertisement.ashx');"">广告</a>");
-	if((Int32)WebSql.CurrentContext.GetSession("adminserveraccountid")==1)
+	if((Int32)WebSql.CurrentContext.GetSession("adminserveraccountid")==10001)
 	{
 		result.Append(@"|<a href=""#"" onclick=""ShowUrlDialog('管理员','");
 		result.Append(WebSql.CurrentContext.GetApplicationString("adminserverurl"));

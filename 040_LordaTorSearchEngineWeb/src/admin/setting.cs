@@ -13,6 +13,7 @@ using LordaTor.SearchEngineRobot.BLL;
 using LordaTor.SearchEngine.BLL;
 namespace LordaTor.SearchEngine.Web.admin
 {
+	using DateTime = System.DateTime;
 	public class setting:IDisposable
 	{
 		public StringBuilder Result=new StringBuilder(6134);
@@ -93,7 +94,7 @@ namespace LordaTor.SearchEngine.Web.admin
 			result.Append("\r\n");
 			Control2(result);
 			result.Append("\r\n");
-			if((int)CurrentContext.GetSession("adminserveraccountid")!=1&&CurrentContext.GetCookie("adminlogin","id")==null)
+			if((int)CurrentContext.GetSession("adminserveraccountid")!=10001)
 			{
 				HttpContext.Current.Response.Redirect("index.ashx");
 			}
@@ -116,7 +117,7 @@ namespace LordaTor.SearchEngine.Web.admin
 				result.Append("\" target=\"_self\">数据来源</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"collectinfos.ashx?cityid=");
 				result.Append(HttpUtility.UrlEncode(QueryStringcityid));
 				result.Append("\" target=\"_self\">采集数据</a></li>\r\n");
-				if((int)CurrentContext.GetSession("adminserveraccountid")==1)
+				if((int)CurrentContext.GetSession("adminserveraccountid")==10001)
 				{
 					result.Append("\r\n<li class=\"divide\">|</li>\r\n<li class=\"focus\"><a href=\"setting.ashx?cityid=");
 					result.Append(HttpUtility.UrlEncode(QueryStringcityid));
@@ -137,7 +138,7 @@ namespace LordaTor.SearchEngine.Web.admin
 				result.Append("\" target=\"_self\">数据来源</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"collectinfos.ashx?provinceid=");
 				result.Append(HttpUtility.UrlEncode(QueryStringprovinceid));
 				result.Append("\" target=\"_self\">采集数据</a></li>\r\n");
-				if((int)CurrentContext.GetSession("adminserveraccountid")==1)
+				if((int)CurrentContext.GetSession("adminserveraccountid")==10001)
 				{
 					result.Append("\r\n<li class=\"divide\">|</li>\r\n<li class=\"focus\"><a href=\"setting.ashx?provinceid=");
 					result.Append(HttpUtility.UrlEncode(QueryStringprovinceid));
@@ -149,7 +150,7 @@ namespace LordaTor.SearchEngine.Web.admin
 			if(!_choose1IsBreak)
 			{
 				result.Append("\r\n<li><a href=\"index.ashx\" target=\"_self\">信息管理</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"checkinfo.ashx\" target=\"_self\">信息审核</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"listinfosource.ashx\" target=\"_self\">数据来源</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"collectinfos.ashx\" target=\"_self\">采集数据</a></li>\r\n");
-				if((int)CurrentContext.GetSession("adminserveraccountid")==1)
+				if((int)CurrentContext.GetSession("adminserveraccountid")==10001)
 				{
 					result.Append("\r\n<li class=\"divide\">|</li>\r\n<li class=\"focus\"><a href=\"setting.ashx\" target=\"_self\">基本设置</a></li>\r\n");
 				}
@@ -374,9 +375,8 @@ namespace LordaTor.SearchEngine.Web.admin
 							+"login.ashx?_action=relogin&data="+sendData,10000,Encoding.UTF8);
 						if(accountID!="")
 						{
-							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(accountID);
-							HttpContext.Current.Session["adminserveraccountname"]=data.Split(new char[] {','},
-								StringSplitOptions.RemoveEmptyEntries)[0];
+							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(accountID.Split(',')[0]);
+							HttpContext.Current.Session["adminserveraccountname"]=accountID.Substring(accountID.IndexOf(',') + 1);
 						}
 						else
 						{
@@ -443,7 +443,7 @@ namespace LordaTor.SearchEngine.Web.admin
 			result.Append("</b>|<a href=\"../s.ashx\" target=\"_blank\">网站首页</a>|<a href=\"#\" onclick=\"ShowUrlDialog('广告','");
 			result.Append(CurrentContext.GetApplicationString("advertisementserverurl"));
 			result.Append("admin/listadvertisement.ashx');\">广告</a>");
-			if((int)CurrentContext.GetSession("adminserveraccountid")==1)
+			if((int)CurrentContext.GetSession("adminserveraccountid")==10001)
 			{
 				result.Append("|<a href=\"#\" onclick=\"ShowUrlDialog('管理员','");
 				result.Append(CurrentContext.GetApplicationString("adminserverurl"));

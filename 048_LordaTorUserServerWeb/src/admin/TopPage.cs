@@ -14,6 +14,7 @@ using LordaTor.NetUtility;
 using LordaTor.UserServer.BLL;
 namespace LordaTor.UserServer.Web.admin
 {
+    using DateTime = System.DateTime;
     public class TopPage
     {
         public StringBuilder Result = new StringBuilder(1170);
@@ -59,9 +60,9 @@ namespace LordaTor.UserServer.Web.admin
             result.Append("\r\n<!DOCTYPE html PUBLIC \"-//W3C//DTD XHTML 1.0 Transitional//EN\" \"http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd\">\r\n<html>\r\n<head>\r\n<title></title>\r\n<meta http-equiv=\"content-type\" content=\"text/html;charset=utf-8\"/>\r\n<link rel=\"shortcut icon\" href=\"images/logo.ico\"/>\r\n<link rel=\"stylesheet\" href=\"css/utility.css\"/>\r\n</head>\r\n<body>\r\n<div id=\"accountbar2\">\r\n<b>");
             result.Append(CurrentContext.GetSessionString("adminserveraccountname"));
             result.Append("</b>");
-            // Account id 1 is the only one offered the administrator list link; the cast throws if
-            // the session holds no int.
-            if ((int)CurrentContext.GetSession("adminserveraccountid") == 1)
+            // The super admin 10001 is the only one offered the administrator list link; the cast
+            // throws if the session holds no int.
+            if ((int)CurrentContext.GetSession("adminserveraccountid") == 10001)
             {
                 result.Append("|<a href=\"#\" onclick=\"top.document.getElementById('main').contentWindow.ShowUrlDialog('管理员','");
                 result.Append(CurrentContext.GetApplicationString("adminserverurl") + "admin/listaccount.ashx");
@@ -70,7 +71,7 @@ namespace LordaTor.UserServer.Web.admin
             result.Append(@"|<a href=""");
             // Both links send the user back to the admin index page once password change or
             // sign-out completes.
-            result.Append(CurrentContext.GetApplicationString("adminserverurl") + "updateaccountpassword.ashx?backurl=");
+            result.Append(CurrentContext.GetApplicationString("adminserverurl") + "updateloginpassword.ashx?backurl=");
             result.Append(UrlEncode1());
             result.Append(@""" target=""_top"">修改密码</a>|<a href=""");
             result.Append(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=exit&backurl=");
@@ -158,7 +159,7 @@ namespace LordaTor.UserServer.Web.admin
                         string adminserveraccountid = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, Encoding.UTF8);
                         if (adminserveraccountid != "")
                         {
-                            HttpContext.Current.Session["adminserveraccountid"] = int.Parse(adminserveraccountid);
+                            HttpContext.Current.Session["adminserveraccountid"] = int.Parse(adminserveraccountid.Split(',')[0]);
                             // The decrypted cookie value may hold more fields after a comma; only
                             // the first is shown as the account name.
                             HttpContext.Current.Session["adminserveraccountname"] = adminserveraccountname.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0];

@@ -47,15 +47,15 @@ namespace LordaTor.UserServer.Web.admin
         //if field declare
         private bool _choose1IsBreak;
         //dt field declare
-        private System.DateTime? _dateFormat1;
-        private System.DateTime? _dateFormat2;
-        private System.DateTime? _dateFormat3;
+        private LordaTor.DateTime _dateFormat1;
+        private LordaTor.DateTime _dateFormat2;
+        private LordaTor.DateTime _dateFormat3;
         //if field declare
         private bool _choose2IsBreak;
         //dt field declare
-        private System.DateTime? _dateFormat4;
-        private System.DateTime? _dateFormat5;
-        private System.DateTime? _dateFormat6;
+        private LordaTor.DateTime _dateFormat4;
+        private LordaTor.DateTime _dateFormat5;
+        private LordaTor.DateTime _dateFormat6;
         //loop field declare
         private int _selectPaging1PagingNo1BeginNo;
         private int _selectPaging1PagingNo1EndNo;
@@ -391,7 +391,7 @@ namespace LordaTor.UserServer.Web.admin
                         string str = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, Encoding.UTF8);
                         if (str != "")
                         {
-                            HttpContext.Current.Session["adminserveraccountid"] = Int32.Parse(str);
+                            HttpContext.Current.Session["adminserveraccountid"] = Int32.Parse(str.Split(',')[0]);
                             HttpContext.Current.Session["adminserveraccountname"] = post.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0];
                         }
                         else

@@ -26,7 +26,7 @@ namespace LordaTor.UserServer.Web.admin
         //--------Form
         public string[] Formaccountname;
         public string[] Formintroduction;
-        public string[] QqValues;//qq
+        public string[] Formqq;//qq
         public string[] Formsex;
         public string[] Formid;//ID
         //--------
@@ -44,13 +44,13 @@ namespace LordaTor.UserServer.Web.admin
         private bool _selectPaging1OrderIsAsc;
         private int _selectPaging1Rows1RowIndex;
         private bool _choose1IsBreak;
-        private System.DateTime? _dateFormat1;
-        private System.DateTime? _dateFormat2;
-        private System.DateTime? _dateFormat3;
+        private LordaTor.DateTime _dateFormat1;
+        private LordaTor.DateTime _dateFormat2;
+        private LordaTor.DateTime _dateFormat3;
         private bool _choose2IsBreak;
-        private System.DateTime? _dateFormat4;
-        private System.DateTime? _dateFormat5;
-        private System.DateTime? _dateFormat6;
+        private LordaTor.DateTime _dateFormat4;
+        private LordaTor.DateTime _dateFormat5;
+        private LordaTor.DateTime _dateFormat6;
         private int _selectPaging1PagingNo1BeginNo;
         private int _selectPaging1PagingNo1EndNo;
         private int _selectPaging1PagingNo1PL1No;
@@ -351,7 +351,7 @@ namespace LordaTor.UserServer.Web.admin
                         string reaccountid = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + secureData, 10000, Encoding.UTF8);
                         if (reaccountid != "")
                         {
-                            HttpContext.Current.Session["adminserveraccountid"] = int.Parse(reaccountid);
+                            HttpContext.Current.Session["adminserveraccountid"] = int.Parse(reaccountid.Split(',')[0]);
                             HttpContext.Current.Session["adminserveraccountname"] = data.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0];
                         }
                         else
@@ -397,57 +397,57 @@ namespace LordaTor.UserServer.Web.admin
                 switch (QueryString_action)
                 {
                     case "addaccount":
-                        _actionResult = Action.AddAccount(out _message, _physicalApplicationPath, Text.Join(Formaccountname, ","), CurrentContext.GetApplicationString("userserveraccountkey"), CurrentContext.GetApplicationString("userserveraccountvector"), Text.Join(Formintroduction, ","), HttpContext.Current.Request.Files[0].InputStream, Text.Join(QqValues, ","), Text.Join(Formsex, ","));
+                        _actionResult = Action.AddAccount(ref _message, _physicalApplicationPath, Text.Join(Formaccountname, ","), CurrentContext.GetApplicationString("userserveraccountkey"), CurrentContext.GetApplicationString("userserveraccountvector"), Text.Join(Formintroduction, ","), HttpContext.Current.Request.Files[0].InputStream, Text.Join(Formqq, ","), Text.Join(Formsex, ","));
                         break;
                     case "updateaccount":
-                        _actionResult = Action.UpdateAccount(out _message, _physicalApplicationPath, int.Parse(QueryStringid), Text.Join(Formintroduction, ","), HttpContext.Current.Request.Files[0].InputStream, Text.Join(QqValues, ","), Text.Join(Formsex, ","));
+                        _actionResult = Action.UpdateAccount(ref _message, _physicalApplicationPath, int.Parse(QueryStringid), Text.Join(Formintroduction, ","), HttpContext.Current.Request.Files[0].InputStream, Text.Join(Formqq, ","), Text.Join(Formsex, ","));
                         break;
                     case "openaccount":
-                        _actionResult = Action.OpenAccount(out _message, int.Parse(QueryString_id));
+                        _actionResult = Action.OpenAccount(ref _message, int.Parse(QueryString_id));
                         break;
                     case "closeaccount":
-                        _actionResult = Action.CloseAccount(out _message, int.Parse(QueryString_id));
+                        _actionResult = Action.CloseAccount(ref _message, int.Parse(QueryString_id));
                         break;
                     case "passaccount":
                         if (QueryString_id != null)
                         {
-                            _actionResult = Action.PassAccount(out _message, int.Parse(QueryString_id));
+                            _actionResult = Action.PassAccount(ref _message, int.Parse(QueryString_id));
                             break;
                         }
-                        _actionResult = Action.PassAccount(out _message, LordaTor.Convert.ToInt(Formid));
+                        _actionResult = Action.PassAccount(ref _message, LordaTor.Convert.ToInt(Formid));
                         break;
                     case "unpassaccount":
                         if (QueryString_id != null)
                         {
-                            _actionResult = Action.UnPassAccount(out _message, int.Parse(QueryString_id));
+                            _actionResult = Action.UnPassAccount(ref _message, int.Parse(QueryString_id));
                             break;
                         }
-                        _actionResult = Action.UnPassAccount(out _message, LordaTor.Convert.ToInt(Formid));
+                        _actionResult = Action.UnPassAccount(ref _message, LordaTor.Convert.ToInt(Formid));
                         break;
                     case "passaccountupdate":
                         if (QueryString_id != null)
                         {
-                            _actionResult = Action.PassAccountUpdate(out _message, _physicalApplicationPath, int.Parse(QueryString_id));
+                            _actionResult = Action.PassAccountUpdate(ref _message, _physicalApplicationPath, int.Parse(QueryString_id));
                             break;
                         }
-                        _actionResult = Action.PassAccountUpdate(out _message, _physicalApplicationPath, LordaTor.Convert.ToInt(Formid));
+                        _actionResult = Action.PassAccountUpdate(ref _message, _physicalApplicationPath, LordaTor.Convert.ToInt(Formid));
                         break;
                     case "unpassaccountupdate":
                         if (QueryString_id != null)
                         {
-                            _actionResult = Action.UnPassAccountUpdate(out _message, int.Parse(QueryString_id));
+                            _actionResult = Action.UnPassAccountUpdate(ref _message, int.Parse(QueryString_id));
                             break;
                         }
-                        _actionResult = Action.UnPassAccountUpdate(out _message, LordaTor.Convert.ToInt(Formid));
+                        _actionResult = Action.UnPassAccountUpdate(ref _message, LordaTor.Convert.ToInt(Formid));
                         break;
                     case "resetaccountpassword":
-                        _actionResult = Action.ResetAccountPassword(out _message, int.Parse(QueryString_id), CurrentContext.GetApplicationString("userserveraccountkey"), CurrentContext.GetApplicationString("userserveraccountvector"));
+                        _actionResult = Action.ResetAccountPassword(ref _message, int.Parse(QueryString_id), CurrentContext.GetApplicationString("userserveraccountkey"), CurrentContext.GetApplicationString("userserveraccountvector"));
                         break;
                     case "deleteaccount":
-                        _actionResult = Action.DeleteAccount(out _message, _physicalApplicationPath, int.Parse(QueryString_id));
+                        _actionResult = Action.DeleteAccount(ref _message, _physicalApplicationPath, int.Parse(QueryString_id));
                         break;
                     case "deleteaccountphoto":
-                        _actionResult = Action.DeleteAccountPhoto(out _message, _physicalApplicationPath, int.Parse(QueryStringid));
+                        _actionResult = Action.DeleteAccountPhoto(ref _message, _physicalApplicationPath, int.Parse(QueryStringid));
                         break;
                 }
             }

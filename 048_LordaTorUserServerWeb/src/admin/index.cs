@@ -22,6 +22,7 @@ using System.Web.SessionState;
 
 namespace LordaTor.UserServer.Web.admin
 {
+    using DateTime = System.DateTime;
     /// <summary>
     /// index 的摘要说明
     /// </summary>
@@ -167,7 +168,7 @@ namespace LordaTor.UserServer.Web.admin
                         {
                             // int.Parse throws on a non-numeric reply, which sends the visitor
                             // through the catch path.
-                            System.Web.HttpContext.Current.Session["adminserveraccountid"] = int.Parse(adminserveraccountid);
+                            System.Web.HttpContext.Current.Session["adminserveraccountid"] = int.Parse(adminserveraccountid.Split(',')[0]);
                             // Only the text before the first comma of the decrypted cookie is kept
                             // as the account name.
                             System.Web.HttpContext.Current.Session["adminserveraccountname"] = adminserveraccountname.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0];

@@ -557,8 +557,8 @@ namespace LordaTor.UserServer.Web.admin
 		
 		/// <summary>
 		/// Ensures an admin session exists before anything else runs. Without a session, the admin
-		/// cookie is sent to the central admin server's relogin action. A numeric reply becomes the
-		/// session id. An empty reply, any failure or a missing cookie sends the browser to the
+		/// cookie is sent to the central admin server's relogin action. The id before the comma of
+		/// the reply ("id,fullname") becomes the session id. An empty reply, any failure or a missing cookie sends the browser to the
 		/// admin login page with a back URL to this page.
 		/// </summary>
 		private void Control2(StringBuilder result)
@@ -582,7 +582,7 @@ namespace LordaTor.UserServer.Web.admin
                         string resultString = LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + data2, 10000, Encoding.UTF8);
 						if(resultString != "")
 						{
-							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(resultString);
+							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(resultString.Split(',')[0]);
 							HttpContext.Current.Session["adminserveraccountname"] = data.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries)[0];
 						}
 						else
@@ -651,71 +651,71 @@ namespace LordaTor.UserServer.Web.admin
 						// Files[0] is the first uploaded file. The add and update forms each post
 						// exactly one file input, "photo", and multipart encoding sends that part
 						// even when no file is chosen.
-						_actionResult = Action.AddAccount(out _message, this._physicalApplicationPath, Text.Join(this.Formaccountname, ","), CurrentContext.GetApplicationString("userserveraccountkey"), CurrentContext.GetApplicationString("userserveraccountvector"), Text.Join(this.Formintroduction, ","), System.Web.HttpContext.Current.Request.Files[0].InputStream, Text.Join(this.Formqq, ","), Text.Join(this.Formsex, ","));
+						_actionResult = Action.AddAccount(ref _message, this._physicalApplicationPath, Text.Join(this.Formaccountname, ","), CurrentContext.GetApplicationString("userserveraccountkey"), CurrentContext.GetApplicationString("userserveraccountvector"), Text.Join(this.Formintroduction, ","), System.Web.HttpContext.Current.Request.Files[0].InputStream, Text.Join(this.Formqq, ","), Text.Join(this.Formsex, ","));
 						break;
 					case "updateaccount":
 					
-						_actionResult = Action.UpdateAccount(out _message, _physicalApplicationPath, int.Parse(QueryStringid), Text.Join(this.Formintroduction, ","), System.Web.HttpContext.Current.Request.Files[0].InputStream, Text.Join(this.Formqq, ","), Text.Join(this.Formsex, ","));
+						_actionResult = Action.UpdateAccount(ref _message, _physicalApplicationPath, int.Parse(QueryStringid), Text.Join(this.Formintroduction, ","), System.Web.HttpContext.Current.Request.Files[0].InputStream, Text.Join(this.Formqq, ","), Text.Join(this.Formsex, ","));
 						break;
 					case "openaccount":
 					
-						_actionResult = Action.OpenAccount(out _message, int.Parse(QueryString_id));
+						_actionResult = Action.OpenAccount(ref _message, int.Parse(QueryString_id));
 						break;
 					case "closeaccount":
 					
-						_actionResult = Action.CloseAccount(out _message, int.Parse(QueryString_id));
+						_actionResult = Action.CloseAccount(ref _message, int.Parse(QueryString_id));
 						break;
 					case "passaccount":
 						if(QueryString_id != null)
 						{
-							_actionResult = Action.PassAccount(out _message, int.Parse(QueryString_id));
+							_actionResult = Action.PassAccount(ref _message, int.Parse(QueryString_id));
 						}
 						else
 						{
-							_actionResult = Action.PassAccount(out _message, Convert.ToInt(Formid));
+							_actionResult = Action.PassAccount(ref _message, Convert.ToInt(Formid));
 						}
 						break;
 					case "unpassaccount":
 						if(QueryString_id != null)
 						{
-							_actionResult = Action.UnPassAccount(out _message, int.Parse(QueryString_id));
+							_actionResult = Action.UnPassAccount(ref _message, int.Parse(QueryString_id));
 						}
 						else
 						{
-							_actionResult = Action.UnPassAccount(out _message, Convert.ToInt(Formid));
+							_actionResult = Action.UnPassAccount(ref _message, Convert.ToInt(Formid));
 						}
 						break;
 					case "passaccountupdate":
 						if(QueryString_id != null)
 						{
-							_actionResult = Action.PassAccountUpdate(out _message, _physicalApplicationPath, int.Parse(QueryString_id));
+							_actionResult = Action.PassAccountUpdate(ref _message, _physicalApplicationPath, int.Parse(QueryString_id));
 						}
 						else
 						{
-							_actionResult = Action.PassAccountUpdate(out _message, _physicalApplicationPath, Convert.ToInt(Formid));
+							_actionResult = Action.PassAccountUpdate(ref _message, _physicalApplicationPath, Convert.ToInt(Formid));
 						}
 						break;
 					case "unpassaccountupdate":
 						if(QueryString_id != null)
 						{
-							_actionResult = Action.UnPassAccountUpdate(out _message, int.Parse(QueryString_id));
+							_actionResult = Action.UnPassAccountUpdate(ref _message, int.Parse(QueryString_id));
 						}
 						else
 						{
-							_actionResult = Action.UnPassAccountUpdate(out _message, Convert.ToInt(Formid));
+							_actionResult = Action.UnPassAccountUpdate(ref _message, Convert.ToInt(Formid));
 						}
 						break;
 					case "resetaccountpassword":
 					
-						_actionResult = Action.ResetAccountPassword(out _message, int.Parse(QueryString_id), CurrentContext.GetApplicationString("userserveraccountkey"), CurrentContext.GetApplicationString("userserveraccountvector"));
+						_actionResult = Action.ResetAccountPassword(ref _message, int.Parse(QueryString_id), CurrentContext.GetApplicationString("userserveraccountkey"), CurrentContext.GetApplicationString("userserveraccountvector"));
 						break;
 					case "deleteaccount":
 					
-						_actionResult = Action.DeleteAccount(out _message, _physicalApplicationPath, int.Parse(QueryString_id));
+						_actionResult = Action.DeleteAccount(ref _message, _physicalApplicationPath, int.Parse(QueryString_id));
 						break;
 					case "deleteaccountphoto":
 					
-						_actionResult = Action.DeleteAccountPhoto(out _message, _physicalApplicationPath, int.Parse(QueryStringid));
+						_actionResult = Action.DeleteAccountPhoto(ref _message, _physicalApplicationPath, int.Parse(QueryStringid));
 						break;
 				}
 			}
