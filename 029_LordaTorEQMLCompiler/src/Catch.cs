@@ -26,7 +26,7 @@ namespace LordaTor.EQMLCompiler
                     {
                         StringBuilder sb = new StringBuilder();
                         sb.Append(IN.Owner.c65(IN.InnerEQML, IN));
-                        IN.NET.f19(sb);
+                        IN.NET.ResolvePlaceholders(sb);
                         IN.Parent.Replace[0] = sb.ToString();
                         break;
                     }

@@ -1,8 +1,6 @@
 using System;
 using System.Text;
 using System.Security.Cryptography;
-using LordaTor.EQML;
-using LordaTor.OSQL;
 using LordaTor.DBUtility;
 
 namespace LordaTor.EQMLCompiler

@@ -1,7 +1,5 @@
 using System;
 using System.Security.Cryptography;
-using LordaTor.EQML;
-using LordaTor.OSQL;
 using LordaTor.DBUtility;
 
 namespace LordaTor.EQMLCompiler

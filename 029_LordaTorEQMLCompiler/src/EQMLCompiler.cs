@@ -228,7 +228,7 @@ namespace LordaTor.EQMLCompiler
                 return false;
             }
 
-            return DateTime.TryParse(tmp, ref result);
+            return DateTime.TryParse(tmp, out result);
         }
 
         public bool GetAttribute(ref bool result, string attributeName)

@@ -24,8 +24,8 @@ namespace LordaTor.EQMLCompiler
                     {
                         StringBuilder noDataEQMLCompile = new StringBuilder();
                         noDataEQMLCompile.Append(IN.Owner.c65(IN.InnerEQML, IN));
-                        // f19 on NET is applied to the compiled body before it is wrapped.
-                        IN.NET.f19(noDataEQMLCompile);
+                        // ResolvePlaceholders on NET is applied to the compiled body before it is wrapped.
+                        IN.NET.ResolvePlaceholders(noDataEQMLCompile);
 
                         // Row-style elements take the else branch in Replace slot 1, while table
                         // and paging elements use slot 2.
@@ -36,7 +36,7 @@ namespace LordaTor.EQMLCompiler
                     {
                         StringBuilder noDataEQMLCompile = new StringBuilder();
                         noDataEQMLCompile.Append(IN.Owner.c65(IN.InnerEQML, IN));
-                        IN.NET.f19(noDataEQMLCompile);
+                        IN.NET.ResolvePlaceholders(noDataEQMLCompile);
 
                         child.Replace[2] = "            else\r\n            {\r\n" + noDataEQMLCompile.ToString() + "            }\r\n";
                         break;
@@ -45,7 +45,7 @@ namespace LordaTor.EQMLCompiler
                     {
                         StringBuilder noDataEQMLCompile = new StringBuilder();
                         noDataEQMLCompile.Append(IN.Owner.c65(IN.InnerEQML, IN));
-                        IN.NET.f19(noDataEQMLCompile);
+                        IN.NET.ResolvePlaceholders(noDataEQMLCompile);
 
                         child.Replace[2] = "            else\r\n            {\r\n" + noDataEQMLCompile.ToString() + "            }\r\n";
                         break;

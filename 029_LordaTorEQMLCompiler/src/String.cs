@@ -5,7 +5,7 @@ namespace LordaTor.EQMLCompiler
     /// <summary>
     /// string
     /// </summary>
-    internal class String
+    internal class StringElement
     {
         #region
         /// <summary>

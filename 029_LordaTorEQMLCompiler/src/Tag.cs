@@ -416,7 +416,7 @@ namespace LordaTor.EQMLCompiler
 
                 // The Begin method reports success only when SelectPaging returned a non-null
                 // paging object.
-                OUT.ExtraText.Append("            this._" + IN.ID + " = connection.SelectPaging(sql, pageSize, pageNo, rowsCount);\r\n");
+                OUT.ExtraText.Append("            this._" + IN.ID + " = connection.SelectPaging(sql, rowsCount, pageNo, pageSize);\r\n");
                 OUT.ExtraText.Append("            return this._" + IN.ID + " != null;\r\n");
                 OUT.ExtraText.Append("        }\r\n\r\n");
 

@@ -1,0 +1,1058 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Text;
+using Microsoft.CSharp;
+using LordaTor.DBUtility;
+
+namespace LordaTor.EQMLCompiler
+{
+    /// <summary>
+    /// 编译模式：1 全部页面编译为一个dll，2 每个目录一个dll，3 每个页面一个dll。
+    /// </summary>
+    public class CompileMode
+    {
+        /// <summary>
+        /// 每个页面一个dll（bin\&lt;命名空间&gt;.&lt;类名&gt;.dll）。
+        /// </summary>
+        public const int MultiDllInASingleClassLib = 3;
+    }
+
+    /// <summary>
+    /// EQML模板编译器：把esp文件编译为c#页面类（cs、ashx），再编译为dll，并提供预览。
+    /// </summary>
+    public class CodeCompiler
+    {
+        #region 公共属性
+        /// <summary>
+        /// 编译模式，见 CompileMode。
+        /// </summary>
+        public int CompileMode = 1;
+        /// <summary>
+        /// 默认根命名空间，也是dll名称前缀。
+        /// </summary>
+        public string DllName = "";
+        public string PhysicalBSDevelopPath;
+        public string PhysicalTemplatePath;
+        public string PhysicalBinPath;
+        /// <summary>
+        /// 被编译页面所在目录（相对模板根目录，例如 news/）。
+        /// </summary>
+        public string CurrentPath = "";
+        /// <summary>
+        /// 正在编辑的控件(.esc)内容，供 &lt;eqml:control path="*"&gt; 使用。
+        /// </summary>
+        public string PreviewContent;
+        #endregion
+
+        #region 编译一个页面时的状态（元素和标签编译器使用）
+        internal string[] c10;
+        internal List<string> c14 = new List<string>();
+        internal List<string> c16 = new List<string>();
+        internal List<string> c17 = new List<string>();
+        internal List<string> c23 = new List<string>();
+        internal List<string> c24 = new List<string>();
+        internal StringBuilder c25 = new StringBuilder();
+        internal StringBuilder c26 = new StringBuilder();
+        internal StringBuilder c27 = new StringBuilder();
+        internal StringBuilder _stringCompiler = new StringBuilder();
+        internal bool c29, c30, c31, c32, c33, c34, c35, c36;
+        internal bool _IsUsedIsStatic;
+        internal int c37;
+        internal List<string> _UsedQueryStringStringList = new List<string>();
+        internal List<string> _UsedQueryStringParseIntList = new List<string>();
+        internal List<string> _UsedFormStringList = new List<string>();
+        internal List<string> _UsedFormStringParseIntList = new List<string>();
+        internal List<string> _UsedRequestStringList = new List<string>();
+        internal List<string> _UsedRequestStringParseIntList = new List<string>();
+        internal List<string> _UsedUrlList = new List<string>();
+        internal List<string> _UsedControlPaths = new List<string>();
+        internal ReadTop ReadTop;
+
+        private CompileElementHandler _elementHandlers;
+        private CompileTagEventHander _stringHandlers, _arithmeticHandlers, _dateTimeHandlers, _logicalHandlers, _allHandlers;
+        private StringBuilder _fieldDeclarations = new StringBuilder();
+        private StringBuilder _extraText = new StringBuilder();
+        private Dictionary<string, Connection> _serverCaches = new Dictionary<string, Connection>();
+        #endregion
+
+        #region 处理器使用的别名
+        internal string[] ConnectionStrings { get { return c10; } }
+        internal string[] Database { get { return c10; } }
+        internal string[] _connectionNumbers { get { return c10; } }
+        internal List<string> UsedConnections { get { return c14; } }
+        internal List<string> Databases_selected { get { return c14; } }
+        internal List<string> ConnectionKeys { get { return c14; } }
+        internal List<string> RequestSIDs { get { return c16; } }
+        internal List<string> InStr { get { return c16; } }
+        internal List<string> RequestParameterNames { get { return c16; } }
+        internal List<string> URIBuilderConstructClearSIDs { get { return c17; } }
+        internal List<string> OutStr { get { return c17; } }
+        internal List<string> UrlParameterNames { get { return c17; } }
+        internal List<string> ElementIDs { get { return c23; } }
+        internal List<string> UsedIds { get { return c23; } }
+        internal List<string> Functions { get { return c23; } }
+        internal List<string> CreatedELements { get { return c23; } }
+        internal List<string> ClientPropertyNames { get { return c23; } }
+        internal List<string> QueryIDs { get { return c23; } }
+        internal List<string> m_oAllIDs { get { return c23; } }
+        internal List<string> QuerySIDs { get { return c24; } }
+        internal List<string> StringPagingSIDs { get { return c24; } }
+        internal List<string> UsedGroupIds { get { return c24; } }
+        internal StringBuilder DisposeAll { get { return c25; } }
+        internal StringBuilder DisposeCode { get { return c25; } }
+        internal bool UseSite { get { return c29; } set { c29 = value; } }
+        internal bool UsePhysicalSite { get { return c30; } set { c30 = value; } }
+        internal bool UseVirtualDirectory { get { return c31; } set { c31 = value; } }
+        internal bool UsePhysicalVirtualDirectory { get { return c32; } set { c32 = value; } }
+        internal bool UseApplication { get { return c33; } set { c33 = value; } }
+        internal bool UsePhysicalApplication { get { return c34; } set { c34 = value; } }
+        internal bool UseDirectory { get { return c35; } set { c35 = value; } }
+        internal bool UsePhysicalDirectory { get { return c36; } set { c36 = value; } }
+        internal bool _IsUsedSitePath { get { return c29; } set { c29 = value; } }
+        internal bool _IsUsedPhysicalSitePath { get { return c30; } set { c30 = value; } }
+        internal bool _IsUsedVirtualDirectoryPath { get { return c31; } set { c31 = value; } }
+        internal bool _IsUsedPhysicalVirtualDirectoryPath { get { return c32; } set { c32 = value; } }
+        internal bool _IsUsedApplicationPath { get { return c33; } set { c33 = value; } }
+        internal bool _IsUsedPhysicalApplicationPath { get { return c34; } set { c34 = value; } }
+        internal bool _IsUsedDirectoryPath { get { return c35; } set { c35 = value; } }
+        internal bool _IsUsedPhysicalDirectoryPath { get { return c36; } set { c36 = value; } }
+        internal int EstimatedLength { get { return c37; } set { c37 = value; } }
+        internal int NominalContentLength { get { return c37; } set { c37 = value; } }
+        internal List<string> QueryString { get { return _UsedQueryStringStringList; } }
+
+        internal static string GetRelativePath(string currentPath, string controlPath) { return c1(currentPath, controlPath); }
+        internal static string ResolveControlPath(string currentPath, string controlPath) { return c1(currentPath, controlPath); }
+        internal static string DeleteControlPath(string currentPath, string controlPath) { return c1(currentPath, controlPath); }
+        internal static bool HasBracket(string name) { return c2(name); }
+        internal static bool IsEspInlineElement(string name) { return c2(name); }
+        internal static string ReplaceOrderWithSelect(string fieldListCode, string column) { return c3(fieldListCode, column); }
+        internal static string VariableToCode(string value) { return GetValue(value); }
+        internal Connection GetConnection(string connectionName) { return GetServerCache(connectionName); }
+
+        internal string CompileString(string eqml, InCompileElement scope) { return c61(eqml, scope); }
+        internal string ToStringExpression(string eqml, InCompileElement scope) { return c61(eqml, scope); }
+        internal string ReplaceSafely(string eqml, InCompileElement scope) { return c61(eqml, scope); }
+        internal string GenerateValueCode(string eqml, InCompileElement scope) { return c61(eqml, scope); }
+        internal string CompileExpression(string eqml, InCompileElement scope) { return c61(eqml, scope); }
+        internal string CompileStringExpression(string eqml, InCompileElement scope) { return c61(eqml, scope); }
+        internal string GetSign(string eqml, InCompileElement scope) { return c61(eqml, scope); }
+        internal string GetClientCodeCompileValue(string eqml, InCompileElement scope) { return c61(eqml, scope); }
+        internal string ToIntExpression(string eqml, InCompileElement scope) { return c62(eqml, scope); }
+        internal string GenerateIntegerCode(string eqml, InCompileElement scope) { return c62(eqml, scope); }
+        internal string EQMLArithmetic(string eqml, InCompileElement scope) { return c62(eqml, scope); }
+        internal string GetArithmetic(string eqml, InCompileElement scope) { return c62(eqml, scope); }
+        internal string GetCodeCompileValue(string eqml, InCompileElement scope) { return c62(eqml, scope); }
+        internal string ToDateTimeExpression(string eqml, InCompileElement scope) { return c63(eqml, scope); }
+        internal StringBuilder ToBoolExpression(string eqml, InCompileElement scope) { return c64(eqml, scope); }
+        internal StringBuilder GetTestCode(string eqml, InCompileElement scope) { return c64(eqml, scope); }
+        internal StringBuilder GetTestCodeCompileValue(string eqml, InCompileElement scope) { return c64(eqml, scope); }
+        internal StringBuilder ReplaceExpression(string eqml, InCompileElement scope) { return c64(eqml, scope); }
+        internal StringBuilder ToOutputExpression(string eqml, InCompileElement scope) { return c64(eqml, scope); }
+        internal StringBuilder GetCSharpCode(string eqml, InCompileElement parent) { return c65(eqml, parent); }
+        internal StringBuilder GetAllChildNodesCompilerValue(string eqml, InCompileElement parent) { return c65(eqml, parent); }
+        internal StringBuilder EQMLBlock(string eqml, InCompileElement parent) { return c65(eqml, parent); }
+        internal StringBuilder CompileInner(string eqml, InCompileElement parent) { return c65(eqml, parent); }
+        internal StringBuilder CompileInnerContent(string eqml, InCompileElement parent) { return c65(eqml, parent); }
+        internal StringBuilder GenerateCode(string eqml, InCompileElement parent) { return c65(eqml, parent); }
+        internal StringBuilder CompileAllNode(string eqml, InCompileElement parent) { return c65(eqml, parent); }
+        internal StringBuilder GetEndCode(string eqml, InCompileElement parent) { return c65(eqml, parent); }
+        internal StringBuilder CompileClientCode(string eqml, InCompileElement parent) { return c65(eqml, parent); }
+        internal StringBuilder GenerateMemberCode(string code, InCompileElement parent) { return c66(code, parent); }
+        internal StringBuilder GenerateStringCode(string where, InCompileElement element) { return CompileCondition(where, element); }
+        #endregion
+
+        #region 处理器使用的方法
+        /// <summary>
+        /// 从页面目录到控件目录的相对路径（两者都相对模板根目录，以/结尾），相同时为空。
+        /// </summary>
+        internal static string c1(string currentPath, string controlPath)
+        {
+            string[] from = (currentPath ?? "").Split(new char[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] to = (controlPath ?? "").Split(new char[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries);
+            int same = 0;
+            while (same < from.Length && same < to.Length && string.Compare(from[same], to[same], true) == 0)
+            {
+                same++;
+            }
+            StringBuilder result = new StringBuilder();
+            for (int i = same; i < from.Length; i++)
+            {
+                result.Append("../");
+            }
+            for (int i = same; i < to.Length; i++)
+            {
+                result.Append(to[i] + "/");
+            }
+            return result.ToString();
+        }
+
+        /// <summary>
+        /// 表名或列名是否须用 SqlString.FormatKeyName 转义（与 SqlString 的关键字表相同）。
+        /// </summary>
+        internal static bool c2(string name)
+        {
+            switch ((name ?? "").ToLower())
+            {
+                case "cluster": case "count": case "date": case "datetime": case "description": case "error":
+                case "from": case "index": case "key": case "keys": case "level": case "mod": case "mode":
+                case "module": case "money": case "name": case "no": case "number": case "option":
+                case "password": case "section": case "session": case "size": case "text": case "time":
+                case "to": case "type": case "uid": case "user": case "value": case "view":
+                    return true;
+                default:
+                    return (name ?? "").Contains("$");
+            }
+        }
+
+        /// <summary>
+        /// 把列加入查询字段列表的c#代码（初值为 ""），已有的列不重复加入。
+        /// </summary>
+        internal static string c3(string fieldListCode, string column)
+        {
+            string item = c2(column) ? "LordaTor.DBUtility.SqlString.FormatKeyName(connection.Type, \"" + column + "\")" : "\"" + column + "\"";
+            if (string.IsNullOrEmpty(fieldListCode) || fieldListCode == "\"\"")
+            {
+                return item;
+            }
+            if (fieldListCode.IndexOf("\"" + column + "\"", StringComparison.OrdinalIgnoreCase) >= 0 || fieldListCode.IndexOf("\"," + column + "\"", StringComparison.OrdinalIgnoreCase) >= 0)
+            {
+                return fieldListCode;
+            }
+            return fieldListCode + (c2(column) ? " + \",\" + " + item : " + \"," + column + "\"");
+        }
+
+        /// <summary>
+        /// 文本转为c#字符串常量代码。
+        /// </summary>
+        internal static string GetValue(string value)
+        {
+            if (value == null)
+            {
+                return "null";
+            }
+            return "\"" + value.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n") + "\"";
+        }
+
+        /// <summary>
+        /// 编译时读取表结构用的连接。
+        /// </summary>
+        internal Connection GetServerCache(string connectionName)
+        {
+            Connection connection;
+            if (!_serverCaches.TryGetValue(connectionName, out connection))
+            {
+                connection = ConnectionPool.GetConnection(connectionName);
+                _serverCaches.Add(connectionName, connection);
+            }
+            return connection;
+        }
+
+        /// <summary>
+        /// 列信息，列不存在时为 null。
+        /// </summary>
+        internal Column c59(string connectionName, string from, string column)
+        {
+            try
+            {
+                return GetServerCache(connectionName).ShowColumn(from, column);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// 列信息，列不存在时抛出含条件原文的异常。
+        /// </summary>
+        internal Column c60(string input, string connectionName, string from, string field)
+        {
+            Column column = c59(connectionName, from, field);
+            if (column == null)
+            {
+                throw new Exception("条件 \"" + input + "\" 中的列 " + field + " 在表 " + from + " 中不存在");
+            }
+            return column;
+        }
+
+        /// <summary>
+        /// 属性表达式转为c#字符串表达式。
+        /// </summary>
+        internal string c61(string eqml, InCompileElement scope)
+        {
+            return Expand(eqml, scope, _stringHandlers).ToString();
+        }
+
+        /// <summary>
+        /// 属性表达式转为c#数值表达式。
+        /// </summary>
+        internal string c62(string eqml, InCompileElement scope)
+        {
+            return Expand(eqml, scope, _arithmeticHandlers).ToString();
+        }
+
+        /// <summary>
+        /// 属性表达式转为c#日期表达式。
+        /// </summary>
+        internal string c63(string eqml, InCompileElement scope)
+        {
+            return Expand(eqml, scope, _dateTimeHandlers).ToString();
+        }
+
+        /// <summary>
+        /// 属性表达式转为c#逻辑（通用）表达式：依次由逻辑、算术、日期、字符串标签编译器解释。
+        /// </summary>
+        internal StringBuilder c64(string eqml, InCompileElement scope)
+        {
+            return new StringBuilder(Expand(eqml, scope, _allHandlers).ToString());
+        }
+
+        /// <summary>
+        /// 编译内部eqml，返回语句；其字段和方法加入页面类。
+        /// </summary>
+        internal StringBuilder c65(string innerEqml, InCompileElement parent)
+        {
+            TagProcessor processor = NewProcessor(parent, innerEqml);
+            processor.CompileMatchedTags();
+            _fieldDeclarations.Append(processor.FieldDeclarations);
+            _extraText.Append(processor.OutputText);
+            return new StringBuilder(processor.CodeBody.ToString());
+        }
+
+        /// <summary>
+        /// c#代码中的标签替换为表达式。
+        /// </summary>
+        internal StringBuilder c66(string code, InCompileElement parent)
+        {
+            TagReplacer replacer = new TagReplacer();
+            replacer.Compiler = this;
+            replacer.Element = parent;
+            replacer.SourceText = code;
+            replacer.TagCompiling += _allHandlers;
+            return new StringBuilder(replacer.ExpandTags().ToString() + "\r\n");
+        }
+
+        internal StringBuilder CompileCondition(string where, InCompileElement element)
+        {
+            return d.BuildCondition(this, where, element);
+        }
+
+        private StringBuilder Expand(string eqml, InCompileElement scope, CompileTagEventHander handlers)
+        {
+            TagExpander expander = new TagExpander();
+            expander.Compiler = this;
+            expander.Element = scope;
+            expander.SourceText = eqml;
+            expander.TagCompiling += handlers;
+            return expander.ExpandTags();
+        }
+
+        private TagProcessor NewProcessor(InCompileElement parent, string content)
+        {
+            TagProcessor processor = new TagProcessor();
+            processor.Compiler = this;
+            processor.ParentElement = parent;
+            processor.TagName = "eqml:";
+            processor.Content = content;
+            processor.ElementCompiling += _elementHandlers;
+            processor.TagCompiling += _stringHandlers;
+            return processor;
+        }
+
+        /// <summary>
+        /// 每个页面用新的处理器实例（它们各自保存编号）和空的状态。
+        /// </summary>
+        private void Reset(string content)
+        {
+            string[] names = null;
+            try
+            {
+                names = ConnectionPool.GetConnectionNames();
+            }
+            catch (Exception)
+            {
+            }
+            c10 = names ?? new string[0];
+            for (int i = 0; i < c10.Length; i++)
+            {
+                c10[i] = c10[i].ToLower();
+            }
+            c14.Clear(); c16.Clear(); c17.Clear(); c23.Clear(); c24.Clear();
+            c25.Length = 0; _fieldDeclarations.Length = 0; _extraText.Length = 0;
+            c29 = c30 = c31 = c32 = c33 = c34 = c35 = c36 = _IsUsedIsStatic = false;
+            c37 = content == null ? 0 : content.Length;
+            _UsedQueryStringStringList.Clear(); _UsedQueryStringParseIntList.Clear();
+            _UsedFormStringList.Clear(); _UsedFormStringParseIntList.Clear();
+            _UsedRequestStringList.Clear(); _UsedRequestStringParseIntList.Clear();
+            _UsedUrlList.Clear(); _UsedControlPaths.Clear();
+
+            Asc asc = new Asc(); Catch catchElement = new Catch(); DataPaging dataPaging = new DataPaging();
+            DataTable dataTable = new DataTable(); DateFormat dateFormat = new DateFormat(); Default defaultElement = new Default();
+            Desc desc = new Desc(); For forElement = new For(); PR pr = new PR(); PageTag pageTag = new PageTag();
+            PageUrl pageUrl = new PageUrl(); PagingLoopCompiler pl = new PagingLoopCompiler(); ReadFile readFile = new ReadFile();
+            ReadPaging readPaging = new ReadPaging(); Row row = new Row(); SelectPaging selectPaging = new SelectPaging();
+            SelectTop selectTop = new SelectTop(); StringPaging stringPaging = new StringPaging(); Control control = new Control();
+            ReadTop = new ReadTop();
+
+            _elementHandlers = asc.Compile;
+            _elementHandlers += catchElement.Compile; _elementHandlers += new ControlBody().Compile; _elementHandlers += dataPaging.Compile;
+            _elementHandlers += new DataRow().Compile; _elementHandlers += dataTable.Compile; _elementHandlers += dateFormat.Compile;
+            _elementHandlers += defaultElement.Compile; _elementHandlers += desc.Compile; _elementHandlers += new Execute().Compile;
+            _elementHandlers += forElement.Compile; _elementHandlers += new HtmlDecode().Compile; _elementHandlers += new HtmlEncode().Compile;
+            _elementHandlers += new HtmlToText().Compile; _elementHandlers += new If().Compile; _elementHandlers += new Language().Compile;
+            _elementHandlers += new NoData().Compile; _elementHandlers += new Once().Compile; _elementHandlers += new Order().Compile;
+            _elementHandlers += new OtherWise().Compile; _elementHandlers += new Out().Compile; _elementHandlers += pr.Compile;
+            _elementHandlers += pageUrl.Compile; _elementHandlers += pl.Compile; _elementHandlers += new PagingNo().Compile;
+            _elementHandlers += readFile.Compile; _elementHandlers += readPaging.Compile; _elementHandlers += ReadTop.Compile;
+            _elementHandlers += row.Compile; _elementHandlers += new Rows().Compile; _elementHandlers += new SelectRow().Compile;
+            _elementHandlers += new StringElement().Compile; _elementHandlers += stringPaging.Compile; _elementHandlers += new Subtext().Compile;
+            _elementHandlers += new Try().Compile; _elementHandlers += new UrlDecode().Compile; _elementHandlers += new UrlEncode().Compile;
+            _elementHandlers += new When().Compile; _elementHandlers += new ControlAttribute().Compile; _elementHandlers += selectPaging.Compile;
+            _elementHandlers += new Choose().Compile; _elementHandlers += new Member().Compile; _elementHandlers += selectTop.Compile;
+            _elementHandlers += control.Compile; _elementHandlers += new CSharp().Compile;
+
+            // 元素自己的标签编译器在前，页面级的 PageTag 最后
+            _stringHandlers = asc.String; _stringHandlers += catchElement.String; _stringHandlers += dataPaging.String;
+            _stringHandlers += dataTable.String; _stringHandlers += dateFormat.String; _stringHandlers += defaultElement.String;
+            _stringHandlers += desc.String; _stringHandlers += forElement.String; _stringHandlers += pr.String;
+            _stringHandlers += pageUrl.String; _stringHandlers += pl.String; _stringHandlers += readFile.String;
+            _stringHandlers += readPaging.String; _stringHandlers += ReadTop.String; _stringHandlers += row.String;
+            _stringHandlers += selectPaging.String; _stringHandlers += selectTop.String; _stringHandlers += stringPaging.String;
+            _stringHandlers += control.String; _stringHandlers += pageTag.String;
+
+            _arithmeticHandlers = dataPaging.Arithmetic; _arithmeticHandlers += dataTable.Arithmetic; _arithmeticHandlers += dateFormat.Arithmetic;
+            _arithmeticHandlers += forElement.Arithmetic; _arithmeticHandlers += pr.Arithmetic; _arithmeticHandlers += pl.Arithmetic;
+            _arithmeticHandlers += readPaging.Arithmetic; _arithmeticHandlers += ReadTop.Arithmetic; _arithmeticHandlers += row.Arithmetic;
+            _arithmeticHandlers += selectPaging.Arithmetic; _arithmeticHandlers += selectTop.Arithmetic; _arithmeticHandlers += stringPaging.Arithmetic;
+            _arithmeticHandlers += control.Value; _arithmeticHandlers += pageTag.Arithmetic;
+
+            _dateTimeHandlers = row.DateTime;
+            _dateTimeHandlers += control.Value; _dateTimeHandlers += pageTag.DateTime;
+
+            _logicalHandlers = row.Logical;
+            _logicalHandlers += control.Value; _logicalHandlers += pageTag.Logical;
+
+            _allHandlers = (CompileTagEventHander)Delegate.Combine(_logicalHandlers, _arithmeticHandlers, _dateTimeHandlers, _stringHandlers);
+        }
+        #endregion
+
+        #region esp→cs
+        /// <summary>
+        /// eqml源代码转为c#页面类源代码。
+        /// </summary>
+        public CompilePageResult EqmlToCSharp(string baseFileName, string nameSpace, string className, string content)
+        {
+            CompilePageResult result = new CompilePageResult();
+            try
+            {
+                Reset(content);
+                TagProcessor processor = NewProcessor(null, content);
+                processor.CompileMatchedTags();
+                _fieldDeclarations.Append(processor.FieldDeclarations);
+                _extraText.Append(processor.OutputText);
+                result.Code.Append(GenerateClass(baseFileName, nameSpace, className, processor.CodeBody));
+                result.IsSucceed = true;
+            }
+            catch (Exception ex)
+            {
+                result.ErrorMessage = ex.Message;
+                result.AllErrorMessage = ex.ToString();
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// 预览用的eqml转c#，与 EqmlToCSharp 相同。
+        /// </summary>
+        public CompilePageResult EqmlToCSharpByPreview(string baseFileName, string nameSpace, string className, string content)
+        {
+            return EqmlToCSharp(baseFileName, nameSpace, className, content);
+        }
+
+        private static List<string> Union(params List<string>[] lists)
+        {
+            List<string> result = new List<string>();
+            foreach (List<string> list in lists)
+            {
+                foreach (string item in list)
+                {
+                    if (!result.Contains(item.ToLower()))
+                    {
+                        result.Add(item.ToLower());
+                    }
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// 按收集到的字段、路径、连接和方法组装页面类。
+        /// </summary>
+        private StringBuilder GenerateClass(string baseFileName, string nameSpace, string className, StringBuilder body)
+        {
+            List<string> requestNames = Union(_UsedRequestStringList, _UsedRequestStringParseIntList, c16);
+            List<string> queryStringNames = Union(_UsedQueryStringStringList, _UsedQueryStringParseIntList, requestNames);
+            List<string> formNames = Union(_UsedFormStringList, _UsedFormStringParseIntList, requestNames);
+            List<string> urlNames = Union(_UsedQueryStringStringList, c17);
+            string[] pathNames = new string[] { "sitePath", "physicalSitePath", "virtualDirectoryPath", "physicalVirtualDirectoryPath", "applicationPath", "physicalApplicationPath", "directoryPath", "physicalDirectoryPath" };
+            bool[] pathUsed = new bool[] { c29, c30, c31, c32, c33, c34, c35, c36 };
+            bool isDisposable = c25.Length > 0;
+
+            StringBuilder code = new StringBuilder();
+            code.Append("namespace " + nameSpace + "\r\n{\r\n");
+            code.Append("    public class " + className + (isDisposable ? " : System.IDisposable" : "") + "\r\n    {\r\n");
+            code.Append("        public System.Text.StringBuilder Result = new System.Text.StringBuilder(" + c37 + ");\r\n");
+            foreach (string name in queryStringNames)
+            {
+                code.Append("        public string QueryString" + name + ";\r\n");
+            }
+            foreach (string name in formNames)
+            {
+                code.Append("        public string[] Form" + name + ";\r\n");
+            }
+            foreach (string name in requestNames)
+            {
+                code.Append("        private string _request" + name + ";\r\n");
+            }
+            for (int i = 0; i < pathNames.Length; i++)
+            {
+                if (pathUsed[i])
+                {
+                    code.Append("        private string _" + pathNames[i] + ";\r\n");
+                }
+            }
+            code.Append("        private bool _isStaticMode;\r\n");
+            code.Append("        private string _generateBaseFileName;\r\n");
+            code.Append("        private string _generateFileExtension;\r\n");
+            foreach (string name in _UsedUrlList)
+            {
+                code.Append("        private string _" + name + "Url;\r\n");
+            }
+            foreach (string name in c14)
+            {
+                code.Append("        private LordaTor.DBUtility.Connection _connection" + name + ";\r\n");
+            }
+            code.Append(_fieldDeclarations);
+            code.Append("\r\n");
+
+            // 构造函数：路径参数按固定顺序 site, physicalSite, virtualDirectory, physicalVirtualDirectory, application, physicalApplication, directory, physicalDirectory
+            StringBuilder parameters = new StringBuilder();
+            code.Append("        public " + className + "({--parameters--})\r\n        {\r\n");
+            for (int i = 0; i < pathNames.Length; i++)
+            {
+                if (pathUsed[i])
+                {
+                    parameters.Append((parameters.Length > 0 ? ", " : "") + "string " + pathNames[i]);
+                    code.Append("            this._" + pathNames[i] + " = " + pathNames[i] + ";\r\n");
+                }
+            }
+            code.Replace("{--parameters--}", parameters.ToString());
+            foreach (string name in c14)
+            {
+                code.Append("            this._connection" + name + " = LordaTor.DBUtility.ConnectionPool.GetConnection(\"" + name + "\");\r\n");
+            }
+            code.Append("        }\r\n\r\n");
+
+            if (isDisposable)
+            {
+                code.Append("        ~" + className + "()\r\n        {\r\n            this.Dispose(false);\r\n        }\r\n\r\n");
+                code.Append("        public void Dispose()\r\n        {\r\n            this.Dispose(true);\r\n            System.GC.SuppressFinalize(this);\r\n        }\r\n\r\n");
+                code.Append("        protected virtual void Dispose(bool disposing)\r\n        {\r\n            if (disposing)\r\n            {\r\n");
+                code.Append(c25);
+                code.Append("            }\r\n        }\r\n\r\n");
+            }
+
+            code.Append("        public System.Text.StringBuilder GenerateActivePage()\r\n        {\r\n");
+            code.Append("            this._isStaticMode = false;\r\n            this.Load();\r\n            return this.Result;\r\n        }\r\n\r\n");
+            code.Append("        public System.Text.StringBuilder GenerateStaticPage(out string fileName, string baseFileName, string extension)\r\n        {\r\n");
+            code.Append("            this._isStaticMode = true;\r\n");
+            code.Append("            this._generateBaseFileName = string.IsNullOrEmpty(baseFileName) ? " + GetValue(baseFileName) + " : baseFileName;\r\n");
+            code.Append("            this._generateFileExtension = extension;\r\n            this.Load();\r\n");
+            code.Append("            fileName = this.GetUrl(null, null);\r\n            return this.Result;\r\n        }\r\n\r\n");
+
+            // Load：先合并请求参数（表单优先），再生成地址，最后执行页面主体
+            code.Append("        private void Load()\r\n        {\r\n");
+            foreach (string name in requestNames)
+            {
+                code.Append("            this._request" + name + " = this.Form" + name + " != null ? LordaTor.Text.Join(this.Form" + name + ", \",\") : this.QueryString" + name + ";\r\n");
+            }
+            foreach (string name in _UsedUrlList)
+            {
+                code.Append(name == "" ? "            this._Url = this.GetUrl(null, null);\r\n" : "            this._" + name + "Url = this.GetBaseUrl(\"" + name + "\") + \"" + name + "\";\r\n");
+            }
+            code.Append("            System.Text.StringBuilder result = this.Result;\r\n");
+            code.Append("            if (result.Length > 0)\r\n            {\r\n                result.Remove(0, result.Length);\r\n            }\r\n");
+            code.Append(body);
+            code.Append("        }\r\n\r\n");
+
+            // GetBaseUrl/GetUrl：带上页面用到的地址参数，替换 key 的值
+            code.Append("        private string GetBaseUrl(string key)\r\n        {\r\n");
+            code.Append("            string url = " + GetValue(baseFileName + ".ashx?") + ";\r\n");
+            foreach (string name in urlNames)
+            {
+                string value = requestNames.Contains(name) ? "this._request" + name : "this.QueryString" + name;
+                code.Append("            if (key != \"" + name + "\" && !string.IsNullOrEmpty(" + value + "))\r\n            {\r\n");
+                code.Append("                url += \"" + name + "=\" + System.Web.HttpUtility.UrlEncode(" + value + ") + \"&\";\r\n            }\r\n");
+            }
+            code.Append("            return url;\r\n        }\r\n\r\n");
+            code.Append("        private string GetUrl(string key, string value)\r\n        {\r\n");
+            code.Append("            if (this._isStaticMode)\r\n            {\r\n");
+            code.Append("                string fileName = this._generateBaseFileName;\r\n");
+            foreach (string name in urlNames)
+            {
+                string value = requestNames.Contains(name) ? "this._request" + name : "this.QueryString" + name;
+                code.Append("                if (key != \"" + name + "\" && !string.IsNullOrEmpty(" + value + "))\r\n                {\r\n");
+                code.Append("                    fileName += \"" + name + "\" + System.Web.HttpUtility.UrlEncode(" + value + ");\r\n                }\r\n");
+            }
+            code.Append("                if (key != null && value != null)\r\n                {\r\n                    fileName += key + System.Web.HttpUtility.UrlEncode(value);\r\n                }\r\n");
+            code.Append("                return fileName + this._generateFileExtension;\r\n            }\r\n");
+            code.Append("            string url = this.GetBaseUrl(key);\r\n");
+            code.Append("            if (key == null)\r\n            {\r\n                return url.TrimEnd('?', '&');\r\n            }\r\n");
+            code.Append("            return url + key + \"=\" + (value == null ? \"\" : System.Web.HttpUtility.UrlEncode(value));\r\n        }\r\n\r\n");
+
+            code.Append(_extraText);
+            code.Append("    }\r\n}\r\n");
+            return code;
+        }
+        #endregion
+
+        #region 预览
+        /// <summary>
+        /// 在内存中编译页面代码，生成动态页面。
+        /// </summary>
+        public StringBuilder PreviewActivePage(string code, string sitePath, string physicalSitePath, string virtualDirectoryPath, string physicalVirtualDirectoryPath, string applicationPath, string physicalApplicationPath, string directoryPath, string physicalDirectoryPath)
+        {
+            object page = CreatePreviewPage(code, new string[] { sitePath, physicalSitePath, virtualDirectoryPath, physicalVirtualDirectoryPath, applicationPath, physicalApplicationPath, directoryPath, physicalDirectoryPath });
+            try
+            {
+                return (StringBuilder)Invoke(page, "GenerateActivePage", null);
+            }
+            finally
+            {
+                if (page is IDisposable)
+                {
+                    ((IDisposable)page).Dispose();
+                }
+            }
+        }
+
+        /// <summary>
+        /// 在内存中编译页面代码，生成静态页面。
+        /// </summary>
+        public StringBuilder PreviewStaticPage(string code, string sitePath, string physicalSitePath, string virtualDirectoryPath, string physicalVirtualDirectoryPath, string applicationPath, string physicalApplicationPath, string directoryPath, string physicalDirectoryPath, string baseFileName, string extension)
+        {
+            object page = CreatePreviewPage(code, new string[] { sitePath, physicalSitePath, virtualDirectoryPath, physicalVirtualDirectoryPath, applicationPath, physicalApplicationPath, directoryPath, physicalDirectoryPath });
+            try
+            {
+                return (StringBuilder)Invoke(page, "GenerateStaticPage", new object[] { null, baseFileName, extension });
+            }
+            finally
+            {
+                if (page is IDisposable)
+                {
+                    ((IDisposable)page).Dispose();
+                }
+            }
+        }
+
+        private static object Invoke(object page, string method, object[] arguments)
+        {
+            try
+            {
+                return page.GetType().GetMethod(method).Invoke(page, arguments);
+            }
+            catch (TargetInvocationException ex)
+            {
+                throw ex.InnerException;
+            }
+        }
+
+        /// <summary>
+        /// 编译并创建页面对象：构造参数按名称取路径，请求中的 QueryString/Form 值填入同名字段。
+        /// </summary>
+        private object CreatePreviewPage(string code, string[] paths)
+        {
+            CompilerResults results = Compile(null, new string[] { code });
+            if (results.Errors.HasErrors)
+            {
+                string message, allMessage;
+                GetErrors(results, new string[] { code }, out message, out allMessage);
+                throw new Exception(message + "\r\n" + allMessage);
+            }
+            Type type = null;
+            foreach (Type item in results.CompiledAssembly.GetTypes())
+            {
+                if (item.IsPublic && item.IsClass)
+                {
+                    type = item;
+                    break;
+                }
+            }
+            string[] pathNames = new string[] { "sitepath", "physicalsitepath", "virtualdirectorypath", "physicalvirtualdirectorypath", "applicationpath", "physicalapplicationpath", "directorypath", "physicaldirectorypath" };
+            ConstructorInfo constructor = type.GetConstructors()[0];
+            ParameterInfo[] parameters = constructor.GetParameters();
+            object[] arguments = new object[parameters.Length];
+            for (int i = 0; i < parameters.Length; i++)
+            {
+                arguments[i] = paths[Array.IndexOf(pathNames, parameters[i].Name.ToLower())];
+            }
+            object page = constructor.Invoke(arguments);
+            System.Web.HttpContext context = System.Web.HttpContext.Current;
+            if (context != null)
+            {
+                foreach (FieldInfo field in type.GetFields())
+                {
+                    if (field.Name.StartsWith("QueryString"))
+                    {
+                        field.SetValue(page, context.Request.QueryString[field.Name.Substring(11)]);
+                    }
+                    else if (field.Name.StartsWith("Form"))
+                    {
+                        field.SetValue(page, context.Request.Form.GetValues(field.Name.Substring(4)));
+                    }
+                }
+            }
+            return page;
+        }
+        #endregion
+
+        #region cs→dll
+        /// <summary>
+        /// 编译c#源代码，引用框架程序集和 bin 目录中的dll；outputPath 为 null 时在内存中生成。
+        /// </summary>
+        private CompilerResults Compile(string outputPath, string[] sources)
+        {
+            CompilerParameters parameters = new CompilerParameters();
+            parameters.GenerateInMemory = outputPath == null;
+            if (outputPath != null)
+            {
+                parameters.OutputAssembly = outputPath;
+            }
+            parameters.ReferencedAssemblies.AddRange(new string[] { "System.dll", "System.Data.dll", "System.Xml.dll", "System.Web.dll", "System.Drawing.dll", "System.Configuration.dll" });
+            if (!string.IsNullOrEmpty(PhysicalBinPath) && System.IO.Directory.Exists(PhysicalBinPath))
+            {
+                foreach (string file in System.IO.Directory.GetFiles(PhysicalBinPath, "*.dll"))
+                {
+                    if (outputPath != null && System.IO.Path.GetFileName(file).ToLower() == System.IO.Path.GetFileName(outputPath).ToLower())
+                    {
+                        continue;
+                    }
+                    try
+                    {
+                        AssemblyName.GetAssemblyName(file);
+                        parameters.ReferencedAssemblies.Add(file);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+            }
+            using (CSharpCodeProvider provider = new CSharpCodeProvider())
+            {
+                return provider.CompileAssemblyFromSource(parameters, sources);
+            }
+        }
+
+        /// <summary>
+        /// 错误源（第一个错误）和详细（全部错误及所在行）。警告不算错误。
+        /// </summary>
+        private static void GetErrors(CompilerResults results, string[] sources, out string message, out string allMessage)
+        {
+            message = null;
+            StringBuilder all = new StringBuilder();
+            foreach (CompilerError error in results.Errors)
+            {
+                if (error.IsWarning)
+                {
+                    continue;
+                }
+                string text = "(" + error.Line + "," + error.Column + ") " + error.ErrorNumber + ": " + error.ErrorText;
+                if (message == null)
+                {
+                    message = text;
+                }
+                all.Append(text + "\r\n");
+                foreach (string source in sources)
+                {
+                    string[] lines = source.Split('\n');
+                    if (sources.Length == 1 && error.Line > 0 && error.Line <= lines.Length)
+                    {
+                        all.Append("    " + lines[error.Line - 1].Trim() + "\r\n");
+                    }
+                }
+            }
+            allMessage = all.ToString();
+        }
+
+        private CsToDllResult CompileToDll(string codePath, string dllPath, string[] sources)
+        {
+            CsToDllResult result = new CsToDllResult();
+            result.CodePath = codePath;
+            result.DllPath = dllPath;
+            try
+            {
+                CompilerResults results = Compile(dllPath, sources);
+                result.IsSucceed = !results.Errors.HasErrors;
+                if (!result.IsSucceed)
+                {
+                    GetErrors(results, sources, out result.ErrorMessage, out result.AllErrorMessage);
+                }
+            }
+            catch (Exception ex)
+            {
+                result.ErrorMessage = ex.Message;
+                result.AllErrorMessage = ex.ToString();
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// 把一段c#代码编译为指定的dll，失败时抛出异常。
+        /// </summary>
+        public string CompileDll(string dllPath, string code)
+        {
+            CsToDllResult result = CompileToDll(dllPath, dllPath, new string[] { code });
+            if (!result.IsSucceed)
+            {
+                throw new Exception(result.ErrorMessage + "\r\n" + result.AllErrorMessage);
+            }
+            return "编译成功：" + dllPath;
+        }
+
+        /// <summary>
+        /// 删除目录中以 prefix 开头的文件（不区分大小写）。
+        /// </summary>
+        public static void DeleteFiles(string physicalDirectoryPath, string prefix)
+        {
+            if (!System.IO.Directory.Exists(physicalDirectoryPath))
+            {
+                return;
+            }
+            foreach (string file in System.IO.Directory.GetFiles(physicalDirectoryPath))
+            {
+                if (System.IO.Path.GetFileName(file).ToLower().StartsWith(prefix.ToLower()))
+                {
+                    System.IO.File.Delete(file);
+                }
+            }
+        }
+
+        /// <summary>
+        /// 命名空间整理：以数字开头的段前加下划线。
+        /// </summary>
+        public static string TransFormSpace(string space)
+        {
+            string[] parts = space.Split('.');
+            for (int i = 0; i < parts.Length; i++)
+            {
+                if (parts[i].Length > 0 && char.IsDigit(parts[i][0]))
+                {
+                    parts[i] = "_" + parts[i];
+                }
+            }
+            return string.Join(".", parts);
+        }
+        #endregion
+
+        #region 编译全部/目录/文件
+        /// <summary>
+        /// 一个esp页面：相对目录、文件名和生成的代码。
+        /// </summary>
+        private class EspPage
+        {
+            public string Path;
+            public string FileName;
+            public string NameSpacePath;
+            public string ClassName;
+            public string CsPath;
+            public string Code;
+        }
+
+        public CompileResult CompileAll(bool isGenerateSourceFile)
+        {
+            return CompileDirectory(isGenerateSourceFile, "", true);
+        }
+
+        public CompileResult CompileDirectory(bool isGenerateSourceFile, string path, bool isIncludeChildDirectory)
+        {
+            List<EspPage> pages = new List<EspPage>();
+            FindPages(pages, path ?? "", isIncludeChildDirectory);
+            return Compile(isGenerateSourceFile, pages);
+        }
+
+        public CompileResult CompileFile(bool isGenerateSourceFile, string basePath, string fileName)
+        {
+            List<EspPage> pages = new List<EspPage>();
+            pages.Add(NewPage(basePath ?? "", fileName));
+            return Compile(isGenerateSourceFile, pages);
+        }
+
+        private string PhysicalPath(string path)
+        {
+            return PhysicalTemplatePath + path.Replace('/', System.IO.Path.DirectorySeparatorChar);
+        }
+
+        private void FindPages(List<EspPage> pages, string path, bool isIncludeChildDirectory)
+        {
+            string physicalPath = PhysicalPath(path);
+            string[] files = System.IO.Directory.GetFiles(physicalPath, "*.esp");
+            Array.Sort(files);
+            foreach (string file in files)
+            {
+                pages.Add(NewPage(path, System.IO.Path.GetFileName(file)));
+            }
+            if (isIncludeChildDirectory)
+            {
+                string[] directories = System.IO.Directory.GetDirectories(physicalPath);
+                Array.Sort(directories);
+                foreach (string directory in directories)
+                {
+                    FindPages(pages, path + System.IO.Path.GetFileName(directory) + "/", true);
+                }
+            }
+        }
+
+        private EspPage NewPage(string path, string fileName)
+        {
+            if (path.Length > 0 && !path.EndsWith("/"))
+            {
+                path += "/";
+            }
+            EspPage page = new EspPage();
+            page.Path = path;
+            page.FileName = fileName;
+            page.NameSpacePath = Text.ToLetters(DllName + "." + path.Replace("/", ".")).TrimEnd('.');
+            page.ClassName = Text.ToLetters(fileName.Substring(0, fileName.LastIndexOf('.')));
+            return page;
+        }
+
+        /// <summary>
+        /// 第一步 esp→cs（写出 cs 和 ashx），第二步 cs→dll（按编译模式分组）。
+        /// </summary>
+        private CompileResult Compile(bool isGenerateSourceFile, List<EspPage> pages)
+        {
+            CompileResult result = new CompileResult();
+            List<string> units = new List<string>();
+            foreach (EspPage page in pages)
+            {
+                EspToCsResult ecr = ConvertPage(isGenerateSourceFile, page);
+                result.EspToCs.Add(ecr);
+                string unit = UnitName(page);
+                if (!units.Contains(unit))
+                {
+                    units.Add(unit);
+                }
+            }
+
+            // 模式1和2的dll包含同一组的全部页面，未选中的页面也要转换
+            List<EspPage> all = new List<EspPage>();
+            if (CompileMode == 1 || CompileMode == 2)
+            {
+                FindPages(all, "", true);
+                foreach (EspPage page in all)
+                {
+                    EspPage done = pages.Find(p => p.Path == page.Path && p.FileName == page.FileName);
+                    if (done != null)
+                    {
+                        page.Code = done.Code;
+                        page.CsPath = done.CsPath;
+                    }
+                    else if (units.Contains(UnitName(page)))
+                    {
+                        ConvertPage(false, page);
+                    }
+                }
+            }
+            else
+            {
+                all = pages;
+            }
+
+            foreach (string unit in units)
+            {
+                List<string> sources = new List<string>();
+                List<string> codePaths = new List<string>();
+                foreach (EspPage page in all)
+                {
+                    if (UnitName(page) == unit && page.Code != null)
+                    {
+                        sources.Add(page.Code);
+                        codePaths.Add(page.CsPath ?? PhysicalPath(page.Path + page.FileName));
+                    }
+                }
+                if (sources.Count > 0)
+                {
+                    result.CsToDll.Add(CompileToDll(string.Join("<br/>", codePaths.ToArray()), PhysicalBinPath + unit + ".dll", sources.ToArray()));
+                }
+            }
+            return result;
+        }
+
+        private string UnitName(EspPage page)
+        {
+            if (CompileMode == 1)
+            {
+                return Text.ToLetters(DllName);
+            }
+            if (CompileMode == 2)
+            {
+                return page.NameSpacePath;
+            }
+            return page.NameSpacePath + "." + page.ClassName;
+        }
+
+        private EspToCsResult ConvertPage(bool isGenerateSourceFile, EspPage page)
+        {
+            EspToCsResult result = new EspToCsResult();
+            string physicalDirectoryPath = PhysicalPath(page.Path);
+            result.EspPath = physicalDirectoryPath + page.FileName;
+            try
+            {
+                CurrentPath = page.Path;
+                string content = System.IO.File.ReadAllText(result.EspPath, Encoding.UTF8);
+                CompilePageResult cpr = EqmlToCSharp(page.ClassName, TransFormSpace(page.NameSpacePath), page.ClassName, content);
+                result.IsSucceed = cpr.IsSucceed;
+                result.ErrorMessage = cpr.ErrorMessage;
+                result.AllErrorMessage = cpr.AllErrorMessage;
+                if (cpr.IsSucceed)
+                {
+                    page.Code = cpr.Code.ToString();
+                    if (isGenerateSourceFile)
+                    {
+                        result.CsPath = physicalDirectoryPath + page.ClassName + ".cs";
+                        result.AshxPath = physicalDirectoryPath + page.ClassName + ".ashx";
+                        System.IO.File.WriteAllText(result.CsPath, page.Code, Encoding.UTF8);
+                        System.IO.File.WriteAllText(result.AshxPath, "<%@ WebHandler Language=\"C#\" Class=\"" + TransFormSpace(page.NameSpacePath) + "." + page.ClassName + "\" %>", Encoding.UTF8);
+                        page.CsPath = result.CsPath;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                result.IsSucceed = false;
+                result.ErrorMessage = ex.Message;
+                result.AllErrorMessage = ex.ToString();
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// 目标页面用到的地址参数名（QueryString、Form 和请求参数）。
+        /// </summary>
+        public string[] GetPageUrlKeys(string basePath, string fileName)
+        {
+            CurrentPath = basePath ?? "";
+            string content = System.IO.File.ReadAllText(PhysicalPath(CurrentPath + fileName), Encoding.UTF8);
+            CompilePageResult result = EqmlToCSharp("page", "page", "page", content);
+            if (!result.IsSucceed)
+            {
+                throw new Exception(result.ErrorMessage);
+            }
+            List<string> requestNames = Union(_UsedRequestStringList, _UsedRequestStringParseIntList, c16);
+            return Union(_UsedQueryStringStringList, _UsedFormStringList, requestNames).ToArray();
+        }
+        #endregion
+    }
+}
