@@ -188,22 +188,22 @@ namespace LordaTor.AdminServer.DAL
 
         public DataPaging GetPaging(string order, int pageSize, int pageNo)
         {
-            return GetPaging(null, null, null, order, pageSize, pageNo);
+            return Paging(null, null, null, order, pageSize, pageNo);
         }
 
         public DataPaging GetPaging(string keyword, string order, int pageSize, int pageNo)
         {
-            return GetPaging(null, null, keyword, order, pageSize, pageNo);
+            return Paging(null, null, keyword, order, pageSize, pageNo);
         }
 
         public DataPaging GetPaging(bool isOpened, string order, int pageSize, int pageNo)
         {
-            return GetPaging(null, isOpened, null, order, pageSize, pageNo);
+            return Paging(null, isOpened, null, order, pageSize, pageNo);
         }
 
         public DataPaging GetPaging(bool isOpened, string keyword, string order, int pageSize, int pageNo)
         {
-            return GetPaging(null, isOpened, keyword, order, pageSize, pageNo);
+            return Paging(null, isOpened, keyword, order, pageSize, pageNo);
         }
 
         public DataPaging GetPaging(int[] ids, string order, int pageSize, int pageNo)
@@ -222,10 +222,18 @@ namespace LordaTor.AdminServer.DAL
         }
 
         /// <summary>
+        /// 指定ID的账号分页(B版列)。ids为null或空数组时没有数据(返回null)
+        /// </summary>
+        public DataPaging GetPaging(int[] ids, bool? isOpened, string keyword, string order, int pageSize, int pageNo)
+        {
+            return Paging(ids ?? new int[0], isOpened, keyword, order, pageSize, pageNo);
+        }
+
+        /// <summary>
         /// 账号分页(B版列)。ids为null时不按ID筛选,为空数组时没有数据(返回null);
         /// keyword匹配姓名或邮箱;order为空或含有列表以外的列时按"CreateDate asc"
         /// </summary>
-        public DataPaging GetPaging(int[] ids, bool? isOpened, string keyword, string order, int pageSize, int pageNo)
+        private DataPaging Paging(int[] ids, bool? isOpened, string keyword, string order, int pageSize, int pageNo)
         {
             if (ids != null && ids.Length == 0)
             {

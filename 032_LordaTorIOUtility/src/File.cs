@@ -59,6 +59,9 @@ namespace LordaTor.IOUtility {
 		/// </summary>
 		public static void Write( string path, bool append, Stream stream ) {
 			using( FileStream fileStream = new FileStream( path, append ? FileMode.Append : FileMode.Create ) ) {
+				if( stream.CanSeek ) {
+					stream.Position = 0;
+				}
 				stream.CopyTo( fileStream );
 			}
 		}
