@@ -261,6 +261,26 @@ namespace LordaTor.Tests
         }
 
         [Fact]
+        public void RobotTakesTitlesFromEachListPage()
+        {
+            string key = NewKey();
+            string today = System.DateTime.Now.ToString("yyyy-MM-dd");
+            using (LocalSite site = new LocalSite())
+            {
+                string dir = "/" + key + "/";
+                site.Pages[dir + "list1.html"] = Encoding.UTF8.GetBytes("<html><head></head><body><a href=\"d1.html\">甲" + key + "</a><b>正文</b><i>" + today + "</i> pages:2</body></html>");
+                site.Pages[dir + "list2.html"] = Encoding.UTF8.GetBytes("<html><head></head><body><a href=\"d2.html\">乙" + key + "</a><b>正文</b><i>" + today + "</i></body></html>");
+                string linkUrl = site.Url + key + "/list{$no1}.html";
+                new LordaTor.SearchEngineRobot.DAL.InfoSource().Add("列表" + key.Substring(0, 6), 0, "(?<=<b>)[^<]+", "(?<=<i>)[^<]+", "", true, linkUrl, "d\\d+\\.html", 0, 10, "(?<=pages:)\\d+", 0, 5000, "(?<=\\.html\">)[^<]+", 7);
+
+                Collect();
+                RAction.DeleteInfoSource(ref _message, SourceID(linkUrl));
+            }
+            Assert.NotNull(InfoByTitle("甲" + key));
+            Assert.NotNull(InfoByTitle("乙" + key));
+        }
+
+        [Fact]
         public void SettingsWithLogoAndFileManager()
         {
             string root = TestDb.NewFolder();

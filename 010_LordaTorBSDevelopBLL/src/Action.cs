@@ -19,8 +19,8 @@ namespace LordaTor.BSDevelop.BLL
         {
             try
             {
-                string basePath = System.IO.Path.GetFullPath(string.IsNullOrEmpty(physicalBasePath) ? "." : physicalBasePath).TrimEnd('\\', '/') + System.IO.Path.DirectorySeparatorChar;
-                string fullPath = System.IO.Path.GetFullPath(physicalBasePath + name).TrimEnd('\\', '/') + System.IO.Path.DirectorySeparatorChar;
+                string basePath = System.IO.Path.GetFullPath(string.IsNullOrEmpty(physicalBasePath) ? "." : physicalBasePath.Replace('\\', '/')).TrimEnd('\\', '/') + System.IO.Path.DirectorySeparatorChar;
+                string fullPath = System.IO.Path.GetFullPath((physicalBasePath + name).Replace('\\', '/')).TrimEnd('\\', '/') + System.IO.Path.DirectorySeparatorChar;
                 return fullPath.StartsWith(basePath, System.StringComparison.OrdinalIgnoreCase);
             }
             catch

@@ -10,6 +10,8 @@ using LordaTor.EQMLCompiler;
 
 namespace LordaTor.BSDevelop.BLL
 {
+    using DateTime = System.DateTime;
+
 	public class Utility
 	{
         public static void GenerateApplicationConfigFile(string physicalBSDevelopPath,string physicalApplicationPath)
@@ -18,11 +20,11 @@ namespace LordaTor.BSDevelop.BLL
             // copied from develop.config only the first time.
             if (!IOUtility.File.Exists(physicalApplicationPath + "application.config"))
             {
-                string[] names;
-                int[] numbers;
-                string[] types;
-                string[] connectionStrings;
-                ConnectionPool.ReadConnectionConfigFile(physicalBSDevelopPath + "develop.config", out names, out numbers, out types, out connectionStrings);
+                string[] names = null;
+                int[] numbers = null;
+                string[] types = null;
+                string[] connectionStrings = null;
+                ConnectionPool.ReadConnectionConfigFile(physicalBSDevelopPath + "develop.config", ref names, ref numbers, ref types, ref connectionStrings);
                 ConnectionPool.WriteConnectionConfigFile(physicalApplicationPath + "application.config", names, numbers, types, connectionStrings);
             }
         }

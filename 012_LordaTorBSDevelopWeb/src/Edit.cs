@@ -48,7 +48,7 @@ namespace LordaTor.BSDevelop.Web
                 }
                 _applicationPath = applicationPath;
                 _physicalApplicationPath = applicationPath == "" ? HttpContext.Current.Request.MapPath(applicationPath) + "\\" : HttpContext.Current.Request.MapPath(applicationPath);
-                _physicalBSDevelopPath = HttpContext.Current.Request.MapPath("") + "\\";
+                _physicalBSDevelopPath = HttpContext.Current.Request.MapPath(".") + "\\";
                 _templatePath = templatePath;
                 _physicalTemplatePath = templatePath == "" ? HttpContext.Current.Request.MapPath(templatePath) + "\\" : HttpContext.Current.Request.MapPath(templatePath);
                 _physicalBinPath = HttpContext.Current.Request.PhysicalApplicationPath + "bin\\";
@@ -283,7 +283,7 @@ namespace LordaTor.BSDevelop.Web
                         {
                             HttpContext.Current.Response.End();
                         }
-                        if (LordaTor.BSDevelop.BLL.Action.GetControlAttributes(ref _message, ref names, ref titles, ref types, ref isrequireds, ref defaultvalues, _physicalTemplatePath + path.Replace("/", "\\")))
+                        if (LordaTor.BSDevelop.BLL.Action.GetControlAttributes(ref _message, ref isrequireds, ref types, ref names, ref defaultvalues, ref titles, _physicalTemplatePath + path.Replace("/", "\\")))
                         {
                             string s = "[";
                             if (types != null)
@@ -292,11 +292,11 @@ namespace LordaTor.BSDevelop.Web
                                 {
                                     if (i == 0)
                                     {
-                                        s = s + "[" + names[i] + ",'" + titles[i] + "','" + types[i] + "','" + isrequireds[i] + "','" + defaultvalues[i] + "']";
+                                        s = s + "['" + names[i] + "','" + titles[i] + "','" + types[i] + "','" + isrequireds[i] + "','" + defaultvalues[i] + "']";
                                     }
                                     else
                                     {
-                                        s = s + ",[" + names[i] + ",'" + titles[i] + "','" + types[i] + "','" + isrequireds[i] + "','" + defaultvalues[i] + "']";
+                                        s = s + ",['" + names[i] + "','" + titles[i] + "','" + types[i] + "','" + isrequireds[i] + "','" + defaultvalues[i] + "']";
                                     }
                                 }
                             }
@@ -358,7 +358,7 @@ namespace LordaTor.BSDevelop.Web
             }
             if (_extension == ".esc" && _content != null && _content.StartsWith("<eqml:controlattribute"))
             {
-                _content = Utility.GetControlData(ref _attributeIsRequired, ref _attributeType, ref _attributeName, ref _attributeDefaultValue, ref _attributeTitle, _content);
+                _content = Utility.GetControlData(out _attributeIsRequired, out _attributeType, out _attributeName, out _attributeDefaultValue, out _attributeTitle, _content);
             }
 
         }
@@ -366,12 +366,12 @@ namespace LordaTor.BSDevelop.Web
         {
             try
             {
-                string basePath = System.IO.Path.GetFullPath(_physicalTemplatePath);
+                string basePath = System.IO.Path.GetFullPath(_physicalTemplatePath.Replace('\\', '/')).Replace('/', '\\');
                 if (!basePath.EndsWith("\\"))
                 {
                     basePath = basePath + "\\";
                 }
-                string fullPath = System.IO.Path.GetFullPath(physicalPath);
+                string fullPath = System.IO.Path.GetFullPath(physicalPath.Replace('\\', '/')).Replace('/', '\\');
                 return fullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase) || (fullPath + "\\").Equals(basePath, StringComparison.OrdinalIgnoreCase);
             }
             catch (Exception)

@@ -12,6 +12,9 @@ using LordaTor.BSDevelop.BLL;
 
 namespace LordaTor.BSDevelop.Web
 {
+    using DateTime = System.DateTime;
+    using FileInfo = System.IO.FileInfo;
+
     public class Index
     {
         private string _applicationPath;
@@ -44,7 +47,7 @@ namespace LordaTor.BSDevelop.Web
                 }
                 _applicationPath = applicationPath;
                 _physicalApplicationPath = applicationPath == "" ? HttpContext.Current.Request.MapPath(applicationPath) + "\\" : HttpContext.Current.Request.MapPath(applicationPath);
-                _physicalBSDevelopPath = HttpContext.Current.Request.MapPath("") + "\\";
+                _physicalBSDevelopPath = HttpContext.Current.Request.MapPath(".") + "\\";
                 _templatePath = templatePath;
                 _physicalTemplatePath = templatePath == "" ? HttpContext.Current.Request.MapPath(templatePath) + "\\" : HttpContext.Current.Request.MapPath(templatePath);
                 _physicalBinPath = HttpContext.Current.Request.PhysicalApplicationPath + "bin\\";
@@ -984,12 +987,12 @@ namespace LordaTor.BSDevelop.Web
         {
             try
             {
-                string basePath = Path.GetFullPath(_physicalTemplatePath);
+                string basePath = Path.GetFullPath(_physicalTemplatePath.Replace('\\', '/')).Replace('/', '\\');
                 if (!basePath.EndsWith("\\"))
                 {
                     basePath += "\\";
                 }
-                string fullPath = Path.GetFullPath(physicalPath);
+                string fullPath = Path.GetFullPath(physicalPath.Replace('\\', '/')).Replace('/', '\\');
                 if (!fullPath.EndsWith("\\"))
                 {
                     fullPath += "\\";

@@ -26,7 +26,7 @@ namespace LordaTor.BSDevelop.Web
                     applicationPath += "/";
                 }
                 _physicalApplicationPath = applicationPath == "" ? HttpContext.Current.Request.MapPath(applicationPath) + "\\" : HttpContext.Current.Request.MapPath(applicationPath);
-                _physicalBSDevelopPath = HttpContext.Current.Request.MapPath("") + "\\";
+                _physicalBSDevelopPath = HttpContext.Current.Request.MapPath(".") + "\\";
                 Language.Load(_physicalApplicationPath + "language\\");
                 ConnectionPool.StartService(_physicalApplicationPath, _physicalBSDevelopPath + "develop.config");
                 ConnectionPool.StartService(_physicalApplicationPath, _physicalApplicationPath + "application.config");

@@ -62,11 +62,11 @@ namespace LordaTor.BSDevelop.Web
                     CurrentContext.GetForm(ref BSDevelopAttributeDefaultValue, "BSDevelopAttributeDefaultValue");
                     CurrentContext.GetForm(ref BSDevelopAttributeIsRequired, "BSDevelopAttributeIsRequired");
 
-                    if (Action.GetCode(ref error, ref detailError, ref previewCode, true, _physicalTemplatePath, tPlatformPath, "previewpage", "LordaTor.BSDevelop.Web", "PreviewPage1", extension, BSDevelopAttributeName, BSDevelopAttributeType, BSDevelopAttributeTitle, BSDevelopAttributeIsRequired, BSDevelopAttributeDefaultValue, code, BSDevelopAttributes))
+                    if (BLL.Action.GetCode(ref error, ref detailError, ref previewCode, true, _physicalTemplatePath, tPlatformPath, "previewpage", "LordaTor.BSDevelop.Web", "PreviewPage1", extension, BSDevelopAttributeName, BSDevelopAttributeType, BSDevelopAttributeTitle, BSDevelopAttributeIsRequired, BSDevelopAttributeDefaultValue, code, BSDevelopAttributes))
                     {
                         CurrentContext.WriteSession("PreviewCode", previewCode);
 
-                        if (Action.PreviewActivePage(ref error, ref detailError, ref executeOut, _physicalBinPath, previewCode, "/", HttpContext.Current.Server.MapPath("/"), HttpContext.Current.Request.ApplicationPath == "/" ? "/" : HttpContext.Current.Request.ApplicationPath + "/", HttpContext.Current.Request.PhysicalApplicationPath, applicationPath, _physicalApplicationPath, "", HttpContext.Current.Server.MapPath("") + "\\\\"))
+                        if (BLL.Action.PreviewActivePage(ref error, ref detailError, ref executeOut, _physicalBinPath, previewCode, "/", HttpContext.Current.Request.PhysicalApplicationPath, HttpContext.Current.Request.ApplicationPath == "/" ? "/" : HttpContext.Current.Request.ApplicationPath + "/", HttpContext.Current.Request.PhysicalApplicationPath, applicationPath, _physicalApplicationPath, "", HttpContext.Current.Server.MapPath(".") + "\\\\"))
                         {
                             HttpContext.Current.Response.Write(executeOut);
                         }
@@ -84,7 +84,7 @@ namespace LordaTor.BSDevelop.Web
                 }
                 else if (CurrentContext.GetSession(ref previewCode, "PreviewCode"))
                 {
-                    if (Action.PreviewActivePage(ref error, ref detailError, ref executeOut, _physicalBinPath, previewCode, "/", HttpContext.Current.Server.MapPath("/"), HttpContext.Current.Request.ApplicationPath == "/" ? "/" : HttpContext.Current.Request.ApplicationPath + "/", HttpContext.Current.Request.PhysicalApplicationPath, applicationPath, _physicalApplicationPath, "", HttpContext.Current.Server.MapPath("") + "\\\\"))
+                    if (BLL.Action.PreviewActivePage(ref error, ref detailError, ref executeOut, _physicalBinPath, previewCode, "/", HttpContext.Current.Request.PhysicalApplicationPath, HttpContext.Current.Request.ApplicationPath == "/" ? "/" : HttpContext.Current.Request.ApplicationPath + "/", HttpContext.Current.Request.PhysicalApplicationPath, applicationPath, _physicalApplicationPath, "", HttpContext.Current.Server.MapPath(".") + "\\\\"))
                     {
                         HttpContext.Current.Response.Write(executeOut);
                     }

@@ -7,6 +7,9 @@ using LordaTor.WebUtility;
 
 namespace LordaTor.BSDevelop.Web
 {
+    using DateTime = System.DateTime;
+    using FileInfo = System.IO.FileInfo;
+
     /// <summary>
     /// 选择文件对话框类
     /// </summary>
@@ -33,7 +36,7 @@ namespace LordaTor.BSDevelop.Web
                     templatePath += "/";
                 }
                 _physicalApplicationPath = applicationPath == "" ? System.Web.HttpContext.Current.Request.MapPath(applicationPath) + "\\" : System.Web.HttpContext.Current.Request.MapPath(applicationPath);
-                _physicalBSDevelopPath = System.Web.HttpContext.Current.Request.MapPath("") + "\\";
+                _physicalBSDevelopPath = System.Web.HttpContext.Current.Request.MapPath(".") + "\\";
                 _templatePath = templatePath;
                 _physicalTemplatePath = templatePath == "" ? System.Web.HttpContext.Current.Request.MapPath(templatePath) + "\\" : System.Web.HttpContext.Current.Request.MapPath(templatePath);
                 Language.Load(_physicalApplicationPath + "language\\");
@@ -152,8 +155,8 @@ namespace LordaTor.BSDevelop.Web
         {
             try
             {
-                string basePath = System.IO.Path.GetFullPath(_physicalTemplatePath).TrimEnd('\\') + "\\";
-                string fullPath = System.IO.Path.GetFullPath(physicalPath).TrimEnd('\\') + "\\";
+                string basePath = System.IO.Path.GetFullPath(_physicalTemplatePath.Replace('\\', '/')).Replace('/', '\\').TrimEnd('\\') + "\\";
+                string fullPath = System.IO.Path.GetFullPath(physicalPath.Replace('\\', '/')).Replace('/', '\\').TrimEnd('\\') + "\\";
                 if (!fullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase))
                     return false;
                 foreach (string part in physicalPath.Substring(_physicalTemplatePath.Length).Split('/', '\\'))

@@ -32,7 +32,7 @@ namespace LordaTor.BSDevelop.Web
                     templatePath += "/";
                 }
                 _physicalApplicationPath = applicationPath == "" ? HttpContext.Current.Request.MapPath(applicationPath) + "\\" : HttpContext.Current.Request.MapPath(applicationPath);
-                _physicalBSDevelopPath = HttpContext.Current.Request.MapPath("") + "\\";
+                _physicalBSDevelopPath = HttpContext.Current.Request.MapPath(".") + "\\";
                 _physicalTemplatePath = templatePath == "" ? HttpContext.Current.Request.MapPath(templatePath) + "\\" : HttpContext.Current.Request.MapPath(templatePath);
                 _physicalBinPath = HttpContext.Current.Request.PhysicalApplicationPath + "bin\\";
                 Language.Load(_physicalApplicationPath + "language\\");

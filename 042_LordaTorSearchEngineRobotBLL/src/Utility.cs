@@ -450,6 +450,13 @@ namespace LordaTor.SearchEngineRobot.BLL
 
                             r = new Regex(linkUrlRegex, RegexOptions.IgnoreCase | RegexOptions.Singleline);
                             mc = r.Matches(html);
+                            //列表页上的内容、日期、图片、标题按本页匹配
+                            mcContent = r5.Matches(html);
+                            mcTitle = r4.Matches(html);
+                            if (mcDate != null)
+                                mcDate = Regex.Matches(html, createDateRegex, RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                            if (mcImageUrl != null)
+                                mcImageUrl = Regex.Matches(html, imageUrlRegex, RegexOptions.IgnoreCase | RegexOptions.Singleline);
                             if (mc.Count > 0)
                             {
                                 for (int i = 0; i < mc.Count; i++)
