@@ -42,7 +42,7 @@ namespace LordaTor.CMSTemplate.Web
         private int _dataPaging1PagingNo1PL1No;
         private int _dataPaging1PagingNo1PR1No;
         private int _dataPaging1Rows1RowIndex;
-        private LordaTor.CMS.DateTime _dateFormat1;
+        private LordaTor.DateTime _dateFormat1;
         private DataRow _dataRow5;
 
         public waparticlechannel (string sitePath , string applicationPath)
@@ -555,13 +555,13 @@ namespace LordaTor.CMSTemplate.Web
             result.Append ("\r\n");
             // The current channel gets the extra "buttonselected" class. Every other channel goes
             // through the mirrored branch below.
-            if (Convert.ToInt32 (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["ID"]) == int.Parse (QueryStringchannelid))
+            if (System.Convert.ToInt32 (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["ID"]) == int.Parse (QueryStringchannelid))
             {
                 result.Append ("\r\n");
                 // Depth 1 is a top-level button. Deeper rows are sub-buttons indented by four
                 // spaces per level, so depth 3 gets twelve. Rows with depth below 1 produce no
                 // menu entry.
-                if (Convert.ToInt32 (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["Depth"]) == 1)
+                if (System.Convert.ToInt32 (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["Depth"]) == 1)
                 {
                     result.Append ("\r\n<tr><td class=\"button buttonselected\"><a href=\"");
                     result.Append (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["WapUrl"].ToString ());
@@ -570,12 +570,12 @@ namespace LordaTor.CMSTemplate.Web
                     result.Append ("</a></td></tr>\r\n");
                 }
                 result.Append ("\r\n");
-                if (Convert.ToInt32 (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["Depth"]) > 1)
+                if (System.Convert.ToInt32 (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["Depth"]) > 1)
                 {
                     result.Append ("\r\n<tr><td class=\"subbutton buttonselected\"><a href=\"");
                     result.Append (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["WapUrl"].ToString ());
                     result.Append ("\">");
-                    for (_for1 = 1; _for1 <= Convert.ToInt32 (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["Depth"]); _for1 ++)
+                    for (_for1 = 1; _for1 <= System.Convert.ToInt32 (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["Depth"]); _for1 ++)
                     {
                         result.Append ("&nbsp;&nbsp;&nbsp;&nbsp;");
                     }
@@ -585,10 +585,10 @@ namespace LordaTor.CMSTemplate.Web
                 result.Append ("\r\n");
             }
             result.Append ("\r\n");
-            if (Convert.ToInt32 (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["ID"]) != int.Parse (QueryStringchannelid))
+            if (System.Convert.ToInt32 (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["ID"]) != int.Parse (QueryStringchannelid))
             {
                 result.Append ("\r\n");
-                if (Convert.ToInt32 (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["Depth"]) == 1)
+                if (System.Convert.ToInt32 (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["Depth"]) == 1)
                 {
                     result.Append ("\r\n<tr><td class=\"button\"><a href=\"");
                     result.Append (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["WapUrl"].ToString ());
@@ -597,12 +597,12 @@ namespace LordaTor.CMSTemplate.Web
                     result.Append ("</a></td></tr>\r\n");
                 }
                 result.Append ("\r\n");
-                if (Convert.ToInt32 (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["Depth"]) > 1)
+                if (System.Convert.ToInt32 (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["Depth"]) > 1)
                 {
                     result.Append ("\r\n<tr><td class=\"subbutton\"><a href=\"");
                     result.Append (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["WapUrl"].ToString ());
                     result.Append ("\">");
-                    for (_for2 = 1; _for2 <= Convert.ToInt32 (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["Depth"]); _for2 ++)
+                    for (_for2 = 1; _for2 <= System.Convert.ToInt32 (_dataTable1.Rows[_dataTable1Rows1RowIndex] ["Depth"]); _for2 ++)
                     {
                         result.Append ("&nbsp;&nbsp;&nbsp;&nbsp;");
                     }
@@ -892,7 +892,7 @@ namespace LordaTor.CMSTemplate.Web
             result.Append ("</a><font class=\"datetime\"><nobr>");
             // The date is printed only when the conversion returns a value; otherwise the date
             // element stays empty.
-            _dateFormat1 = LordaTor.CMS.DateTime.ConvertTimeZone (Convert.ToDateTime (_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex] ["CreateDate"]) , "+08:00" , "");
+            _dateFormat1 = LordaTor.DateTime.ConvertTimeZone (Convert.ToDateTime (_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex] ["CreateDate"]) , "+08:00" , "");
             if (_dateFormat1 != null)
             {
                 result.Append (_dateFormat1.Value.Year.ToString ());

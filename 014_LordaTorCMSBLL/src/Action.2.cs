@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using LordaTor.CMS.DAL;
 using LordaTor.CMS.Template;
 using LordaTor.FileServer.DAL;
+using Channel = LordaTor.CMS.DAL.Channel;
+using Utilty = LordaTor.CMS.DAL.Utilty;
 
 namespace LordaTor.CMS.BLL
 {
@@ -475,7 +477,7 @@ namespace LordaTor.CMS.BLL
                         {
                             for (int j = fileSystems[i].Rows.Count - 1; j > -1; j--)
                             {
-                                type2 = Convert.ToInt32(fileSystems[i].Rows[j]["Type"]);
+                                type2 = System.Convert.ToInt32(fileSystems[i].Rows[j]["Type"]);
                                 if (type2 == (int)FileServer.DAL.SiteTypes.Url)
                                 {
                                     if (!url.StartsWith(siteUrls[i]))
@@ -511,7 +513,7 @@ namespace LordaTor.CMS.BLL
                                     // A local file store is served under the site url plus its
                                     // RootPath, so both prefixes are stripped. A remote store is
                                     // matched against its own full Url.
-                                    if (Convert.ToInt32(fileSystems[i].Rows[j]["Mode"]) == (int)FileModes.Local)
+                                    if (System.Convert.ToInt32(fileSystems[i].Rows[j]["Mode"]) == (int)FileModes.Local)
                                     {
                                         localUrl = fileSystems[i].Rows[j]["RootPath"].ToString();
                                         if (!url.StartsWith(siteUrls[i] + localUrl))
@@ -544,7 +546,7 @@ namespace LordaTor.CMS.BLL
                         {
                             for (int j = fileSystems[i].Rows.Count - 1; j > -1; j--)
                             {
-                                type2 = Convert.ToInt32(fileSystems[i].Rows[j]["Type"]);
+                                type2 = System.Convert.ToInt32(fileSystems[i].Rows[j]["Type"]);
                                 if (type2 == (int)FileServer.DAL.SiteTypes.Url)
                                 {
                                     if (!wapUrl.StartsWith(siteUrls[i]))
@@ -575,7 +577,7 @@ namespace LordaTor.CMS.BLL
                                 }
                                 else
                                 {
-                                    if (Convert.ToInt32(fileSystems[i].Rows[j]["Mode"]) == (int)FileModes.Local)
+                                    if (System.Convert.ToInt32(fileSystems[i].Rows[j]["Mode"]) == (int)FileModes.Local)
                                     {
                                         localUrl = fileSystems[i].Rows[j]["RootPath"].ToString();
                                         if (!wapUrl.StartsWith(siteUrls[i] + localUrl))

@@ -24,7 +24,7 @@ namespace LordaTor.CMS.BLL
 
             // Random number that ties the DAL objects below to one transaction, so that begin,
             // commit and rollback act on the same work for this site.
-            int transactionNumber = LordaTor.CMS.BLL.Random.Next(1, int.MaxValue);
+            int transactionNumber = LordaTor.Random.Next(1, int.MaxValue);
             try
             {
                 #region 检查
@@ -289,7 +289,7 @@ namespace LordaTor.CMS.BLL
                             // first, so a later row wins when several could match.
                             for (int j = servers[i].Rows.Count - 1; j > -1; j--)
                             {
-                                serverType = Convert.ToInt32(servers[i].Rows[j]["Type"]);
+                                serverType = System.Convert.ToInt32(servers[i].Rows[j]["Type"]);
                                 if (serverType == (byte)LordaTor.CMS.Enum.ServerType.File)
                                 {
                                     //判断是否为原服务器上站点目录
@@ -315,7 +315,7 @@ namespace LordaTor.CMS.BLL
                                 else
                                 {
                                     //判断是否为Html服务器上站点目录
-                                    if (Convert.ToInt32(servers[i].Rows[j]["Mode"]) == (byte)LordaTor.FileServer.Enum.ServerMode.RelativeSiteRoot)
+                                    if (System.Convert.ToInt32(servers[i].Rows[j]["Mode"]) == (byte)LordaTor.FileServer.Enum.ServerMode.RelativeSiteRoot)
                                     {
                                         serverRootPath = servers[i].Rows[j]["RootPath"].ToString();
                                         if (url.StartsWith(urls[i] + serverRootPath))
@@ -355,7 +355,7 @@ namespace LordaTor.CMS.BLL
                         {
                             for (int j = servers[i].Rows.Count - 1; j > -1; j--)
                             {
-                                serverType = Convert.ToInt32(servers[i].Rows[j]["Type"]);
+                                serverType = System.Convert.ToInt32(servers[i].Rows[j]["Type"]);
                                 if (serverType == (byte)LordaTor.CMS.Enum.ServerType.File)
                                 {
                                     //判断是否为原服务器上站点目录
@@ -381,7 +381,7 @@ namespace LordaTor.CMS.BLL
                                 else
                                 {
                                     //判断是否为Html服务器上站点目录
-                                    if (Convert.ToInt32(servers[i].Rows[j]["Mode"]) == (byte)LordaTor.FileServer.Enum.ServerMode.RelativeSiteRoot)
+                                    if (System.Convert.ToInt32(servers[i].Rows[j]["Mode"]) == (byte)LordaTor.FileServer.Enum.ServerMode.RelativeSiteRoot)
                                     {
                                         serverRootPath = servers[i].Rows[j]["RootPath"].ToString();
                                         if (wapUrl.StartsWith(urls[i] + serverRootPath))
@@ -623,7 +623,7 @@ namespace LordaTor.CMS.BLL
                 return false;
             }
 
-            int transactionNumber = LordaTor.CMS.BLL.Random.Next(1, int.MaxValue);
+            int transactionNumber = LordaTor.Random.Next(1, int.MaxValue);
 
             try
             {
@@ -634,6 +634,9 @@ namespace LordaTor.CMS.BLL
                 // The ids come from GetChildIDs. Content and channel rows are then deleted for
                 // this whole set, not just for one id.
                 int[] ids = channel.GetChildIDs(siteID, id);
+                // Published files are removed while the channel and its content still exist, since
+                // UnPublish looks them up. Its message is overwritten below.
+                UnPublish(ref message, physicalApplicationPath, siteID, id, true, true, true);
 
                 #region 提交事务
                 LordaTor.CMS.DAL.Utilty.BeginTransaction(siteID, transactionNumber);
@@ -657,9 +660,6 @@ namespace LordaTor.CMS.BLL
                 #endregion
 
                 LordaTor.CMS.DAL.Utilty.CommitTransaction(siteID, transactionNumber);
-                // Removing published files happens after commit. It cannot roll back the database,
-                // and its message is overwritten below.
-                UnPublish(ref message, physicalApplicationPath, siteID, id, true, true, true);
                 message = "删除成功";
                 return true;
             }
@@ -780,7 +780,7 @@ namespace LordaTor.CMS.BLL
 
                     // A random suffix on the tag prefix keeps repeated previews of the same
                     // channel from sharing generated names.
-                    string html = LordaTor.CMS.Template.Channel.GenerateStaticPage(ref fileName, ref totalPage, applicationUrl, "index" + channelID + "_" + LordaTor.CMS.BLL.Random.Next(1, int.MaxValue), channel.GetIndexTemplatePath(siteID, channelID), site.GetNaturalLanguage(siteID), siteID, channelID, 1).ToString();
+                    string html = LordaTor.CMS.Template.Channel.GenerateStaticPage(ref fileName, ref totalPage, applicationUrl, "index" + channelID + "_" + LordaTor.Random.Next(1, int.MaxValue), channel.GetIndexTemplatePath(siteID, channelID), site.GetNaturalLanguage(siteID), siteID, channelID, 1).ToString();
 
                     rootPath = channel.GetRootPath(siteID, channelID);
                     // The first segment of the root path is replaced by "preview", so
@@ -850,10 +850,10 @@ namespace LordaTor.CMS.BLL
                         LordaTor.CMS.DAL.Site.CurrentIsWapPage[System.Threading.Thread.CurrentThread.ManagedThreadId] = false;
                     }
 
-                    DateTime date = DateTime.Now;
+                    System.DateTime date = System.DateTime.Now;
                     string fileName = null, nextFileName = null;
                     int totalPage = 0;
-                    int channelID = Convert.ToInt32(row["ChannelID"]);
+                    int channelID = System.Convert.ToInt32(row["ChannelID"]);
                     //生成年文件需要,必须使用文章的年
                     DateTime? createDate = Convert.ToDateTime(row["CreateDate"]);
 
@@ -864,7 +864,7 @@ namespace LordaTor.CMS.BLL
                     // The hour, minute and second are joined without padding. For example, 9:05:07
                     // gives "957", and so does 9:57:0, so the random suffix is what keeps prefixes
                     // apart.
-                    string tagPrefix = "3_" + createDate.Value.Hour + createDate.Value.Minute + createDate.Value.Second + "_" + id + "_" + LordaTor.CMS.BLL.Random.Next(1, int.MaxValue);
+                    string tagPrefix = "3_" + createDate.Value.Hour + createDate.Value.Minute + createDate.Value.Second + "_" + id + "_" + LordaTor.Random.Next(1, int.MaxValue);
                     string html = LordaTor.CMS.Template.Article.GenerateStaticPage(ref fileName, ref totalPage, applicationUrl, tagPrefix, templatePath, naturalLanguage, siteID, channelID, id, 1).ToString();
 
                     LordaTor.FileServer.BLL.VirtualIO userIO = new LordaTor.FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, site.GetHtmlServerID(siteID));

@@ -7,7 +7,6 @@ using System.Xml.Xsl;
 
 using LordaTor.CMS.DAL;
 using LordaTor.CMSArticle.DAL;
-using DataBase = LordaTor.DBUtility.DataBase;
 
 
 namespace LordaTor.CMS.BLL
@@ -93,7 +92,7 @@ namespace LordaTor.CMS.BLL
 
                         // On success, message carries the preview URL rather than a status text:
                         // the site URL plus the preview folder and the file name.
-                        message = dalSite.GetUrl(siteID) + dirPath + siteNewName + ".shtml";
+                        message = dalSite.GetWapUrl(siteID) + dirPath + siteNewName + ".shtml";
                         return true;
                     }
 
@@ -162,13 +161,13 @@ namespace LordaTor.CMS.BLL
                     }
 
                     //获取生成时间
-                    DateTime publishDatetime = DateTime.Now;
+                    System.DateTime publishDatetime = System.DateTime.Now;
 
                     //生成HTML
                     StringBuilder html = null;
 
                     //获取频道ID
-                    int channelID = Convert.ToInt32(dataRowArticle["ChannelID"]);
+                    int channelID = System.Convert.ToInt32(dataRowArticle["ChannelID"]);
 
                     //获取文章（当前）时间
                     DateTime? articleDate = Convert.ToDateTime(dataRowArticle["CreateDate"]);
@@ -200,7 +199,7 @@ namespace LordaTor.CMS.BLL
                         LordaTor.CMS.DAL.Site.CurrentHomePath.Remove(Thread.CurrentThread.ManagedThreadId);
                         LordaTor.CMS.DAL.Site.CurrentIsWapPage.Remove(Thread.CurrentThread.ManagedThreadId);
 
-                        message = dalSite.GetUrl(siteID) + "preview/" + publishDatetime.Month + "-" + publishDatetime.Day + "/" + siteNewName + ".shtml";
+                        message = dalSite.GetWapUrl(siteID) + "preview/" + publishDatetime.Month + "-" + publishDatetime.Day + "/" + siteNewName + ".shtml";
                         return true;
                     }
                     return false;
@@ -475,17 +474,17 @@ namespace LordaTor.CMS.BLL
                     //生成文章静态页
                     int articleCounts = 0;
 
-                    //生成的文章静态化文件名（不含后缀名）
-                    string ArticleNewName = "3_" + ((DateTime)dataRowArticle["CreateDate"]).Hour  + ((DateTime)dataRowArticle["CreateDate"]).Minute + ((DateTime)dataRowArticle["CreateDate"]).Second + "_" + id;
+                    //生成的文章静态化文件名（生成后为模板返回的含后缀名的文件名）
+                    string ArticleNewName = "3_" + ((System.DateTime)dataRowArticle["CreateDate"]).Hour  + ((System.DateTime)dataRowArticle["CreateDate"]).Minute + ((System.DateTime)dataRowArticle["CreateDate"]).Second + "_" + id;
 
                     //生成的文章静态化内容体
                     string outputArticleString = null;
 
                     //获取频道ID
-                    int channelID = Convert.ToInt32(dataRowArticle["ChannelID"]);
+                    int channelID = System.Convert.ToInt32(dataRowArticle["ChannelID"]);
 
                     //获取文章（当前）时间
-                    DateTime articleDate = (DateTime)dataRowArticle["CreateDate"];
+                    System.DateTime articleDate = (System.DateTime)dataRowArticle["CreateDate"];
 
                     //检索当前站点
                     LordaTor.CMS.DAL.Site dalSite = new LordaTor.CMS.DAL.Site();
@@ -519,7 +518,7 @@ namespace LordaTor.CMS.BLL
                         }
 
                         //创建文章主静态页
-                        fileMgrHtmlServer.WriteString(articleDate.Year + "/" + articleDate.Month + "-" + articleDate.Day + "/" + ArticleNewName + ".shtml", false, outputArticleString);
+                        fileMgrHtmlServer.WriteString(articleDate.Year + "/" + articleDate.Month + "-" + articleDate.Day + "/" + ArticleNewName, false, outputArticleString);
 
                         //创建分页静态页
                         for (int i = 2; i <= articleCounts; i++)
@@ -527,7 +526,7 @@ namespace LordaTor.CMS.BLL
                             //获取替换后变量后的内容,*此方法在频道中也有使用
                             outputArticleString = LordaTor.CMS.Template.Article.GenerateStaticPage(ref ArticleNewName, ref articleCounts, applicationUrl, "3_" + articleDate.Hour + articleDate.Minute + articleDate.Second + "_" + id, templatePath, naturalLanguage, siteID, channelID, id, i).ToString();
                             //输出文章分页静态页
-                            fileMgrHtmlServer.WriteString(articleDate.Year + "/" + articleDate.Month + "-" + articleDate.Day + "/" + ArticleNewName + ".shtml", false, outputArticleString);
+                            fileMgrHtmlServer.WriteString(articleDate.Year + "/" + articleDate.Month + "-" + articleDate.Day + "/" + ArticleNewName, false, outputArticleString);
 
                         }
                     }
@@ -554,7 +553,7 @@ namespace LordaTor.CMS.BLL
                         }
 
                         //创建文章主静态页
-                        fileMgrWapHtmlServer.WriteString(articleDate.Year + "/" + articleDate.Month + "-" + articleDate.Day + "/" + ArticleNewName + ".shtml", false, outputArticleString);
+                        fileMgrWapHtmlServer.WriteString(articleDate.Year + "/" + articleDate.Month + "-" + articleDate.Day + "/" + ArticleNewName, false, outputArticleString);
 
                         //创建分页静态页
                         for (int i = 2; i <= articleCounts; i++)
@@ -562,7 +561,7 @@ namespace LordaTor.CMS.BLL
                             //获取替换后变量后的内容,*此方法在频道中也有使用
                             outputArticleString = LordaTor.CMS.Template.Article.GenerateStaticPage(ref ArticleNewName, ref articleCounts, applicationUrl, "3_" + articleDate.Hour + articleDate.Minute + articleDate.Second + "_" + id, templatePath, naturalLanguage, siteID, channelID, id,i).ToString();
                             //输出文章分页静态页
-                            fileMgrWapHtmlServer.WriteString(articleDate.Year + "/" + articleDate.Month + "-" + articleDate.Day + "/" + ArticleNewName + ".shtml", false, outputArticleString);
+                            fileMgrWapHtmlServer.WriteString(articleDate.Year + "/" + articleDate.Month + "-" + articleDate.Day + "/" + ArticleNewName, false, outputArticleString);
 
                         }
                     }

@@ -70,7 +70,7 @@ namespace LordaTor.CMS.BLL
                     {
                         continue;
                     }
-                    channelID = Convert.ToInt32(dr["ChannelID"]);
+                    channelID = System.Convert.ToInt32(dr["ChannelID"]);
                     createDate = Convert.ToDateTime(dr["CreateDate"]);
                     // Mode 1 writes both the desktop and mobile copies, mode 2 writes only
                     // desktop, and mode 3 writes only mobile; any other value writes no files.
@@ -303,9 +303,9 @@ namespace LordaTor.CMS.BLL
                             if (htmlVirtualIO.ExistsFile("index.shtml"))
                             {
                                 htmlVirtualIO.DeleteFile("index.shtml");
-                                // Home page numbering starts at 1 here, unlike article pages, and
-                                // deletion stops at the first missing number.
-                                for (articlePageCount = 1; htmlVirtualIO.ExistsFile("indexpageno" + articlePageCount + ".shtml"); articlePageCount++)
+                                // Page 1 is index.shtml itself; the next pages are numbered from 2,
+                                // and deletion stops at the first missing number.
+                                for (articlePageCount = 2; htmlVirtualIO.ExistsFile("indexpageno" + articlePageCount + ".shtml"); articlePageCount++)
                                 {
                                     htmlVirtualIO.DeleteFile("indexpageno" + articlePageCount + ".shtml");
                                 }
@@ -313,7 +313,7 @@ namespace LordaTor.CMS.BLL
                             if (wapHtmlVirtualIO.ExistsFile("index.shtml"))
                             {
                                 wapHtmlVirtualIO.DeleteFile("index.shtml");
-                                for (articlePageCount = 1; wapHtmlVirtualIO.ExistsFile("indexpageno" + articlePageCount + ".shtml"); articlePageCount++)
+                                for (articlePageCount = 2; wapHtmlVirtualIO.ExistsFile("indexpageno" + articlePageCount + ".shtml"); articlePageCount++)
                                 {
                                     wapHtmlVirtualIO.DeleteFile("indexpageno" + articlePageCount + ".shtml");
                                 }

@@ -57,10 +57,10 @@ namespace LordaTor.CMS.BLL
                     {
                         // This reuses the siteID parameter as the loop variable. After the first
                         // row, the value passed in by the caller is gone.
-                        siteID = Convert.ToInt32(siteTable.Rows[i]["ID"]);
+                        siteID = System.Convert.ToInt32(siteTable.Rows[i]["ID"]);
 
-                        htmlWrite = new VirtualIO(physicalApplicationPath, siteID, Convert.ToInt32(siteTable.Rows[i]["HtmlServerID"]));
-                        wapHtmlWrite = new VirtualIO(physicalApplicationPath, siteID, Convert.ToInt32(siteTable.Rows[i]["WapHtmlServerID"]));
+                        htmlWrite = new VirtualIO(physicalApplicationPath, siteID, System.Convert.ToInt32(siteTable.Rows[i]["HtmlServerID"]));
+                        wapHtmlWrite = new VirtualIO(physicalApplicationPath, siteID, System.Convert.ToInt32(siteTable.Rows[i]["WapHtmlServerID"]));
 
                         // When neither server has a channel folder, channel deletion is switched
                         // off. Because the parameter itself is overwritten, it also stays off for
@@ -85,7 +85,7 @@ namespace LordaTor.CMS.BLL
 
                                 for (int k = 0; k < contentTable.Rows.Count; k++)
                                 {
-                                    contentID = Convert.ToInt32(contentTable.Rows[k]["ID"]);
+                                    contentID = System.Convert.ToInt32(contentTable.Rows[k]["ID"]);
                                     createDateTime = Convert.ToDateTime(contentTable.Rows[k]["CreateDate"]);
 
                                     // The article page path is built from CreateDate and the ID.
@@ -128,12 +128,12 @@ namespace LordaTor.CMS.BLL
 
                         // The original ID is read again from the row here, which gives the same
                         // value as siteID.
-                        channelTable = channelDAL.GetTop(Convert.ToInt32(siteTable.Rows[i]["ID"]));
+                        channelTable = channelDAL.GetTop(System.Convert.ToInt32(siteTable.Rows[i]["ID"]));
                         if (channelTable != null)
                         {
                             for (int j = 0; j < channelTable.Rows.Count; j++)
                             {
-                                channelID = Convert.ToInt32(channelTable.Rows[j]["ID"]);
+                                channelID = System.Convert.ToInt32(channelTable.Rows[j]["ID"]);
                                 // The channel list is always queried. Folders are only deleted
                                 // when channel deletion is still on.
                                 if (isUnPublishChannel)
@@ -152,14 +152,14 @@ namespace LordaTor.CMS.BLL
                             channelTable.Dispose();
                         }
 
-                        // The index pages continue as "indexpageno1", "indexpageno2" and so on.
+                        // The index pages continue as "indexpageno2", "indexpageno3" and so on.
                         // They are only looked for when index.shtml itself existed on that server.
                         if (isUnPublishIndex)
                         {
                             if (htmlWrite.ExistsFile("index.shtml"))
                             {
                                 htmlWrite.DeleteFile("index.shtml");
-                                pageNo = 1;
+                                pageNo = 2;
                                 while (htmlWrite.ExistsFile("indexpageno" + pageNo + ".shtml"))
                                 {
                                     htmlWrite.DeleteFile("indexpageno" + pageNo + ".shtml");
@@ -170,7 +170,7 @@ namespace LordaTor.CMS.BLL
                             if (wapHtmlWrite.ExistsFile("index.shtml"))
                             {
                                 wapHtmlWrite.DeleteFile("index.shtml");
-                                pageNo = 1;
+                                pageNo = 2;
                                 while (wapHtmlWrite.ExistsFile("indexpageno" + pageNo + ".shtml"))
                                 {
                                     wapHtmlWrite.DeleteFile("indexpageno" + pageNo + ".shtml");
@@ -270,7 +270,7 @@ namespace LordaTor.CMS.BLL
                         {
                             for (int k = 0; k < contentTable.Rows.Count; k++)
                             {
-                                contentID = Convert.ToInt32(contentTable.Rows[k]["ID"]);
+                                contentID = System.Convert.ToInt32(contentTable.Rows[k]["ID"]);
                                 createDateTime = Convert.ToDateTime(contentTable.Rows[k]["CreateDate"]);
 
                                 // This uses the same path rule as the site overload, with unpadded
@@ -311,7 +311,7 @@ namespace LordaTor.CMS.BLL
                     {
                         for (int i = 0; i < channelTable.Rows.Count; i++)
                         {
-                            channelID = Convert.ToInt32(channelTable.Rows[i]["ID"]);
+                            channelID = System.Convert.ToInt32(channelTable.Rows[i]["ID"]);
                             if (isUnPublishChannel)
                             {                                
                                 if (htmlWrite.ExistsDirectory("channel/" + channelID + "/"))

@@ -12,6 +12,8 @@ using LordaTor.CMSArticle.DAL;
 using LordaTor.CMSQuote.DAL;
 
 using LordaTor.CMS.Template;
+using Site = LordaTor.CMS.DAL.Site;
+using Article = LordaTor.CMSArticle.DAL.Article;
 namespace LordaTor.CMS.BLL
 {
     /// <summary>

@@ -982,6 +982,8 @@ namespace LordaTor.CMS.BLL
                 int[] ids = dalSite0.GetChildIDs(id);
                 int parentID = dalSite0.GetParentID(id);
                 int topNumber = dalSite0.GetTopNumber(id);
+                //取消发布(站点和服务器记录删除之前)
+                UnPublish(ref message, physicalApplicationPath, id, true, true, false, false);
 
                 // This transaction is keyed by both the site ID and the connection; the commit and
                 // rollback below pass the same pair.
@@ -1014,8 +1016,6 @@ namespace LordaTor.CMS.BLL
                 }
                 LordaTor.CMS.DAL.Utilty.CommitTransaction(connectionID2);
 
-                //取消发布
-                UnPublish(ref message, physicalApplicationPath, id, true, true, false, false);
 
                 message = "删除成功";
                 return true;

@@ -12,6 +12,7 @@ using LordaTor.CMSArticle.DAL;
 using LordaTor.CMSQuote.DAL;
 using LordaTor.FileServer.BLL;
 using LordaTor.FileServer.DAL;
+using Utilty = LordaTor.CMS.DAL.Utilty;
 
 namespace LordaTor.CMS.BLL
 {
@@ -81,7 +82,7 @@ namespace LordaTor.CMS.BLL
             int siteID = 0;
             // Tags the database transaction of this run. The same code is used for every site's
             // Begin, Commit and Rollback in this call.
-            int localTransactionCode = new Random().Next(1, int.MaxValue);
+            int localTransactionCode = Random.Next(1, int.MaxValue);
 
             try
             {
@@ -344,7 +345,7 @@ namespace LordaTor.CMS.BLL
                                             // System.Convert, as the explicit System.Convert used
                                             // elsewhere shows. Calling .Value assumes CreateDate
                                             // is set.
-                                            DateTime createDate = Convert.ToDateTime(dtRetAll[cflag].Rows[n]["CreateDate"]).Value;
+                                            System.DateTime createDate = Convert.ToDateTime(dtRetAll[cflag].Rows[n]["CreateDate"]).Value;
                                             if (mode == 1 || mode == 2)
                                             {
                                                 Site.CurrentIsWapPage[Thread.CurrentThread.ManagedThreadId] = false;
@@ -356,7 +357,7 @@ namespace LordaTor.CMS.BLL
                                                 // Different times can give the same digits (1:23:45
                                                 // and 12:3:45 both give "12345"), so the article ID
                                                 // is what keeps names distinct.
-                                                string content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetSite.Rows[sflag]["ContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, 1).ToString();
+                                                string content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[cflag]["ContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, 1).ToString();
                                                 // The folder is "Year/Month-Day/", also without
                                                 // padding. For example, month 3 and day 7 end in
                                                 // "/3-7/".
@@ -375,7 +376,7 @@ namespace LordaTor.CMS.BLL
                                                 // only the first page.
                                                 for (int k = 2; k <= numberOfPageCount; k++)
                                                 {
-                                                    content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetSite.Rows[sflag]["ContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, k).ToString();
+                                                    content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[cflag]["ContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, k).ToString();
                                                     htmlVirtualIO.WriteString(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/" + fileName, false, content);
                                                 }
                                             }
@@ -391,7 +392,7 @@ namespace LordaTor.CMS.BLL
                                                 // The same name seed as the web page. Web and WAP
                                                 // files are told apart by the server they are
                                                 // written to, not by name.
-                                                string content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetSite.Rows[sflag]["WapContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, 1).ToString();
+                                                string content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[cflag]["WapContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, 1).ToString();
                                                 if (!wapHtmlVirtualIO.ExistsDirectory(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/"))
                                                 {
                                                     wapHtmlVirtualIO.CreateDirectory(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/");
@@ -399,7 +400,7 @@ namespace LordaTor.CMS.BLL
                                                 wapHtmlVirtualIO.WriteString(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/" + fileName, false, content);
                                                 for (int k = 2; k <= numberOfPageCount; k++)
                                                 {
-                                                    content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetSite.Rows[sflag]["WapContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, k).ToString();
+                                                    content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[cflag]["WapContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, k).ToString();
                                                     wapHtmlVirtualIO.WriteString(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/" + fileName, false, content);
                                                 }
                                             }
@@ -718,7 +719,7 @@ namespace LordaTor.CMS.BLL
         {
             IsPublishing = true;
             int siteID = 0;
-            int localTransactionCode = new Random().Next(1, int.MaxValue);
+            int localTransactionCode = Random.Next(1, int.MaxValue);
 
             try
             {
@@ -938,7 +939,7 @@ namespace LordaTor.CMS.BLL
                                         if (String.IsNullOrEmpty(dtRetAll[cflag].Rows[n]["Url"].ToString()))//判断是否需要跳转
                                         {
                                             int articleID = System.Convert.ToInt32(dtRetAll[cflag].Rows[n]["ID"]);
-                                            DateTime createDate = Convert.ToDateTime(dtRetAll[cflag].Rows[n]["CreateDate"]).Value;
+                                            System.DateTime createDate = Convert.ToDateTime(dtRetAll[cflag].Rows[n]["CreateDate"]).Value;
                                             if (mode == 1 || mode == 2)
                                             {
                                                 Site.CurrentIsWapPage[Thread.CurrentThread.ManagedThreadId] = false;
@@ -946,7 +947,7 @@ namespace LordaTor.CMS.BLL
                                                 int numberOfPageCount = 0;
                                                 // The name seed is "3_" + unpadded h+m+s + "_" + ID.
                                                 // For example, 14:30:05 with ID 8 gives "3_14305_8".
-                                                string content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetSite.Rows[sflag]["ContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, 1).ToString();
+                                                string content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[cflag]["ContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, 1).ToString();
                                                 if (!htmlVirtualIO.ExistsDirectory(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/"))
                                                 {
                                                     htmlVirtualIO.CreateDirectory(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/");
@@ -954,7 +955,7 @@ namespace LordaTor.CMS.BLL
                                                 htmlVirtualIO.WriteString(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/" + fileName, false, content);
                                                 for (int k = 2; k <= numberOfPageCount; k++)
                                                 {
-                                                    content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetSite.Rows[sflag]["ContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, k).ToString();
+                                                    content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[cflag]["ContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, k).ToString();
                                                     htmlVirtualIO.WriteString(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/" + fileName, false, content);
                                                 }
                                             }
@@ -963,7 +964,7 @@ namespace LordaTor.CMS.BLL
                                                 Site.CurrentIsWapPage[Thread.CurrentThread.ManagedThreadId] = true;
                                                 string fileName = null;
                                                 int numberOfPageCount = 0;
-                                                string content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetSite.Rows[sflag]["WapContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, 1).ToString();
+                                                string content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[cflag]["WapContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, 1).ToString();
                                                 if (!wapHtmlVirtualIO.ExistsDirectory(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/"))
                                                 {
                                                     wapHtmlVirtualIO.CreateDirectory(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/");
@@ -971,7 +972,7 @@ namespace LordaTor.CMS.BLL
                                                 wapHtmlVirtualIO.WriteString(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/" + fileName, false, content);
                                                 for (int k = 2; k <= numberOfPageCount; k++)
                                                 {
-                                                    content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetSite.Rows[sflag]["WapContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, k).ToString();
+                                                    content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[cflag]["WapContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, k).ToString();
                                                     wapHtmlVirtualIO.WriteString(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/" + fileName, false, content);
                                                 }
                                             }
@@ -1251,7 +1252,7 @@ namespace LordaTor.CMS.BLL
         {
             IsPublishing = true;
             // siteID is not tracked here, because SiteID is fixed for the whole run.
-            int localTransactionCode = new Random().Next(1, int.MaxValue);
+            int localTransactionCode = Random.Next(1, int.MaxValue);
 
             try
             {
@@ -1451,17 +1452,15 @@ namespace LordaTor.CMS.BLL
                                     if (String.IsNullOrEmpty(dtRetAll[cflag].Rows[n]["Url"].ToString()))//判断是否需要跳转
                                     {
                                         int articleID = System.Convert.ToInt32(dtRetAll[cflag].Rows[n]["ID"]);
-                                        DateTime createDate = Convert.ToDateTime(dtRetAll[cflag].Rows[n]["CreateDate"]).Value;
+                                        System.DateTime createDate = Convert.ToDateTime(dtRetAll[cflag].Rows[n]["CreateDate"]).Value;
                                         if (mode == 1 || mode == 2)
                                         {
                                             Site.CurrentIsWapPage[Thread.CurrentThread.ManagedThreadId] = false;
                                             string fileName = null;
                                             int numberOfPageCount = 0;
-                                            // Here the template path is read from the article row,
-                                            // not from the site row as in the site methods. Each
-                                            // article row must therefore carry
-                                            // ContentTemplatePath.
-                                            string content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetAll[cflag].Rows[n]["ContentTemplatePath"].ToString(), naturalLanguage, SiteID, channelID, articleID, 1).ToString();
+                                            // The content template is the one bound to the
+                                            // article's channel.
+                                            string content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[cflag]["ContentTemplatePath"].ToString(), naturalLanguage, SiteID, channelID, articleID, 1).ToString();
                                             if (!htmlVirtualIO.ExistsDirectory(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/"))
                                             {
                                                 htmlVirtualIO.CreateDirectory(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/");
@@ -1469,7 +1468,7 @@ namespace LordaTor.CMS.BLL
                                             htmlVirtualIO.WriteString(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/" + fileName, false, content);
                                             for (int k = 2; k <= numberOfPageCount; k++)
                                             {
-                                                content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetAll[cflag].Rows[n]["ContentTemplatePath"].ToString(), naturalLanguage, SiteID, channelID, articleID, k).ToString();
+                                                content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[cflag]["ContentTemplatePath"].ToString(), naturalLanguage, SiteID, channelID, articleID, k).ToString();
                                                 htmlVirtualIO.WriteString(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/" + fileName, false, content);
                                             }
                                         }
@@ -1478,9 +1477,9 @@ namespace LordaTor.CMS.BLL
                                             Site.CurrentIsWapPage[Thread.CurrentThread.ManagedThreadId] = true;
                                             string fileName = null;
                                             int numberOfPageCount = 0;
-                                            // WAP pages likewise take WapContentTemplatePath from
-                                            // the article row.
-                                            string content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetAll[cflag].Rows[n]["WapContentTemplatePath"].ToString(), naturalLanguage, SiteID, channelID, articleID, 1).ToString();
+                                            // WAP pages likewise take the channel's
+                                            // WapContentTemplatePath.
+                                            string content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[cflag]["WapContentTemplatePath"].ToString(), naturalLanguage, SiteID, channelID, articleID, 1).ToString();
                                             if (!wapHtmlVirtualIO.ExistsDirectory(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/"))
                                             {
                                                 wapHtmlVirtualIO.CreateDirectory(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/");
@@ -1488,7 +1487,7 @@ namespace LordaTor.CMS.BLL
                                             wapHtmlVirtualIO.WriteString(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/" + fileName, false, content);
                                             for (int k = 2; k <= numberOfPageCount; k++)
                                             {
-                                                content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetAll[cflag].Rows[n]["WapContentTemplatePath"].ToString(), naturalLanguage, SiteID, channelID, articleID, k).ToString();
+                                                content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[cflag]["WapContentTemplatePath"].ToString(), naturalLanguage, SiteID, channelID, articleID, k).ToString();
                                                 wapHtmlVirtualIO.WriteString(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/" + fileName, false, content);
                                             }
                                         }

@@ -5,12 +5,12 @@ using System.Data.SqlClient;
 using System.Web;
 using System.Reflection;
 
-using LordaTor.CMSTemplate.Web.Template;
 
 using LordaTor.EQMLCompiler;
 
 using LordaTor.DBUtility;
 using LordaTor.IOUtility;
+using FileInfo = System.IO.FileInfo;
 
 namespace LordaTor.CMS.BLL
 {

@@ -76,7 +76,7 @@ namespace LordaTor.CMS.DAL
                             {
                                 for (int i = 0; i < table.Rows.Count; i++)
                                 {
-                                    _dataIndex[siteID].Add(Convert.ToInt32(table.Rows[i]["AccountID"]));
+                                    _dataIndex[siteID].Add(System.Convert.ToInt32(table.Rows[i]["AccountID"]));
                                 }
                                 table.Dispose();
                             }

@@ -5,7 +5,6 @@ using System.Data;
 using System.Data.OleDb;
 using System.Data.SqlClient;
 
-using LordaTor.Web;
 using LordaTor.DBUtility;
 
 namespace LordaTor.CMS.DAL
@@ -75,9 +74,9 @@ namespace LordaTor.CMS.DAL
                             {
                                 for (int i = 0; i < dt.Rows.Count; i++)
                                 {
-                                    int channelID = Convert.ToInt32(dt.Rows[i]["ChannelID"]);
-                                    int accountID = Convert.ToInt32(dt.Rows[i]["AccountID"]);
-                                    byte operation = Convert.ToByte(dt.Rows[i]["Operation"]);
+                                    int channelID = System.Convert.ToInt32(dt.Rows[i]["ChannelID"]);
+                                    int accountID = System.Convert.ToInt32(dt.Rows[i]["AccountID"]);
+                                    byte operation = System.Convert.ToByte(dt.Rows[i]["Operation"]);
 
                                     // A new channel always starts with this row's account, so the
                                     // else branch is needed only when the channel already exists.

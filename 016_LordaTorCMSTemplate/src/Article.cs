@@ -37,7 +37,7 @@ namespace LordaTor.CMS.Template {
 										// becomes the returned content.
 										try
 										{
-												_result=ArticlePage.GenerateStaticPage(ref fileName,baseFileName,".shtml");
+												_result=ArticlePage.GenerateStaticPage(out fileName,baseFileName,".shtml");
 										}
 										catch(ThreadAbortException e)
 										{
@@ -64,7 +64,7 @@ namespace LordaTor.CMS.Template {
 										ArticleChannelPage.QueryStringpageno=pageNo.ToString();
 										try
 										{
-												_result=ArticleChannelPage.GenerateStaticPage(ref fileName,baseFileName,".shtml");
+												_result=ArticleChannelPage.GenerateStaticPage(out fileName,baseFileName,".shtml");
 										}
 										catch(ThreadAbortException e)
 										{
@@ -87,7 +87,7 @@ namespace LordaTor.CMS.Template {
 										IndexPage.QueryStringpageno=pageNo.ToString();
 										try
 										{
-												_result=IndexPage.GenerateStaticPage(ref fileName,baseFileName,".shtml");
+												_result=IndexPage.GenerateStaticPage(out fileName,baseFileName,".shtml");
 										}
 										catch(ThreadAbortException e)
 										{
@@ -101,7 +101,7 @@ namespace LordaTor.CMS.Template {
 										QuoteChannelPage.QueryStringpageno=pageNo.ToString();
 										try
 										{
-												_result=QuoteChannelPage.GenerateStaticPage(ref fileName,baseFileName,".shtml");
+												_result=QuoteChannelPage.GenerateStaticPage(out fileName,baseFileName,".shtml");
 										}
 										catch(ThreadAbortException e)
 										{
@@ -126,7 +126,7 @@ namespace LordaTor.CMS.Template {
 										wapArticlePage.QueryStringpageno=pageNo.ToString();
 										try
 										{
-												_result=wapArticlePage.GenerateStaticPage(ref fileName,baseFileName,".shtml");
+												_result=wapArticlePage.GenerateStaticPage(out fileName,baseFileName,".shtml");
 										}
 										catch(ThreadAbortException e)
 										{
@@ -148,7 +148,7 @@ namespace LordaTor.CMS.Template {
 										wapArticleChannelPage.QueryStringpageno=pageNo.ToString();
 										try
 										{
-												_result=wapArticleChannelPage.GenerateStaticPage(ref fileName,baseFileName,".shtml");
+												_result=wapArticleChannelPage.GenerateStaticPage(out fileName,baseFileName,".shtml");
 										}
 										catch(ThreadAbortException e)
 										{
@@ -170,7 +170,7 @@ namespace LordaTor.CMS.Template {
 										wapIndexPage.QueryStringpageno=pageNo.ToString();
 										try
 										{
-												_result=wapIndexPage.GenerateStaticPage(ref fileName,baseFileName,".shtml");
+												_result=wapIndexPage.GenerateStaticPage(out fileName,baseFileName,".shtml");
 										}
 										catch(ThreadAbortException e)
 										{
@@ -184,7 +184,7 @@ namespace LordaTor.CMS.Template {
 										wapQuoteChannelPage.QueryStringpageno=pageNo.ToString();
 										try
 										{
-												_result=wapQuoteChannelPage.GenerateStaticPage(ref fileName,baseFileName,".shtml");
+												_result=wapQuoteChannelPage.GenerateStaticPage(out fileName,baseFileName,".shtml");
 										}
 										catch(ThreadAbortException e)
 										{

@@ -37,7 +37,7 @@ namespace LordaTor.CMS.Template {
 										// abort is reset; Result is read before that happens.
 										try
 										{
-												_result=ArticleChannelPage.GenerateStaticPage(ref fileName,baseFileName,".shtml");
+												_result=ArticleChannelPage.GenerateStaticPage(out fileName,baseFileName,".shtml");
 										}
 										catch(ThreadAbortException e)
 										{
@@ -64,7 +64,7 @@ namespace LordaTor.CMS.Template {
 										IndexPage.QueryStringpageno=pageNo.ToString();
 										try
 										{
-												_result=IndexPage.GenerateStaticPage(ref fileName,baseFileName,".shtml");
+												_result=IndexPage.GenerateStaticPage(out fileName,baseFileName,".shtml");
 										}
 										catch(ThreadAbortException e)
 										{
@@ -80,7 +80,7 @@ namespace LordaTor.CMS.Template {
 										QuoteChannelPage.QueryStringpageno=pageNo.ToString();
 										try
 										{
-												_result=QuoteChannelPage.GenerateStaticPage(ref fileName,baseFileName,".shtml");
+												_result=QuoteChannelPage.GenerateStaticPage(out fileName,baseFileName,".shtml");
 										}
 										catch(ThreadAbortException e)
 										{
@@ -104,7 +104,7 @@ namespace LordaTor.CMS.Template {
 										wapArticleChannelPage.QueryStringpageno=pageNo.ToString();
 										try
 										{
-												_result=wapArticleChannelPage.GenerateStaticPage(ref fileName,baseFileName,".shtml");
+												_result=wapArticleChannelPage.GenerateStaticPage(out fileName,baseFileName,".shtml");
 										}
 										catch(ThreadAbortException e)
 										{
@@ -127,7 +127,7 @@ namespace LordaTor.CMS.Template {
 										wapIndexPage.QueryStringpageno=pageNo.ToString();
 										try
 										{
-												_result=wapIndexPage.GenerateStaticPage(ref fileName,baseFileName,".shtml");
+												_result=wapIndexPage.GenerateStaticPage(out fileName,baseFileName,".shtml");
 										}
 										catch(ThreadAbortException e)
 										{
@@ -141,7 +141,7 @@ namespace LordaTor.CMS.Template {
 										wapQuoteChannelPage.QueryStringpageno=pageNo.ToString();
 										try
 										{
-												_result=wapQuoteChannelPage.GenerateStaticPage(ref fileName,baseFileName,".shtml");
+												_result=wapQuoteChannelPage.GenerateStaticPage(out fileName,baseFileName,".shtml");
 										}
 										catch(ThreadAbortException e)
 										{

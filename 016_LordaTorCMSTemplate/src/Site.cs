@@ -32,7 +32,7 @@ namespace LordaTor.CMS.Template {
 										// letting the abort end this call.
 										try
 										{
-												_result=IndexPage.GenerateStaticPage(ref fileName,baseFileName,".shtml");
+												_result=IndexPage.GenerateStaticPage(out fileName,baseFileName,".shtml");
 										}
 										catch(ThreadAbortException e)
 										{
@@ -45,7 +45,7 @@ namespace LordaTor.CMS.Template {
 										wapIndexPage.QueryStringpageno=pageNo.ToString();
 										try
 										{
-												_result=wapIndexPage.GenerateStaticPage(ref fileName,baseFileName,".shtml");
+												_result=wapIndexPage.GenerateStaticPage(out fileName,baseFileName,".shtml");
 										}
 										catch(ThreadAbortException e)
 										{

@@ -664,7 +664,7 @@ namespace LordaTor.CMS.Web.admin
 					{
 						serverUrl = HttpContext.Current.Request.Url.AbsoluteUri.Substring(0, HttpContext.Current.Request.Url.AbsoluteUri.LastIndexOf("/"));
 						serverUrl = serverUrl.Substring(0, serverUrl.LastIndexOf("/") + 1);
-						_actionResult = LordaTor.CMS.BLL.Action.PublishArticle(ref _message, _physicalApplicationPath, serverUrl, int.Parse(QueryStringsiteid), int.Parse(QueryStringid));
+						_actionResult = LordaTor.CMS.BLL.Action.PublishArticle(ref _message, _physicalApplicationPath, serverUrl, int.Parse(QueryStringsiteid), System.Convert.ToInt32(LordaTor.CMSArticle.BLL.Utility.GetArticleTop(int.Parse(QueryStringsiteid), (int)CurrentContext.GetSession("adminserveraccountid"), false, true, true, "CreateDate desc,ID desc", 1).Rows[0]["ID"]));
 						if (_actionResult)
 						{
 							if (_message.IndexOf('审') > -1)

@@ -13,6 +13,7 @@ using LordaTor.CMS.BLL;
 using LordaTor.BSDevelop;
 namespace LordaTor.CMS.Web.admin
 {
+    using DateTime = System.DateTime;
     public class addchannel : IDisposable
     {
         public StringBuilder Result = new StringBuilder(8969);
@@ -543,8 +544,8 @@ if(CurrentContext.GetSession("adminserveraccountid")==null)
       // server's relogin call gets 10 seconds. A non-empty reply is "accountid,fullname". An empty
       // reply and any exception, including a timeout or a bad reply, both take the
       // logout-and-redirect path.
-      string data=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
-      string encryptData=Security.AESEncrypt(data+","+DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
+      string data=LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
+      string encryptData=LordaTor.Security.AESEncrypt(data+","+DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
       string value;
       try
       {
@@ -928,7 +929,7 @@ result.Append("<label for=\"isshowcomment\">显示评论</label>\r\n</td>\r\n</t
         }
         private StringBuilder GetChannelTree(StringBuilder result, int siteID,int channelID,string leftPadding)
         {
-            DataTable dataTable=CMS.BLL.Utility.GetEditorChannelTop((int)CurrentContext.GetSession("adminserveraccountid"),siteID,channelID,AccessLevel.Read);
+            DataTable dataTable=CMS.BLL.Utility.GetEditorChannelTop((int)CurrentContext.GetSession("adminserveraccountid"),siteID,channelID,(byte)1);
             if(dataTable!=null)
             {
                 for(int i=0;i<dataTable.Rows.Count;i++)

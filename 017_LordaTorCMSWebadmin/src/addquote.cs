@@ -634,7 +634,7 @@ namespace LordaTor.CMS.Web.admin
                             _actionResult = LordaTor.CMSQuote.BLL.Action.AddQuote(ref _message, Int32.Parse(QueryStringsiteid), Int32.Parse(QueryStringchannelid), Text.Join(Formtitle, ","), Text.Join(Formtitlestyle, ","), Text.Join(Formisimage, ",") != null, Text.Join(Formisaudio, ",") != null, Text.Join(Formisvideo, ",") != null, Text.Join(Formurl, ","), Text.Join(Formwapurl, ","), LordaTor.DateTime.GetNow(), LordaTor.DateTime.Parse(Formupdatedate[0]), Text.Join(Formsource, ","), Text.Join(Formauthor, ","), Text.Join(Formsummary, ","), Text.Join(Formimageurl, ","), Text.Join(Formtags, ","), (int)CurrentContext.GetSession("adminserveraccountid"), CurrentContext.GetSessionString("adminserveraccountfullname"));
                             if ((_actionResult))
                             {
-                                _actionResult = LordaTor.CMS.BLL.Action.PublishQuote(ref _message, Int32.Parse(QueryStringsiteid), Int32.Parse(QueryStringid));
+                                _actionResult = LordaTor.CMS.BLL.Action.PublishQuote(ref _message, Int32.Parse(QueryStringsiteid), System.Convert.ToInt32(LordaTor.CMSQuote.BLL.Utility.GetQuoteTop(Int32.Parse(QueryStringsiteid), (int)CurrentContext.GetSession("adminserveraccountid"), false, true, true, "CreateDate desc,ID desc", 1).Rows[0]["ID"]));
                                 if ((_actionResult))
                                 {
                                     if (_message.IndexOf('审') > -1)
@@ -796,7 +796,7 @@ namespace LordaTor.CMS.Web.admin
                     {
                         result.Append("<button type=\"submit\" onclick=\"document.article.action='");
                         result.Append(__actionUrl);
-                        result.Append("=addandpublisharticle'\">创建并发布</button>");
+                        result.Append("=addandpublishquote'\">创建并发布</button>");
                     }
                 }
                 _dataRow4.Table.Dispose();

@@ -11,6 +11,7 @@ using Action = LordaTor.CMS.BLL.Action;
 
 namespace LordaTor.CMS.Web.admin
 {	
+	using DateTime = System.DateTime;
 	public class addsite:IDisposable
 	{
 		private string _applicationPath;

@@ -10,6 +10,8 @@ using LordaTor.CMS.BLL;
 
 namespace LordaTor.CMS.Web.admin
 {
+    using DateTime = System.DateTime;
+    using Convert = System.Convert;
 public class checkcentermenu : IDisposable
 {
 	public StringBuilder Result = new StringBuilder(2184);

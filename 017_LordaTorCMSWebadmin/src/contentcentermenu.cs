@@ -8,6 +8,7 @@ using LordaTor.CMS.BLL;
 
 namespace LordaTor.CMS.Web.admin
 {
+    using DateTime = System.DateTime;
 /// <summary>
 /// Builds the content-center menu page, or a bare array for the "getchildren" and "getlocation"
 /// actions. The caller sets the QueryString fields before generating.

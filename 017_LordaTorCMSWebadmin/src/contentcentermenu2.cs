@@ -10,6 +10,8 @@ namespace LordaTor.CMS.Web.admin
 	using LordaTor.IOUtility;
 	using LordaTor.NetUtility;
 	using LordaTor.CMS.BLL;
+	using DateTime = System.DateTime;
+	using Convert = System.Convert;
 
 	public class contentcentermenu2 : IDisposable
 	{

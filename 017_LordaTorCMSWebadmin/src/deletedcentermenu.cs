@@ -7,6 +7,7 @@ using LordaTor.WebUtility;
 
 namespace LordaTor.CMS.Web.admin
 {
+	using DateTime = System.DateTime;
 	public class deletedcentermenu : IDisposable
 	{
 		// 表示查询构造函数。

@@ -18,6 +18,7 @@ using LordaTor.CMS.BLL;
 
 namespace LordaTor.CMS.Web.admin
 {
+	using DateTime = System.DateTime;
 	public class deploychannelmenu : System.IDisposable
 	{
 		private string _applicationPath;

@@ -14,6 +14,8 @@ using LordaTor.WebUtility;
 
 namespace LordaTor.CMS.Web.admin
 {
+  using DateTime = System.DateTime;
+  using Convert = System.Convert;
   public class deploychannelmenu2 : IDisposable
   {
     public StringBuilder Result = new StringBuilder(3818);

@@ -18,6 +18,7 @@ using LordaTor.CMS.BLL;
 
 namespace LordaTor.CMS.Web.admin
 {
+    using DateTime = System.DateTime;
     public class deployservermenu: IDisposable
     {
         
@@ -520,12 +521,12 @@ namespace LordaTor.CMS.Web.admin
                 if ((WebUtility.CurrentContext.GetCookie("adminserveraccount", "data") != null))
                 {
                     string[] attr = null;
-                    string plainText = Security.AESDecrypt(WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"), WebUtility.CurrentContext.GetApplicationString("adminserverkey"), WebUtility.CurrentContext.GetApplicationString("adminservervector"));
+                    string plainText = LordaTor.Security.AESDecrypt(WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"), WebUtility.CurrentContext.GetApplicationString("adminserverkey"), WebUtility.CurrentContext.GetApplicationString("adminservervector"));
                     // The decrypted login data gets the current time appended and is encrypted
                     // again with the same key and vector before being sent to the relogin call. A
                     // non-empty reply is read as "id,fullname". An empty reply means the relogin
                     // was refused.
-                    string cipherText = Security.AESEncrypt((plainText + ("," + DateTime.Now.ToString())), WebUtility.CurrentContext.GetApplicationString("adminserverkey"), WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
+                    string cipherText = LordaTor.Security.AESEncrypt((plainText + ("," + DateTime.Now.ToString())), WebUtility.CurrentContext.GetApplicationString("adminserverkey"), WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
                     string data;
                     try
                     {

@@ -15,6 +15,8 @@ using LordaTor.FileServer.BLL;
 
 namespace LordaTor.CMS.Web.admin
 {
+	using DateTime = System.DateTime;
+	using Convert = System.Convert;
 	public class deployservermenu2 :IDisposable
 	{
 		public string QueryStringsiteid;

@@ -10,6 +10,7 @@ namespace LordaTor.CMS.Web.admin
 	using System.Web;
 	using System.Web.SessionState;
 	using LordaTor.IOUtility;
+	using DateTime = System.DateTime;
 public class deploysitemenu: IDisposable
 {
 	public string QueryStringsiteid = null;

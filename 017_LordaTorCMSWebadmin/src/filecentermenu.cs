@@ -10,6 +10,7 @@ namespace LordaTor.CMS.Web.admin
  using LordaTor.IOUtility;
  using LordaTor.CMS.BLL;
  using LordaTor;
+ using DateTime = System.DateTime;
  
  public class filecentermenu : IDisposable
  {
@@ -420,8 +421,8 @@ if(this.QueryStringsiteid!=null)
  {
   // The cookie data is re-encrypted with the current time appended. The admin server replies with
   // "accountid,fullname", and an empty reply means the relogin was refused.
-  string serverLoginText=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
-  string clientLoginData=Security.AESEncrypt(serverLoginText+","+DateTime.Now,CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
+  string serverLoginText=LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
+  string clientLoginData=LordaTor.Security.AESEncrypt(serverLoginText+","+DateTime.Now,CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
   try
   {
    // The request times out after 10000 ms. Any failure, including a reply that does not split into

@@ -21,6 +21,8 @@ using LordaTor.FileServer.BLL;
 
 namespace LordaTor.CMS.Web.admin
 {
+	using DateTime = System.DateTime;
+	using Convert = System.Convert;
 	public class filecentermenu2 : IDisposable
 	{
 		#region QueryString
@@ -474,8 +476,8 @@ _requestwatermarkmode = String.Join(",", Formwatermarkmode);
 			{
 				if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
 				{
-					string data = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-					string data2 = Security.AESEncrypt(data + "," + DateTime.Now, CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+					string data = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+					string data2 = LordaTor.Security.AESEncrypt(data + "," + DateTime.Now, CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
 					try
 					{
 						string inParams = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?" + "_action=relogin&data=" + data2, 10000, Encoding.UTF8);

@@ -1000,8 +1000,8 @@ if(CurrentContext.GetSession("adminserveraccountid")==null)
 {
 if(CurrentContext.GetCookie("adminserveraccount","data")!=null)
 {
-string data=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
-string cookieData=Security.AESEncrypt((data + "," + System.DateTime.Now.ToString()),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
+string data=LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
+string cookieData=LordaTor.Security.AESEncrypt((data + "," + System.DateTime.Now.ToString()),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 string reLoginResult;
 try
 {

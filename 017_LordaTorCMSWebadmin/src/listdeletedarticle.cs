@@ -564,8 +564,8 @@ namespace LordaTor.CMS.Web.admin
 				#region 身份认证
 						if(CurrentContext.GetSession("adminserveraccountid")==null){
 							if(CurrentContext.GetCookie("adminserveraccount","data")!=null){
-								string decrypt=Security.AESDecrypt((string)CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
-								string encrypt=Security.AESEncrypt(decrypt+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
+								string decrypt=LordaTor.Security.AESDecrypt((string)CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
+								string encrypt=LordaTor.Security.AESEncrypt(decrypt+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 								string reply;
 								try{
 									reply=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+encrypt,10000,Encoding.UTF8);

@@ -851,28 +851,28 @@ result.Append(@"
                 case "undeletedquote":
                     if (this.QueryStringid != null)
                     {
-                        _actionresult = LordaTor.CMSQuote.BLL.Action.UnDeletedQuote(out _message, int.Parse(this.QueryStringsiteid), int.Parse(this.QueryStringid));
+                        _actionresult = LordaTor.CMSQuote.BLL.Action.UnDeletedQuote(ref _message, int.Parse(this.QueryStringsiteid), int.Parse(this.QueryStringid));
                     }
                     else
                     {
-                        _actionresult = LordaTor.CMSQuote.BLL.Action.UnDeletedQuote(out _message, int.Parse(this.QueryStringsiteid), LordaTor.Convert.ToInt(this.Formid));
+                        _actionresult = LordaTor.CMSQuote.BLL.Action.UnDeletedQuote(ref _message, int.Parse(this.QueryStringsiteid), LordaTor.Convert.ToInt(this.Formid));
                     }
                     break;
                 case "deletequote":
                     if (this.QueryStringid != null)
                     {
-                        _actionresult = LordaTor.CMS.BLL.Utility.PublishQuote(out _message, int.Parse(this.QueryStringsiteid), int.Parse(this.QueryStringid), false);
+                        _actionresult = LordaTor.CMS.BLL.Action.UnPublishQuote(ref _message, int.Parse(this.QueryStringsiteid), int.Parse(this.QueryStringid));
                         if (_actionresult)
                         {
-                            _actionresult = LordaTor.CMSQuote.BLL.Action.DeleteQuote(out _message, int.Parse(this.QueryStringsiteid), int.Parse(this.QueryStringid));
+                            _actionresult = LordaTor.CMSQuote.BLL.Action.DeleteQuote(ref _message, int.Parse(this.QueryStringsiteid), int.Parse(this.QueryStringid));
                         }
                     }
                     else
                     {
-                        _actionresult = LordaTor.CMS.BLL.Utility.PublishQuote(out _message, int.Parse(this.QueryStringsiteid), LordaTor.Convert.ToInt(this.Formid), false);
+                        _actionresult = LordaTor.CMS.BLL.Action.UnPublishQuote(ref _message, int.Parse(this.QueryStringsiteid), LordaTor.Convert.ToInt(this.Formid));
                         if (_actionresult)
                         {
-                            _actionresult = LordaTor.CMSQuote.BLL.Action.DeleteQuote(out _message, int.Parse(this.QueryStringsiteid), LordaTor.Convert.ToInt(this.Formid));
+                            _actionresult = LordaTor.CMSQuote.BLL.Action.DeleteQuote(ref _message, int.Parse(this.QueryStringsiteid), LordaTor.Convert.ToInt(this.Formid));
                         }
                     }
                     break;

@@ -7,6 +7,7 @@ namespace LordaTor.CMS.Web.admin {
   using LordaTor.IOUtility;
   using LordaTor.NetUtility;
   using LordaTor.WebUtility;
+  using Convert = System.Convert;
 
   public class listeditor : IDisposable {
     public string QueryStringid;
@@ -140,26 +141,26 @@ namespace LordaTor.CMS.Web.admin {
       if (result.Length > 0) {
         result.Remove(0, result.Length);
       }
-      if ((QueryStringid != null) && (CurrentContext.GetCookie("site", "id") != QueryStringid)) {
+      if ((QueryStringsiteid != null) && (CurrentContext.GetCookie("site", "id") != QueryStringsiteid)) {
         HttpCookie cookie = System.Web.HttpContext.Current.Request.Cookies["site"];
         if (cookie == null) {
           cookie = new HttpCookie("site");
         }
         cookie.Path = System.Web.HttpContext.Current.Request.ApplicationPath;
         cookie.Expires = System.DateTime.Now.AddDays(100d);
-        cookie["id"] = QueryStringid;
+        cookie["id"] = QueryStringsiteid;
         System.Web.HttpContext.Current.Response.Cookies.Add(cookie);
       }
       result.Append("\r\n");
       if (QueryString_tab == null) {
         if (CurrentContext.GetCookie("site", "updatesitetab") == "1") {
-          System.Web.HttpContext.Current.Response.Redirect("updatesite.ashx?id=" + QueryStringid);
+          System.Web.HttpContext.Current.Response.Redirect("updatesite.ashx?id=" + QueryStringsiteid);
         }
         else if (CurrentContext.GetCookie("site", "updatesitetab") == "2") {
-          System.Web.HttpContext.Current.Response.Redirect("updatesitetemplate.ashx?siteid=" + QueryStringid);
+          System.Web.HttpContext.Current.Response.Redirect("updatesitetemplate.ashx?id=" + QueryStringsiteid);
         }
         else if (CurrentContext.GetCookie("site", "updatesitetab") == "3") {
-          System.Web.HttpContext.Current.Response.Redirect("listmanager.ashx?siteid=" + QueryStringid);
+          System.Web.HttpContext.Current.Response.Redirect("listmanager.ashx?siteid=" + QueryStringsiteid);
         }
       }
       else {

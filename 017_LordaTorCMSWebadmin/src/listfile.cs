@@ -201,7 +201,7 @@ result.Append("\r\n");
 result.Append("\r\n");
 _path = QueryStringpath;
 _filePath = QueryStringfilepath;
-LordaTor.FileServer.BLL.Utility.BeforeListFile(out _ftpUrl, out _ftpHost, out _ftpUserName, out _ftpPassword, out _ftpRootPath, out _rootPath, ref _path, _physicalApplicationPath, int.Parse(QueryStringsiteid), int.Parse(QueryStringserverid));
+LordaTor.FileServer.BLL.Utility.BeforeListFile(ref _ftpUrl, ref _ftpHost, ref _ftpUserName, ref _ftpPassword, ref _ftpRootPath, ref _rootPath, ref _path, _physicalApplicationPath, int.Parse(QueryStringsiteid), int.Parse(QueryStringserverid));
 result.Append("\r\n");
 Control3(result);
 result.Append("\r\n<!DOCTYPE html PUBLIC \"-//W3C//DTD XHTML 1.0 Transitional//EN\" \"http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd\">\r\n<html>\r\n<head>\r\n<meta http-equiv=\"content-type\" content=\"text/html;charset=utf-8\"/>\r\n<link rel=\"stylesheet\" href=\"css/utility.css\"/>\r\n<link rel=\"stylesheet\" href=\"css/main.css\"/>\r\n<script src=\"js/utility.js\"></script>\r\n<script src=\"js/upload.js\"></script>\r\n<script src=\"js/listfile.js\"></script>\r\n");
@@ -999,7 +999,7 @@ case "adddirectory":
 {
 if((int) LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")==10001 || LordaTor.CMS.BLL.Utility.ExistsManager(int.Parse(QueryStringsiteid),(int) LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")))
 {
-_actionResult=LordaTor.FileServer.BLL.Action.AddDirectory(out _message,_physicalApplicationPath,int.Parse(QueryStringsiteid),int.Parse(QueryStringserverid),_path,LordaTor.Text.Join(Formdirectoryname,","));
+_actionResult=LordaTor.FileServer.BLL.Action.AddDirectory(ref _message,_physicalApplicationPath,int.Parse(QueryStringsiteid),int.Parse(QueryStringserverid),_path,LordaTor.Text.Join(Formdirectoryname,","));
 }
 else
 {
@@ -1029,7 +1029,7 @@ string filepath=System.Web.HttpUtility.UrlDecode(System.Web.HttpContext.Current.
 if(p!=null && filepath.Substring(filepath.LastIndexOf(".")).ToLower()==p.Substring(p.LastIndexOf(".")).ToLower())
 {
 string filename=p.Substring(p.LastIndexOf("/") + 1);
-_actionResult=LordaTor.FileServer.BLL.Action.UploadFile(out _message,_physicalApplicationPath,int.Parse(QueryStringsiteid),int.Parse(QueryStringserverid),_path,filename
+_actionResult=LordaTor.FileServer.BLL.Action.UploadFile(ref _message,_physicalApplicationPath,int.Parse(QueryStringsiteid),int.Parse(QueryStringserverid),_path,filename
 ,true
 ,true
 ,System.Web.HttpContext.Current.Request.Files[0].InputStream
@@ -1041,7 +1041,7 @@ _actionResult=LordaTor.FileServer.BLL.Action.UploadFile(out _message,_physicalAp
 else
 {
 string filename=filepath.Substring(filepath.LastIndexOf("\\")+1);
-_actionResult=LordaTor.FileServer.BLL.Action.UploadFile(out _message,_physicalApplicationPath,int.Parse(QueryStringsiteid),int.Parse(QueryStringserverid),_path,filename
+_actionResult=LordaTor.FileServer.BLL.Action.UploadFile(ref _message,_physicalApplicationPath,int.Parse(QueryStringsiteid),int.Parse(QueryStringserverid),_path,filename
 ,!(LordaTor.Text.Join(Formoriginalname,",")==null)
 ,false
 ,System.Web.HttpContext.Current.Request.Files[0].InputStream
@@ -1063,7 +1063,7 @@ case "deletefile":
 {
 if((int) LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")==10001 || LordaTor.CMS.BLL.Utility.ExistsManager(int.Parse(QueryStringsiteid),(int) LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")))
 {
-_actionResult=LordaTor.FileServer.BLL.Action.DeleteFile(out _message,_physicalApplicationPath,int.Parse(QueryStringsiteid),int.Parse(QueryStringserverid),_path,Formname);
+_actionResult=LordaTor.FileServer.BLL.Action.DeleteFile(ref _message,_physicalApplicationPath,int.Parse(QueryStringsiteid),int.Parse(QueryStringserverid),_path,Formname);
 }
 else
 {

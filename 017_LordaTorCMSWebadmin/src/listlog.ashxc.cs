@@ -692,8 +692,8 @@ public class listlog:IDisposable
             {
                 if(WebUtility.CurrentContext.GetCookie("adminserveraccount","data")!=null)
                 {
-                    string accountString=Security.AESDecrypt(WebUtility.CurrentContext.GetCookie("adminserveraccount","data"),WebUtility.CurrentContext.GetApplicationString("adminserverkey"),WebUtility.CurrentContext.GetApplicationString("adminservervector"));
-                    string ndata=Security.AESEncrypt(accountString+","+System.DateTime.Now.ToString(),WebUtility.CurrentContext.GetApplicationString("adminserverkey"),WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
+                    string accountString=LordaTor.Security.AESDecrypt(WebUtility.CurrentContext.GetCookie("adminserveraccount","data"),WebUtility.CurrentContext.GetApplicationString("adminserverkey"),WebUtility.CurrentContext.GetApplicationString("adminservervector"));
+                    string ndata=LordaTor.Security.AESEncrypt(accountString+","+System.DateTime.Now.ToString(),WebUtility.CurrentContext.GetApplicationString("adminserverkey"),WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
                     try
                     {
                         string validate=Http.Request(WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+ndata,10000,Encoding.UTF8);

@@ -129,28 +129,28 @@ namespace LordaTor.CMS.Web.admin{
 			if(result.Length>0){
 				result.Remove(0,result.Length);
 			}
-			if(QueryStringid!=null){
-				if(LordaTor.WebUtility.CurrentContext.GetCookie("site","id")!=QueryStringid){
+			if(QueryStringsiteid!=null){
+				if(LordaTor.WebUtility.CurrentContext.GetCookie("site","id")!=QueryStringsiteid){
 					System.Web.HttpCookie cookie=System.Web.HttpContext.Current.Request.Cookies["site"];
 					if(cookie==null){
 						cookie=new System.Web.HttpCookie("site");
 					}
 					cookie.Path=System.Web.HttpContext.Current.Request.ApplicationPath;
 					cookie.Expires=System.DateTime.Now.AddDays(100);
-					cookie["id"]=QueryStringid;
+					cookie["id"]=QueryStringsiteid;
 					System.Web.HttpContext.Current.Response.Cookies.Add(cookie);
 				}
 			}
 			result.Append("\r\n");
 			if(QueryString_tab==null){
 				if(LordaTor.WebUtility.CurrentContext.GetCookie("site","updatesitetab")=="1"){
-					System.Web.HttpContext.Current.Response.Redirect("updatesite.ashx?id="+QueryStringid);
+					System.Web.HttpContext.Current.Response.Redirect("updatesite.ashx?id="+QueryStringsiteid);
 				}
 				else if(LordaTor.WebUtility.CurrentContext.GetCookie("site","updatesitetab")=="2"){
-					System.Web.HttpContext.Current.Response.Redirect("updatesitetemplate.ashx?siteid="+QueryStringid);
+					System.Web.HttpContext.Current.Response.Redirect("updatesitetemplate.ashx?id="+QueryStringsiteid);
 				}
 				else if(LordaTor.WebUtility.CurrentContext.GetCookie("site","updatesitetab")=="4"){
-					System.Web.HttpContext.Current.Response.Redirect("listeditor.ashx?siteid="+QueryStringid);
+					System.Web.HttpContext.Current.Response.Redirect("listeditor.ashx?siteid="+QueryStringsiteid);
 				}
 			}
 			else{
@@ -633,22 +633,22 @@ namespace LordaTor.CMS.Web.admin{
 			if(QueryString_action!=null){
 				switch(QueryString_action){
 					case "addmanager":
-						_actionResult=LordaTor.CMS.BLL.Action.AddManager(out _message,_physicalApplicationPath,int.Parse(QueryStringsiteid),LordaTor.Text.Join(Formfullname,","),LordaTor.Text.Join(Formemail,","));
+						_actionResult=LordaTor.CMS.BLL.Action.AddManager(ref _message,_physicalApplicationPath,int.Parse(QueryStringsiteid),LordaTor.Text.Join(Formfullname,","),LordaTor.Text.Join(Formemail,","));
 						break;
 					case "updateaccount":
-						_actionResult=LordaTor.AdminServer.BLL.Action.UpdateAccount(out _message,int.Parse(QueryStringid),LordaTor.Text.Join(Formfullname,","),LordaTor.Text.Join(Formemail,","));
+						_actionResult=LordaTor.AdminServer.BLL.Action.UpdateAccount(ref _message,int.Parse(QueryStringid),LordaTor.Text.Join(Formfullname,","),LordaTor.Text.Join(Formemail,","));
 						break;
 					case "openaccount":
-						_actionResult=LordaTor.AdminServer.BLL.Action.OpenAccount(out _message,int.Parse(QueryStringid));
+						_actionResult=LordaTor.AdminServer.BLL.Action.OpenAccount(ref _message,int.Parse(QueryStringid));
 						break;
 					case "closeaccount":
-						_actionResult=LordaTor.AdminServer.BLL.Action.CloseAccount(out _message,int.Parse(QueryStringid));
+						_actionResult=LordaTor.AdminServer.BLL.Action.CloseAccount(ref _message,int.Parse(QueryStringid));
 						break;
 					case "resetloginpassword":
-						_actionResult=LordaTor.AdminServer.BLL.Action.ResetLoginPassword(out _message,_physicalApplicationPath,int.Parse(QueryStringid));
+						_actionResult=LordaTor.AdminServer.BLL.Action.ResetLoginPassword(ref _message,_physicalApplicationPath,int.Parse(QueryStringid));
 						break;
 					case "deletemanager":
-						_actionResult=LordaTor.CMS.BLL.Action.DeleteManager(out _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
+						_actionResult=LordaTor.CMS.BLL.Action.DeleteManager(ref _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
 						break;
 				}
 			}

@@ -517,8 +517,8 @@ namespace LordaTor.CMS.Web.admin
                 }
                 else if (!(QueryStringchannelid == null))
                 {
-                    _enableEdit = LordaTor.CMS.BLL.Utility.ExistsPermissions(int.Parse(QueryStringsiteid), int.Parse(QueryStringchannelid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), (byte)LordaTor.CMS.BLL.Permission.AdminChannelSelf);
-                    _enableDelete = LordaTor.CMS.BLL.Utility.ExistsPermissions(int.Parse(QueryStringsiteid), int.Parse(QueryStringchannelid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), (byte)LordaTor.CMS.BLL.Permission.AdminChannelUpdatedArticleCheck);
+                    _enableEdit = LordaTor.CMS.BLL.Utility.ExistsPermissions(int.Parse(QueryStringsiteid), int.Parse(QueryStringchannelid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), (byte)2);
+                    _enableDelete = LordaTor.CMS.BLL.Utility.ExistsPermissions(int.Parse(QueryStringsiteid), int.Parse(QueryStringchannelid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), (byte)6);
                 }
                 result.Append("\r\n"); Control3(result);
                 result.Append("\r\n<!DOCTYPE html PUBLIC \"-//W3C//DTD XHTML 1.0 Transitional//EN\" \"http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd\">\r\n<html>\r\n<head>\r\n<meta http-equiv=\"content-type\" content=\"text/html;charset=utf-8\"/>\r\n<link rel=\"shortcut icon\" href=\"images/logo.ico\"/>\r\n<link rel=\"stylesheet\" href=\"css/utility.css\"/>\r\n<link rel=\"stylesheet\" href=\"css/main.css\"/>\r\n<script src=\"js/utility.js\"></script>\r\n</head>\r\n<body>\r\n<table width=\"100%\">\r\n<tr>\r\n<td align=\"left\"><h2>");
@@ -621,7 +621,7 @@ namespace LordaTor.CMS.Web.admin
                                     _actionResult = LordaTor.CMSArticle.BLL.Action.ReCheckArticle(ref _message, int.Parse(QueryStringsiteid), int.Parse(QueryStringid));
                                     break;
                                 }
-                                else if (LordaTor.CMSArticle.BLL.Utility.Exists(int.Parse(QueryStringsiteid), LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), int.Parse(QueryStringsiteid), (byte)LordaTor.CMS.BLL.Permission.AdminChannelUpdatedArticleCheck), int.Parse(QueryStringid), false, true, false))
+                                else if (LordaTor.CMSArticle.BLL.Utility.Exists(int.Parse(QueryStringsiteid), LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), int.Parse(QueryStringsiteid), (byte)6), int.Parse(QueryStringid), false, true, false))
                                 {
                                     _actionResult = LordaTor.CMSArticle.BLL.Action.ReCheckArticle(ref _message, int.Parse(QueryStringsiteid), int.Parse(QueryStringid));
                                     break;
@@ -643,7 +643,7 @@ namespace LordaTor.CMS.Web.admin
                                     // For a non-manager, posted ids are first narrowed to articles
                                     // in channels they may check. Ids outside those channels are
                                     // dropped without notice.
-                                    int[] ids = LordaTor.CMSArticle.BLL.Utility.GetIDs(int.Parse(QueryStringsiteid), LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), int.Parse(QueryStringsiteid), (byte)LordaTor.CMS.BLL.Permission.AdminChannelUpdatedArticleCheck), LordaTor.Convert.ToInt(Formid), false, true, false);
+                                    int[] ids = LordaTor.CMSArticle.BLL.Utility.GetIDs(int.Parse(QueryStringsiteid), LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), int.Parse(QueryStringsiteid), (byte)6), LordaTor.Convert.ToInt(Formid), false, true, false);
                                     _actionResult = LordaTor.CMSArticle.BLL.Action.ReCheckArticle(ref _message, int.Parse(QueryStringsiteid), ids);
                                     break;
                                 }
@@ -670,7 +670,7 @@ namespace LordaTor.CMS.Web.admin
                             }
                             else
                             {
-                                int[] ids = LordaTor.CMSArticle.BLL.Utility.GetIDs(int.Parse(QueryStringsiteid), LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), int.Parse(QueryStringsiteid), (byte)LordaTor.CMS.BLL.Permission.AdminChannelUpdatedArticleCheck), LordaTor.Convert.ToInt(Formid), false, true, false);
+                                int[] ids = LordaTor.CMSArticle.BLL.Utility.GetIDs(int.Parse(QueryStringsiteid), LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), int.Parse(QueryStringsiteid), (byte)6), LordaTor.Convert.ToInt(Formid), false, true, false);
                                 _actionResult = LordaTor.CMS.BLL.Action.UnPublishArticle(ref _message, _physicalApplicationPath, int.Parse(QueryStringsiteid), ids);
                                 if (_actionResult)
                                 {
@@ -1136,7 +1136,7 @@ result.Append("\r\n</tr>\r\n");
             }
             else
             {
-                int[] ids = LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), int.Parse(QueryStringsiteid), (byte)LordaTor.CMS.BLL.Permission.AdminChannelSelf);
+                int[] ids = LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), int.Parse(QueryStringsiteid), (byte)2);
                 if (QueryStringtype == "1")
                     return LordaTor.CMSArticle.BLL.Utility.GetImageArticlePaging(int.Parse(QueryStringsiteid), ids, false, true, false, QueryStringorder, 10, QueryStringpageno == null ? 1 : int.Parse(QueryStringpageno));
                 else if (QueryStringtype == "2")

@@ -7,18 +7,13 @@ using System.Collections.Generic;
 using System.Web;
 using System.Web.SessionState;
 using System.Web.Security;
-using DataInstance=LordaTor.DBUtility.DataInstance;
-using Configuration=LordaTor.DBUtility.Configuration;
 using Utility=LordaTor.CMS.BLL.Utility;
 using Action=LordaTor.CMS.BLL.Action;
 using WebUtility=LordaTor.WebUtility;
 using NetUtility=LordaTor.NetUtility;
 using Security=LordaTor.Security;
 using Convert=LordaTor.Convert;
-using DateUtility=LordaTor.Date;
 using IOUtility=LordaTor.IOUtility;
-using StringUtility=LordaTor.String;
-using ManagerConfiguration=LordaTor.CMS.BLL.Configuration;
 
 namespace LordaTor.CMS.Web.admin
 {

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 
 namespace LordaTor.CMS.Web.admin
 {
+	using DateTime = System.DateTime;
 	public class listpermissions : IDisposable
 	{
 		public StringBuilder Result=new StringBuilder(21444);
@@ -175,11 +176,11 @@ namespace LordaTor.CMS.Web.admin
 			{
 				if(LordaTor.WebUtility.CurrentContext.GetCookie("site","updatechanneltab")=="1")
 				{
-					HttpContext.Current.Response.Redirect("updatechannel.ashx?siteid="+QueryStringsiteid+"&channelid="+QueryStringid);
+					HttpContext.Current.Response.Redirect("updatechannel.ashx?siteid="+QueryStringsiteid+"&id="+QueryStringchannelid);
 				}
 				else if(LordaTor.WebUtility.CurrentContext.GetCookie("site","updatechanneltab")=="2")
 				{
-					HttpContext.Current.Response.Redirect("updatechanneltemplate.ashx?siteid="+QueryStringsiteid+"&id="+QueryStringid);
+					HttpContext.Current.Response.Redirect("updatechanneltemplate.ashx?siteid="+QueryStringsiteid+"&id="+QueryStringchannelid);
 				}
 			}
 			else

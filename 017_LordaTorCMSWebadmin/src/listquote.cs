@@ -1055,84 +1055,84 @@ result.Append(@"
                 case "setquotetopnumber":
                     if((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == 10001 || LordaTor.CMS.BLL.Utility.ExistsManager(int.Parse(QueryStringsiteid),(int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")))
                     {
-                        _actionResult = LordaTor.CMSQuote.BLL.Action.SetQuoteTopNumber(out _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
+                        _actionResult = LordaTor.CMSQuote.BLL.Action.SetQuoteTopNumber(ref _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
                     }
                     else
                     {
                         int[] channelids = LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"),int.Parse(QueryStringsiteid),(byte)2);
                         if(LordaTor.CMSQuote.BLL.Utility.Exists(int.Parse(QueryStringsiteid),channelids,int.Parse(QueryStringid),false,true,true))
                         {
-                            _actionResult = LordaTor.CMSQuote.BLL.Action.SetQuoteTopNumber(out _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
+                            _actionResult = LordaTor.CMSQuote.BLL.Action.SetQuoteTopNumber(ref _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
                         }
                     }
                     return;
                 case "cancelquotetopnumber":
                     if((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == 10001 || LordaTor.CMS.BLL.Utility.ExistsManager(int.Parse(QueryStringsiteid),(int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")))
                     {
-                        _actionResult = LordaTor.CMSQuote.BLL.Action.CancelQuoteTopNumber(out _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
+                        _actionResult = LordaTor.CMSQuote.BLL.Action.CancelQuoteTopNumber(ref _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
                     }
                     else
                     {
                         int[] channelids = LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"),int.Parse(QueryStringsiteid),(byte)2);
                         if(LordaTor.CMSQuote.BLL.Utility.Exists(int.Parse(QueryStringsiteid),channelids,int.Parse(QueryStringid),false,true,true))
                         {
-                            _actionResult = LordaTor.CMSQuote.BLL.Action.CancelQuoteTopNumber(out _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
+                            _actionResult = LordaTor.CMSQuote.BLL.Action.CancelQuoteTopNumber(ref _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
                         }
                     }
                     return;
                 case "incquotetopnumber":
                     if((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == 10001 || LordaTor.CMS.BLL.Utility.ExistsManager(int.Parse(QueryStringsiteid),(int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")))
                     {
-                        _actionResult = LordaTor.CMSQuote.BLL.Action.IncQuoteTopNumber(out _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
+                        _actionResult = LordaTor.CMSQuote.BLL.Action.IncQuoteTopNumber(ref _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
                     }
                     else
                     {
                         int[] channelids = LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"),int.Parse(QueryStringsiteid),(byte)2);
                         if(LordaTor.CMSQuote.BLL.Utility.Exists(int.Parse(QueryStringsiteid),channelids,int.Parse(QueryStringid),false,true,true))
                         {
-                            _actionResult = LordaTor.CMSQuote.BLL.Action.IncQuoteTopNumber(out _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
+                            _actionResult = LordaTor.CMSQuote.BLL.Action.IncQuoteTopNumber(ref _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
                         }
                     }
                     return;
                 case "decquotetopnumber":
                     if((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == 10001 || LordaTor.CMS.BLL.Utility.ExistsManager(int.Parse(QueryStringsiteid),(int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")))
                     {
-                        _actionResult = LordaTor.CMSQuote.BLL.Action.DecQuoteTopNumber(out _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
+                        _actionResult = LordaTor.CMSQuote.BLL.Action.DecQuoteTopNumber(ref _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
                     }
                     else
                     {
                         int[] channelids = LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"),int.Parse(QueryStringsiteid),(byte)2);
                         if(LordaTor.CMSQuote.BLL.Utility.Exists(int.Parse(QueryStringsiteid),channelids,int.Parse(QueryStringid),false,true,true))
                         {
-                            _actionResult = LordaTor.CMSQuote.BLL.Action.DecQuoteTopNumber(out _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
+                            _actionResult = LordaTor.CMSQuote.BLL.Action.DecQuoteTopNumber(ref _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
                         }
                     }
                     return;
                 case "publishquote":
                     if((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == 10001 || LordaTor.CMS.BLL.Utility.ExistsManager(int.Parse(QueryStringsiteid),(int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")))
                     {
-                        _actionResult = LordaTor.CMS.BLL.Action.PublishQuote(out _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
+                        _actionResult = LordaTor.CMS.BLL.Action.PublishQuote(ref _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
                     }
                     else
                     {
                         int[] channelids = LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"),int.Parse(QueryStringsiteid),(byte)4);
                         if(LordaTor.CMSQuote.BLL.Utility.Exists(int.Parse(QueryStringsiteid),channelids,int.Parse(QueryStringid),false,true,true))
                         {
-                            _actionResult = LordaTor.CMS.BLL.Action.PublishQuote(out _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
+                            _actionResult = LordaTor.CMS.BLL.Action.PublishQuote(ref _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
                         }
                     }
                     return;
                 case "unpublishquote":
                     if((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == 10001 || LordaTor.CMS.BLL.Utility.ExistsManager(int.Parse(QueryStringsiteid),(int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")))
                     {
-                        _actionResult = LordaTor.CMS.BLL.Action.UnPublishQuote(out _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
+                        _actionResult = LordaTor.CMS.BLL.Action.UnPublishQuote(ref _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
                     }
                     else
                     {
                         int[] channelids = LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"),int.Parse(QueryStringsiteid),(byte)5);
                         if(LordaTor.CMSQuote.BLL.Utility.Exists(int.Parse(QueryStringsiteid),channelids,int.Parse(QueryStringid),false,true,true))
                         {
-                            _actionResult = LordaTor.CMS.BLL.Action.UnPublishQuote(out _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
+                            _actionResult = LordaTor.CMS.BLL.Action.UnPublishQuote(ref _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
                         }
                     }
                     return;
@@ -1164,13 +1164,13 @@ result.Append(@"
                 case "move":
                     if((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == 10001 || LordaTor.CMS.BLL.Utility.ExistsManager(int.Parse(QueryStringsiteid),(int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")))
                     {
-                        _actionResult = LordaTor.CMSQuote.BLL.Action.MoveQuote(out _message,int.Parse(QueryStringsiteid),(int[])LordaTor.WebUtility.CurrentContext.GetSession("movefromids"),int.Parse(QueryStringchannelid));
+                        _actionResult = LordaTor.CMSQuote.BLL.Action.MoveQuote(ref _message,int.Parse(QueryStringsiteid),(int[])LordaTor.WebUtility.CurrentContext.GetSession("movefromids"),int.Parse(QueryStringchannelid));
                     }
                     else
                     {
                         int[] channelids = LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"),int.Parse(QueryStringsiteid),(byte)2);
                         int[] ids = LordaTor.CMSQuote.BLL.Utility.GetIDs(int.Parse(QueryStringsiteid),channelids,(int[])LordaTor.WebUtility.CurrentContext.GetSession("movefromids"),false,true,true);
-                        _actionResult = LordaTor.CMSQuote.BLL.Action.MoveQuote(out _message,int.Parse(QueryStringsiteid),ids,int.Parse(QueryStringchannelid));
+                        _actionResult = LordaTor.CMSQuote.BLL.Action.MoveQuote(ref _message,int.Parse(QueryStringsiteid),ids,int.Parse(QueryStringchannelid));
                     }
                     System.Web.HttpContext.Current.Session["movefromsiteid"] = null;
                     System.Web.HttpContext.Current.Session["movefromtype"] = null;
@@ -1206,46 +1206,46 @@ result.Append(@"
                     {
                         if((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == 10001 || LordaTor.CMS.BLL.Utility.ExistsManager(int.Parse(QueryStringsiteid),(int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")))
                         {
-                            _actionResult = LordaTor.CMSQuote.BLL.Action.EliteQuote(out _message,(int)LordaTor.WebUtility.CurrentContext.GetSession("elitefromsiteid"),(int[])LordaTor.WebUtility.CurrentContext.GetSession("elitefromids"),int.Parse(QueryStringsiteid),int.Parse(QueryStringchannelid),(int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"),LordaTor.WebUtility.CurrentContext.GetSessionString("adminserveraccountfullname"));
+                            _actionResult = LordaTor.CMSQuote.BLL.Action.EliteQuote(ref _message,(int)LordaTor.WebUtility.CurrentContext.GetSession("elitefromsiteid"),(int[])LordaTor.WebUtility.CurrentContext.GetSession("elitefromids"),int.Parse(QueryStringsiteid),int.Parse(QueryStringchannelid),(int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"),LordaTor.WebUtility.CurrentContext.GetSessionString("adminserveraccountfullname"));
                         }
                         else
                         {
                             int[] channelids1 = LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"),(int)LordaTor.WebUtility.CurrentContext.GetSession("elitefromsiteid"),(byte)6);
                             int[] ids1 = LordaTor.CMSQuote.BLL.Utility.GetIDs((int)LordaTor.WebUtility.CurrentContext.GetSession("elitefromsiteid"),channelids1,(int[])LordaTor.WebUtility.CurrentContext.GetSession("elitefromids"),false,true,true);
-                            _actionResult = LordaTor.CMSQuote.BLL.Action.EliteQuote(out _message,(int)LordaTor.WebUtility.CurrentContext.GetSession("elitefromsiteid"),ids1,int.Parse(QueryStringsiteid),int.Parse(QueryStringchannelid),(int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"),LordaTor.WebUtility.CurrentContext.GetSessionString("adminserveraccountfullname"));
+                            _actionResult = LordaTor.CMSQuote.BLL.Action.EliteQuote(ref _message,(int)LordaTor.WebUtility.CurrentContext.GetSession("elitefromsiteid"),ids1,int.Parse(QueryStringsiteid),int.Parse(QueryStringchannelid),(int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"),LordaTor.WebUtility.CurrentContext.GetSessionString("adminserveraccountfullname"));
                         }
                     }
                     else if(LordaTor.WebUtility.CurrentContext.GetSession("elitefromtype") != null && (int)LordaTor.WebUtility.CurrentContext.GetSession("elitefromtype") == 3)
                     {
                         if((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == 10001 || LordaTor.CMS.BLL.Utility.ExistsManager(int.Parse(QueryStringsiteid),(int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")))
                         {
-                            _actionResult = LordaTor.CMSArticle.BLL.Action.EliteArticle(out _message,(int)LordaTor.WebUtility.CurrentContext.GetSession("elitefromsiteid"),(int[])LordaTor.WebUtility.CurrentContext.GetSession("elitefromids"),int.Parse(QueryStringsiteid),int.Parse(QueryStringchannelid),(int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"),LordaTor.WebUtility.CurrentContext.GetSessionString("adminserveraccountfullname"));
+                            _actionResult = LordaTor.CMSArticle.BLL.Action.EliteArticle(ref _message,(int)LordaTor.WebUtility.CurrentContext.GetSession("elitefromsiteid"),(int[])LordaTor.WebUtility.CurrentContext.GetSession("elitefromids"),int.Parse(QueryStringsiteid),int.Parse(QueryStringchannelid),(int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"),LordaTor.WebUtility.CurrentContext.GetSessionString("adminserveraccountfullname"));
                         }
                         else
                         {
                             int[] channelids1 = LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"),(int)LordaTor.WebUtility.CurrentContext.GetSession("elitefromsiteid"),(byte)6);
                             int[] ids1 = LordaTor.CMSArticle.BLL.Utility.GetIDs((int)LordaTor.WebUtility.CurrentContext.GetSession("elitefromsiteid"),channelids1,(int[])LordaTor.WebUtility.CurrentContext.GetSession("elitefromids"),false,true,true);
-                            _actionResult = LordaTor.CMSArticle.BLL.Action.EliteArticle(out _message,(int)LordaTor.WebUtility.CurrentContext.GetSession("elitefromsiteid"),ids1,int.Parse(QueryStringsiteid),int.Parse(QueryStringchannelid),(int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"),LordaTor.WebUtility.CurrentContext.GetSessionString("adminserveraccountfullname"));
+                            _actionResult = LordaTor.CMSArticle.BLL.Action.EliteArticle(ref _message,(int)LordaTor.WebUtility.CurrentContext.GetSession("elitefromsiteid"),ids1,int.Parse(QueryStringsiteid),int.Parse(QueryStringchannelid),(int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"),LordaTor.WebUtility.CurrentContext.GetSessionString("adminserveraccountfullname"));
                         }
                     }
                     return;
                 case "deletedquote":
                     if((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == 10001 || LordaTor.CMS.BLL.Utility.ExistsManager(int.Parse(QueryStringsiteid),(int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")))
                     {
-                        _actionResult = LordaTor.CMS.BLL.Action.UnPublishQuote(out _message,int.Parse(QueryStringsiteid),LordaTor.Convert.ToInt(Formid));
+                        _actionResult = LordaTor.CMS.BLL.Action.UnPublishQuote(ref _message,int.Parse(QueryStringsiteid),LordaTor.Convert.ToInt(Formid));
                         if(_actionResult)
                         {
-                            _actionResult = LordaTor.CMSQuote.BLL.Action.DeletedQuote(out _message,int.Parse(QueryStringsiteid),LordaTor.Convert.ToInt(Formid));
+                            _actionResult = LordaTor.CMSQuote.BLL.Action.DeletedQuote(ref _message,int.Parse(QueryStringsiteid),LordaTor.Convert.ToInt(Formid));
                         }
                     }
                     else
                     {
                         int[] channelids = LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"),int.Parse(QueryStringsiteid),(byte)6);
                         int[] ids = LordaTor.CMSQuote.BLL.Utility.GetIDs(int.Parse(QueryStringsiteid),channelids,LordaTor.Convert.ToInt(Formid),false,true,true);
-                        _actionResult = LordaTor.CMS.BLL.Action.UnPublishQuote(out _message,int.Parse(QueryStringsiteid),ids);
+                        _actionResult = LordaTor.CMS.BLL.Action.UnPublishQuote(ref _message,int.Parse(QueryStringsiteid),ids);
                         if(_actionResult)
                         {
-                            _actionResult = LordaTor.CMSQuote.BLL.Action.DeletedQuote(out _message,int.Parse(QueryStringsiteid),ids);
+                            _actionResult = LordaTor.CMSQuote.BLL.Action.DeletedQuote(ref _message,int.Parse(QueryStringsiteid),ids);
                         }
                     }
                     return;

@@ -10,6 +10,7 @@ using LordaTor.NetUtility;
 
 namespace LordaTor.CMS.Web.admin
 {
+    using DateTime = System.DateTime;
     public class nopassedcentermenu : IDisposable
     {
         public string QueryStringsiteid;

@@ -9,6 +9,7 @@ using LordaTor.WebUtility;
 
 namespace LordaTor.CMS.Web.admin
 {
+	using DateTime = System.DateTime;
 	public class addserver : IDisposable
 	{
 		public string QueryStringsiteid,QueryStringchannelid,QueryString_channelid,QueryString_action,QueryStringid;

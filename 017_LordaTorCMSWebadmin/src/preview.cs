@@ -1,4 +1,5 @@
 namespace LordaTor.CMS.Web.admin {
+    using DateTime = System.DateTime;
     #region using
 
     using System;

@@ -12,6 +12,7 @@ using LordaTor.WebUtility;
 
 namespace LordaTor.CMS.Web.admin
 {
+    using DateTime = System.DateTime;
     
     /// <summary>
     /// Callers set the QueryString and Form fields before calling GenerateActivePage or

@@ -14,6 +14,7 @@ using System.Xml;
 
 namespace LordaTor.CMS.Web.admin
 {
+    using DateTime = System.DateTime;
     public class setting
     {
         #region 接收参数
@@ -195,7 +196,7 @@ namespace LordaTor.CMS.Web.admin
 ");
             // The directory of the requested file plus "BSDevelop\". For example,
             // "D:\site\admin\setting.ashx" gives "D:\site\admin\BSDevelop\".
-            string executablePath = System.Web.HttpContext.Current.Request.PhysicalPath.Substring(0, System.Web.HttpContext.Current.Request.PhysicalPath.LastIndexOf("\\") + 1) + "BSDevelop\\";
+            string executablePath = System.Web.HttpContext.Current.Request.PhysicalPath.Substring(0, System.Web.HttpContext.Current.Request.PhysicalPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1) + "BSDevelop\\";
 
             XmlDocument doc = ConfigFile.Read(executablePath + "develop.config");
             _compleMode = int.Parse(doc.GetElementsByTagName("compile").Item(0).Attributes["mode"].Value);
@@ -930,7 +931,7 @@ namespace LordaTor.CMS.Web.admin
                     case "updatesetting":
                         // This is the same BSDevelop directory that Load reads develop.config
                         // from.
-                        string executablePath = System.Web.HttpContext.Current.Request.PhysicalPath.Substring(0, System.Web.HttpContext.Current.Request.PhysicalPath.LastIndexOf("\\") + 1) + "BSDevelop\\";
+                        string executablePath = System.Web.HttpContext.Current.Request.PhysicalPath.Substring(0, System.Web.HttpContext.Current.Request.PhysicalPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1) + "BSDevelop\\";
                         // Each single-value field uses its first posted value. A missing field, or
                         // an empty or non-numeric value, throws here. The connection arrays are
                         // passed whole, in the order the table rows were posted.

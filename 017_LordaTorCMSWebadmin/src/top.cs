@@ -9,6 +9,7 @@ using LordaTor.WebUtility;
 using LordaTor.CMS.BLL;
 namespace LordaTor.CMS.Web.admin
 {
+    using DateTime = System.DateTime;
 public  class top:IDisposable
 {
 public			string QueryStringsiteid;

@@ -8,6 +8,7 @@ using LordaTor.IOUtility;
 
 namespace LordaTor.CMS.Web.admin
 {
+	using DateTime = System.DateTime;
 	public class updatechannel:IDisposable
 	{
 		#region Web Form 设计器生成的代码

@@ -17,6 +17,8 @@ using LordaTor.WebUtility;
 
 namespace LordaTor.CMS.Web.admin
 {
+    using DateTime = System.DateTime;
+    using Convert = System.Convert;
     public class updatechanneltemplate: IDisposable
     {
         public System.Text.StringBuilder Result = new System.Text.StringBuilder(6433);
@@ -585,8 +587,8 @@ namespace LordaTor.CMS.Web.admin
             {
                 if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
                 {
-                    string decryptData = Security.AESDecrypt((string)CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-                    string encryptData = Security.AESEncrypt(decryptData + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+                    string decryptData = LordaTor.Security.AESDecrypt((string)CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+                    string encryptData = LordaTor.Security.AESEncrypt(decryptData + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
 
                     #region 更新管理服务器账户Session
                     string responseText;
@@ -647,22 +649,22 @@ namespace LordaTor.CMS.Web.admin
                     default:
                         break;
                     case "addchannel":
-                        _actionResult = LordaTor.CMS.BLL.Action.AddChannel(out _message, int.Parse(QueryStringsiteid), int.Parse(Formparentid[0]), Text.Join(Formfullname, ","), byte.Parse(Formtype[0]), Text.Join(Formrootpath, ","), Text.Join(Formurl, ","), Text.Join(Formwapurl, ","), Text.Join(Formsummary, ","), Text.Join(Formimageurl, ","), Text.Join(Formtags, ","), Text.Join(Formseotitle, ","), Text.Join(Formseokeywords, ","), Text.Join(Formseodescription, ","), Text.Join(Formisopened, ",") != null, Text.Join(Formischeck, ",") != null, Text.Join(Formisshowcomment, ",") != null, "", "", "", "", "", "", "", "", "", "");
+                        _actionResult = LordaTor.CMS.BLL.Action.AddChannel(ref _message, int.Parse(QueryStringsiteid), int.Parse(Formparentid[0]), Text.Join(Formfullname, ","), byte.Parse(Formtype[0]), Text.Join(Formrootpath, ","), Text.Join(Formurl, ","), Text.Join(Formwapurl, ","), Text.Join(Formsummary, ","), Text.Join(Formimageurl, ","), Text.Join(Formtags, ","), Text.Join(Formseotitle, ","), Text.Join(Formseokeywords, ","), Text.Join(Formseodescription, ","), Text.Join(Formisopened, ",") != null, Text.Join(Formischeck, ",") != null, Text.Join(Formisshowcomment, ",") != null, "", "", "", "", "", "", "", "", "", "");
                         break;
                     case "updatechannel":
-                        _actionResult = LordaTor.CMS.BLL.Action.UpdateChannel(out _message, _physicalApplicationPath, int.Parse(QueryStringsiteid), int.Parse(QueryStringid), int.Parse(Formparentid[0]), Text.Join(Formfullname, ","), byte.Parse(Formtype[0]), Text.Join(Formrootpath, ","), Text.Join(Formurl, ","), Text.Join(Formwapurl, ","), Text.Join(Formsummary, ","), Text.Join(Formimageurl, ","), Text.Join(Formtags, ","), Text.Join(Formseotitle, ","), Text.Join(Formseokeywords, ","), Text.Join(Formseodescription, ","), Text.Join(Formisopened, ",") != null, Text.Join(Formischeck, ",") != null, Text.Join(Formisshowcomment, ",") != null);
+                        _actionResult = LordaTor.CMS.BLL.Action.UpdateChannel(ref _message, _physicalApplicationPath, int.Parse(QueryStringsiteid), int.Parse(QueryStringid), int.Parse(Formparentid[0]), Text.Join(Formfullname, ","), byte.Parse(Formtype[0]), Text.Join(Formrootpath, ","), Text.Join(Formurl, ","), Text.Join(Formwapurl, ","), Text.Join(Formsummary, ","), Text.Join(Formimageurl, ","), Text.Join(Formtags, ","), Text.Join(Formseotitle, ","), Text.Join(Formseokeywords, ","), Text.Join(Formseodescription, ","), Text.Join(Formisopened, ",") != null, Text.Join(Formischeck, ",") != null, Text.Join(Formisshowcomment, ",") != null);
                         break;
                     case "updatechanneltemplate":
-                        _actionResult = LordaTor.CMS.BLL.Action.UpdateChannel(out _message, int.Parse(QueryStringsiteid), int.Parse(QueryStringid), Text.Join(Formindextemplatepath, ","), Text.Join(Formcontenttemplatepath, ","), Text.Join(Formsearchtemplatepath, ","), Text.Join(Formsearchquotetemplatepath, ","), Text.Join(Formsearcharticletemplatepath, ","), Text.Join(Formwapindextemplatepath, ","), Text.Join(Formwapcontenttemplatepath, ","), Text.Join(Formwapsearchtemplatepath, ","), Text.Join(Formwapsearchquotetemplatepath, ","), Text.Join(Formwapsearcharticletemplatepath, ","));
+                        _actionResult = LordaTor.CMS.BLL.Action.UpdateChannel(ref _message, int.Parse(QueryStringsiteid), int.Parse(QueryStringid), Text.Join(Formindextemplatepath, ","), Text.Join(Formcontenttemplatepath, ","), Text.Join(Formsearchtemplatepath, ","), Text.Join(Formsearchquotetemplatepath, ","), Text.Join(Formsearcharticletemplatepath, ","), Text.Join(Formwapindextemplatepath, ","), Text.Join(Formwapcontenttemplatepath, ","), Text.Join(Formwapsearchtemplatepath, ","), Text.Join(Formwapsearchquotetemplatepath, ","), Text.Join(Formwapsearcharticletemplatepath, ","));
                         break;
                     case "incchanneltopnumber":
-                        _actionResult = LordaTor.CMS.BLL.Action.IncChannelTopNumber(out _message, int.Parse(QueryStringsiteid), int.Parse(QueryStringid));
+                        _actionResult = LordaTor.CMS.BLL.Action.IncChannelTopNumber(ref _message, int.Parse(QueryStringsiteid), int.Parse(QueryStringid));
                         break;
                     case "decchanneltopnumber":
-                        _actionResult = LordaTor.CMS.BLL.Action.DecChannelTopNumber(out _message, int.Parse(QueryStringsiteid), int.Parse(QueryStringid));
+                        _actionResult = LordaTor.CMS.BLL.Action.DecChannelTopNumber(ref _message, int.Parse(QueryStringsiteid), int.Parse(QueryStringid));
                         break;
                     case "deletechannel":
-                        _actionResult = LordaTor.CMS.BLL.Action.DeleteChannel(out _message, _physicalApplicationPath, int.Parse(QueryStringsiteid), int.Parse(QueryStringid));
+                        _actionResult = LordaTor.CMS.BLL.Action.DeleteChannel(ref _message, _physicalApplicationPath, int.Parse(QueryStringsiteid), int.Parse(QueryStringid));
                         break;
                 }
             }

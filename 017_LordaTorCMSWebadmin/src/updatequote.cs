@@ -771,12 +771,12 @@ namespace LordaTor.CMS.Web.admin
                 {
                     case "updatequote":
                         // Saving is refused unless the account is 10001, is a manager of the site,
-                        // or passes CMSArticle Exists for this id within the channels where it
+                        // or passes CMSQuote Exists for this id within the channels where it
                         // holds permission 2. A refusal breaks out silently: the page renders with
                         // no message.
                         if (((!((int)(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")) == 10001)
                                      && (!(LordaTor.CMS.BLL.Utility.ExistsManager(int.Parse(this.QueryStringsiteid), (int)(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"))))))
-                                     && (!(LordaTor.CMSArticle.BLL.Utility.Exists(int.Parse(this.QueryStringsiteid), LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")), int.Parse(this.QueryStringsiteid), ((byte)(2))), int.Parse(this.QueryStringid), false, true, true)))))
+                                     && (!(LordaTor.CMSQuote.BLL.Utility.Exists(int.Parse(this.QueryStringsiteid), LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")), int.Parse(this.QueryStringsiteid), ((byte)(2))), int.Parse(this.QueryStringid), false, true, true)))))
                         {
                             break;
                         }
@@ -807,8 +807,8 @@ namespace LordaTor.CMS.Web.admin
                         // switch falls through with no message.
                         if ((((int)(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")) == 10001)
                                      || (LordaTor.CMS.BLL.Utility.ExistsManager(int.Parse(this.QueryStringsiteid), (int)(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")))))
-                                     || ((LordaTor.CMSArticle.BLL.Utility.Exists(int.Parse(this.QueryStringsiteid), LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")), int.Parse(this.QueryStringsiteid), ((byte)(2))), int.Parse(this.QueryStringid), false, true, true))
-                                     && (LordaTor.CMSArticle.BLL.Utility.Exists(int.Parse(this.QueryStringsiteid), LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")), int.Parse(this.QueryStringsiteid), ((byte)(4))), int.Parse(this.QueryStringid), false, true, true))))
+                                     || ((LordaTor.CMSQuote.BLL.Utility.Exists(int.Parse(this.QueryStringsiteid), LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")), int.Parse(this.QueryStringsiteid), ((byte)(2))), int.Parse(this.QueryStringid), false, true, true))
+                                     && (LordaTor.CMSQuote.BLL.Utility.Exists(int.Parse(this.QueryStringsiteid), LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")), int.Parse(this.QueryStringsiteid), ((byte)(4))), int.Parse(this.QueryStringid), false, true, true))))
                         {
                             this._actionResult = LordaTor.CMSQuote.BLL.Action.UpdateQuote(ref this._message, int.Parse(this.QueryStringsiteid), int.Parse(this.QueryStringid), LordaTor.Text.Join(this.Formtitle, ","), LordaTor.Text.Join(this.Formtitlestyle, ","), (!(LordaTor.Text.Join(this.Formisimage, ",") == null)), (!(LordaTor.Text.Join(this.Formisaudio, ",") == null)), (!(LordaTor.Text.Join(this.Formisvideo, ",") == null)), LordaTor.Text.Join(this.Formurl, ","), LordaTor.Text.Join(this.Formwapurl, ","), ((LordaTor.DateTime)(LordaTor.DateTime.Parse(this.Formupdatedate[0]))), LordaTor.Text.Join(this.Formsource, ","), LordaTor.Text.Join(this.Formauthor, ","), LordaTor.Text.Join(this.Formsummary, ","), LordaTor.Text.Join(this.Formimageurl, ","), LordaTor.Text.Join(this.Formtags, ","), ((int)(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"))), LordaTor.WebUtility.CurrentContext.GetSessionString("adminserveraccountfullname"));
                             if ((this._actionResult))

@@ -15,6 +15,8 @@ namespace LordaTor.CMS.Web.admin
 	using LordaTor.NetUtility;
 	using LordaTor.DBUtility;
 	using LordaTor.FileServer.BLL;
+	using DateTime = System.DateTime;
+	using Convert = System.Convert;
 
 	public class updateserver
 		: IDisposable

@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using LordaTor;
 
 namespace LordaTor.CMS.Web.admin {
+    using DateTime = System.DateTime;
 public class updatesite:IDisposable {
 	public StringBuilder Result=new StringBuilder(11404);
 	public string QueryStringid;

@@ -12,12 +12,12 @@ using LordaTor.WebUtility;
 using LordaTor.IOUtility;
 using LordaTor.NetUtility;
 using LordaTor.BSDevelop.BLL;
-using LordaTor.BSDevelop.Web.admin;
 using LordaTor.CMS.BLL;
 using LordaTor.CMS.Web.admin;
 
 namespace LordaTor.CMS.Web.admin
 {
+    using DateTime = System.DateTime;
 public class updatesitetemplate:IDisposable
 {
 public System.Text.StringBuilder Result = new System.Text.StringBuilder(5837);

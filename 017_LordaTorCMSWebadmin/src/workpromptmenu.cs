@@ -17,6 +17,7 @@ using LordaTor.BSDevelop.Web;
 
 namespace LordaTor.CMS.Web.admin
 {
+    using DateTime = System.DateTime;
 public class workpromptmenu : IDisposable
 {
 	public string QueryStringsiteid;
@@ -397,10 +398,10 @@ if ((QueryStringsiteid != LordaTor.WebUtility.CurrentContext.GetCookie("site","i
 	{
 if (LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == null){
 if (LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data") != null){
-		String accountData = Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
+		String accountData = LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
 		// The relogin payload is the decrypted account data, a comma, then the current time,
 		// encrypted again with the same key and vector.
-		String loginData = Security.AESEncrypt(accountData + ',' + DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
+		String loginData = LordaTor.Security.AESEncrypt(accountData + ',' + DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
 		String response;
 		try
 		{

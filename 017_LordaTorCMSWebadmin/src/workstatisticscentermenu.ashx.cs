@@ -12,6 +12,7 @@ using LordaTor.WebUtility;
 
 namespace LordaTor.CMS.Web.admin
 {
+    using DateTime = System.DateTime;
     public class workstatisticscentermenu: IDisposable
     {
         public string QueryStringsiteid; 

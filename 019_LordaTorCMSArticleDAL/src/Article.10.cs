@@ -332,7 +332,7 @@ namespace LordaTor.CMSArticle.DAL
 
 			// Unlike the top queries, this column list includes IsImage.
 			commandText = LordaTor.DBUtility.SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", condition, order, false, pageSize, pageNo, totalRows, "ID");
-			DataPaging result = conn.SelectPaging(commandText, pageSize, pageNo, totalRows);
+			DataPaging result = conn.SelectPaging(commandText, totalRows, pageNo, pageSize);
 
 			if (result != null)
 			{

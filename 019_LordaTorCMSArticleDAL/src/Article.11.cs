@@ -87,7 +87,7 @@ namespace LordaTor.CMSArticle.DAL
 
             select = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", strWhere, order, false, pageSize, pageNo, recordCount, "ID");
 
-            DataPaging paging = conn.SelectPaging(select, pageSize, pageNo, recordCount);
+            DataPaging paging = conn.SelectPaging(select, recordCount, pageNo, pageSize);
             if (paging != null)
             {
                 string imageUrl = null;
@@ -146,7 +146,7 @@ namespace LordaTor.CMSArticle.DAL
 
             select = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", strWhere, order, false, pageSize, pageNo, recordCount, "ID");
 
-            DataPaging paging = conn.SelectPaging(select, pageSize, pageNo, recordCount);
+            DataPaging paging = conn.SelectPaging(select, recordCount, pageNo, pageSize);
             if (paging != null)
             {
                 string imageUrl = null;
@@ -265,7 +265,7 @@ namespace LordaTor.CMSArticle.DAL
 
             select = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", strWhere, order, false, pageSize, pageNo, recordCount, "ID");
 
-            DataPaging paging = conn.SelectPaging(select, pageSize, pageNo, recordCount);
+            DataPaging paging = conn.SelectPaging(select, recordCount, pageNo, pageSize);
             if (paging != null)
             {
                 string imageUrl = null;
@@ -324,7 +324,7 @@ namespace LordaTor.CMSArticle.DAL
 
             select = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", strWhere, order, false, pageSize, pageNo, recordCount, "ID");
 
-            DataPaging paging = conn.SelectPaging(select, pageSize, pageNo, recordCount);
+            DataPaging paging = conn.SelectPaging(select, recordCount, pageNo, pageSize);
             if (paging != null)
             {
                 string imageUrl = null;

@@ -1,6 +1,5 @@
 using System;
 using LordaTor.DBUtility;
-using LordaTor.Model;
 using LordaTor.CMS.DAL;
 namespace LordaTor.CMSArticle.DAL
 {
@@ -101,7 +100,7 @@ namespace LordaTor.CMSArticle.DAL
             // Paging is on ID as the key column. The default order puts lower TopNumber first,
             // then the newest first, with ID desc as a tie-breaker so the page order stays stable.
             sql = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, rowCount, "ID");
-            DataPaging paging = conn.SelectPaging(sql, pageSize, pageNo, rowCount);
+            DataPaging paging = conn.SelectPaging(sql, rowCount, pageNo, pageSize);
             if (paging!=null)
             {
                 string imagevar = null;
@@ -185,7 +184,7 @@ namespace LordaTor.CMSArticle.DAL
             string sql = SqlString.SelectValue(conn.Type, "Article" + siteID, "count(ID)", where, "", "ID");
             int rowCount = conn.SelectInt(sql);
             sql = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, rowCount, "ID");
-            DataPaging paging = conn.SelectPaging(sql, pageSize, pageNo, rowCount);
+            DataPaging paging = conn.SelectPaging(sql, rowCount, pageNo, pageSize);
             if (paging != null)
             {
                 string imagevar = null;
@@ -309,7 +308,7 @@ namespace LordaTor.CMSArticle.DAL
             string sql = SqlString.SelectValue(conn.Type, "Article" + siteID, "count(ID)", where, "", "ID");
             int rowCount = conn.SelectInt(sql);
             sql = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, rowCount, "ID");
-            DataPaging paging = conn.SelectPaging(sql, pageSize, pageNo, rowCount);
+            DataPaging paging = conn.SelectPaging(sql, rowCount, pageNo, pageSize);
             if (paging != null)
             {
                 string imagevar = null;

@@ -49,7 +49,7 @@ namespace LordaTor.CMSArticle.DAL
             int totalCount = connection.SelectInt(sql);
             // Each site has its own table, named "Article" plus siteID.
             sql = SqlString.SelectPaging(connection.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, totalCount, "ID");
-            DataPaging result = connection.SelectPaging(sql, pageSize, pageNo, totalCount);
+            DataPaging result = connection.SelectPaging(sql, totalCount, pageNo, pageSize);
             if (null != result)
             {
                 string strImageUrl = null;
@@ -68,15 +68,15 @@ namespace LordaTor.CMSArticle.DAL
                         result.Value.Rows[i]["Url"] = string.Concat(new object[]
 						{
 							Article._site.GetUrl(siteID),
-							dateTime.Year,
+							dateTime.Value.Year,
 							"/",
-							dateTime.Month,
+							dateTime.Value.Month,
 							"-",
-							dateTime.Day,
+							dateTime.Value.Day,
 							"/3_",
-							dateTime.Hour,
-							dateTime.Minute,
-							dateTime.Second,
+							dateTime.Value.Hour,
+							dateTime.Value.Minute,
+							dateTime.Value.Second,
 							"_",
 							result.Value.Rows[i]["ID"].ToString(),
 							".shtml"
@@ -86,15 +86,15 @@ namespace LordaTor.CMSArticle.DAL
                         result.Value.Rows[i]["WapUrl"] = string.Concat(new object[]
 						{
 							Article._site.GetWapUrl(siteID),
-							dateTime.Year,
+							dateTime.Value.Year,
 							"/",
-							dateTime.Month,
+							dateTime.Value.Month,
 							"-",
-							dateTime.Day,
+							dateTime.Value.Day,
 							"/3_",
-							dateTime.Hour,
-							dateTime.Minute,
-							dateTime.Second,
+							dateTime.Value.Hour,
+							dateTime.Value.Minute,
+							dateTime.Value.Second,
 							"_",
 							result.Value.Rows[i]["ID"].ToString(),
 							".shtml"
@@ -154,13 +154,13 @@ namespace LordaTor.CMSArticle.DAL
         }
         /// <summary>
         /// Same as the overload above, with an optional keyword and creation-date range.
-        /// DateTime.MinValue means a date bound is unset.
+        /// null means a date bound is unset.
         /// </summary>
         public DataPaging GetPaging(int siteID, int channelID, bool isReadChildChannel, bool isDeleted, bool isChecked, bool isPassed, bool isPublished, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int pageSize, int pageNo)
         {
             // With no keyword and no date bounds, the filter is identical to the simpler overload,
             // so the work is passed to it.
-            if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+            if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
             {
                 return this.GetPaging(siteID, channelID, isReadChildChannel, isDeleted, isChecked, isPassed, isPublished, order, pageSize, pageNo);
             }
@@ -251,7 +251,7 @@ namespace LordaTor.CMSArticle.DAL
             }
             // When both bounds are set, BETWEEN includes both ends. When only one is set, the
             // range is open on the other side.
-            if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+            if (minCreateDate != null && maxCreateDate != null)
             {
                 where = string.Concat(new string[]
 				{
@@ -264,13 +264,13 @@ namespace LordaTor.CMSArticle.DAL
             }
             else
             {
-                if (minCreateDate != DateTime.MinValue)
+                if (minCreateDate != null)
                 {
                     where = where + " and CreateDate>=" + FieldValue.DateTime(connection.Type, minCreateDate);
                 }
                 else
                 {
-                    if (maxCreateDate != DateTime.MinValue)
+                    if (maxCreateDate != null)
                     {
                         where = where + " and CreateDate<=" + FieldValue.DateTime(connection.Type, maxCreateDate);
                     }
@@ -279,7 +279,7 @@ namespace LordaTor.CMSArticle.DAL
             string sql = SqlString.SelectValue(connection.Type, "Article" + siteID, "count(ID)", where, "", "ID");
             int totalCount = connection.SelectInt(sql);
             sql = SqlString.SelectPaging(connection.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, totalCount, "ID");
-            DataPaging result = connection.SelectPaging(sql, pageSize, pageNo, totalCount);
+            DataPaging result = connection.SelectPaging(sql, totalCount, pageNo, pageSize);
             if (null != result)
             {
                 string strImageUrl = null;
@@ -294,15 +294,15 @@ namespace LordaTor.CMSArticle.DAL
                         result.Value.Rows[j]["Url"] = string.Concat(new object[]
 						{
 							Article._site.GetUrl(siteID),
-							dateTime.Year,
+							dateTime.Value.Year,
 							"/",
-							dateTime.Month,
+							dateTime.Value.Month,
 							"-",
-							dateTime.Day,
+							dateTime.Value.Day,
 							"/3_",
-							dateTime.Hour,
-							dateTime.Minute,
-							dateTime.Second,
+							dateTime.Value.Hour,
+							dateTime.Value.Minute,
+							dateTime.Value.Second,
 							"_",
 							result.Value.Rows[j]["ID"].ToString(),
 							".shtml"
@@ -310,15 +310,15 @@ namespace LordaTor.CMSArticle.DAL
                         result.Value.Rows[j]["WapUrl"] = string.Concat(new object[]
 						{
 							Article._site.GetWapUrl(siteID),
-							dateTime.Year,
+							dateTime.Value.Year,
 							"/",
-							dateTime.Month,
+							dateTime.Value.Month,
 							"-",
-							dateTime.Day,
+							dateTime.Value.Day,
 							"/3_",
-							dateTime.Hour,
-							dateTime.Minute,
-							dateTime.Second,
+							dateTime.Value.Hour,
+							dateTime.Value.Minute,
+							dateTime.Value.Second,
 							"_",
 							result.Value.Rows[j]["ID"].ToString(),
 							".shtml"
@@ -380,7 +380,7 @@ namespace LordaTor.CMSArticle.DAL
             string sql = SqlString.SelectValue(connection.Type, "Article" + siteID, "count(ID)", where, "", "ID");
             int totalCount = connection.SelectInt(sql);
             sql = SqlString.SelectPaging(connection.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, totalCount, "ID");
-            DataPaging result = connection.SelectPaging(sql, pageSize, pageNo, totalCount);
+            DataPaging result = connection.SelectPaging(sql, totalCount, pageNo, pageSize);
             if (null != result)
             {
                 string strImageUrl = null;
@@ -395,15 +395,15 @@ namespace LordaTor.CMSArticle.DAL
                         result.Value.Rows[i]["Url"] = string.Concat(new object[]
 						{
 							Article._site.GetUrl(siteID),
-							dateTime.Year,
+							dateTime.Value.Year,
 							"/",
-							dateTime.Month,
+							dateTime.Value.Month,
 							"-",
-							dateTime.Day,
+							dateTime.Value.Day,
 							"/3_",
-							dateTime.Hour,
-							dateTime.Minute,
-							dateTime.Second,
+							dateTime.Value.Hour,
+							dateTime.Value.Minute,
+							dateTime.Value.Second,
 							"_",
 							result.Value.Rows[i]["ID"].ToString(),
 							".shtml"
@@ -411,15 +411,15 @@ namespace LordaTor.CMSArticle.DAL
                         result.Value.Rows[i]["WapUrl"] = string.Concat(new object[]
 						{
 							Article._site.GetWapUrl(siteID),
-							dateTime.Year,
+							dateTime.Value.Year,
 							"/",
-							dateTime.Month,
+							dateTime.Value.Month,
 							"-",
-							dateTime.Day,
+							dateTime.Value.Day,
 							"/3_",
-							dateTime.Hour,
-							dateTime.Minute,
-							dateTime.Second,
+							dateTime.Value.Hour,
+							dateTime.Value.Minute,
+							dateTime.Value.Second,
 							"_",
 							result.Value.Rows[i]["ID"].ToString(),
 							".shtml"

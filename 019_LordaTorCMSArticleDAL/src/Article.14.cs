@@ -87,7 +87,7 @@ namespace LordaTor.CMSArticle.DAL
             sql = SqlString.SelectPaging(conn.Type,
                 "Article" + siteID,
                 "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", condition, order, false, pageSize, pageNo, recordCount, "ID");
-            paging = conn.SelectPaging(sql, pageSize, pageNo, recordCount);
+            paging = conn.SelectPaging(sql, recordCount, pageNo, pageSize);
             #region 数据整理
 
             // When no page comes back, null is passed straight through to the caller.
@@ -180,7 +180,7 @@ namespace LordaTor.CMSArticle.DAL
             sql = SqlString.SelectPaging(conn.Type,
                 "Article" + siteID,
                 "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", condition, order, false, pageSize, pageNo, recordCount, "ID");
-            paging = conn.SelectPaging(sql, pageSize, pageNo, recordCount);
+            paging = conn.SelectPaging(sql, recordCount, pageNo, pageSize);
             #region 数据整理
 
             if (paging != null)
@@ -292,7 +292,7 @@ namespace LordaTor.CMSArticle.DAL
             sql = SqlString.SelectPaging(conn.Type,
                 "Article" + siteID,
                 "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", condition, order, false, pageSize, pageNo, recordCount, "ID");
-            paging = conn.SelectPaging(sql, pageSize, pageNo, recordCount);
+            paging = conn.SelectPaging(sql, recordCount, pageNo, pageSize);
 
             #region 数据整理
 

@@ -49,7 +49,7 @@ namespace LordaTor.CMSArticle.DAL
             int count = conn.SelectInt(sql);
             sql = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", condition, order, false, pageSize, pageNo, count, "ID");
             //读取
-            DataPaging dp = conn.SelectPaging(sql, pageSize, pageNo, count);
+            DataPaging dp = conn.SelectPaging(sql, count, pageNo, pageSize);
             // If no page comes back, null is returned as is, and no links are filled in.
             if (dp != null)
             {
@@ -210,7 +210,7 @@ namespace LordaTor.CMSArticle.DAL
             int count = conn.SelectInt(sql);
             sql = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", condition, order, false, pageSize, pageNo, count, "ID");
             //读取
-            DataPaging dp = conn.SelectPaging(sql, pageSize, pageNo, count);
+            DataPaging dp = conn.SelectPaging(sql, count, pageNo, pageSize);
             if (dp != null)
             {
                 string imageUrl = null;
@@ -295,7 +295,7 @@ namespace LordaTor.CMSArticle.DAL
             int count = conn.SelectInt(sql);
             sql = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", condition, order, false, pageSize, pageNo, count, "ID");
             //读取
-            DataPaging dp = conn.SelectPaging(sql, pageSize, pageNo, count);
+            DataPaging dp = conn.SelectPaging(sql, count, pageNo, pageSize);
             if (dp != null)
             {
                 string imageUrl = null;
@@ -448,7 +448,7 @@ namespace LordaTor.CMSArticle.DAL
             int count = conn.SelectInt(sql);
             sql = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", condition, order, false, pageSize, pageNo, count, "ID");
             //读取
-            DataPaging dp = conn.SelectPaging(sql, pageSize, pageNo, count);
+            DataPaging dp = conn.SelectPaging(sql, count, pageNo, pageSize);
             if (dp != null)
             {
                 string imageUrl = null;

@@ -21,7 +21,7 @@ namespace LordaTor.CMSArticle.DAL
             string sql = SqlString.SelectValue(connection.Type, "Article" + siteID, "count(ID)", where, "", "ID");
             int count = connection.SelectInt(sql);
             sql = SqlString.SelectPaging(connection.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, count, "ID");
-            DataPaging list = connection.SelectPaging(sql, pageSize, pageNo, count);
+            DataPaging list = connection.SelectPaging(sql, count, pageNo, pageSize);
             if (list != null)
             {
                 string value = null;
@@ -34,8 +34,8 @@ namespace LordaTor.CMSArticle.DAL
                     if (string.IsNullOrEmpty(list.Value.Rows[i]["Url"].ToString()))
                     {
                         createDate = Convert.ToDateTime(list.Value.Rows[i]["CreateDate"]);
-                        list.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + createDate.Year + "/" + createDate.Month + "-" + createDate.Day + "/3_" + createDate.Hour + createDate.Minute + createDate.Second + "_" + list.Value.Rows[i]["ID"].ToString() + ".shtml";
-                        list.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + createDate.Year + "/" + createDate.Month + "-" + createDate.Day + "/3_" + createDate.Hour + createDate.Minute + createDate.Second + "_" + list.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        list.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + createDate.Value.Year + "/" + createDate.Value.Month + "-" + createDate.Value.Day + "/3_" + createDate.Value.Hour + createDate.Value.Minute + createDate.Value.Second + "_" + list.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        list.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + createDate.Value.Year + "/" + createDate.Value.Month + "-" + createDate.Value.Day + "/3_" + createDate.Value.Hour + createDate.Value.Minute + createDate.Value.Second + "_" + list.Value.Rows[i]["ID"].ToString() + ".shtml";
                     }
                     else
                     {
@@ -83,7 +83,7 @@ namespace LordaTor.CMSArticle.DAL
             string sql = SqlString.SelectValue(connection.Type, "Article" + siteID, "count(ID)", where, "", "ID");
             int count = connection.SelectInt(sql);
             sql = SqlString.SelectPaging(connection.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, count, "ID");
-            DataPaging list = connection.SelectPaging(sql, pageSize, pageNo, count);
+            DataPaging list = connection.SelectPaging(sql, count, pageNo, pageSize);
             if (list != null)
             {
                 string value = null;
@@ -96,8 +96,8 @@ namespace LordaTor.CMSArticle.DAL
                     if (string.IsNullOrEmpty(list.Value.Rows[i]["Url"].ToString()))
                     {
                         createDate = Convert.ToDateTime(list.Value.Rows[i]["CreateDate"]);
-                        list.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + createDate.Year + "/" + createDate.Month + "-" + createDate.Day + "/3_" + createDate.Hour + createDate.Minute + createDate.Second + "_" + list.Value.Rows[i]["ID"].ToString() + ".shtml";
-                        list.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + createDate.Year + "/" + createDate.Month + "-" + createDate.Day + "/3_" + createDate.Hour + createDate.Minute + createDate.Second + "_" + list.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        list.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + createDate.Value.Year + "/" + createDate.Value.Month + "-" + createDate.Value.Day + "/3_" + createDate.Value.Hour + createDate.Value.Minute + createDate.Value.Second + "_" + list.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        list.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + createDate.Value.Year + "/" + createDate.Value.Month + "-" + createDate.Value.Day + "/3_" + createDate.Value.Hour + createDate.Value.Minute + createDate.Value.Second + "_" + list.Value.Rows[i]["ID"].ToString() + ".shtml";
                     }
                     else
                     {
@@ -180,7 +180,7 @@ namespace LordaTor.CMSArticle.DAL
             string sql = SqlString.SelectValue(connection.Type, "Article" + siteID, "count(ID)", where, "", "ID");
             int count = connection.SelectInt(sql);
             sql = SqlString.SelectPaging(connection.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, count, "ID");
-            DataPaging list = connection.SelectPaging(sql, pageSize, pageNo, count);
+            DataPaging list = connection.SelectPaging(sql, count, pageNo, pageSize);
             if (list != null)
             {
                 string value = null;
@@ -193,8 +193,8 @@ namespace LordaTor.CMSArticle.DAL
                     if (string.IsNullOrEmpty(list.Value.Rows[i]["Url"].ToString()))
                     {
                         createDate = Convert.ToDateTime(list.Value.Rows[i]["CreateDate"]);
-                        list.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + createDate.Year + "/" + createDate.Month + "-" + createDate.Day + "/3_" + createDate.Hour + createDate.Minute + createDate.Second + "_" + list.Value.Rows[i]["ID"].ToString() + ".shtml";
-                        list.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + createDate.Year + "/" + createDate.Month + "-" + createDate.Day + "/3_" + createDate.Hour + createDate.Minute + createDate.Second + "_" + list.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        list.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + createDate.Value.Year + "/" + createDate.Value.Month + "-" + createDate.Value.Day + "/3_" + createDate.Value.Hour + createDate.Value.Minute + createDate.Value.Second + "_" + list.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        list.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + createDate.Value.Year + "/" + createDate.Value.Month + "-" + createDate.Value.Day + "/3_" + createDate.Value.Hour + createDate.Value.Minute + createDate.Value.Second + "_" + list.Value.Rows[i]["ID"].ToString() + ".shtml";
                     }
                     else
                     {

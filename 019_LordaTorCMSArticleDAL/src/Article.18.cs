@@ -10,9 +10,6 @@ namespace LordaTor.CMSArticle.DAL
     /// </summary>
     public partial class Article
     {
-        private static Site _site;
-        private static Server _server;
-
         #region GetImagePaging 图片信息
         /// <summary>
         /// 取得图片信息集
@@ -41,7 +38,7 @@ namespace LordaTor.CMSArticle.DAL
             int count = conn.SelectInt(SQL);
             //按条件取得数据集
             SQL = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlWhere, order, false, pageSize, pageNo, count, "ID");
-            DataPaging dp = conn.SelectPaging(SQL, pageSize, pageNo, count);
+            DataPaging dp = conn.SelectPaging(SQL, count, pageNo, pageSize);
             //格式化链接
             if (dp != null)
             {
@@ -52,8 +49,8 @@ namespace LordaTor.CMSArticle.DAL
                     if (string.IsNullOrEmpty(dp.Value.Rows[i]["Url"].ToString()))
                     {
                         DateTime createDate = Convert.ToDateTime(dp.Value.Rows[i]["CreateDate"]);//创建日期
-                        dp.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + createDate.Year + "/" + createDate.Month + "-" + createDate.Day + "/3_" + createDate.Hour + createDate.Minute + createDate.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
-                        dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + createDate.Year + "/" + createDate.Month + "-" + createDate.Day + "/3_" + createDate.Hour + createDate.Minute + createDate.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        dp.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + createDate.Value.Year + "/" + createDate.Value.Month + "-" + createDate.Value.Day + "/3_" + createDate.Value.Hour + createDate.Value.Minute + createDate.Value.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + createDate.Value.Year + "/" + createDate.Value.Month + "-" + createDate.Value.Day + "/3_" + createDate.Value.Hour + createDate.Value.Minute + createDate.Value.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
                     }
                     else//格式化链接
                     {
@@ -170,7 +167,7 @@ namespace LordaTor.CMSArticle.DAL
             int count = conn.SelectInt(SQL);
             //按条件取得数据集
             SQL = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlWhere, order, false, pageSize, pageNo, count, "ID");
-            DataPaging dp = conn.SelectPaging(SQL, pageSize, pageNo, count);
+            DataPaging dp = conn.SelectPaging(SQL, count, pageNo, pageSize);
             //格式化链接
             if (dp != null)
             {
@@ -181,8 +178,8 @@ namespace LordaTor.CMSArticle.DAL
                     if (string.IsNullOrEmpty(dp.Value.Rows[i]["Url"].ToString()))
                     {
                         DateTime createDate = Convert.ToDateTime(dp.Value.Rows[i]["CreateDate"]);//创建日期
-                        dp.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + createDate.Year + "/" + createDate.Month + "-" + createDate.Day + "/3_" + createDate.Hour + createDate.Minute + createDate.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
-                        dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + createDate.Year + "/" + createDate.Month + "-" + createDate.Day + "/3_" + createDate.Hour + createDate.Minute + createDate.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        dp.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + createDate.Value.Year + "/" + createDate.Value.Month + "-" + createDate.Value.Day + "/3_" + createDate.Value.Hour + createDate.Value.Minute + createDate.Value.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + createDate.Value.Year + "/" + createDate.Value.Month + "-" + createDate.Value.Day + "/3_" + createDate.Value.Hour + createDate.Value.Minute + createDate.Value.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
                     }
                     else//格式化链接
                     {
@@ -240,7 +237,7 @@ namespace LordaTor.CMSArticle.DAL
             int count = conn.SelectInt(SQL);
             //按条件取得数据集
             SQL = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlWhere, order, false, pageSize, pageNo, count, "ID");
-            DataPaging dp = conn.SelectPaging(SQL, pageSize, pageNo, count);
+            DataPaging dp = conn.SelectPaging(SQL, count, pageNo, pageSize);
             //格式化链接
             if (dp != null)
             {
@@ -251,8 +248,8 @@ namespace LordaTor.CMSArticle.DAL
                     if (string.IsNullOrEmpty(dp.Value.Rows[i]["Url"].ToString()))
                     {
                         DateTime createDate = Convert.ToDateTime(dp.Value.Rows[i]["CreateDate"]);//创建日期
-                        dp.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + createDate.Year + "/" + createDate.Month + "-" + createDate.Day + "/3_" + createDate.Hour + createDate.Minute + createDate.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
-                        dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + createDate.Year + "/" + createDate.Month + "-" + createDate.Day + "/3_" + createDate.Hour + createDate.Minute + createDate.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        dp.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + createDate.Value.Year + "/" + createDate.Value.Month + "-" + createDate.Value.Day + "/3_" + createDate.Value.Hour + createDate.Value.Minute + createDate.Value.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + createDate.Value.Year + "/" + createDate.Value.Month + "-" + createDate.Value.Day + "/3_" + createDate.Value.Hour + createDate.Value.Minute + createDate.Value.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
                     }
                     else//格式化链接
                     {

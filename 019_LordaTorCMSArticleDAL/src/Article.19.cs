@@ -103,7 +103,7 @@ namespace LordaTor.CMSArticle.DAL
 			cmd=SqlString.SelectPaging(connection.Type,"Article"+siteID,
 			"ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",
 			condition,order,false,pageSize,pageNo,pagingCount,"ID");
-			DataPaging dataPaging=connection.SelectPaging(cmd,pageSize,pageNo,pagingCount);
+			DataPaging dataPaging=connection.SelectPaging(cmd,pagingCount,pageNo,pageSize);
 			if(dataPaging!=null)
 			{
 				string imageUrl=null;
@@ -183,7 +183,7 @@ namespace LordaTor.CMSArticle.DAL
 			cmd=SqlString.SelectPaging(connection.Type,"Article"+siteID,
 			"ID,ChannelID,Title,TitleStyle,GetMedia,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",
 			condition,order,false,pageSize,pageNo,pagingCount,"ID");
-			DataPaging dataPaging=connection.SelectPaging(cmd,pageSize,pageNo,pagingCount);
+			DataPaging dataPaging=connection.SelectPaging(cmd,pagingCount,pageNo,pageSize);
 			if(dataPaging!=null)
 			{
 				string imageUrl=null;
@@ -315,7 +315,7 @@ namespace LordaTor.CMSArticle.DAL
 			cmd=SqlString.SelectPaging(connection.Type,"Article"+siteID,
 			"ID,ChannelID,Title,TitleStyle,GetMedia,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",
 			condition,order,false,pageSize,pageNo,pagingCount,"ID");
-			DataPaging dataPaging=connection.SelectPaging(cmd,pageSize,pageNo,pagingCount);
+			DataPaging dataPaging=connection.SelectPaging(cmd,pagingCount,pageNo,pageSize);
 			if(dataPaging!=null)
 			{
 				string imageUrl=null;

@@ -177,6 +177,7 @@ namespace LordaTor.CMSArticle.DAL
             sql = SqlString.DropTable(connectionType, tableName);
 
             connection.DropTable(sql);
+            _dataIndex.Remove(siteID);
         }
 
         public bool Exists(int siteID, int channelID)
@@ -360,7 +361,7 @@ namespace LordaTor.CMSArticle.DAL
 
                 for (int i = 0; i < dataTable.Rows.Count; i++)
                 {
-                    _ids[i] = Convert.ToInt32(dataTable.Rows[i]["ID"]);
+                    _ids[i] = System.Convert.ToInt32(dataTable.Rows[i]["ID"]);
                 }
                 return _ids;
             }

@@ -31,7 +31,7 @@ namespace LordaTor.CMSArticle.DAL
             int cnt = conn.SelectInt(sql);
 
             sql = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,GetMedia,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlWhere, order, false, pageSize, pageNo, cnt, "ID");
-            DataPaging dataPaging = conn.SelectPaging(sql, pageSize, pageNo, cnt);
+            DataPaging dataPaging = conn.SelectPaging(sql, cnt, pageNo, pageSize);
             if (dataPaging != null)
             {
                 string imageUrl = null;
@@ -42,8 +42,8 @@ namespace LordaTor.CMSArticle.DAL
                     if (string.IsNullOrEmpty(dataPaging.Value.Rows[i]["Url"].ToString()))
                     {
                         time = Convert.ToDateTime(dataPaging.Value.Rows[i]["CreateDate"]);
-                        dataPaging.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + "" + time.Year + "/" + time.Month + "-" + time.Day + "/3_" + time.Hour + time.Minute + time.Second + "_" + dataPaging.Value.Rows[i]["ID"] + ".shtml";
-                        dataPaging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + "" + time.Year + "/" + time.Month + "-" + time.Day + "/3_" + time.Hour + time.Minute + time.Second + "_" + dataPaging.Value.Rows[i]["ID"] + ".shtml";
+                        dataPaging.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + "" + time.Value.Year + "/" + time.Value.Month + "-" + time.Value.Day + "/3_" + time.Value.Hour + time.Value.Minute + time.Value.Second + "_" + dataPaging.Value.Rows[i]["ID"] + ".shtml";
+                        dataPaging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + "" + time.Value.Year + "/" + time.Value.Month + "-" + time.Value.Day + "/3_" + time.Value.Hour + time.Value.Minute + time.Value.Second + "_" + dataPaging.Value.Rows[i]["ID"] + ".shtml";
                     }
                     else
                     {
@@ -76,7 +76,7 @@ namespace LordaTor.CMSArticle.DAL
         /// </summary>
         public DataPaging GetMediaPaging(int siteID, bool isDeleted, bool isChecked, bool isPassed, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int pageSize, int pageNo)
         {
-            if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+            if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
             {
                 return GetMediaPaging(siteID, isDeleted, isChecked, isPassed, order, pageSize, pageNo);   
             }
@@ -137,15 +137,15 @@ namespace LordaTor.CMSArticle.DAL
                                     + ")";
                 }
             }
-            if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+            if (minCreateDate != null && maxCreateDate != null)
             {
                 sqlWhere += " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
-            else if (minCreateDate != DateTime.MinValue)
+            else if (minCreateDate != null)
             {
                 sqlWhere += " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
             }
-            else if (maxCreateDate != DateTime.MinValue)
+            else if (maxCreateDate != null)
             {
                 sqlWhere += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
@@ -154,7 +154,7 @@ namespace LordaTor.CMSArticle.DAL
             int cnt = conn.SelectInt(sql);
 
             sql = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,GetMedia,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlWhere, order, false, pageSize, pageNo, cnt, "ID");
-            DataPaging dataPaging = conn.SelectPaging(sql, pageSize, pageNo, cnt);
+            DataPaging dataPaging = conn.SelectPaging(sql, cnt, pageNo, pageSize);
             if (dataPaging != null)
             {
                 string imageUrl = null;
@@ -165,8 +165,8 @@ namespace LordaTor.CMSArticle.DAL
                     if (string.IsNullOrEmpty(dataPaging.Value.Rows[i]["Url"].ToString()))
                     {
                         time = Convert.ToDateTime(dataPaging.Value.Rows[i]["CreateDate"]);
-                        dataPaging.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + "" + time.Year + "/" + time.Month + "-" + time.Day + "/3_" + time.Hour + time.Minute + time.Second + "_" + dataPaging.Value.Rows[i]["ID"] + ".shtml";
-                        dataPaging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + "" + time.Year + "/" + time.Month + "-" + time.Day + "/3_" + time.Hour + time.Minute + time.Second + "_" + dataPaging.Value.Rows[i]["ID"] + ".shtml";
+                        dataPaging.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + "" + time.Value.Year + "/" + time.Value.Month + "-" + time.Value.Day + "/3_" + time.Value.Hour + time.Value.Minute + time.Value.Second + "_" + dataPaging.Value.Rows[i]["ID"] + ".shtml";
+                        dataPaging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + "" + time.Value.Year + "/" + time.Value.Month + "-" + time.Value.Day + "/3_" + time.Value.Hour + time.Value.Minute + time.Value.Second + "_" + dataPaging.Value.Rows[i]["ID"] + ".shtml";
                     }
                     else
                     {
@@ -215,7 +215,7 @@ namespace LordaTor.CMSArticle.DAL
             int cnt = conn.SelectInt(sql);
 
             sql = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,GetMedia,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlWhere, order, false, pageSize, pageNo, cnt, "ID");
-            DataPaging dataPaging = conn.SelectPaging(sql, pageSize, pageNo, cnt);
+            DataPaging dataPaging = conn.SelectPaging(sql, cnt, pageNo, pageSize);
             if (dataPaging != null)
             {
                 string imageUrl = null;
@@ -226,8 +226,8 @@ namespace LordaTor.CMSArticle.DAL
                     if (string.IsNullOrEmpty(dataPaging.Value.Rows[i]["Url"].ToString()))
                     {
                         time = Convert.ToDateTime(dataPaging.Value.Rows[i]["CreateDate"]);
-                        dataPaging.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + "" + time.Year + "/" + time.Month + "-" + time.Day + "/3_" + time.Hour + time.Minute + time.Second + "_" + dataPaging.Value.Rows[i]["ID"] + ".shtml";
-                        dataPaging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + "" + time.Year + "/" + time.Month + "-" + time.Day + "/3_" + time.Hour + time.Minute + time.Second + "_" + dataPaging.Value.Rows[i]["ID"] + ".shtml";
+                        dataPaging.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + "" + time.Value.Year + "/" + time.Value.Month + "-" + time.Value.Day + "/3_" + time.Value.Hour + time.Value.Minute + time.Value.Second + "_" + dataPaging.Value.Rows[i]["ID"] + ".shtml";
+                        dataPaging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + "" + time.Value.Year + "/" + time.Value.Month + "-" + time.Value.Day + "/3_" + time.Value.Hour + time.Value.Minute + time.Value.Second + "_" + dataPaging.Value.Rows[i]["ID"] + ".shtml";
                     }
                     else
                     {

@@ -14,7 +14,7 @@ namespace LordaTor.CMSArticle.DAL
         ///</summary>
         public DataPaging GetMediaPaging(int siteID, bool isReadChildSite, bool isDeleted, bool isChecked, bool isPassed, bool isPublished, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int pageSize, int pageNo)
         {
-            if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+            if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
             {
                 return GetMediaPaging(siteID, isReadChildSite, isDeleted, isChecked, isPassed, isPublished, order, pageSize, pageNo);
             }
@@ -70,15 +70,15 @@ namespace LordaTor.CMSArticle.DAL
                     where += " and (Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Author like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Content like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword.Replace("<", "&lt;").Replace(">", "&gt;")) + "%") + ")";
                 }
             }
-            if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+            if (minCreateDate != null && maxCreateDate != null)
             {
                 where += " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
-            else if (minCreateDate != DateTime.MinValue)
+            else if (minCreateDate != null)
             {
                 where += " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
             }
-            else if (maxCreateDate != DateTime.MinValue)
+            else if (maxCreateDate != null)
             {
                 where += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
@@ -88,7 +88,7 @@ namespace LordaTor.CMSArticle.DAL
 
             //分页
             sql = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,GetMedia,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, rowCount, "ID");
-            DataPaging dp = conn.SelectPaging(sql, pageSize, pageNo, rowCount);
+            DataPaging dp = conn.SelectPaging(sql, rowCount, pageNo, pageSize);
 
             if (dp != null)
             {
@@ -104,8 +104,8 @@ namespace LordaTor.CMSArticle.DAL
                     if (string.IsNullOrEmpty(dp.Value.Rows[i]["Url"].ToString()))
                     {
                         DateTime y = Convert.ToDateTime(dp.Value.Rows[i]["CreateDate"]);
-                        dp.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + y.Year + "/" + y.Month + "-" + y.Day + "/3_" + y.Hour + y.Minute + y.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
-                        dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + y.Year + "/" + y.Month + "-" + y.Day + "/3_" + y.Hour + y.Minute + y.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        dp.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + y.Value.Year + "/" + y.Value.Month + "-" + y.Value.Day + "/3_" + y.Value.Hour + y.Value.Minute + y.Value.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + y.Value.Year + "/" + y.Value.Month + "-" + y.Value.Day + "/3_" + y.Value.Hour + y.Value.Minute + y.Value.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
                     }
                     else
                     {
@@ -168,7 +168,7 @@ namespace LordaTor.CMSArticle.DAL
 
             //分页
             sql = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,GetMedia,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, rowCount, "ID");
-            DataPaging dp = conn.SelectPaging(sql, pageSize, pageNo, rowCount);
+            DataPaging dp = conn.SelectPaging(sql, rowCount, pageNo, pageSize);
 
             if (dp != null)
             {
@@ -184,8 +184,8 @@ namespace LordaTor.CMSArticle.DAL
                     if (string.IsNullOrEmpty(dp.Value.Rows[i]["Url"].ToString()))
                     {
                         DateTime y = Convert.ToDateTime(dp.Value.Rows[i]["CreateDate"]);
-                        dp.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + y.Year + "/" + y.Month + "-" + y.Day + "/3_" + y.Hour + y.Minute + y.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
-                        dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + y.Year + "/" + y.Month + "-" + y.Day + "/3_" + y.Hour + y.Minute + y.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        dp.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + y.Value.Year + "/" + y.Value.Month + "-" + y.Value.Day + "/3_" + y.Value.Hour + y.Value.Minute + y.Value.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + y.Value.Year + "/" + y.Value.Month + "-" + y.Value.Day + "/3_" + y.Value.Hour + y.Value.Minute + y.Value.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
                     }
                     else
                     {
@@ -221,7 +221,7 @@ namespace LordaTor.CMSArticle.DAL
         ///</summary>
         public DataPaging GetMediaPaging(int siteID, int channelID, bool isReadChildChannel, bool isDeleted, bool isChecked, bool isPassed, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int pageSize, int pageNo)
         {
-            if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+            if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
             {
                 return GetMediaPaging(siteID, channelID, isReadChildChannel, isDeleted, isChecked, isPassed, order, pageSize, pageNo);
             }
@@ -286,15 +286,15 @@ namespace LordaTor.CMSArticle.DAL
                     where += " and (Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Author like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Content like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword.Replace("<", "&lt;").Replace(">", "&gt;")) + "%") + ")";
                 }
             }
-            if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+            if (minCreateDate != null && maxCreateDate != null)
             {
                 where += " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
-            else if (minCreateDate != DateTime.MinValue)
+            else if (minCreateDate != null)
             {
                 where += " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
             }
-            else if (maxCreateDate != DateTime.MinValue)
+            else if (maxCreateDate != null)
             {
                 where += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
@@ -305,7 +305,7 @@ namespace LordaTor.CMSArticle.DAL
 
             //分页
             sql = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,GetMedia,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, rowCount, "ID");
-            DataPaging dp = conn.SelectPaging(sql, pageSize, pageNo, rowCount);
+            DataPaging dp = conn.SelectPaging(sql, rowCount, pageNo, pageSize);
 
             if (dp != null)
             {
@@ -321,8 +321,8 @@ namespace LordaTor.CMSArticle.DAL
                     if (string.IsNullOrEmpty(dp.Value.Rows[i]["Url"].ToString()))
                     {
                         DateTime y = Convert.ToDateTime(dp.Value.Rows[i]["CreateDate"]);
-                        dp.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + y.Year + "/" + y.Month + "-" + y.Day + "/3_" + y.Hour + y.Minute + y.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
-                        dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + y.Year + "/" + y.Month + "-" + y.Day + "/3_" + y.Hour + y.Minute + y.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        dp.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + y.Value.Year + "/" + y.Value.Month + "-" + y.Value.Day + "/3_" + y.Value.Hour + y.Value.Minute + y.Value.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + y.Value.Year + "/" + y.Value.Month + "-" + y.Value.Day + "/3_" + y.Value.Hour + y.Value.Minute + y.Value.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
                     }
                     else
                     {

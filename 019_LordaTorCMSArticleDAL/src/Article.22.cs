@@ -60,7 +60,7 @@ namespace LordaTor.CMSArticle.DAL
 										"Article"+siteID,
 										"ID,ChannelID,Title,TitleStyle,GetMedia,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",
 										condition,order,false,pageSize,pageNo,recordCount,"ID");
-			DataPaging result = conn.SelectPaging(sql,pageSize,pageNo,recordCount);
+			DataPaging result = conn.SelectPaging(sql,recordCount,pageNo,pageSize);
 			if (result != null)
 			{
 				string imageField = null;
@@ -72,8 +72,8 @@ namespace LordaTor.CMSArticle.DAL
 					if (string.IsNullOrEmpty(result.Value.Rows[i]["Url"].ToString()))
 					{
 						DateTime createDate = Convert.ToDateTime(result.Value.Rows[i]["CreateDate"]);
-						result.Value.Rows[i]["Url"] = _site.GetUrl(siteID)+createDate.Year+"/"+createDate.Month+"-"+createDate.Day+"/3_"+createDate.Hour+createDate.Minute+createDate.Second+"_"+result.Value.Rows[i]["ID"].ToString()+".shtml";
-						result.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID)+createDate.Year+"/"+createDate.Month+"-"+createDate.Day+"/3_"+createDate.Hour+createDate.Minute+createDate.Second+"_"+result.Value.Rows[i]["ID"].ToString()+".shtml";
+						result.Value.Rows[i]["Url"] = _site.GetUrl(siteID)+createDate.Value.Year+"/"+createDate.Value.Month+"-"+createDate.Value.Day+"/3_"+createDate.Value.Hour+createDate.Value.Minute+createDate.Value.Second+"_"+result.Value.Rows[i]["ID"].ToString()+".shtml";
+						result.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID)+createDate.Value.Year+"/"+createDate.Value.Month+"-"+createDate.Value.Day+"/3_"+createDate.Value.Hour+createDate.Value.Minute+createDate.Value.Second+"_"+result.Value.Rows[i]["ID"].ToString()+".shtml";
 					}
 					else
 					{
@@ -227,7 +227,7 @@ namespace LordaTor.CMSArticle.DAL
 										"Article"+siteID,
 										"ID,ChannelID,Title,TitleStyle,GetMedia,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",
 										condition,order,false,pageSize,pageNo,recordCount,"ID");
-			DataPaging result = conn.SelectPaging(sql,pageSize,pageNo,recordCount);
+			DataPaging result = conn.SelectPaging(sql,recordCount,pageNo,pageSize);
 			if (result != null)
 			{
 				string imageField = null;
@@ -239,8 +239,8 @@ namespace LordaTor.CMSArticle.DAL
 					if (string.IsNullOrEmpty(result.Value.Rows[i]["Url"].ToString()))
 					{
 						DateTime createDate = Convert.ToDateTime(result.Value.Rows[i]["CreateDate"]);
-						result.Value.Rows[i]["Url"] = _site.GetUrl(siteID)+createDate.Year+"/"+createDate.Month+"-"+createDate.Day+"/3_"+createDate.Hour+createDate.Minute+createDate.Second+"_"+result.Value.Rows[i]["ID"].ToString()+".shtml";
-						result.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID)+createDate.Year+"/"+createDate.Month+"-"+createDate.Day+"/3_"+createDate.Hour+createDate.Minute+createDate.Second+"_"+result.Value.Rows[i]["ID"].ToString()+".shtml";
+						result.Value.Rows[i]["Url"] = _site.GetUrl(siteID)+createDate.Value.Year+"/"+createDate.Value.Month+"-"+createDate.Value.Day+"/3_"+createDate.Value.Hour+createDate.Value.Minute+createDate.Value.Second+"_"+result.Value.Rows[i]["ID"].ToString()+".shtml";
+						result.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID)+createDate.Value.Year+"/"+createDate.Value.Month+"-"+createDate.Value.Day+"/3_"+createDate.Value.Hour+createDate.Value.Minute+createDate.Value.Second+"_"+result.Value.Rows[i]["ID"].ToString()+".shtml";
 					}
 					else
 					{
@@ -312,7 +312,7 @@ namespace LordaTor.CMSArticle.DAL
 										"Article"+siteID,
 										"ID,ChannelID,Title,TitleStyle,GetMedia,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",
 										condition,order,false,pageSize,pageNo,recordCount,"ID");
-			DataPaging result = conn.SelectPaging(sql,pageSize,pageNo,recordCount);
+			DataPaging result = conn.SelectPaging(sql,recordCount,pageNo,pageSize);
 			if (result != null)
 			{
 				string imageField = null;
@@ -324,8 +324,8 @@ namespace LordaTor.CMSArticle.DAL
 					if (string.IsNullOrEmpty(result.Value.Rows[i]["Url"].ToString()))
 					{
 						DateTime createDate = Convert.ToDateTime(result.Value.Rows[i]["CreateDate"]);
-						result.Value.Rows[i]["Url"] = _site.GetUrl(siteID)+createDate.Year+"/"+createDate.Month+"-"+createDate.Day+"/3_"+createDate.Hour+createDate.Minute+createDate.Second+"_"+result.Value.Rows[i]["ID"].ToString()+".shtml";
-						result.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID)+createDate.Year+"/"+createDate.Month+"-"+createDate.Day+"/3_"+createDate.Hour+createDate.Minute+createDate.Second+"_"+result.Value.Rows[i]["ID"].ToString()+".shtml";
+						result.Value.Rows[i]["Url"] = _site.GetUrl(siteID)+createDate.Value.Year+"/"+createDate.Value.Month+"-"+createDate.Value.Day+"/3_"+createDate.Value.Hour+createDate.Value.Minute+createDate.Value.Second+"_"+result.Value.Rows[i]["ID"].ToString()+".shtml";
+						result.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID)+createDate.Value.Year+"/"+createDate.Value.Month+"-"+createDate.Value.Day+"/3_"+createDate.Value.Hour+createDate.Value.Minute+createDate.Value.Second+"_"+result.Value.Rows[i]["ID"].ToString()+".shtml";
 					}
 					else
 					{

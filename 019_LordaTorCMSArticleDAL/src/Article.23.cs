@@ -106,7 +106,7 @@ namespace LordaTor.CMSArticle.DAL
             // below reads and rewrites them.
             sqlString = SqlString.SelectPaging(helper.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,GetMedia,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, records, "ID");
 
-            DataPaging paging = helper.SelectPaging(sqlString, pageSize, pageNo, records);
+            DataPaging paging = helper.SelectPaging(sqlString, records, pageNo, pageSize);
 
             // A null result is returned as it is, without address resolution.
             if (paging != null)
@@ -129,8 +129,8 @@ namespace LordaTor.CMSArticle.DAL
                         // and they share one path. Hour, minute and second are joined without zero
                         // padding, so 09:05:07 gives "957", and the row ID keeps the path
                         // distinct.
-                        paging.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + date.Year + "/" + date.Month + "-" + date.Day + "/3_" + date.Hour + date.Minute + date.Second + "_" + paging.Value.Rows[i]["ID"].ToString() + ".shtml";
-                        paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + date.Year + "/" + date.Month + "-" + date.Day + "/3_" + date.Hour + date.Minute + date.Second + "_" + paging.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        paging.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + date.Value.Year + "/" + date.Value.Month + "-" + date.Value.Day + "/3_" + date.Value.Hour + date.Value.Minute + date.Value.Second + "_" + paging.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + date.Value.Year + "/" + date.Value.Month + "-" + date.Value.Day + "/3_" + date.Value.Hour + date.Value.Minute + date.Value.Second + "_" + paging.Value.Rows[i]["ID"].ToString() + ".shtml";
                     }
                     else
                     {
@@ -201,7 +201,7 @@ namespace LordaTor.CMSArticle.DAL
             // The count uses the same where clause and is passed to both paging calls below.
             int records = helper.SelectInt(sqlString);
             sqlString = SqlString.SelectPaging(helper.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,GetMedia,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, records, "ID");
-            DataPaging paging = helper.SelectPaging(sqlString, pageSize, pageNo, records);
+            DataPaging paging = helper.SelectPaging(sqlString, records, pageNo, pageSize);
             if (paging != null)
             {
                 string slices = null;
@@ -218,8 +218,8 @@ namespace LordaTor.CMSArticle.DAL
                     if (string.IsNullOrEmpty(paging.Value.Rows[i]["Url"].ToString()))
                     {
                         date = Convert.ToDateTime(paging.Value.Rows[i]["CreateDate"]);
-                        paging.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + date.Year + "/" + date.Month + "-" + date.Day + "/3_" + date.Hour + date.Minute + date.Second + "_" + paging.Value.Rows[i]["ID"].ToString() + ".shtml";
-                        paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + date.Year + "/" + date.Month + "-" + date.Day + "/3_" + date.Hour + date.Minute + date.Second + "_" + paging.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        paging.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + date.Value.Year + "/" + date.Value.Month + "-" + date.Value.Day + "/3_" + date.Value.Hour + date.Value.Minute + date.Value.Second + "_" + paging.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + date.Value.Year + "/" + date.Value.Month + "-" + date.Value.Day + "/3_" + date.Value.Hour + date.Value.Minute + date.Value.Second + "_" + paging.Value.Rows[i]["ID"].ToString() + ".shtml";
                     }
                     else
                     {
@@ -331,7 +331,7 @@ namespace LordaTor.CMSArticle.DAL
 
             sqlString = SqlString.SelectPaging(helper.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,GetMedia,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, records, "ID");
 
-            DataPaging paging = helper.SelectPaging(sqlString, pageSize, pageNo, records);
+            DataPaging paging = helper.SelectPaging(sqlString, records, pageNo, pageSize);
 
             if (paging != null)
             {
@@ -347,8 +347,8 @@ namespace LordaTor.CMSArticle.DAL
                     if (string.IsNullOrEmpty(paging.Value.Rows[i]["Url"].ToString()))
                     {
                         date = Convert.ToDateTime(paging.Value.Rows[i]["CreateDate"]);
-                        paging.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + date.Year + "/" + date.Month + "-" + date.Day + "/3_" + date.Hour + date.Minute + date.Second + "_" + paging.Value.Rows[i]["ID"].ToString() + ".shtml";
-                        paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + date.Year + "/" + date.Month + "-" + date.Day + "/3_" + date.Hour + date.Minute + date.Second + "_" + paging.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        paging.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + date.Value.Year + "/" + date.Value.Month + "-" + date.Value.Day + "/3_" + date.Value.Hour + date.Value.Minute + date.Value.Second + "_" + paging.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + date.Value.Year + "/" + date.Value.Month + "-" + date.Value.Day + "/3_" + date.Value.Hour + date.Value.Minute + date.Value.Second + "_" + paging.Value.Rows[i]["ID"].ToString() + ".shtml";
                     }
                     else
                     {

@@ -32,7 +32,7 @@ namespace LordaTor.CMSArticle.DAL
             int totalNumber = connection.SelectInt(sql);
 
             sql = SqlString.SelectPaging(connection.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsOther,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", strExpression, order, false, pageSize, pageNo, totalNumber, "ID");
-            DataPaging dp = connection.SelectPaging(sql, pageSize, pageNo, totalNumber);
+            DataPaging dp = connection.SelectPaging(sql, totalNumber, pageNo, pageSize);
 
             if (dp != null)
             {
@@ -50,8 +50,8 @@ namespace LordaTor.CMSArticle.DAL
                     {
                         dtTime = Convert.ToDateTime(dp.Value.Rows[i]["CreateDate"]);
                         //不存在
-                        dp.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + dtTime.Year + "/" + dtTime.Month + "-" + dtTime.Day + "/3_" + dtTime.Hour + dtTime.Minute + dtTime.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
-                        dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + dtTime.Year + "/" + dtTime.Month + "-" + dtTime.Day + "/3_" + dtTime.Hour + dtTime.Minute + dtTime.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        dp.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + dtTime.Value.Year + "/" + dtTime.Value.Month + "-" + dtTime.Value.Day + "/3_" + dtTime.Value.Hour + dtTime.Value.Minute + dtTime.Value.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + dtTime.Value.Year + "/" + dtTime.Value.Month + "-" + dtTime.Value.Day + "/3_" + dtTime.Value.Hour + dtTime.Value.Minute + dtTime.Value.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
                     }
                     else
                     {
@@ -97,7 +97,7 @@ namespace LordaTor.CMSArticle.DAL
         public DataPaging GetOtherPaging(int siteID, bool isDeleted, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int pageSize, int pageNo)
         {
             //如果没有检索条件
-            if (string.IsNullOrEmpty(keyword) && minCreateDate == Null.DateTime && maxCreateDate == Null.DateTime)
+            if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
                 return GetOtherPaging(siteID, isDeleted, order, pageSize, pageNo);
 
             //关联站点
@@ -146,15 +146,15 @@ namespace LordaTor.CMSArticle.DAL
             }
 
             //创建日期
-            if (minCreateDate != Null.DateTime && maxCreateDate != Null.DateTime)
+            if (minCreateDate != null && maxCreateDate != null)
             {
                 strExpression += " and CreateDate between " + FieldValue.DateTime(connection.Type, minCreateDate) + " and " + FieldValue.DateTime(connection.Type, maxCreateDate);
             }
-            else if (minCreateDate != Null.DateTime)
+            else if (minCreateDate != null)
             {
                 strExpression += " and CreateDate>=" + FieldValue.DateTime(connection.Type, minCreateDate);
             }
-            else if (maxCreateDate != Null.DateTime)
+            else if (maxCreateDate != null)
             {
                 strExpression += " and CreateDate<=" + FieldValue.DateTime(connection.Type, maxCreateDate);
             }
@@ -162,7 +162,7 @@ namespace LordaTor.CMSArticle.DAL
             int totalNumber = connection.SelectInt(sql);
 
             sql = SqlString.SelectPaging(connection.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsOther,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", strExpression, order, false, pageSize, pageNo, totalNumber, "ID");
-            DataPaging dp = connection.SelectPaging(sql, pageSize, pageNo, totalNumber);
+            DataPaging dp = connection.SelectPaging(sql, totalNumber, pageNo, pageSize);
 
             if (dp != null)
             {
@@ -180,8 +180,8 @@ namespace LordaTor.CMSArticle.DAL
                     {
                         dtTime = Convert.ToDateTime(dp.Value.Rows[i]["CreateDate"]);
                         //不存在
-                        dp.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + dtTime.Year + "/" + dtTime.Month + "-" + dtTime.Day + "/3_" + dtTime.Hour + dtTime.Minute + dtTime.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
-                        dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + dtTime.Year + "/" + dtTime.Month + "-" + dtTime.Day + "/3_" + dtTime.Hour + dtTime.Minute + dtTime.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        dp.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + dtTime.Value.Year + "/" + dtTime.Value.Month + "-" + dtTime.Value.Day + "/3_" + dtTime.Value.Hour + dtTime.Value.Minute + dtTime.Value.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + dtTime.Value.Year + "/" + dtTime.Value.Month + "-" + dtTime.Value.Day + "/3_" + dtTime.Value.Hour + dtTime.Value.Minute + dtTime.Value.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
                     }
                     else
                     {
@@ -237,7 +237,7 @@ namespace LordaTor.CMSArticle.DAL
             int totalNumber = connection.SelectInt(sql);
 
             sql = SqlString.SelectPaging(connection.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsOther,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", strExpression, order, false, pageSize, pageNo, totalNumber, "ID");
-            DataPaging dp = connection.SelectPaging(sql, pageSize, pageNo, totalNumber);
+            DataPaging dp = connection.SelectPaging(sql, totalNumber, pageNo, pageSize);
 
             if (dp != null)
             {
@@ -254,8 +254,8 @@ namespace LordaTor.CMSArticle.DAL
                     {
                         dtTime = Convert.ToDateTime(dp.Value.Rows[i]["CreateDate"]);
                         //不存在
-                        dp.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + dtTime.Year + "/" + dtTime.Month + "-" + dtTime.Day + "/3_" + dtTime.Hour + dtTime.Minute + dtTime.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
-                        dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + dtTime.Year + "/" + dtTime.Month + "-" + dtTime.Day + "/3_" + dtTime.Hour + dtTime.Minute + dtTime.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        dp.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + dtTime.Value.Year + "/" + dtTime.Value.Month + "-" + dtTime.Value.Day + "/3_" + dtTime.Value.Hour + dtTime.Value.Minute + dtTime.Value.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + dtTime.Value.Year + "/" + dtTime.Value.Month + "-" + dtTime.Value.Day + "/3_" + dtTime.Value.Hour + dtTime.Value.Minute + dtTime.Value.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
                     }
                     else
                     {
@@ -302,7 +302,7 @@ namespace LordaTor.CMSArticle.DAL
         public DataPaging GetOtherPaging(int siteID, bool isDeleted, bool isChecked, bool isPassed, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int pageSize, int pageNo)
         {
             //如果没有检索条件
-            if (string.IsNullOrEmpty(keyword) && minCreateDate == Null.DateTime && maxCreateDate == Null.DateTime)
+            if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
                 return GetOtherPaging(siteID, isDeleted, isChecked, isPassed, order, pageSize, pageNo);
 
             //关联站点
@@ -351,15 +351,15 @@ namespace LordaTor.CMSArticle.DAL
             }
 
             //创建日期
-            if (minCreateDate != Null.DateTime && maxCreateDate != Null.DateTime)
+            if (minCreateDate != null && maxCreateDate != null)
             {
                 strExpression += " and CreateDate between " + FieldValue.DateTime(connection.Type, minCreateDate) + " and " + FieldValue.DateTime(connection.Type, maxCreateDate);
             }
-            else if (minCreateDate != Null.DateTime)
+            else if (minCreateDate != null)
             {
                 strExpression += " and CreateDate>=" + FieldValue.DateTime(connection.Type, minCreateDate);
             }
-            else if (maxCreateDate != Null.DateTime)
+            else if (maxCreateDate != null)
             {
                 strExpression += " and CreateDate<=" + FieldValue.DateTime(connection.Type, maxCreateDate);
             }
@@ -368,7 +368,7 @@ namespace LordaTor.CMSArticle.DAL
             int totalNumber = connection.SelectInt(sql);
 
             sql = SqlString.SelectPaging(connection.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsOther,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", strExpression, order, false, pageSize, pageNo, totalNumber, "ID");
-            DataPaging dp = connection.SelectPaging(sql, pageSize, pageNo, totalNumber);
+            DataPaging dp = connection.SelectPaging(sql, totalNumber, pageNo, pageSize);
 
             if (dp != null)
             {
@@ -386,8 +386,8 @@ namespace LordaTor.CMSArticle.DAL
                     {
                         dtTime = Convert.ToDateTime(dp.Value.Rows[i]["CreateDate"]);
                         //不存在
-                        dp.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + dtTime.Year + "/" + dtTime.Month + "-" + dtTime.Day + "/3_" + dtTime.Hour + dtTime.Minute + dtTime.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
-                        dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + dtTime.Year + "/" + dtTime.Month + "-" + dtTime.Day + "/3_" + dtTime.Hour + dtTime.Minute + dtTime.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        dp.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + dtTime.Value.Year + "/" + dtTime.Value.Month + "-" + dtTime.Value.Day + "/3_" + dtTime.Value.Hour + dtTime.Value.Minute + dtTime.Value.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
+                        dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + dtTime.Value.Year + "/" + dtTime.Value.Month + "-" + dtTime.Value.Day + "/3_" + dtTime.Value.Hour + dtTime.Value.Minute + dtTime.Value.Second + "_" + dp.Value.Rows[i]["ID"].ToString() + ".shtml";
                     }
                     else
                     {

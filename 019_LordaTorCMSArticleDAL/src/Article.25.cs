@@ -1,6 +1,5 @@
 using System;
 using LordaTor.DBUtility;
-using LordaTor.Common;
 using B = LordaTor.CMSArticle.DAL;
 namespace LordaTor.CMSArticle.DAL
 {
@@ -40,7 +39,7 @@ namespace LordaTor.CMSArticle.DAL
 			// the returned paging.
 			int count = conn.SelectInt(sql);
 			sql = SqlString.SelectPaging(conn.Type,"Article"+siteID,"ID,ChannelID,Title,TitleStyle,IsOther,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",where,order,false,pageSize,pageNo,count,"ID");
-			DataPaging paging = conn.SelectPaging(sql,pageSize,pageNo,count);
+			DataPaging paging = conn.SelectPaging(sql,count,pageNo,pageSize);
 			// When no paging is returned, null is passed on to the caller unchanged.
 			if(paging!=null)
 			{
@@ -59,8 +58,8 @@ namespace LordaTor.CMSArticle.DAL
 						// this site. For example, creation 2015-03-07 09:05:02 with ID 42 gives
 						// "2015/3-7/3_952_42.shtml". Date parts are not zero-padded, and the same
 						// path is placed under the mobile base address.
-						paging.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + createDate.Year+"/"+createDate.Month+"-"+createDate.Day+"/3_"+createDate.Hour+createDate.Minute+createDate.Second+"_"+paging.Value.Rows[i]["ID"].ToString()+".shtml";
-						paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + createDate.Year+"/"+createDate.Month+"-"+createDate.Day+"/3_"+createDate.Hour+createDate.Minute+createDate.Second+"_"+paging.Value.Rows[i]["ID"].ToString()+".shtml";
+						paging.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + createDate.Value.Year+"/"+createDate.Value.Month+"-"+createDate.Value.Day+"/3_"+createDate.Value.Hour+createDate.Value.Minute+createDate.Value.Second+"_"+paging.Value.Rows[i]["ID"].ToString()+".shtml";
+						paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + createDate.Value.Year+"/"+createDate.Value.Month+"-"+createDate.Value.Day+"/3_"+createDate.Value.Hour+createDate.Value.Minute+createDate.Value.Second+"_"+paging.Value.Rows[i]["ID"].ToString()+".shtml";
 					}
 					else
 					{
@@ -202,7 +201,7 @@ namespace LordaTor.CMSArticle.DAL
 			int count = conn.SelectInt(sql);
 			sql = SqlString.SelectPaging(conn.Type,"Article"+siteID,"ID,ChannelID,Title,TitleStyle,IsOther,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",where,order,false,pageSize,pageNo,count,"ID");
 			// Page rows are fetched with the total counted just above.
-			DataPaging paging = conn.SelectPaging(sql,pageSize,pageNo,count);
+			DataPaging paging = conn.SelectPaging(sql,count,pageNo,pageSize);
 			if(paging!=null)
 			{
 				string value = null;
@@ -216,8 +215,8 @@ namespace LordaTor.CMSArticle.DAL
 						DateTime createDate = Convert.ToDateTime(paging.Value.Rows[i]["CreateDate"]);
 						// Default path from creation time and ID, for example
 						// "2015/3-7/3_952_42.shtml".
-						paging.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + createDate.Year+"/"+createDate.Month+"-"+createDate.Day+"/3_"+createDate.Hour+createDate.Minute+createDate.Second+"_"+paging.Value.Rows[i]["ID"].ToString()+".shtml";
-						paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + createDate.Year+"/"+createDate.Month+"-"+createDate.Day+"/3_"+createDate.Hour+createDate.Minute+createDate.Second+"_"+paging.Value.Rows[i]["ID"].ToString()+".shtml";
+						paging.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + createDate.Value.Year+"/"+createDate.Value.Month+"-"+createDate.Value.Day+"/3_"+createDate.Value.Hour+createDate.Value.Minute+createDate.Value.Second+"_"+paging.Value.Rows[i]["ID"].ToString()+".shtml";
+						paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + createDate.Value.Year+"/"+createDate.Value.Month+"-"+createDate.Value.Day+"/3_"+createDate.Value.Hour+createDate.Value.Minute+createDate.Value.Second+"_"+paging.Value.Rows[i]["ID"].ToString()+".shtml";
 					}
 					else
 					{
@@ -292,7 +291,7 @@ namespace LordaTor.CMSArticle.DAL
 			// The total is needed before the page query, as in the other overloads.
 			int count = conn.SelectInt(sql);
 			sql = SqlString.SelectPaging(conn.Type,"Article"+siteID,"ID,ChannelID,Title,TitleStyle,IsOther,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",where,order,false,pageSize,pageNo,count,"ID");
-			DataPaging paging = conn.SelectPaging(sql,pageSize,pageNo,count);
+			DataPaging paging = conn.SelectPaging(sql,count,pageNo,pageSize);
 			if(paging!=null)
 			{
 				string value = null;
@@ -306,8 +305,8 @@ namespace LordaTor.CMSArticle.DAL
 					if(String.IsNullOrEmpty(paging.Value.Rows[i]["Url"].ToString()))
 					{
 						DateTime createDate = Convert.ToDateTime(paging.Value.Rows[i]["CreateDate"]);
-						paging.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + createDate.Year+"/"+createDate.Month+"-"+createDate.Day+"/3_"+createDate.Hour+createDate.Minute+createDate.Second+"_"+paging.Value.Rows[i]["ID"].ToString()+".shtml";
-						paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + createDate.Year+"/"+createDate.Month+"-"+createDate.Day+"/3_"+createDate.Hour+createDate.Minute+createDate.Second+"_"+paging.Value.Rows[i]["ID"].ToString()+".shtml";
+						paging.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + createDate.Value.Year+"/"+createDate.Value.Month+"-"+createDate.Value.Day+"/3_"+createDate.Value.Hour+createDate.Value.Minute+createDate.Value.Second+"_"+paging.Value.Rows[i]["ID"].ToString()+".shtml";
+						paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + createDate.Value.Year+"/"+createDate.Value.Month+"-"+createDate.Value.Day+"/3_"+createDate.Value.Hour+createDate.Value.Minute+createDate.Value.Second+"_"+paging.Value.Rows[i]["ID"].ToString()+".shtml";
 					}
 					else
 					{

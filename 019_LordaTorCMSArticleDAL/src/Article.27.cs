@@ -38,7 +38,7 @@ namespace LordaTor.CMSArticle.DAL
             // The column list must include Url, WapUrl, CreateDate, ID and ImageUrl, since the
             // loop below reads and rewrites them.
             sql = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsOther,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, sum, "ID");
-            DataPaging page = conn.SelectPaging(sql, pageSize, pageNo, sum);
+            DataPaging page = conn.SelectPaging(sql, sum, pageNo, pageSize);
             // When no page is returned, null is passed back to the caller unchanged.
             if (page != null)
             {
@@ -52,7 +52,7 @@ namespace LordaTor.CMSArticle.DAL
                 {
                     if (string.IsNullOrEmpty(page.Value.Rows[i]["Url"].ToString()))
                     {
-                        DateTime createDate = System.Convert.ToDateTime(page.Value.Rows[i]["CreateDate"]);
+                        System.DateTime createDate = System.Convert.ToDateTime(page.Value.Rows[i]["CreateDate"]);
                         // When no URL is stored, the path is built from the creation time and the
                         // ID. For example, 2014-03-05 09:07:02 with ID 42 gives
                         // "2014/3-5/3_972_42.shtml". The numbers are not zero-padded, so the hour,
@@ -109,8 +109,8 @@ namespace LordaTor.CMSArticle.DAL
         {
             // Only the keyword and both dates are checked here. When all three are unset, the call
             // falls through to the plain overload and no search or date filter is added.
-            // DateTime.MinValue means "no bound", so a caller can never filter on that exact date.
-            if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+            // null means "no bound", so a caller can never filter on that exact date.
+            if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
             {
                 return GetOtherPaging(siteID, channelIDs, isDeleted, isChecked, isPassed, order, pageSize, pageNo);
             }
@@ -172,15 +172,15 @@ namespace LordaTor.CMSArticle.DAL
 
             // When both dates are set, BETWEEN includes both ends. When only one is set, it
             // becomes a single inclusive bound.
-            if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+            if (minCreateDate != null && maxCreateDate != null)
             {
                 where += " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
-            else if (minCreateDate != DateTime.MinValue)
+            else if (minCreateDate != null)
             {
                 where += " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
             }
-            else if (maxCreateDate != DateTime.MinValue)
+            else if (maxCreateDate != null)
             {
                 where += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
@@ -188,7 +188,7 @@ namespace LordaTor.CMSArticle.DAL
             int sum = conn.SelectInt(sql);
 
             sql = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsOther,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, sum, "ID");
-            DataPaging page = conn.SelectPaging(sql, pageSize, pageNo, sum);
+            DataPaging page = conn.SelectPaging(sql, sum, pageNo, pageSize);
             if (page != null)
             {
                 string fileUrl = null;
@@ -199,7 +199,7 @@ namespace LordaTor.CMSArticle.DAL
                 {
                     if (string.IsNullOrEmpty(page.Value.Rows[i]["Url"].ToString()))
                     {
-                        DateTime createDate = System.Convert.ToDateTime(page.Value.Rows[i]["CreateDate"]);
+                        System.DateTime createDate = System.Convert.ToDateTime(page.Value.Rows[i]["CreateDate"]);
                         page.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + createDate.Year + "/" + createDate.Month + "-" + createDate.Day + "/3_" + createDate.Hour + createDate.Minute + createDate.Second + "_" + page.Value.Rows[i]["ID"] + ".shtml";
                         page.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + createDate.Year + "/" + createDate.Month + "-" + createDate.Day + "/3_" + createDate.Hour + createDate.Minute + createDate.Second + "_" + page.Value.Rows[i]["ID"] + ".shtml";
                     }
@@ -251,7 +251,7 @@ namespace LordaTor.CMSArticle.DAL
             int sum = conn.SelectInt(sql);
 
             sql = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsOther,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, sum, "ID");
-            DataPaging page = conn.SelectPaging(sql, pageSize, pageNo, sum);
+            DataPaging page = conn.SelectPaging(sql, sum, pageNo, pageSize);
             if (page != null)
             {
                 string fileUrl = null;
@@ -262,7 +262,7 @@ namespace LordaTor.CMSArticle.DAL
                 {
                     if (string.IsNullOrEmpty(page.Value.Rows[i]["Url"].ToString()))
                     {
-                        DateTime createDate = System.Convert.ToDateTime(page.Value.Rows[i]["CreateDate"]);
+                        System.DateTime createDate = System.Convert.ToDateTime(page.Value.Rows[i]["CreateDate"]);
                         page.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + createDate.Year + "/" + createDate.Month + "-" + createDate.Day + "/3_" + createDate.Hour + createDate.Minute + createDate.Second + "_" + page.Value.Rows[i]["ID"] + ".shtml";
                         page.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + createDate.Year + "/" + createDate.Month + "-" + createDate.Day + "/3_" + createDate.Hour + createDate.Minute + createDate.Second + "_" + page.Value.Rows[i]["ID"] + ".shtml";
                     }

@@ -111,9 +111,9 @@ namespace LordaTor.CMSArticle.DAL
 
 			DataPaging paging = connection.SelectPaging(
 				selectSql,
-				pageSize,
+				recordCount,
 				pageNo,
-				recordCount);
+				pageSize);
 
             if (paging != null)
             {
@@ -126,8 +126,8 @@ namespace LordaTor.CMSArticle.DAL
                     if (string.IsNullOrEmpty(paging.Value.Rows[i]["Url"].ToString()))
                     {
                         DateTime createDate = Convert.ToDateTime(paging.Value.Rows[i]["CreateDate"]);
-						paging.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + "/" + createDate.Year + "/" + createDate.Month + "-" + createDate.Day + "/3_" + createDate.Hour + createDate.Minute + createDate.Second + "_" + paging.Value.Rows[i]["ID"].ToString() + ".shtml";
-						paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + "/" + createDate.Year + "/" + createDate.Month + "-" + createDate.Day + "/3_" + createDate.Hour + createDate.Minute + createDate.Second + "_" + paging.Value.Rows[i]["ID"].ToString() + ".shtml";
+						paging.Value.Rows[i]["Url"] = _site.GetUrl(siteID) + "/" + createDate.Value.Year + "/" + createDate.Value.Month + "-" + createDate.Value.Day + "/3_" + createDate.Value.Hour + createDate.Value.Minute + createDate.Value.Second + "_" + paging.Value.Rows[i]["ID"].ToString() + ".shtml";
+						paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + "/" + createDate.Value.Year + "/" + createDate.Value.Month + "-" + createDate.Value.Day + "/3_" + createDate.Value.Hour + createDate.Value.Minute + createDate.Value.Second + "_" + paging.Value.Rows[i]["ID"].ToString() + ".shtml";
                     }
                     else
                     {

@@ -175,8 +175,8 @@ namespace LordaTor.CMSArticle.DAL
 
             if (nowRow != null)
             {
-                int channelID = Convert.ToInt32(nowRow["ChannelID"]);
-                int topNumber = Convert.ToInt32(nowRow["TopNumber"]);
+                int channelID = System.Convert.ToInt32(nowRow["ChannelID"]);
+                int topNumber = System.Convert.ToInt32(nowRow["TopNumber"]);
                 DateTime? ctime = Convert.ToDateTime(nowRow["CreateDate"]);
 
                 DataRow row;
@@ -209,7 +209,7 @@ namespace LordaTor.CMSArticle.DAL
                     // is the channel list order reversed, so its first row is the last article of
                     // the list. If that row is the current article, the channel has no other
                     // published article and null is returned.
-                    if (row != null && Convert.ToInt32(row["ID"]) == id)
+                    if (row != null && System.Convert.ToInt32(row["ID"]) == id)
                     {
                         row = null;
                     }
@@ -272,8 +272,8 @@ namespace LordaTor.CMSArticle.DAL
 
             if (nowRow != null)
             {
-                int channelID = Convert.ToInt32(nowRow["ChannelID"]);
-                int topNumber = Convert.ToInt32(nowRow["TopNumber"]);
+                int channelID = System.Convert.ToInt32(nowRow["ChannelID"]);
+                int topNumber = System.Convert.ToInt32(nowRow["TopNumber"]);
                 DateTime? ctime = Convert.ToDateTime(nowRow["CreateDate"]);
 
                 DataRow row;
@@ -300,7 +300,7 @@ namespace LordaTor.CMSArticle.DAL
                     // article, so null is returned.
                     sqlString = DBUtility.SqlString.SelectRow(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,SeoTitle,SeoKeywords,SeoDescription,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", "ChannelID=" + DBUtility.FieldValue.Int(conn.Type, channelID) + " and IsDeleted=" + DBUtility.FieldValue.Bool(conn.Type, false) + " and IsChecked=" + DBUtility.FieldValue.Bool(conn.Type, true) + " and IsPassed=" + DBUtility.FieldValue.Bool(conn.Type, true) + " and IsPublished=" + DBUtility.FieldValue.Bool(conn.Type, true), "TopNumber asc,CreateDate desc,ID desc", "ID");
                     row = conn.SelectRow(sqlString);
-                    if (row != null && Convert.ToInt32(row["ID"]) == id)
+                    if (row != null && System.Convert.ToInt32(row["ID"]) == id)
                     {
                         row = null;
                     }

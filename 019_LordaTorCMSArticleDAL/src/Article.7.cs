@@ -130,8 +130,8 @@ namespace LordaTor.CMSArticle.DAL {
 					if (string.IsNullOrEmpty(_dataTable.Rows[i]["Url"].ToString())) {
 						DateTime dt = Convert.ToDateTime(_dataTable.Rows[i]["CreateDate"]);
 
-						_dataTable.Rows[i]["Url"] = _site.GetUrl(siteID) + dt.Year + "/" + dt.Month + "-" + dt.Day + "/3_" + dt.Hour + dt.Minute + dt.Second + "_" + _dataTable.Rows[i]["ID"].ToString() + ".shtml";
-						_dataTable.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + dt.Year + "/" + dt.Month + "-" + dt.Day + "/3_" + dt.Hour + dt.Minute + dt.Second + "_" + _dataTable.Rows[i]["ID"].ToString() + ".shtml";
+						_dataTable.Rows[i]["Url"] = _site.GetUrl(siteID) + dt.Value.Year + "/" + dt.Value.Month + "-" + dt.Value.Day + "/3_" + dt.Value.Hour + dt.Value.Minute + dt.Value.Second + "_" + _dataTable.Rows[i]["ID"].ToString() + ".shtml";
+						_dataTable.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + dt.Value.Year + "/" + dt.Value.Month + "-" + dt.Value.Day + "/3_" + dt.Value.Hour + dt.Value.Minute + dt.Value.Second + "_" + _dataTable.Rows[i]["ID"].ToString() + ".shtml";
 					} else {
 						// A stored link of the form "{$site7}/a.shtml" splits into "7" and
 						// "/a.shtml", and the site's base URL replaces the prefix. Any other shape
@@ -224,8 +224,8 @@ namespace LordaTor.CMSArticle.DAL {
 					if (string.IsNullOrEmpty(_dataTable.Rows[i]["Url"].ToString())) {
 						DateTime dt = Convert.ToDateTime(_dataTable.Rows[i]["CreateDate"]);
 
-						_dataTable.Rows[i]["Url"] = _site.GetUrl(siteID) + dt.Year + "/" + dt.Month + "-" + dt.Day + "/3_" + dt.Hour + dt.Minute + dt.Second + "_" + _dataTable.Rows[i]["ID"].ToString() + ".shtml";
-						_dataTable.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + dt.Year + "/" + dt.Month + "-" + dt.Day + "/3_" + dt.Hour + dt.Minute + dt.Second + "_" + _dataTable.Rows[i]["ID"].ToString() + ".shtml";
+						_dataTable.Rows[i]["Url"] = _site.GetUrl(siteID) + dt.Value.Year + "/" + dt.Value.Month + "-" + dt.Value.Day + "/3_" + dt.Value.Hour + dt.Value.Minute + dt.Value.Second + "_" + _dataTable.Rows[i]["ID"].ToString() + ".shtml";
+						_dataTable.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + dt.Value.Year + "/" + dt.Value.Month + "-" + dt.Value.Day + "/3_" + dt.Value.Hour + dt.Value.Minute + dt.Value.Second + "_" + _dataTable.Rows[i]["ID"].ToString() + ".shtml";
 					} else {
 						array = _dataTable.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
 						if (array.Length == 2) {
@@ -380,8 +380,8 @@ namespace LordaTor.CMSArticle.DAL {
 					if (string.IsNullOrEmpty(_dataTable.Rows[i]["Url"].ToString())) {
 						DateTime dt = Convert.ToDateTime(_dataTable.Rows[i]["CreateDate"]);
 
-						_dataTable.Rows[i]["Url"] = _site.GetUrl(siteID) + dt.Year + "/" + dt.Month + "-" + dt.Day + "/3_" + dt.Hour + dt.Minute + dt.Second + "_" + _dataTable.Rows[i]["ID"].ToString() + ".shtml";
-						_dataTable.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + dt.Year + "/" + dt.Month + "-" + dt.Day + "/3_" + dt.Hour + dt.Minute + dt.Second + "_" + _dataTable.Rows[i]["ID"].ToString() + ".shtml";
+						_dataTable.Rows[i]["Url"] = _site.GetUrl(siteID) + dt.Value.Year + "/" + dt.Value.Month + "-" + dt.Value.Day + "/3_" + dt.Value.Hour + dt.Value.Minute + dt.Value.Second + "_" + _dataTable.Rows[i]["ID"].ToString() + ".shtml";
+						_dataTable.Rows[i]["WapUrl"] = _site.GetWapUrl(siteID) + dt.Value.Year + "/" + dt.Value.Month + "-" + dt.Value.Day + "/3_" + dt.Value.Hour + dt.Value.Minute + dt.Value.Second + "_" + _dataTable.Rows[i]["ID"].ToString() + ".shtml";
 					} else {
 						array = _dataTable.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
 						if (array.Length == 2) {

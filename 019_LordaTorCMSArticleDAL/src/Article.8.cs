@@ -111,9 +111,9 @@ namespace LordaTor.CMSArticle.DAL
         /// </summary>
         public DataTable GetMediaTop(int siteID, bool isReadChildSite, bool isDeleted, bool isChecked, bool isPassed, bool isPublished, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int top)
         {
-            // With no keyword and both dates left at DateTime.MinValue, no filter applies, so the
+            // With no keyword and both dates left at null, no filter applies, so the
             // call goes to the unfiltered overload and gives the same result.
-            if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+            if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
             {
                 return GetMediaTop(siteID, isReadChildSite, isDeleted, isChecked, isPassed, isPublished, order, top);
             }
@@ -182,17 +182,17 @@ namespace LordaTor.CMSArticle.DAL
                         + ")";
                 }
             }
-            // DateTime.MinValue means "no bound". When both bounds are given, BETWEEN includes
+            // null means "no bound". When both bounds are given, BETWEEN includes
             // both ends; when only one is given, it becomes an open-ended >= or <=.
-            if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+            if (minCreateDate != null && maxCreateDate != null)
             {
                 where += " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
-            else if (minCreateDate != DateTime.MinValue)
+            else if (minCreateDate != null)
             {
                 where += " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
             }
-            else if (maxCreateDate != DateTime.MinValue)
+            else if (maxCreateDate != null)
             {
                 where += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
             }

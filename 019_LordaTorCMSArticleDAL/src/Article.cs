@@ -82,7 +82,7 @@ namespace LordaTor.CMSArticle.DAL
                                     model = new Model.Article();
                                     // Only the ID of each row reaches the cache. The index exists
                                     // so Add can find free IDs without querying the table.
-                                    model.ID = Convert.ToInt32(dt.Rows[i]["ID"]);
+                                    model.ID = System.Convert.ToInt32(dt.Rows[i]["ID"]);
                                     _dataIndex[siteID].Add(model.ID, model);
                                 }
 

@@ -39,7 +39,7 @@ namespace LordaTor.CMSQuote.DAL
             int totalRecords = conn.SelectInt(sql);
             // The paging SQL needs totalRecords, so the count query must run first.
             sql = SqlString.SelectPaging(conn.Type, ("Quote" + siteID), "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, totalRecords, "ID");
-            DataPaging dp = conn.SelectPaging(sql, pageSize, pageNo, totalRecords);
+            DataPaging dp = conn.SelectPaging(sql, totalRecords, pageNo, pageSize);
             // Placeholders are rewritten in the returned table itself, so callers see real
             // addresses rather than stored tokens.
             if (dp != null)
@@ -85,13 +85,13 @@ namespace LordaTor.CMSQuote.DAL
 
         /// <summary>
         /// Same as the overload above, with a keyword search and a creation date range added.
-        /// DateTime.MinValue on either bound means that bound is not set.
+        /// null on either bound means that bound is not set.
         /// </summary>
         public DataPaging GetImagePaging(int siteID, int channelID, bool isReadChildChannel, bool isDeleted, bool isChecked, bool isPassed, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int pageSize, int pageNo)
         {
             // With no keyword and no dates there is nothing extra to filter, so the simpler
             // overload does the work.
-            if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+            if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
             {
                 return this.GetImagePaging(siteID, channelID, isReadChildChannel, isDeleted, isChecked, isPassed, order, pageSize, pageNo);
             }
@@ -159,15 +159,15 @@ namespace LordaTor.CMSQuote.DAL
             }
             // Both bounds set gives "between", which includes both ends; one bound gives a
             // one-sided test.
-            if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+            if (minCreateDate != null && maxCreateDate != null)
             {
                 where = where + " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
-            else if (minCreateDate != DateTime.MinValue)
+            else if (minCreateDate != null)
             {
                 where = where + " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
             }
-            else if (maxCreateDate != DateTime.MinValue)
+            else if (maxCreateDate != null)
             {
                 where = where + " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
@@ -175,7 +175,7 @@ namespace LordaTor.CMSQuote.DAL
             sql = SqlString.SelectValue(conn.Type, ("Quote" + siteID), "count(ID)", where, "", "ID");
             int totalRecords = conn.SelectInt(sql);
             sql = SqlString.SelectPaging(conn.Type, ("Quote" + siteID), "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, totalRecords, "ID");
-            DataPaging dp = conn.SelectPaging(sql, pageSize, pageNo, totalRecords);
+            DataPaging dp = conn.SelectPaging(sql, totalRecords, pageNo, pageSize);
             if (dp != null)
             {
                 string imageUrl = null;
@@ -231,7 +231,7 @@ namespace LordaTor.CMSQuote.DAL
             sql = SqlString.SelectValue(conn.Type, ("Quote" + siteID), "count(ID)", where, "", "ID");
             int totalRecords = conn.SelectInt(sql);
             sql = SqlString.SelectPaging(conn.Type, ("Quote" + siteID), "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, totalRecords, "ID");
-            DataPaging dp = conn.SelectPaging(sql, pageSize, pageNo, totalRecords);
+            DataPaging dp = conn.SelectPaging(sql, totalRecords, pageNo, pageSize);
             if (dp != null)
             {
                 string imageUrl = null;
@@ -269,7 +269,7 @@ namespace LordaTor.CMSQuote.DAL
         {
             // With no keyword and no dates this hands over to the IsPublished overload, so the
             // published filter is kept.
-            if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+            if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
             {
                 return this.GetImagePaging(siteID, channelID, isReadChildChannel, isDeleted, isChecked, isPassed, isPublished, order, pageSize, pageNo);
             }
@@ -334,15 +334,15 @@ namespace LordaTor.CMSQuote.DAL
             }
             // Both bounds set gives "between", which includes both ends; one bound gives a
             // one-sided test.
-            if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+            if (minCreateDate != null && maxCreateDate != null)
             {
                 where = where + " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
-            else if (minCreateDate != DateTime.MinValue)
+            else if (minCreateDate != null)
             {
                 where = where + " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
             }
-            else if (maxCreateDate != DateTime.MinValue)
+            else if (maxCreateDate != null)
             {
                 where = where + " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
@@ -350,7 +350,7 @@ namespace LordaTor.CMSQuote.DAL
             sql = SqlString.SelectValue(conn.Type, ("Quote" + siteID), "count(ID)", where, "", "ID");
             int totalRecords = conn.SelectInt(sql);
             sql = SqlString.SelectPaging(conn.Type, ("Quote" + siteID), "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, totalRecords, "ID");
-            DataPaging dp = conn.SelectPaging(sql, pageSize, pageNo, totalRecords);
+            DataPaging dp = conn.SelectPaging(sql, totalRecords, pageNo, pageSize);
             if (dp != null)
             {
                 string imageUrl = null;
@@ -400,7 +400,7 @@ namespace LordaTor.CMSQuote.DAL
             sql = SqlString.SelectValue(conn.Type, ("Quote" + siteID), "count(ID)", where, "", "ID");
             int totalRecords = conn.SelectInt(sql);
             sql = SqlString.SelectPaging(conn.Type, ("Quote" + siteID), "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, totalRecords, "ID");
-            DataPaging dp = conn.SelectPaging(sql, pageSize, pageNo, totalRecords);
+            DataPaging dp = conn.SelectPaging(sql, totalRecords, pageNo, pageSize);
             if (dp != null)
             {
                 string imageUrl = null;

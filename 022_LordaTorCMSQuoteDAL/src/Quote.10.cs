@@ -1,5 +1,4 @@
 using System;
-using LordaTor.Common;
 using LordaTor.DBUtility;
 
 namespace LordaTor.CMSQuote.DAL
@@ -36,7 +35,7 @@ namespace LordaTor.CMSQuote.DAL
 			string sql = SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", where, "", "ID");
 			int number = conn.SelectInt(sql);
 			sql = SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, number, "ID");
-			DataPaging dataPaging = conn.SelectPaging(sql, pageSize, pageNo, number);
+			DataPaging dataPaging = conn.SelectPaging(sql, number, pageNo, pageSize);
 			// The rows are rewritten in place, so the caller receives resolved addresses, not the
 			// stored placeholders.
 			if (dataPaging != null)
@@ -89,10 +88,10 @@ namespace LordaTor.CMSQuote.DAL
 			string keyword, DateTime minCreateDate, DateTime maxCreateDate,
 			string order, int pageSize, int pageNo)
 		{
-			// With no keyword and both dates at DateTime.MinValue, the filters add nothing, so
-			// this delegates to the plain overload. DateTime.MinValue is the "not set" sentinel
+			// With no keyword and both dates at null, the filters add nothing, so
+			// this delegates to the plain overload. null is the "not set" sentinel
 			// for both date bounds.
-			if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+			if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
 			{
 				return GetPaging(siteID, channelIDs, isDeleted, isChecked, isPassed, order, pageSize, pageNo);
 			}
@@ -160,22 +159,22 @@ namespace LordaTor.CMSQuote.DAL
 			// If both bounds are set, BETWEEN is used, which is inclusive at both ends. If only
 			// one is set, the matching open-ended comparison is used. If min is later than max, no
 			// rows match.
-			if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+			if (minCreateDate != null && maxCreateDate != null)
 			{
 				where = where + " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
-			else if (minCreateDate != DateTime.MinValue)
+			else if (minCreateDate != null)
 			{
 				where = where + " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
 			}
-			else if (maxCreateDate != DateTime.MinValue)
+			else if (maxCreateDate != null)
 			{
 				where = where + " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
 			string sql = SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", where, "", "ID");
 			int number = conn.SelectInt(sql);
 			sql = SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, number, "ID");
-			DataPaging dataPaging = conn.SelectPaging(sql, pageSize, pageNo, number);
+			DataPaging dataPaging = conn.SelectPaging(sql, number, pageNo, pageSize);
 			if (dataPaging != null)
 			{
 				string path;
@@ -227,7 +226,7 @@ namespace LordaTor.CMSQuote.DAL
 			string sql = SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", where, "", "ID");
 			int number = conn.SelectInt(sql);
 			sql = SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, number, "ID");
-			DataPaging dataPaging = conn.SelectPaging(sql, pageSize, pageNo, number);
+			DataPaging dataPaging = conn.SelectPaging(sql, number, pageNo, pageSize);
 			if (dataPaging != null)
 			{
 				string path;
@@ -269,7 +268,7 @@ namespace LordaTor.CMSQuote.DAL
 		{
 			// This falls back to the unfiltered overload that keeps the IsPublished filter, so the
 			// published state is not lost.
-			if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+			if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
 			{
 				return GetPaging(siteID, channelIDs, isDeleted, isChecked, isPassed, isPublished, order, pageSize, pageNo);
 			}
@@ -325,22 +324,22 @@ namespace LordaTor.CMSQuote.DAL
 						" or Summary like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + ")";
 				}
 			}
-			if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+			if (minCreateDate != null && maxCreateDate != null)
 			{
 				where = where + " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
-			else if (minCreateDate != DateTime.MinValue)
+			else if (minCreateDate != null)
 			{
 				where = where + " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
 			}
-			else if (maxCreateDate != DateTime.MinValue)
+			else if (maxCreateDate != null)
 			{
 				where = where + " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
 			string sql = SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", where, "", "ID");
 			int number = conn.SelectInt(sql);
 			sql = SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, number, "ID");
-			DataPaging dataPaging = conn.SelectPaging(sql, pageSize, pageNo, number);
+			DataPaging dataPaging = conn.SelectPaging(sql, number, pageNo, pageSize);
 			if (dataPaging != null)
 			{
 				string path;
@@ -392,7 +391,7 @@ namespace LordaTor.CMSQuote.DAL
 		{
 			// With no keyword and no dates this delegates to the overload above, so the result is
 			// null either way.
-			if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+			if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
 			{
 				return GetImagePaging(isDeleted, isChecked, isPassed, isPublished, order, pageSize, pageNo);
 			}
@@ -416,7 +415,7 @@ namespace LordaTor.CMSQuote.DAL
 			string sql = SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", where, "", "ID");
 			int number = conn.SelectInt(sql);
 			sql = SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, number, "ID");
-			DataPaging dataPaging = conn.SelectPaging(sql, pageSize, pageNo, number);
+			DataPaging dataPaging = conn.SelectPaging(sql, number, pageNo, pageSize);
 			if (dataPaging != null)
 			{
 				string path;

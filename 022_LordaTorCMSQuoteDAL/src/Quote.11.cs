@@ -11,8 +11,8 @@ namespace LordaTor.CMSQuote.DAL
         public DataPaging GetImagePaging(int siteID, bool isDeleted, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int pageSize, int pageNo)
         {
             if (string.IsNullOrEmpty(keyword) == true &&
-                minCreateDate == DateTime.MinValue &&
-                maxCreateDate == DateTime.MinValue)
+                minCreateDate == null &&
+                maxCreateDate == null)
             {
                 return this.GetImagePaging(siteID, isDeleted, order, pageSize, pageNo);
             }
@@ -76,17 +76,17 @@ namespace LordaTor.CMSQuote.DAL
                 }
             }
 
-            if (minCreateDate != DateTime.MinValue &&
-                maxCreateDate != DateTime.MinValue)
+            if (minCreateDate != null &&
+                maxCreateDate != null)
             {
                 sqlWhere += " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) +
                     " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
-            else if (minCreateDate != DateTime.MinValue)
+            else if (minCreateDate != null)
             {
                 sqlWhere += " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
             }
-            else if (maxCreateDate != DateTime.MinValue)
+            else if (maxCreateDate != null)
             {
                 sqlWhere += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
@@ -99,7 +99,7 @@ namespace LordaTor.CMSQuote.DAL
                 "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",
                 sqlWhere, order, false, pageSize, pageNo, dataCount, "ID");
 
-            DataPaging result = conn.SelectPaging(sqlCmd, pageSize, pageNo, dataCount);
+            DataPaging result = conn.SelectPaging(sqlCmd, dataCount, pageNo, pageSize);
 
             if (result != null)
             {
@@ -168,7 +168,7 @@ namespace LordaTor.CMSQuote.DAL
                 "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",
                 sqlWhere, order, false, pageSize, pageNo, dataCount, "ID");
 
-            DataPaging result = conn.SelectPaging(sqlCmd, pageSize, pageNo, dataCount);
+            DataPaging result = conn.SelectPaging(sqlCmd, dataCount, pageNo, pageSize);
 
             if (result != null)
             {
@@ -222,8 +222,8 @@ namespace LordaTor.CMSQuote.DAL
         public DataPaging GetImagePaging(int siteID, bool isDeleted, bool isChecked, bool isPassed, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int pageSize, int pageNo)
         {
             if (string.IsNullOrEmpty(keyword) == true &&
-                minCreateDate == DateTime.MinValue &&
-                maxCreateDate == DateTime.MinValue)
+                minCreateDate == null &&
+                maxCreateDate == null)
             {
                 return GetImagePaging(siteID, isDeleted, isChecked, isPassed, order, pageSize, pageNo);
             }
@@ -289,17 +289,17 @@ namespace LordaTor.CMSQuote.DAL
                 }
             }
 
-            if (minCreateDate != DateTime.MinValue &&
-                maxCreateDate != DateTime.MinValue)
+            if (minCreateDate != null &&
+                maxCreateDate != null)
             {
                 sqlWhere += " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) +
                     " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
-            else if (minCreateDate != DateTime.MinValue)
+            else if (minCreateDate != null)
             {
                 sqlWhere += " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
             }
-            else if (maxCreateDate != DateTime.MinValue)
+            else if (maxCreateDate != null)
             {
                 sqlWhere += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
@@ -312,7 +312,7 @@ namespace LordaTor.CMSQuote.DAL
                 "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",
                 sqlWhere, order, false, pageSize, pageNo, dataCount, "ID");
 
-            DataPaging result = conn.SelectPaging(sqlCmd, pageSize, pageNo, dataCount);
+            DataPaging result = conn.SelectPaging(sqlCmd, dataCount, pageNo, pageSize);
 
             if (result != null)
             {
@@ -382,7 +382,7 @@ namespace LordaTor.CMSQuote.DAL
                 "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",
                 sqlWhere, order, false, pageSize, pageNo, dataCount, "ID");
 
-            DataPaging result = conn.SelectPaging(sqlCmd, pageSize, pageNo, dataCount);
+            DataPaging result = conn.SelectPaging(sqlCmd, dataCount, pageNo, pageSize);
 
             if (result != null)
             {
@@ -434,8 +434,8 @@ namespace LordaTor.CMSQuote.DAL
             string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int pageSize, int pageNo)
         {
             if (string.IsNullOrEmpty(keyword) == true &&
-                minCreateDate == DateTime.MinValue &&
-                maxCreateDate == DateTime.MinValue)
+                minCreateDate == null &&
+                maxCreateDate == null)
             {
                 return GetImagePaging(siteID, isReadChildSite, isDeleted, isChecked, isPassed, isPublished, order, pageSize, pageNo);
             }
@@ -502,17 +502,17 @@ namespace LordaTor.CMSQuote.DAL
                 }
             }
 
-            if (minCreateDate != DateTime.MinValue &&
-                maxCreateDate != DateTime.MinValue)
+            if (minCreateDate != null &&
+                maxCreateDate != null)
             {
                 sqlWhere += " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) +
                     " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
-            else if (minCreateDate != DateTime.MinValue)
+            else if (minCreateDate != null)
             {
                 sqlWhere += " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
             }
-            else if (maxCreateDate != DateTime.MinValue)
+            else if (maxCreateDate != null)
             {
                 sqlWhere += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
@@ -525,7 +525,7 @@ namespace LordaTor.CMSQuote.DAL
                 "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",
                 sqlWhere, order, false, pageSize, pageNo, dataCount, "ID");
 
-            DataPaging result = conn.SelectPaging(sqlCmd, pageSize, pageNo, dataCount);
+            DataPaging result = conn.SelectPaging(sqlCmd, dataCount, pageNo, pageSize);
 
             if (result != null)
             {

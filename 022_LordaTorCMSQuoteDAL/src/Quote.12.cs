@@ -1,9 +1,9 @@
+using System;
 namespace LordaTor.CMSQuote.DAL
 {
     using LordaTor.CMS.DAL;
     using LordaTor.DBUtility;
     using LordaTor.FileServer.DAL;
-    using System;
     using System.Text.RegularExpressions;
 
     /// <summary>
@@ -31,10 +31,10 @@ namespace LordaTor.CMSQuote.DAL
             DateTime minCreateDate, DateTime maxCreateDate, string order, int pageSize, int pageNo)
         {
             // When no keyword and neither date bound is given, the list comes from the shorter
-            // overload that has no keyword or date parameters. DateTime.MinValue means "no bound",
+            // overload that has no keyword or date parameters. null means "no bound",
             // so a caller cannot filter on that exact date. Note that this overload never filters
             // on IsPublished, in either branch.
-            if ((string.IsNullOrEmpty(keyword) && (minCreateDate == DateTime.MinValue)) && (maxCreateDate == DateTime.MinValue))
+            if ((string.IsNullOrEmpty(keyword) && (minCreateDate == null)) && (maxCreateDate == null))
             {
                 return this.GetImagePaging(siteID, channelIDs, isDeleted, isChecked, isPassed, order, pageSize, pageNo);
             }
@@ -137,18 +137,18 @@ namespace LordaTor.CMSQuote.DAL
             // Both bounds set gives an inclusive between, and one bound gives a one-sided
             // inclusive comparison. Bounds are not swapped, so a min later than the max matches
             // nothing.
-            if ((minCreateDate != DateTime.MinValue) && (maxCreateDate != DateTime.MinValue))
+            if ((minCreateDate != null) && (maxCreateDate != null))
             {
                 strSqlWhere = strSqlWhere + " and CreateDate between " + 
                     LordaTor.DBUtility.FieldValue.DateTime(connection.Type, minCreateDate) + 
                     " and " + LordaTor.DBUtility.FieldValue.DateTime(connection.Type, maxCreateDate);
             }
-            else if (minCreateDate != DateTime.MinValue)
+            else if (minCreateDate != null)
             {
                 strSqlWhere = strSqlWhere + " and CreateDate>=" + 
                     LordaTor.DBUtility.FieldValue.DateTime(connection.Type, minCreateDate);
             }
-            else if (maxCreateDate != DateTime.MinValue)
+            else if (maxCreateDate != null)
             {
                 strSqlWhere = strSqlWhere + " and CreateDate<=" + 
                     LordaTor.DBUtility.FieldValue.DateTime(connection.Type, maxCreateDate);
@@ -169,7 +169,7 @@ namespace LordaTor.CMSQuote.DAL
                 siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", 
                 strSqlWhere, order, false, pageSize, pageNo, selectItemCount, "ID");
             
-            LordaTor.DBUtility.DataPaging paging = connection.SelectPaging(str2, pageSize, pageNo, selectItemCount);
+            LordaTor.DataPaging paging = connection.SelectPaging(str2, selectItemCount, pageNo, pageSize);
             // A null result is passed back unchanged.
             if (paging != null)
             {
@@ -252,7 +252,7 @@ namespace LordaTor.CMSQuote.DAL
                 siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",
                 strSqlWhere, order, false, pageSize, pageNo, selectItemCount, "ID");
 
-            LordaTor.DBUtility.DataPaging paging = connection.SelectPaging(str2, pageSize, pageNo, selectItemCount);
+            LordaTor.DataPaging paging = connection.SelectPaging(str2, selectItemCount, pageNo, pageSize);
             if (paging != null)
             {
                 string str3 = null;
@@ -307,7 +307,7 @@ namespace LordaTor.CMSQuote.DAL
         {
             // With no keyword and no date bounds this delegates to the overload above, which keeps
             // the IsPublished filter.
-            if ((string.IsNullOrEmpty(keyword) && (minCreateDate == DateTime.MinValue)) && (maxCreateDate == DateTime.MinValue))
+            if ((string.IsNullOrEmpty(keyword) && (minCreateDate == null)) && (maxCreateDate == null))
             {
                 return this.GetImagePaging(siteID, channelIDs, isDeleted, isChecked, isPassed, isPublished, order, pageSize, pageNo);
             }
@@ -386,20 +386,20 @@ namespace LordaTor.CMSQuote.DAL
                         LordaTor.DBUtility.FieldValue.Format(connection.Type, keyword) + "%") + ")";
                 }
             }
-            // Dates are inclusive at both ends. DateTime.MinValue on either side means that side
+            // Dates are inclusive at both ends. null on either side means that side
             // is unbounded.
-            if ((minCreateDate != DateTime.MinValue) && (maxCreateDate != DateTime.MinValue))
+            if ((minCreateDate != null) && (maxCreateDate != null))
             {
                 strSqlWhere = strSqlWhere + " and CreateDate between " + 
                     LordaTor.DBUtility.FieldValue.DateTime(connection.Type, minCreateDate) + " and " + 
                     LordaTor.DBUtility.FieldValue.DateTime(connection.Type, maxCreateDate);
             }
-            else if (minCreateDate != DateTime.MinValue)
+            else if (minCreateDate != null)
             {
                 strSqlWhere = strSqlWhere + " and CreateDate>=" + 
                     LordaTor.DBUtility.FieldValue.DateTime(connection.Type, minCreateDate);
             }
-            else if (maxCreateDate != DateTime.MinValue)
+            else if (maxCreateDate != null)
             {
                 strSqlWhere = strSqlWhere + " and CreateDate<=" +
                     LordaTor.DBUtility.FieldValue.DateTime(connection.Type, maxCreateDate);
@@ -416,7 +416,7 @@ namespace LordaTor.CMSQuote.DAL
                 "NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", 
                 strSqlWhere, order, false, pageSize, pageNo, selectItemCount, "ID");
 
-            LordaTor.DBUtility.DataPaging paging = connection.SelectPaging(str2, pageSize, pageNo, selectItemCount);
+            LordaTor.DataPaging paging = connection.SelectPaging(str2, selectItemCount, pageNo, pageSize);
             if (paging != null)
             {
                 string str3 = null;
@@ -484,7 +484,7 @@ namespace LordaTor.CMSQuote.DAL
         {
             // With no keyword and no dates this returns whatever the overload above returns. Every
             // path of this method returns null.
-            if ((string.IsNullOrEmpty(keyword)) && (minCreateDate == DateTime.MinValue) && (maxCreateDate == DateTime.MinValue))
+            if ((string.IsNullOrEmpty(keyword)) && (minCreateDate == null) && (maxCreateDate == null))
             {
                 return this.GetMediaPaging(isDeleted, isChecked, isPassed, isPublished, order, pageSize, pageNo);
             }
@@ -516,7 +516,7 @@ namespace LordaTor.CMSQuote.DAL
             // Count first, because the page query needs the total.
             int selectItemCount = connection.SelectInt(str2);
             str2 = LordaTor.DBUtility.SqlString.SelectPaging(connection.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", strSqlWhere, order, false, pageSize, pageNo, selectItemCount, "ID");
-            LordaTor.DBUtility.DataPaging paging = connection.SelectPaging(str2, pageSize, pageNo, selectItemCount);
+            LordaTor.DataPaging paging = connection.SelectPaging(str2, selectItemCount, pageNo, pageSize);
             if (paging != null)
             {
                 string str3 = null;
@@ -564,7 +564,7 @@ namespace LordaTor.CMSQuote.DAL
         public DataPaging GetMediaPaging(int siteID, bool isDeleted, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int pageSize, int pageNo)
         {
             // With no keyword and no date bounds this delegates to the plain media overload above.
-            if ((string.IsNullOrEmpty(keyword) && (minCreateDate == DateTime.MinValue)) && (maxCreateDate == DateTime.MinValue))
+            if ((string.IsNullOrEmpty(keyword) && (minCreateDate == null)) && (maxCreateDate == null))
             {
                 return this.GetMediaPaging(siteID, isDeleted, order, pageSize, pageNo);
             }
@@ -616,16 +616,16 @@ namespace LordaTor.CMSQuote.DAL
                     strSqlWhere = strSqlWhere + " and (Title like " + LordaTor.DBUtility.FieldValue.String(connection.Type, "%" + LordaTor.DBUtility.FieldValue.Format(connection.Type, keyword) + "%") + " or Author like " + LordaTor.DBUtility.FieldValue.String(connection.Type, "%" + LordaTor.DBUtility.FieldValue.Format(connection.Type, keyword) + "%") + " or Tags like " + LordaTor.DBUtility.FieldValue.String(connection.Type, "%" + LordaTor.DBUtility.FieldValue.Format(connection.Type, keyword) + "%") + " or Summary like " + LordaTor.DBUtility.FieldValue.String(connection.Type, "%" + LordaTor.DBUtility.FieldValue.Format(connection.Type, keyword) + "%") + ")";
                 }
             }
-            // The date range is inclusive. DateTime.MinValue means unbounded on that side.
-            if ((minCreateDate != DateTime.MinValue) && (maxCreateDate != DateTime.MinValue))
+            // The date range is inclusive. null means unbounded on that side.
+            if ((minCreateDate != null) && (maxCreateDate != null))
             {
                 strSqlWhere = strSqlWhere + " and CreateDate between " + LordaTor.DBUtility.FieldValue.DateTime(connection.Type, minCreateDate) + " and " + LordaTor.DBUtility.FieldValue.DateTime(connection.Type, maxCreateDate);
             }
-            else if (minCreateDate != DateTime.MinValue)
+            else if (minCreateDate != null)
             {
                 strSqlWhere = strSqlWhere + " and CreateDate>=" + LordaTor.DBUtility.FieldValue.DateTime(connection.Type, minCreateDate);
             }
-            else if (maxCreateDate != DateTime.MinValue)
+            else if (maxCreateDate != null)
             {
                 strSqlWhere = strSqlWhere + " and CreateDate<=" + LordaTor.DBUtility.FieldValue.DateTime(connection.Type, maxCreateDate);
             }
@@ -633,7 +633,7 @@ namespace LordaTor.CMSQuote.DAL
             // The count uses the full where clause, including the keywords and dates.
             int selectItemCount = connection.SelectInt(str2);
             str2 = LordaTor.DBUtility.SqlString.SelectPaging(connection.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", strSqlWhere, order, false, pageSize, pageNo, selectItemCount, "ID");
-            LordaTor.DBUtility.DataPaging paging = connection.SelectPaging(str2, pageSize, pageNo, selectItemCount);
+            LordaTor.DataPaging paging = connection.SelectPaging(str2, selectItemCount, pageNo, pageSize);
             if (paging != null)
             {
                 string str3 = null;

@@ -36,7 +36,7 @@ namespace LordaTor.CMSQuote.DAL
             int recordCount = conn.SelectInt(sql);
             //
             sql = SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlWhere, order, false, pageSize, pageNo, recordCount, "ID");
-            DataPaging paging = conn.SelectPaging(sql, pageSize, pageNo, recordCount);
+            DataPaging paging = conn.SelectPaging(sql, recordCount, pageNo, pageSize);
             #region 格式化内容
             if (paging != null && paging != null)
             {
@@ -90,7 +90,7 @@ namespace LordaTor.CMSQuote.DAL
         /// <returns>DataPaging</returns>
         public DataPaging GetMediaPaging(int siteID, bool isDeleted, bool isChecked, bool isPassed, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int pageSize, int pageNo)
         {
-            if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue) return GetMediaPaging(siteID, isDeleted, isChecked, isPassed, order, pageSize, pageNo);
+            if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null) return GetMediaPaging(siteID, isDeleted, isChecked, isPassed, order, pageSize, pageNo);
             Load(siteID);
             if (string.IsNullOrEmpty(order)) order = "TopNumber asc,CreateDate desc,ID desc";
             Connection conn = GetConnection(siteID);
@@ -142,15 +142,15 @@ namespace LordaTor.CMSQuote.DAL
                            + ")";
                 }
             }
-            if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+            if (minCreateDate != null && maxCreateDate != null)
             {
                 sqlWhere += " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
-            else if (minCreateDate != DateTime.MinValue)
+            else if (minCreateDate != null)
             {
                 sqlWhere += " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
             }
-            else if (maxCreateDate != DateTime.MinValue)
+            else if (maxCreateDate != null)
             {
                 sqlWhere += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
@@ -159,7 +159,7 @@ namespace LordaTor.CMSQuote.DAL
             int recordCount = conn.SelectInt(sql);
             //
             sql = SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlWhere, order, false, pageSize, pageNo, recordCount, "ID");
-            DataPaging paging = conn.SelectPaging(sql, pageSize, pageNo, recordCount);
+            DataPaging paging = conn.SelectPaging(sql, recordCount, pageNo, pageSize);
             #region 格式化内容
             if (paging != null)
             {
@@ -226,7 +226,7 @@ namespace LordaTor.CMSQuote.DAL
             int recordCount = conn.SelectInt(sql);
             //
             sql = SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlWhere, order, false, pageSize, pageNo, recordCount, "ID");
-            DataPaging paging = conn.SelectPaging(sql, pageSize, pageNo, recordCount);
+            DataPaging paging = conn.SelectPaging(sql, recordCount, pageNo, pageSize);
             #region 格式化内容
             if (paging != null)
             {
@@ -282,7 +282,7 @@ namespace LordaTor.CMSQuote.DAL
         /// <returns>DataPaging</returns>
         public DataPaging GetMediaPaging(int siteID, bool isReadChildSite, bool isDeleted, bool isChecked, bool isPassed, bool isPublished, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int pageSize, int pageNo)
         {
-            if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue) return GetMediaPaging(siteID, isReadChildSite, isDeleted, isChecked, isPassed, isPublished, order, pageSize, pageNo);
+            if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null) return GetMediaPaging(siteID, isReadChildSite, isDeleted, isChecked, isPassed, isPublished, order, pageSize, pageNo);
             Load(siteID);
             if (string.IsNullOrEmpty(order)) order = "TopNumber asc,CreateDate desc,ID desc";
             Connection conn = GetConnection(siteID);
@@ -335,15 +335,15 @@ namespace LordaTor.CMSQuote.DAL
                            + ")";
                 }
             }
-            if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+            if (minCreateDate != null && maxCreateDate != null)
             {
                 sqlWhere += " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
-            else if (minCreateDate != DateTime.MinValue)
+            else if (minCreateDate != null)
             {
                 sqlWhere += " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
             }
-            else if (maxCreateDate != DateTime.MinValue)
+            else if (maxCreateDate != null)
             {
                 sqlWhere += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
@@ -352,7 +352,7 @@ namespace LordaTor.CMSQuote.DAL
             int recordCount = conn.SelectInt(sql);
             //
             sql = SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlWhere, order, false, pageSize, pageNo, recordCount, "ID");
-            DataPaging paging = conn.SelectPaging(sql, pageSize, pageNo, recordCount);
+            DataPaging paging = conn.SelectPaging(sql, recordCount, pageNo, pageSize);
             #region 格式化内容
             if (paging != null)
             {
@@ -419,7 +419,7 @@ namespace LordaTor.CMSQuote.DAL
             int recordCount = conn.SelectInt(sql);
             //
             sql = SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlWhere, order, false, pageSize, pageNo, recordCount, "ID");
-            DataPaging paging = conn.SelectPaging(sql, pageSize, pageNo, recordCount);
+            DataPaging paging = conn.SelectPaging(sql, recordCount, pageNo, pageSize);
             #region 格式化内容
             if (paging != null)
             {

@@ -20,7 +20,7 @@ namespace LordaTor.CMSQuote.DAL
             // An empty keyword together with both dates left at default(DateTime) means "no search
             // filter", so the call is handed to the plain overload and no LIKE or date clauses are
             // built. A date of 0001-01-01 can therefore never be used as a real bound.
-            if (String.IsNullOrEmpty(keyword) && minCreateDate == new DateTime() && maxCreateDate == new DateTime())
+            if (String.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
             {
                 return GetMediaPaging(siteID, channelID, isReadChildChannel, isDeleted, isChecked, isPassed, order, pageSize, pageNo);
             }
@@ -107,15 +107,15 @@ namespace LordaTor.CMSQuote.DAL
             // When both bounds are set, BETWEEN includes both ends. When only one is set, the
             // range is open on the other side. The bounds are passed as given and are not swapped,
             // so a min later than max returns no rows.
-            if (minCreateDate != new DateTime() && maxCreateDate != new DateTime())
+            if (minCreateDate != null && maxCreateDate != null)
             {
                 sqlWhere += " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
-            else if (minCreateDate != new DateTime())
+            else if (minCreateDate != null)
             {
                 sqlWhere += " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
             }
-            else if (maxCreateDate != new DateTime())
+            else if (maxCreateDate != null)
             {
                 sqlWhere += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
@@ -129,7 +129,7 @@ namespace LordaTor.CMSQuote.DAL
             // The ID column is passed last as the key used for paging. The false argument and the
             // order string are passed through as given.
             sql = SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlWhere, order, false, pageSize, pageNo, recordCount, "ID");
-            DataPaging dataPaging = conn.SelectPaging(sql, pageSize, pageNo, recordCount);
+            DataPaging dataPaging = conn.SelectPaging(sql, recordCount, pageNo, pageSize);
 
             // A null result is returned as is. Callers must handle null as well as an empty page.
             if (dataPaging != null)
@@ -200,7 +200,7 @@ namespace LordaTor.CMSQuote.DAL
             int recordCount = conn.SelectInt(sql);
 
             sql = SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlWhere, order, false, pageSize, pageNo, recordCount, "ID");
-            DataPaging dataPaging = conn.SelectPaging(sql, pageSize, pageNo, recordCount);
+            DataPaging dataPaging = conn.SelectPaging(sql, recordCount, pageNo, pageSize);
 
             if (dataPaging != null)
             {
@@ -240,7 +240,7 @@ namespace LordaTor.CMSQuote.DAL
         /// </summary>
         public DataPaging GetMediaPaging(int siteID, int channelID, bool isReadChildChannel, bool isDeleted, bool isChecked, bool isPassed, bool isPublished, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int pageSize, int pageNo)
         {
-            if (String.IsNullOrEmpty(keyword) && minCreateDate == new DateTime() && maxCreateDate == new DateTime())
+            if (String.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
             {
                 return GetMediaPaging(siteID, channelID, isReadChildChannel, isDeleted, isChecked, isPassed, isPublished, order, pageSize, pageNo);
             }
@@ -302,15 +302,15 @@ namespace LordaTor.CMSQuote.DAL
                 }
             }
 
-            if (minCreateDate != new DateTime() && maxCreateDate != new DateTime())
+            if (minCreateDate != null && maxCreateDate != null)
             {
                 sqlWhere += " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
-            else if (minCreateDate != new DateTime())
+            else if (minCreateDate != null)
             {
                 sqlWhere += " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
             }
-            else if (maxCreateDate != new DateTime())
+            else if (maxCreateDate != null)
             {
                 sqlWhere += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
@@ -319,7 +319,7 @@ namespace LordaTor.CMSQuote.DAL
             int recordCount = conn.SelectInt(sql);
 
             sql = SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlWhere, order, false, pageSize, pageNo, recordCount, "ID");
-            DataPaging dataPaging = conn.SelectPaging(sql, pageSize, pageNo, recordCount);
+            DataPaging dataPaging = conn.SelectPaging(sql, recordCount, pageNo, pageSize);
 
             if (dataPaging != null)
             {
@@ -375,7 +375,7 @@ namespace LordaTor.CMSQuote.DAL
             int recordCount = conn.SelectInt(sql);
 
             sql = SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlWhere, order, false, pageSize, pageNo, recordCount, "ID");
-            DataPaging dataPaging = conn.SelectPaging(sql, pageSize, pageNo, recordCount);
+            DataPaging dataPaging = conn.SelectPaging(sql, recordCount, pageNo, pageSize);
 
             if (dataPaging != null)
             {
@@ -414,7 +414,7 @@ namespace LordaTor.CMSQuote.DAL
         /// </summary>
         public DataPaging GetMediaPaging(int siteID, int[] channelIDs, bool isDeleted, bool isChecked, bool isPassed, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int pageSize, int pageNo)
         {
-            if (String.IsNullOrEmpty(keyword) && minCreateDate == new DateTime() && maxCreateDate == new DateTime())
+            if (String.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
             {
                 return GetMediaPaging(siteID, channelIDs, isDeleted, isChecked, isPassed, order, pageSize, pageNo);
             }
@@ -477,15 +477,15 @@ namespace LordaTor.CMSQuote.DAL
 
             // Each unset date is the default DateTime. The same inclusive-range rules apply as in
             // the single-channel search.
-            if (minCreateDate != new DateTime() && maxCreateDate != new DateTime())
+            if (minCreateDate != null && maxCreateDate != null)
             {
                 sqlWhere += " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
-            else if (minCreateDate != new DateTime())
+            else if (minCreateDate != null)
             {
                 sqlWhere += " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
             }
-            else if (maxCreateDate != new DateTime())
+            else if (maxCreateDate != null)
             {
                 sqlWhere += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
             }
@@ -494,7 +494,7 @@ namespace LordaTor.CMSQuote.DAL
             int recordCount = conn.SelectInt(sql);
 
             sql = SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlWhere, order, false, pageSize, pageNo, recordCount, "ID");
-            DataPaging dataPaging = conn.SelectPaging(sql, pageSize, pageNo, recordCount);
+            DataPaging dataPaging = conn.SelectPaging(sql, recordCount, pageNo, pageSize);
 
             if (dataPaging != null)
             {

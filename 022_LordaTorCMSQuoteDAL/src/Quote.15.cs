@@ -35,7 +35,7 @@ namespace LordaTor.CMSQuote.DAL
             // The column list here must stay in step with the column names the row loop reads and
             // writes.
             aSqlString = DBUtility.SqlString.SelectPaging(aConnection.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", aWhere, order, false, pageSize, pageNo, aCount, "ID");
-            DataPaging aDataPaging = aConnection.SelectPaging(aSqlString, pageSize, pageNo, aCount);
+            DataPaging aDataPaging = aConnection.SelectPaging(aSqlString, aCount, pageNo, pageSize);
             if (aDataPaging != null)
             {
                 string serverUrl = null;
@@ -164,7 +164,7 @@ namespace LordaTor.CMSQuote.DAL
             string aSqlString = DBUtility.SqlString.SelectValue(aConnection.Type, "Quote" + siteID, "count(ID)", aWhere, "", "ID");
             int aCount = aConnection.SelectInt(aSqlString);
             aSqlString = DBUtility.SqlString.SelectPaging(aConnection.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", aWhere, order, false, pageSize, pageNo, aCount, "ID");
-            DataPaging aDataPaging = aConnection.SelectPaging(aSqlString, pageSize, pageNo, aCount);
+            DataPaging aDataPaging = aConnection.SelectPaging(aSqlString, aCount, pageNo, pageSize);
             if (aDataPaging != null)
             {
                 string serverUrl = null;
@@ -223,7 +223,7 @@ namespace LordaTor.CMSQuote.DAL
             string aSqlString = DBUtility.SqlString.SelectValue(aConnection.Type, "Quote" + siteID, "count(ID)", aWhere, "", "ID");
             int aCount = aConnection.SelectInt(aSqlString);
             aSqlString = DBUtility.SqlString.SelectPaging(aConnection.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", aWhere, order, false, pageSize, pageNo, aCount, "ID");
-            DataPaging aDataPaging = aConnection.SelectPaging(aSqlString, pageSize, pageNo, aCount);
+            DataPaging aDataPaging = aConnection.SelectPaging(aSqlString, aCount, pageNo, pageSize);
             if (aDataPaging != null)
             {
                 string serverUrl = null;
@@ -327,7 +327,7 @@ namespace LordaTor.CMSQuote.DAL
             string aSqlString = DBUtility.SqlString.SelectValue(aConnection.Type, "Quote" + siteID, "count(ID)", aWhere, "", "ID");
             int aCount = aConnection.SelectInt(aSqlString);
             aSqlString = DBUtility.SqlString.SelectPaging(aConnection.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", aWhere, order, false, pageSize, pageNo, aCount, "ID");
-            DataPaging aDataPaging = aConnection.SelectPaging(aSqlString, pageSize, pageNo, aCount);
+            DataPaging aDataPaging = aConnection.SelectPaging(aSqlString, aCount, pageNo, pageSize);
             if (aDataPaging != null)
             {
                 string serverUrl = null;
@@ -374,7 +374,7 @@ namespace LordaTor.CMSQuote.DAL
             string aSqlString = DBUtility.SqlString.SelectValue(aConnection.Type, "Quote" + siteID, "count(ID)", aWhere, "", "ID");
             int aCount = aConnection.SelectInt(aSqlString);
             aSqlString = DBUtility.SqlString.SelectPaging(aConnection.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", aWhere, order, false, pageSize, pageNo, aCount, "ID");
-            DataPaging aDataPaging = aConnection.SelectPaging(aSqlString, pageSize, pageNo, aCount);
+            DataPaging aDataPaging = aConnection.SelectPaging(aSqlString, aCount, pageNo, pageSize);
             if (aDataPaging != null && aDataPaging != null)
             {
                 string serverUrl = null;

@@ -15,7 +15,7 @@ namespace LordaTor.CMSQuote.DAL
         /// </summary>
         public DataPaging GetOtherPaging(int siteID, bool isDeleted, bool isChecked, bool isPassed, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int pageSize, int pageNo)
         {
-            if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+            if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
                 return this.GetOtherPaging(siteID, isDeleted, isChecked, isPassed, order, pageSize, pageNo);
             this.Load(siteID);
             if (string.IsNullOrEmpty(order))
@@ -51,16 +51,16 @@ namespace LordaTor.CMSQuote.DAL
                     sqlIf += " and (" + "Title like " + FieldValue.String(_f_connection.Type, "%" + FieldValue.Format(_f_connection.Type, keyword) + "%") + " or Author like " + FieldValue.String(_f_connection.Type, "%" + FieldValue.Format(_f_connection.Type, keyword) + "%") + " or Tags like " + FieldValue.String(_f_connection.Type, "%" + FieldValue.Format(_f_connection.Type, keyword) + "%") + " or Summary like " + FieldValue.String(_f_connection.Type, "%" + FieldValue.Format(_f_connection.Type, keyword) + "%") + ")";
                 }
             }
-            if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+            if (minCreateDate != null && maxCreateDate != null)
                 sqlIf += " and CreateDate between " + FieldValue.DateTime(_f_connection.Type, minCreateDate) + " and " + FieldValue.DateTime(_f_connection.Type, maxCreateDate);
-            else if (minCreateDate != DateTime.MinValue)
+            else if (minCreateDate != null)
                 sqlIf += " and CreateDate>=" + FieldValue.DateTime(_f_connection.Type, minCreateDate);
-            else if (maxCreateDate != DateTime.MinValue)
+            else if (maxCreateDate != null)
                 sqlIf += " and CreateDate<=" + FieldValue.DateTime(_f_connection.Type, maxCreateDate);
             string sql = SqlString.SelectValue(_f_connection.Type, "Quote" + siteID, "count(ID)", sqlIf, "", "ID");
             int _f_top = _f_connection.SelectInt(sql);
             sql = SqlString.SelectPaging(_f_connection.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlIf, order, false, pageSize, pageNo, _f_top, "ID");
-            DataPaging data = _f_connection.SelectPaging(sql, pageSize, pageNo, _f_top);
+            DataPaging data = _f_connection.SelectPaging(sql, _f_top, pageNo, pageSize);
             if (data != null)
             {
                 string otherUrl = null;
@@ -107,7 +107,7 @@ namespace LordaTor.CMSQuote.DAL
             string sql = SqlString.SelectValue(_f_connection.Type, "Quote" + siteID, "count(ID)", sqlIf, "", "ID");
             int _f_top = _f_connection.SelectInt(sql);
             sql = SqlString.SelectPaging(_f_connection.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlIf, order, false, pageSize, pageNo, _f_top, "ID");
-            DataPaging data = _f_connection.SelectPaging(sql, pageSize, pageNo, _f_top);
+            DataPaging data = _f_connection.SelectPaging(sql, _f_top, pageNo, pageSize);
             if (data != null)
             {
                 string otherUrl = null;
@@ -146,7 +146,7 @@ namespace LordaTor.CMSQuote.DAL
         /// </summary>
         public DataPaging GetOtherPaging(int siteID, bool isReadChildSite, bool isDeleted, bool isChecked, bool isPassed, bool isPublished, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int pageSize, int pageNo)
         {
-            if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+            if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
                 return this.GetOtherPaging(siteID, isReadChildSite, isDeleted, isChecked, isPassed, isPublished, order, pageSize, pageNo);
             this.Load(siteID);
             if (string.IsNullOrEmpty(order))
@@ -182,16 +182,16 @@ namespace LordaTor.CMSQuote.DAL
                     sqlIf += " and (" + "Title like " + FieldValue.String(_f_connection.Type, "%" + FieldValue.Format(_f_connection.Type, keyword) + "%") + " or Author like " + FieldValue.String(_f_connection.Type, "%" + FieldValue.Format(_f_connection.Type, keyword) + "%") + " or Tags like " + FieldValue.String(_f_connection.Type, "%" + FieldValue.Format(_f_connection.Type, keyword) + "%") + " or Summary like " + FieldValue.String(_f_connection.Type, "%" + FieldValue.Format(_f_connection.Type, keyword) + "%") + ")";
                 }
             }
-            if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+            if (minCreateDate != null && maxCreateDate != null)
                 sqlIf += " and CreateDate between " + FieldValue.DateTime(_f_connection.Type, minCreateDate) + " and " + FieldValue.DateTime(_f_connection.Type, maxCreateDate);
-            else if (minCreateDate != DateTime.MinValue)
+            else if (minCreateDate != null)
                 sqlIf += " and CreateDate>=" + FieldValue.DateTime(_f_connection.Type, minCreateDate);
-            else if (maxCreateDate != DateTime.MinValue)
+            else if (maxCreateDate != null)
                 sqlIf += " and CreateDate<=" + FieldValue.DateTime(_f_connection.Type, maxCreateDate);
             string sql = SqlString.SelectValue(_f_connection.Type, "Quote" + siteID, "count(ID)", sqlIf, "", "ID");
             int _f_top = _f_connection.SelectInt(sql);
             sql = SqlString.SelectPaging(_f_connection.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlIf, order, false, pageSize, pageNo, _f_top, "ID");
-            DataPaging data = _f_connection.SelectPaging(sql, pageSize, pageNo, _f_top);
+            DataPaging data = _f_connection.SelectPaging(sql, _f_top, pageNo, pageSize);
             if (data != null)
             {
                 string otherUrl = null;
@@ -238,7 +238,7 @@ namespace LordaTor.CMSQuote.DAL
             string sql = SqlString.SelectValue(_f_connection.Type, "Quote" + siteID, "count(ID)", sqlIf, "", "ID");
             int _f_top = _f_connection.SelectInt(sql);
             sql = SqlString.SelectPaging(_f_connection.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlIf, order, false, pageSize, pageNo, _f_top, "ID");
-            DataPaging data = _f_connection.SelectPaging(sql, pageSize, pageNo, _f_top);
+            DataPaging data = _f_connection.SelectPaging(sql, _f_top, pageNo, pageSize);
             if (data != null)
             {
                 string otherUrl = null;
@@ -274,7 +274,7 @@ namespace LordaTor.CMSQuote.DAL
         //{$method:Quote.GetOtherPaging(int,int,bool,bool,bool,bool,string,DateTime,DateTime,string,int,int)}
         public DataPaging GetOtherPaging(int siteID, int channelID, bool isReadChildChannel, bool isDeleted, bool isChecked, bool isPassed, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int pageSize, int pageNo)
         {
-            if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+            if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
                 return this.GetOtherPaging(siteID, channelID, isReadChildChannel, isDeleted, isChecked, isPassed, order, pageSize, pageNo);
             this.Load(siteID);
             if (string.IsNullOrEmpty(order))
@@ -310,16 +310,16 @@ namespace LordaTor.CMSQuote.DAL
                     sqlIf += " and (" + "Title like " + FieldValue.String(_f_connection.Type, "%" + FieldValue.Format(_f_connection.Type, keyword) + "%") + " or Author like " + FieldValue.String(_f_connection.Type, "%" + FieldValue.Format(_f_connection.Type, keyword) + "%") + " or Tags like " + FieldValue.String(_f_connection.Type, "%" + FieldValue.Format(_f_connection.Type, keyword) + "%") + " or Summary like " + FieldValue.String(_f_connection.Type, "%" + FieldValue.Format(_f_connection.Type, keyword) + "%") + ")";
                 }
             }
-            if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+            if (minCreateDate != null && maxCreateDate != null)
                 sqlIf += " and CreateDate between " + FieldValue.DateTime(_f_connection.Type, minCreateDate) + " and " + FieldValue.DateTime(_f_connection.Type, maxCreateDate);
-            else if (minCreateDate != DateTime.MinValue)
+            else if (minCreateDate != null)
                 sqlIf += " and CreateDate>=" + FieldValue.DateTime(_f_connection.Type, minCreateDate);
-            else if (maxCreateDate != DateTime.MinValue)
+            else if (maxCreateDate != null)
                 sqlIf += " and CreateDate<=" + FieldValue.DateTime(_f_connection.Type, maxCreateDate);
             string sql = SqlString.SelectValue(_f_connection.Type, "Quote" + siteID, "count(ID)", sqlIf, "", "ID");
             int _f_top = _f_connection.SelectInt(sql);
             sql = SqlString.SelectPaging(_f_connection.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlIf, order, false, pageSize, pageNo, _f_top, "ID");
-            DataPaging data = _f_connection.SelectPaging(sql, pageSize, pageNo, _f_top);
+            DataPaging data = _f_connection.SelectPaging(sql, _f_top, pageNo, pageSize);
             if (data != null)
             {
                 string otherUrl = null;

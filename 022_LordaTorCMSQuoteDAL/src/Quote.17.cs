@@ -44,7 +44,7 @@ namespace LordaTor.CMSQuote.DAL
 			// The selected column list does not include OtherUrl; the rewrite loop below still
 			// reads that column from each row.
 			sql = SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, count, "ID");
-			DataPaging paging = conn.SelectPaging(sql, pageSize, pageNo, count);
+			DataPaging paging = conn.SelectPaging(sql, count, pageNo, pageSize);
 			if (paging != null)
 			{
 				string otherUrl = null;
@@ -108,9 +108,9 @@ namespace LordaTor.CMSQuote.DAL
 		/// <returns></returns>
 		public DataPaging GetOtherPaging(int siteID, int channelID, bool isReadChildChannel, bool isDeleted, bool isChecked, bool isPassed, bool isPublished, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int pageSize, int pageNo)
 		{
-			// With no keyword and both dates left at DateTime.MinValue this overload adds nothing,
+			// With no keyword and both dates left at null this overload adds nothing,
 			// so it defers to the plain overload.
-			if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+			if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
 			{
 				return GetOtherPaging(siteID, channelID, isReadChildChannel, isDeleted, isChecked, isPassed, isPublished, order, pageSize, pageNo);
 			}
@@ -160,24 +160,24 @@ namespace LordaTor.CMSQuote.DAL
 					where += " and (Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Author like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Summary like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + ")";
 				}
 			}
-			// DateTime.MinValue stands for "no bound". When both are set, BETWEEN makes the range
+			// null stands for "no bound". When both are set, BETWEEN makes the range
 			// inclusive at both ends; with only one set, just that side is limited.
-			if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+			if (minCreateDate != null && maxCreateDate != null)
 			{
 				where += " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
-			else if (minCreateDate != DateTime.MinValue)
+			else if (minCreateDate != null)
 			{
 				where += " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
 			}
-			else if (maxCreateDate != DateTime.MinValue)
+			else if (maxCreateDate != null)
 			{
 				where += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
 			string sql = SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", where, "", "ID");
 			int count = conn.SelectInt(sql);
 			sql = SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, count, "ID");
-			DataPaging paging = conn.SelectPaging(sql, pageSize, pageNo, count);
+			DataPaging paging = conn.SelectPaging(sql, count, pageNo, pageSize);
 			if (paging != null)
 			{
 				string otherUrl = null;
@@ -231,7 +231,7 @@ namespace LordaTor.CMSQuote.DAL
 			string sql = SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", where, "", "ID");
 			int count = conn.SelectInt(sql);
 			sql = SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, count, "ID");
-			DataPaging paging = conn.SelectPaging(sql, pageSize, pageNo, count);
+			DataPaging paging = conn.SelectPaging(sql, count, pageNo, pageSize);
 			if (paging != null)
 			{
 				string otherUrl = null;
@@ -281,7 +281,7 @@ namespace LordaTor.CMSQuote.DAL
 		{
 			// With no keyword and no dates it falls back to the channel-list overload without
 			// IsPublished.
-			if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+			if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
 			{
 				return GetOtherPaging(siteID, channelIDs, isDeleted, isChecked, isPassed, order, pageSize, pageNo);
 			}
@@ -324,24 +324,24 @@ namespace LordaTor.CMSQuote.DAL
 					where += " and (Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Author like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Summary like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + ")";
 				}
 			}
-			// Same date rules: MinValue means unbounded, and both bounds together give an
+			// Same date rules: null means unbounded, and both bounds together give an
 			// inclusive range.
-			if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+			if (minCreateDate != null && maxCreateDate != null)
 			{
 				where += " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
-			else if (minCreateDate != DateTime.MinValue)
+			else if (minCreateDate != null)
 			{
 				where += " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
 			}
-			else if (maxCreateDate != DateTime.MinValue)
+			else if (maxCreateDate != null)
 			{
 				where += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
 			string sql = SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", where, "", "ID");
 			int count = conn.SelectInt(sql);
 			sql = SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, count, "ID");
-			DataPaging paging = conn.SelectPaging(sql, pageSize, pageNo, count);
+			DataPaging paging = conn.SelectPaging(sql, count, pageNo, pageSize);
 			if (paging != null)
 			{
 				string otherUrl = null;
@@ -395,7 +395,7 @@ namespace LordaTor.CMSQuote.DAL
 			string sql = SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", where, "", "ID");
 			int count = conn.SelectInt(sql);
 			sql = SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, count, "ID");
-			DataPaging paging = conn.SelectPaging(sql, pageSize, pageNo, count);
+			DataPaging paging = conn.SelectPaging(sql, count, pageNo, pageSize);
 			if (paging != null)
 			{
 				string otherUrl = null;

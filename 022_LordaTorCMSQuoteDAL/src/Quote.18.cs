@@ -25,8 +25,8 @@ namespace LordaTor.CMSQuote.DAL
 		/// <param name="isPassed">是否通过</param>
 		/// <param name="isPublished">是否发布</param>
 		/// <param name="keyword">关键字,如果为空,则忽略该条件</param>
-		/// <param name="minCreateDate">最小创建日期,如果为DateTime.MinValue,则忽略该条件</param>
-		/// <param name="maxCreateDate">最大创建日期,如果为DateTime.MinValue,则忽略该条件</param>
+		/// <param name="minCreateDate">最小创建日期,如果为null,则忽略该条件</param>
+		/// <param name="maxCreateDate">最大创建日期,如果为null,则忽略该条件</param>
 		/// <param name="order">排序</param>
 		/// <param name="pageSize">每页显示记录数</param>
 		/// <param name="pageNo">第几页</param>
@@ -36,7 +36,7 @@ namespace LordaTor.CMSQuote.DAL
 			// Only when keyword, minCreateDate and maxCreateDate are all unset does this delegate
 			// to the overload without those filters; any one of them being set builds the extended
 			// where clause here.
-			if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+			if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
 				return this.GetOtherPaging(siteID, channelIDs, isDeleted, isChecked, isPassed, isPublished, order, pageSize, pageNo);
 			this.Load(siteID);
 			if (string.IsNullOrEmpty(order))
@@ -82,20 +82,20 @@ namespace LordaTor.CMSQuote.DAL
 						" or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") +
 						" or Summary like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + ")";
 			}
-			// Both dates set gives an inclusive between range; DateTime.MinValue on either side
+			// Both dates set gives an inclusive between range; null on either side
 			// means that side is open.
-			if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+			if (minCreateDate != null && maxCreateDate != null)
 				where += " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
-			else if (minCreateDate != DateTime.MinValue)
+			else if (minCreateDate != null)
 				where += " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
-			else if (maxCreateDate != DateTime.MinValue)
+			else if (maxCreateDate != null)
 				where += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
 			// The total count is read first because the paging query takes recordCount as an
 			// argument.
 			string sql = SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", where, "", "ID");
 			int recordCount = conn.SelectInt(sql);
 			sql = SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, recordCount, "ID");
-			DataPaging paging = conn.SelectPaging(sql, pageSize, pageNo, recordCount);
+			DataPaging paging = conn.SelectPaging(sql, recordCount, pageNo, pageSize);
 			if (paging != null)
 			{
 				string otherUrl = null;

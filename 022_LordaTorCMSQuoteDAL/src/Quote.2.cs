@@ -133,6 +133,7 @@ namespace LordaTor.CMSQuote.DAL
             LordaTor.DBUtility.Connection myConnection = GetConnection(siteID);
             string sqlString = LordaTor.DBUtility.SqlString.DropTable(myConnection.Type, "Quote" + siteID);
             myConnection.DropTable(sqlString);
+            _dataIndex.Remove(siteID);
         }
 
         #endregion
@@ -249,7 +250,7 @@ namespace LordaTor.CMSQuote.DAL
                 int[] results = new int[table.Rows.Count];
                 for (int i = 0; i < table.Rows.Count; i++)
                 {
-                    results[i] = Convert.ToInt32(table.Rows[i]["ID"]);
+                    results[i] = System.Convert.ToInt32(table.Rows[i]["ID"]);
                 }
                 return results;
             }
@@ -328,20 +329,20 @@ namespace LordaTor.CMSQuote.DAL
             Load(siteID);
             LordaTor.DBUtility.Connection myConnection = GetConnection(siteID);
             string whereString = "CreateAccountID=" + LordaTor.DBUtility.FieldValue.Int(myConnection.Type, createAccountID) + " and IsDeleted=" + LordaTor.DBUtility.FieldValue.Bool(myConnection.Type, isDeleted) + " and IsChecked=" + LordaTor.DBUtility.FieldValue.Bool(myConnection.Type, isChecked) + " and IsPassed=" + LordaTor.DBUtility.FieldValue.Bool(myConnection.Type, isPassed) + "";
-            // DateTime.MinValue means "no bound". With both bounds set the test is BETWEEN, which
+            // null means "no bound". With both bounds set the test is BETWEEN, which
             // includes both ends. With one set it is >= or <=. With neither, no date filter is
             // added.
-            if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+            if (minCreateDate != null && maxCreateDate != null)
             {
                 // BETWEEN includes both endpoints. A max of midnight on a day therefore leaves out
                 // entries later that same day.
                 whereString += " and CreateDate between " + LordaTor.DBUtility.FieldValue.DateTime(myConnection.Type, minCreateDate) + " and " + LordaTor.DBUtility.FieldValue.DateTime(myConnection.Type, maxCreateDate) + "";
             }
-            else if (minCreateDate != DateTime.MinValue)
+            else if (minCreateDate != null)
             {
                 whereString += " and CreateDate>=" + LordaTor.DBUtility.FieldValue.DateTime(myConnection.Type, minCreateDate) + "";
             }
-            else if (maxCreateDate != DateTime.MinValue)
+            else if (maxCreateDate != null)
             {
                 whereString += " and CreateDate<=" + LordaTor.DBUtility.FieldValue.DateTime(myConnection.Type, maxCreateDate) + "";
             }
@@ -354,15 +355,15 @@ namespace LordaTor.CMSQuote.DAL
             Load(siteID);
             LordaTor.DBUtility.Connection myConnection = GetConnection(siteID);
             string whereString = "IsDeleted=" + LordaTor.DBUtility.FieldValue.Bool(myConnection.Type, isDeleted) + " and IsChecked=" + LordaTor.DBUtility.FieldValue.Bool(myConnection.Type, isChecked) + " and IsPassed=" + LordaTor.DBUtility.FieldValue.Bool(myConnection.Type, isPassed) + "";
-            if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+            if (minCreateDate != null && maxCreateDate != null)
             {
                 whereString += " and CreateDate between " + LordaTor.DBUtility.FieldValue.DateTime(myConnection.Type, minCreateDate) + " and " + LordaTor.DBUtility.FieldValue.DateTime(myConnection.Type, maxCreateDate) + "";
             }
-            else if (minCreateDate != DateTime.MinValue)
+            else if (minCreateDate != null)
             {
                 whereString += " and CreateDate>=" + LordaTor.DBUtility.FieldValue.DateTime(myConnection.Type, minCreateDate) + "";
             }
-            else if (maxCreateDate != DateTime.MinValue)
+            else if (maxCreateDate != null)
             {
                 whereString += " and CreateDate<=" + LordaTor.DBUtility.FieldValue.DateTime(myConnection.Type, maxCreateDate) + "";
             }
@@ -377,15 +378,15 @@ namespace LordaTor.CMSQuote.DAL
             Load(siteID);
             LordaTor.DBUtility.Connection myConnection = GetConnection(siteID);
             string whereString = "ChannelID in(" + LordaTor.DBUtility.FieldValue.Ints(myConnection.Type, channelIDs) + ") and IsDeleted=" + LordaTor.DBUtility.FieldValue.Bool(myConnection.Type, isDeleted) + " and IsChecked=" + LordaTor.DBUtility.FieldValue.Bool(myConnection.Type, isChecked) + " and IsPassed=" + LordaTor.DBUtility.FieldValue.Bool(myConnection.Type, isPassed) + "";
-            if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+            if (minCreateDate != null && maxCreateDate != null)
             {
                 whereString += " and CreateDate between " + LordaTor.DBUtility.FieldValue.DateTime(myConnection.Type, minCreateDate) + " and " + LordaTor.DBUtility.FieldValue.DateTime(myConnection.Type, maxCreateDate) + "";
             }
-            else if (minCreateDate != DateTime.MinValue)
+            else if (minCreateDate != null)
             {
                 whereString += " and CreateDate>=" + LordaTor.DBUtility.FieldValue.DateTime(myConnection.Type, minCreateDate) + "";
             }
-            else if (maxCreateDate != DateTime.MinValue)
+            else if (maxCreateDate != null)
             {
                 whereString += " and CreateDate<=" + LordaTor.DBUtility.FieldValue.DateTime(myConnection.Type, maxCreateDate) + "";
             }
@@ -416,7 +417,7 @@ namespace LordaTor.CMSQuote.DAL
         public int GetCount(bool isDeleted, bool isChecked, bool isPassed, bool isPublished, string keyword, DateTime minCreateDate, DateTime maxCreateDate)
         {
             // This overload never queries. It returns 0 whether it delegates or not.
-            if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue) return GetCount(isDeleted, isChecked, isPassed, isPublished);
+            if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null) return GetCount(isDeleted, isChecked, isPassed, isPublished);
             int count = 0;
             return count;
         }
@@ -439,7 +440,7 @@ namespace LordaTor.CMSQuote.DAL
             // With no keyword and no date bounds this hands off to the simpler overload, so both
             // paths must stay in step on the state filters. isReadChildSite is not used to build
             // any condition in either.
-            if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue) return GetCount(siteID, isReadChildSite, isDeleted, isChecked, isPassed, isPublished);
+            if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null) return GetCount(siteID, isReadChildSite, isDeleted, isChecked, isPassed, isPublished);
             Load(siteID);
             LordaTor.DBUtility.Connection myConnection = GetConnection(siteID);
             string whereString = "IsDeleted=" + LordaTor.DBUtility.FieldValue.Bool(myConnection.Type, isDeleted) + " and IsChecked=" + LordaTor.DBUtility.FieldValue.Bool(myConnection.Type, isChecked) + " and IsPassed=" + LordaTor.DBUtility.FieldValue.Bool(myConnection.Type, isPassed) + " and IsPublished=" + LordaTor.DBUtility.FieldValue.Bool(myConnection.Type, isPublished) + "";
@@ -503,15 +504,15 @@ namespace LordaTor.CMSQuote.DAL
             }
             // The date range is applied after the keyword group. This keeps it outside the OR
             // brackets, so it limits every keyword match.
-            if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+            if (minCreateDate != null && maxCreateDate != null)
             {
                 whereString += " and CreateDate between " + LordaTor.DBUtility.FieldValue.DateTime(myConnection.Type, minCreateDate) + " and " + LordaTor.DBUtility.FieldValue.DateTime(myConnection.Type, maxCreateDate) + "";
             }
-            else if (minCreateDate != DateTime.MinValue)
+            else if (minCreateDate != null)
             {
                 whereString += " and CreateDate>=" + LordaTor.DBUtility.FieldValue.DateTime(myConnection.Type, minCreateDate) + "";
             }
-            else if (maxCreateDate != DateTime.MinValue)
+            else if (maxCreateDate != null)
             {
                 whereString += " and CreateDate<=" + LordaTor.DBUtility.FieldValue.DateTime(myConnection.Type, maxCreateDate) + "";
             }

@@ -7,10 +7,6 @@ namespace LordaTor.CMSQuote.DAL
 	/// </summary>
 	public partial class Quote
 	{
-		/// <summary>
-		/// Shared by all Quote instances, because the field is static.
-		/// </summary>
-		private static LordaTor.CMS.DAL.Channel _channel = new LordaTor.CMS.DAL.Channel();
 		#region GetCount
 		/// <summary>
 		/// 取得某站点总条数
@@ -19,8 +15,8 @@ namespace LordaTor.CMSQuote.DAL
 		{
 			// When there is no keyword and neither date is set, this defers to the shorter
 			// overload. That overload counts with only the channel and state filters.
-			// DateTime.MinValue stands for "no bound" here and cannot be used as a real date.
-			if(string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue) 
+			// null stands for "no bound" here and cannot be used as a real date.
+			if(string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null) 
 			{
 				return GetCount(siteID, channelID, isReadChildChannel, isDeleted, isChecked, isPassed, isPublished);
 			}
@@ -107,17 +103,17 @@ namespace LordaTor.CMSQuote.DAL
 				}
 			}
 			// Both bounds set gives BETWEEN, which includes both ends. With only one bound set,
-			// the other side is left open. For example, min set and max MinValue gives CreateDate
+			// the other side is left open. For example, min set and max null gives CreateDate
 			// >= min.
-			if(minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+			if(minCreateDate != null && maxCreateDate != null)
 			{
 				strWhere += " and CreateDate between " + DBUtility.FieldValue.DateTime(conn.Type, minCreateDate) + " and " + DBUtility.FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
-			else if(minCreateDate != DateTime.MinValue)
+			else if(minCreateDate != null)
 			{
 				strWhere += " and CreateDate>=" + DBUtility.FieldValue.DateTime(conn.Type, minCreateDate);
 			}
-			else if(maxCreateDate != DateTime.MinValue)
+			else if(maxCreateDate != null)
 			{
 				strWhere += " and CreateDate<=" + DBUtility.FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
@@ -142,7 +138,7 @@ namespace LordaTor.CMSQuote.DAL
 		/// </summary>
 		public int GetImageCount(bool isDeleted, bool isChecked, bool isPassed, bool isPublished, string keyword, DateTime minCreateDate, DateTime maxCreateDate)
 		{
-			if(string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue) 
+			if(string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null) 
 			{
 				return GetImageCount(isDeleted, isChecked, isPassed, isPublished);
 			}
@@ -170,7 +166,7 @@ namespace LordaTor.CMSQuote.DAL
 		{
 			// Same fallback rule as GetCount: with no keyword and no dates, the simpler site-wide
 			// overload is used.
-			if(string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue) 
+			if(string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null) 
 			{
 				return GetImageCount(siteID, isReadChildSite, isDeleted, isChecked, isPassed, isPublished);
 			}
@@ -224,15 +220,15 @@ namespace LordaTor.CMSQuote.DAL
 			}
 			// Both bounds give an inclusive BETWEEN; a single bound gives an open-ended
 			// comparison.
-			if(minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+			if(minCreateDate != null && maxCreateDate != null)
 			{
 				strWhere += " and CreateDate between " + DBUtility.FieldValue.DateTime(conn.Type, minCreateDate) + " and " + DBUtility.FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
-			else if(minCreateDate != DateTime.MinValue)
+			else if(minCreateDate != null)
 			{
 				strWhere += " and CreateDate>=" + DBUtility.FieldValue.DateTime(conn.Type, minCreateDate);
 			}
-			else if(maxCreateDate != DateTime.MinValue)
+			else if(maxCreateDate != null)
 			{
 				strWhere += " and CreateDate<=" + DBUtility.FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
@@ -268,7 +264,7 @@ namespace LordaTor.CMSQuote.DAL
 		{
 			// Falls back to the channel overload without keyword or dates when none of them are
 			// set.
-			if(string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue) 
+			if(string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null) 
 			{
 				return GetImageCount(siteID, channelID, isReadChildChannel, isDeleted, isChecked, isPassed, isPublished);
 			}
@@ -331,16 +327,16 @@ namespace LordaTor.CMSQuote.DAL
 					strWhere += ")";
 				}
 			}
-			// MinValue on either side means that side is unbounded.
-			if(minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+			// null on either side means that side is unbounded.
+			if(minCreateDate != null && maxCreateDate != null)
 			{
 				strWhere += " and CreateDate between " + DBUtility.FieldValue.DateTime(conn.Type, minCreateDate) + " and " + DBUtility.FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
-			else if(minCreateDate != DateTime.MinValue)
+			else if(minCreateDate != null)
 			{
 				strWhere += " and CreateDate>=" + DBUtility.FieldValue.DateTime(conn.Type, minCreateDate);
 			}
-			else if(maxCreateDate != DateTime.MinValue)
+			else if(maxCreateDate != null)
 			{
 				strWhere += " and CreateDate<=" + DBUtility.FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
@@ -363,7 +359,7 @@ namespace LordaTor.CMSQuote.DAL
 		/// </summary>
 		public int GetMediaCount(bool isDeleted, bool isChecked, bool isPassed, bool isPublished, string keyword, DateTime minCreateDate, DateTime maxCreateDate)
 		{
-			if(string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue) 
+			if(string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null) 
 			{
 				return GetMediaCount(isDeleted, isChecked, isPassed, isPublished);
 			}
@@ -388,7 +384,7 @@ namespace LordaTor.CMSQuote.DAL
 		public int GetMediaCount(int siteID, bool isReadChildSite, bool isDeleted, bool isChecked, bool isPassed, bool isPublished, string keyword, DateTime minCreateDate, DateTime maxCreateDate)
 		{
 			// With no keyword and no dates, the simpler site-wide media count is used.
-			if(string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue) 
+			if(string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null) 
 			{
 				return GetMediaCount(siteID, isReadChildSite, isDeleted, isChecked, isPassed, isPublished);
 			}
@@ -442,15 +438,15 @@ namespace LordaTor.CMSQuote.DAL
 			}
 			// Both bounds set gives an inclusive range; a single bound gives an open-ended
 			// comparison.
-			if(minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+			if(minCreateDate != null && maxCreateDate != null)
 			{
 				strWhere += " and CreateDate between " + DBUtility.FieldValue.DateTime(conn.Type, minCreateDate) + " and " + DBUtility.FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
-			else if(minCreateDate != DateTime.MinValue)
+			else if(minCreateDate != null)
 			{
 				strWhere += " and CreateDate>=" + DBUtility.FieldValue.DateTime(conn.Type, minCreateDate);
 			}
-			else if(maxCreateDate != DateTime.MinValue)
+			else if(maxCreateDate != null)
 			{
 				strWhere += " and CreateDate<=" + DBUtility.FieldValue.DateTime(conn.Type, maxCreateDate);
 			}

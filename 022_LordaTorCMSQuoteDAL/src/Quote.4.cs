@@ -26,10 +26,10 @@ namespace LordaTor.CMSQuote.DAL
 		/// <returns></returns>
 		public int GetMediaCount(int siteID, int channelID, bool isReadChildChannel, bool isDeleted, bool isChecked, bool isPassed, bool isPublished, string keyword, DateTime minCreateDate, DateTime maxCreateDate)
 		{
-			// With no keyword and both dates left at DateTime.MinValue there is nothing extra to
+			// With no keyword and both dates left at null there is nothing extra to
 			// filter on, so the shorter overload without search terms is used instead.
-			// DateTime.MinValue serves as "no bound".
-			if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+			// null serves as "no bound".
+			if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
 			{
 				return this.GetMediaCount(siteID, channelID, isReadChildChannel, isDeleted, isChecked, isPassed, isPublished);
 			}
@@ -109,15 +109,15 @@ namespace LordaTor.CMSQuote.DAL
 			}
 			// Both bounds set gives an inclusive "between". With only one set, an open-ended >= or
 			// <= is used. With neither set, there is no date filter.
-			if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+			if (minCreateDate != null && maxCreateDate != null)
 			{
 				s1 += " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
-			else if (minCreateDate != DateTime.MinValue)
+			else if (minCreateDate != null)
 			{
 				s1 += " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
 			}
-			else if (maxCreateDate != DateTime.MinValue)
+			else if (maxCreateDate != null)
 			{
 				s1 += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
@@ -153,7 +153,7 @@ namespace LordaTor.CMSQuote.DAL
 		/// <returns></returns>
 		public int GetOtherCount(bool isDeleted, bool isChecked, bool isPassed, bool isPublished, string keyword, DateTime minCreateDate, DateTime maxCreateDate)
 		{
-			if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+			if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
 			{
 				return this.GetOtherCount(isDeleted, isChecked, isPassed, isPublished);
 			}
@@ -196,7 +196,7 @@ namespace LordaTor.CMSQuote.DAL
 		/// <returns></returns>
 		public int GetOtherCount(int siteID, bool isReadChildSite, bool isDeleted, bool isChecked, bool isPassed, bool isPublished, string keyword, DateTime minCreateDate, DateTime maxCreateDate)
 		{
-			if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+			if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
 			{
 				return this.GetOtherCount(siteID, isReadChildSite, isDeleted, isChecked, isPassed, isPublished);
 			}
@@ -244,15 +244,15 @@ namespace LordaTor.CMSQuote.DAL
 					s1 += " and (Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Author like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Summary like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + ")";
 				}
 			}
-			if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+			if (minCreateDate != null && maxCreateDate != null)
 			{
 				s1 += " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
-			else if (minCreateDate != DateTime.MinValue)
+			else if (minCreateDate != null)
 			{
 				s1 += " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
 			}
-			else if (maxCreateDate != DateTime.MinValue)
+			else if (maxCreateDate != null)
 			{
 				s1 += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
@@ -308,7 +308,7 @@ namespace LordaTor.CMSQuote.DAL
 		/// <returns></returns>
 		public int GetOtherCount(int siteID, int channelID, bool isReadChildChannel, bool isDeleted, bool isChecked, bool isPassed, bool isPublished, string keyword, DateTime minCreateDate, DateTime maxCreateDate)
 		{
-			if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+			if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
 			{
 				return this.GetOtherCount(siteID, channelID, isReadChildChannel, isDeleted, isChecked, isPassed, isPublished);
 			}
@@ -366,15 +366,15 @@ namespace LordaTor.CMSQuote.DAL
 					s1 += " and (Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Author like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Summary like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + ")";
 				}
 			}
-			if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+			if (minCreateDate != null && maxCreateDate != null)
 			{
 				s1 += " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
-			else if (minCreateDate != DateTime.MinValue)
+			else if (minCreateDate != null)
 			{
 				s1 += " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
 			}
-			else if (maxCreateDate != DateTime.MinValue)
+			else if (maxCreateDate != null)
 			{
 				s1 += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
@@ -647,7 +647,7 @@ namespace LordaTor.CMSQuote.DAL
 		{
 			// With no keyword and no date bounds, this hands off to the overload without search
 			// terms.
-			if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+			if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
 			{
 				return this.GetTop(isDeleted, isChecked, isPassed, isPublished, order, top);
 			}

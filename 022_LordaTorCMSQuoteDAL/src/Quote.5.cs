@@ -115,7 +115,7 @@ namespace LordaTor.CMSQuote.DAL
         {
             // A default DateTime means "no date bound". With no keyword and neither date set, the
             // shorter overload runs the same query without the extra conditions.
-            if (string.IsNullOrEmpty(keyword) && minCreateDate == new DateTime() && maxCreateDate == new DateTime())
+            if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
             {
                 return GetTop(siteID, isReadChildSite, isDeleted, isChecked, isPassed, isPublished, order, top);
             }
@@ -178,15 +178,15 @@ namespace LordaTor.CMSQuote.DAL
             // With both dates set, "between" includes both ends. With one date set, only that side
             // is bounded. A bound equal to default(DateTime) is always treated as unset, so it
             // cannot be used as a real limit.
-            if (minCreateDate != new DateTime() && maxCreateDate != new DateTime())
+            if (minCreateDate != null && maxCreateDate != null)
             {
                 where += " and CreateDate between " + FieldValue.DateTime(con.Type, minCreateDate) + " and " + FieldValue.DateTime(con.Type, maxCreateDate);
             }
-            else if (minCreateDate != new DateTime())
+            else if (minCreateDate != null)
             {
                 where += " and CreateDate>=" + FieldValue.DateTime(con.Type, minCreateDate);
             }
-            else if (maxCreateDate != new DateTime())
+            else if (maxCreateDate != null)
             {
                 where += " and CreateDate<=" + FieldValue.DateTime(con.Type, maxCreateDate);
             }
@@ -319,7 +319,7 @@ namespace LordaTor.CMSQuote.DAL
         {
             // As in the site overload, the case with no keyword and no dates goes to the channel
             // overload without those filters.
-            if (string.IsNullOrEmpty(keyword) && minCreateDate == new DateTime() && maxCreateDate == new DateTime())
+            if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
             {
                 return GetTop(siteID, channelID, isReadChildChannel, isDeleted, isChecked, isPassed, isPublished, order, top);
             }
@@ -382,15 +382,15 @@ namespace LordaTor.CMSQuote.DAL
                     where += " and (Title like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keyword) + "%") + " or Author like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keyword) + "%") + " or Tags like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keyword) + "%") + " or Summary like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keyword) + "%") + ")";
                 }
             }
-            if (minCreateDate != new DateTime() && maxCreateDate != new DateTime())
+            if (minCreateDate != null && maxCreateDate != null)
             {
                 where += " and CreateDate between " + FieldValue.DateTime(con.Type, minCreateDate) + " and " + FieldValue.DateTime(con.Type, maxCreateDate);
             }
-            else if (minCreateDate != new DateTime())
+            else if (minCreateDate != null)
             {
                 where += " and CreateDate>=" + FieldValue.DateTime(con.Type, minCreateDate);
             }
-            else if (maxCreateDate != new DateTime())
+            else if (maxCreateDate != null)
             {
                 where += " and CreateDate<=" + FieldValue.DateTime(con.Type, maxCreateDate);
             }
@@ -463,7 +463,7 @@ namespace LordaTor.CMSQuote.DAL
         public DataTable GetImageTop(bool isDeleted, bool isChecked, bool isPassed, bool isPublished, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int top)
         {
             // With no keyword and no dates, the call goes to the shorter image overload.
-            if (string.IsNullOrEmpty(keyword) && minCreateDate == new DateTime() && maxCreateDate == new DateTime())
+            if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
             {
                 return GetImageTop(isDeleted, isChecked, isPassed, isPublished, order, top);
             }

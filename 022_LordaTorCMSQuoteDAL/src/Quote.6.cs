@@ -11,11 +11,11 @@ namespace LordaTor.CMSQuote.DAL
     {
         /// <summary>
         /// Filtered image query over a whole site. A null or empty keyword and both dates left at
-        /// DateTime.MinValue mean there is no filter, so the call goes to the unfiltered overload.
+        /// null mean there is no filter, so the call goes to the unfiltered overload.
         /// </summary>
         public DataTable GetImageTop(int siteID, bool isReadChildSite, bool isDeleted, bool isChecked, bool isPassed, bool isPublished, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int top)
         {
-            if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+            if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
             {
                 return GetImageTop(siteID, isReadChildSite, isDeleted, isChecked, isPassed, isPublished, order, top);
             }
@@ -87,17 +87,17 @@ namespace LordaTor.CMSQuote.DAL
                     where += " and (Title like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keyword) + "%") + " or Author like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keyword) + "%") + " or Tags like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keyword) + "%") + " or Summary like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keyword) + "%") + ")";
                 }
             }
-            // DateTime.MinValue means that side has no bound. With both dates set, "between" keeps
+            // null means that side has no bound. With both dates set, "between" keeps
             // both ends, so the range is inclusive.
-            if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+            if (minCreateDate != null && maxCreateDate != null)
             {
                 where += " and CreateDate between " + FieldValue.DateTime(con.Type, minCreateDate) + " and " + FieldValue.DateTime(con.Type, maxCreateDate);
             }
-            else if (minCreateDate != DateTime.MinValue)
+            else if (minCreateDate != null)
             {
                 where += " and CreateDate>=" + FieldValue.DateTime(con.Type, minCreateDate);
             }
-            else if (maxCreateDate != DateTime.MinValue)
+            else if (maxCreateDate != null)
             {
                 where += " and CreateDate<=" + FieldValue.DateTime(con.Type, maxCreateDate);
             }
@@ -235,12 +235,12 @@ namespace LordaTor.CMSQuote.DAL
             return list;
         }
         /// <summary>
-        /// Filtered image query for one channel. With no keyword and both dates at MinValue, it
+        /// Filtered image query for one channel. With no keyword and both dates at null, it
         /// gives the same result as the unfiltered channel overload it calls.
         /// </summary>
         public DataTable GetImageTop(int siteID, int channelID, bool isReadChildChannel, bool isDeleted, bool isChecked, bool isPassed, bool isPublished, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int top)
         {
-            if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+            if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
             {
                 return GetImageTop(siteID, channelID, isReadChildChannel, isDeleted, isChecked, isPassed, isPublished, order, top);
             }
@@ -316,17 +316,17 @@ namespace LordaTor.CMSQuote.DAL
                     where += " and (Title like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keyword) + "%") + " or Author like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keyword) + "%") + " or Tags like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keyword) + "%") + " or Summary like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keyword) + "%") + ")";
                 }
             }
-            // MinValue means that side is unbounded. With both sides set, "between" includes both
+            // null means that side is unbounded. With both sides set, "between" includes both
             // ends.
-            if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+            if (minCreateDate != null && maxCreateDate != null)
             {
                 where += " and CreateDate between " + FieldValue.DateTime(con.Type, minCreateDate) + " and " + FieldValue.DateTime(con.Type, maxCreateDate);
             }
-            else if (minCreateDate != DateTime.MinValue)
+            else if (minCreateDate != null)
             {
                 where += " and CreateDate>=" + FieldValue.DateTime(con.Type, minCreateDate);
             }
-            else if (maxCreateDate != DateTime.MinValue)
+            else if (maxCreateDate != null)
             {
                 where += " and CreateDate<=" + FieldValue.DateTime(con.Type, maxCreateDate);
             }
@@ -384,7 +384,7 @@ namespace LordaTor.CMSQuote.DAL
         /// </summary>
         public DataTable GetMediaTop(bool isDeleted, bool isChecked, bool isPassed, bool isPublished, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int top)
         {
-            if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+            if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
             {
                 return GetMediaTop(isDeleted, isChecked, isPassed, isPublished, order, top);
             }
@@ -453,12 +453,12 @@ namespace LordaTor.CMSQuote.DAL
             return list;
         }
         /// <summary>
-        /// Filtered site-wide media query. With no keyword and both dates at MinValue, it goes to
+        /// Filtered site-wide media query. With no keyword and both dates at null, it goes to
         /// the unfiltered overload.
         /// </summary>
         public DataTable GetMediaTop(int siteID, bool isReadChildSite, bool isDeleted, bool isChecked, bool isPassed, bool isPublished, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int top)
         {
-            if (string.IsNullOrEmpty(keyword) && minCreateDate == DateTime.MinValue && maxCreateDate == DateTime.MinValue)
+            if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null)
             {
                 return GetMediaTop(siteID, isReadChildSite, isDeleted, isChecked, isPassed, isPublished, order, top);
             }
@@ -523,16 +523,16 @@ namespace LordaTor.CMSQuote.DAL
                     where += " and (Title like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keyword) + "%") + " or Author like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keyword) + "%") + " or Tags like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keyword) + "%") + " or Summary like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keyword) + "%") + ")";
                 }
             }
-            // MinValue leaves that side open. With both dates set, the range includes both ends.
-            if (minCreateDate != DateTime.MinValue && maxCreateDate != DateTime.MinValue)
+            // null leaves that side open. With both dates set, the range includes both ends.
+            if (minCreateDate != null && maxCreateDate != null)
             {
                 where += " and CreateDate between " + FieldValue.DateTime(con.Type, minCreateDate) + " and " + FieldValue.DateTime(con.Type, maxCreateDate);
             }
-            else if (minCreateDate != DateTime.MinValue)
+            else if (minCreateDate != null)
             {
                 where += " and CreateDate>=" + FieldValue.DateTime(con.Type, minCreateDate);
             }
-            else if (maxCreateDate != DateTime.MinValue)
+            else if (maxCreateDate != null)
             {
                 where += " and CreateDate<=" + FieldValue.DateTime(con.Type, maxCreateDate);
             }
@@ -579,24 +579,6 @@ namespace LordaTor.CMSQuote.DAL
             #endregion
 
             return list;
-        }
-
-        /// <summary>
-        /// Accepts only a comma-separated list of plain column names, each optionally followed by
-        /// asc or desc, in any letter case, with free spacing. For example, "TopNumber asc, ID
-        /// DESC" passes, while text with brackets, quotes or other keywords throws
-        /// ArgumentException. The string comes back unchanged, so the caller still joins exactly
-        /// what was checked.
-        /// </summary>
-        private static string CheckOrder(string order)
-        {
-            // The ^ and $ anchors make the whole string match the pattern, not just part of it.
-            // Regex.IsMatch throws on null, so callers set a default order before calling.
-            if (!Regex.IsMatch(order, @"^\s*[A-Za-z_][A-Za-z0-9_]*(\s+(asc|desc))?\s*(,\s*[A-Za-z_][A-Za-z0-9_]*(\s+(asc|desc))?\s*)*$", RegexOptions.IgnoreCase))
-            {
-                throw new ArgumentException("order");
-            }
-            return order;
         }
     }
 }

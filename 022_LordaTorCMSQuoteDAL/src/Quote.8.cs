@@ -210,7 +210,7 @@ namespace LordaTor.CMSQuote.DAL
             int count = c.SelectInt(commandText);
             // Unlike GetOtherTop, this column list selects IsImage as well as IsOther.
             commandText = SqlString.SelectPaging(c.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", condition, order, false, pageSize, pageNo, count, "ID");
-            DataPaging dp = c.SelectPaging(commandText, pageSize, pageNo, count);
+            DataPaging dp = c.SelectPaging(commandText, count, pageNo, pageSize);
             if (dp != null)
             {
                 string tempValue = null;
@@ -317,7 +317,7 @@ namespace LordaTor.CMSQuote.DAL
             string commandText = SqlString.SelectValue(c.Type, "Quote" + siteID, "count(ID)", condition, "", "ID");
             int count = c.SelectInt(commandText);
             commandText = SqlString.SelectPaging(c.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", condition, order, false, pageSize, pageNo, count, "ID");
-            DataPaging dp = c.SelectPaging(commandText, pageSize, pageNo, count);
+            DataPaging dp = c.SelectPaging(commandText, count, pageNo, pageSize);
 
             if (dp != null)
             {
@@ -365,7 +365,7 @@ namespace LordaTor.CMSQuote.DAL
             string commandText = SqlString.SelectValue(c.Type, "Quote" + siteID, "count(ID)", condition, "", "ID");
             int count = c.SelectInt(commandText);
             commandText = SqlString.SelectPaging(c.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", condition, order, false, pageSize, pageNo, count, "ID");
-            DataPaging dp = c.SelectPaging(commandText, pageSize, pageNo, count);
+            DataPaging dp = c.SelectPaging(commandText, count, pageNo, pageSize);
 
             if (dp != null)
             {
@@ -475,7 +475,7 @@ namespace LordaTor.CMSQuote.DAL
             string commandText = SqlString.SelectValue(c.Type, "Quote" + siteID, "count(ID)", condition, "", "ID");
             int count = c.SelectInt(commandText);
             commandText = SqlString.SelectPaging(c.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", condition, order, false, pageSize, pageNo, count, "ID");
-            DataPaging dp = c.SelectPaging(commandText, pageSize, pageNo, count);
+            DataPaging dp = c.SelectPaging(commandText, count, pageNo, pageSize);
 
             if (dp != null)
             {
@@ -526,7 +526,7 @@ namespace LordaTor.CMSQuote.DAL
             string commandText = SqlString.SelectValue(c.Type, "Quote" + siteID, "count(ID)", condition, "", "ID");
             int count = c.SelectInt(commandText);
             commandText = SqlString.SelectPaging(c.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", condition, order, false, pageSize, pageNo, count, "ID");
-            DataPaging dp = c.SelectPaging(commandText, pageSize, pageNo, count);
+            DataPaging dp = c.SelectPaging(commandText, count, pageNo, pageSize);
 
             if (dp != null)
             {

@@ -111,7 +111,7 @@ namespace LordaTor.CMSQuote.DAL
             // The table name is "Quote" plus the site ID, so site 7 reads Quote7. The column list
             // here must contain Url, WapUrl and ImageUrl for the rewrite loops below.
             sqlText = LordaTor.DBUtility.SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", strWhere, order, false, pageSize, pageNo, total, "ID");
-            LordaTor.DBUtility.DataPaging paging = conn.SelectPaging(sqlText, pageSize, pageNo, total);
+            LordaTor.DataPaging paging = conn.SelectPaging(sqlText, total, pageNo, pageSize);
             
             // Rows are only rewritten when a page came back. A null paging is returned as it is.
             if (paging != null)
@@ -201,7 +201,7 @@ namespace LordaTor.CMSQuote.DAL
             // page bounds agree with the count.
             int total = conn.SelectInt(sqlText);
             sqlText = LordaTor.DBUtility.SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", strWhere, order, false, pageSize, pageNo, total, "ID");
-            LordaTor.DBUtility.DataPaging paging = conn.SelectPaging(sqlText, pageSize, pageNo, total);
+            LordaTor.DataPaging paging = conn.SelectPaging(sqlText, total, pageNo, pageSize);
             
             if (paging != null)
             {
@@ -344,7 +344,7 @@ namespace LordaTor.CMSQuote.DAL
             string sqlText = LordaTor.DBUtility.SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", strWhere, "", "ID");
             int total = conn.SelectInt(sqlText);
             sqlText = LordaTor.DBUtility.SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", strWhere, order, false, pageSize, pageNo, total, "ID");
-            LordaTor.DBUtility.DataPaging paging = conn.SelectPaging(sqlText, pageSize, pageNo, total);
+            LordaTor.DataPaging paging = conn.SelectPaging(sqlText, total, pageNo, pageSize);
 
             if (paging != null)
             {
@@ -419,7 +419,7 @@ namespace LordaTor.CMSQuote.DAL
             // agree.
             int total = conn.SelectInt(sqlText);
             sqlText = LordaTor.DBUtility.SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", strWhere, order, false, pageSize, pageNo, total, "ID");
-            LordaTor.DBUtility.DataPaging paging = conn.SelectPaging(sqlText, pageSize, pageNo, total);
+            LordaTor.DataPaging paging = conn.SelectPaging(sqlText, total, pageNo, pageSize);
 
             if (paging != null)
             {
@@ -561,7 +561,7 @@ namespace LordaTor.CMSQuote.DAL
             string sqlText = LordaTor.DBUtility.SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", strWhere, "", "ID");
             int total = conn.SelectInt(sqlText);
             sqlText = LordaTor.DBUtility.SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", strWhere, order, false, pageSize, pageNo, total, "ID");
-            LordaTor.DBUtility.DataPaging paging = conn.SelectPaging(sqlText, pageSize, pageNo, total);
+            LordaTor.DataPaging paging = conn.SelectPaging(sqlText, total, pageNo, pageSize);
 
             if (paging != null)
             {

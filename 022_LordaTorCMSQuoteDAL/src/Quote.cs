@@ -89,7 +89,7 @@ namespace LordaTor.CMSQuote.DAL
 									{
 										quote=new Model.Quote();
 
-										quote.ID=Convert.ToInt32(dataTable.Rows[i]["ID"]);
+										quote.ID=System.Convert.ToInt32(dataTable.Rows[i]["ID"]);
 
 										_dataIndex[siteID].Add(quote.ID,quote);
 									}

@@ -457,16 +457,16 @@ namespace LordaTor.CMSTemplate.Web
 			result.Append("\r\n<table border=\"0\" width=\"100%\">\r\n<tbody>\r\n<tr><td class=\"bar\">");
 			result.Append(_dataTable2.Rows[_dataTable2Rows1RowIndex]["FullName"].ToString());
 			result.Append("</td></tr>\r\n<tr>\r\n<td valign=\"top\">\r\n<table class=\"rshift\" border=\"0\">\r\n<tbody>\r\n");
-			// Type 2 channels list articles and type 3 list quotes. Any other type renders an
+			// Type 3 channels list articles and type 2 list quotes. Any other type renders an
 			// empty inner table.
-			if (Convert.ToInt32(_dataTable2.Rows[_dataTable2Rows1RowIndex]["Type"]) == 2)
+			if (Convert.ToInt32(_dataTable2.Rows[_dataTable2Rows1RowIndex]["Type"]) == 3)
 			{
 				result.Append("\r\n");
 				DataTable3(result);
 				result.Append("\r\n");
 			}
 			result.Append("\r\n");
-			if (Convert.ToInt32(_dataTable2.Rows[_dataTable2Rows1RowIndex]["Type"]) == 3)
+			if (Convert.ToInt32(_dataTable2.Rows[_dataTable2Rows1RowIndex]["Type"]) == 2)
 			{
 				result.Append("\r\n");
 				DataTable4(result);

@@ -258,7 +258,7 @@ namespace LordaTor.DrawingUtility
             {
                 // The watermark has already been drawn into the result, so it is disposed once the
                 // call returns or throws.
-                watermark = System.Drawing.Image.FromFile(physicalWatermarkImagePath);
+                watermark = System.Drawing.Image.FromStream(new System.IO.MemoryStream(System.IO.File.ReadAllBytes(physicalWatermarkImagePath)));
                 return AddWatermarkImage(image, watermark, watermarkPositionMode);
             }
             finally

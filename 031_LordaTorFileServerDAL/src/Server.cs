@@ -224,15 +224,15 @@ namespace LordaTor.FileServer.DAL
                                 for (int i = 0; i < dataTable.Rows.Count; i++)
                                 {
                                     model = new LordaTor.FileServer.DAL.Model.Server();
-                                    model.ID = Convert.ToInt32(dataTable.Rows[i]["ID"]);
+                                    model.ID = System.Convert.ToInt32(dataTable.Rows[i]["ID"]);
                                     model.FullName = dataTable.Rows[i]["FullName"].ToString();
-                                    model.Type = Convert.ToByte(dataTable.Rows[i]["Type"]);
-                                    model.Mode = Convert.ToByte(dataTable.Rows[i]["Mode"]);
+                                    model.Type = System.Convert.ToByte(dataTable.Rows[i]["Type"]);
+                                    model.Mode = System.Convert.ToByte(dataTable.Rows[i]["Mode"]);
                                     model.FtpHost = dataTable.Rows[i]["FtpHost"].ToString();
                                     model.FtpUserName = dataTable.Rows[i]["FtpUserName"].ToString();
                                     model.FtpPassword = dataTable.Rows[i]["FtpPassword"].ToString();
                                     model.RootPath = dataTable.Rows[i]["RootPath"].ToString();
-                                    model.SaveFormat = Convert.ToByte(dataTable.Rows[i]["SaveFormat"]);
+                                    model.SaveFormat = System.Convert.ToByte(dataTable.Rows[i]["SaveFormat"]);
                                     model.Url = dataTable.Rows[i]["Url"].ToString();
 
                                     // The URL is stored lower-cased. Only localhost URLs get an

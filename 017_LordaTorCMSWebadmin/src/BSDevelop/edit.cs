@@ -11,6 +11,7 @@ using LordaTor.CMS.Web;
 
 namespace LordaTor.CMS.Web.admin.BSDevelop
 {
+	using DateTime = System.DateTime;
 	/// <summary>
 	/// Builds the reply for one request. The action query value chooses which list or value is
 	/// written.
@@ -616,7 +617,7 @@ namespace LordaTor.CMS.Web.admin.BSDevelop
 		/// </summary>
 		StringBuilder GetSiteTree(StringBuilder result, int siteID, string leftPadding)
 		{
-			DataTable dataTable = Utility.GetManagerSiteTop((int)CurrentContext.GetSession("adminserveraccountid"), siteID);
+			DataTable dataTable = LordaTor.CMS.BLL.Utility.GetManagerSiteTop((int)CurrentContext.GetSession("adminserveraccountid"), siteID);
 			if (dataTable != null)
 			{
 				for (int i = 0; i < dataTable.Rows.Count; i++)
@@ -640,7 +641,7 @@ namespace LordaTor.CMS.Web.admin.BSDevelop
 
 		void DataRow1(StringBuilder result)
 		{
-			_dataRow1 = Utility.GetSimpleSite(int.Parse(QueryStringsiteid));
+			_dataRow1 = LordaTor.CMS.BLL.Utility.GetSimpleSite(int.Parse(QueryStringsiteid));
 			if (_dataRow1 != null)
 			{
 				// Writes only the language string; an unknown site writes nothing.
@@ -681,7 +682,7 @@ namespace LordaTor.CMS.Web.admin.BSDevelop
 		/// </summary>
 		StringBuilder GetChannelTree(StringBuilder result, int siteID, int channelID, string leftPadding)
 		{
-			DataTable dataTable = Utility.GetEditorChannelTop((int)CurrentContext.GetSession("adminserveraccountid"), siteID, channelID, CHANNEL_VISIBLE.VISIBLE);
+			DataTable dataTable = LordaTor.CMS.BLL.Utility.GetEditorChannelTop((int)CurrentContext.GetSession("adminserveraccountid"), siteID, channelID, (byte)1);
 			if (dataTable != null)
 			{
 				for (int i = 0; i < dataTable.Rows.Count; i++)

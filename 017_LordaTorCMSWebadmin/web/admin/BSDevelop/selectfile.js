@@ -1,0 +1,1 @@
+../../../../012_LordaTorBSDevelopWeb/web/BSDevelop/selectfile.js
