@@ -182,19 +182,19 @@ namespace LordaTor.TieBa.BLL
 		private static bool IsInFolder(string baseFolderPath, string path)
 		{
 			string baseFullPath = System.IO.Path.GetFullPath(baseFolderPath);
-			if (!baseFullPath.EndsWith(@"\"))
+			if (!baseFullPath.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
 			{
-				baseFullPath += @"\";
+				baseFullPath += System.IO.Path.DirectorySeparatorChar;
 			}
 			string fullPath = System.IO.Path.GetFullPath(path);
-			if (!fullPath.EndsWith(@"\"))
+			if (!fullPath.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
 			{
-				fullPath += @"\";
+				fullPath += System.IO.Path.DirectorySeparatorChar;
 			}
 			return fullPath.StartsWith(baseFullPath, StringComparison.OrdinalIgnoreCase);
 		}
 
-		private static Random _transactionID = new Random();
+		private static System.Random _transactionID = new System.Random();
 
 		private static object _addBoardLock = new object();
 

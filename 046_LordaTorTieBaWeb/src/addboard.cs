@@ -369,7 +369,7 @@ public class addboard
   // trying to relogin with it.
   HttpCookie userserveraccountCookie=new HttpCookie("userserveraccount");
   userserveraccountCookie.Path=HttpContext.Current.Request.ApplicationPath;
-  userserveraccountCookie.Expires=DateTime.Now.AddDays(1);
+  userserveraccountCookie.Expires=System.DateTime.Now.AddDays(1);
   userserveraccountCookie.HttpOnly=true;
   HttpContext.Current.Response.Cookies.Add(userserveraccountCookie);
   }
@@ -377,7 +377,7 @@ public class addboard
   {
   HttpCookie userserveraccountCookie=new HttpCookie("userserveraccount");
   userserveraccountCookie.Path=HttpContext.Current.Request.ApplicationPath;
-  userserveraccountCookie.Expires=DateTime.Now.AddDays(1);
+  userserveraccountCookie.Expires=System.DateTime.Now.AddDays(1);
   userserveraccountCookie.HttpOnly=true;
   HttpContext.Current.Response.Cookies.Add(userserveraccountCookie);
   }

@@ -297,7 +297,7 @@ namespace LordaTor.TieBa.Web
                 string text = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data"), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"));
                 // A timestamp is appended before the cookie data is re-encrypted and sent to the
                 // user server.
-                string text2 = Security.AESEncrypt(text + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
+                string text2 = Security.AESEncrypt(text + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
                 try
                 {
                     // The user server is given 10000 ms. An empty reply means the relogin was
@@ -319,7 +319,7 @@ namespace LordaTor.TieBa.Web
                         // page.
                         HttpCookie httpCookie = new HttpCookie("userserveraccount");
                         httpCookie.Path = HttpContext.Current.Request.ApplicationPath;
-                        httpCookie.Expires = DateTime.Now.AddDays(1.0);
+                        httpCookie.Expires = System.DateTime.Now.AddDays(1.0);
                         httpCookie.HttpOnly = true;
                         HttpContext.Current.Response.Cookies.Add(httpCookie);
                     }
@@ -328,7 +328,7 @@ namespace LordaTor.TieBa.Web
                 {
                     HttpCookie httpCookie2 = new HttpCookie("userserveraccount");
                     httpCookie2.Path = HttpContext.Current.Request.ApplicationPath;
-                    httpCookie2.Expires = DateTime.Now.AddDays(1.0);
+                    httpCookie2.Expires = System.DateTime.Now.AddDays(1.0);
                     httpCookie2.HttpOnly = true;
                     HttpContext.Current.Response.Cookies.Add(httpCookie2);
                 }

@@ -303,7 +303,7 @@ namespace LordaTor.TieBa.Web
 			if(CurrentContext.GetSession("userserveraccountid")==null && CurrentContext.GetCookie("userserveraccount","data")!=null)
 			{
 				String data = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount","data"),CurrentContext.GetApplicationString("userserverkey"),CurrentContext.GetApplicationString("userservervector"));
-				String resultData = Security.AESEncrypt(data+","+DateTime.Now.ToString(),CurrentContext.GetApplicationString("userserverkey"),CurrentContext.GetApplicationString("userservervector"),true);
+				String resultData = Security.AESEncrypt(data+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("userserverkey"),CurrentContext.GetApplicationString("userservervector"),true);
 				try
 				{
 					String userServerResult = Http.Request(CurrentContext.GetApplicationString("userserverurl")+"login.ashx?_action=relogin&data="+resultData,10000,Encoding.UTF8);
@@ -319,7 +319,7 @@ namespace LordaTor.TieBa.Web
 						// later requests from retrying the relogin.
 						HttpCookie userServerCookie = new HttpCookie("userserveraccount");
 						userServerCookie.Path=HttpContext.Current.Request.ApplicationPath;
-						userServerCookie.Expires=DateTime.Now.AddDays(1);
+						userServerCookie.Expires=System.DateTime.Now.AddDays(1);
 						userServerCookie.HttpOnly = true;
 						HttpContext.Current.Response.Cookies.Add(userServerCookie);
 					}
@@ -328,7 +328,7 @@ namespace LordaTor.TieBa.Web
 				{
 					HttpCookie userServerCookie = new HttpCookie("userserveraccount");
 					userServerCookie.Path=HttpContext.Current.Request.ApplicationPath;
-					userServerCookie.Expires=DateTime.Now.AddDays(1);
+					userServerCookie.Expires=System.DateTime.Now.AddDays(1);
 					userServerCookie.HttpOnly = true;
 					HttpContext.Current.Response.Cookies.Add(userServerCookie);
 				}

@@ -457,7 +457,7 @@ if(LordaTor.WebUtility.CurrentContext.GetSession("userserveraccountid")==null
 string data=Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("userserveraccount","data"),
 LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverkey"),
 LordaTor.WebUtility.CurrentContext.GetApplicationString("userservervector"));
-string senddata=Security.AESEncrypt(data+","+DateTime.Now.ToString(),
+string senddata=Security.AESEncrypt(data+","+System.DateTime.Now.ToString(),
 LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverkey"),
 LordaTor.WebUtility.CurrentContext.GetApplicationString("userservervector"),true);
 try
@@ -472,7 +472,7 @@ else
 {
 HttpCookie cookie=new HttpCookie("userserveraccount");
 cookie.Path=HttpContext.Current.Request.ApplicationPath;
-cookie.Expires=DateTime.Now.AddDays(1);
+cookie.Expires=System.DateTime.Now.AddDays(1);
 cookie.HttpOnly=true;
 HttpContext.Current.Response.Cookies.Add(cookie);
 }
@@ -481,7 +481,7 @@ catch
 {
 HttpCookie cookie=new HttpCookie("userserveraccount");
 cookie.Path=HttpContext.Current.Request.ApplicationPath;
-cookie.Expires=DateTime.Now.AddDays(1);
+cookie.Expires=System.DateTime.Now.AddDays(1);
 cookie.HttpOnly=true;
 HttpContext.Current.Response.Cookies.Add(cookie);
 }

@@ -373,8 +373,8 @@ namespace LordaTor.TieBa.Web
             // server's relogin handler, which replies with the account id.
             if (LordaTor.WebUtility.CurrentContext.GetSession("userserveraccountid") == null && LordaTor.WebUtility.CurrentContext.GetCookie("userserveraccount", "data") != null)
             {
-                string decypt = LordaTor.NetUtility.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("userserveraccount", "data"), LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("userservervector"));
-                string data = LordaTor.NetUtility.Security.AESEncrypt(decypt + "," + DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("userservervector"), true);
+                string decypt = LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("userserveraccount", "data"), LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("userservervector"));
+                string data = LordaTor.Security.AESEncrypt(decypt + "," + System.DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("userservervector"), true);
                 try
                 {
                     string s = LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, System.Text.Encoding.UTF8);
@@ -392,7 +392,7 @@ namespace LordaTor.TieBa.Web
                         // data. Later requests then carry no "data" value and skip the relogin.
                         HttpCookie cookie = new HttpCookie("userserveraccount");
                         cookie.Path = HttpContext.Current.Request.ApplicationPath;
-                        cookie.Expires = DateTime.Now.AddDays(1);
+                        cookie.Expires = System.DateTime.Now.AddDays(1);
                         cookie.HttpOnly = true;
                         HttpContext.Current.Response.Cookies.Add(cookie);
                     }
@@ -403,7 +403,7 @@ namespace LordaTor.TieBa.Web
                     // remembered cookie the same way.
                     HttpCookie cookie = new HttpCookie("userserveraccount");
                     cookie.Path = HttpContext.Current.Request.ApplicationPath;
-                    cookie.Expires = DateTime.Now.AddDays(1);
+                    cookie.Expires = System.DateTime.Now.AddDays(1);
                     cookie.HttpOnly = true;
                     HttpContext.Current.Response.Cookies.Add(cookie);
                 }

@@ -44,13 +44,13 @@ namespace LordaTor.TieBa.Web
         private string _dataPaging1Order;
         private int _dataPaging1Rows1RowIndex;
         private bool _choose1IsBreak;
-        private System.DateTime? _dateFormat1;
-        private System.DateTime? _dateFormat2;
-        private System.DateTime? _dateFormat3;
+        private LordaTor.DateTime _dateFormat1;
+        private LordaTor.DateTime _dateFormat2;
+        private LordaTor.DateTime _dateFormat3;
         private bool _choose2IsBreak;
-        private System.DateTime? _dateFormat4;
-        private System.DateTime? _dateFormat5;
-        private System.DateTime? _dateFormat6;
+        private LordaTor.DateTime _dateFormat4;
+        private LordaTor.DateTime _dateFormat5;
+        private LordaTor.DateTime _dateFormat6;
         private int _dataPaging1PagingNo1BeginNo;
         private int _dataPaging1PagingNo1EndNo;
         private int _dataPaging1PagingNo1PL1No;
@@ -1098,9 +1098,9 @@ namespace LordaTor.TieBa.Web
                 _dateFormat1 = Convert.ToDateTime(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["LastReplyDate"]);
                 if (_dateFormat1 != null)
                 {
-                    result.Append(((System.DateTime)_dateFormat1).GetHour(2));
+                    result.Append(((LordaTor.DateTime)_dateFormat1).GetHour(2));
                     result.Append(":");
-                    result.Append(((System.DateTime)_dateFormat1).GetMinute(2));
+                    result.Append(((LordaTor.DateTime)_dateFormat1).GetMinute(2));
                 }
             }
             result.Append("\r\n");
@@ -1110,9 +1110,9 @@ namespace LordaTor.TieBa.Web
                 _dateFormat2 = Convert.ToDateTime(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["LastReplyDate"]);
                 if (_dateFormat2 != null)
                 {
-                    result.Append(((System.DateTime)_dateFormat2).Month.ToString());
+                    result.Append(((LordaTor.DateTime)_dateFormat2).Value.Month.ToString());
                     result.Append("-");
-                    result.Append(((System.DateTime)_dateFormat2).Day.ToString());
+                    result.Append(((LordaTor.DateTime)_dateFormat2).Value.Day.ToString());
                 }
             }
             result.Append("\r\n");
@@ -1121,11 +1121,11 @@ namespace LordaTor.TieBa.Web
                 _dateFormat3 = Convert.ToDateTime(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["LastReplyDate"]);
                 if (_dateFormat3 != null)
                 {
-                    result.Append(((System.DateTime)_dateFormat3).Year.ToString());
+                    result.Append(((LordaTor.DateTime)_dateFormat3).Value.Year.ToString());
                     result.Append("-");
-                    result.Append(((System.DateTime)_dateFormat3).Month.ToString());
+                    result.Append(((LordaTor.DateTime)_dateFormat3).Value.Month.ToString());
                     result.Append("-");
-                    result.Append(((System.DateTime)_dateFormat3).Day.ToString());
+                    result.Append(((LordaTor.DateTime)_dateFormat3).Value.Day.ToString());
                 }
             }
             result.Append("\r\n");
@@ -1192,9 +1192,9 @@ namespace LordaTor.TieBa.Web
                 _dateFormat4 = Convert.ToDateTime(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["LastReplyDate"]);
                 if (_dateFormat4 != null)
                 {
-                    result.Append(((System.DateTime)_dateFormat4).GetHour(2));
+                    result.Append(((LordaTor.DateTime)_dateFormat4).GetHour(2));
                     result.Append(":");
-                    result.Append(((System.DateTime)_dateFormat4).GetMinute(2));
+                    result.Append(((LordaTor.DateTime)_dateFormat4).GetMinute(2));
                 }
             }
             result.Append("\r\n");
@@ -1204,9 +1204,9 @@ namespace LordaTor.TieBa.Web
                 _dateFormat5 = Convert.ToDateTime(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["LastReplyDate"]);
                 if (_dateFormat5 != null)
                 {
-                    result.Append(((System.DateTime)_dateFormat5).Month.ToString());
+                    result.Append(((LordaTor.DateTime)_dateFormat5).Value.Month.ToString());
                     result.Append("-");
-                    result.Append(((System.DateTime)_dateFormat5).Day.ToString());
+                    result.Append(((LordaTor.DateTime)_dateFormat5).Value.Day.ToString());
                 }
             }
             result.Append("\r\n");
@@ -1215,11 +1215,11 @@ namespace LordaTor.TieBa.Web
                 _dateFormat6 = Convert.ToDateTime(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["LastReplyDate"]);
                 if (_dateFormat6 != null)
                 {
-                    result.Append(((System.DateTime)_dateFormat6).Year.ToString());
+                    result.Append(((LordaTor.DateTime)_dateFormat6).Value.Year.ToString());
                     result.Append("-");
-                    result.Append(((System.DateTime)_dateFormat6).Month.ToString());
+                    result.Append(((LordaTor.DateTime)_dateFormat6).Value.Month.ToString());
                     result.Append("-");
-                    result.Append(((System.DateTime)_dateFormat6).Day.ToString());
+                    result.Append(((LordaTor.DateTime)_dateFormat6).Value.Day.ToString());
                 }
             }
             result.Append("\r\n");

@@ -314,7 +314,7 @@ this._dataRow1 = null;
 if (CurrentContext.GetSession("userserveraccountid") == null && CurrentContext.GetCookie("userserveraccount", "data") != null)
 {
 				string userName = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data"), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"));
-				string verifyCode = Security.AESEncrypt(userName + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
+				string verifyCode = Security.AESEncrypt(userName + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
 	string id;
 	try
 	{
@@ -337,7 +337,7 @@ if (CurrentContext.GetSession("userserveraccountid") == null && CurrentContext.G
 				// one, so a login that failed is not retried with the same data on later requests.
 				HttpCookie cookie = new HttpCookie("userserveraccount");
 				cookie.Path = HttpContext.Current.Request.ApplicationPath;
-				cookie.Expires = DateTime.Now.AddDays(1);
+				cookie.Expires = System.DateTime.Now.AddDays(1);
 				cookie.HttpOnly = true;
 				HttpContext.Current.Response.Cookies.Add(cookie);
 		}
@@ -346,7 +346,7 @@ if (CurrentContext.GetSession("userserveraccountid") == null && CurrentContext.G
 	{
 				HttpCookie cookie = new HttpCookie("userserveraccount");
 				cookie.Path = HttpContext.Current.Request.ApplicationPath;
-				cookie.Expires = DateTime.Now.AddDays(1);
+				cookie.Expires = System.DateTime.Now.AddDays(1);
 				cookie.HttpOnly = true;
 				HttpContext.Current.Response.Cookies.Add(cookie);
 	}

@@ -18,7 +18,10 @@ using LordaTor.TieBa.BLL;
 
 namespace LordaTor.TieBa.Web
 {
-	public class user_2 : IDisposable
+	/// <summary>
+	/// 页面 user.ashx:命名空间 user 已用于控制面板页面,所以类名为 User(页面工厂按类名不区分大小写查找)
+	/// </summary>
+	public class User : IDisposable
 	{
 		public string QueryStringid;
 		public string QueryStringselectpaging1pageno;
@@ -59,7 +62,7 @@ namespace LordaTor.TieBa.Web
 		private string _backUrl;
 		public StringBuilder Result = new StringBuilder(19819);
 		//+++++
-		public user_2(string physicalApplicationPath, string directoryPath)
+		public User(string physicalApplicationPath, string directoryPath)
 		{
 			this._physicalApplicationPath = physicalApplicationPath;
 			this._directoryPath = directoryPath;
@@ -67,7 +70,7 @@ namespace LordaTor.TieBa.Web
 			this._connectionhailitieba = LordaTor.DBUtility.ConnectionPool.GetConnection("hailitieba");
 		}
 		//+++++
-		~user_2()
+		~User()
 		{
 			this.Dispose(false);
 		}

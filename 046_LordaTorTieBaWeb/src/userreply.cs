@@ -12,6 +12,8 @@ namespace LordaTor.TieBa.Web
 	using LordaTor.DBUtility;
 	using LordaTor.WebUtility;
 	using LordaTor.NetUtility;
+	using DateTime = LordaTor.DateTime;
+	using Convert = LordaTor.Convert;
 	
 	
 	/// <summary>
@@ -442,7 +444,7 @@ namespace LordaTor.TieBa.Web
 			if (CurrentContext.GetSession("userserveraccountid") == null && CurrentContext.GetCookie("userserveraccount", "data") != null)
 			{
 				string accountData = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data"), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"));
-				string data = Security.AESEncrypt(accountData + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
+				string data = Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
 				
 				try
 				{
@@ -462,7 +464,7 @@ namespace LordaTor.TieBa.Web
 						// one without data, so later requests do not try again.
 						HttpCookie myCookie = new HttpCookie("userserveraccount");
 						myCookie.Path = HttpContext.Current.Request.ApplicationPath;
-						myCookie.Expires = DateTime.Now.AddDays(1d);
+						myCookie.Expires = System.DateTime.Now.AddDays(1d);
 						myCookie.HttpOnly=true;
 						HttpContext.Current.Response.Cookies.Add(myCookie);
 					}
@@ -471,7 +473,7 @@ namespace LordaTor.TieBa.Web
 				{
 					HttpCookie myCookie = new HttpCookie("userserveraccount");
 					myCookie.Path = HttpContext.Current.Request.ApplicationPath;
-					myCookie.Expires = DateTime.Now.AddDays(1d);
+					myCookie.Expires = System.DateTime.Now.AddDays(1d);
 					myCookie.HttpOnly=true;
 					HttpContext.Current.Response.Cookies.Add(myCookie);
 				}
@@ -788,9 +790,9 @@ namespace LordaTor.TieBa.Web
 				_dateFormat2 = Convert.ToDateTime(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["CreateDate"]);
 				if (_dateFormat2 != null)
 				{
-					result.Append(_dateFormat2.Month.ToString());
+					result.Append(_dateFormat2.Value.Month.ToString());
 					result.Append("-");
-					result.Append(_dateFormat2.Day.ToString());
+					result.Append(_dateFormat2.Value.Day.ToString());
 				}
 			}
 			result.Append("\r\n</cite>\t\r\n<div class=\"wrap_container\">\r\n<table>\r\n<tbody>\r\n<tr>\r\n<td class=\"nowrap\">回复</td>\r\n<td class=\"wrap\">   \r\n");

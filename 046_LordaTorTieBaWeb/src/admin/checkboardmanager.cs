@@ -232,7 +232,7 @@ namespace LordaTor.TieBa.Web.admin
 			
 			Control4(result);
 			result.Append("\r\n<div class=\"tab\">\r\n<ul>\r\n<li class=\"first\"></li>\r\n<li><a href=\"index.ashx\" target=\"_self\">贴吧</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"listalltopic.ashx\" target=\"_self\">贴吧看点</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"checkboard.ashx\" target=\"_self\">审核贴吧创建</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"checktopic.ashx\" target=\"_self\">审核主题</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"checkreply.ashx\" target=\"_self\">审核回复</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"checkboardmember.ashx\" target=\"_self\">审核会员申请</a></li>\r\n<li class=\"divide\">|</li>\r\n<li class=\"focus\"><a href=\"checkboardmanager.ashx\" target=\"_self\">审核吧主申请</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"listboard.ashx\" target=\"_self\">权限设置</a></li>\r\n<li class=\"divide\">|</li>\r\n");
-			if ((int)CurrentContext.GetSession("adminserveraccountid") == 1)
+			if ((int)CurrentContext.GetSession("adminserveraccountid") == 10001)
 			{
 			    result.Append("\r\n<li><a href=\"setting.ashx\" target=\"_self\">基本设置</a></li>\r\n<li class=\"divide\">|</li>\r\n");
 			}
@@ -550,7 +550,7 @@ namespace LordaTor.TieBa.Web.admin
 						string ret = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + queryString, 10000, Encoding.UTF8);
 						if (ret != "")
 						{
-							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(ret);
+							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(ret.Split(',')[0]);
 							HttpContext.Current.Session["adminserveraccountname"] = data.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0];
 						}
 						else
@@ -649,7 +649,7 @@ namespace LordaTor.TieBa.Web.admin
 		    result.Append(CurrentContext.GetApplicationString("advertisementserverurl"));
 
 		    result.Append("admin/listadvertisement.ashx');\">广告</a>");
-		    if ((int)CurrentContext.GetSession("adminserveraccountid") == 1)
+		    if ((int)CurrentContext.GetSession("adminserveraccountid") == 10001)
 		    {
 		        result.Append("|<a href=\"#\" onclick=\"ShowUrlDialog('管理员','");
 

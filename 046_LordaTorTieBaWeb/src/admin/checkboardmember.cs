@@ -126,7 +126,7 @@ namespace LordaTor.TieBa.Web.admin
 			result.Append("\r\n<!DOCTYPE html PUBLIC \"-//W3C//DTD XHTML 1.0 Transitional//EN\" \"http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd\">\r\n<html>\r\n<head>\r\n<title>示例贴吧 1.5</title>\r\n<meta http-equiv=\"content-type\" content=\"text/html;charset=utf-8\"/>\r\n<link rel=\"shortcut icon\" href=\"images/logo.ico\"/>\r\n<link rel=\"stylesheet\" href=\"css/utility.css\"/>\r\n<link rel=\"stylesheet\" href=\"css/main.css\"/>\r\n<script src=\"../js/utility.js\"></script>\r\n<script src=\"js/base.js\"></script>\r\n</head>\r\n<body>\r\n");
 			Control4(result);
 			result.Append("\r\n<div class=\"tab\">\r\n<ul>\r\n<li class=\"first\"></li>\r\n<li><a href=\"index.ashx\" target=\"_self\">贴吧</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"listalltopic.ashx\" target=\"_self\">贴吧看点</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"checkboard.ashx\" target=\"_self\">审核贴吧创建</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"checktopic.ashx\" target=\"_self\">审核主题</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"checkreply.ashx\" target=\"_self\">审核回复</a></li>\r\n<li class=\"divide\">|</li>\r\n<li class=\"focus\"><a href=\"checkboardmember.ashx\" target=\"_self\">审核会员申请</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"checkboardmanager.ashx\" target=\"_self\">审核吧主申请</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"listboard.ashx\" target=\"_self\">权限设置</a></li>\r\n<li class=\"divide\">|</li>\r\n");
-			if ((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == 1)
+			if ((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == 10001)
 			{
 				result.Append("\r\n<li><a href=\"setting.ashx\" target=\"_self\">基本设置</a></li>\r\n<li class=\"divide\">|</li>\r\n");
 			}
@@ -464,7 +464,7 @@ namespace LordaTor.TieBa.Web.admin
 						string result2 = LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + encryptedData, 10000, System.Text.Encoding.UTF8);
 						if (result2 != "")
 						{
-							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(result2);
+							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(result2.Split(',')[0]);
 							HttpContext.Current.Session["adminserveraccountname"] = data.Split(new char[]
 							{
 								','
@@ -565,7 +565,7 @@ namespace LordaTor.TieBa.Web.admin
 			result.Append("</b>|<a href=\"../index.ashx\" target=\"_blank\">贴吧首页</a>|<a href=\"#\" onclick=\"ShowUrlDialog('广告','");
 			result.Append(LordaTor.WebUtility.CurrentContext.GetApplicationString("advertisementserverurl"));
 			result.Append("admin/listadvertisement.ashx');\">广告</a>");
-			if ((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == 1)
+			if ((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == 10001)
 			{
 				result.Append("|<a href=\"#\" onclick=\"ShowUrlDialog('管理员','");
 				result.Append(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl"));

@@ -159,7 +159,7 @@ namespace LordaTor.TieBa.Web.admin
 <li><a href=""listboard.ashx"" target=""_self"">权限设置</a></li>
 <li class=""divide"">|</li>
 ");
-            if ((int)WebUtility.CurrentContext.GetSession("adminserveraccountid") == 1)
+            if ((int)WebUtility.CurrentContext.GetSession("adminserveraccountid") == 10001)
             {
                 result.Append(@"
 <li><a href=""setting.ashx"" target=""_self"">基本设置</a></li>
@@ -388,20 +388,20 @@ namespace LordaTor.TieBa.Web.admin
                 if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
                 {
                     string accountInfo = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-                    string data = Security.AESEncrypt(accountInfo + "," + DateTime.Now, CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+                    string data = Security.AESEncrypt(accountInfo + "," + System.DateTime.Now, CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
                     try
                     {
                         string result2 = LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, Encoding.UTF8);
                         if (result2 != "")
                         {
-                            HttpContext.Current.Session["adminserveraccountid"] = int.Parse(result2);
+                            HttpContext.Current.Session["adminserveraccountid"] = int.Parse(result2.Split(',')[0]);
                             HttpContext.Current.Session["adminserveraccountname"] = accountInfo.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0];
                         }
                         else
                         {
                             System.Web.HttpCookie cookie = new System.Web.HttpCookie("adminserveraccount");
                             cookie.Path = HttpContext.Current.Request.ApplicationPath;
-                            cookie.Expires = DateTime.Now.AddDays(1.0);
+                            cookie.Expires = System.DateTime.Now.AddDays(1.0);
                             cookie.HttpOnly = true;
                             HttpContext.Current.Response.Cookies.Add(cookie);
                             string url = _Url.TrimEnd('?').TrimEnd('&');
@@ -412,7 +412,7 @@ namespace LordaTor.TieBa.Web.admin
                     {
                         System.Web.HttpCookie cookie = new System.Web.HttpCookie("adminserveraccount");
                         cookie.Path = HttpContext.Current.Request.ApplicationPath;
-                        cookie.Expires = DateTime.Now.AddDays(1.0);
+                        cookie.Expires = System.DateTime.Now.AddDays(1.0);
                         cookie.HttpOnly = true;
                         HttpContext.Current.Response.Cookies.Add(cookie);
                         string url = _Url.TrimEnd('?').TrimEnd('&');
@@ -493,7 +493,7 @@ namespace LordaTor.TieBa.Web.admin
             result.Append(@"</b>|<a href=""../index.ashx"" target=""_blank"">贴吧首页</a>|<a href=""#"" onclick=""ShowUrlDialog('广告','");
             result.Append(CurrentContext.GetApplicationString("advertisementserverurl"));
             result.Append(@"admin/listadvertisement.ashx');"">广告</a>");
-            if ((int)WebUtility.CurrentContext.GetSession("adminserveraccountid") == 1)
+            if ((int)WebUtility.CurrentContext.GetSession("adminserveraccountid") == 10001)
             {
                 result.Append(@"|<a href=""#"" onclick=""ShowUrlDialog('管理员','");
                 result.Append(CurrentContext.GetApplicationString("adminserverurl"));
@@ -1022,11 +1022,11 @@ namespace LordaTor.TieBa.Web.admin
             _dateFormat1 = Convert.ToDateTime(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["CreateDate"]);
             if (_dateFormat1 != null)
             {
-                result.Append(((DateTime)_dateFormat1).Year.ToString());
+                result.Append(((DateTime)_dateFormat1).Value.Year.ToString());
                 result.Append("-");
-                result.Append(((DateTime)_dateFormat1).Month.ToString());
+                result.Append(((DateTime)_dateFormat1).Value.Month.ToString());
                 result.Append("-");
-                result.Append(((DateTime)_dateFormat1).Day.ToString());
+                result.Append(((DateTime)_dateFormat1).Value.Day.ToString());
                 result.Append(" ");
                 result.Append(_dateFormat1.GetHour(2));
                 result.Append(":");

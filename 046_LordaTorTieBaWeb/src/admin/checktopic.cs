@@ -197,7 +197,7 @@ Control4(result);
 
 			// The cast relies on Control2 having set the session account id, since a missing
 			// session redirects before this point. Only account id 1 gets the settings tab.
-			if((int)CurrentContext.GetSession("adminserveraccountid")==1)
+			if((int)CurrentContext.GetSession("adminserveraccountid")==10001)
 			{
 				result.Append(@"
 <li><a href=""setting.ashx"" target=""_self"">基本设置</a></li>
@@ -513,7 +513,7 @@ SelectRow1(result);
 						string response=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+@"login.ashx?_action=relogin&data="+send,10000,Encoding.UTF8);
 						if(response!="")
 						{
-							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(response);
+							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(response.Split(',')[0]);
 							// The account name is taken as the first comma-separated field of the
 							// decrypted cookie data.
 							HttpContext.Current.Session["adminserveraccountname"]=data.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[0];
@@ -652,7 +652,7 @@ SelectRow1(result);
 			result.Append(@"</b>|<a href=""../index.ashx"" target=""_blank"">贴吧首页</a>|<a href=""#"" onclick=""ShowUrlDialog('广告','");
 			result.Append(CurrentContext.GetApplicationString("advertisementserverurl"));
 			result.Append(@"admin/listadvertisement.ashx');"">广告</a>");
-			if((int)CurrentContext.GetSession("adminserveraccountid")==1)
+			if((int)CurrentContext.GetSession("adminserveraccountid")==10001)
 			{
 				result.Append(@"|<a href=""#"" onclick=""ShowUrlDialog('管理员','");
 				result.Append(CurrentContext.GetApplicationString("adminserverurl"));

@@ -134,7 +134,7 @@ namespace LordaTor.TieBa.Web.admin
             }
             result.Append("\r\n</table>\r\n<div class=\"tab\">\r\n<ul>\r\n<li class=\"first\"></li>\r\n<li class=\"focus\"><a href=\"index.ashx\" target=\"_self\">贴吧</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"listalltopic.ashx\" target=\"_self\">贴吧看点</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"checkboard.ashx\" target=\"_self\">审核贴吧创建</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"checktopic.ashx\" target=\"_self\">审核主题</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"checkreply.ashx\" target=\"_self\">审核回复</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"checkboardmember.ashx\" target=\"_self\">审核会员申请</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"checkboardmanager.ashx\" target=\"_self\">审核吧主申请</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"listboard.ashx\" target=\"_self\">权限设置</a></li>\r\n<li class=\"divide\">|</li>\r\n");
             
-            if( ((int)CurrentContext.GetSession("adminserveraccountid")==1))
+            if( ((int)CurrentContext.GetSession("adminserveraccountid")==10001))
             {
                 result.Append("\r\n<li><a href=\"setting.ashx\" target=\"_self\">基本设置</a></li>\r\n<li class=\"divide\">|</li>\r\n");
             }
@@ -392,7 +392,7 @@ namespace LordaTor.TieBa.Web.admin
                         string ack=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+cryptData,10000,Encoding.UTF8);
                         if(ack!="")
                         {
-                            HttpContext.Current.Session["adminserveraccountid"]=int.Parse(ack);
+                            HttpContext.Current.Session["adminserveraccountid"]=int.Parse(ack.Split(',')[0]);
                             HttpContext.Current.Session["adminserveraccountname"]=data.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[0];
                         }
                         else
@@ -438,7 +438,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.AddBoard(out _message,CurrentContext.GetSessionString("adminserveraccountname"),Text.Join(Formboardname,","));
+                        _actionResult=Action.AddBoard(ref _message,CurrentContext.GetSessionString("adminserveraccountname"),Text.Join(Formboardname,","));
                         
                         
                         
@@ -450,7 +450,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.OpenBoard(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.OpenBoard(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -462,7 +462,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.CloseBoard(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.CloseBoard(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -479,7 +479,7 @@ namespace LordaTor.TieBa.Web.admin
                             
                             
                             
-                            _actionResult=Action.PassBoard(out _message,int.Parse(QueryString_id));
+                            _actionResult=Action.PassBoard(ref _message,int.Parse(QueryString_id));
                             
                             
                             
@@ -490,7 +490,7 @@ namespace LordaTor.TieBa.Web.admin
                             
                             
                             
-                            _actionResult=Action.PassBoard(out _message,Convert.ToInt(Formid));
+                            _actionResult=Action.PassBoard(ref _message,Convert.ToInt(Formid));
                             
                             
                             
@@ -510,7 +510,7 @@ namespace LordaTor.TieBa.Web.admin
                             
                             
                             
-                            _actionResult=Action.UnPassBoard(out _message,int.Parse(QueryString_id));
+                            _actionResult=Action.UnPassBoard(ref _message,int.Parse(QueryString_id));
                             
                             
                             
@@ -521,7 +521,7 @@ namespace LordaTor.TieBa.Web.admin
                             
                             
                             
-                            _actionResult=Action.UnPassBoard(out _message,Convert.ToInt(Formid));
+                            _actionResult=Action.UnPassBoard(ref _message,Convert.ToInt(Formid));
                             
                             
                             
@@ -536,7 +536,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.OpenBoardCheckTopic(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.OpenBoardCheckTopic(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -548,7 +548,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.CloseBoardCheckTopic(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.CloseBoardCheckTopic(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -560,7 +560,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.OpenBoardCheckReply(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.OpenBoardCheckReply(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -572,7 +572,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.CloseBoardCheckReply(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.CloseBoardCheckReply(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -584,7 +584,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.OpenBoardApplyManager(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.OpenBoardApplyManager(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -596,7 +596,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.CloseBoardApplyManager(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.CloseBoardApplyManager(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -608,7 +608,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.OpenBoardGuestAddTopic(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.OpenBoardGuestAddTopic(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -620,7 +620,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.CloseBoardGuestAddTopic(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.CloseBoardGuestAddTopic(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -632,7 +632,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.OpenBoardGuestAddReply(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.OpenBoardGuestAddReply(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -644,7 +644,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.CloseBoardGuestAddReply(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.CloseBoardGuestAddReply(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -656,7 +656,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.OpenBoardGuestUploadFile(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.OpenBoardGuestUploadFile(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -668,7 +668,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.CloseBoardGuestUploadFile(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.CloseBoardGuestUploadFile(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -680,7 +680,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.OpenBoardGuestViewMember(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.OpenBoardGuestViewMember(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -692,7 +692,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.CloseBoardGuestViewMember(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.CloseBoardGuestViewMember(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -704,7 +704,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.OpenBoardGuestViewTopic(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.OpenBoardGuestViewTopic(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -716,7 +716,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.CloseBoardGuestViewTopic(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.CloseBoardGuestViewTopic(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -728,7 +728,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.OpenBoardGuestViewReply(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.OpenBoardGuestViewReply(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -740,7 +740,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.CloseBoardGuestViewReply(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.CloseBoardGuestViewReply(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -752,7 +752,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.OpenBoardUserAddTopic(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.OpenBoardUserAddTopic(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -764,7 +764,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.CloseBoardUserAddTopic(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.CloseBoardUserAddTopic(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -776,7 +776,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.OpenBoardUserAddReply(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.OpenBoardUserAddReply(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -788,7 +788,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.CloseBoardUserAddReply(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.CloseBoardUserAddReply(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -800,7 +800,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.OpenBoardUserUploadFile(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.OpenBoardUserUploadFile(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -812,7 +812,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.CloseBoardUserUploadFile(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.CloseBoardUserUploadFile(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -824,7 +824,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.OpenBoardUserViewMember(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.OpenBoardUserViewMember(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -836,7 +836,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.CloseBoardUserViewMember(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.CloseBoardUserViewMember(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -848,7 +848,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.OpenBoardUserViewTopic(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.OpenBoardUserViewTopic(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -860,7 +860,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.CloseBoardUserViewTopic(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.CloseBoardUserViewTopic(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -872,7 +872,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.OpenBoardUserViewReply(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.OpenBoardUserViewReply(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -884,7 +884,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.CloseBoardUserViewReply(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.CloseBoardUserViewReply(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -896,7 +896,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.OpenBoardMemberAddTopic(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.OpenBoardMemberAddTopic(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -908,7 +908,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.CloseBoardMemberAddTopic(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.CloseBoardMemberAddTopic(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -920,7 +920,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.OpenBoardMemberAddReply(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.OpenBoardMemberAddReply(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -932,7 +932,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.CloseBoardMemberAddReply(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.CloseBoardMemberAddReply(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -944,7 +944,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.OpenBoardMemberUploadFile(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.OpenBoardMemberUploadFile(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -956,7 +956,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.CloseBoardMemberUploadFile(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.CloseBoardMemberUploadFile(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -968,7 +968,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.OpenBoardMemberViewMember(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.OpenBoardMemberViewMember(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -980,7 +980,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.CloseBoardMemberViewMember(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.CloseBoardMemberViewMember(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -992,7 +992,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.OpenBoardMemberViewTopic(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.OpenBoardMemberViewTopic(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -1004,7 +1004,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.CloseBoardMemberViewTopic(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.CloseBoardMemberViewTopic(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -1016,7 +1016,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.OpenBoardMemberViewReply(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.OpenBoardMemberViewReply(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -1028,7 +1028,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.CloseBoardMemberViewReply(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.CloseBoardMemberViewReply(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -1040,7 +1040,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.RecommendBoard(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.RecommendBoard(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -1052,7 +1052,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.CancelRecommendBoard(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.CancelRecommendBoard(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -1064,7 +1064,7 @@ namespace LordaTor.TieBa.Web.admin
                         
                         
                         
-                        _actionResult=Action.DeleteBoard(out _message,int.Parse(QueryString_id));
+                        _actionResult=Action.DeleteBoard(ref _message,int.Parse(QueryString_id));
                         
                         
                         
@@ -1089,7 +1089,7 @@ namespace LordaTor.TieBa.Web.admin
             result.Append("</b>|<a href=\"../index.ashx\" target=\"_blank\">贴吧首页</a>|<a href=\"#\" onclick=\"ShowUrlDialog('广告','");
             result.Append(CurrentContext.GetApplicationString("advertisementserverurl"));
             result.Append("admin/listadvertisement.ashx');\">广告</a>");
-            if( ((int)CurrentContext.GetSession("adminserveraccountid")==1))
+            if( ((int)CurrentContext.GetSession("adminserveraccountid")==10001))
             {
                 result.Append("|<a href=\"#\" onclick=\"ShowUrlDialog('管理员','");
                 result.Append(CurrentContext.GetApplicationString("adminserverurl"));

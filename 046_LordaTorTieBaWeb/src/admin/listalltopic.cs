@@ -156,7 +156,7 @@ namespace LordaTor.TieBa.Web.admin
             result.Append("</td></tr>");
             }
             result.Append("</table>\r\n<div class=\"tab\">\r\n<div id=\"frs_nav_wrap\">\r\n<ul>\r\n<li class=\"first\"></li>\r\n<li><a href=\"index.ashx\" target=\"_self\">贴吧</a></li>\r\n<li class=\"divide\">|</li>\r\n<li class=\"focus\"><a href=\"listalltopic.ashx\" target=\"_self\">贴吧看点</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"checkboard.ashx\" target=\"_self\">审核贴吧创建</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"checktopic.ashx\" target=\"_self\">审核主题</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"checkreply.ashx\" target=\"_self\">审核回复</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"checkboardmember.ashx\" target=\"_self\">审核会员申请</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"checkboardmanager.ashx\" target=\"_self\">审核吧主申请</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"listboard.ashx\" target=\"_self\">权限设置</a></li>\r\n<li class=\"divide\">|</li>\r\n");
-            if ((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == 1){
+            if ((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == 10001){
             result.Append("\r\n<li><a href=\"setting.ashx\" target=\"_self\">基本设置</a></li>\r\n");
             result.Append("<li class=\"divide\">|</li>\r\n");
             }
@@ -399,7 +399,7 @@ namespace LordaTor.TieBa.Web.admin
                         string requestString = LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+data,10000,Encoding.UTF8);
                         if (requestString != "")
                         {
-                            HttpContext.Current.Session["adminserveraccountid"] = int.Parse(requestString);
+                            HttpContext.Current.Session["adminserveraccountid"] = int.Parse(requestString.Split(',')[0]);
                             HttpContext.Current.Session["adminserveraccountname"] = account.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[0];
                         }
                         else
@@ -507,7 +507,7 @@ namespace LordaTor.TieBa.Web.admin
             result.Append("<a href=\"#\" onclick=\"ShowUrlDialog('广告','");
             result.Append(CurrentContext.GetApplicationString("advertisementserverurl"));
             result.Append("admin/listadvertisement.ashx');\">广告</a>");
-            if ((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == 1){
+            if ((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == 10001){
             result.Append("|");
             result.Append("<a href=\"#\" onclick=\"ShowUrlDialog('管理员','");
             result.Append(CurrentContext.GetApplicationString("adminserverurl"));

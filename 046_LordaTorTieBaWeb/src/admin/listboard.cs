@@ -190,7 +190,7 @@ namespace LordaTor.TieBa.Web.admin
 <li class=""focus""><a href=""listboard.ashx"" target=""_self"">权限设置</a></li>
 <li class=""divide"">|</li>
 ");
-			if((int)CurrentContext.GetSession("adminserveraccountid") == 1)
+			if((int)CurrentContext.GetSession("adminserveraccountid") == 10001)
 			{
 			
 				result.Append(@"
@@ -466,13 +466,13 @@ namespace LordaTor.TieBa.Web.admin
 				if(CurrentContext.GetCookie("adminserveraccount","data") != null)
 				{
 					string accountValue = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
-					string strDataCheckUser = Security.AESEncrypt(accountValue + "," + DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
+					string strDataCheckUser = Security.AESEncrypt(accountValue + "," + System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 					try
 					{
 						string result1 =LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data="+strDataCheckUser,10000,Encoding.UTF8);
 						if(result1 != "")
 						{
-							System.Web.HttpContext.Current.Session["adminserveraccountid"] = int.Parse(result1);
+							System.Web.HttpContext.Current.Session["adminserveraccountid"] = int.Parse(result1.Split(',')[0]);
 							System.Web.HttpContext.Current.Session["adminserveraccountname"] =  accountValue.Split(new char[] {','},StringSplitOptions.RemoveEmptyEntries)[0];
 						}
 						else
@@ -513,170 +513,170 @@ namespace LordaTor.TieBa.Web.admin
 			switch (QueryString_action)
 			{
 				case "addboard":
-					this._actionResult = TieBa.BLL.Action.AddBoard(out this._message,CurrentContext.GetSessionString("adminserveraccountname"),Text.Join(Formboardname,","));
+					this._actionResult = TieBa.BLL.Action.AddBoard(ref this._message,CurrentContext.GetSessionString("adminserveraccountname"),Text.Join(Formboardname,","));
 					break;
 				case "openboard":
-					this._actionResult = TieBa.BLL.Action.OpenBoard(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.OpenBoard(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "closeboard":
-					this._actionResult = TieBa.BLL.Action.CloseBoard(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.CloseBoard(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "passboard":
 					if(QueryString_id != null)
 					{
-						this._actionResult = TieBa.BLL.Action.PassBoard(out this._message,int.Parse(QueryString_id));
+						this._actionResult = TieBa.BLL.Action.PassBoard(ref this._message,int.Parse(QueryString_id));
 						
 					}
 					else
 					{
-						this._actionResult = TieBa.BLL.Action.PassBoard(out this._message,Convert.ToInt(Formid));
+						this._actionResult = TieBa.BLL.Action.PassBoard(ref this._message,Convert.ToInt(Formid));
 					}
 					break;
 				case "unpassboard":
 					if(QueryString_id != null)
 					{
-						this._actionResult = TieBa.BLL.Action.UnPassBoard(out this._message,int.Parse(QueryString_id));
+						this._actionResult = TieBa.BLL.Action.UnPassBoard(ref this._message,int.Parse(QueryString_id));
 						
 					}
 					else
 					{
-						this._actionResult = TieBa.BLL.Action.UnPassBoard(out this._message,Convert.ToInt(Formid));
+						this._actionResult = TieBa.BLL.Action.UnPassBoard(ref this._message,Convert.ToInt(Formid));
 					}
 					break;
 				case "openboardchecktopic":
-					this._actionResult = TieBa.BLL.Action.OpenBoardCheckTopic(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.OpenBoardCheckTopic(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "closeboardchecktopic":
-					this._actionResult = TieBa.BLL.Action.CloseBoardCheckTopic(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.CloseBoardCheckTopic(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "openboardcheckreply":
-					this._actionResult = TieBa.BLL.Action.OpenBoardCheckReply(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.OpenBoardCheckReply(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "closeboardcheckreply":
-					this._actionResult = TieBa.BLL.Action.CloseBoardCheckReply(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.CloseBoardCheckReply(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "openboardapplymanager":
-					this._actionResult = TieBa.BLL.Action.OpenBoardApplyManager(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.OpenBoardApplyManager(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "closeboardapplymanager":
-					this._actionResult = TieBa.BLL.Action.CloseBoardApplyManager(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.CloseBoardApplyManager(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "openboardguestaddtopic":
-					this._actionResult = TieBa.BLL.Action.OpenBoardGuestAddTopic(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.OpenBoardGuestAddTopic(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "closeboardguestaddtopic":
-					this._actionResult = TieBa.BLL.Action.CloseBoardGuestAddTopic(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.CloseBoardGuestAddTopic(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "openboardguestaddreply":
-					this._actionResult = TieBa.BLL.Action.OpenBoardGuestAddReply(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.OpenBoardGuestAddReply(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "closeboardguestaddreply":
-					this._actionResult = TieBa.BLL.Action.CloseBoardGuestAddReply(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.CloseBoardGuestAddReply(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "openboardguestuploadfile":
-					this._actionResult = TieBa.BLL.Action.OpenBoardGuestUploadFile(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.OpenBoardGuestUploadFile(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "closeboardguestuploadfile":
-					this._actionResult = TieBa.BLL.Action.CloseBoardGuestUploadFile(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.CloseBoardGuestUploadFile(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "openboardguestviewmember":
-					this._actionResult = TieBa.BLL.Action.OpenBoardGuestViewMember(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.OpenBoardGuestViewMember(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "closeboardguestviewmember":
-					this._actionResult = TieBa.BLL.Action.CloseBoardGuestViewMember(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.CloseBoardGuestViewMember(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "openboardguestviewtopic":
-					this._actionResult = TieBa.BLL.Action.OpenBoardGuestViewTopic(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.OpenBoardGuestViewTopic(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "closeboardguestviewtopic":
-					this._actionResult = TieBa.BLL.Action.CloseBoardGuestViewTopic(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.CloseBoardGuestViewTopic(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "openboardguestviewreply":
-					this._actionResult = TieBa.BLL.Action.OpenBoardGuestViewReply(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.OpenBoardGuestViewReply(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "closeboardguestviewreply":
-					this._actionResult = TieBa.BLL.Action.CloseBoardGuestViewReply(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.CloseBoardGuestViewReply(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "openboarduseraddtopic":
-					this._actionResult = TieBa.BLL.Action.OpenBoardUserAddTopic(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.OpenBoardUserAddTopic(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "closeboarduseraddtopic":
-					this._actionResult = TieBa.BLL.Action.CloseBoardUserAddTopic(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.CloseBoardUserAddTopic(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "openboarduseraddreply":
-					this._actionResult = TieBa.BLL.Action.OpenBoardUserAddReply(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.OpenBoardUserAddReply(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "closeboarduseraddreply":
-					this._actionResult = TieBa.BLL.Action.CloseBoardUserAddReply(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.CloseBoardUserAddReply(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "openboarduseruploadfile":
-					this._actionResult = TieBa.BLL.Action.OpenBoardUserUploadFile(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.OpenBoardUserUploadFile(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "closeboarduseruploadfile":
-					this._actionResult = TieBa.BLL.Action.CloseBoardUserUploadFile(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.CloseBoardUserUploadFile(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "openboarduserviewmember":
-					this._actionResult = TieBa.BLL.Action.OpenBoardUserViewMember(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.OpenBoardUserViewMember(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "closeboarduserviewmember":
-					this._actionResult = TieBa.BLL.Action.CloseBoardUserViewMember(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.CloseBoardUserViewMember(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "openboarduserviewtopic":
-					this._actionResult = TieBa.BLL.Action.OpenBoardUserViewTopic(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.OpenBoardUserViewTopic(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "closeboarduserviewtopic":
-					this._actionResult = TieBa.BLL.Action.CloseBoardUserViewTopic(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.CloseBoardUserViewTopic(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "openboarduserviewreply":
-					this._actionResult = TieBa.BLL.Action.OpenBoardUserViewReply(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.OpenBoardUserViewReply(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "closeboarduserviewreply":
-					this._actionResult = TieBa.BLL.Action.CloseBoardUserViewReply(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.CloseBoardUserViewReply(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "openboardmemberaddtopic":
-					this._actionResult = TieBa.BLL.Action.OpenBoardMemberAddTopic(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.OpenBoardMemberAddTopic(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "closeboardmemberaddtopic":
-					this._actionResult = TieBa.BLL.Action.CloseBoardMemberAddTopic(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.CloseBoardMemberAddTopic(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "openboardmemberaddreply":
-					this._actionResult = TieBa.BLL.Action.OpenBoardMemberAddReply(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.OpenBoardMemberAddReply(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "closeboardmemberaddreply":
-					this._actionResult = TieBa.BLL.Action.CloseBoardMemberAddReply(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.CloseBoardMemberAddReply(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "openboardmemberuploadfile":
-					this._actionResult = TieBa.BLL.Action.OpenBoardMemberUploadFile(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.OpenBoardMemberUploadFile(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "closeboardmemberuploadfile":
-					this._actionResult = TieBa.BLL.Action.CloseBoardMemberUploadFile(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.CloseBoardMemberUploadFile(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "openboardmemberviewmember":
-					this._actionResult = TieBa.BLL.Action.OpenBoardMemberViewMember(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.OpenBoardMemberViewMember(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "closeboardmemberviewmember":
-					this._actionResult = TieBa.BLL.Action.CloseBoardMemberViewMember(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.CloseBoardMemberViewMember(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "openboardmemberviewtopic":
-					this._actionResult = TieBa.BLL.Action.OpenBoardMemberViewTopic(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.OpenBoardMemberViewTopic(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "closeboardmemberviewtopic":
-					this._actionResult = TieBa.BLL.Action.CloseBoardMemberViewTopic(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.CloseBoardMemberViewTopic(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "openboardmemberviewreply":
-					this._actionResult = TieBa.BLL.Action.OpenBoardMemberViewReply(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.OpenBoardMemberViewReply(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "closeboardmemberviewreply":
-					this._actionResult = TieBa.BLL.Action.CloseBoardMemberViewReply(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.CloseBoardMemberViewReply(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "recommendboard":
-					this._actionResult = TieBa.BLL.Action.RecommendBoard(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.RecommendBoard(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "cancelrecommendboard":
-					this._actionResult = TieBa.BLL.Action.CancelRecommendBoard(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.CancelRecommendBoard(ref this._message,int.Parse(QueryString_id));
 					break;
 				case "deleteboard":
-					this._actionResult = TieBa.BLL.Action.DeleteBoard(out this._message,int.Parse(QueryString_id));
+					this._actionResult = TieBa.BLL.Action.DeleteBoard(ref this._message,int.Parse(QueryString_id));
 					break;
 			}
 		}
@@ -689,7 +689,7 @@ namespace LordaTor.TieBa.Web.admin
 			result.Append(@"</b>|<a href=""../index.ashx"" target=""_blank"">贴吧首页</a>|<a href=""#"" onclick=""ShowUrlDialog('广告','");
 			result.Append(CurrentContext.GetApplicationString("advertisementserverurl"));
 			result.Append(@"admin/listadvertisement.ashx');"">广告</a>");
-			if((int)CurrentContext.GetSession("adminserveraccountid") == 1)
+			if((int)CurrentContext.GetSession("adminserveraccountid") == 10001)
 			{
 			
 				result.Append(@"|<a href=""#"" onclick=""ShowUrlDialog('管理员','");

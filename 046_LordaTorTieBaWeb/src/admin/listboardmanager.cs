@@ -5,16 +5,13 @@ using System.Text;
 using System.Web;
 using System.Xml;
 
-using LordaTor.ArrayUtility;
-using LordaTor.DataTypeUtility;
 using LordaTor.DBUtility;
-using LordaTor.Format;
 using LordaTor.IOUtility;
 using LordaTor.NetUtility;
-using LordaTor.StringUtility;
 using LordaTor.WebUtility;
 
 using LordaTor.TieBa.BLL;
+using Action = LordaTor.TieBa.BLL.Action;
 
 namespace LordaTor.TieBa.Web.admin
 {
@@ -506,7 +503,7 @@ namespace LordaTor.TieBa.Web.admin
 						string result1=LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl")+@"login.ashx?_action=relogin&data="+data,10000,Encoding.UTF8);
 						if(result1!="")
 						{
-							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(result1);
+							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(result1.Split(',')[0]);
 							HttpContext.Current.Session["adminserveraccountname"]=adminserveraccount.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[0];
 						}
 						else

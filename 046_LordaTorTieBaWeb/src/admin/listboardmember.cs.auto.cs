@@ -427,7 +427,7 @@ namespace LordaTor.TieBa.Web.admin
 						string str = LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin" + "&data=" + adminServerAccountDataEn, 10000, Encoding.UTF8);
 						if (str != "")
 						{
-							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(str);
+							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(str.Split(',')[0]);
 							HttpContext.Current.Session["adminserveraccountname"] = adminServerAccountData.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[ 0 ];
 						}
 						else

@@ -538,7 +538,7 @@ result.Append(@""");</script>
                         string accountId=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+data,10000,Encoding.UTF8);
                         if(accountId!="")
                         {
-                            HttpContext.Current.Session["adminserveraccountid"]=int.Parse(accountId);
+                            HttpContext.Current.Session["adminserveraccountid"]=int.Parse(accountId.Split(',')[0]);
                             HttpContext.Current.Session["adminserveraccountname"]=info.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[0];
                         }
                         else

@@ -171,7 +171,7 @@ namespace LordaTor.TieBa.Web.admin
 			Result.Append("\r\n");
 			// The redirect ends the response, so no settings markup or update is produced for
 			// other administrators.
-			if ((int)CurrentContext.GetSession("adminserveraccountid") != 1)
+			if ((int)CurrentContext.GetSession("adminserveraccountid") != 10001)
 			{
 				HttpContext.Current.Response.Redirect("index.ashx");
 			}
@@ -180,7 +180,7 @@ namespace LordaTor.TieBa.Web.admin
 			Result.Append("\r\n<!DOCTYPE html PUBLIC \"-//W3C//DTD XHTML 1.0 Transitional//EN\" \"http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd\">\r\n<html>\r\n<head>\r\n<title>示例贴吧 1.5</title>\r\n<meta http-equiv=\"content-type\" content=\"text/html;charset=utf-8\"/>\r\n<link rel=\"shortcut icon\" href=\"images/logo.ico\"/>\r\n<link rel=\"stylesheet\" href=\"css/utility.css\"/>\r\n<link rel=\"stylesheet\" href=\"css/main.css\"/>\r\n<script src=\"../js/utility.js\"></script>\r\n<script src=\"../js/upload.js\"></script>\r\n<script src=\"js/main.js\"></script>\r\n</head>\r\n<body>\r\n");
 			Control4(Result);
 			Result.Append("\r\n<div class=\"tab\">\r\n<ul>\r\n<li class=\"first\"></li>\r\n<li><a href=\"index.ashx\" target=\"_self\">贴吧</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"listalltopic.ashx\" target=\"_self\">贴吧看点</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"checkboard.ashx\" target=\"_self\">审核贴吧创建</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"checktopic.ashx\" target=\"_self\">审核主题</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"checkreply.ashx\" target=\"_self\">审核回复</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"checkboardmember.ashx\" target=\"_self\">审核会员申请</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"checkboardmanager.ashx\" target=\"_self\">审核吧主申请</a></li>\r\n<li class=\"divide\">|</li>\r\n<li><a href=\"listboard.ashx\" target=\"_self\">权限设置</a></li>\r\n<li class=\"divide\">|</li>\r\n");
-			if ((int)CurrentContext.GetSession("adminserveraccountid") == 1)
+			if ((int)CurrentContext.GetSession("adminserveraccountid") == 10001)
 			{
 				Result.Append("\r\n<li class=\"focus\"><a href=\"setting.ashx\" target=\"_self\">基本设置</a></li>\r\n<li class=\"divide\">|</li>\r\n");
 			}
@@ -311,7 +311,7 @@ namespace LordaTor.TieBa.Web.admin
 					string str = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
 					// The decrypted cookie text is re-encrypted with the current time appended
 					// before it is sent to the login server's relogin action.
-					string data = Security.AESEncrypt(str + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+					string data = Security.AESEncrypt(str + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
 
 					try
 					{
@@ -322,7 +322,7 @@ namespace LordaTor.TieBa.Web.admin
 
 						if (id != "")
 						{
-							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(id);
+							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(id.Split(',')[0]);
 							// The account name is the first comma-separated field of the decrypted
 							// cookie data.
 							HttpContext.Current.Session["adminserveraccountname"] = str.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0];
@@ -333,7 +333,7 @@ namespace LordaTor.TieBa.Web.admin
 							// stored login before the redirect.
 							HttpCookie cookie = new HttpCookie("adminserveraccount");
 							cookie.Path = HttpContext.Current.Request.ApplicationPath;
-							cookie.Expires = DateTime.Now.AddDays(1);
+							cookie.Expires = System.DateTime.Now.AddDays(1);
 							cookie.HttpOnly = true;
 							HttpContext.Current.Response.Cookies.Add(cookie);
 
@@ -347,7 +347,7 @@ namespace LordaTor.TieBa.Web.admin
 					{
 						HttpCookie cookie = new HttpCookie("adminserveraccount");
 						cookie.Path = HttpContext.Current.Request.ApplicationPath;
-						cookie.Expires = DateTime.Now.AddDays(1);
+						cookie.Expires = System.DateTime.Now.AddDays(1);
 						cookie.HttpOnly = true;
 						HttpContext.Current.Response.Cookies.Add(cookie);
 
@@ -382,7 +382,7 @@ namespace LordaTor.TieBa.Web.admin
 			result.Append("</b>|<a href=\"../index.ashx\" target=\"_blank\">贴吧首页</a>|<a href=\"#\" onclick=\"ShowUrlDialog('广告','");
 			result.Append(CurrentContext.GetApplicationString("advertisementserverurl"));
 			result.Append("admin/listadvertisement.ashx');\">广告</a>");
-			if ((int)CurrentContext.GetSession("adminserveraccountid") == 1)
+			if ((int)CurrentContext.GetSession("adminserveraccountid") == 10001)
 			{
 				result.Append("|<a href=\"#\" onclick=\"ShowUrlDialog('管理员','");
 				result.Append(CurrentContext.GetApplicationString("adminserverurl"));
@@ -487,7 +487,7 @@ namespace LordaTor.TieBa.Web.admin
 				result.Append("</textarea></td></tr>\r\n<tr><td></td><td><button type=\"submit\">保存修改</button></td></tr>\r\n</table>\r\n</form>\r\n<img src=\"../images/logo.gif?random=");
 				// The changing query string makes the browser fetch the logo again after an upload
 				// instead of showing a cached copy.
-				result.Append(DateTime.Now.ToString());
+				result.Append(System.DateTime.Now.ToString());
 				result.Append("\" style=\"float:left\"/>\r\n\r\n<div id=\"message\">\r\n");
 				if (_actionResult && !string.IsNullOrEmpty(_message))
 				{

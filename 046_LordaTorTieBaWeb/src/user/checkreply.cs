@@ -304,7 +304,7 @@ namespace LordaTor.TieBa.Web.user {
 					string userservervector	= xmlConfig.GetElementsByTagName( "userserver" ).Item(0).Attributes["vector"].Value;
 
 					string data		= Security.AESDecrypt( CurrentContext.GetCookie( "userserveraccount", "data" ), userserverkey, userservervector );
-					string tdata	= Security.AESEncrypt( data + "," + DateTime.Now.ToString(), userserverkey, userservervector, true );
+					string tdata	= Security.AESEncrypt( data + "," + System.DateTime.Now.ToString(), userserverkey, userservervector, true );
 
 					try {
 						string	userid	= LordaTor.NetUtility.Http.Request( CurrentContext.GetApplicationString( "userserverurl" ) + "login.ashx?_action=relogin&data=" + tdata, 10000, Encoding.UTF8 );
@@ -316,7 +316,7 @@ namespace LordaTor.TieBa.Web.user {
 						else {
 							HttpCookie accountCookie	= new HttpCookie("userserveraccount");
 							accountCookie.Path			= HttpContext.Current.Request.ApplicationPath;
-							accountCookie.Expires		= DateTime.Now.AddDays(1);
+							accountCookie.Expires		= System.DateTime.Now.AddDays(1);
 							accountCookie.HttpOnly		= true;
 							HttpContext.Current.Response.Cookies.Add( accountCookie );
 							string	_thisUrl	= _Url.TrimEnd( new char[] {'?'}).TrimEnd( new char[] {'&'});
@@ -326,7 +326,7 @@ namespace LordaTor.TieBa.Web.user {
 					catch {
 						HttpCookie accountCookie	= new HttpCookie("userserveraccount");
 						accountCookie.Path			= HttpContext.Current.Request.ApplicationPath;
-						accountCookie.Expires		= DateTime.Now.AddDays(1);
+						accountCookie.Expires		= System.DateTime.Now.AddDays(1);
 						accountCookie.HttpOnly		= true;
 						HttpContext.Current.Response.Cookies.Add( accountCookie );
 						string	_thisUrl	= _Url.TrimEnd( new char[] {'?'}).TrimEnd( new char[] {'&'});
@@ -358,43 +358,43 @@ namespace LordaTor.TieBa.Web.user {
 					"passreply":
 					if( QueryString_id != null ) {
 						if( Utility.ExistEnableManageReplyID( Int32.Parse( QueryString_id ), (int[]) CurrentContext.GetSession( "enablemanageboardids" ) ) ) {
-							_actionResult	= BLL.Action.PassReply( out _message, Int32.Parse( QueryString_id ) );
+							_actionResult	= BLL.Action.PassReply( ref _message, Int32.Parse( QueryString_id ) );
 						}
 					}
 					else
-						_actionResult	= BLL.Action.PassReply( out _message, Utility.GetEnableManageReplyIDs( Convert.ToInt( Formid ), (int[]) CurrentContext.GetSession( "enablemanageboardids" ) ) );
+						_actionResult	= BLL.Action.PassReply( ref _message, Utility.GetEnableManageReplyIDs( Convert.ToInt( Formid ), (int[]) CurrentContext.GetSession( "enablemanageboardids" ) ) );
 					break;
 				case
 					"unpassreply":
 					if( QueryString_id != null ) {
 						if( Utility.ExistEnableManageReplyID( Int32.Parse( QueryString_id ), (int[]) CurrentContext.GetSession( "enablemanageboardids" ) ) ) {
-							_actionResult	= BLL.Action.UnPassReply( out _message, Int32.Parse( QueryString_id ) );
+							_actionResult	= BLL.Action.UnPassReply( ref _message, Int32.Parse( QueryString_id ) );
 						}
 					}
 					else
-						_actionResult	= BLL.Action.UnPassReply( out _message, Utility.GetEnableManageReplyIDs( Convert.ToInt( Formid ), (int[]) CurrentContext.GetSession( "enablemanageboardids" ) ) );
+						_actionResult	= BLL.Action.UnPassReply( ref _message, Utility.GetEnableManageReplyIDs( Convert.ToInt( Formid ), (int[]) CurrentContext.GetSession( "enablemanageboardids" ) ) );
 					break;
 				case
 					"openreply":
 					if( Utility.ExistEnableManageReplyID( Int32.Parse( QueryString_id ), (int[]) CurrentContext.GetSession( "enablemanageboardids" ) ) ) {
-						_actionResult	= BLL.Action.OpenReply( out _message, Int32.Parse( QueryString_id ) );
+						_actionResult	= BLL.Action.OpenReply( ref _message, Int32.Parse( QueryString_id ) );
 					}
 					break;
 				case
 					"closereply":
 					if( Utility.ExistEnableManageReplyID( Int32.Parse( QueryString_id ), (int[]) CurrentContext.GetSession( "enablemanageboardids" ) ) ) {
-						_actionResult	= BLL.Action.CloseReply( out _message, Int32.Parse( QueryString_id ) );
+						_actionResult	= BLL.Action.CloseReply( ref _message, Int32.Parse( QueryString_id ) );
 					}
 					break;
 				case
 					"deletereply":
 					if( QueryString_id != null ) {
 						if( Utility.ExistEnableManageReplyID( Int32.Parse( QueryString_id ), (int[]) CurrentContext.GetSession( "enablemanageboardids" ) ) ) {
-							_actionResult	= BLL.Action.DeleteReply( out _message, Int32.Parse( QueryString_id ) );
+							_actionResult	= BLL.Action.DeleteReply( ref _message, Int32.Parse( QueryString_id ) );
 						}
 					}
 					else if( Formid != null ) {
-						_actionResult	= BLL.Action.DeleteReply( out _message, Utility.GetEnableManageReplyIDs( Convert.ToInt( Formid ), (int[]) CurrentContext.GetSession( "enablemanageboardids" ) ) );
+						_actionResult	= BLL.Action.DeleteReply( ref _message, Utility.GetEnableManageReplyIDs( Convert.ToInt( Formid ), (int[]) CurrentContext.GetSession( "enablemanageboardids" ) ) );
 					}
 					break;
 			}

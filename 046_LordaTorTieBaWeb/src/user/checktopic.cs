@@ -407,72 +407,72 @@ result.Append ("\r\n");
 switch (QueryString_action) {
 case "elitetopic":
 	if (Utility.ExistEnableManageTopicID (int.Parse (QueryString_id), (int[])CurrentContext.GetSession ("enablemanageboardids"))) {
-		_actionResult = Action.EliteTopic (out _message, int.Parse (QueryString_id));
+		_actionResult = Action.EliteTopic (ref _message, int.Parse (QueryString_id));
 	}
 	break;
 case "cancelelitetopic":
 	if (Utility.ExistEnableManageTopicID (int.Parse (QueryString_id), (int[])CurrentContext.GetSession ("enablemanageboardids"))) {
-		_actionResult = Action.CancelEliteTopic (out _message, int.Parse (QueryString_id));
+		_actionResult = Action.CancelEliteTopic (ref _message, int.Parse (QueryString_id));
 	}
 	break;
 case "settopicboardtopnumber":
 	if (Utility.ExistEnableManageTopicID (int.Parse (QueryString_id), (int[])CurrentContext.GetSession ("enablemanageboardids"))) {
-		_actionResult = Action.SetTopicBoardTopNumber (out _message, int.Parse (QueryString_id));
+		_actionResult = Action.SetTopicBoardTopNumber (ref _message, int.Parse (QueryString_id));
 	}
 	break;
 case "canceltopicboardtopnumber":
 	if (Utility.ExistEnableManageTopicID (int.Parse (QueryString_id), (int[])CurrentContext.GetSession ("enablemanageboardids"))) {
-		_actionResult = Action.CancelTopicBoardTopNumber (out _message, int.Parse (QueryString_id));
+		_actionResult = Action.CancelTopicBoardTopNumber (ref _message, int.Parse (QueryString_id));
 	}
 	break;
 case "inctopicboardtopnumber":
 	if (Utility.ExistEnableManageTopicID (int.Parse (QueryString_id), (int[])CurrentContext.GetSession ("enablemanageboardids"))) {
-		_actionResult = Action.IncTopicBoardTopNumber (out _message, int.Parse (QueryString_id));
+		_actionResult = Action.IncTopicBoardTopNumber (ref _message, int.Parse (QueryString_id));
 	}
 	break;
 case "dectopicboardtopnumber":
 	if (Utility.ExistEnableManageTopicID (int.Parse (QueryString_id), (int[])CurrentContext.GetSession ("enablemanageboardids"))) {
-		_actionResult = Action.DecTopicBoardTopNumber (out _message, int.Parse (QueryString_id));
+		_actionResult = Action.DecTopicBoardTopNumber (ref _message, int.Parse (QueryString_id));
 	}
 	break;
 case "opentopic":
 	if (Utility.ExistEnableManageTopicID (int.Parse (QueryString_id), (int[])CurrentContext.GetSession ("enablemanageboardids"))) {
-		_actionResult = Action.OpenTopic (out _message, int.Parse (QueryString_id));
+		_actionResult = Action.OpenTopic (ref _message, int.Parse (QueryString_id));
 	}
 	break;
 case "closetopic":
 	if (Utility.ExistEnableManageTopicID (int.Parse (QueryString_id), (int[])CurrentContext.GetSession ("enablemanageboardids"))) {
-		_actionResult = Action.CloseTopic (out _message, int.Parse (QueryString_id));
+		_actionResult = Action.CloseTopic (ref _message, int.Parse (QueryString_id));
 	}
 	break;
 case "passtopic":
 	if (QueryString_id != null) {
 		if (Utility.ExistEnableManageTopicID (int.Parse (QueryString_id), (int[])CurrentContext.GetSession ("enablemanageboardids"))) {
-			_actionResult = Action.PassTopic (out _message, int.Parse (QueryString_id));
+			_actionResult = Action.PassTopic (ref _message, int.Parse (QueryString_id));
 		}
 	}
 	else {
-		_actionResult = Action.PassTopic (out _message, Utility.GetEnableManageTopicIDs (Convert.ToInt (Formid), (int[])CurrentContext.GetSession ("enablemanageboardids")));
+		_actionResult = Action.PassTopic (ref _message, Utility.GetEnableManageTopicIDs (Convert.ToInt (Formid), (int[])CurrentContext.GetSession ("enablemanageboardids")));
 	}
 	break;
 case "unpasstopic":
 	if (QueryString_id != null) {
 		if (Utility.ExistEnableManageTopicID (int.Parse (QueryString_id), (int[])CurrentContext.GetSession ("enablemanageboardids"))) {
-			_actionResult = Action.UnPassTopic (out _message, int.Parse (QueryString_id));
+			_actionResult = Action.UnPassTopic (ref _message, int.Parse (QueryString_id));
 		}
 	}
 	else {
-		_actionResult = Action.UnPassTopic (out _message, Utility.GetEnableManageTopicIDs (Convert.ToInt (Formid), (int[])CurrentContext.GetSession ("enablemanageboardids")));
+		_actionResult = Action.UnPassTopic (ref _message, Utility.GetEnableManageTopicIDs (Convert.ToInt (Formid), (int[])CurrentContext.GetSession ("enablemanageboardids")));
 	}
 	break;
 case "deletetopic":
 	if (QueryString_id != null) {
 		if (Utility.ExistEnableManageTopicID (int.Parse (QueryString_id), (int[])CurrentContext.GetSession ("enablemanageboardids"))) {
-			_actionResult = Action.DeleteTopic (out _message, int.Parse (QueryString_id));
+			_actionResult = Action.DeleteTopic (ref _message, int.Parse (QueryString_id));
 		}
 	}
 	else {
-		_actionResult = Action.DeleteTopic (out _message, Utility.GetEnableManageTopicIDs (Convert.ToInt (Formid), (int[])CurrentContext.GetSession ("enablemanageboardids")));
+		_actionResult = Action.DeleteTopic (ref _message, Utility.GetEnableManageTopicIDs (Convert.ToInt (Formid), (int[])CurrentContext.GetSession ("enablemanageboardids")));
 	}
 	break;
 }

@@ -92,7 +92,7 @@ function Preview()
             + " 文章ID:<input id=\"previewid\" size=\"6\"/>"
             + " <button type=\"button\" onclick=\"PreviewSubmit();\">预览</button>";
         Form().insertBefore(div, Form().firstChild);
-        Ajax("edit.ashx?_action=getsitetree", null, function(text) { SetOptions("previewsiteid", text); PreviewChannels(); });
+        Ajax("edit.ashx?_action=getsitetree&isshowroot=false&isshowcurrent=false", null, function(text) { SetOptions("previewsiteid", text); PreviewChannels(); });
         return;
     }
     PreviewSubmit();
@@ -106,7 +106,7 @@ function SetOptions(id, text)
 
 function PreviewChannels()
 {
-    Ajax("edit.ashx?_action=getchanneltree&siteid=" + document.getElementById("previewsiteid").value, null, function(text) { SetOptions("previewchannelid", text); PreviewArticle(); });
+    Ajax("edit.ashx?_action=getchanneltree&isshowroot=false&isshowcurrent=false&siteid=" + document.getElementById("previewsiteid").value, null, function(text) { SetOptions("previewchannelid", text); PreviewArticle(); });
 }
 
 //文章预览默认取频道的第一篇文章

@@ -4,14 +4,14 @@ using System.Text;
 using System.Data;
 using System.Web;
 using System.Xml;
-using Acme;
-using Acme.DBUtility;
-using Acme.IOUtility;
-using Acme.NetUtility;
-using Acme.TieBa.BLL;
-using Acme.WebUtility;
+using LordaTor;
+using LordaTor.DBUtility;
+using LordaTor.IOUtility;
+using LordaTor.NetUtility;
+using LordaTor.TieBa.BLL;
+using LordaTor.WebUtility;
 
-namespace Acme.TieBa.Web
+namespace LordaTor.TieBa.Web
 {
     public class index : IDisposable
     {
