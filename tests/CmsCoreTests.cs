@@ -108,6 +108,7 @@ namespace LordaTor.Tests
             int siteID = NewSite();
             int channelID = NewChannel(siteID, "新闻", 3);
             int id = NewArticle(siteID, channelID, "站点文章", "内容");
+            int emptyChannelID = NewChannel(siteID, "栏目", 1);
             string sign = Guid.NewGuid().ToString("N");
 
             Assert.True(CAction.Publish(ref _message, _app, AppUrl, sign, 1, siteID, false, true, true, true), _message);
@@ -123,6 +124,9 @@ namespace LordaTor.Tests
             string articleFile = ArticleFile(siteID, id, "", 1);
             Assert.Contains("内容", File.ReadAllText(articleFile));
             Assert.True(File.Exists(_app + "site/" + siteID + "/wap/index.shtml"));
+            // 空频道按默认绑定的 channel.esp/wapchannel.esp 发布
+            Assert.Contains("没有子频道", File.ReadAllText(_app + "site/" + siteID + "/channel/" + emptyChannelID + "/index.shtml"));
+            Assert.Contains("没有子频道", File.ReadAllText(_app + "site/" + siteID + "/wap/channel/" + emptyChannelID + "/index.shtml"));
 
             // 删除频道先撤销它发布的频道页和文章页
             Assert.True(CAction.DeleteChannel(ref _message, _app, siteID, channelID), _message);

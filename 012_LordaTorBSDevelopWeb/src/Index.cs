@@ -152,7 +152,7 @@ namespace LordaTor.BSDevelop.Web
                             {
                                 _path = "";
                             }
-                            _physicalPath = _physicalPath.Substring(0 , _physicalPath.TrimEnd('\\').LastIndexOf('\\') + 1);
+                            _physicalPath = _physicalTemplatePath + _path.Replace('/', '\\');
                             CurrentContext.WriteCookie("BSDevelop", new string[] { "path" }, new string[] { HttpUtility.UrlEncode(_path) }, DateTime.Now.AddDays(30), HttpContext.Current.Request.ApplicationPath);
                             CurrentContext.WriteSession("Path", _path);
                             CurrentContext.WriteSession("PhysicalPath", _physicalPath);

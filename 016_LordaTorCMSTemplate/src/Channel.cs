@@ -55,6 +55,34 @@ namespace LordaTor.CMS.Template {
 												pageCount=0;
 										}
 										break;
+								case "channel.esp":
+										LordaTor.CMSTemplate.Web.channel ChannelPage=new LordaTor.CMSTemplate.Web.channel(applicationPath);
+										ChannelPage.QueryStringsiteid=siteID.ToString();
+										ChannelPage.QueryStringchannelid=channelID.ToString();
+										try
+										{
+												_result=ChannelPage.GenerateStaticPage(out fileName,baseFileName,".shtml");
+										}
+										catch(ThreadAbortException e)
+										{
+											_result=ChannelPage.Result;
+										}
+										pageCount=0;
+										break;
+								case "wapchannel.esp":
+										LordaTor.CMSTemplate.Web.wapchannel WapChannelPage=new LordaTor.CMSTemplate.Web.wapchannel(applicationPath);
+										WapChannelPage.QueryStringsiteid=siteID.ToString();
+										WapChannelPage.QueryStringchannelid=channelID.ToString();
+										try
+										{
+												_result=WapChannelPage.GenerateStaticPage(out fileName,baseFileName,".shtml");
+										}
+										catch(ThreadAbortException e)
+										{
+											_result=WapChannelPage.Result;
+										}
+										pageCount=0;
+										break;
 								// A channel may be bound to the home template; its pageCount is
 								// left as the caller passed it, since index pages expose no paging
 								// control here.

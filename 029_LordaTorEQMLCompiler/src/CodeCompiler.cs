@@ -525,6 +525,7 @@ namespace LordaTor.EQMLCompiler
             }
             code.Append("        private bool _isStaticMode;\r\n");
             code.Append("        private string _generateBaseFileName;\r\n");
+            code.Append("        private bool _hasBaseFileName;\r\n");
             code.Append("        private string _generateFileExtension;\r\n");
             foreach (string name in _UsedUrlList)
             {
@@ -568,7 +569,8 @@ namespace LordaTor.EQMLCompiler
             code.Append("            this._isStaticMode = false;\r\n            this.Load();\r\n            return this.Result;\r\n        }\r\n\r\n");
             code.Append("        public System.Text.StringBuilder GenerateStaticPage(out string fileName, string baseFileName, string extension)\r\n        {\r\n");
             code.Append("            this._isStaticMode = true;\r\n");
-            code.Append("            this._generateBaseFileName = string.IsNullOrEmpty(baseFileName) ? " + GetValue(baseFileName) + " : baseFileName;\r\n");
+            code.Append("            this._hasBaseFileName = baseFileName != null;\r\n");
+            code.Append("            this._generateBaseFileName = baseFileName == null ? " + GetValue(baseFileName) + " : baseFileName;\r\n");
             code.Append("            this._generateFileExtension = extension;\r\n            this.Load();\r\n");
             code.Append("            fileName = this.GetUrl(null, null);\r\n            return this.Result;\r\n        }\r\n\r\n");
 
@@ -600,6 +602,15 @@ namespace LordaTor.EQMLCompiler
             code.Append("        private string GetUrl(string key, string value)\r\n        {\r\n");
             code.Append("            if (this._isStaticMode)\r\n            {\r\n");
             code.Append("                string fileName = this._generateBaseFileName;\r\n");
+            // 给定文件名（如 CMS 发布时的 ""、"news/"）时文件名里只加页码，空的或以“/”结尾的加 index：第 1 页 index.shtml，第 3 页 indexpageno3.shtml
+            code.Append("                if (this._hasBaseFileName)\r\n                {\r\n");
+            code.Append("                    string pageNo = key == \"pageno\" ? value : " + (urlNames.Contains("pageno") ? (requestNames.Contains("pageno") ? "this._requestpageno" : "this.QueryStringpageno") : "null") + ";\r\n");
+            code.Append("                    if (!string.IsNullOrEmpty(pageNo) && pageNo != \"1\")\r\n                    {\r\n");
+            code.Append("                        fileName += (fileName == \"\" || fileName.EndsWith(\"/\") ? \"index\" : \"\") + \"pageno\" + pageNo;\r\n                    }\r\n");
+            code.Append("                    if (key == null || value == null)\r\n                    {\r\n");
+            code.Append("                        fileName += fileName == \"\" || fileName.EndsWith(\"/\") ? \"index\" : \"\";\r\n                    }\r\n");
+            code.Append("                    else if (fileName == \"\")\r\n                    {\r\n                        return \".\";\r\n                    }\r\n");
+            code.Append("                    return key != null && value == null || fileName.EndsWith(\"/\") ? fileName : fileName + this._generateFileExtension;\r\n                }\r\n");
             foreach (string name in urlNames)
             {
                 string value = requestNames.Contains(name) ? "this._request" + name : "this.QueryString" + name;

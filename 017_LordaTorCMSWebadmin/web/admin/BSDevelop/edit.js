@@ -122,10 +122,9 @@ function PreviewArticle()
 function PreviewSubmit()
 {
     SetAttributes();
-    var path = FormValue("BSDevelopPath");
-    var applicationPath = path.substring(0, path.length - FormValue("BSDevelopPath2").length);
+    //CMS 的模板目录是 app_data/template/, previewpage.ashx 复制在应用程序根目录(admin/BSDevelop/ 上两级)下的 BSDevelopPreviewPath
     var form = Form();
-    form.action = applicationPath + FormValue("BSDevelopPreviewPath") + "previewpage.ashx?" + FileQuery() + "&BSDevelopAttributes=" + encodeURIComponent(FormValue("BSDevelopAttributes"))
+    form.action = "../../" + FormValue("BSDevelopPreviewPath") + "previewpage.ashx?" + FileQuery() + "&BSDevelopAttributes=" + encodeURIComponent(FormValue("BSDevelopAttributes"))
         + "&BSDevelopType=" + document.getElementById("BSDevelopType").value + "&BSDevelopIsWap=" + document.getElementById("BSDevelopIsWap").checked
         + "&siteid=" + document.getElementById("previewsiteid").value + "&channelid=" + document.getElementById("previewchannelid").value + "&id=" + document.getElementById("previewid").value;
     form.target = "_blank";
