@@ -40,7 +40,7 @@ namespace LordaTor.Tests
         private static DataRow InfoRow(string where)
         {
             Connection connection = ConnectionPool.GetConnection("hailisearchengine");
-            return connection.SelectRow(SqlString.SelectRow(connection.Type, "Info", "ID,Title,TopNumber,CreateDate", where, "", "ID"));
+            return connection.SelectRow(SqlString.SelectRow(connection.Type, "Info", "ID,Title,TopNumber,CreateDate,IsPassed", where, "", "ID"));
         }
 
         private static DataRow InfoByLink(string linkUrl)
@@ -106,6 +106,11 @@ namespace LordaTor.Tests
             Assert.True((int)InfoByTitle(newTitle)["TopNumber"] <= 2000000000);
             Assert.True(SAction.CancelInfoTopNumber(ref _message, id), _message);
             Assert.Equal(int.MaxValue, (int)InfoByTitle(newTitle)["TopNumber"]);
+
+            // 信息审核：审核通过
+            new LordaTor.SearchEngine.DAL.Info().UpdateIsPassed(id, false);
+            Assert.True(SAction.PassInfo(ref _message, id), _message);
+            Assert.True(LordaTor.Convert.ToBool(InfoByTitle(newTitle)["IsPassed"]));
 
             Assert.True(SAction.DeleteInfo(ref _message, id), _message);
             Assert.Null(InfoByTitle(newTitle));

@@ -683,6 +683,28 @@ namespace LordaTor.SearchEngine.BLL
 
         #endregion
 
+        #region PassInfo
+
+        /// <summary>
+        /// 审核通过信息（审核不通过的信息删除：DeleteInfo）
+        /// </summary>
+        public static bool PassInfo(ref string message, int id)
+        {
+            try
+            {
+                new Info().UpdateIsPassed(id, true);
+                message = "操作成功";
+                return true;
+            }
+            catch (Exception e)
+            {
+                message = e.Message;
+                return false;
+            }
+        }
+
+        #endregion
+
         #region DeleteInfo
 
         public static bool DeleteInfo(ref string message, int id)

@@ -683,6 +683,12 @@ namespace LordaTor.SearchEngine.Web.admin
 				case "toblacklistinfo":
 					_actionResult=LordaTor.SearchEngine.BLL.Action.ToBlackList(ref _message,int.Parse(QueryString_id));
 					break;
+				case "passinfo":
+					_actionResult=LordaTor.SearchEngine.BLL.Action.PassInfo(ref _message,int.Parse(QueryString_id));
+					break;
+				case "unpassinfo":
+					_actionResult=LordaTor.SearchEngine.BLL.Action.DeleteInfo(ref _message,int.Parse(QueryString_id));
+					break;
 				}
 			}
 			result.Append("\r\n");
