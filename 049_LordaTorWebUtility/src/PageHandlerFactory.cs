@@ -278,8 +278,8 @@ namespace LordaTor.WebUtility
 
             public void ProcessRequest(HttpContext context)
             {
-                // 页面的验证码输入框 maxlength 为 5；图片按每字 12.5 像素宽画，没有宋体时替代字体更宽，取 4 位才画得下
-                string code = LordaTor.Random.NextCode(4);
+                // 页面的验证码输入框 maxlength 为 5
+                string code = LordaTor.Random.NextCode(5);
                 context.Session[_sessionKey] = code;
                 context.Response.ContentType = "image/gif";
                 context.Response.Cache.SetCacheability(HttpCacheability.NoCache);
