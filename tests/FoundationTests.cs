@@ -1,6 +1,9 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using LordaTor.DBUtility;
 using LordaTor.IOUtility;
 using Xunit;
@@ -8,7 +11,7 @@ using Xunit;
 namespace LordaTor.Tests
 {
     /// <summary>
-    /// 共用库的规则：MySql 的 SqlString/FieldValue 与分页（MariaDB 上的真实行）、AES、Validator、Text、ConfigFile 缓存
+    /// 共用库的规则：MySql 的 SqlString/FieldValue 与分页（MariaDB 上的真实行）、AES、Validator、Text、ConfigFile 缓存、Http 超时之后的请求
     /// </summary>
     [Collection("db")]
     public class FoundationTests : IDisposable
@@ -132,6 +135,56 @@ namespace LordaTor.Tests
             Assert.Equal("a", ConfigFile.Read(path).DocumentElement.FirstChild.Attributes["serverurl"].Value);
             ConfigFile.ClearCache();
             Assert.Equal("b", ConfigFile.Read(path).DocumentElement.FirstChild.Attributes["serverurl"].Value);
+        }
+
+        [Fact]
+        public void Http_Request_goes_out_after_two_timeouts()
+        {
+            // 本机的小服务：前两个连接不应答（请求超时），之后的应答 "ok"
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            string url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
+            System.Collections.Generic.List<TcpClient> silent = new System.Collections.Generic.List<TcpClient>();
+            System.Threading.Thread server = new System.Threading.Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        TcpClient client = listener.AcceptTcpClient();
+                        if (silent.Count < 2)
+                        {
+                            silent.Add(client);
+                            continue;
+                        }
+                        NetworkStream stream = client.GetStream();
+                        stream.Read(new byte[4096], 0, 4096);
+                        byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 2\r\nConnection: close\r\n\r\nok");
+                        stream.Write(answer, 0, answer.Length);
+                        client.Close();
+                    }
+                }
+                catch (Exception)
+                {
+                    // listener.Stop()
+                }
+            });
+            server.IsBackground = true;
+            server.Start();
+            try
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    WebException ex = Assert.Throws<WebException>(() => NetUtility.Http.Request(url, 1000, Encoding.ASCII));
+                    Assert.Equal(WebExceptionStatus.Timeout, ex.Status);
+                }
+                Assert.Equal("ok", NetUtility.Http.Request(url, 5000, Encoding.ASCII));
+            }
+            finally
+            {
+                listener.Stop();
+                silent.ForEach(client => client.Close());
+            }
         }
     }
 }

@@ -696,7 +696,8 @@ namespace LordaTor.CMS.BLL
                 // Runs on every exit: after a commit, after an exception and after a stop return.
                 // For a stop or an exception this undoes the IsPublished changes of the site in
                 // progress. Earlier sites stay committed.
-                Utilty.RollbackTransaction(siteID, localTransactionCode);
+                if (siteID != 0)
+                    Utilty.RollbackTransaction(siteID, localTransactionCode);
 
                 // Frees the Sign for a later run. The message entry stays so the last text can be
                 // read.
@@ -1233,7 +1234,8 @@ namespace LordaTor.CMS.BLL
             {
                 // Runs after the commit as well as on stops and exceptions. It undoes only work
                 // that was not yet committed for the current site.
-                Utilty.RollbackTransaction(siteID, localTransactionCode);
+                if (siteID != 0)
+                    Utilty.RollbackTransaction(siteID, localTransactionCode);
 
                 PublishState.Remove(this.Sign);
 

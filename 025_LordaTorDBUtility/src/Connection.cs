@@ -228,6 +228,10 @@ namespace LordaTor.DBUtility
             // broken, and returned as is in any other state.
             if (_accessConnection == null)
             {
+                // Parsing the string first: Mono's OleDbConnection constructor throws "OleDb is not
+                // implemented." and the finalizer of that unreachable half-made object throws again,
+                // which ends the process; the builder throws the same without a finalizer.
+                new OleDbConnectionStringBuilder(this.ConnectionString);
                 _accessConnection = new OleDbConnection();
                 _accessConnection.ConnectionString = this.ConnectionString;
                 _accessConnection.Open();

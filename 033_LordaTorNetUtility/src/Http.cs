@@ -39,15 +39,24 @@ namespace LordaTor.NetUtility
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.Timeout = timeout;
             request.ReadWriteTimeout = timeout;
-            using (WebResponse response = request.GetResponse())
+            try
             {
-                using (Stream responseStream = response.GetResponseStream())
+                using (WebResponse response = request.GetResponse())
                 {
-                    MemoryStream result = new MemoryStream();
-                    responseStream.CopyTo(result);
-                    result.Position = 0;
-                    return result;
+                    using (Stream responseStream = response.GetResponseStream())
+                    {
+                        MemoryStream result = new MemoryStream();
+                        responseStream.CopyTo(result);
+                        result.Position = 0;
+                        return result;
+                    }
                 }
+            }
+            catch (WebException ex) when (ex.Status == WebExceptionStatus.Timeout)
+            {
+                // Mono 仍把超时请求的连接记作占用（每个主机默认 2 个），直到对方应答；关掉它，后面的请求才能发出
+                request.ServicePoint.CloseConnectionGroup(request.ConnectionGroupName);
+                throw;
             }
         }
     }

@@ -162,8 +162,8 @@ namespace LordaTor.WebUtility
                     }
                     catch (ThreadAbortException)
                     {
-                        // Response.End/Redirect：输出已生成的部分 Result
-                        context.Response.Write(GetResult(page));
+                        // Response.End/Redirect：输出已生成的部分 Result（去掉首尾空白：模板的空行不接在页面自己 Write 的应答后面）
+                        context.Response.Write(System.Convert.ToString(GetResult(page)).Trim());
                         return;
                     }
                     context.Response.Write(result == null ? GetResult(page) : result.ToString());
