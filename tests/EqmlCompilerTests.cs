@@ -112,5 +112,18 @@ namespace LordaTor.Tests
             Assert.Contains("int.Parse(this.QueryStringid) >>> 1", html);
             Assert.Throws<Exception>(() => cc.CompileDll(TestDb.Root + "eqmltest.bad.dll", "class {"));
         }
+
+        [Fact]
+        public void BrokenTemplateInSharedDll_ErrorNamesTemplateAndLine()
+        {
+            // 模式2：news 目录的两个页面编译为一个dll，错误要指出是哪个模板和哪一行
+            CodeCompiler cc = NewCompiler(2);
+            File.WriteAllText(cc.PhysicalTemplatePath + "news/cs.esp", "<eqml:if test=\"{$qui.id} >>> 1\">x</eqml:if>");
+
+            CsToDllResult dll = (CsToDllResult)cc.CompileDirectory(false, "news/", false).CsToDll[0];
+
+            Assert.StartsWith("news/cs.esp (", dll.ErrorMessage);
+            Assert.Contains("int.Parse(this.QueryStringid) >>> 1", dll.AllErrorMessage);
+        }
     }
 }

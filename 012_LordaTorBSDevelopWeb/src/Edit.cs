@@ -184,8 +184,7 @@ namespace LordaTor.BSDevelop.Web
                         {
                             CurrentContext.WriteResponse(" " + outPath);
                             //编译后处理
-                            Directory.Create(_physicalBSDevelopPath + "temp\\");
-                            Directory.Delete(_physicalBSDevelopPath + "temp\\");
+                            CurrentContext.RestartApplication();
                         }
                         else
                         {
@@ -201,8 +200,7 @@ namespace LordaTor.BSDevelop.Web
                         {
                             CurrentContext.WriteResponse(" " + outPath);
                             //编译后处理
-                            Directory.Create(_physicalBSDevelopPath + "temp\\");
-                            Directory.Delete(_physicalBSDevelopPath + "temp\\");
+                            CurrentContext.RestartApplication();
                         }
                         else
                         {
@@ -216,8 +214,7 @@ namespace LordaTor.BSDevelop.Web
                         {
                             CurrentContext.WriteResponse(" " + outPath);
                             //编译后处理
-                            Directory.Create(_physicalBSDevelopPath + "temp\\");
-                            Directory.Delete(_physicalBSDevelopPath + "temp\\");
+                            CurrentContext.RestartApplication();
                         }
                         else
                         {

@@ -427,8 +427,7 @@ namespace LordaTor.BSDevelop.Web
                         if (BLL.Action.CompileAll(ref _message,ref messageDetail, _physicalBSDevelopPath, _physicalTemplatePath, _physicalBinPath, _applicationPath == "../"))
                         {
                             CurrentContext.WriteResponse(" " + GetData() + "|-|" + messageDetail);
-                            IOUtility.Directory.Create(_physicalBSDevelopPath + "temp\\");
-                            IOUtility.Directory.Delete(_physicalBSDevelopPath + "temp\\");
+                            CurrentContext.RestartApplication();
                         }
                         else
                         {
@@ -443,8 +442,7 @@ namespace LordaTor.BSDevelop.Web
                         if (BLL.Action.CompileDirectory(ref _message,ref messageDetail2, _physicalBSDevelopPath, _physicalTemplatePath, _physicalBinPath, _applicationPath == "../", _path, isInc))
                         {
                             CurrentContext.WriteResponse(" " + GetData() + "|-|" + messageDetail2);
-                            IOUtility.Directory.Create(_physicalBSDevelopPath + "temp\\");
-                            IOUtility.Directory.Delete(_physicalBSDevelopPath + "temp\\");
+                            CurrentContext.RestartApplication();
                         }
                         else
                         {

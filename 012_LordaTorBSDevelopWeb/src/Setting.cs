@@ -84,6 +84,7 @@ namespace LordaTor.BSDevelop.Web
 
                             if (LordaTor.BSDevelop.BLL.Action.UpdateSetting(ref _message, _physicalApplicationPath, _physicalBSDevelopPath, _physicalTemplatePath, _physicalBinPath, compilemode, dllname, password, connectionnames, Convert.ToInt(connectionmaxpoolsizes), connectiontypes, connectionstrings))
                             {
+                                CurrentContext.RestartApplication();
                                 HttpContext.Current.Response.Redirect("index.ashx");
                             }
                         }

@@ -689,7 +689,7 @@ namespace LordaTor.EQMLCompiler
             if (results.Errors.HasErrors)
             {
                 string message, allMessage;
-                GetErrors(results, new string[] { code }, out message, out allMessage);
+                GetErrors(results, new string[] { code }, null, out message, out allMessage);
                 throw new Exception(message + "\r\n" + allMessage);
             }
             Type type = null;
@@ -768,8 +768,9 @@ namespace LordaTor.EQMLCompiler
 
         /// <summary>
         /// 错误源（第一个错误）和详细（全部错误及所在行）。警告不算错误。
+        /// 第 i 段源代码编译时的文件名是 *.i.cs：由它找到错误所在的源代码和模板（templates 为 null 时不写模板）。
         /// </summary>
-        private static void GetErrors(CompilerResults results, string[] sources, out string message, out string allMessage)
+        private static void GetErrors(CompilerResults results, string[] sources, string[] templates, out string message, out string allMessage)
         {
             message = null;
             StringBuilder all = new StringBuilder();
@@ -779,25 +780,27 @@ namespace LordaTor.EQMLCompiler
                 {
                     continue;
                 }
-                string text = "(" + error.Line + "," + error.Column + ") " + error.ErrorNumber + ": " + error.ErrorText;
+                int index;
+                if (!int.TryParse(System.IO.Path.GetExtension(System.IO.Path.GetFileNameWithoutExtension(error.FileName ?? "")).TrimStart('.'), out index))
+                {
+                    index = -1;
+                }
+                string text = (index >= 0 && templates != null ? templates[index] + " " : "") + "(" + error.Line + "," + error.Column + ") " + error.ErrorNumber + ": " + error.ErrorText;
                 if (message == null)
                 {
                     message = text;
                 }
                 all.Append(text + "\r\n");
-                foreach (string source in sources)
+                string[] lines = index >= 0 ? sources[index].Split('\n') : new string[0];
+                if (error.Line > 0 && error.Line <= lines.Length)
                 {
-                    string[] lines = source.Split('\n');
-                    if (sources.Length == 1 && error.Line > 0 && error.Line <= lines.Length)
-                    {
-                        all.Append("    " + lines[error.Line - 1].Trim() + "\r\n");
-                    }
+                    all.Append("    " + lines[error.Line - 1].Trim() + "\r\n");
                 }
             }
             allMessage = all.ToString();
         }
 
-        private CsToDllResult CompileToDll(string codePath, string dllPath, string[] sources)
+        private CsToDllResult CompileToDll(string codePath, string dllPath, string[] sources, string[] templates)
         {
             CsToDllResult result = new CsToDllResult();
             result.CodePath = codePath;
@@ -808,7 +811,7 @@ namespace LordaTor.EQMLCompiler
                 result.IsSucceed = !results.Errors.HasErrors;
                 if (!result.IsSucceed)
                 {
-                    GetErrors(results, sources, out result.ErrorMessage, out result.AllErrorMessage);
+                    GetErrors(results, sources, templates, out result.ErrorMessage, out result.AllErrorMessage);
                 }
             }
             catch (Exception ex)
@@ -824,7 +827,7 @@ namespace LordaTor.EQMLCompiler
         /// </summary>
         public string CompileDll(string dllPath, string code)
         {
-            CsToDllResult result = CompileToDll(dllPath, dllPath, new string[] { code });
+            CsToDllResult result = CompileToDll(dllPath, dllPath, new string[] { code }, null);
             if (!result.IsSucceed)
             {
                 throw new Exception(result.ErrorMessage + "\r\n" + result.AllErrorMessage);
@@ -985,17 +988,19 @@ namespace LordaTor.EQMLCompiler
             {
                 List<string> sources = new List<string>();
                 List<string> codePaths = new List<string>();
+                List<string> templates = new List<string>();
                 foreach (EspPage page in all)
                 {
                     if (UnitName(page) == unit && page.Code != null)
                     {
                         sources.Add(page.Code);
                         codePaths.Add(page.CsPath ?? PhysicalPath(page.Path + page.FileName));
+                        templates.Add(page.Path + page.FileName);
                     }
                 }
                 if (sources.Count > 0)
                 {
-                    result.CsToDll.Add(CompileToDll(string.Join("<br/>", codePaths.ToArray()), PhysicalBinPath + unit + ".dll", sources.ToArray()));
+                    result.CsToDll.Add(CompileToDll(string.Join("<br/>", codePaths.ToArray()), PhysicalBinPath + unit + ".dll", sources.ToArray(), templates.ToArray()));
                 }
             }
             return result;

@@ -1,4 +1,5 @@
 using System.Text;
+using System.Threading;
 using System.Web;
 
 namespace LordaTor.WebUtility
@@ -246,6 +247,19 @@ namespace LordaTor.WebUtility
         public static void WriteResponse(StringBuilder value)
         {
             HttpContext.Current.Response.Write(value.ToString());
+        }
+
+        /// <summary>
+        /// 重新启动应用程序，加载 bin 中新编译的 dll（Mono 不监视文件，见 start 的 MONO_MANAGED_WATCHER）。
+        /// 一秒后才卸载：卸载会中止仍在执行的请求，本次请求的输出要先送出。
+        /// </summary>
+        public static void RestartApplication()
+        {
+            ThreadPool.QueueUserWorkItem(delegate
+            {
+                Thread.Sleep(1000);
+                HttpRuntime.UnloadAppDomain();
+            });
         }
     }
 }

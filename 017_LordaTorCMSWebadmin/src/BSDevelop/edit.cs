@@ -182,6 +182,7 @@ namespace LordaTor.CMS.Web.admin.BSDevelop
 					// On success errMsg is sent with a leading space and on failure without one;
 					// the caller relies on that space to tell them apart.
 					CurrentContext.WriteResponse(" " + errMsg);
+					CurrentContext.RestartApplication();
 				}
 				else
 				{
