@@ -495,7 +495,7 @@ namespace LordaTor.EQMLCompiler
             List<string> requestNames = Union(_UsedRequestStringList, _UsedRequestStringParseIntList, c16);
             List<string> queryStringNames = Union(_UsedQueryStringStringList, _UsedQueryStringParseIntList, requestNames);
             List<string> formNames = Union(_UsedFormStringList, _UsedFormStringParseIntList, requestNames);
-            List<string> urlNames = Union(_UsedQueryStringStringList, c17);
+            List<string> urlNames = Union(_UsedQueryStringStringList, _UsedRequestStringList, c17);
             string[] pathNames = new string[] { "sitePath", "physicalSitePath", "virtualDirectoryPath", "physicalVirtualDirectoryPath", "applicationPath", "physicalApplicationPath", "directoryPath", "physicalDirectoryPath" };
             bool[] pathUsed = new bool[] { c29, c30, c31, c32, c33, c34, c35, c36 };
             bool isDisposable = c25.Length > 0;
