@@ -193,6 +193,43 @@ namespace LordaTor.Tests
         }
 
         [Fact]
+        public void DefaultArticleTemplate_CompiledAsTheIdeDoes_PagesALongArticle()
+        {
+            int siteID = NewSite();
+            int channelID = NewChannel(siteID, "新闻", 3);
+            int id = NewArticle(siteID, channelID, "长文章", "第一页{$lordator_page_break_tag}第二页{$lordator_page_break_tag}第三页");
+            // 模板开发环境的编译：模式3，每个模板一个 bin/LordaTor.CMSTemplate.Web.模板.dll
+            System.IO.Directory.CreateDirectory(_app + "bin/");
+            foreach (string file in System.IO.Directory.GetFiles(TestDb.Root, "*.dll").Where(f => !Path.GetFileName(f).StartsWith("xunit") && !Path.GetFileName(f).StartsWith("LordaTor.CMS.Template.")))
+            {
+                File.Copy(file, _app + "bin/" + Path.GetFileName(file), true);
+            }
+            LordaTor.EQMLCompiler.CodeCompiler compiler = new LordaTor.EQMLCompiler.CodeCompiler();
+            compiler.CompileMode = LordaTor.EQMLCompiler.CompileMode.MultiDllInASingleClassLib;
+            compiler.DllName = "LordaTor.CMSTemplate.Web";
+            compiler.PhysicalTemplatePath = TestDb.Root + "../../017_LordaTorCMSWebadmin/web/app_data/template/";
+            compiler.PhysicalBinPath = _app + "bin/";
+            LordaTor.EQMLCompiler.CsToDllResult dll = (LordaTor.EQMLCompiler.CsToDllResult)compiler.CompileFile(false, "", "article.esp").CsToDll[0];
+            Assert.True(dll.IsSucceed, dll.AllErrorMessage);
+
+            // 发布文章第2页时模板映射给的参数
+            Type type = Assembly.Load(File.ReadAllBytes(_app + "bin/LordaTor.CMSTemplate.Web.article.dll")).GetType("LordaTor.CMSTemplate.Web.article", true);
+            ConstructorInfo constructor = type.GetConstructors()[0];
+            object page = constructor.Invoke(constructor.GetParameters().Select(p => p.Name == "sitePath" ? "../../" : AppUrl).ToArray());
+            foreach (string[] field in new[] { new[] { "siteid", siteID.ToString() }, new[] { "channelid", channelID.ToString() }, new[] { "id", id.ToString() }, new[] { "pageno", "2" } })
+            {
+                type.GetField("QueryString" + field[0])?.SetValue(page, field[1]);
+            }
+            object[] arguments = new object[] { null, "2026/1-1/3_1_" + id, ".shtml" };
+            string html = type.GetMethod("GenerateStaticPage").Invoke(page, arguments).ToString();
+            Assert.Equal("2026/1-1/3_1_" + id + "pageno2.shtml", arguments[0]);
+            Assert.Contains("第二页", html);
+            Assert.DoesNotContain("第三页", html);
+            Assert.Contains("<a href=\"2026/1-1/3_1_" + id + ".shtml\">1</a>&nbsp;2&nbsp;<a href=\"2026/1-1/3_1_" + id + "pageno3.shtml\">3</a>", html);
+            Assert.Equal(3, ((LordaTor.StringPaging)type.GetField("_stringPaging1").GetValue(page)).PageCount);
+        }
+
+        [Fact]
         public void Permissions_GrantAndRevokeCascade()
         {
             int siteID = NewSite();
