@@ -20,8 +20,8 @@ namespace LordaTor.CMS.Web.admin
 		public string[] Formtitle;
 		public string[] Formtitlestyle;
 		public string[] Formisimage;
-		public string[] Formisaudio;
-		public string[] Formisvideo;
+		public string[] Formismedia;
+		public string[] Formisother;
 		public string[] Formcontent;
 		public string[] Formtype;
 		public string[] Formurl;
@@ -630,7 +630,7 @@ namespace LordaTor.CMS.Web.admin
 					{
 						break;
 					}
-					_actionResult = LordaTor.CMSArticle.BLL.Action.AddArticle(ref _message, _physicalApplicationPath, int.Parse(QueryStringsiteid), int.Parse(QueryStringchannelid), LordaTor.Text.Join(Formtitle, ","), LordaTor.Text.Join(Formtitlestyle, ","), LordaTor.Text.Join(Formisimage, ",") != null, LordaTor.Text.Join(Formisaudio, ",") != null, LordaTor.Text.Join(Formisvideo, ",") != null, LordaTor.Text.Join(Formcontent, ","), (int.Parse(Formtype[0]) == 1) ? "" : LordaTor.Text.Join(Formurl, ","), (int.Parse(Formtype[0]) == 1) ? "" : LordaTor.Text.Join(Formwapurl, ","), LordaTor.DateTime.GetNow(), LordaTor.DateTime.Parse(Formupdatedate[0]), LordaTor.Text.Join(Formsource, ","), LordaTor.Text.Join(Formauthor, ","), LordaTor.Text.Join(Formsummary, ","), LordaTor.Text.Join(Formimageurl, ","), LordaTor.Text.Join(Formtags, ","), LordaTor.Text.Join(Formseotitle, ","), LordaTor.Text.Join(Formseokeywords, ","), LordaTor.Text.Join(Formseodescription, ","), (int)CurrentContext.GetSession("adminserveraccountid"), CurrentContext.GetSessionString("adminserveraccountfullname"));
+					_actionResult = LordaTor.CMSArticle.BLL.Action.AddArticle(ref _message, _physicalApplicationPath, int.Parse(QueryStringsiteid), int.Parse(QueryStringchannelid), LordaTor.Text.Join(Formtitle, ","), LordaTor.Text.Join(Formtitlestyle, ","), LordaTor.Text.Join(Formisimage, ",") != null, LordaTor.Text.Join(Formismedia, ",") != null, LordaTor.Text.Join(Formisother, ",") != null, LordaTor.Text.Join(Formcontent, ","), (int.Parse(Formtype[0]) == 1) ? "" : LordaTor.Text.Join(Formurl, ","), (int.Parse(Formtype[0]) == 1) ? "" : LordaTor.Text.Join(Formwapurl, ","), LordaTor.DateTime.GetNow(), LordaTor.DateTime.Parse(Formupdatedate[0]), LordaTor.Text.Join(Formsource, ","), LordaTor.Text.Join(Formauthor, ","), LordaTor.Text.Join(Formsummary, ","), LordaTor.Text.Join(Formimageurl, ","), LordaTor.Text.Join(Formtags, ","), LordaTor.Text.Join(Formseotitle, ","), LordaTor.Text.Join(Formseokeywords, ","), LordaTor.Text.Join(Formseodescription, ","), (int)CurrentContext.GetSession("adminserveraccountid"), CurrentContext.GetSessionString("adminserveraccountfullname"));
 					if (_actionResult)
 					{
 						if (_message.IndexOf('审') > -1)
@@ -659,7 +659,7 @@ namespace LordaTor.CMS.Web.admin
 					{
 						break;
 					}
-					_actionResult = LordaTor.CMSArticle.BLL.Action.AddArticle(ref _message, _physicalApplicationPath, int.Parse(QueryStringsiteid), int.Parse(QueryStringchannelid), LordaTor.Text.Join(Formtitle, ","), LordaTor.Text.Join(Formtitlestyle, ","), LordaTor.Text.Join(Formisimage, ",") != null, LordaTor.Text.Join(Formisaudio, ",") != null, LordaTor.Text.Join(Formisvideo, ",") != null, LordaTor.Text.Join(Formcontent, ","), (int.Parse(Formtype[0]) == 1) ? "" : LordaTor.Text.Join(Formurl, ","), (int.Parse(Formtype[0]) == 1) ? "" : LordaTor.Text.Join(Formwapurl, ","), LordaTor.DateTime.GetNow(), LordaTor.DateTime.Parse(Formupdatedate[0]), LordaTor.Text.Join(Formsource, ","), LordaTor.Text.Join(Formauthor, ","), LordaTor.Text.Join(Formsummary, ","), LordaTor.Text.Join(Formimageurl, ","), LordaTor.Text.Join(Formtags, ","), LordaTor.Text.Join(Formseotitle, ","), LordaTor.Text.Join(Formseokeywords, ","), LordaTor.Text.Join(Formseodescription, ","), (int)CurrentContext.GetSession("adminserveraccountid"), CurrentContext.GetSessionString("adminserveraccountfullname"));
+					_actionResult = LordaTor.CMSArticle.BLL.Action.AddArticle(ref _message, _physicalApplicationPath, int.Parse(QueryStringsiteid), int.Parse(QueryStringchannelid), LordaTor.Text.Join(Formtitle, ","), LordaTor.Text.Join(Formtitlestyle, ","), LordaTor.Text.Join(Formisimage, ",") != null, LordaTor.Text.Join(Formismedia, ",") != null, LordaTor.Text.Join(Formisother, ",") != null, LordaTor.Text.Join(Formcontent, ","), (int.Parse(Formtype[0]) == 1) ? "" : LordaTor.Text.Join(Formurl, ","), (int.Parse(Formtype[0]) == 1) ? "" : LordaTor.Text.Join(Formwapurl, ","), LordaTor.DateTime.GetNow(), LordaTor.DateTime.Parse(Formupdatedate[0]), LordaTor.Text.Join(Formsource, ","), LordaTor.Text.Join(Formauthor, ","), LordaTor.Text.Join(Formsummary, ","), LordaTor.Text.Join(Formimageurl, ","), LordaTor.Text.Join(Formtags, ","), LordaTor.Text.Join(Formseotitle, ","), LordaTor.Text.Join(Formseokeywords, ","), LordaTor.Text.Join(Formseodescription, ","), (int)CurrentContext.GetSession("adminserveraccountid"), CurrentContext.GetSessionString("adminserveraccountfullname"));
 					if (_actionResult)
 					{
 						serverUrl = HttpContext.Current.Request.Url.AbsoluteUri.Substring(0, HttpContext.Current.Request.Url.AbsoluteUri.LastIndexOf("/"));

@@ -27,8 +27,8 @@ namespace LordaTor.CMS.Web.admin
         public string[] Formtitle;
         public string[] Formtitlestyle;
         public string[] Formisimage;
-        public string[] Formisaudio;
-        public string[] Formisvideo;
+        public string[] Formismedia;
+        public string[] Formisother;
         public string[] Formurl;
         public string[] Formwapurl;
         public string[] Formupdatedate;
@@ -185,7 +185,7 @@ namespace LordaTor.CMS.Web.admin
             string url = QueryStringbackurl;
             if (String.IsNullOrEmpty(url))
             {
-                return "";
+                return "listquote.ashx?siteid=" + int.Parse(QueryStringsiteid).ToString() + "&channelid=" + int.Parse(QueryStringchannelid).ToString();
             }
             Uri uri;
             if (!Uri.TryCreate(url.Trim(), UriKind.RelativeOrAbsolute, out uri))
@@ -612,7 +612,7 @@ namespace LordaTor.CMS.Web.admin
                     case "addquote":
                         if (((int)CurrentContext.GetSession("adminserveraccountid")==10001 || LordaTor.CMS.BLL.Utility.ExistsManager(Int32.Parse(QueryStringsiteid),(int)CurrentContext.GetSession("adminserveraccountid")) || LordaTor.CMS.BLL.Utility.ExistsPermissions(Int32.Parse(QueryStringsiteid),Int32.Parse(QueryStringchannelid),(int)CurrentContext.GetSession("adminserveraccountid"),(byte)2)))
                         {
-                            _actionResult = LordaTor.CMSQuote.BLL.Action.AddQuote(ref _message,Int32.Parse(QueryStringsiteid),Int32.Parse(QueryStringchannelid),Text.Join(Formtitle,","),Text.Join(Formtitlestyle,","),Text.Join(Formisimage,",")!=null,Text.Join(Formisaudio,",")!=null,Text.Join(Formisvideo,",")!=null,Text.Join(Formurl,","),Text.Join(Formwapurl,","),LordaTor.DateTime.GetNow(),LordaTor.DateTime.Parse(Formupdatedate[0]),Text.Join(Formsource,","),Text.Join(Formauthor,","),Text.Join(Formsummary,","),Text.Join(Formimageurl,","),Text.Join(Formtags,","),(int)CurrentContext.GetSession("adminserveraccountid"),CurrentContext.GetSessionString("adminserveraccountfullname"));
+                            _actionResult = LordaTor.CMSQuote.BLL.Action.AddQuote(ref _message,Int32.Parse(QueryStringsiteid),Int32.Parse(QueryStringchannelid),Text.Join(Formtitle,","),Text.Join(Formtitlestyle,","),Text.Join(Formisimage,",")!=null,Text.Join(Formismedia,",")!=null,Text.Join(Formisother,",")!=null,Text.Join(Formurl,","),Text.Join(Formwapurl,","),LordaTor.DateTime.GetNow(),LordaTor.DateTime.Parse(Formupdatedate[0]),Text.Join(Formsource,","),Text.Join(Formauthor,","),Text.Join(Formsummary,","),Text.Join(Formimageurl,","),Text.Join(Formtags,","),(int)CurrentContext.GetSession("adminserveraccountid"),CurrentContext.GetSessionString("adminserveraccountfullname"));
                             if ((_actionResult))
                             {
                                 if (_message.IndexOf('审') > -1)
@@ -623,7 +623,7 @@ namespace LordaTor.CMS.Web.admin
                                 }
                                 else
                                 {
-                                    HttpContext.Current.Response.Redirect(QueryStringbackurl);
+                                    HttpContext.Current.Response.Redirect(GetBackUrl());
                                 }
                             }
                         }
@@ -631,7 +631,7 @@ namespace LordaTor.CMS.Web.admin
                     case "addandpublishquote":
                         if (((int)CurrentContext.GetSession("adminserveraccountid") == 10001 || LordaTor.CMS.BLL.Utility.ExistsManager(Int32.Parse(QueryStringsiteid), (int)CurrentContext.GetSession("adminserveraccountid")) || (LordaTor.CMS.BLL.Utility.ExistsPermissions(Int32.Parse(QueryStringsiteid), Int32.Parse(QueryStringchannelid), (int)CurrentContext.GetSession("adminserveraccountid"), (byte)2) && LordaTor.CMS.BLL.Utility.ExistsPermissions(Int32.Parse(QueryStringsiteid), Int32.Parse(QueryStringchannelid), (int)CurrentContext.GetSession("adminserveraccountid"), (byte)4))))
                         {
-                            _actionResult = LordaTor.CMSQuote.BLL.Action.AddQuote(ref _message, Int32.Parse(QueryStringsiteid), Int32.Parse(QueryStringchannelid), Text.Join(Formtitle, ","), Text.Join(Formtitlestyle, ","), Text.Join(Formisimage, ",") != null, Text.Join(Formisaudio, ",") != null, Text.Join(Formisvideo, ",") != null, Text.Join(Formurl, ","), Text.Join(Formwapurl, ","), LordaTor.DateTime.GetNow(), LordaTor.DateTime.Parse(Formupdatedate[0]), Text.Join(Formsource, ","), Text.Join(Formauthor, ","), Text.Join(Formsummary, ","), Text.Join(Formimageurl, ","), Text.Join(Formtags, ","), (int)CurrentContext.GetSession("adminserveraccountid"), CurrentContext.GetSessionString("adminserveraccountfullname"));
+                            _actionResult = LordaTor.CMSQuote.BLL.Action.AddQuote(ref _message, Int32.Parse(QueryStringsiteid), Int32.Parse(QueryStringchannelid), Text.Join(Formtitle, ","), Text.Join(Formtitlestyle, ","), Text.Join(Formisimage, ",") != null, Text.Join(Formismedia, ",") != null, Text.Join(Formisother, ",") != null, Text.Join(Formurl, ","), Text.Join(Formwapurl, ","), LordaTor.DateTime.GetNow(), LordaTor.DateTime.Parse(Formupdatedate[0]), Text.Join(Formsource, ","), Text.Join(Formauthor, ","), Text.Join(Formsummary, ","), Text.Join(Formimageurl, ","), Text.Join(Formtags, ","), (int)CurrentContext.GetSession("adminserveraccountid"), CurrentContext.GetSessionString("adminserveraccountfullname"));
                             if ((_actionResult))
                             {
                                 _actionResult = LordaTor.CMS.BLL.Action.PublishQuote(ref _message, Int32.Parse(QueryStringsiteid), System.Convert.ToInt32(LordaTor.CMSQuote.BLL.Utility.GetQuoteTop(Int32.Parse(QueryStringsiteid), (int)CurrentContext.GetSession("adminserveraccountid"), false, true, true, "CreateDate desc,ID desc", 1).Rows[0]["ID"]));
@@ -645,7 +645,7 @@ namespace LordaTor.CMS.Web.admin
                                     }
                                     else
                                     {
-                                        HttpContext.Current.Response.Redirect(QueryStringbackurl);
+                                        HttpContext.Current.Response.Redirect(GetBackUrl());
                                     }
                                 }
                             }
@@ -794,7 +794,7 @@ namespace LordaTor.CMS.Web.admin
                 {
                     if (((int)CurrentContext.GetSession("adminserveraccountid")==10001 || LordaTor.CMS.BLL.Utility.ExistsManager(Int32.Parse(QueryStringsiteid),(int)CurrentContext.GetSession("adminserveraccountid")) || LordaTor.CMS.BLL.Utility.ExistsPermissions(Int32.Parse(QueryStringsiteid),System.Convert.ToInt32(_dataRow4["ID"]),(int)CurrentContext.GetSession("adminserveraccountid"),(byte)4)))
                     {
-                        result.Append("<button type=\"submit\" onclick=\"document.article.action='");
+                        result.Append("<button type=\"submit\" onclick=\"document.quote.action='");
                         result.Append(__actionUrl);
                         result.Append("=addandpublishquote'\">创建并发布</button>");
                     }

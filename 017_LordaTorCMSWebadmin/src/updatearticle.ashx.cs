@@ -26,8 +26,8 @@ namespace LordaTor.CMS.Web.admin
 		public string[] Formtitle;
 		public string[] Formtitlestyle;
 		public string[] Formisimage;
-		public string[] Formisaudio;
-		public string[] Formisvideo;
+		public string[] Formismedia;
+		public string[] Formisother;
 		public string[] Formcontent;
 		public string[] Formtype;
 		public string[] Formurl;
@@ -689,7 +689,7 @@ namespace LordaTor.CMS.Web.admin
                         {
                             break;
                         }
-                        _actionResult = LordaTor.CMSArticle.BLL.Action.UpdateArticle(ref _message, _physicalApplicationPath, int.Parse(QueryStringsiteid), int.Parse(QueryStringid), Text.Join(Formtitle, ","), Text.Join(Formtitlestyle, ","), Text.Join(Formisimage, ",") != null, Text.Join(Formisaudio, ",") != null, Text.Join(Formisvideo, ",") != null, Text.Join(Formcontent, ","), int.Parse(Formtype[0]) == 1 ? "" : Text.Join(Formurl, ","), int.Parse(Formtype[0]) == 1 ? "" : Text.Join(Formwapurl, ","), LordaTor.DateTime.Parse(Formupdatedate[0]), Text.Join(Formsource, ","), Text.Join(Formauthor, ","), Text.Join(Formsummary, ","), Text.Join(Formimageurl, ","), Text.Join(Formtags, ","), Text.Join(Formseotitle, ","), Text.Join(Formseokeywords, ","), Text.Join(Formseodescription, ","), (int)CurrentContext.GetSession("adminserveraccountid"), CurrentContext.GetSessionString("adminserveraccountfullname"));
+                        _actionResult = LordaTor.CMSArticle.BLL.Action.UpdateArticle(ref _message, _physicalApplicationPath, int.Parse(QueryStringsiteid), int.Parse(QueryStringid), Text.Join(Formtitle, ","), Text.Join(Formtitlestyle, ","), Text.Join(Formisimage, ",") != null, Text.Join(Formismedia, ",") != null, Text.Join(Formisother, ",") != null, Text.Join(Formcontent, ","), int.Parse(Formtype[0]) == 1 ? "" : Text.Join(Formurl, ","), int.Parse(Formtype[0]) == 1 ? "" : Text.Join(Formwapurl, ","), LordaTor.DateTime.Parse(Formupdatedate[0]), Text.Join(Formsource, ","), Text.Join(Formauthor, ","), Text.Join(Formsummary, ","), Text.Join(Formimageurl, ","), Text.Join(Formtags, ","), Text.Join(Formseotitle, ","), Text.Join(Formseokeywords, ","), Text.Join(Formseodescription, ","), (int)CurrentContext.GetSession("adminserveraccountid"), CurrentContext.GetSessionString("adminserveraccountfullname"));
                         if (_actionResult)
                         {
                             if (_message.IndexOf('审') > -1)
@@ -709,7 +709,7 @@ namespace LordaTor.CMS.Web.admin
                             LordaTor.CMSArticle.BLL.Utility.Exists(int.Parse(QueryStringsiteid), LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)CurrentContext.GetSession("adminserveraccountid"), int.Parse(QueryStringsiteid), (byte)2), int.Parse(QueryStringid), false, true, true) &&
                             LordaTor.CMSArticle.BLL.Utility.Exists(int.Parse(QueryStringsiteid), LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)CurrentContext.GetSession("adminserveraccountid"), int.Parse(QueryStringsiteid), (byte)4), int.Parse(QueryStringid), false, true, true))
                         {
-                            _actionResult = LordaTor.CMSArticle.BLL.Action.UpdateArticle(ref _message, _physicalApplicationPath, int.Parse(QueryStringsiteid), int.Parse(QueryStringid), Text.Join(Formtitle, ","), Text.Join(Formtitlestyle, ","), Text.Join(Formisimage, ",") != null, Text.Join(Formisaudio, ",") != null, Text.Join(Formisvideo, ",") != null, Text.Join(Formcontent, ","), int.Parse(Formtype[0]) == 1 ? "" : Text.Join(Formurl, ","), int.Parse(Formtype[0]) == 1 ? "" : Text.Join(Formwapurl, ","), LordaTor.DateTime.Parse(Formupdatedate[0]), Text.Join(Formsource, ","), Text.Join(Formauthor, ","), Text.Join(Formsummary, ","), Text.Join(Formimageurl, ","), Text.Join(Formtags, ","), Text.Join(Formseotitle, ","), Text.Join(Formseokeywords, ","), Text.Join(Formseodescription, ","), (int)CurrentContext.GetSession("adminserveraccountid"), CurrentContext.GetSessionString("adminserveraccountfullname"));
+                            _actionResult = LordaTor.CMSArticle.BLL.Action.UpdateArticle(ref _message, _physicalApplicationPath, int.Parse(QueryStringsiteid), int.Parse(QueryStringid), Text.Join(Formtitle, ","), Text.Join(Formtitlestyle, ","), Text.Join(Formisimage, ",") != null, Text.Join(Formismedia, ",") != null, Text.Join(Formisother, ",") != null, Text.Join(Formcontent, ","), int.Parse(Formtype[0]) == 1 ? "" : Text.Join(Formurl, ","), int.Parse(Formtype[0]) == 1 ? "" : Text.Join(Formwapurl, ","), LordaTor.DateTime.Parse(Formupdatedate[0]), Text.Join(Formsource, ","), Text.Join(Formauthor, ","), Text.Join(Formsummary, ","), Text.Join(Formimageurl, ","), Text.Join(Formtags, ","), Text.Join(Formseotitle, ","), Text.Join(Formseokeywords, ","), Text.Join(Formseodescription, ","), (int)CurrentContext.GetSession("adminserveraccountid"), CurrentContext.GetSessionString("adminserveraccountfullname"));
                             if (_actionResult)
                             {
                                 string siteUrl = System.Web.HttpContext.Current.Request.Url.AbsoluteUri.Substring(0, System.Web.HttpContext.Current.Request.Url.AbsoluteUri.LastIndexOf("/"));

@@ -30,8 +30,8 @@ namespace LordaTor.CMS.Web.admin
         public string[] Formtitle = null;
         public string[] Formtitlestyle = null;
         public string[] Formisimage = null;
-        public string[] Formisaudio = null;
-        public string[] Formisvideo = null;
+        public string[] Formismedia = null;
+        public string[] Formisother = null;
         public string[] Formurl = null;
         public string[] Formwapurl = null;
         public string[] Formupdatedate = null;
@@ -783,7 +783,7 @@ namespace LordaTor.CMS.Web.admin
                         // Multi-valued form fields are joined with ','. The three flags are true
                         // when their joined value is not null. updatedate must be posted: it is
                         // indexed at [0] and parsed, and a missing or unparsable value throws.
-                        this._actionResult = LordaTor.CMSQuote.BLL.Action.UpdateQuote(ref this._message, int.Parse(this.QueryStringsiteid), int.Parse(this.QueryStringid), LordaTor.Text.Join(this.Formtitle, ","), LordaTor.Text.Join(this.Formtitlestyle, ","), (!(LordaTor.Text.Join(this.Formisimage, ",") == null)), (!(LordaTor.Text.Join(this.Formisaudio, ",") == null)), (!(LordaTor.Text.Join(this.Formisvideo, ",") == null)), LordaTor.Text.Join(this.Formurl, ","), LordaTor.Text.Join(this.Formwapurl, ","), ((LordaTor.DateTime)(LordaTor.DateTime.Parse(this.Formupdatedate[0]))), LordaTor.Text.Join(this.Formsource, ","), LordaTor.Text.Join(this.Formauthor, ","), LordaTor.Text.Join(this.Formsummary, ","), LordaTor.Text.Join(this.Formimageurl, ","), LordaTor.Text.Join(this.Formtags, ","), ((int)(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"))), LordaTor.WebUtility.CurrentContext.GetSessionString("adminserveraccountfullname"));
+                        this._actionResult = LordaTor.CMSQuote.BLL.Action.UpdateQuote(ref this._message, int.Parse(this.QueryStringsiteid), int.Parse(this.QueryStringid), LordaTor.Text.Join(this.Formtitle, ","), LordaTor.Text.Join(this.Formtitlestyle, ","), (!(LordaTor.Text.Join(this.Formisimage, ",") == null)), (!(LordaTor.Text.Join(this.Formismedia, ",") == null)), (!(LordaTor.Text.Join(this.Formisother, ",") == null)), LordaTor.Text.Join(this.Formurl, ","), LordaTor.Text.Join(this.Formwapurl, ","), ((LordaTor.DateTime)(LordaTor.DateTime.Parse(this.Formupdatedate[0]))), LordaTor.Text.Join(this.Formsource, ","), LordaTor.Text.Join(this.Formauthor, ","), LordaTor.Text.Join(this.Formsummary, ","), LordaTor.Text.Join(this.Formimageurl, ","), LordaTor.Text.Join(this.Formtags, ","), ((int)(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"))), LordaTor.WebUtility.CurrentContext.GetSessionString("adminserveraccountfullname"));
                         if ((!(this._actionResult)))
                         {
                             break;
@@ -810,7 +810,7 @@ namespace LordaTor.CMS.Web.admin
                                      || ((LordaTor.CMSQuote.BLL.Utility.Exists(int.Parse(this.QueryStringsiteid), LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")), int.Parse(this.QueryStringsiteid), ((byte)(2))), int.Parse(this.QueryStringid), false, true, true))
                                      && (LordaTor.CMSQuote.BLL.Utility.Exists(int.Parse(this.QueryStringsiteid), LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")), int.Parse(this.QueryStringsiteid), ((byte)(4))), int.Parse(this.QueryStringid), false, true, true))))
                         {
-                            this._actionResult = LordaTor.CMSQuote.BLL.Action.UpdateQuote(ref this._message, int.Parse(this.QueryStringsiteid), int.Parse(this.QueryStringid), LordaTor.Text.Join(this.Formtitle, ","), LordaTor.Text.Join(this.Formtitlestyle, ","), (!(LordaTor.Text.Join(this.Formisimage, ",") == null)), (!(LordaTor.Text.Join(this.Formisaudio, ",") == null)), (!(LordaTor.Text.Join(this.Formisvideo, ",") == null)), LordaTor.Text.Join(this.Formurl, ","), LordaTor.Text.Join(this.Formwapurl, ","), ((LordaTor.DateTime)(LordaTor.DateTime.Parse(this.Formupdatedate[0]))), LordaTor.Text.Join(this.Formsource, ","), LordaTor.Text.Join(this.Formauthor, ","), LordaTor.Text.Join(this.Formsummary, ","), LordaTor.Text.Join(this.Formimageurl, ","), LordaTor.Text.Join(this.Formtags, ","), ((int)(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"))), LordaTor.WebUtility.CurrentContext.GetSessionString("adminserveraccountfullname"));
+                            this._actionResult = LordaTor.CMSQuote.BLL.Action.UpdateQuote(ref this._message, int.Parse(this.QueryStringsiteid), int.Parse(this.QueryStringid), LordaTor.Text.Join(this.Formtitle, ","), LordaTor.Text.Join(this.Formtitlestyle, ","), (!(LordaTor.Text.Join(this.Formisimage, ",") == null)), (!(LordaTor.Text.Join(this.Formismedia, ",") == null)), (!(LordaTor.Text.Join(this.Formisother, ",") == null)), LordaTor.Text.Join(this.Formurl, ","), LordaTor.Text.Join(this.Formwapurl, ","), ((LordaTor.DateTime)(LordaTor.DateTime.Parse(this.Formupdatedate[0]))), LordaTor.Text.Join(this.Formsource, ","), LordaTor.Text.Join(this.Formauthor, ","), LordaTor.Text.Join(this.Formsummary, ","), LordaTor.Text.Join(this.Formimageurl, ","), LordaTor.Text.Join(this.Formtags, ","), ((int)(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"))), LordaTor.WebUtility.CurrentContext.GetSessionString("adminserveraccountfullname"));
                             if ((this._actionResult))
                             {
                                 // Publishing runs only after a successful update. If publishing

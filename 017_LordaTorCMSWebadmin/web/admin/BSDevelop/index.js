@@ -1,4 +1,4 @@
-//内容管理系统的模板管理（由 BSDevelop 开发平台的 index.js 而来: 设置转到系统设置, 退出在顶部菜单, 另有生成模板映射）
+//内容管理系统的模板管理（由 BSDevelop 开发平台的 index.js 而来: 退出在顶部菜单, 另有生成模板映射）
 //文件管理: ui = [路径, 模板路径+路径, 有上级目录, 剪贴板(1剪切 2复制), 0, 0, 0, '', 目录[], 文件[], 视图]
 //目录项 [名称, 可打开, 可删除, 可重命名, (视图2: 日期, 时间, 0)]
 //文件项 [名称, 可编辑, 可删除, 可重命名, 已编译, 类名, (视图2: 日期, 时间, 大小)]
@@ -20,9 +20,7 @@ function CreateUI()
         + " 视图:<select id=\"view\" onchange=\"View(this.value);\"><option value=\"1\">图标</option><option value=\"2\">详细信息</option><option value=\"3\">列表</option></select> "
         + "<button type=\"button\" onclick=\"CompileAll();\">编译全部</button>"
         + "<button type=\"button\" onclick=\"CompileDirectory();\">编译目录</button><input type=\"checkbox\" id=\"isinc\"/><label for=\"isinc\">含子目录</label> "
-        + "<button type=\"button\" onclick=\"Publish();\">发布</button>"
         + "<button type=\"button\" onclick=\"GenerateTemplateMapDll();\">生成模板映射</button>"
-        + "<button type=\"button\" onclick=\"window.location.href='../setting.ashx';\">设置</button>"
         + "</div>"
         + "<div id=\"top\"><h1 id=\"title\"></h1></div>"
         + "<div id=\"main\"></div>"
@@ -261,12 +259,6 @@ function CompileDirectory()
 {
     ShowMessage("正在编译...");
     Ajax("index.ashx?_action=compiledirectory&isInc=" + document.getElementById("isinc").checked, null, function(text) { CompileEnd(text, true); });
-}
-
-function Publish()
-{
-    ShowMessage("正在发布...");
-    Ajax("index.ashx?_action=publish", null, function(text) { CompileEnd(text, false); });
 }
 
 //编译模板后重新生成模板映射(bin/LordaTor.CMS.Template.dll), 站点和频道绑定的模板才按新的编译结果生成页面

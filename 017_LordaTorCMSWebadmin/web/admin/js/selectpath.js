@@ -24,7 +24,7 @@ function FileSelected(path, url) {
 // 模板路径相对于 app_data/template/。
 function SelectTemplatePath(input) {
     SelectPathInput = input;
-    OpenSelectDialog("selectfile.ashx?rootpath=" + encodeURIComponent(":app_data/template/") + "&extension=esp");
+    OpenSelectDialog("selectfile.ashx?rootpath=" + encodeURIComponent(":app_data/template/") + "&extension=.esp");
 }
 // serverType 1 为图片服务器（ImageServerID），2 为音视频（MediaServerID），其他为附件（OtherServerID）；
 // isLocate 为 true 时打开当前图片所在的文件夹。
