@@ -181,7 +181,7 @@ namespace LordaTor.CMSArticle.DAL
 			"count(ID)",condition,"","ID");
 			int pagingCount=(int)connection.SelectInt(cmd);
 			cmd=SqlString.SelectPaging(connection.Type,"Article"+siteID,
-			"ID,ChannelID,Title,TitleStyle,GetMedia,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",
+			"ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",
 			condition,order,false,pageSize,pageNo,pagingCount,"ID");
 			DataPaging dataPaging=connection.SelectPaging(cmd,pagingCount,pageNo,pageSize);
 			if(dataPaging!=null)
@@ -313,7 +313,7 @@ namespace LordaTor.CMSArticle.DAL
 			"count(ID)",condition,"","ID");
 			int pagingCount=(int)connection.SelectInt(cmd);
 			cmd=SqlString.SelectPaging(connection.Type,"Article"+siteID,
-			"ID,ChannelID,Title,TitleStyle,GetMedia,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",
+			"ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",
 			condition,order,false,pageSize,pageNo,pagingCount,"ID");
 			DataPaging dataPaging=connection.SelectPaging(cmd,pagingCount,pageNo,pageSize);
 			if(dataPaging!=null)

@@ -30,7 +30,7 @@ namespace LordaTor.CMSArticle.DAL
             string sql = SqlString.SelectValue(conn.Type, "Article" + siteID, "count(ID)", sqlWhere, "", "ID");
             int cnt = conn.SelectInt(sql);
 
-            sql = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,GetMedia,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlWhere, order, false, pageSize, pageNo, cnt, "ID");
+            sql = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlWhere, order, false, pageSize, pageNo, cnt, "ID");
             DataPaging dataPaging = conn.SelectPaging(sql, cnt, pageNo, pageSize);
             if (dataPaging != null)
             {
@@ -153,7 +153,7 @@ namespace LordaTor.CMSArticle.DAL
             string sql = SqlString.SelectValue(conn.Type, "Article" + siteID, "count(ID)", sqlWhere, "", "ID");
             int cnt = conn.SelectInt(sql);
 
-            sql = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,GetMedia,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlWhere, order, false, pageSize, pageNo, cnt, "ID");
+            sql = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlWhere, order, false, pageSize, pageNo, cnt, "ID");
             DataPaging dataPaging = conn.SelectPaging(sql, cnt, pageNo, pageSize);
             if (dataPaging != null)
             {
@@ -214,7 +214,7 @@ namespace LordaTor.CMSArticle.DAL
             string sql = SqlString.SelectValue(conn.Type, "Article" + siteID, "count(ID)", sqlWhere, "", "ID");
             int cnt = conn.SelectInt(sql);
 
-            sql = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,GetMedia,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlWhere, order, false, pageSize, pageNo, cnt, "ID");
+            sql = SqlString.SelectPaging(conn.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlWhere, order, false, pageSize, pageNo, cnt, "ID");
             DataPaging dataPaging = conn.SelectPaging(sql, cnt, pageNo, pageSize);
             if (dataPaging != null)
             {

@@ -58,7 +58,7 @@ namespace LordaTor.CMSArticle.DAL
 			sql = SqlString.SelectPaging(
 										conn.Type,
 										"Article"+siteID,
-										"ID,ChannelID,Title,TitleStyle,GetMedia,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",
+										"ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",
 										condition,order,false,pageSize,pageNo,recordCount,"ID");
 			DataPaging result = conn.SelectPaging(sql,recordCount,pageNo,pageSize);
 			if (result != null)
@@ -225,7 +225,7 @@ namespace LordaTor.CMSArticle.DAL
 			sql = SqlString.SelectPaging(
 										conn.Type,
 										"Article"+siteID,
-										"ID,ChannelID,Title,TitleStyle,GetMedia,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",
+										"ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",
 										condition,order,false,pageSize,pageNo,recordCount,"ID");
 			DataPaging result = conn.SelectPaging(sql,recordCount,pageNo,pageSize);
 			if (result != null)
@@ -310,7 +310,7 @@ namespace LordaTor.CMSArticle.DAL
 			sql = SqlString.SelectPaging(
 										conn.Type,
 										"Article"+siteID,
-										"ID,ChannelID,Title,TitleStyle,GetMedia,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",
+										"ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",
 										condition,order,false,pageSize,pageNo,recordCount,"ID");
 			DataPaging result = conn.SelectPaging(sql,recordCount,pageNo,pageSize);
 			if (result != null)

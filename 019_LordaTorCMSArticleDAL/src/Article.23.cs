@@ -104,7 +104,7 @@ namespace LordaTor.CMSArticle.DAL
 
             // The column list must keep Url, WapUrl, CreateDate, ID and ImageUrl, since the loop
             // below reads and rewrites them.
-            sqlString = SqlString.SelectPaging(helper.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,GetMedia,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, records, "ID");
+            sqlString = SqlString.SelectPaging(helper.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, records, "ID");
 
             DataPaging paging = helper.SelectPaging(sqlString, records, pageNo, pageSize);
 
@@ -200,7 +200,7 @@ namespace LordaTor.CMSArticle.DAL
             string sqlString = SqlString.SelectValue(helper.Type, "Article" + siteID, "count(ID)", where, "", "ID");
             // The count uses the same where clause and is passed to both paging calls below.
             int records = helper.SelectInt(sqlString);
-            sqlString = SqlString.SelectPaging(helper.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,GetMedia,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, records, "ID");
+            sqlString = SqlString.SelectPaging(helper.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, records, "ID");
             DataPaging paging = helper.SelectPaging(sqlString, records, pageNo, pageSize);
             if (paging != null)
             {
@@ -329,7 +329,7 @@ namespace LordaTor.CMSArticle.DAL
 
             int records = helper.SelectInt(sqlString);
 
-            sqlString = SqlString.SelectPaging(helper.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,GetMedia,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, records, "ID");
+            sqlString = SqlString.SelectPaging(helper.Type, "Article" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, records, "ID");
 
             DataPaging paging = helper.SelectPaging(sqlString, records, pageNo, pageSize);
 

@@ -525,14 +525,14 @@ namespace LordaTor.CMSQuote.DAL
                 string[] strArray3 = null;
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
-                    // MediaUrl uses the same "{$fileA-B}rest" placeholder as ImageUrl. An empty
+                    // ImageUrl holds the "{$fileA-B}rest" file placeholder. An empty
                     // value is left as is.
-                    str3 = paging.Value.Rows[i]["MediaUrl"].ToString();
+                    str3 = paging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(str3))
                     {
                         strArray = str3.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         strArray2 = strArray[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[i]["MediaUrl"] = _server.GetUrl(int.Parse(strArray2[0]), int.Parse(strArray2[1])) + strArray[1];
+                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(strArray2[0]), int.Parse(strArray2[1])) + strArray[1];
                     }
                     // Site links use the same two-part rule as the image lists.
                     strArray3 = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
@@ -642,14 +642,14 @@ namespace LordaTor.CMSQuote.DAL
                 string[] strArray4 = null;
                 for (int n = 0; n < paging.Value.Rows.Count; n++)
                 {
-                    // Rewrites the file placeholder in MediaUrl first, then the site placeholders
+                    // Rewrites the file placeholder in ImageUrl first, then the site placeholders
                     // in Url and WapUrl.
-                    str3 = paging.Value.Rows[n]["MediaUrl"].ToString();
+                    str3 = paging.Value.Rows[n]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(str3))
                     {
                         strArray2 = str3.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         strArray3 = strArray2[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[n]["MediaUrl"] = _server.GetUrl(int.Parse(strArray3[0]), int.Parse(strArray3[1])) + strArray2[1];
+                        paging.Value.Rows[n]["ImageUrl"] = _server.GetUrl(int.Parse(strArray3[0]), int.Parse(strArray3[1])) + strArray2[1];
                     }
                     strArray4 = paging.Value.Rows[n]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
                     if (strArray4.Length == 2)

@@ -47,12 +47,12 @@ namespace LordaTor.CMSQuote.DAL
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
                     //完整文件地址
-                    mediaUrl = paging.Value.Rows[i]["MediaUrl"].ToString();
+                    mediaUrl = paging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(mediaUrl))
                     {
                         MediaUrlArray = mediaUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         MediaUrlArray2 = MediaUrlArray[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[i]["MediaUrl"] = _server.GetUrl(int.Parse(MediaUrlArray2[0]), int.Parse(MediaUrlArray2[1])) + MediaUrlArray[1];
+                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(MediaUrlArray2[0]), int.Parse(MediaUrlArray2[1])) + MediaUrlArray[1];
                     }
                     //主站地址
                     urlArray = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
@@ -170,12 +170,12 @@ namespace LordaTor.CMSQuote.DAL
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
                     //完整文件地址
-                    mediaUrl = paging.Value.Rows[i]["MediaUrl"].ToString();
+                    mediaUrl = paging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(mediaUrl))
                     {
                         MediaUrlArray = mediaUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         MediaUrlArray2 = MediaUrlArray[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[i]["MediaUrl"] = _server.GetUrl(int.Parse(MediaUrlArray2[0]), int.Parse(MediaUrlArray2[1])) + MediaUrlArray[1];
+                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(MediaUrlArray2[0]), int.Parse(MediaUrlArray2[1])) + MediaUrlArray[1];
                     }
                     //主站地址
                     urlArray = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
@@ -237,12 +237,12 @@ namespace LordaTor.CMSQuote.DAL
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
                     //完整文件地址
-                    mediaUrl = paging.Value.Rows[i]["MediaUrl"].ToString();
+                    mediaUrl = paging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(mediaUrl))
                     {
                         MediaUrlArray = mediaUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         MediaUrlArray2 = MediaUrlArray[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[i]["MediaUrl"] = _server.GetUrl(int.Parse(MediaUrlArray2[0]), int.Parse(MediaUrlArray2[1])) + MediaUrlArray[1];
+                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(MediaUrlArray2[0]), int.Parse(MediaUrlArray2[1])) + MediaUrlArray[1];
                     }
                     //主站地址
                     urlArray = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
@@ -363,12 +363,12 @@ namespace LordaTor.CMSQuote.DAL
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
                     //完整文件地址
-                    mediaUrl = paging.Value.Rows[i]["MediaUrl"].ToString();
+                    mediaUrl = paging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(mediaUrl))
                     {
                         MediaUrlArray = mediaUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         MediaUrlArray2 = MediaUrlArray[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[i]["MediaUrl"] = _server.GetUrl(int.Parse(MediaUrlArray2[0]), int.Parse(MediaUrlArray2[1])) + MediaUrlArray[1];
+                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(MediaUrlArray2[0]), int.Parse(MediaUrlArray2[1])) + MediaUrlArray[1];
                     }
                     //主站地址
                     urlArray = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
@@ -430,12 +430,12 @@ namespace LordaTor.CMSQuote.DAL
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
                     //完整文件地址
-                    mediaUrl = paging.Value.Rows[i]["MediaUrl"].ToString();
+                    mediaUrl = paging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(mediaUrl))
                     {
                         MediaUrlArray = mediaUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         MediaUrlArray2 = MediaUrlArray[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[i]["MediaUrl"] = _server.GetUrl(int.Parse(MediaUrlArray2[0]), int.Parse(MediaUrlArray2[1])) + MediaUrlArray[1];
+                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(MediaUrlArray2[0]), int.Parse(MediaUrlArray2[1])) + MediaUrlArray[1];
                     }
                     //主站地址
                     urlArray = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);

@@ -142,17 +142,17 @@ namespace LordaTor.CMSQuote.DAL
                 // the caller in place of full addresses.
                 for (int i = 0; i < dataPaging.Value.Rows.Count; i++)
                 {
-                    mediaUrl = dataPaging.Value.Rows[i]["MediaUrl"].ToString();
+                    mediaUrl = dataPaging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!String.IsNullOrEmpty(mediaUrl))
                     {
-                        // MediaUrl holds a file-server token followed by a path. For
+                        // ImageUrl holds a file-server token followed by a path. For
                         // "{$file3-7}/a.mp4", splitting on "{$file" and "}" gives ["3-7",
                         // "/a.mp4"]. Splitting "3-7" on '-' then gives the two integers passed to
                         // _server.GetUrl. Any non-empty value not in this shape throws here, or at
                         // int.Parse, and aborts the whole page.
                         urlArr = mediaUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         serverArr = urlArr[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        dataPaging.Value.Rows[i]["MediaUrl"] = _server.GetUrl(int.Parse(serverArr[0]), int.Parse(serverArr[1])) + urlArr[1];
+                        dataPaging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(serverArr[0]), int.Parse(serverArr[1])) + urlArr[1];
                     }
                     // A Url with a site token, such as "{$site5}/x.html", splits into ["5",
                     // "/x.html"]. A plain address has no braces and yields one part, and an empty
@@ -210,12 +210,12 @@ namespace LordaTor.CMSQuote.DAL
                 string[] siteArr = null;
                 for (int i = 0; i < dataPaging.Value.Rows.Count; i++)
                 {
-                    mediaUrl = dataPaging.Value.Rows[i]["MediaUrl"].ToString();
+                    mediaUrl = dataPaging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!String.IsNullOrEmpty(mediaUrl))
                     {
                         urlArr = mediaUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         serverArr = urlArr[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        dataPaging.Value.Rows[i]["MediaUrl"] = _server.GetUrl(int.Parse(serverArr[0]), int.Parse(serverArr[1])) + urlArr[1];
+                        dataPaging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(serverArr[0]), int.Parse(serverArr[1])) + urlArr[1];
                     }
                     siteArr = dataPaging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
                     if (siteArr.Length == 2)
@@ -329,12 +329,12 @@ namespace LordaTor.CMSQuote.DAL
                 string[] siteArr = null;
                 for (int i = 0; i < dataPaging.Value.Rows.Count; i++)
                 {
-                    mediaUrl = dataPaging.Value.Rows[i]["MediaUrl"].ToString();
+                    mediaUrl = dataPaging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!String.IsNullOrEmpty(mediaUrl))
                     {
                         urlArr = mediaUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         serverArr = urlArr[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        dataPaging.Value.Rows[i]["MediaUrl"] = _server.GetUrl(int.Parse(serverArr[0]), int.Parse(serverArr[1])) + urlArr[1];
+                        dataPaging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(serverArr[0]), int.Parse(serverArr[1])) + urlArr[1];
                     }
                     siteArr = dataPaging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
                     if (siteArr.Length == 2)
@@ -385,12 +385,12 @@ namespace LordaTor.CMSQuote.DAL
                 string[] siteArr = null;
                 for (int i = 0; i < dataPaging.Value.Rows.Count; i++)
                 {
-                    mediaUrl = dataPaging.Value.Rows[i]["MediaUrl"].ToString();
+                    mediaUrl = dataPaging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!String.IsNullOrEmpty(mediaUrl))
                     {
                         urlArr = mediaUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         serverArr = urlArr[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        dataPaging.Value.Rows[i]["MediaUrl"] = _server.GetUrl(int.Parse(serverArr[0]), int.Parse(serverArr[1])) + urlArr[1];
+                        dataPaging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(serverArr[0]), int.Parse(serverArr[1])) + urlArr[1];
                     }
                     siteArr = dataPaging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
                     if (siteArr.Length == 2)
@@ -504,12 +504,12 @@ namespace LordaTor.CMSQuote.DAL
                 string[] siteArr = null;
                 for (int i = 0; i < dataPaging.Value.Rows.Count; i++)
                 {
-                    mediaUrl = dataPaging.Value.Rows[i]["MediaUrl"].ToString();
+                    mediaUrl = dataPaging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!String.IsNullOrEmpty(mediaUrl))
                     {
                         urlArr = mediaUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         serverArr = urlArr[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        dataPaging.Value.Rows[i]["MediaUrl"] = _server.GetUrl(int.Parse(serverArr[0]), int.Parse(serverArr[1])) + urlArr[1];
+                        dataPaging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(serverArr[0]), int.Parse(serverArr[1])) + urlArr[1];
                     }
                     siteArr = dataPaging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
                     if (siteArr.Length == 2)

@@ -44,7 +44,7 @@ namespace LordaTor.CMSQuote.DAL
                 string[] s3 = null;
                 for (int i = 0; i < aDataPaging.Value.Rows.Count; i++)
                 {
-                    serverUrl = aDataPaging.Value.Rows[i]["MediaUrl"].ToString();
+                    serverUrl = aDataPaging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(serverUrl))
                     {
                         // The file placeholder has the form "{$file<a>-<b>}<path>". For example,
@@ -56,7 +56,7 @@ namespace LordaTor.CMSQuote.DAL
                         s2 = s1[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
                         // With the example above, the stored value becomes _server.GetUrl(3, 7) +
                         // "/v/a.mp4".
-                        aDataPaging.Value.Rows[i]["MediaUrl"] = _server.GetUrl(int.Parse(s2[0]), int.Parse(s2[1])) + s1[1];
+                        aDataPaging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(s2[0]), int.Parse(s2[1])) + s1[1];
                     }
                     // The site placeholder has the form "{$site<id>}<path>". For example,
                     // "{$site12}/news/1.html" splits into "12" and "/news/1.html".
@@ -173,12 +173,12 @@ namespace LordaTor.CMSQuote.DAL
                 string[] s3 = null;
                 for (int i = 0; i < aDataPaging.Value.Rows.Count; i++)
                 {
-                    serverUrl = aDataPaging.Value.Rows[i]["MediaUrl"].ToString();
+                    serverUrl = aDataPaging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(serverUrl))
                     {
                         s1 = serverUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         s2 = s1[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        aDataPaging.Value.Rows[i]["MediaUrl"] = _server.GetUrl(int.Parse(s2[0]), int.Parse(s2[1])) + s1[1];
+                        aDataPaging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(s2[0]), int.Parse(s2[1])) + s1[1];
                     }
                     s3 = aDataPaging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
                     if (s3.Length == 2)
@@ -232,14 +232,14 @@ namespace LordaTor.CMSQuote.DAL
                 string[] s3 = null;
                 for (int i = 0; i < aDataPaging.Value.Rows.Count; i++)
                 {
-                    // For these entries the file placeholder is read from OtherUrl instead of
-                    // MediaUrl, in the same "{$file<a>-<b>}<path>" form.
-                    serverUrl = aDataPaging.Value.Rows[i]["OtherUrl"].ToString();
+                    // For these entries the file placeholder is read from ImageUrl, as in the
+                    // other lists, in the "{$file<a>-<b>}<path>" form.
+                    serverUrl = aDataPaging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(serverUrl))
                     {
                         s1 = serverUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         s2 = s1[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        aDataPaging.Value.Rows[i]["OtherUrl"] = _server.GetUrl(int.Parse(s2[0]), int.Parse(s2[1])) + s1[1];
+                        aDataPaging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(s2[0]), int.Parse(s2[1])) + s1[1];
                     }
                     s3 = aDataPaging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
                     if (s3.Length == 2)
@@ -336,12 +336,12 @@ namespace LordaTor.CMSQuote.DAL
                 string[] s3 = null;
                 for (int i = 0; i < aDataPaging.Value.Rows.Count; i++)
                 {
-                    serverUrl = aDataPaging.Value.Rows[i]["OtherUrl"].ToString();
+                    serverUrl = aDataPaging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(serverUrl))
                     {
                         s1 = serverUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         s2 = s1[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        aDataPaging.Value.Rows[i]["OtherUrl"] = _server.GetUrl(int.Parse(s2[0]), int.Parse(s2[1])) + s1[1];
+                        aDataPaging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(s2[0]), int.Parse(s2[1])) + s1[1];
                     }
                     s3 = aDataPaging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
                     if (s3.Length == 2)
@@ -383,12 +383,12 @@ namespace LordaTor.CMSQuote.DAL
                 string[] s3 = null;
                 for (int i = 0; i < aDataPaging.Value.Rows.Count; i++)
                 {
-                    serverUrl = aDataPaging.Value.Rows[i]["OtherUrl"].ToString();
+                    serverUrl = aDataPaging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(serverUrl))
                     {
                         s1 = serverUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         s2 = s1[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        aDataPaging.Value.Rows[i]["OtherUrl"] = _server.GetUrl(int.Parse(s2[0]), int.Parse(s2[1])) + s1[1];
+                        aDataPaging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(s2[0]), int.Parse(s2[1])) + s1[1];
                     }
                     s3 = aDataPaging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
                     if (s3.Length == 2)

@@ -69,13 +69,13 @@ namespace LordaTor.CMSQuote.DAL
                 string[] path = null;
                 for (int i = 0; i < data.Value.Rows.Count; i++)
                 {
-                    otherUrl = data.Value.Rows[i]["OtherUrl"].ToString();
+                    otherUrl = data.Value.Rows[i]["ImageUrl"].ToString();
                     #region OtherUrl
                     if (!string.IsNullOrEmpty(otherUrl))
                     {
                         refs = otherUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         filePath = refs[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        data.Value.Rows[i]["OtherUrl"] = _server.GetUrl(int.Parse(filePath[0]), int.Parse(filePath[1])) + refs[1];
+                        data.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(filePath[0]), int.Parse(filePath[1])) + refs[1];
                     }
                     #endregion
                     #region Url
@@ -116,13 +116,13 @@ namespace LordaTor.CMSQuote.DAL
                 string[] path = null;
                 for (int i = 0; i < data.Value.Rows.Count; i++)
                 {
-                    otherUrl = data.Value.Rows[i]["OtherUrl"].ToString();
+                    otherUrl = data.Value.Rows[i]["ImageUrl"].ToString();
                     #region OtherUrl
                     if (!string.IsNullOrEmpty(otherUrl))
                     {
                         refs = otherUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         filePath = refs[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        data.Value.Rows[i]["OtherUrl"] = _server.GetUrl(int.Parse(filePath[0]), int.Parse(filePath[1])) + refs[1];
+                        data.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(filePath[0]), int.Parse(filePath[1])) + refs[1];
                     }
                     #endregion
                     #region Url
@@ -200,13 +200,13 @@ namespace LordaTor.CMSQuote.DAL
                 string[] path = null;
                 for (int i = 0; i < data.Value.Rows.Count; i++)
                 {
-                    otherUrl = data.Value.Rows[i]["OtherUrl"].ToString();
+                    otherUrl = data.Value.Rows[i]["ImageUrl"].ToString();
                     #region OtherUrl
                     if (!string.IsNullOrEmpty(otherUrl))
                     {
                         refs = otherUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         filePath = refs[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        data.Value.Rows[i]["OtherUrl"] = _server.GetUrl(int.Parse(filePath[0]), int.Parse(filePath[1])) + refs[1];
+                        data.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(filePath[0]), int.Parse(filePath[1])) + refs[1];
                     }
                     #endregion
                     #region Url
@@ -247,13 +247,13 @@ namespace LordaTor.CMSQuote.DAL
                 string[] path = null;
                 for (int i = 0; i < data.Value.Rows.Count; i++)
                 {
-                    otherUrl = data.Value.Rows[i]["OtherUrl"].ToString();
+                    otherUrl = data.Value.Rows[i]["ImageUrl"].ToString();
                     #region OtherUrl
                     if (!string.IsNullOrEmpty(otherUrl))
                     {
                         refs = otherUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         filePath = refs[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        data.Value.Rows[i]["OtherUrl"] = _server.GetUrl(int.Parse(filePath[0]), int.Parse(filePath[1])) + refs[1];
+                        data.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(filePath[0]), int.Parse(filePath[1])) + refs[1];
                     }
                     #endregion
                     #region Url
@@ -328,13 +328,13 @@ namespace LordaTor.CMSQuote.DAL
                 string[] path = null;
                 for (int i = 0; i < data.Value.Rows.Count; i++)
                 {
-                    otherUrl = data.Value.Rows[i]["OtherUrl"].ToString();
+                    otherUrl = data.Value.Rows[i]["ImageUrl"].ToString();
                     #region OtherUrl
                     if (!string.IsNullOrEmpty(otherUrl))
                     {
                         refs = otherUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         filePath = refs[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        data.Value.Rows[i]["OtherUrl"] = _server.GetUrl(int.Parse(filePath[0]), int.Parse(filePath[1])) + refs[1];
+                        data.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(filePath[0]), int.Parse(filePath[1])) + refs[1];
                     }
                     #endregion
                     #region Url

@@ -41,14 +41,12 @@ namespace LordaTor.CMSQuote.DAL
 			// page bounds.
 			string sql = SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", where, "", "ID");
 			int count = conn.SelectInt(sql);
-			// The selected column list does not include OtherUrl; the rewrite loop below still
-			// reads that column from each row.
 			sql = SqlString.SelectPaging(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", where, order, false, pageSize, pageNo, count, "ID");
 			DataPaging paging = conn.SelectPaging(sql, count, pageNo, pageSize);
 			if (paging != null)
 			{
 				string otherUrl = null;
-				// Each row's OtherUrl may hold a file-server placeholder of the form
+				// Each row's ImageUrl may hold a file-server placeholder of the form
 				// "{$fileA-B}rest": A and B become the two integer arguments of _server.GetUrl,
 				// and the remainder after the closing brace is appended unchanged. For example
 				// "{$file3-7}/a/b.jpg" splits into "3-7" and "/a/b.jpg", then "3-7" splits into 3
@@ -58,15 +56,15 @@ namespace LordaTor.CMSQuote.DAL
 				string[] siteTemp = null;
 				for (int i = 0; i < paging.Value.Rows.Count; i++)
 				{
-					otherUrl = paging.Value.Rows[i]["OtherUrl"].ToString();
+					otherUrl = paging.Value.Rows[i]["ImageUrl"].ToString();
 					if (!string.IsNullOrEmpty(otherUrl))
 					{
-						// A non-empty OtherUrl is assumed to carry the placeholder; if it has no
+						// A non-empty ImageUrl is assumed to carry the placeholder; if it has no
 						// brace part, fileTemp[1] or temp[1] is out of range, and a non-numeric A
 						// or B makes int.Parse throw, so one malformed row fails the whole page.
 						fileTemp = otherUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
 						temp = fileTemp[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-						paging.Value.Rows[i]["OtherUrl"] = _server.GetUrl(int.Parse(temp[0]), int.Parse(temp[1])) + fileTemp[1];
+						paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(temp[0]), int.Parse(temp[1])) + fileTemp[1];
 					}
 					// Url and WapUrl are rewritten only when splitting on "{$site" and "}" gives
 					// exactly two pieces, i.e. "{$siteN}rest" with a non-empty rest; any other
@@ -186,12 +184,12 @@ namespace LordaTor.CMSQuote.DAL
 				string[] siteTemp = null;
 				for (int i = 0; i < paging.Value.Rows.Count; i++)
 				{
-					otherUrl = paging.Value.Rows[i]["OtherUrl"].ToString();
+					otherUrl = paging.Value.Rows[i]["ImageUrl"].ToString();
 					if (!string.IsNullOrEmpty(otherUrl))
 					{
 						fileTemp = otherUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
 						temp = fileTemp[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-						paging.Value.Rows[i]["OtherUrl"] = _server.GetUrl(int.Parse(temp[0]), int.Parse(temp[1])) + fileTemp[1];
+						paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(temp[0]), int.Parse(temp[1])) + fileTemp[1];
 					}
 					siteTemp = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
 					if (siteTemp.Length == 2)
@@ -240,12 +238,12 @@ namespace LordaTor.CMSQuote.DAL
 				string[] siteTemp = null;
 				for (int i = 0; i < paging.Value.Rows.Count; i++)
 				{
-					otherUrl = paging.Value.Rows[i]["OtherUrl"].ToString();
+					otherUrl = paging.Value.Rows[i]["ImageUrl"].ToString();
 					if (!string.IsNullOrEmpty(otherUrl))
 					{
 						fileTemp = otherUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
 						temp = fileTemp[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-						paging.Value.Rows[i]["OtherUrl"] = _server.GetUrl(int.Parse(temp[0]), int.Parse(temp[1])) + fileTemp[1];
+						paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(temp[0]), int.Parse(temp[1])) + fileTemp[1];
 					}
 					siteTemp = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
 					if (siteTemp.Length == 2)
@@ -350,12 +348,12 @@ namespace LordaTor.CMSQuote.DAL
 				string[] siteTemp = null;
 				for (int i = 0; i < paging.Value.Rows.Count; i++)
 				{
-					otherUrl = paging.Value.Rows[i]["OtherUrl"].ToString();
+					otherUrl = paging.Value.Rows[i]["ImageUrl"].ToString();
 					if (!string.IsNullOrEmpty(otherUrl))
 					{
 						fileTemp = otherUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
 						temp = fileTemp[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-						paging.Value.Rows[i]["OtherUrl"] = _server.GetUrl(int.Parse(temp[0]), int.Parse(temp[1])) + fileTemp[1];
+						paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(temp[0]), int.Parse(temp[1])) + fileTemp[1];
 					}
 					siteTemp = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
 					if (siteTemp.Length == 2)
@@ -404,12 +402,12 @@ namespace LordaTor.CMSQuote.DAL
 				string[] siteTemp = null;
 				for (int i = 0; i < paging.Value.Rows.Count; i++)
 				{
-					otherUrl = paging.Value.Rows[i]["OtherUrl"].ToString();
+					otherUrl = paging.Value.Rows[i]["ImageUrl"].ToString();
 					if (!string.IsNullOrEmpty(otherUrl))
 					{
 						fileTemp = otherUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
 						temp = fileTemp[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-						paging.Value.Rows[i]["OtherUrl"] = _server.GetUrl(int.Parse(temp[0]), int.Parse(temp[1])) + fileTemp[1];
+						paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(temp[0]), int.Parse(temp[1])) + fileTemp[1];
 					}
 					siteTemp = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
 					if (siteTemp.Length == 2)

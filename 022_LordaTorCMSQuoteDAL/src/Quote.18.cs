@@ -104,10 +104,10 @@ namespace LordaTor.CMSQuote.DAL
 				string[] siteUrls = null;
 				for (int i = 0; i < paging.Value.Rows.Count; i++)
 				{
-					otherUrl = paging.Value.Rows[i]["OtherUrl"].ToString();
+					otherUrl = paging.Value.Rows[i]["ImageUrl"].ToString();
 					if (!string.IsNullOrEmpty(otherUrl))
 					{
-						// OtherUrl is split on the "{$file" and "}" markers, so "{$file3-7}/a.jpg"
+						// ImageUrl is split on the "{$file" and "}" markers, so "{$file3-7}/a.jpg"
 						// gives "3-7" and "/a.jpg". The value must contain both a dash-separated
 						// pair of numbers and a trailing part, or the indexing or int.Parse below
 						// throws.
@@ -115,7 +115,7 @@ namespace LordaTor.CMSQuote.DAL
 						// The two numbers before and after the dash are passed to _server.GetUrl,
 						// and the remaining text is appended to its result.
 						fileUrls = otherUrls[0].Split(new char[1] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-						paging.Value.Rows[i]["OtherUrl"] = _server.GetUrl(int.Parse(fileUrls[0]), int.Parse(fileUrls[1])) + otherUrls[1];
+						paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(fileUrls[0]), int.Parse(fileUrls[1])) + otherUrls[1];
 					}
 					// Url is rewritten only when the split gives exactly two pieces, such as
 					// "{$site5}/x.html" giving "5" and "/x.html". Any other shape is left
