@@ -202,12 +202,16 @@ namespace LordaTor.Tests
             int second = NewArticle(siteID, news, "第二篇", false, 10001);
             Assert.False(AAction.AddArticle(ref _message, _app, siteID, news, "", "", false, false, false, "x", "", "", LordaTor.DateTime.GetNow(), LordaTor.DateTime.GetNow(), "", "", "", "", "", "", "", "", 10001, "编辑"));
             Assert.Equal("标题不能为空", _message);
-            Assert.True(QAction.AddQuote(ref _message, siteID, quotes, "引用一", "", false, false, false, "http://example.com/1", "http://example.com/1", LordaTor.DateTime.GetNow(), LordaTor.DateTime.GetNow(), "", "", "", "", "", 10001, "编辑"), _message);
+            Assert.True(QAction.AddQuote(ref _message, siteID, quotes, "引用一", "", false, true, true, "http://example.com/1", "http://example.com/1", LordaTor.DateTime.GetNow(), LordaTor.DateTime.GetNow(), "", "", "", "", "", 10001, "编辑"), _message);
 
             // listarticle.ashx：关键字、创建日期、图片类型筛选
             Assert.Equal(new[] { first }, Ids(AUtility.GetImageArticlePaging(siteID, news, false, false, true, true, "", null, null, "", 10, 1)));
             Assert.Empty(Ids(AUtility.GetArticlePaging(siteID, news, false, false, true, true, "", LordaTor.DateTime.GetToday().AddDays(1), null, "", 10, 1)));
-            Assert.True(AAction.UpdateArticle(ref _message, _app, siteID, second, "第二篇改", "", false, false, false, "<p>改</p>", "", "", LordaTor.DateTime.GetNow(), "", "", "", "", "", "", "", "", 10001, "编辑"), _message);
+            Assert.True(AAction.UpdateArticle(ref _message, _app, siteID, second, "第二篇改", "", false, true, false, "<p>改</p>", "", "", LordaTor.DateTime.GetNow(), "", "", "", "", "", "", "", "", 10001, "编辑"), _message);
+            // 音视频、附件类型筛选
+            Assert.Equal(new[] { second }, Ids(AUtility.GetMediaArticlePaging(siteID, news, false, false, true, true, "", null, null, "", 10, 1)));
+            Assert.Single(Ids(QUtility.GetMediaQuotePaging(siteID, quotes, false, false, true, true, "", null, null, "", 10, 1)));
+            Assert.Single(Ids(QUtility.GetOtherQuotePaging(siteID, quotes, false, false, true, true, "", null, null, "", 10, 1)));
 
             // 置顶排在前面
             Assert.True(AAction.SetArticleTopNumber(ref _message, siteID, first), _message);
