@@ -103,12 +103,13 @@ namespace LordaTor.Tests
             Assert.True(System.IO.File.Exists(_root + "copy/index.esp") && !System.IO.File.Exists(_root + "copy/index.cs"));
             Assert.True(BSAction.Paste(ref message, _root + "copy/", true, new string[] { _root + "news\\a.txt" }));
             Assert.True(System.IO.File.Exists(_root + "copy/a.txt") && !System.IO.File.Exists(_root + "news/a.txt"));
-            //压缩再解压到另一个目录
+            //压缩再解压到另一个目录（空目录也还原）
+            Assert.True(BSAction.AddDirectory(ref message, _root + "copy/", "empty"));
             Assert.True(BSAction.Zip(ref message, _root, new string[] { "copy/" }, "copy.zip"), message);
             Assert.True(BSAction.AddDirectory(ref message, _root, "unzip"));
             System.IO.File.Move(_root + "copy.zip", _root + "unzip/copy.zip");
             Assert.True(BSAction.UnZip(ref message, _root + "unzip/", "copy.zip"), message);
-            Assert.True(System.IO.File.Exists(_root + "unzip/copy/a.txt"));
+            Assert.True(System.IO.File.Exists(_root + "unzip/copy/a.txt") && System.IO.Directory.Exists(_root + "unzip/copy/empty"));
             Assert.True(BSAction.Delete(ref message, _root, new string[] { "copy/", "unzip/" }));
             Assert.False(System.IO.Directory.Exists(_root + "copy"));
         }

@@ -36,13 +36,13 @@ namespace LordaTor.Zip
         }
 
         /// <summary>
-        /// 把压缩文件解压到目录（保留目录结构，覆盖已有文件）。
+        /// 把压缩文件解压到目录（保留目录结构，含空目录，覆盖已有文件）。
         /// </summary>
         /// <param name="zipPath">压缩文件的物理路径</param>
         /// <param name="destFolder">目标目录的物理路径</param>
         public static void X(string zipPath, string destFolder)
         {
-            new FastZip().ExtractZip(ToLocal(zipPath), ToLocal(destFolder), null);
+            new FastZip { CreateEmptyDirectories = true }.ExtractZip(ToLocal(zipPath), ToLocal(destFolder), null);
         }
 
         private static void AddDirectory(ZipOutputStream zipStream, string path, string name)

@@ -94,7 +94,7 @@ namespace LordaTor.SearchEngine.Web.admin
 			result.Append("\r\n");
 			Control2(result);
 			result.Append("\r\n");
-			if((int)CurrentContext.GetSession("adminserveraccountid")!=10001)
+			if((int)CurrentContext.GetSession("adminserveraccountid")!=10001&&CurrentContext.GetCookie("adminlogin","id")==null)
 			{
 				HttpContext.Current.Response.Redirect("index.ashx");
 			}
