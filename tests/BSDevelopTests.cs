@@ -115,6 +115,18 @@ namespace LordaTor.Tests
         }
 
         [Fact]
+        public void FileManagerPastesFromTheTemplateRoot()
+        {
+            //模板根目录的物理路径是 MapPath 的结果 (Mono 下以 '/' 分隔)，进入的子目录才以 '\' 相接
+            string message = "";
+            Write("root.esp", "x");
+            Write("rootdir/a.esp", "x");
+            Assert.True(BSAction.AddDirectory(ref message, _root, "copy"));
+            Assert.True(BSAction.Paste(ref message, _root + "copy\\", false, new string[] { _root + "root.esp", _root + "rootdir\\" }), message);
+            Assert.True(System.IO.File.Exists(_root + "copy/root.esp") && System.IO.File.Exists(_root + "copy/rootdir/a.esp"));
+        }
+
+        [Fact]
         public void FileManagerRefusesPathsOutsideTheFolder()
         {
             string message = "";

@@ -475,10 +475,10 @@ namespace LordaTor.BSDevelop.BLL
                     {
                         if (LordaTor.IOUtility.Directory.Exists(physicalPath))
                         {
-                            string newPhysicalPath = physicalBasePath + physicalPath.Substring(physicalPath.TrimEnd('\\').LastIndexOf('\\') + 1) + "\\";
+                            string newPhysicalPath = physicalBasePath + physicalPath.Substring(physicalPath.TrimEnd('\\').LastIndexOfAny(new char[] { '\\', '/' }) + 1) + "\\";
                             if (LordaTor.IOUtility.Directory.Exists(newPhysicalPath))
                             {
-                                newPhysicalPath = physicalBasePath + tempDay + physicalPath.Substring(physicalPath.TrimEnd('\\').LastIndexOf('\\') + 1) + "\\";
+                                newPhysicalPath = physicalBasePath + tempDay + physicalPath.Substring(physicalPath.TrimEnd('\\').LastIndexOfAny(new char[] { '\\', '/' }) + 1) + "\\";
                             }
                             if (isMove)
                             {
@@ -494,7 +494,7 @@ namespace LordaTor.BSDevelop.BLL
                     {
                         if (System.IO.File.Exists(physicalPath))
                         {
-                            string newPhysicalPath = physicalBasePath + physicalPath.Substring(physicalPath.LastIndexOf('\\') + 1);
+                            string newPhysicalPath = physicalBasePath + physicalPath.Substring(physicalPath.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
                             if (isMove)
                             {
                                 if (newPhysicalPath.ToLower() != physicalPath.ToLower())
@@ -507,7 +507,7 @@ namespace LordaTor.BSDevelop.BLL
                                     {
                                         if (LordaTor.IOUtility.File.Exists(newPhysicalPath))
                                         {
-                                            newPhysicalPath = physicalBasePath + tempDay + physicalPath.Substring(physicalPath.LastIndexOf('\\') + 1);
+                                            newPhysicalPath = physicalBasePath + tempDay + physicalPath.Substring(physicalPath.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
                                         }
                                         LordaTor.IOUtility.File.Move(physicalPath, newPhysicalPath, true);
                                     }
@@ -519,7 +519,7 @@ namespace LordaTor.BSDevelop.BLL
                                 {
                                     if (LordaTor.IOUtility.File.Exists(newPhysicalPath))
                                     {
-                                        newPhysicalPath = physicalBasePath + tempDay + physicalPath.Substring(physicalPath.LastIndexOf('\\') + 1);
+                                        newPhysicalPath = physicalBasePath + tempDay + physicalPath.Substring(physicalPath.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
                                     }
                                     LordaTor.IOUtility.File.Copy(physicalPath, newPhysicalPath, true);
                                 }
