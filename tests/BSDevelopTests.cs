@@ -251,6 +251,29 @@ namespace LordaTor.Tests
             Assert.False(BSAction.TestConnection(ref message, _root, "", EasyDemo));
         }
 
+        /// <summary>
+        /// 在另一个应用程序域中测试 Oracle 连接(此处没有 libclntsh)
+        /// </summary>
+        public class OracleTest : MarshalByRefObject
+        {
+            public string Run(string root)
+            {
+                string message = "";
+                BSAction.TestConnection(ref message, root, "oracle", "Data Source=orcl;User ID=a;Password=b");
+                return message;
+            }
+        }
+
+        [Fact]
+        public void OracleTestLeavesNoPoolManagerThatEndsTheProcess()
+        {
+            // 卸载应用程序域(即应用重启)时，Oracle 连接池管理器的终结器抛出异常会结束整个进程
+            AppDomain domain = AppDomain.CreateDomain("oracle", null, AppDomain.CurrentDomain.SetupInformation);
+            OracleTest test = (OracleTest)domain.CreateInstanceAndUnwrap(typeof(OracleTest).Assembly.FullName, typeof(OracleTest).FullName);
+            Assert.StartsWith("连接失败", test.Run(_root));
+            AppDomain.Unload(domain);
+        }
+
         [Fact]
         public void ConnectionChecksOfTheDAL()
         {

@@ -936,6 +936,12 @@ namespace LordaTor.CMS.Web.admin
                         // an empty or non-numeric value, throws here. The connection arrays are
                         // passed whole, in the order the table rows were posted.
                         _actionResult = LordaTor.CMS.BLL.Action.UpdateSetting(ref _message, executablePath, _physicalApplicationPath, Formconnectionname, LordaTor.Convert.ToInt(Formconnectionmaxpoolsize), Formconnectiontype, Formconnectionstring, double.Parse(Formuploadmaximagefilesize[0]), double.Parse(Formuploadmaxmediafilesize[0]), double.Parse(Formuploadmaxotherfilesize[0]), int.Parse(Formdefaultmaximagewidth[0]), int.Parse(Formdefaultmaximageheight[0]), int.Parse(Formdefaultwatermarkmode[0]));
+                        if (_actionResult)
+                        {
+                            // The connection pool is filled at application start: restart to load
+                            // the saved connections, as BSDevelop does after its settings.
+                            CurrentContext.RestartApplication();
+                        }
                         break;
                 }
             }

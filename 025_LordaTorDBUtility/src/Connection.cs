@@ -276,8 +276,13 @@ namespace LordaTor.DBUtility
             // broken, and returned as is in any other state.
             if (_oracleConnection == null)
             {
+                // Without the provider's pooling: once Mono's pool manager holds a pool (even from
+                // a failed Open), its finalizer throws when the application unloads, which ends the
+                // process.
+                OracleConnectionStringBuilder builder = new OracleConnectionStringBuilder(this.ConnectionString);
+                builder.Pooling = false;
                 _oracleConnection = new OracleConnection();
-                _oracleConnection.ConnectionString = this.ConnectionString;
+                _oracleConnection.ConnectionString = builder.ConnectionString;
                 _oracleConnection.Open();
             }
             else if (_oracleConnection.State == ConnectionState.Closed)
