@@ -82,16 +82,21 @@ dTree.prototype.getChildren = function (id, callback) {
     }, null);
 };
 // 首次加载时展开 selectedID 或 openedID 所在的路径并选中该节点；openedID（上次打开的节点）还在目标框架中打开。
+// 节点已在树中时直接选中，不再取 getlocation。
 dTree.prototype.openLocation = function () {
-    var tree = this, id = this.config.selectedID != null ? this.config.selectedID : this.config.openedID;
+    var tree = this, opened = this.config.selectedID == null, id = opened ? this.config.openedID : this.config.selectedID;
     if (id == null || id === "") { return; }
+    function show() {
+        var a = $("s" + tree.obj + id);
+        if (a) { tree.select(id); if (opened) { ToClick(a); } }
+    }
+    if (this.nodes[id]) { show(); return; }
     AjaxRequest(this.url("_action=getlocation&_id=" + id), "", function (r) {
         var path = eval("(" + r.trim() + ")") || [], i = 0;
         function next() {
             while (i < path.length - 1 && tree.nodes[path[i]] && tree.nodes[path[i]].loaded) { i++; }
             if (i < path.length - 1 && tree.nodes[path[i]]) { tree.getChildren(path[i++], next); return; }
-            var a = $("s" + tree.obj + id);
-            if (a) { tree.select(id); if (tree.config.selectedID == null) { ToClick(a); } }
+            show();
         }
         next();
     }, null);
