@@ -3,6 +3,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using LordaTor.CMS.BLL;
 using System.Web;
 using Xunit;
@@ -158,6 +159,36 @@ namespace LordaTor.Tests
         }
 
         [Fact]
+        public void SearchPage_JumpForm_OpensPageNOfTheSameSearch()
+        {
+            int siteID = NewSite();
+            int channelID = NewChannel(siteID, "新闻", 3);
+            for (int i = 0; i < 201; i++)
+            {
+                Assert.True(AAction.AddArticle(ref _message, _app, siteID, channelID, "跳页" + i, null, false, false, false, "内容", "", "", LordaTor.DateTime.GetNow(), LordaTor.DateTime.GetNow(), null, null, null, null, null, null, null, null, 1, "编辑"), _message);
+            }
+            Assert.True(CAction.PublishArticle(ref _message, _app, AppUrl, siteID, AUtility.GetArticlePaging(siteID, channelID, false, false, true, true, "", 300, 1).Value.Rows.Cast<DataRow>().Select(r => System.Convert.ToInt32(r["ID"])).ToArray()), _message);
+
+            // 页面类 searcharticle(经动态页分发)和模板开发环境编译的 searcharticle.esp，11 页
+            StringWriter page = new StringWriter();
+            HttpContext.Current = new HttpContext(new HttpRequest("searcharticle.ashx", "http://127.0.0.1/cms/searcharticle.ashx", "siteid=" + siteID + "&keyword=跳页"), new HttpResponse(page));
+            new LordaTor.CMS.BLL.ActivePageHandler().ProcessRequest(HttpContext.Current);
+            HttpContext.Current = null;
+            Type type = CompileAsTheIde("searcharticle");
+            ConstructorInfo constructor = type.GetConstructors()[0];
+            object compiled = constructor.Invoke(constructor.GetParameters().Select(p => AppUrl).ToArray());
+            type.GetField("QueryStringsiteid").SetValue(compiled, siteID.ToString());
+            type.GetField("QueryStringkeyword").SetValue(compiled, "跳页");
+            foreach (string html in new[] { page.ToString(), type.GetMethod("GenerateActivePage").Invoke(compiled, null).ToString() })
+            {
+                // 跳页填 5：表单的地址接上 onsubmit 加的文字和页码，是同一搜索第5页链接的地址
+                Match form = Regex.Match(html, "action=\"([^\"]*)\" method=\"post\" onsubmit=\"[^\"]*\\.action\\+='([^']*)'\\+document\\.getElementById\\('pageno'\\)\\.pageno\\.value;\\}else\\{return false;\\}\"");
+                Assert.True(form.Success, html);
+                Assert.Contains("<a href=\"" + form.Groups[1].Value + form.Groups[2].Value + "5\">5</a>", html);
+            }
+        }
+
+        [Fact]
         public void GenerateTemplateMapDll_CompilesTheDefaultTemplates()
         {
             // 默认模板(app_data/template/*.esp)、每个模板的 DLL(bin/LordaTor.CMSTemplate.Web.模板.dll)和转发到它们的 LordaTor.CMSTemplate.Web.dll
@@ -192,13 +223,11 @@ namespace LordaTor.Tests
             Assert.True(CAction.GenerateTemplateMapDll(ref _message, _app, _app + "app_data/template/", _app + "bin/"), _message);
         }
 
-        [Fact]
-        public void DefaultArticleTemplate_CompiledAsTheIdeDoes_PagesALongArticle()
+        /// <summary>
+        /// 模板开发环境的编译：模式3，每个模板一个 bin/LordaTor.CMSTemplate.Web.模板.dll；返回默认模板的页面类
+        /// </summary>
+        private Type CompileAsTheIde(string template)
         {
-            int siteID = NewSite();
-            int channelID = NewChannel(siteID, "新闻", 3);
-            int id = NewArticle(siteID, channelID, "长文章", "第一页{$lordator_page_break_tag}第二页{$lordator_page_break_tag}第三页");
-            // 模板开发环境的编译：模式3，每个模板一个 bin/LordaTor.CMSTemplate.Web.模板.dll
             System.IO.Directory.CreateDirectory(_app + "bin/");
             foreach (string file in System.IO.Directory.GetFiles(TestDb.Root, "*.dll").Where(f => !Path.GetFileName(f).StartsWith("xunit") && !Path.GetFileName(f).StartsWith("LordaTor.CMS.Template.")))
             {
@@ -209,11 +238,20 @@ namespace LordaTor.Tests
             compiler.DllName = "LordaTor.CMSTemplate.Web";
             compiler.PhysicalTemplatePath = TestDb.Root + "../../017_LordaTorCMSWebadmin/web/app_data/template/";
             compiler.PhysicalBinPath = _app + "bin/";
-            LordaTor.EQMLCompiler.CsToDllResult dll = (LordaTor.EQMLCompiler.CsToDllResult)compiler.CompileFile(false, "", "article.esp").CsToDll[0];
+            LordaTor.EQMLCompiler.CsToDllResult dll = (LordaTor.EQMLCompiler.CsToDllResult)compiler.CompileFile(false, "", template + ".esp").CsToDll[0];
             Assert.True(dll.IsSucceed, dll.AllErrorMessage);
+            return Assembly.Load(File.ReadAllBytes(_app + "bin/LordaTor.CMSTemplate.Web." + template + ".dll")).GetType("LordaTor.CMSTemplate.Web." + template, true);
+        }
+
+        [Fact]
+        public void DefaultArticleTemplate_CompiledAsTheIdeDoes_PagesALongArticle()
+        {
+            int siteID = NewSite();
+            int channelID = NewChannel(siteID, "新闻", 3);
+            int id = NewArticle(siteID, channelID, "长文章", "第一页{$lordator_page_break_tag}第二页{$lordator_page_break_tag}第三页");
 
             // 发布文章第2页时模板映射给的参数
-            Type type = Assembly.Load(File.ReadAllBytes(_app + "bin/LordaTor.CMSTemplate.Web.article.dll")).GetType("LordaTor.CMSTemplate.Web.article", true);
+            Type type = CompileAsTheIde("article");
             ConstructorInfo constructor = type.GetConstructors()[0];
             object page = constructor.Invoke(constructor.GetParameters().Select(p => p.Name == "sitePath" ? "../../" : AppUrl).ToArray());
             foreach (string[] field in new[] { new[] { "siteid", siteID.ToString() }, new[] { "channelid", channelID.ToString() }, new[] { "id", id.ToString() }, new[] { "pageno", "2" } })

@@ -759,8 +759,8 @@ namespace LordaTor.CMSTemplate.Web
                 result.Append("\r\n");
                 // The form's id and its input's name are both "pageno", so the script reaches the
                 // input as a property of the form. The script goes on only for a value above 0, at
-                // most PageCount, and different from the current page. It appends "pageno" and the
-                // number only above 1, matching the bare name used for page 1, then adds ".shtml".
+                // most PageCount, and different from the current page. It appends "&pageno=" and the
+                // number to the action, as the page links have it.
                 // The box starts out filled with PageCount.
                 if (_dataPaging1.PageCount > 10)
                 {
@@ -784,19 +784,13 @@ namespace LordaTor.CMSTemplate.Web
                     result.Append("pageno");
                     result.Append(".value!=");
                     result.Append(_dataPaging1.PageNo.ToString());
-					result.Append("){if(document.getElementById('");
+					result.Append("){document.getElementById('");
+                    result.Append("pageno");
+                    result.Append("').action+='&pageno='+document.getElementById('");
                     result.Append("pageno");
                     result.Append("').");
                     result.Append("pageno");
-                    result.Append(".value>1){document.getElementById('");
-                    result.Append("pageno");
-                    result.Append("').action+='pageno'+document.getElementById('");
-                    result.Append("pageno");
-                    result.Append("').");
-                    result.Append("pageno");
-                    result.Append(".value;}document.getElementById('");
-                    result.Append("pageno");
-                    result.Append("').action+='.shtml';}else{return false;}\"><input name=\"");
+                    result.Append(".value;}else{return false;}\"><input name=\"");
                     result.Append("pageno");
                     result.Append("\" type=\"text\" value=\"");
                     result.Append(_dataPaging1.PageCount.ToString());

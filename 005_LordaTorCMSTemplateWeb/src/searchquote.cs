@@ -657,8 +657,8 @@ private void DataPaging1PagingNo1(StringBuilder result)
         result.Append("\r\n");
         if (_dataPaging1.PageCount > 10)
         {
-            // The form action is GetUrl("pageno", null), so the script can append "pageno" plus
-            // the number for pages above 1. Entries outside 1 to PageCount, or equal to the
+            // The form action is GetUrl("pageno", null), so the script can append "&pageno=" plus
+            // the number, as the page links have it. Entries outside 1 to PageCount, or equal to the
             // current page, cancel the submit. The box starts filled with the last page number.
             result.Append("<form id=\"");
             result.Append("pageno");
@@ -680,19 +680,13 @@ private void DataPaging1PagingNo1(StringBuilder result)
             result.Append("pageno");
             result.Append(".value!=");
             result.Append(_dataPaging1.PageNo.ToString());
-            result.Append("){if(document.getElementById('");
+            result.Append("){document.getElementById('");
+            result.Append("pageno");
+            result.Append("').action+='&pageno='+document.getElementById('");
             result.Append("pageno");
             result.Append("').");
             result.Append("pageno");
-            result.Append(".value>1){document.getElementById('");
-            result.Append("pageno");
-            result.Append("').action+='pageno'+document.getElementById('");
-            result.Append("pageno");
-            result.Append("').");
-            result.Append("pageno");
-            result.Append(".value;}document.getElementById('");
-            result.Append("pageno");
-            result.Append("').action+='.shtml';}else{return false;}\"><input name=\"");
+            result.Append(".value;}else{return false;}\"><input name=\"");
             result.Append("pageno");
             result.Append("\" type=\"text\" value=\"");
             result.Append(_dataPaging1.PageCount.ToString());

@@ -999,8 +999,8 @@ namespace LordaTor.CMSTemplate.Web
 
 				// The jump form appears only with more than 10 pages, and its box is prefilled
 				// with PageCount. The script accepts only a number from 1 to PageCount that
-				// differs from the current page, and cancels the submit otherwise. For a number
-				// above 1 it appends "pageno" and the number to the action, then ".shtml". The
+				// differs from the current page, and cancels the submit otherwise. It appends
+				// "&pageno=" and the number to the action, as the page links have it. The
 				// action comes from GetUrl("pageno", null), so it has no page suffix of its own.
 				if (_dataPaging1.PageCount > 10)
 				{
@@ -1024,19 +1024,13 @@ namespace LordaTor.CMSTemplate.Web
 					result.Append("pageno");
 					result.Append(".value!=");
 					result.Append(_dataPaging1.PageNo.ToString());
-					result.Append("){if(document.getElementById('");
+					result.Append("){document.getElementById('");
+					result.Append("pageno");
+					result.Append("').action+='&pageno='+document.getElementById('");
 					result.Append("pageno");
 					result.Append("').");
 					result.Append("pageno");
-					result.Append(".value>1){document.getElementById('");
-					result.Append("pageno");
-					result.Append("').action+='pageno'+document.getElementById('");
-					result.Append("pageno");
-					result.Append("').");
-					result.Append("pageno");
-					result.Append(".value;}document.getElementById('");
-					result.Append("pageno");
-					result.Append("').action+='.shtml';}else{return false;}\"><input name=\"");
+					result.Append(".value;}else{return false;}\"><input name=\"");
 					result.Append("pageno");
 					result.Append("\" type=\"text\" value=\"");
 					result.Append(_dataPaging1.PageCount.ToString());

@@ -620,8 +620,8 @@ namespace LordaTor.EQMLCompiler
             code.Append("                if (key != null && value != null)\r\n                {\r\n                    fileName += key + System.Web.HttpUtility.UrlEncode(value);\r\n                }\r\n");
             code.Append("                return fileName + this._generateFileExtension;\r\n            }\r\n");
             code.Append("            string url = this.GetBaseUrl(key);\r\n");
-            code.Append("            if (key == null)\r\n            {\r\n                return url.TrimEnd('?', '&');\r\n            }\r\n");
-            code.Append("            return url + key + \"=\" + (value == null ? \"\" : System.Web.HttpUtility.UrlEncode(value));\r\n        }\r\n\r\n");
+            code.Append("            if (value == null)\r\n            {\r\n                return url.TrimEnd('?', '&');\r\n            }\r\n");
+            code.Append("            return url + key + \"=\" + System.Web.HttpUtility.UrlEncode(value);\r\n        }\r\n\r\n");
 
             code.Append(_extraText);
             code.Append("    }\r\n}\r\n");
