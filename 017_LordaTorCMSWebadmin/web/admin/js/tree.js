@@ -82,7 +82,7 @@ dTree.prototype.getChildren = function (id, callback) {
     }, null);
 };
 // 首次加载时展开 selectedID 或 openedID 所在的路径并选中该节点；openedID（上次打开的节点）还在目标框架中打开。
-// 节点已在树中时直接选中，不再取 getlocation。
+// 节点已在树中时直接选中，不再取 getlocation；文件服务器的菜单没有 getlocation（答的是页面本身），不在树中的节点（已删除的服务器）不打开。
 dTree.prototype.openLocation = function () {
     var tree = this, opened = this.config.selectedID == null, id = opened ? this.config.openedID : this.config.selectedID;
     if (id == null || id === "") { return; }
@@ -92,7 +92,7 @@ dTree.prototype.openLocation = function () {
     }
     if (this.nodes[id]) { show(); return; }
     AjaxRequest(this.url("_action=getlocation&_id=" + id), "", function (r) {
-        var path = eval("(" + r.trim() + ")") || [], i = 0;
+        var path = r.trim().charAt(0) == "[" ? eval("(" + r.trim() + ")") : [], i = 0;
         function next() {
             while (i < path.length - 1 && tree.nodes[path[i]] && tree.nodes[path[i]].loaded) { i++; }
             if (i < path.length - 1 && tree.nodes[path[i]]) { tree.getChildren(path[i++], next); return; }
