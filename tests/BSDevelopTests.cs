@@ -121,9 +121,12 @@ namespace LordaTor.Tests
             string message = "";
             Write("root.esp", "x");
             Write("rootdir/a.esp", "x");
+            //目录中的子目录: Mono 列出的文件以 '/' 相接
+            Write("rootdir/sub/b.esp", "x");
             Assert.True(BSAction.AddDirectory(ref message, _root, "copy"));
             Assert.True(BSAction.Paste(ref message, _root + "copy\\", false, new string[] { _root + "root.esp", _root + "rootdir\\" }), message);
             Assert.True(System.IO.File.Exists(_root + "copy/root.esp") && System.IO.File.Exists(_root + "copy/rootdir/a.esp"));
+            Assert.True(System.IO.File.Exists(_root + "copy/rootdir/sub/b.esp"));
         }
 
         [Fact]

@@ -88,9 +88,9 @@ namespace LordaTor.IOUtility {
 			if( sourceFiles.Length > 0 ) {
 				string destFile = null;
 				for( int i = 0; i < sourceFiles.Length; i ++ ) {
-					// The file name is the text after the last backslash. For example,
+					// The file name is the text after the last backslash or slash. For example,
 					// "D:\src\a.txt" with destination "E:\dst\" gives "E:\dst\a.txt".
-					destFile = physicalDestPath + sourceFiles[i].Substring( sourceFiles[i].LastIndexOf("\\") + 1 );
+					destFile = physicalDestPath + sourceFiles[i].Substring( sourceFiles[i].LastIndexOfAny(new char[] { '\\', '/' }) + 1 );
 					if( System.IO.File.Exists(destFile) ) {
 						// 如果已经存在是否覆盖
 						if( overwrite ) {
@@ -108,7 +108,7 @@ namespace LordaTor.IOUtility {
 					// trailing "\\" keeps the destination-path rule for the next level.
 					Directory.Copy(
 						sourceDirectorys[i],
-						physicalDestPath + sourceDirectorys[i].Substring( sourceDirectorys[i].LastIndexOf("\\") + 1 ) + "\\",
+						physicalDestPath + sourceDirectorys[i].Substring( sourceDirectorys[i].LastIndexOfAny(new char[] { '\\', '/' }) + 1 ) + "\\",
 						overwrite
 					);
 				}
