@@ -163,11 +163,8 @@ namespace LordaTor.Tests
         {
             int siteID = NewSite();
             int channelID = NewChannel(siteID, "新闻", 3);
-            for (int i = 0; i < 201; i++)
-            {
-                Assert.True(AAction.AddArticle(ref _message, _app, siteID, channelID, "跳页" + i, null, false, false, false, "内容", "", "", LordaTor.DateTime.GetNow(), LordaTor.DateTime.GetNow(), null, null, null, null, null, null, null, null, 1, "编辑"), _message);
-            }
-            Assert.True(CAction.PublishArticle(ref _message, _app, AppUrl, siteID, AUtility.GetArticlePaging(siteID, channelID, false, false, true, true, "", 300, 1).Value.Rows.Cast<DataRow>().Select(r => System.Convert.ToInt32(r["ID"])).ToArray()), _message);
+            int[] ids = Enumerable.Range(0, 201).Select(i => NewArticle(siteID, channelID, "跳页" + i, "内容")).ToArray();
+            Assert.True(CAction.PublishArticle(ref _message, _app, AppUrl, siteID, ids), _message);
 
             // 页面类 searcharticle(经动态页分发)和模板开发环境编译的 searcharticle.esp，11 页
             StringWriter page = new StringWriter();
