@@ -824,8 +824,9 @@ namespace LordaTor.CMSTemplate.Web
                 result.Append ("\r\n");
                 // The jump form is offered only above ten pages. Its script accepts a value
                 // greater than 0, at most PageCount and different from the current page; otherwise
-                // it cancels the submit. Page 1 keeps the bare action, so it maps to the base
-                // file.
+                // it cancels the submit. In static mode page 1 keeps the bare action, so it maps to
+                // the base file; in active mode it appends "&pageno=" and the number to the query
+                // string, as the page links have it.
                 if (_dataPaging1.PageCount > 10)
                 {
                     result.Append ("<form id=\"");
@@ -850,19 +851,34 @@ namespace LordaTor.CMSTemplate.Web
                     result.Append ("pageno");
                     result.Append (".value!=");
                     result.Append (_dataPaging1.PageNo.ToString ());
-                    result.Append ("){if(document.getElementById('");
-                    result.Append ("pageno");
-                    result.Append ("').");
-                    result.Append ("pageno");
-                    result.Append (".value>1){document.getElementById('");
-                    result.Append ("pageno");
-                    result.Append ("').action+='pageno'+document.getElementById('");
-                    result.Append ("pageno");
-                    result.Append ("').");
-                    result.Append ("pageno");
-                    result.Append (".value;}document.getElementById('");
-                    result.Append ("pageno");
-                    result.Append ("').action+='.shtml';}else{return false;}\"><input name=\"");
+                    result.Append ("){");
+                    if (_isStaticMode)
+                    {
+                        result.Append ("if(document.getElementById('");
+                        result.Append ("pageno");
+                        result.Append ("').");
+                        result.Append ("pageno");
+                        result.Append (".value>1){document.getElementById('");
+                        result.Append ("pageno");
+                        result.Append ("').action+='pageno'+document.getElementById('");
+                        result.Append ("pageno");
+                        result.Append ("').");
+                        result.Append ("pageno");
+                        result.Append (".value;}document.getElementById('");
+                        result.Append ("pageno");
+                        result.Append ("').action+='.shtml';");
+                    }
+                    else
+                    {
+                        result.Append ("document.getElementById('");
+                        result.Append ("pageno");
+                        result.Append ("').action+='&pageno='+document.getElementById('");
+                        result.Append ("pageno");
+                        result.Append ("').");
+                        result.Append ("pageno");
+                        result.Append (".value;");
+                    }
+                    result.Append ("}else{return false;}\"><input name=\"");
                     result.Append ("pageno");
                     result.Append ("\" type=\"text\" value=\"");
                     result.Append (_dataPaging1.PageCount.ToString ());
