@@ -937,7 +937,7 @@ namespace LordaTor.UserServer.BLL
 				String p = dr["AccountPassword"].ToString();
 				if (p == "")
 				{
-					p = LordaTor.Security.AESEncrypt("changeme", key, vector, false);
+					p = LordaTor.Security.AESEncrypt(LordaTor.Random.NextCode(8), key, vector, false);
 					dal.UpdateAccountPassword(id, p);
 				}
 				if (LordaTor.Security.AESEncrypt(accountPassword, key, vector, false) != p)
