@@ -16,9 +16,9 @@ namespace LordaTor
         public string Execute(string value, int pageLength, int pageNo)
         {
             int index, length;
-            // "<br/>" matches this as an opening tag with no closing tag, so the counts differ and
-            // the input comes back unsplit.
-            string regexBegin = @"<\w+?>|<\w+?\s*?[^<]*?>";
+            // Self-closing tags such as "<br/>" are not counted as opening tags, since they have no
+            // closing tag.
+            string regexBegin = @"<\w+?>|<\w+?\s*?[^<>]*?(?<!/)>";
             string regexEnd = @"</\w+?>";
             Regex beginRegex = new Regex(regexBegin, RegexOptions.Singleline);
             Regex endRegex = new Regex(regexEnd, RegexOptions.Singleline);
