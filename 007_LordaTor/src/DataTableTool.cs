@@ -130,7 +130,7 @@ namespace LordaTor
 						pageNo = 1;
 				}
 				result.PageNo = pageNo;
-				int startIndex = pageSize * (pageNo - 1), endIndex = startIndex + pageSize;
+				int startIndex = Math.Max(0, pageSize * (pageNo - 1)), endIndex = startIndex + pageSize;
 				if (endIndex > result.RowsCount)
 					endIndex = result.RowsCount;
 
@@ -139,7 +139,7 @@ namespace LordaTor
 				{
 					result.Value.Rows.Add(rows[i].ItemArray);
 				}
-				if (pageNo == 1)
+				if (pageNo <= 1)
 					result.PrevPageNo = 0;
 				else
 					result.PrevPageNo = pageNo - 1;
