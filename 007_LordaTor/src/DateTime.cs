@@ -162,7 +162,7 @@ namespace LordaTor
 			// (Month - 1) % 3 is how far into its quarter this month is. May gives 1, so the start
 			// is April; January, April, July and October give 0.
 			d1 = d2.AddMonths(-((d3.Month - 1) % 3));
-			d = d1.AddDays(1 - System.DateTime.Now.Day);
+			d = d1.AddDays(1 - d1.Day);
 
 			return new DateTime(d.Year, d.Month, d.Day, 0, 0, 0, 0);
 		}
@@ -174,7 +174,7 @@ namespace LordaTor
 			System.DateTime d3 = System.DateTime.Now;
 			System.DateTime d4 = System.DateTime.Now;
 			d1 = d3.AddMonths(-((d4.Month - 1) % 3));
-			d = d1.AddDays(1 - System.DateTime.Now.Day);
+			d = d1.AddDays(1 - d1.Day);
 			// Three months on from the quarter's first day, less one day: a quarter starting 1
 			// April ends 30 June.
 			d2 = d.AddMonths(3).AddDays(-1);
