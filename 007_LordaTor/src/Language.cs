@@ -64,13 +64,13 @@ namespace LordaTor
 											itemCount = itemNodes.Count;
 											if (itemCount > 0)
 											{
-												if (!_languages.ContainsKey(languageNodes[l].Name))
+												if (!_languages.ContainsKey(languageNodes[l].Attributes["name"].Value))
 												{
-													_languages.Add(languageNodes[l].Name, new SortedList<string, string>());
+													_languages.Add(languageNodes[l].Attributes["name"].Value, new SortedList<string, string>());
 													if (languageNodes[l].Attributes["isdefault"] != null
 														&& Convert.ToBool(languageNodes[l].Attributes["isdefault"].Value))
 													{
-														_defaultLanguage = languageNodes[l].Name;
+														_defaultLanguage = languageNodes[l].Attributes["name"].Value;
 													}
 												}
 												for (var i = 0; i < itemCount; i++)
@@ -79,8 +79,10 @@ namespace LordaTor
 													// missing, the name itself is the text. The first
 													// entry for a key wins, across files and repeated
 													// loads.
+													if (itemNodes[i].NodeType != XmlNodeType.Element)
+														continue;
 													key = itemNodes[i].Attributes["name"].Value;
-													if (!_languages[languageNodes[l].Name].ContainsKey(key))
+													if (!_languages[languageNodes[l].Attributes["name"].Value].ContainsKey(key))
 													{
 														if (itemNodes[i].Attributes["value"] != null)
 														{
@@ -90,7 +92,7 @@ namespace LordaTor
 														{
 															value = key;
 														}
-														_languages[languageNodes[l].Name].Add(key, value);
+														_languages[languageNodes[l].Attributes["name"].Value].Add(key, value);
 													}
 												}
 											}
