@@ -24,7 +24,7 @@ namespace LordaTor
         /// <returns></returns>
         public static int Next()
         {
-            return _default.Next();
+            lock (_default) return _default.Next();
         }
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace LordaTor
         /// <returns></returns>
         public static int Next(int maxValue)
         {
-            return _default.Next(maxValue);
+            lock (_default) return _default.Next(maxValue);
         }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace LordaTor
         /// <returns></returns>
         public static int Next(int minValue, int maxValue)
         {
-            return _default.Next(minValue, maxValue);
+            lock (_default) return _default.Next(minValue, maxValue);
         }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace LordaTor
         /// <returns></returns>
         public static double NextDouble()
         {
-            return _default.NextDouble();
+            lock (_default) return _default.NextDouble();
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace LordaTor
         /// <param name="buffer"></param>
         public static void NextBytes(byte[] buffer)
         {
-            _default.NextBytes(buffer);
+            lock (_default) _default.NextBytes(buffer);
         }
         #endregion
 
@@ -138,15 +138,15 @@ namespace LordaTor
                 for (int i = 0; i < length; i++)
                 {
                     int n = Next();
-                    // The same number picks both the kind and the character: n = 14 is even and
-                    // gives '0' + 4 = '4'; n = 7 is odd and gives 'a' + 7 = 'h'.
+                    // The lowest bit picks the kind and the remaining bits the character: n = 28 is
+                    // even and gives '0' + 14 % 10 = '4'; n = 15 is odd and gives 'a' + 7 = 'h'.
                     if (n % 2 == 0)
                     {
-                        result += ((char)('0' + n % 10));
+                        result += ((char)('0' + (n / 2) % 10));
                     }
                     else
                     {
-                        result += ((char)('a' + n % 26));
+                        result += ((char)('a' + (n / 2) % 26));
                     }
                 }
                 return result;
@@ -159,11 +159,11 @@ namespace LordaTor
                     int n = Next();
                     if (n % 2 == 0)
                     {
-                        builder.Append((char)('0' + n % 10));
+                        builder.Append((char)('0' + (n / 2) % 10));
                     }
                     else
                     {
-                        builder.Append((char)('a' + n % 26));
+                        builder.Append((char)('a' + (n / 2) % 26));
                     }
                 }
                 return builder.ToString();
