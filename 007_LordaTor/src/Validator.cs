@@ -287,7 +287,7 @@ namespace LordaTor
 
             // A "+86" or "86" prefix is accepted only by the second alternative. "13812345678"
             // matches the first.
-            string expression = @"(^1(3\d|5\d|88)?\d{8}$)|^((\+86)|(86))?1(3\d|59)?\d{8}$";
+            string expression = @"(^1(3\d|5\d|88)\d{8}$)|^((\+86)|(86))?1(3\d|59)\d{8}$";
             return Regex.IsMatch(value.Trim(), expression);
         }
 
