@@ -86,12 +86,12 @@ namespace LordaTor.AdminServer.Web.admin
 			if (CurrentContext.GetApplication("adminserverfirstclienturl") == null)
 			{
 				XmlDocument XmlDocument = ConfigFile.Read(this._physicalApplicationPath + "application.config");
-				// Site URL, key and vector are set once from the first request to arrive, so the
-				// first request's host decides the stored base URL for the whole application.
+				// Site URL, key and vector are set once from the first request to arrive; the
+				// stored base URL keeps only that request's path, not its host.
 				if (CurrentContext.GetApplication("adminserverurl") == null)
 				{
 					#region 获取url地址
-					string serviceUrl = HttpContext.Current.Request.Url.AbsoluteUri;
+					string serviceUrl = HttpContext.Current.Request.Url.AbsolutePath;
 					if (serviceUrl.IndexOf('?') > -1)
 					{
 						serviceUrl = serviceUrl.Substring(0, serviceUrl.IndexOf('?')); // /Web/SysMng/index.aspx
