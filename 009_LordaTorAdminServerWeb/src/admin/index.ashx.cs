@@ -87,7 +87,7 @@ namespace LordaTor.AdminServer.Web.admin
 				System.Xml.XmlDocument xmldoc = ConfigFile.Read(_physicalApplicationPath + "application.config");
 				if (CurrentContext.GetApplication("adminserverurl") == null)
 				{
-					string uri = System.Web.HttpContext.Current.Request.Url.AbsoluteUri;
+					string uri = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
 					if (uri.IndexOf('?') > -1)
 					{
 						uri = uri.Substring(0, uri.IndexOf('?'));
