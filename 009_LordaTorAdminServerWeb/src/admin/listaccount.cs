@@ -608,7 +608,7 @@ result.Append(@"
 			if(_dataPaging!=null&&_dataPaging.RowsCount>0){
 				result.Append(@"
 <div class=""searchbar"">
-<form name=""search"" method=""post"" action=""");result.Append(_Url);
+<form name=""search"" method=""post"" action=""");result.Append(HttpUtility.HtmlAttributeEncode(_Url));
 result.Append(@""">
 <table>
 <tr>
@@ -736,7 +736,7 @@ result.Append(@"
 ");if(!string.IsNullOrEmpty(_requestkeyword)){
 result.Append(@"
 <div class=""searchbar"">
-<form name=""search"" method=""post"" action=""");result.Append(_Url);
+<form name=""search"" method=""post"" action=""");result.Append(HttpUtility.HtmlAttributeEncode(_Url));
 result.Append(@""">
 <table>
 <tr>
