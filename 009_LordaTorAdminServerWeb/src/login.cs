@@ -92,7 +92,7 @@ result.Append("\r\n</td>\r\n</tr>\r\n</tbody>\r\n</table>\r\n</form>\r\n</body>\
         private static bool IsWebUrl(string url)
         {
             Uri uri;
-            if (Uri.TryCreate(url, UriKind.Absolute, out uri))
+            if (Uri.TryCreate(url, UriKind.Absolute, out uri) && !uri.IsFile)
             {
                 return uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps;
             }
@@ -220,7 +220,7 @@ if (CurrentContext.GetApplication("adminserverfirstclienturl") == null)
 XmlDocument xmlApplication = ConfigFile.Read(_physicalApplicationPath + "application.config");
 if (CurrentContext.GetApplication("adminserverurl") == null)
 {
-string strRootUrl = HttpContext.Current.Request.Url.AbsoluteUri;
+string strRootUrl = HttpContext.Current.Request.Url.AbsolutePath;
 if (strRootUrl.IndexOf('?') > -1)
 {
   strRootUrl = strRootUrl.Substring(0, strRootUrl.IndexOf('?'));
@@ -254,7 +254,7 @@ HttpContext.Current.Session["adminserveraccountfullname"] = accountfullname;
 HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 string[] aryArgs = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
 HttpCookie cookie = new HttpCookie("adminserveraccount");
-cookie.Domain = HttpContext.Current.Request.Url.Host == HttpContext.Current.Request.UserHostAddress || aryArgs.Length <= 1 ? "" : "." + aryArgs[aryArgs.Length - 2] + "." + aryArgs[aryArgs.Length - 1];
+cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.IPv4 || HttpContext.Current.Request.Url.HostNameType == UriHostNameType.IPv6 || aryArgs.Length <= 1 ? "" : "." + aryArgs[aryArgs.Length - 2] + "." + aryArgs[aryArgs.Length - 1];
 cookie.Path = "/";
 cookie.Expires = System.DateTime.Now.AddDays(30);
 cookie.HttpOnly = true;
@@ -263,9 +263,9 @@ HttpContext.Current.Response.Cookies.Add(cookie);
 string dataExy = Security.AESEncrypt(accountid + "," + temporaryoperationpassword + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
 if (string.IsNullOrEmpty(CurrentContext.GetApplicationString("adminserverfirstclienturl")) == false)
 {
-HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("adminserverfirstclienturl") + "adminclient.ashx?_action=login&data=" + dataExy + "&backurl=" + System.Web.HttpUtility.UrlEncode(QueryStringbackurl));
+HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("adminserverfirstclienturl") + "adminclient.ashx?_action=login&data=" + dataExy + "&backurl=" + System.Web.HttpUtility.UrlEncode(QueryStringbackurl == null ? null : new Uri(HttpContext.Current.Request.Url, QueryStringbackurl).AbsoluteUri));
 }
-else if (string.IsNullOrEmpty(QueryStringbackurl) == false)
+else if (string.IsNullOrEmpty(QueryStringbackurl) == false && IsWebUrl(QueryStringbackurl))
 {
 HttpContext.Current.Response.Redirect(QueryStringbackurl);
 }
@@ -310,18 +310,22 @@ HttpContext.Current.Session["adminserveraccountfullname"] = null;
 HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 string[] aryArgs = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
 HttpCookie cookie = new HttpCookie("adminserveraccount");
-cookie.Domain = HttpContext.Current.Request.Url.Host == HttpContext.Current.Request.UserHostAddress || aryArgs.Length <= 1 ? "" : "." + aryArgs[aryArgs.Length - 2] + "." + aryArgs[aryArgs.Length - 1];
+cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.IPv4 || HttpContext.Current.Request.Url.HostNameType == UriHostNameType.IPv6 || aryArgs.Length <= 1 ? "" : "." + aryArgs[aryArgs.Length - 2] + "." + aryArgs[aryArgs.Length - 1];
 cookie.Path = "/";
 cookie.Expires = System.DateTime.Now.AddDays(1);
 cookie.HttpOnly = true;
 HttpContext.Current.Response.Cookies.Add(cookie);
 if (string.IsNullOrEmpty(CurrentContext.GetApplicationString("adminserverfirstclienturl")) == false)
 {
-HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("adminserverfirstclienturl") + "adminclient.ashx?_action=exit&backurl=" + System.Web.HttpUtility.UrlEncode(QueryStringbackurl));
+HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("adminserverfirstclienturl") + "adminclient.ashx?_action=exit&backurl=" + System.Web.HttpUtility.UrlEncode(QueryStringbackurl == null ? null : new Uri(HttpContext.Current.Request.Url, QueryStringbackurl).AbsoluteUri));
+}
+else if (string.IsNullOrEmpty(QueryStringbackurl) == false && IsWebUrl(QueryStringbackurl))
+{
+HttpContext.Current.Response.Redirect(QueryStringbackurl);
 }
 else
 {
-HttpContext.Current.Response.Redirect(QueryStringbackurl);
+HttpContext.Current.Response.End();
 }
 }
 break;
