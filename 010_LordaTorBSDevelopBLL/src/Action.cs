@@ -819,6 +819,11 @@ namespace LordaTor.BSDevelop.BLL
 
         public static bool CompileFile(ref string message, ref string compileResultFileName, string physicalBSDevelopPath, string physicalTemplatePath, string physicalBinPath, bool isGenerateSourceFile, string basePath, string fileName, string extension)
         {
+            if (_isCompileing)
+            {
+                message = "编译引擎忙，请稍后再试";
+                return false;
+            }
             try
             {
                 if (!LordaTor.BSDevelop.DAL.Utility.TryConnectionAll(ref message))
