@@ -138,10 +138,10 @@ namespace LordaTor.BSDevelop.BLL
             {
                 for (int ii = 0; ii < directoryInfos.Length; ii++)
                 {
-                    // Only the subfolder's own name is passed as the relative path here, not the
-                    // parent path plus that name. Each level's project name is therefore built
-                    // from that single folder name.
-                    ZipDirectory2(dllName, physicalApplicationPath, physicalBSDevelopPath, physicalBinPath, physicalPath + directoryInfos[ii].Name + "\\", directoryInfos[ii].Name + "\\", zipOutputStream);
+                    // The parent path plus the subfolder's name is passed as the relative path
+                    // here. Each level's project name is therefore built from the full relative
+                    // path.
+                    ZipDirectory2(dllName, physicalApplicationPath, physicalBSDevelopPath, physicalBinPath, physicalPath + directoryInfos[ii].Name + "\\", path + directoryInfos[ii].Name + "\\", zipOutputStream);
                 }
             }
             // Folders without files of their own produce no project. Their subfolders have already
@@ -154,7 +154,7 @@ namespace LordaTor.BSDevelop.BLL
                 // name and the .csproj file name.
                 string space = Text.ToLetters(dllName + "." + path.Replace("\\", ".")).TrimEnd(new char[] { '.' });
                 ArrayList paths = new ArrayList();
-                ZipBinDirectory(dllName, space, physicalApplicationPath, "bin\\Release\\", zipOutputStream);
+                ZipBinDirectory(dllName, space, physicalBinPath, "bin\\Release\\", zipOutputStream);
                 for (int ii = 0; ii < fileInfos.Length; ii++)
                 {
                     ZipFile(space, fileInfos[ii].FullName, fileInfos[ii].Name, zipOutputStream, paths);
@@ -418,9 +418,8 @@ namespace LordaTor.BSDevelop.BLL
             stringBuilder.Append("  </Target>\r\n");
             stringBuilder.Append("  -->\r\n");
             stringBuilder.Append("</Project>\r\n");
-            // Encoding.Default is the machine's ANSI code page. The XML header declares utf-8, so
-            // this only matches when names are plain ASCII.
-            return Encoding.Default.GetBytes(stringBuilder.ToString());
+            // The XML header declares utf-8, so the text is encoded as UTF-8.
+            return Encoding.UTF8.GetBytes(stringBuilder.ToString());
         }
 	}
 }
