@@ -420,11 +420,11 @@ namespace LordaTor.BSDevelop.Web
                 sb.Append("<br/>");
                 sb.Append("<button id=\"controltool\" type=\"button\" onclick=\"Tool();\">隐藏工具箱</button> <button id=\"showdesign\" disabled=\"disabled\" type=\"button\" onclick=\"ShowDesign();\">eqml代码</button><button id=\"showcode\" type=\"button\" onclick=\"ShowCode();\">c#代码</button> <button id=\"preview\" type=\"button\" onclick=\"Preview();\">调试</button><button id=\"save\" type=\"button\" onclick=\"Save();\">保存</button><button id=\"cancel\" type=\"button\" onclick=\"Cancel();\">返回目录</button>");
                 sb.Append("<br/>");
-                sb.Append("<input name=\"BSDevelopPath\" type=\"hidden\" value=\"" + _templatePath + _path + "\"/>");
-                sb.Append("<input name=\"BSDevelopPath2\" type=\"hidden\" value=\"" + _path + "\"/>");
-                sb.Append("<input name=\"BSDevelopPreviewPath\" type=\"hidden\" value=\"" + _previewPath.Replace('\\', '/') + "\"/>");
-                sb.Append("<input name=\"BSDevelopName\" type=\"hidden\" value=\"" + _fileName + "\"/>");
-                sb.Append("<input name=\"BSDevelopExtension\" type=\"hidden\" value=\"" + _extension + "\"/>");
+                sb.Append("<input name=\"BSDevelopPath\" type=\"hidden\" value=\"" + HttpContext.Current.Server.HtmlEncode(_templatePath + _path) + "\"/>");
+                sb.Append("<input name=\"BSDevelopPath2\" type=\"hidden\" value=\"" + HttpContext.Current.Server.HtmlEncode(_path) + "\"/>");
+                sb.Append("<input name=\"BSDevelopPreviewPath\" type=\"hidden\" value=\"" + HttpContext.Current.Server.HtmlEncode(_previewPath.Replace('\\', '/')) + "\"/>");
+                sb.Append("<input name=\"BSDevelopName\" type=\"hidden\" value=\"" + HttpContext.Current.Server.HtmlEncode(_fileName) + "\"/>");
+                sb.Append("<input name=\"BSDevelopExtension\" type=\"hidden\" value=\"" + HttpContext.Current.Server.HtmlEncode(_extension) + "\"/>");
                 sb.Append("<input name=\"BSDevelopAttributes\" type=\"hidden\" value=\"\"/>");
                 sb.Append("</form>");
                 sb.Append("</pre>");
@@ -474,11 +474,11 @@ namespace LordaTor.BSDevelop.Web
                 sb.Append("<br/>");
                 sb.Append("<button id=\"controltool\" type=\"button\" onclick=\"Tool();\">隐藏工具箱</button> <button id=\"showdesign\" disabled=\"disabled\" type=\"button\" onclick=\"ShowDesign();\">eqml代码</button><button id=\"showcode\" type=\"button\" onclick=\"ShowCode();\">c#代码</button> <button id=\"preview\" type=\"button\" onclick=\"Preview();\">调试</button><button type=\"button\" onclick=\"EditAttributes();\">编辑控件属性</button><button id=\"save\" type=\"button\" onclick=\"Save();\">保存</button><button id=\"cancel\" type=\"button\" onclick=\"Cancel();\">返回目录</button>");
                 sb.Append("<br/>");
-                sb.Append("<input name=\"BSDevelopPath\" type=\"hidden\" value=\"" + _templatePath + _path + "\"/>");
-                sb.Append("<input name=\"BSDevelopPath2\" type=\"hidden\" value=\"" + _path + "\"/>");
-                sb.Append("<input name=\"BSDevelopPreviewPath\" type=\"hidden\" value=\"" + _previewPath.Replace('\\', '/') + "\"/>");
-                sb.Append("<input name=\"BSDevelopName\" type=\"hidden\" value=\"" + _fileName + "\"/>");
-                sb.Append("<input name=\"BSDevelopExtension\" type=\"hidden\" value=\"" + _extension + "\"/>");
+                sb.Append("<input name=\"BSDevelopPath\" type=\"hidden\" value=\"" + HttpContext.Current.Server.HtmlEncode(_templatePath + _path) + "\"/>");
+                sb.Append("<input name=\"BSDevelopPath2\" type=\"hidden\" value=\"" + HttpContext.Current.Server.HtmlEncode(_path) + "\"/>");
+                sb.Append("<input name=\"BSDevelopPreviewPath\" type=\"hidden\" value=\"" + HttpContext.Current.Server.HtmlEncode(_previewPath.Replace('\\', '/')) + "\"/>");
+                sb.Append("<input name=\"BSDevelopName\" type=\"hidden\" value=\"" + HttpContext.Current.Server.HtmlEncode(_fileName) + "\"/>");
+                sb.Append("<input name=\"BSDevelopExtension\" type=\"hidden\" value=\"" + HttpContext.Current.Server.HtmlEncode(_extension) + "\"/>");
                 sb.Append("<input name=\"BSDevelopAttributes\" type=\"hidden\" value=\"\"/>");
                 if (_attributeName != null)
                 {
@@ -535,9 +535,9 @@ namespace LordaTor.BSDevelop.Web
                 sb.Append("<br/>");
                 sb.Append("<button type=\"button\" onclick=\"Cancel();\">返回目录</button>");
                 sb.Append("<br/>");
-                sb.Append("<input name=\"BSDevelopPath\" type=\"hidden\" value=\"" + _templatePath + _path + "\"/>");
-                sb.Append("<input name=\"BSDevelopName\" type=\"hidden\" value=\"" + _fileName + "\"/>");
-                sb.Append("<input name=\"BSDevelopExtension\" type=\"hidden\" value=\"" + _extension + "\"/>");
+                sb.Append("<input name=\"BSDevelopPath\" type=\"hidden\" value=\"" + HttpContext.Current.Server.HtmlEncode(_templatePath + _path) + "\"/>");
+                sb.Append("<input name=\"BSDevelopName\" type=\"hidden\" value=\"" + HttpContext.Current.Server.HtmlEncode(_fileName) + "\"/>");
+                sb.Append("<input name=\"BSDevelopExtension\" type=\"hidden\" value=\"" + HttpContext.Current.Server.HtmlEncode(_extension) + "\"/>");
                 sb.Append("</form>");
                 sb.Append("</pre>");
                 sb.Append("</div>");
@@ -582,9 +582,9 @@ namespace LordaTor.BSDevelop.Web
                 sb.Append("<br/>");
                 sb.Append("<button type=\"button\" onclick=\"Save();\">保存</button><button type=\"button\" onclick=\"Cancel();\">返回目录</button>");
                 sb.Append("<br/>");
-                sb.Append("<input name=\"BSDevelopPath\" type=\"hidden\" value=\"" + _templatePath + _path + "\"/>");
-                sb.Append("<input name=\"BSDevelopName\" type=\"hidden\" value=\"" + _fileName + "\"/>");
-                sb.Append("<input name=\"BSDevelopExtension\" type=\"hidden\" value=\"" + _extension + "\"/>");
+                sb.Append("<input name=\"BSDevelopPath\" type=\"hidden\" value=\"" + HttpContext.Current.Server.HtmlEncode(_templatePath + _path) + "\"/>");
+                sb.Append("<input name=\"BSDevelopName\" type=\"hidden\" value=\"" + HttpContext.Current.Server.HtmlEncode(_fileName) + "\"/>");
+                sb.Append("<input name=\"BSDevelopExtension\" type=\"hidden\" value=\"" + HttpContext.Current.Server.HtmlEncode(_extension) + "\"/>");
                 sb.Append("</form>");
                 sb.Append("</pre>");
                 sb.Append("</div>");
