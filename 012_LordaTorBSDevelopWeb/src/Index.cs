@@ -90,7 +90,7 @@ namespace LordaTor.BSDevelop.Web
 
                 if (!CurrentContext.GetSession(ref _view, "view"))
                 {
-                    if (CurrentContext.GetCookie(ref _view, "BSDevelopView", "view"))
+                    if (CurrentContext.GetCookie(ref _view, "BSDevelopView", "view") && (_view == "1" || _view == "2" || _view == "3"))
                     {
                         CurrentContext.WriteSession("view", _view);
                     }
@@ -417,6 +417,10 @@ namespace LordaTor.BSDevelop.Web
                         break;
                     case "view":
                         _view = HttpContext.Current.Request["View"].ToString();
+                        if (_view != "1" && _view != "2" && _view != "3")
+                        {
+                            _view = "1";
+                        }
                         CurrentContext.WriteCookie("BSDevelopView", new string[] { "view" }, new string[] { _view }, DateTime.Now.AddDays(30), HttpContext.Current.Request.ApplicationPath);
                         CurrentContext.WriteSession("view", _view);
                         CurrentContext.WriteResponse(GetData());
