@@ -171,6 +171,11 @@ namespace LordaTor.BSDevelop.Web
                 return false;
             }
         }
+        //转义脚本字符串
+        static string JsEscape(string s)
+        {
+            return s.Replace("\\", "\\\\").Replace("'", "\\'");
+        }
         //创建并输出
         StringBuilder Load()
         {
@@ -200,8 +205,8 @@ namespace LordaTor.BSDevelop.Web
             DirectoryInfo[] dirs = dir.GetDirectories();
             FileInfo[] files = dir.GetFiles();
             builder.Append("[");
-            builder.Append("'" + _path + "'");
-            builder.Append(",'" + _templatePath + _path + "'");
+            builder.Append("'" + JsEscape(_path) + "'");
+            builder.Append(",'" + JsEscape(_templatePath + _path) + "'");
             if (_path != "")
             {
                 builder.Append(",1");
@@ -220,7 +225,7 @@ namespace LordaTor.BSDevelop.Web
                     if (pos != 0)
                         builder.Append(",");
                     pos++;
-                    builder.Append("'" + dirs[i].Name + "'");
+                    builder.Append("'" + JsEscape(dirs[i].Name) + "'");
                 }
             }
 
@@ -233,7 +238,7 @@ namespace LordaTor.BSDevelop.Web
                 {
                     if (i != 0)
                         builder.Append(",");
-                    builder.Append("'" + files[i].Name + "'");
+                    builder.Append("'" + JsEscape(files[i].Name) + "'");
                 }
             }
             else if (string.IsNullOrEmpty(_except))
@@ -246,7 +251,7 @@ namespace LordaTor.BSDevelop.Web
                         if (pos != 0)
                             builder.Append(",");
                         pos++;
-                        builder.Append("'" + files[i].Name + "'");
+                        builder.Append("'" + JsEscape(files[i].Name) + "'");
                     }
                 }
             }
@@ -260,7 +265,7 @@ namespace LordaTor.BSDevelop.Web
                         if (pos != 0)
                             builder.Append(",");
                         pos++;
-                        builder.Append("'" + files[i].Name + "'");
+                        builder.Append("'" + JsEscape(files[i].Name) + "'");
                     }
                 }
             }
