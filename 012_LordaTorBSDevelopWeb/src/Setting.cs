@@ -201,7 +201,7 @@ namespace LordaTor.BSDevelop.Web
                         s.Append("<td><select id=\"connectiontype" + i + "\" name=\"connectiontype\" style=\"width:100px;\"><option value=\"excel\">Excel</option><option value=\"access\">Access</option><option value=\"sqlserver\">SqlServer</option><option value=\"mysql\">MySql</option><option value=\"oracle\" selected>Oracle</option></select></td>");
 
                     }
-                    s.Append("<td><input id=\"connectionstring" + i + "\" name=\"connectionstring\" maxlength=\"500\" value=\"" + connectionstrings[i] + "\" style=\"width:99%;\"/></td>");
+                    s.Append("<td><input id=\"connectionstring" + i + "\" name=\"connectionstring\" maxlength=\"500\" value=\"" + HttpUtility.HtmlAttributeEncode(connectionstrings[i]) + "\" style=\"width:99%;\"/></td>");
                     s.Append("<td><button type=\"button\" onclick=\"SetConnectionString(" + i + ")\">生成连接字符串</button></td>");
                     s.Append("<td><button type=\"button\" onclick=\"TestConnection(" + i + ")\">测试</button></td>");
 
