@@ -488,7 +488,7 @@ namespace LordaTor.CMS
 		public static int GetArticleCount(string keyword,string order,int top)
 		{
 			CMSArticle.DAL.Article a =new CMSArticle.DAL.Article();
-			return a.GetCount(false,true,true,true);
+			return a.GetCount(false,true,true,true,keyword,null,null);
 		}
 		public static int GetArticleCount(int siteID,bool isReadChildSite,string order,int top)
 		{
@@ -644,7 +644,7 @@ namespace LordaTor.CMS
 		public static DataTable GetArticleTop(string keyword,string order,int top)
 		{
 			CMSArticle.DAL.Article a =new CMSArticle.DAL.Article();
-			return a.GetTop(false,true,true,true,order,top);
+			return a.GetTop(false,true,true,true,keyword,null,null,order,top);
 		}
 		public static DataTable GetArticleTop(int siteID,bool isReadChildSite,string order,int top)
 		{
@@ -1008,7 +1008,7 @@ namespace LordaTor.CMS
 		public static int GetQuoteCount(string keyword,string order,int top)
 		{
 			CMSQuote.DAL.Quote a =new CMSQuote.DAL.Quote();
-			return a.GetCount(false,true,true,true);
+			return a.GetCount(false,true,true,true,keyword,null,null);
 		}
 		/// <summary>
 		/// Site-scoped quote count. siteID and isReadChildSite precede the fixed flags.
@@ -1161,7 +1161,7 @@ namespace LordaTor.CMS
 		public static DataTable GetQuoteTop(string keyword,string order,int top)
 		{
 			CMSQuote.DAL.Quote a =new CMSQuote.DAL.Quote();
-			return a.GetTop(false,true,true,true,order,top);
+			return a.GetTop(false,true,true,true,keyword,null,null,order,top);
 		}
 		public static DataTable GetQuoteTop(int siteID,bool isReadChildSite,string order,int top)
 		{
