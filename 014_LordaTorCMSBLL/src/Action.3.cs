@@ -415,6 +415,7 @@ namespace LordaTor.CMS.BLL
                     #endregion
 
                     int oldParentID = channel.GetParentID(siteID, id);
+                    bool oldIsOpened = channel.GetIsOpened(siteID, id);
 
                     #region 提交事务
                     // The transaction starts only after every check has passed. Each return above
@@ -466,7 +467,7 @@ namespace LordaTor.CMS.BLL
                     LordaTor.CMS.DAL.Utilty.CommitTransaction(siteID, transactionNumber);
 
                     //关闭频道时取消发布
-                    if (!isOpened && channel.GetIsOpened(siteID, id))
+                    if (!isOpened && oldIsOpened)
                     {
                         // Unpublishing runs after commit and outside the transaction. Its message
                         // is replaced by the success text below, so its outcome is not reported to
