@@ -229,11 +229,12 @@ namespace LordaTor.CMS.BLL
                         siteID = System.Convert.ToInt32(siteDt.Rows[i]["ID"]);
                         htmlVirtualIO = new LordaTor.FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, System.Convert.ToInt32(siteDt.Rows[i]["HtmlServerID"]));
                         wapHtmlVirtualIO = new LordaTor.FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, System.Convert.ToInt32(siteDt.Rows[i]["WapHtmlServerID"]));
-                        // This flag stays false for every site after this one in the loop, because
-                        // it is not reset for each site.
+                        // Channel withdrawal is switched off for this site only when neither
+                        // server has a channel folder; later sites start from the requested flag.
+                        bool isUnPublishSiteChannel = isUnPublishChannel;
                         if (!htmlVirtualIO.ExistsDirectory("channel/") && !wapHtmlVirtualIO.ExistsDirectory("channel/"))
                         {
-                            isUnPublishChannel = false;
+                            isUnPublishSiteChannel = false;
                         }
                         if (isUnPublishContent)
                         {
@@ -284,7 +285,7 @@ namespace LordaTor.CMS.BLL
                             for (int j = 0; j < channelDt.Rows.Count; j++)
                             {
                                 channelID = System.Convert.ToInt32(channelDt.Rows[j]["ID"]);
-                                if (isUnPublishChannel)
+                                if (isUnPublishSiteChannel)
                                 {
                                     if (htmlVirtualIO.ExistsDirectory("channel/" + channelID + "/"))
                                     {
