@@ -63,11 +63,11 @@ namespace LordaTor.CMS.BLL
                         wapHtmlWrite = new VirtualIO(physicalApplicationPath, siteID, System.Convert.ToInt32(siteTable.Rows[i]["WapHtmlServerID"]));
 
                         // When neither server has a channel folder, channel deletion is switched
-                        // off. Because the parameter itself is overwritten, it also stays off for
-                        // every later site in siteTable.
+                        // off for this site only.
+                        bool isUnPublishSiteChannel = isUnPublishChannel;
                         if (!htmlWrite.ExistsDirectory("channel/") && !wapHtmlWrite.ExistsDirectory("channel/"))
                         {
-                            isUnPublishChannel = false;
+                            isUnPublishSiteChannel = false;
                         }
 
                         if (isUnPublishContent)
@@ -136,7 +136,7 @@ namespace LordaTor.CMS.BLL
                                 channelID = System.Convert.ToInt32(channelTable.Rows[j]["ID"]);
                                 // The channel list is always queried. Folders are only deleted
                                 // when channel deletion is still on.
-                                if (isUnPublishChannel)
+                                if (isUnPublishSiteChannel)
                                 {                                    
                                     if (htmlWrite.ExistsDirectory("channel/" + channelID + "/"))
                                     {
