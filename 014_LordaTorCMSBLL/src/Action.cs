@@ -762,6 +762,7 @@ namespace LordaTor.CMS.BLL
                     }
                     // Read before the update, since Update may change the stored parent.
                     oldParentID = dalSite.GetParentID(id);
+                    bool oldIsOpened = dalSite.GetIsOpened(id);
                     //开始事务
                     LordaTor.CMS.DAL.Utilty.BeginTransaction(connectionID);
                     // Moving a site to another parent needs its position handled in both parents;
@@ -799,7 +800,7 @@ namespace LordaTor.CMS.BLL
                     //提交事务
                     LordaTor.CMS.DAL.Utilty.CommitTransaction(connectionID);
 
-                    if (!isOpened && isOpened != dalSite.GetIsOpened(id))
+                    if (!isOpened && isOpened != oldIsOpened)
                     {
                         // Unpublishing happens after commit and outside the transaction, so its
                         // failure does not roll back the saved data; its message is replaced by
@@ -1075,6 +1076,7 @@ namespace LordaTor.CMS.BLL
                             return false;
                         }
                         accountID = dalAccount.GetID(email);
+                        LordaTor.CMS.DAL.Utilty.BeginTransaction(connectionID);
                         dalManager.Add(siteID, accountID);
                     }
                     else
@@ -1092,6 +1094,7 @@ namespace LordaTor.CMS.BLL
                             message = email + " 对应的账号已经是该站管理员,不能重复添加";
                             return false;
                         }
+                        LordaTor.CMS.DAL.Utilty.BeginTransaction(connectionID);
                         //edior->manager  
                         if (dalEditor.Exists(siteID, accountID))
                         {
