@@ -830,9 +830,9 @@ namespace LordaTor.CMS.BLL
 			code.Append("    public class Site" + "\r\n");
 			code.Append("    {" + "\r\n");
 			code.Append(memberCode);
-			// _result is a static field shared by every call and every thread using the generated
+			// _result is a static field kept separately for each thread using the generated
 			// class.
-			code.Append("    private static System.Text.StringBuilder _result = null;" + "\r\n");
+			code.Append("    [System.ThreadStatic] private static System.Text.StringBuilder _result = null;" + "\r\n");
 			code.Append("    public static System.Text.StringBuilder GenerateStaticPage(ref string fileName, ref int pageCount, string applicationPath, string baseFileName, string templatePath, string language, int siteID, int pageNo)" + "\r\n");
 			code.Append("    {" + "\r\n");
 			code.Append("        switch(templatePath)" + "\r\n");
@@ -873,7 +873,7 @@ namespace LordaTor.CMS.BLL
 			code.Append("    public class Channel" + "\r\n");
 			code.Append("    {" + "\r\n");
 			code.Append(memberCode);
-			code.Append("    private static System.Text.StringBuilder _result = null;" + "\r\n");
+			code.Append("    [System.ThreadStatic] private static System.Text.StringBuilder _result = null;" + "\r\n");
 			code.Append("    public static System.Text.StringBuilder GenerateStaticPage(ref string fileName, ref int pageCount, string applicationPath, string baseFileName, string templatePath, string language, int siteID, int channelID, int pageNo)" + "\r\n");
 			code.Append("    {" + "\r\n");
 			code.Append("        switch(templatePath)" + "\r\n");
@@ -910,7 +910,7 @@ namespace LordaTor.CMS.BLL
 			code.Append("    public class Article" + "\r\n");
 			code.Append("    {" + "\r\n");
 			code.Append(memberCode);
-			code.Append("    private static System.Text.StringBuilder _result = null;" + "\r\n");
+			code.Append("    [System.ThreadStatic] private static System.Text.StringBuilder _result = null;" + "\r\n");
 			code.Append("    public static System.Text.StringBuilder GenerateStaticPage(ref string fileName, ref int pageCount, string applicationPath, string baseFileName, string templatePath, string language, int siteID, int channelID, int id, int pageNo)" + "\r\n");
 			code.Append("    {" + "\r\n");
 			code.Append("        switch(templatePath)" + "\r\n");
