@@ -166,11 +166,10 @@ namespace LordaTor.CMS.DAL
 
 							Model.Channel model = null;
 							decimal number = 0;
-							// The empty per-site containers are registered before any row is read.
-							// If a row fails to convert, the site stays cached with whatever rows
-							// were already added.
-							_data.Add(siteID, new System.Collections.Generic.SortedList<int, System.Collections.Generic.SortedList<decimal, Model.Channel>>());
-							_dataIndex.Add(siteID, new System.Collections.Generic.Dictionary<int, Model.Channel>());
+							// The per-site containers are filled locally and registered only after
+							// every row is read. If a row fails to convert, the site is not cached.
+							System.Collections.Generic.SortedList<int, System.Collections.Generic.SortedList<decimal, Model.Channel>> data = new System.Collections.Generic.SortedList<int, System.Collections.Generic.SortedList<decimal, Model.Channel>>();
+							System.Collections.Generic.Dictionary<int, Model.Channel> dataIndex = new System.Collections.Generic.Dictionary<int, Model.Channel>();
 
 							if (result != null)
 							{
@@ -206,20 +205,22 @@ namespace LordaTor.CMS.DAL
 									model.WapSearchArticleTemplatePath = result.Rows[index]["WapSearchArticleTemplatePath"].ToString();
 									// A duplicate ID makes Dictionary.Add throw, which sends
 									// control to the catch block below.
-									_dataIndex[siteID].Add(model.ID, model);
-									if (!_data[siteID].ContainsKey(model.ParentID))
+									dataIndex.Add(model.ID, model);
+									if (!data.ContainsKey(model.ParentID))
 									{
-										_data[siteID].Add(model.ParentID, new System.Collections.Generic.SortedList<decimal, Model.Channel>());
+										data.Add(model.ParentID, new System.Collections.Generic.SortedList<decimal, Model.Channel>());
 									}
 									// Sort key example: TopNumber 3 and ID 42 give 3.0000000042.
 									// Any int ID is below 10000000000, so the fraction stays under
 									// 1. Siblings with equal TopNumber are therefore unique and
 									// ordered by ID.
 									number = model.TopNumber + (decimal)model.ID / 10000000000M;
-									_data[siteID][model.ParentID].Add(number, model);
+									data[model.ParentID].Add(number, model);
 								}
 								result.Dispose();
 							}
+							_data.Add(siteID, data);
+							_dataIndex.Add(siteID, dataIndex);
 						}
 						catch (Exception ex)
 						{
@@ -263,7 +264,7 @@ namespace LordaTor.CMS.DAL
 									strSql.Append("ID integer not null,");
 									strSql.Append("ParentID integer not null,");
 									strSql.Append("FullName nvarchar(50) not null,");
-									strSql.Append("Type byte not null,");
+									strSql.Append(conn.Type == ConnectionType.SqlClient ? "Type tinyint not null," : "Type byte not null,");
 									strSql.Append("RootPath nvarchar(50) null,");
 									strSql.Append("Url varchar(255) null,");
 									strSql.Append("WapUrl varchar(255) null,");
@@ -1613,7 +1614,7 @@ namespace LordaTor.CMS.DAL
 		public string GetWapUrl(int siteID, int id)
 		{
 			Model.Channel model = (Model.Channel)_dataIndex[siteID][id];
-			if (string.IsNullOrEmpty(model.Url))
+			if (string.IsNullOrEmpty(model.WapUrl))
 			{
 				if (model.IsOpened)
 				{
@@ -2078,7 +2079,7 @@ namespace LordaTor.CMS.DAL
 					System.Collections.Generic.List<int> idList = new System.Collections.Generic.List<int>();
 					// idList is the path from the child of rootID down to id, so idList[0] is the
 					// top branch to expand. In mode 4 the path ends at id's parent.
-					if (mode == 3)
+					if (mode == 2 || mode == 3)
 					{
 						model = _dataIndex[siteID][id];
 						while (model != null)
@@ -2098,7 +2099,7 @@ namespace LordaTor.CMS.DAL
 					{
 						// Mode 4 starts at id's parent, so id's siblings are shown without
 						// expanding id itself.
-						model = _dataIndex[siteID][_dataIndex[siteID][id].ParentID];
+						model = _dataIndex[siteID][id].ParentID > 0 ? _dataIndex[siteID][_dataIndex[siteID][id].ParentID] : null;
 						while (model != null)
 						{
 							idList.Insert(0, model.ID);
@@ -2144,9 +2145,9 @@ namespace LordaTor.CMS.DAL
 						{
 							row["ChildCount"] = 0;
 						}
-						// Only the top branch on the selected path is unfolded. Modes 1 and 2
-						// leave idList empty, so indexing idList[0] there needs a non-empty list.
-						row["IsFolded"] = (model.ID != idList[0]);
+						// Only the top branch on the selected path is unfolded. Mode 1 unfolds
+						// every child; a top-level id leaves idList empty in mode 4, every child folded.
+						row["IsFolded"] = (mode != 1 && (idList.Count == 0 || model.ID != idList[0]));
 						row["Depth"] = 1;
 						result.Rows.Add(row);
 						// Mode 1 expands every child. Mode 2 expands only the branch on the path,
@@ -2171,7 +2172,7 @@ namespace LordaTor.CMS.DAL
 						}
 						else if (mode == 4)
 						{
-							if (model.ID == idList[0] && model.ID != id)
+							if (idList.Count > 0 && model.ID == idList[0] && model.ID != id)
 							{
 								GetTree(result, siteID, model.ID, idList, 2);
 							}
