@@ -84,10 +84,10 @@ namespace LordaTor.CMS.DAL
                         catch (Exception ex)
                         {
                             // flag becomes true only when no table name matches "editor" plus the
-                            // site ID in lower case; a null name list also counts as missing.
+                            // site ID in lower case; a null or empty name list also counts as missing.
                             bool flag = false;
                             string[] tableNames = conn.ShowTablesAndViews();
-                            if (tableNames == null)
+                            if (tableNames == null || tableNames.Length == 0)
                             {
                                 flag = true;
                             }
@@ -99,9 +99,7 @@ namespace LordaTor.CMS.DAL
                                     {
                                         break;
                                     }
-                                    // Reaching the last name without a match sets flag; an empty
-                                    // name array leaves flag false and the original error is
-                                    // rethrown.
+                                    // Reaching the last name without a match sets flag.
                                     if (i == (tableNames.Length - 1))
                                     {
                                         flag = true;
