@@ -207,16 +207,19 @@ namespace LordaTor.CMS.DAL
             );
             conn.Insert(strSql);
 
-            if (!_dataIndex[siteID].ContainsKey(channelID))
+            lock (_dataLock)
             {
-                _dataIndex[siteID].Add(channelID, new SortedList<int, List<byte>>());
-                _dataIndex[siteID][channelID].Add(accountID, new List<byte>());
+                if (!_dataIndex[siteID].ContainsKey(channelID))
+                {
+                    _dataIndex[siteID].Add(channelID, new SortedList<int, List<byte>>());
+                    _dataIndex[siteID][channelID].Add(accountID, new List<byte>());
+                }
+                else if (!_dataIndex[siteID][channelID].ContainsKey(accountID))
+                {
+                    _dataIndex[siteID][channelID].Add(accountID, new List<byte>());
+                }
+                _dataIndex[siteID][channelID][accountID].Add(operation);
             }
-            else if (!_dataIndex[siteID][channelID].ContainsKey(accountID))
-            {
-                _dataIndex[siteID][channelID].Add(accountID, new List<byte>());
-            }
-            _dataIndex[siteID][channelID][accountID].Add(operation);
         }
 
         public int Delete(int siteID, int channelID, int accountID, byte operation)
@@ -230,9 +233,12 @@ namespace LordaTor.CMS.DAL
             // Removing the last operation leaves an empty list under the account. Exists and
             // GetChannelIDs return false or skip it, but GetOperations still returns the account
             // key.
-            if (_dataIndex[siteID].ContainsKey(channelID) && _dataIndex[siteID][channelID].ContainsKey(accountID))
+            lock (_dataLock)
             {
-                _dataIndex[siteID][channelID][accountID].Remove(operation);
+                if (_dataIndex[siteID].ContainsKey(channelID) && _dataIndex[siteID][channelID].ContainsKey(accountID))
+                {
+                    _dataIndex[siteID][channelID][accountID].Remove(operation);
+                }
             }
             return rows;
         }
@@ -247,7 +253,10 @@ namespace LordaTor.CMS.DAL
             Connection conn = GetConnection(siteID);
             string strSql = SqlString.DropTable(conn.Type, "Permissions" + siteID);
             conn.DropTable(strSql);
-            _dataIndex.Remove(siteID);
+            lock (_dataLock)
+            {
+                _dataIndex.Remove(siteID);
+            }
         }
         public int DeleteByChannelID(int siteID, int channelID)
         {
@@ -255,9 +264,12 @@ namespace LordaTor.CMS.DAL
             Connection conn = GetConnection(siteID);
             string strSql = SqlString.Delete(conn.Type, "Permissions" + siteID, "ChannelID=" + FieldValue.Int(conn.Type, channelID));
             int rows = conn.Delete(strSql);
-            if (_dataIndex[siteID].ContainsKey(channelID))
+            lock (_dataLock)
             {
-                _dataIndex[siteID].Remove(channelID);
+                if (_dataIndex[siteID].ContainsKey(channelID))
+                {
+                    _dataIndex[siteID].Remove(channelID);
+                }
             }
             return rows;
         }
@@ -271,11 +283,14 @@ namespace LordaTor.CMS.DAL
             Connection conn = GetConnection(siteID);
             string strSql = SqlString.Delete(conn.Type, "Permissions" + siteID, "ChannelID in(" + FieldValue.Ints(conn.Type, channelIDs) + ")");
             int rows = conn.Delete(strSql);
-            for (int i = 0; i < channelIDs.Length; i++)
+            lock (_dataLock)
             {
-                if (_dataIndex[siteID].ContainsKey(channelIDs[i]))
+                for (int i = 0; i < channelIDs.Length; i++)
                 {
-                    _dataIndex[siteID].Remove(channelIDs[i]);
+                    if (_dataIndex[siteID].ContainsKey(channelIDs[i]))
+                    {
+                        _dataIndex[siteID].Remove(channelIDs[i]);
+                    }
                 }
             }
             return rows;
@@ -290,12 +305,15 @@ namespace LordaTor.CMS.DAL
 
             // Each channel only removes the account key. Channels left with no accounts stay in
             // the cache.
-            int count = _dataIndex[siteID].Count;
-            if (count > 0)
+            lock (_dataLock)
             {
-                for (int i = 0; i < count; i++)
+                int count = _dataIndex[siteID].Count;
+                if (count > 0)
                 {
-                    _dataIndex[siteID].Values[i].Remove(accountID);
+                    for (int i = 0; i < count; i++)
+                    {
+                        _dataIndex[siteID].Values[i].Remove(accountID);
+                    }
                 }
             }
             return rows;
@@ -303,7 +321,10 @@ namespace LordaTor.CMS.DAL
         public bool Exists(int siteID, int channelID, int accountID, byte operation)
         {
             Load(siteID);
-            return _dataIndex[siteID].ContainsKey(channelID) && _dataIndex[siteID][channelID].ContainsKey(accountID) && _dataIndex[siteID][channelID][accountID].Contains(operation);
+            lock (_dataLock)
+            {
+                return _dataIndex[siteID].ContainsKey(channelID) && _dataIndex[siteID][channelID].ContainsKey(accountID) && _dataIndex[siteID][channelID][accountID].Contains(operation);
+            }
         }
 
         /// <summary>
@@ -312,14 +333,17 @@ namespace LordaTor.CMS.DAL
         public bool Exists(int siteID, int accountID, byte operation)
         {
             Load(siteID);
-            int count = _dataIndex[siteID].Count;
-            if (count > 0)
+            lock (_dataLock)
             {
-                for (int i = 0; i < count; i++)
+                int count = _dataIndex[siteID].Count;
+                if (count > 0)
                 {
-                    if (_dataIndex[siteID].Values[i].ContainsKey(accountID) && _dataIndex[siteID].Values[i][accountID].Contains(operation))
+                    for (int i = 0; i < count; i++)
                     {
-                        return true;
+                        if (_dataIndex[siteID].Values[i].ContainsKey(accountID) && _dataIndex[siteID].Values[i][accountID].Contains(operation))
+                        {
+                            return true;
+                        }
                     }
                 }
             }
@@ -333,10 +357,11 @@ namespace LordaTor.CMS.DAL
         public int[] GetChannelIDs(int siteID, int accountID, byte operation)
         {
             Load(siteID);
-            int count = _dataIndex[siteID].Count;
-            if (count > 0)
+            List<int> channelIDList = new List<int>();
+            int count;
+            lock (_dataLock)
             {
-                List<int> channelIDList = new List<int>();
+                count = _dataIndex[siteID].Count;
                 for (int i = 0; i < count; i++)
                 {
                     if (_dataIndex[siteID].Values[i].ContainsKey(accountID) && _dataIndex[siteID].Values[i][accountID].Contains(operation))
@@ -344,6 +369,9 @@ namespace LordaTor.CMS.DAL
                         channelIDList.Add(_dataIndex[siteID].Keys[i]);
                     }
                 }
+            }
+            if (count > 0)
+            {
                 if (channelIDList.Count > 0)
                 {
                     return channelIDList.ToArray();
@@ -366,13 +394,16 @@ namespace LordaTor.CMS.DAL
         public SortedList<int, List<byte>> GetOperations(int siteID, int channelID)
         {
             Load(siteID);
-            if(_dataIndex[siteID].ContainsKey(channelID))
+            lock (_dataLock)
             {
-                return _dataIndex[siteID][channelID];
-            }
-            else
-            {
-                return null;
+                if(_dataIndex[siteID].ContainsKey(channelID))
+                {
+                    return _dataIndex[siteID][channelID];
+                }
+                else
+                {
+                    return null;
+                }
             }
         }
     }
