@@ -533,10 +533,10 @@ namespace LordaTor.CMS.DAL
 					DataRow row = null;
 					string[] parts = null;
 					string[] ids = null;
-					// For modes 3 and 4, path runs from the child of rootID down to id (mode 3) or
+					// For modes 2, 3 and 4, path runs from the child of rootID down to id (modes 2 and 3) or
 					// down to id's parent (mode 4). path[0] is the top-level branch to expand.
 					List<int> path = new List<int>();
-					if(mode == 3)
+					if(mode == 2 || mode == 3)
 					{
 						model = _dataIndex[id];
 						while(model != null)
@@ -602,7 +602,7 @@ namespace LordaTor.CMS.DAL
 							row["Url"] = "#";
 							row["WapUrl"] = "#";
 						}
-						row["IsFolded"] = (model.ID == path[0]) ? false : true;
+						row["IsFolded"] = (mode == 1) ? false : ((model.ID == path[0]) ? false : true);
 						row["Depth"] = 1;
 						if(_data.ContainsKey(model.ID))
 						{
@@ -733,8 +733,7 @@ namespace LordaTor.CMS.DAL
 				for(int i = 0; i < count; i++)
 				{
 					model = list.Values[i];
-					// The site equal to the last path entry is not added at this level.
-					if(model.ID != path[path.Count - 1])
+					// Every site at this level is added, including the last path entry.
 					{
 						row = result.NewRow();
 						row["ID"] = model.ID;
@@ -863,7 +862,7 @@ namespace LordaTor.CMS.DAL
 					string[] parts = null;
 					string[] ids = null;
 					List<int> path = new List<int>();
-					if(mode == 3)
+					if(mode == 2 || mode == 3)
 					{
 						model = _dataIndex[id];
 						while(model != null)
@@ -929,7 +928,7 @@ namespace LordaTor.CMS.DAL
 							row["Url"] = "#";
 							row["WapUrl"] = "#";
 						}
-						row["IsFolded"] = (model.ID == path[0]) ? false : true;
+						row["IsFolded"] = (mode == 1) ? false : ((model.ID == path[0]) ? false : true);
 						row["Depth"] = 1;
 						if(_data.ContainsKey(model.ID))
 						{
