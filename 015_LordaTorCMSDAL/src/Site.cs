@@ -244,15 +244,14 @@ namespace LordaTor.CMS.DAL
 							// original exception is rethrown.
 							bool isNotExistsTable = false;
 							string[] tableNames = connection.ShowTablesAndViews();
-							if(tableNames == null)
+							if(tableNames == null || tableNames.Length == 0)
 							{
 								isNotExistsTable = true;
 							}
 							else
 							{
 								// The flag is set only when the last name is reached without a
-								// match. An empty array skips the loop, leaves the flag false and
-								// rethrows.
+								// match. An empty array is treated above as a missing table.
 								for(int i = 0; i < tableNames.Length; i++)
 								{
 									if(tableNames[i].ToLower() == "site")
