@@ -8,9 +8,10 @@ namespace LordaTor.CMS.Template {
 		public class Article
 		{
 				/// <summary>
-				/// Static and shared across calls, like the buffers in the site and channel
+				/// Static but held per thread; otherwise like the buffers in the site and channel
 				/// generators.
 				/// </summary>
+				[System.ThreadStatic]
 				private static System.Text.StringBuilder _result;
 				public static System.Text.StringBuilder GenerateStaticPage(ref string fileName,ref int pageCount,string applicationPath,string baseFileName,string templatePath,string language,int siteID,int channelID,int id,int pageNo)
 				{
@@ -42,6 +43,7 @@ namespace LordaTor.CMS.Template {
 										catch(ThreadAbortException e)
 										{
 											_result=ArticlePage.Result;
+											Thread.ResetAbort();
 										}
 										// Article text split into pages yields the page count
 										// here, for example a body broken into three pages gives
@@ -69,6 +71,7 @@ namespace LordaTor.CMS.Template {
 										catch(ThreadAbortException e)
 										{
 											_result=ArticleChannelPage.Result;
+											Thread.ResetAbort();
 										}
 										if(ArticleChannelPage._dataPaging1!=null)
 										{
@@ -92,6 +95,7 @@ namespace LordaTor.CMS.Template {
 										catch(ThreadAbortException e)
 										{
 											_result=IndexPage.Result;
+											Thread.ResetAbort();
 										}
 										break;
 								case "quotechannel.esp":
@@ -106,6 +110,7 @@ namespace LordaTor.CMS.Template {
 										catch(ThreadAbortException e)
 										{
 											_result=QuoteChannelPage.Result;
+											Thread.ResetAbort();
 										}
 										if(QuoteChannelPage._dataPaging1!=null)
 										{
@@ -131,6 +136,7 @@ namespace LordaTor.CMS.Template {
 										catch(ThreadAbortException e)
 										{
 											_result=wapArticlePage.Result;
+											Thread.ResetAbort();
 										}
 										if(wapArticlePage._stringPaging1!=null)
 										{
@@ -153,6 +159,7 @@ namespace LordaTor.CMS.Template {
 										catch(ThreadAbortException e)
 										{
 											_result=wapArticleChannelPage.Result;
+											Thread.ResetAbort();
 										}
 										if(wapArticleChannelPage._dataPaging1!=null)
 										{
@@ -175,6 +182,7 @@ namespace LordaTor.CMS.Template {
 										catch(ThreadAbortException e)
 										{
 											_result=wapIndexPage.Result;
+											Thread.ResetAbort();
 										}
 										break;
 								case "wapquotechannel.esp":
@@ -189,6 +197,7 @@ namespace LordaTor.CMS.Template {
 										catch(ThreadAbortException e)
 										{
 											_result=wapQuoteChannelPage.Result;
+											Thread.ResetAbort();
 										}
 										if(wapQuoteChannelPage._dataPaging1!=null)
 										{
