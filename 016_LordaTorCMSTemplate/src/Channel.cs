@@ -8,9 +8,10 @@ namespace LordaTor.CMS.Template {
 		public class Channel
 		{
 				/// <summary>
-				/// Shared static result buffer; it is overwritten by each call, so the returned
-				/// builder belongs to this call only until the next one starts.
+				/// Per-thread static result buffer; it is overwritten by each call on the same thread,
+				/// so the returned builder belongs to this call only until that thread's next call starts.
 				/// </summary>
+				[System.ThreadStatic]
 				private static System.Text.StringBuilder _result;
 				public static System.Text.StringBuilder GenerateStaticPage(ref string fileName,ref int pageCount,string applicationPath,string baseFileName,string templatePath,string language,int siteID,int channelID,int pageNo)
 				{
