@@ -8,9 +8,10 @@ namespace LordaTor.CMS.Template {
 		public class Site
 		{
 				/// <summary>
-				/// One static buffer is shared by every call and every thread, so concurrent calls
-				/// can overwrite each other's result before it is returned.
+				/// Static but held per thread, like the buffers in the channel and article generators,
+				/// so concurrent calls do not overwrite each other's result.
 				/// </summary>
+				[System.ThreadStatic]
 				private static System.Text.StringBuilder _result;
 				public static System.Text.StringBuilder GenerateStaticPage(ref string fileName,ref int pageCount,string applicationPath,string baseFileName,string templatePath,string language,int siteID,int pageNo)
 				{
@@ -37,6 +38,7 @@ namespace LordaTor.CMS.Template {
 										catch(ThreadAbortException e)
 										{
 											_result=IndexPage.Result;
+											Thread.ResetAbort();
 										}
 										break;
 								case "wapindex.esp":
@@ -50,6 +52,7 @@ namespace LordaTor.CMS.Template {
 										catch(ThreadAbortException e)
 										{
 											_result=wapIndexPage.Result;
+											Thread.ResetAbort();
 										}
 										break;
 								// Any other template name is not valid for a site page, so the
