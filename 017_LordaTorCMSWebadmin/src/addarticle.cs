@@ -243,11 +243,11 @@ namespace LordaTor.CMS.Web.admin
 				if (tempFirst)
 				{
 					tempFirst = false;
-					tempUrl += "id=" + QueryStringid;
+					tempUrl += "id=" + HttpUtility.UrlEncode(QueryStringid);
 				}
 				else
 				{
-					tempUrl += "&id=" + QueryStringid;
+					tempUrl += "&id=" + HttpUtility.UrlEncode(QueryStringid);
 				}
 			}
 			if (!tempFirst)
