@@ -229,8 +229,8 @@ HttpContext.Current.Response.Cookies.Add(cookie);
         }
         /// <summary>
         /// The parameter named by key is left out. The rest are joined with "&amp;", and a trailing
-        /// "&amp;" is added when any was written, so the caller can append more. Only channelid is
-        /// URL-encoded.
+        /// "&amp;" is added when any was written, so the caller can append more. Only channelid, id
+        /// and parentid are URL-encoded.
         /// </summary>
         private string GetBaseUrl(string key)
         {
@@ -256,20 +256,20 @@ HttpContext.Current.Response.Cookies.Add(cookie);
             if(isEmpty)
             {
             isEmpty=false;
-            url+="id="+QueryStringid;
+            url+="id="+HttpUtility.UrlEncode(QueryStringid);
             }
             else
-            url+="&id="+QueryStringid;
+            url+="&id="+HttpUtility.UrlEncode(QueryStringid);
             }
             if(key!="parentid"&&QueryStringparentid!=null)
             {
             if(isEmpty)
             {
             isEmpty=false;
-            url+="parentid="+QueryStringparentid;
+            url+="parentid="+HttpUtility.UrlEncode(QueryStringparentid);
             }
             else
-            url+="&parentid="+QueryStringparentid;
+            url+="&parentid="+HttpUtility.UrlEncode(QueryStringparentid);
             }
             if(!isEmpty)url+="&";
             return url;
