@@ -215,11 +215,11 @@ namespace LordaTor.CMS.Web.admin
 					if(isQueryUrl)
 					{
 						isQueryUrl=false;
-						url+="id="+QueryStringid;
+						url+="id="+HttpUtility.UrlEncode(QueryStringid);
 					}
 					else
 					{
-						url+="&id="+QueryStringid;
+						url+="&id="+HttpUtility.UrlEncode(QueryStringid);
 					}
 				}
 			}
@@ -231,11 +231,11 @@ namespace LordaTor.CMS.Web.admin
 					if(isQueryUrl)
 					{
 						isQueryUrl=false;
-						url+="parentid="+QueryStringparentid;
+						url+="parentid="+HttpUtility.UrlEncode(QueryStringparentid);
 					}
 					else
 					{
-						url+="&parentid="+QueryStringparentid;
+						url+="&parentid="+HttpUtility.UrlEncode(QueryStringparentid);
 					}
 				}
 			}
@@ -643,7 +643,7 @@ namespace LordaTor.CMS.Web.admin
 		private void DataRow1(StringBuilder result)
 		{
 			
-			_dataRow1=LordaTor.CMS.BLL.Utility.GetSite(int.Parse(QueryStringparentid));
+			_dataRow1=QueryStringparentid!=null?LordaTor.CMS.BLL.Utility.GetSite(int.Parse(QueryStringparentid)):null;
 			if(_dataRow1!=null)
 			{
 				result.Append("\r\n<table>\r\n<tr><td>站点名称:</td><td><input name=\"fullname\" maxlength=\"50\" value=\"\" class=\"textbox\"/></td></tr>\r\n<tr>\r\n<td>站点模式:</td>\r\n<td>\r\n<select name=\"mode\">\r\n<option value=\"1\"");
