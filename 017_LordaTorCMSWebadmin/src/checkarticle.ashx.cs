@@ -681,8 +681,8 @@ namespace LordaTor.CMS.Web.admin
 						}
 						else if(adminServerUrl[0] == '/')
 						{
-							applicationUrl.Substring( applicationUrl.IndexOf("://") + 3);
-							adminServerUrl = applicationUrl.Substring( 0, applicationUrl.IndexOf("://") + 3) + applicationUrl.Substring( 0, applicationUrl.IndexOf('/')) + adminServerUrl;
+							string hostPart = applicationUrl.Substring( applicationUrl.IndexOf("://") + 3);
+							adminServerUrl = applicationUrl.Substring( 0, applicationUrl.IndexOf("://") + 3) + hostPart.Substring( 0, hostPart.IndexOf('/')) + adminServerUrl;
 						}
 						else
 						{
@@ -714,8 +714,8 @@ namespace LordaTor.CMS.Web.admin
 						}
 						else if(userServerUrl[0] == '/')
 						{
-							applicationUrl.Substring( applicationUrl.IndexOf("://") + 3);
-							userServerUrl = applicationUrl.Substring( 0, applicationUrl.IndexOf("://") + 3) + applicationUrl.Substring( 0, applicationUrl.IndexOf('/')) + userServerUrl;
+							string hostPart = applicationUrl.Substring( applicationUrl.IndexOf("://") + 3);
+							userServerUrl = applicationUrl.Substring( 0, applicationUrl.IndexOf("://") + 3) + hostPart.Substring( 0, hostPart.IndexOf('/')) + userServerUrl;
 						}
 						else
 						{
@@ -1360,7 +1360,7 @@ namespace LordaTor.CMS.Web.admin
 		{
 			StringBuilder result = new StringBuilder();
 			result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["NoPassedReason"].ToString());
-			return System.Web.HttpUtility.HtmlEncode(result.ToString());
+			return System.Web.HttpUtility.HtmlEncode(System.Web.HttpUtility.JavaScriptStringEncode(result.ToString()));
 		}
 		
 		private void DataPagingRows1Row2(StringBuilder result)
@@ -1539,7 +1539,7 @@ namespace LordaTor.CMS.Web.admin
 		{
 			StringBuilder result = new StringBuilder();
 			result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["NoPassedReason"].ToString());
-			return System.Web.HttpUtility.HtmlEncode(result.ToString());
+			return System.Web.HttpUtility.HtmlEncode(System.Web.HttpUtility.JavaScriptStringEncode(result.ToString()));
 		}
 		
 		//%% 数据行1区
