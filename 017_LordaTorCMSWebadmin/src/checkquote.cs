@@ -117,7 +117,7 @@ namespace LordaTor.CMS.Web.admin
 			if(QueryStringpageno!=null)
 				_requestpageno=QueryStringpageno;
 			if(Formpageno!=null)
-				_requestpageno=string.Join(",",Formpageno);
+				_requestpageno=HttpUtility.UrlEncode(string.Join(",",Formpageno));
 			_Url=GetBaseUrl(null);
 			_typeUrl=GetBaseUrl("type")+"type";
 			__actionUrl=GetBaseUrl("_action")+"_action";
@@ -174,11 +174,11 @@ namespace LordaTor.CMS.Web.admin
 				if(isFirst)
 				{
 					isFirst=false;
-					url+="id="+QueryStringid;
+					url+="id="+HttpUtility.UrlEncode(QueryStringid);
 				}
 				else
 				{
-					url+="&id="+QueryStringid;
+					url+="&id="+HttpUtility.UrlEncode(QueryStringid);
 				}
 			}
 			if(key!="promptdata"&&QueryStringpromptdata!=null)
