@@ -474,7 +474,7 @@ namespace LordaTor.CMS.Web.admin
         result.Append(";\r\n");
       }
       result.Append("\r\nmenu.add(0,-1,\"");
-      result.Append(this._dataRow1["FullName"].ToString());
+      result.Append(HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(this._dataRow1["FullName"].ToString())));
       result.Append("\",false,\"addchannel.ashx?siteid=");
       result.Append(this.QueryStringsiteid);
       result.Append("&parentid=0&_id=0\");\r\nmenu.show();\r\nmenu.getChildren(0);\r\n</script>\r\n</div>\r\n</body>\r\n</html>\r\n");
