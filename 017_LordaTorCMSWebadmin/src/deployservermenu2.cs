@@ -520,7 +520,7 @@ DataTable2(result);result.Append("\r\n<div id=\"dtree\" class=\"dtree\">\r\n<scr
 			result.Append(";\r\n");
 			}
 			result.Append("\r\nmenu.add(0,-1,\"");
-			result.Append(_dataRow1["FullName"].ToString());
+			result.Append(System.Web.HttpUtility.JavaScriptStringEncode(System.Web.HttpUtility.HtmlEncode(_dataRow1["FullName"].ToString())));
 			result.Append("\",false,\"addserver.ashx?siteid=");
 			result.Append(QueryStringsiteid);
 			result.Append("\");\r\nmenu.show();\r\nmenu.getChildren(0);\r\n</script>\r\n</div>\r\n</body>\r\n</html>\r\n");_dataRow1.Table.Dispose();
