@@ -558,7 +558,7 @@ result.Append(_Url);
 					result.Append(";\r\n");
 				}
 				result.Append("\r\nmenu.add(0,-1,\"");
-				result.Append(_dataRow1["FullName"].ToString());
+				result.Append(HttpUtility.HtmlEncode(_dataRow1["FullName"].ToString()).Replace("\\", "\\\\").Replace("\r", "\\r").Replace("\n", "\\n"));
 				result.Append("\",false);\r\nmenu.show();\r\nmenu.getChildren(0);\r\n</script>\r\n</div>\r\n</body>\r\n</html>\r\n");
 				_dataRow1.Table.Dispose();
 				_dataRow1 = null;
