@@ -924,7 +924,7 @@ adminServerUrl=url+_applicationPath;
 }
 else if(adminServerUrl[0]=='/')
 {
-adminServerUrl=url.Substring(0,url.IndexOf("://")+3)+url.Substring(0,url.IndexOf('/'))+adminServerUrl;
+adminServerUrl=url.Substring(0,url.IndexOf('/',url.IndexOf("://")+3))+adminServerUrl;
 }
 else if(adminServerUrl.IndexOf(":")<0)
 {
@@ -947,7 +947,7 @@ userServerUrl=url+_applicationPath;
 }
 else if(userServerUrl[0]=='/')
 {
-userServerUrl=url.Substring(0,url.IndexOf("://")+3)+url.Substring(0,url.IndexOf('/'))+userServerUrl;
+userServerUrl=url.Substring(0,url.IndexOf('/',url.IndexOf("://")+3))+userServerUrl;
 }
 else if(userServerUrl.IndexOf(":")<0)
 {
