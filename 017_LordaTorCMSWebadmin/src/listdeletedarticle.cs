@@ -334,10 +334,10 @@ namespace LordaTor.CMS.Web.admin
 			}
 			if(key!="id"&&this.QueryStringid!=null){
 				if(!isFirst){
-					url=url+"&id="+this.QueryStringid;
+					url=url+"&id="+HttpUtility.UrlEncode(this.QueryStringid);
 				}else {
 					isFirst=false;
-					url=url+"id="+this.QueryStringid;
+					url=url+"id="+HttpUtility.UrlEncode(this.QueryStringid);
 				}
 			}
 			if(key!="type"&&this.QueryStringtype!=null){
@@ -358,10 +358,10 @@ namespace LordaTor.CMS.Web.admin
 			}
 			if(key!="pageno"&&this._requestpageno!=null){
 				if(!isFirst){
-					url=url+"&pageno="+this._requestpageno;
+					url=url+"&pageno="+HttpUtility.UrlEncode(this._requestpageno);
 				}else {
 					isFirst=false;
-					url=url+"pageno="+this._requestpageno;
+					url=url+"pageno="+HttpUtility.UrlEncode(this._requestpageno);
 				}
 			}
 			if(!isFirst){
@@ -451,8 +451,8 @@ namespace LordaTor.CMS.Web.admin
 					}
 				}else {
 					if(this.QueryStringid!=null){
-						if(!isFirst){url=url+"&id="+this.QueryStringid;
-						}else {isFirst=false;url=url+"id="+this.QueryStringid;}
+						if(!isFirst){url=url+"&id="+HttpUtility.UrlEncode(this.QueryStringid);
+						}else {isFirst=false;url=url+"id="+HttpUtility.UrlEncode(this.QueryStringid);}
 					}
 				}
 				if(key=="type"){
@@ -805,7 +805,7 @@ namespace LordaTor.CMS.Web.admin
 					result.Append(@"
 </td>
 <td>"	);
-					result.Append(this._dataPaging.Value.Rows[this._dataPagingRows1RowIndex]["CreateAccountName"].ToString());
+					result.Append(HttpUtility.HtmlEncode(this._dataPaging.Value.Rows[this._dataPagingRows1RowIndex]["CreateAccountName"].ToString()));
 					result.Append(	@"</td>
 <td>"	);
 					result.Append(HtmlEncode3());
@@ -978,7 +978,7 @@ namespace LordaTor.CMS.Web.admin
 					result.Append(@"
 </td>
 <td>"	);
-					result.Append(this._dataPaging.Value.Rows[this._dataPagingRows1RowIndex]["CreateAccountName"].ToString());
+					result.Append(HttpUtility.HtmlEncode(this._dataPaging.Value.Rows[this._dataPagingRows1RowIndex]["CreateAccountName"].ToString()));
 					result.Append(	@"</td>
 <td>"	);
 					result.Append(HtmlEncode5());
