@@ -228,11 +228,11 @@ namespace LordaTor.CMS.Web.admin
                 if (url_isfirst)
                 {
                     url_isfirst = false;
-                    url += "id=" + QueryStringid;
+                    url += "id=" + HttpUtility.UrlEncode(QueryStringid);
                 }
                 else
                 {
-                    url += "&id=" + QueryStringid;
+                    url += "&id=" + HttpUtility.UrlEncode(QueryStringid);
                 }
             }
             if (key != "type"  && QueryStringtype != null)
@@ -264,11 +264,11 @@ namespace LordaTor.CMS.Web.admin
                 if (url_isfirst)
                 {
                     url_isfirst = false;
-                    url += "pageno=" + _requestpageno;
+                    url += "pageno=" + HttpUtility.UrlEncode(_requestpageno);
                 }
                 else
                 {
-                    url += "&pageno=" + _requestpageno;
+                    url += "&pageno=" + HttpUtility.UrlEncode(_requestpageno);
                 }
             }
             if (!url_isfirst)
@@ -555,11 +555,11 @@ namespace LordaTor.CMS.Web.admin
                 if (url_isfirst)
                 {
                     url_isfirst = false;
-                    url += "pageno=" + _requestpageno;
+                    url += "pageno=" + HttpUtility.UrlEncode(_requestpageno);
                 }
                 else
                 {
-                    url += "&pageno=" + _requestpageno;
+                    url += "&pageno=" + HttpUtility.UrlEncode(_requestpageno);
                 }
             }
             return url;
