@@ -207,7 +207,7 @@ namespace LordaTor.CMS.Web.admin {
       bool urlIsFirst = true;
       if ((key != "id") && (QueryStringid != null)) {
         urlIsFirst = false;
-        url += "id=" + QueryStringid;
+        url += "id=" + System.Web.HttpUtility.UrlEncode(QueryStringid);
       }
       if ((key != "siteid") && (QueryStringsiteid != null)) {
         if (urlIsFirst) {
@@ -257,10 +257,10 @@ namespace LordaTor.CMS.Web.admin {
       if ((key != "pageno") && (_requestpageno != null)) {
         if (urlIsFirst) {
           urlIsFirst = false;
-          url += "pageno=" + _requestpageno;
+          url += "pageno=" + System.Web.HttpUtility.UrlEncode(_requestpageno);
         }
         else {
-          url += "&pageno=" + _requestpageno;
+          url += "&pageno=" + System.Web.HttpUtility.UrlEncode(_requestpageno);
         }
       }
       if (!urlIsFirst) {
@@ -379,7 +379,7 @@ namespace LordaTor.CMS.Web.admin {
         }
         else if (QueryStringid != null) {
           urlIsFirst = false;
-          url += "id=" + QueryStringid;
+          url += "id=" + System.Web.HttpUtility.UrlEncode(QueryStringid);
         }
         if (key == "siteid") {
           if (value != null) {
@@ -495,10 +495,10 @@ namespace LordaTor.CMS.Web.admin {
         else if (_requestpageno != null) {
           if (urlIsFirst) {
             urlIsFirst = false;
-            url += "pageno=" + _requestpageno;
+            url += "pageno=" + System.Web.HttpUtility.UrlEncode(_requestpageno);
           }
           else {
-            url += "&pageno=" + _requestpageno;
+            url += "&pageno=" + System.Web.HttpUtility.UrlEncode(_requestpageno);
           }
         }
         return url;
