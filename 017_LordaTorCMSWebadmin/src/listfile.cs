@@ -208,7 +208,7 @@ result.Append("\r\n<!DOCTYPE html PUBLIC \"-//W3C//DTD XHTML 1.0 Transitional//E
 if (QueryStringheight != null)
 {
 result.Append("\r\n<style>.dataview .main{height:");
-result.Append(QueryStringheight);
+result.Append(System.Web.HttpUtility.HtmlEncode(QueryStringheight));
 result.Append("px;}</style>\r\n");
 }
 result.Append("\r\n</head>\r\n<body>\r\n<form name=\"list\" method=\"post\" enctype=\"multipart/form-data\">\r\n<div class=\"dataview\">\r\n");
@@ -327,11 +327,11 @@ if (key != "maximagewidth" && _requestmaximagewidth != null)
 if (first)
 {
 first = false;
-result = result + ("maximagewidth=" + _requestmaximagewidth);
+result = result + ("maximagewidth=" + System.Web.HttpUtility.UrlEncode(_requestmaximagewidth));
 }
 else
 {
-result = result + ("&maximagewidth=" + _requestmaximagewidth);
+result = result + ("&maximagewidth=" + System.Web.HttpUtility.UrlEncode(_requestmaximagewidth));
 }
 }
 if (key != "maximageheight" && _requestmaximageheight != null)
@@ -339,11 +339,11 @@ if (key != "maximageheight" && _requestmaximageheight != null)
 if (first)
 {
 first = false;
-result = result + ("maximageheight=" + _requestmaximageheight);
+result = result + ("maximageheight=" + System.Web.HttpUtility.UrlEncode(_requestmaximageheight));
 }
 else
 {
-result = result + ("&maximageheight=" + _requestmaximageheight);
+result = result + ("&maximageheight=" + System.Web.HttpUtility.UrlEncode(_requestmaximageheight));
 }
 }
 if (key != "watermarkmode" && _requestwatermarkmode != null)
@@ -351,11 +351,11 @@ if (key != "watermarkmode" && _requestwatermarkmode != null)
 if (first)
 {
 first = false;
-result = result + ("watermarkmode=" + _requestwatermarkmode);
+result = result + ("watermarkmode=" + System.Web.HttpUtility.UrlEncode(_requestwatermarkmode));
 }
 else
 {
-result = result + ("&watermarkmode=" + _requestwatermarkmode);
+result = result + ("&watermarkmode=" + System.Web.HttpUtility.UrlEncode(_requestwatermarkmode));
 }
 }
 if (!first)
@@ -753,11 +753,11 @@ else if (_requestmaximagewidth != null)
 if (first)
 {
 first = false;
-result = result + ("maximagewidth=" + _requestmaximagewidth);
+result = result + ("maximagewidth=" + System.Web.HttpUtility.UrlEncode(_requestmaximagewidth));
 }
 else
 {
-result = result + ("&maximagewidth=" + _requestmaximagewidth);
+result = result + ("&maximagewidth=" + System.Web.HttpUtility.UrlEncode(_requestmaximagewidth));
 }
 }
 if (key == "maximageheight")
@@ -780,11 +780,11 @@ else if (_requestmaximageheight != null)
 if (first)
 {
 first = false;
-result = result + ("maximageheight=" + _requestmaximageheight);
+result = result + ("maximageheight=" + System.Web.HttpUtility.UrlEncode(_requestmaximageheight));
 }
 else
 {
-result = result + ("&maximageheight=" + _requestmaximageheight);
+result = result + ("&maximageheight=" + System.Web.HttpUtility.UrlEncode(_requestmaximageheight));
 }
 }
 if (key == "watermarkmode")
@@ -807,11 +807,11 @@ else if (_requestwatermarkmode != null)
 if (first)
 {
 first = false;
-result = result + ("watermarkmode=" + _requestwatermarkmode);
+result = result + ("watermarkmode=" + System.Web.HttpUtility.UrlEncode(_requestwatermarkmode));
 }
 else
 {
-result = result + ("&watermarkmode=" + _requestwatermarkmode);
+result = result + ("&watermarkmode=" + System.Web.HttpUtility.UrlEncode(_requestwatermarkmode));
 }
 }
 return result;
@@ -1084,7 +1084,7 @@ result.Append(QueryStringsiteid);
 result.Append("-");
 result.Append(QueryStringserverid);
 result.Append("}\"+encodeURI(path),encodeURI(url));\r\nreturn false;\r\n}\r\nreturn true;\r\n}\r\n</script>\r\n<h2 id=\"title\">/");
-result.Append(_readTop1Path);
+result.Append(System.Web.HttpUtility.HtmlEncode(_readTop1Path));
 result.Append("</h2><hr/>\r\n");
 if (!string.IsNullOrEmpty(_readTop1Path))
 {
@@ -1137,7 +1137,7 @@ _readTop1 = null;
 else
 {
 result.Append("\r\n<h2 id=\"title\">/");
-result.Append(_readTop1Path);
+result.Append(System.Web.HttpUtility.HtmlEncode(_readTop1Path));
 result.Append("</h2><hr/>\r\n");
 if (!string.IsNullOrEmpty(_readTop1Path))
 {
@@ -1207,7 +1207,7 @@ result.Append("</a>");
 private void AppendUploadControls(System.Text.StringBuilder result)
 {
 result.Append("\r\n<input type=\"file\" id=\"file\" name=\"file\" size=\"20\" onChange=\"CheckUpload('file','");
-result.Append(QueryStringextension);
+result.Append(System.Web.HttpUtility.HtmlAttributeEncode(System.Web.HttpUtility.JavaScriptStringEncode(QueryStringextension)));
 result.Append("');\"/>\r\n<button type=\"button\" id=\"upload\" disabled=\"disabled\" onclick=\"document.list.action='");
 result.Append(__actionUrl);
 result.Append("=uploadfile';document.list.submit();\">上传</button>");
@@ -1224,9 +1224,9 @@ result.Append("<label for=\"originalname\">原名</label>\r\n");
 private void AppendImageOptions(System.Text.StringBuilder result)
 {
 result.Append("<br/>\r\n<label>上传图片处理:</label>\r\n<label>压缩宽度:</label><input name=\"maximagewidth\" value=\"");
-result.Append(_requestmaximagewidth);
+result.Append(System.Web.HttpUtility.HtmlAttributeEncode(_requestmaximagewidth));
 result.Append("\" size=\"4\" maxlength=\"4\"/>\r\n<label>压缩高度:</label><input name=\"maximageheight\" value=\"");
-result.Append(_requestmaximageheight);
+result.Append(System.Web.HttpUtility.HtmlAttributeEncode(_requestmaximageheight));
 result.Append("\" size=\"4\" maxlength=\"4\"/>\r\n<select name=\"watermarkmode\">\r\n");
 string[] watermarkModes = { "不加水印", "左上角水印", "左下角水印", "居中水印", "右上角水印", "右下角水印" };
 for (int i = 0; i < watermarkModes.Length; i++)
