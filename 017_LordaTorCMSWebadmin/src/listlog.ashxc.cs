@@ -977,9 +977,9 @@ public class listlog:IDisposable
             result.Append("\r\n<td class=\"title\">");
             result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString());
             result.Append("</td>\r\n<td>");
-            result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["FullName"].ToString());
+            result.Append(HttpUtility.HtmlEncode(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["FullName"].ToString()));
             result.Append("</td>\r\n<td>");
-            result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["Email"].ToString());
+            result.Append(HttpUtility.HtmlEncode(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["Email"].ToString()));
             result.Append("</td>\r\n<td>\r\n");
             _choose2IsBreak=false;
             result.Append("\r\n");
@@ -1051,9 +1051,9 @@ public class listlog:IDisposable
             result.Append("\r\n<td class=\"title\">");
             result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString());
             result.Append("</td>\r\n<td>");
-            result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["FullName"].ToString());
+            result.Append(HttpUtility.HtmlEncode(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["FullName"].ToString()));
             result.Append("</td>\r\n<td>");
-            result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["Email"].ToString());
+            result.Append(HttpUtility.HtmlEncode(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["Email"].ToString()));
             result.Append("</td>\r\n<td>\r\n");
             _choose4IsBreak=false;
             result.Append("\r\n");
