@@ -945,9 +945,9 @@ namespace LordaTor.CMS.Web.admin
 			result.Append("\r\n<tr>\r\n<td class=\"title\">");
 			result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString());
 			result.Append("</td>\r\n<td>");
-			result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["FullName"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["FullName"].ToString()));
 			result.Append("</td>\r\n<td>");
-			result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["Email"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["Email"].ToString()));
 			result.Append("</td>\r\n<td>\r\n");
 			_choose1IsBreak = false;
 			result.Append("\r\n");
@@ -1024,9 +1024,9 @@ namespace LordaTor.CMS.Web.admin
 			result.Append("\r\n<tr class=\"stripe\">\r\n<td class=\"title\">");
 			result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString());
 			result.Append("</td>\r\n<td>");
-			result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["FullName"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["FullName"].ToString()));
 			result.Append("</td>\r\n<td>");
-			result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["Email"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["Email"].ToString()));
 			result.Append("</td>\r\n<td>\r\n");
 			_choose2IsBreak = false;
 			result.Append("\r\n");
