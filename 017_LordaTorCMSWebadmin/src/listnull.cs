@@ -844,7 +844,7 @@ namespace LordaTor.CMS.Web.admin
 					result.Append(QueryStringsiteid);
 					result.Append("&channelid=");
 					result.Append(QueryStringchannelid);
-					result.Append("\" target=\"_blank\">WEB</a>/<a href=\"preview.ashx?type=1&iswap=true&siteid=");
+					result.Append("\" target=\"_blank\">WEB</a>/<a href=\"preview.ashx?type=2&iswap=true&siteid=");
 					result.Append(QueryStringsiteid);
 					result.Append("&channelid=");
 					result.Append(QueryStringchannelid);
