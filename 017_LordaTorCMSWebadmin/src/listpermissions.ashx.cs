@@ -155,7 +155,7 @@ namespace LordaTor.CMS.Web.admin
 				_requestpageno=string.Join(",",Formpageno);
 			}
 			_Url=GetBaseUrl(null);
-			_accountidUrl=GetBaseUrl("accountid")+"accountid";
+			_accountidUrl=GetBaseUrl("accountid")+"_token="+GetActionToken()+"&accountid";
 			StringBuilder result=this.Result;
 			if(result.Length>0)result.Remove(0,result.Length);
 			if(QueryStringsiteid!=null&&QueryStringid!=null)
@@ -297,11 +297,11 @@ namespace LordaTor.CMS.Web.admin
 				if(isQueryString)
 				{
 					isQueryString=false;
-					url+="accountid="+QueryStringaccountid;
+					url+="accountid="+HttpUtility.UrlEncode(QueryStringaccountid);
 				}
 				else
 				{
-					url+="&accountid="+QueryStringaccountid;
+					url+="&accountid="+HttpUtility.UrlEncode(QueryStringaccountid);
 				}
 			}
 			if(key!="order"&&QueryStringorder!=null)
@@ -345,11 +345,11 @@ namespace LordaTor.CMS.Web.admin
 				if(isQueryString)
 				{
 					isQueryString=false;
-					url+="pageno="+_requestpageno;
+					url+="pageno="+HttpUtility.UrlEncode(_requestpageno);
 				}
 				else
 				{
-					url+="&pageno="+_requestpageno;
+					url+="&pageno="+HttpUtility.UrlEncode(_requestpageno);
 				}
 			}
 			if(!isQueryString)
@@ -597,11 +597,11 @@ namespace LordaTor.CMS.Web.admin
 					if(isQueryString)
 					{
 						isQueryString=false;
-						url+="accountid="+QueryStringaccountid;
+						url+="accountid="+HttpUtility.UrlEncode(QueryStringaccountid);
 					}
 					else
 					{
-						url+="&accountid="+QueryStringaccountid;
+						url+="&accountid="+HttpUtility.UrlEncode(QueryStringaccountid);
 					}
 				}
 				if(key=="order")
@@ -705,11 +705,11 @@ namespace LordaTor.CMS.Web.admin
 					if(isQueryString)
 					{
 						isQueryString=false;
-						url+="pageno="+_requestpageno;
+						url+="pageno="+HttpUtility.UrlEncode(_requestpageno);
 					}
 					else
 					{
-						url+="&pageno="+_requestpageno;
+						url+="&pageno="+HttpUtility.UrlEncode(_requestpageno);
 					}
 				}
 				return url;
@@ -874,7 +874,7 @@ namespace LordaTor.CMS.Web.admin
 		{
 			result.Append(@"
 ");
-			if(QueryString_action!=null)
+			if(QueryString_action!=null&&HttpContext.Current.Request.QueryString["_token"]==GetActionToken())
 			{
 				switch(QueryString_action)
 				{
@@ -886,6 +886,16 @@ namespace LordaTor.CMS.Web.admin
 						break;
 				}
 			}
+		}
+		private string GetActionToken()
+		{
+			string token=HttpContext.Current.Session["listpermissionstoken"] as string;
+			if(token==null)
+			{
+				token=Guid.NewGuid().ToString("N");
+				HttpContext.Current.Session["listpermissionstoken"]=token;
+			}
+			return token;
 		}
 		#endregion
 		#region DataRow1
@@ -1208,9 +1218,9 @@ namespace LordaTor.CMS.Web.admin
 			result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString());
 			result.Append(@"</td>
 <td title=""Email:");
-			result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["Email"].ToString());
+			result.Append(HttpUtility.HtmlAttributeEncode(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["Email"].ToString()));
 			result.Append(@""">");
-			result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["FullName"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["FullName"].ToString()));
 			result.Append(@"</td>
 ");
 			if(LordaTor.Convert.ToBool(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["IsOpened"]))
@@ -1495,9 +1505,9 @@ namespace LordaTor.CMS.Web.admin
 			result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString());
 			result.Append(@"</td>
 <td title=""Email:");
-			result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["Email"].ToString());
+			result.Append(HttpUtility.HtmlAttributeEncode(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["Email"].ToString()));
 			result.Append(@""">");
-			result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["FullName"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["FullName"].ToString()));
 			result.Append(@"</td>
 ");
 			if(LordaTor.Convert.ToBool(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["IsOpened"]))
