@@ -302,11 +302,11 @@ result.Append(@"
             if(segmentIsClosed)
             {
                 segmentIsClosed = false;
-                url += "mincreatedate=" + _requestmincreatedate;
+                url += "mincreatedate=" + HttpUtility.UrlEncode(_requestmincreatedate);
             }
             else
             {
-                url += "&mincreatedate=" + _requestmincreatedate;
+                url += "&mincreatedate=" + HttpUtility.UrlEncode(_requestmincreatedate);
             }
         }
         if(key != "maxcreatedate" && _requestmaxcreatedate != null)
@@ -817,11 +817,11 @@ result.Append(@"
                     if(segmentIsClosed)
                     {
                         segmentIsClosed = false;
-                        url += "mincreatedate=" + _requestmincreatedate;
+                        url += "mincreatedate=" + HttpUtility.UrlEncode(_requestmincreatedate);
                     }
                     else
                     {
-                        url += "&mincreatedate=" + _requestmincreatedate;
+                        url += "&mincreatedate=" + HttpUtility.UrlEncode(_requestmincreatedate);
                     }
                 }
             }
