@@ -133,11 +133,11 @@ namespace LordaTor.CMS.Web.admin
 				if(isfirst)
 				{
 					isfirst=false;
-					url+="id="+QueryStringid;
+					url+="id="+HttpUtility.UrlEncode(QueryStringid);
 				}
 				else
 				{
-					url+="&id="+QueryStringid;
+					url+="&id="+HttpUtility.UrlEncode(QueryStringid);
 				}
 			}
 			if(!isfirst)
