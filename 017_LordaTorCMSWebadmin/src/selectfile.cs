@@ -552,7 +552,7 @@ while(_readTop1.Rows.Count>_readTop1Rows1RowIndex) {
 		}
 		private bool BeginReadTop1() {
 			_readTop1RootPath=QueryStringrootpath;
-_readTop1RootPath=_readTop1RootPath.Trim();
+_readTop1RootPath=(_readTop1RootPath??"").Trim();
 if(_readTop1RootPath=="") {
 	// 空即代表网站目录
 	_readTop1RootPath=_directoryPath;
@@ -649,10 +649,10 @@ if(IsInsideFolder(_readTop1PhysicalRootPath,_readTop1PhysicalPath)) {
 		}
 		private void ReadTop1Rows1Row1 (StringBuilder result) {  result.Append ( "\r\n" ); 
  if(!(bool)(_readTop1.Rows[_readTop1Rows1RowIndex]["isfile"])) { 
- result.Append ( "\r\n<label><a href=\"" ); result.Append ( _pathUrl ); result.Append ( "=" ); result.Append ( UrlEncode2() ); result.Append ( "\" target=\"_self\" title=\"" ); result.Append ( _readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString() ); result.Append ( "&#13;创建时间:" ); result.Append ( _readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString() ); result.Append ( "&#13;\">" ); result.Append ( _readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString() ); result.Append ( "</a></label>\r\n" ); 
+ result.Append ( "\r\n<label><a href=\"" ); result.Append ( _pathUrl ); result.Append ( "=" ); result.Append ( UrlEncode2() ); result.Append ( "\" target=\"_self\" title=\"" ); result.Append ( HttpUtility.HtmlAttributeEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()) ); result.Append ( "&#13;创建时间:" ); result.Append ( _readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString() ); result.Append ( "&#13;\">" ); result.Append ( HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()) ); result.Append ( "</a></label>\r\n" ); 
  }  result.Append ( "\r\n" ); 
  if((bool)(_readTop1.Rows[_readTop1Rows1RowIndex]["isfile"])) { 
- result.Append ( "\r\n<label><a href=\"" ); result.Append ( HttpUtility.HtmlAttributeEncode(_readTop1RootPath) ); result.Append ( _readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString() ); result.Append ( "\" target=\"_blank\" title=\"" ); result.Append ( _readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString() ); result.Append ( "&#13;修改时间:" ); result.Append ( _readTop1.Rows[_readTop1Rows1RowIndex]["lastwritetime"].ToString() ); result.Append ( "&#13;大小:" ); result.Append ( GetLength((int)(_readTop1.Rows[_readTop1Rows1RowIndex]["length"])) ); result.Append ( "\" onclick=\"return F('" ); result.Append ( _readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString() ); result.Append ( "');\">" ); result.Append ( _readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString() ); result.Append ( "</a></label>\r\n" ); 
+ result.Append ( "\r\n<label><a href=\"" ); result.Append ( HttpUtility.HtmlAttributeEncode(_readTop1RootPath) ); result.Append ( HttpUtility.HtmlAttributeEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString()) ); result.Append ( "\" target=\"_blank\" title=\"" ); result.Append ( HttpUtility.HtmlAttributeEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()) ); result.Append ( "&#13;修改时间:" ); result.Append ( _readTop1.Rows[_readTop1Rows1RowIndex]["lastwritetime"].ToString() ); result.Append ( "&#13;大小:" ); result.Append ( GetLength((int)(_readTop1.Rows[_readTop1Rows1RowIndex]["length"])) ); result.Append ( "\" onclick=\"return F('" ); result.Append ( HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString())) ); result.Append ( "');\">" ); result.Append ( HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()) ); result.Append ( "</a></label>\r\n" ); 
  }  result.Append ( "\r\n" ); 
 		}
 		private string UrlEncode2() {
