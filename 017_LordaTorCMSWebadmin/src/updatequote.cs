@@ -570,9 +570,9 @@ namespace LordaTor.CMS.Web.admin
                         {
                             if ((server_url[0] == '/'))
                             {
-                                url.Substring((url.IndexOf("://") + 3));
+                                string host = url.Substring((url.IndexOf("://") + 3));
                                 server_url = (url.Substring(0, (url.IndexOf("://") + 3)) 
-                                            + (url.Substring(0, url.IndexOf('/')) + server_url));
+                                            + (host.Substring(0, host.IndexOf('/')) + server_url));
                             }
                             else
                             {
@@ -603,9 +603,9 @@ namespace LordaTor.CMS.Web.admin
                         {
                             if ((server_url[0] == '/'))
                             {
-                                url.Substring((url.IndexOf("://") + 3));
+                                string host = url.Substring((url.IndexOf("://") + 3));
                                 server_url = (url.Substring(0, (url.IndexOf("://") + 3)) 
-                                            + (url.Substring(0, url.IndexOf('/')) + server_url));
+                                            + (host.Substring(0, host.IndexOf('/')) + server_url));
                             }
                             else
                             {
@@ -1500,7 +1500,7 @@ namespace LordaTor.CMS.Web.admin
             // The checks run on the trimmed text, but whatever is returned is the untrimmed
             // original.
             string trimmed = url.Trim();
-            if (!(trimmed.StartsWith("//") || trimmed.StartsWith("\\\\") || trimmed.StartsWith("/\\")))
+            if (!(trimmed.StartsWith("//") || trimmed.StartsWith("\\\\") || trimmed.StartsWith("/\\") || trimmed.StartsWith("\\/")))
             {
                 int colon = trimmed.IndexOf(':');
                 int end = trimmed.IndexOfAny(new char[] { '/', '?', '#' });
