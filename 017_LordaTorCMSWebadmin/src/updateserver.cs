@@ -513,7 +513,10 @@ namespace LordaTor.CMS.Web.admin
 						}
 						break;
 					case("deleteserver"):
-						this._actionResult=LordaTor.FileServer.BLL.Action.DeleteServer(ref this._message, int.Parse(QueryStringsiteid), int.Parse(QueryStringid));
+						if(HttpContext.Current.Request.QueryString["token"]==this.GetActionToken())
+						{
+							this._actionResult=LordaTor.FileServer.BLL.Action.DeleteServer(ref this._message, int.Parse(QueryStringsiteid), int.Parse(QueryStringid));
+						}
 						break;
 				}
 			}
@@ -567,7 +570,9 @@ namespace LordaTor.CMS.Web.admin
 				result.Append(QueryStringsiteid);
 				result.Append("\" target=\"_self\">新建文件服务器</a>");if(Convert.ToInt32(_dataRow1["ID"])!=1 && Convert.ToInt32(_dataRow1["ID"])!=2 && Convert.ToInt32(_dataRow1["ID"])!=3 && Convert.ToInt32(_dataRow1["ID"])!=4 && Convert.ToInt32(_dataRow1["ID"])!=5){ result.Append("&nbsp;&nbsp;<a href=\"#\" onclick=\"UrlActionConfirm('删除','");
 				result.Append(this.__actionUrl);
-				result.Append("=deleteserver')\">删除</a>");}result.Append("</td></tr>\r\n</table>\r\n</form>\r\n");
+				result.Append("=deleteserver&token=");
+				result.Append(this.GetActionToken());
+				result.Append("')\">删除</a>");}result.Append("</td></tr>\r\n</table>\r\n</form>\r\n");
 				_dataRow1.Table.Dispose();
 				_dataRow1=null;
 			}
@@ -601,6 +606,21 @@ namespace LordaTor.CMS.Web.admin
 			StringBuilder stringBuilder=new StringBuilder();
 			stringBuilder.Append(_dataRow1["RootPath"].ToString());
 			return HttpUtility.HtmlEncode(stringBuilder.ToString());
+		}
+		private string GetActionToken()
+		{
+			string token=HttpContext.Current.Session["updateserveractiontoken"] as string;
+			if(token==null)
+			{
+				byte[] bytes=new byte[16];
+				using(RandomNumberGenerator rng=RandomNumberGenerator.Create())
+				{
+					rng.GetBytes(bytes);
+				}
+				token=BitConverter.ToString(bytes).Replace("-", "");
+				HttpContext.Current.Session["updateserveractiontoken"]=token;
+			}
+			return token;
 		}
 
 	}
