@@ -1132,7 +1132,7 @@ namespace LordaTor.CMSArticle.BLL
                 bool tisPassed;
                 for (var i = 0; i < siteIDs.Length; i++)
                 {
-                    dtQuote = bllQuote.GetTop(siteIDs[i], @"{$site" + siteIDs[i] + @"}" + tcreateDate.Value.Year + @"/" + tcreateDate.Value.Month + @"-" + tcreateDate.Value.Day + @"/3_" + tcreateDate.Value.Hour + tcreateDate.Value.Minute + tcreateDate.Value.Second + @"_" + id + @".shtml");
+                    dtQuote = bllQuote.GetTop(siteIDs[i], @"{$site" + siteID + @"}" + tcreateDate.Value.Year + @"/" + tcreateDate.Value.Month + @"-" + tcreateDate.Value.Day + @"/3_" + tcreateDate.Value.Hour + tcreateDate.Value.Minute + tcreateDate.Value.Second + @"_" + id + @".shtml");
                     if (dtQuote != null)
                     {
                         for (var j = 0; j < dtQuote.Rows.Count; j++)
@@ -1168,7 +1168,7 @@ namespace LordaTor.CMSArticle.BLL
                             ttags = tags;
                             tisChecked = Convert.ToBool(dtQuote.Rows[j]["IsChecked"]);
                             tisPassed = Convert.ToBool(dtQuote.Rows[j]["IsPassed"]);
-                            if (bllChannel.GetIsCheck(siteID, System.Convert.ToInt32(dtQuote.Rows[j]["ChannelID"])))
+                            if (bllChannel.GetIsCheck(siteIDs[i], System.Convert.ToInt32(dtQuote.Rows[j]["ChannelID"])))
                             {
                                 if (tisPassed)
                                 {
@@ -1323,7 +1323,7 @@ namespace LordaTor.CMSArticle.BLL
                     url = @"{$site" + siteID + @"}" + createDate.Value.Year + @"/" + createDate.Value.Month + @"-" + createDate.Value.Day + @"/3_" + createDate.Value.Hour + createDate.Value.Minute + createDate.Value.Second + @"_" + id + @".shtml";
                     wapUrl = url;
                 }
-                var isCheck = !bllChannel.GetIsCheck(siteID, toChannelID);
+                var isCheck = !bllChannel.GetIsCheck(toSiteID, toChannelID);
                 bllQuote.Add(toSiteID, toChannelID, dr["Title"].ToString(), dr["TitleStyle"].ToString(), Convert.ToBool(dr["IsImage"]), Convert.ToBool(dr["IsMedia"]), Convert.ToBool(dr["IsOther"]), url, wapUrl, new DateTime(System.DateTime.Now), new DateTime(System.DateTime.Now), dr["Source"].ToString(), dr["Author"].ToString(), dr["Summary"].ToString(), dr["ImageUrl"].ToString(), dr["Tags"].ToString(), int.MaxValue, false, isCheck, isCheck, false, null, createAccountID, createAccountName, createAccountID, createAccountName);
                 message = @"操作成功";
                 return true;
@@ -1380,7 +1380,7 @@ namespace LordaTor.CMSArticle.BLL
                         url = @"{$site" + siteID + @"}" + createDate.Value.Year + @"/" + createDate.Value.Month + @"-" + createDate.Value.Day + @"/3_" + createDate.Value.Hour + createDate.Value.Minute + createDate.Value.Second + @"_" + ids[i] + @".shtml";
                         wapUrl = url;
                     }
-                    var isCheck = !bllChannel.GetIsCheck(siteID, toChannelID);
+                    var isCheck = !bllChannel.GetIsCheck(toSiteID, toChannelID);
                     bllQuote.Add(toSiteID, toChannelID, dr["Title"].ToString(), dr["TitleStyle"].ToString(), Convert.ToBool(dr["IsImage"]), Convert.ToBool(dr["IsMedia"]), Convert.ToBool(dr["IsOther"]), url, wapUrl, new DateTime(System.DateTime.Now), new DateTime(System.DateTime.Now), dr["Source"].ToString(), dr["Author"].ToString(), dr["Summary"].ToString(), dr["ImageUrl"].ToString(), dr["Tags"].ToString(), int.MaxValue, false, isCheck, isCheck, false, null, createAccountID, createAccountName, createAccountID, createAccountName);
                 }
                 if (string.IsNullOrEmpty(message))
