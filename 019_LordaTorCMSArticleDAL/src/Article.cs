@@ -324,26 +324,29 @@ namespace LordaTor.CMSArticle.DAL
         {
             Load(siteID);
 
-            // The new ID is the smallest positive integer not yet cached for the site, so gaps get
-            // reused. With cached IDs 1, 2 and 4, the new article gets 3. With no rows it gets 1.
-            int id = 1;
-            while (_dataIndex[siteID].ContainsKey(id))
+            lock (_dataLock)
             {
-                id++;
+                // The new ID is the smallest positive integer not yet cached for the site, so gaps get
+                // reused. With cached IDs 1, 2 and 4, the new article gets 3. With no rows it gets 1.
+                int id = 1;
+                while (_dataIndex[siteID].ContainsKey(id))
+                {
+                    id++;
+                }
+
+                Connection conn = GetConnection(siteID);
+                ConnectionType connectionType = conn.Type;
+                string tableName = "Article" + siteID;
+                string cmdText = SqlString.Insert(connectionType, tableName, new string[] { "ID", "ChannelID", "Title", "TitleStyle", "IsImage", "IsMedia", "IsOther", "Content", "Url", "WapUrl", "CreateDate", "UpdateDate", "Source", "Author", "Summary", "ImageUrl", "Tags", "SeoTitle", "SeoKeywords", "SeoDescription", "TopNumber", "IsDeleted", "IsChecked", "IsPassed", "IsPublished", "NoPassedReason", "CreateAccountID", "CreateAccountName", "UpdateAccountID", "UpdateAccountName" }, new string[] { FieldValue.Int(conn.Type, id), FieldValue.Int(conn.Type, channelID), FieldValue.String(conn.Type, title), FieldValue.String(conn.Type, titleStyle), FieldValue.Bool(conn.Type, isImage), FieldValue.Bool(conn.Type, isMedia), FieldValue.Bool(conn.Type, isOther), FieldValue.String(conn.Type, content), FieldValue.String(conn.Type, url), FieldValue.String(conn.Type, wapUrl), FieldValue.DateTime(conn.Type, createDate), FieldValue.DateTime(conn.Type, updateDate), FieldValue.String(conn.Type, source), FieldValue.String(conn.Type, author), FieldValue.String(conn.Type, summary), FieldValue.String(conn.Type, imageUrl), FieldValue.String(conn.Type, tags), FieldValue.String(conn.Type, seoTitle), FieldValue.String(conn.Type, seoKeywords), FieldValue.String(conn.Type, seoDescription), FieldValue.Int(conn.Type, topNumber), FieldValue.Bool(conn.Type, isDeleted), FieldValue.Bool(conn.Type, isChecked), FieldValue.Bool(conn.Type, isPassed), FieldValue.Bool(conn.Type, isPublished), FieldValue.String(conn.Type, noPassedReason), FieldValue.Int(conn.Type, createAccountID), FieldValue.String(conn.Type, createAccountName), FieldValue.Int(conn.Type, updateAccountID), FieldValue.String(conn.Type, updateAccountName) });
+                conn.Insert(cmdText);
+
+                Model.Article model = new Model.Article();
+                model.ID = id;
+
+                // The cache is updated only after the insert succeeds, so a failed insert leaves no
+                // phantom ID behind.
+                _dataIndex[siteID].Add(id, model);
             }
-
-            Connection conn = GetConnection(siteID);
-            ConnectionType connectionType = conn.Type;
-            string tableName = "Article" + siteID;
-            string cmdText = SqlString.Insert(connectionType, tableName, new string[] { "ID", "ChannelID", "Title", "TitleStyle", "IsImage", "IsMedia", "IsOther", "Content", "Url", "WapUrl", "CreateDate", "UpdateDate", "Source", "Author", "Summary", "ImageUrl", "Tags", "SeoTitle", "SeoKeywords", "SeoDescription", "TopNumber", "IsDeleted", "IsChecked", "IsPassed", "IsPublished", "NoPassedReason", "CreateAccountID", "CreateAccountName", "UpdateAccountID", "UpdateAccountName" }, new string[] { FieldValue.Int(conn.Type, id), FieldValue.Int(conn.Type, channelID), FieldValue.String(conn.Type, title), FieldValue.String(conn.Type, titleStyle), FieldValue.Bool(conn.Type, isImage), FieldValue.Bool(conn.Type, isMedia), FieldValue.Bool(conn.Type, isOther), FieldValue.String(conn.Type, content), FieldValue.String(conn.Type, url), FieldValue.String(conn.Type, wapUrl), FieldValue.DateTime(conn.Type, createDate), FieldValue.DateTime(conn.Type, updateDate), FieldValue.String(conn.Type, source), FieldValue.String(conn.Type, author), FieldValue.String(conn.Type, summary), FieldValue.String(conn.Type, imageUrl), FieldValue.String(conn.Type, tags), FieldValue.String(conn.Type, seoTitle), FieldValue.String(conn.Type, seoKeywords), FieldValue.String(conn.Type, seoDescription), FieldValue.Int(conn.Type, topNumber), FieldValue.Bool(conn.Type, isDeleted), FieldValue.Bool(conn.Type, isChecked), FieldValue.Bool(conn.Type, isPassed), FieldValue.Bool(conn.Type, isPublished), FieldValue.String(conn.Type, noPassedReason), FieldValue.Int(conn.Type, createAccountID), FieldValue.String(conn.Type, createAccountName), FieldValue.Int(conn.Type, updateAccountID), FieldValue.String(conn.Type, updateAccountName) });
-            conn.Insert(cmdText);
-
-            Model.Article model = new Model.Article();
-            model.ID = id;
-
-            // The cache is updated only after the insert succeeds, so a failed insert leaves no
-            // phantom ID behind.
-            _dataIndex[siteID].Add(id, model);
         }
 
         /// <summary>
