@@ -973,10 +973,10 @@ namespace LordaTor.CMSQuote.BLL
                     message = "标题 " + drQuote["Title"].ToString() + " 已存在";
                     return false;
                 }
-                // The review requirement is read using the source siteID together with the target
+                // The review requirement is read using the target site together with the target
                 // channel. A channel that requires review makes the copy pending, and one that
                 // does not makes it pass directly.
-                bool toIsChecked = !dalChannel.GetIsCheck(siteID, toChannelID);
+                bool toIsChecked = !dalChannel.GetIsCheck(toSiteID, toChannelID);
                 dalQuote.Add(toSiteID, toChannelID, drQuote["Title"].ToString(), drQuote["TitleStyle"].ToString(), Convert.ToBool(drQuote["IsImage"]), Convert.ToBool(drQuote["IsMedia"]), Convert.ToBool(drQuote["IsOther"]), drQuote["Url"].ToString(), drQuote["WapUrl"].ToString(), new DateTime(System.DateTime.Now), new DateTime(System.DateTime.Now), drQuote["Source"].ToString(), drQuote["Author"].ToString(), drQuote["Summary"].ToString(), drQuote["ImageUrl"].ToString(), drQuote["Tags"].ToString(), int.MaxValue, false, toIsChecked, toIsChecked, false, null, createAccountID, createAccountName, createAccountID, createAccountName);
                 message = "操作成功";
                 return true;
@@ -1029,7 +1029,7 @@ namespace LordaTor.CMSQuote.BLL
                         }
                         continue;
                     }
-                    toIsChecked = !dalChannel.GetIsCheck(siteID, toChannelID);
+                    toIsChecked = !dalChannel.GetIsCheck(toSiteID, toChannelID);
                     dalQuote.Add(toSiteID, toChannelID, drQuote["Title"].ToString(), drQuote["TitleStyle"].ToString(), Convert.ToBool(drQuote["IsImage"]), Convert.ToBool(drQuote["IsMedia"]), Convert.ToBool(drQuote["IsOther"]), drQuote["Url"].ToString(), drQuote["WapUrl"].ToString(), new DateTime(System.DateTime.Now), new DateTime(System.DateTime.Now), drQuote["Source"].ToString(), drQuote["Author"].ToString(), drQuote["Summary"].ToString(), drQuote["ImageUrl"].ToString(), drQuote["Tags"].ToString(), int.MaxValue, false, toIsChecked, toIsChecked, false, null, createAccountID, createAccountName, createAccountID, createAccountName);
                 }
                 if (string.IsNullOrEmpty(message))
