@@ -123,7 +123,7 @@ namespace LordaTor.CMSQuote.DAL
 			}
 			// Every count uses the per-site table name built from siteID, so each site keeps its
 			// own table.
-			string SQL = SqlString.SelectValue(conn.Type, "Other" + siteID, "count(ID)", s1, "", "ID");
+			string SQL = SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", s1, "", "ID");
 			return conn.SelectInt(SQL);
 		}
 
@@ -177,7 +177,7 @@ namespace LordaTor.CMSQuote.DAL
 
 			// Counts only entries flagged IsOther that match all four state flags exactly.
 			string s1 = "IsOther=" + FieldValue.Bool(conn.Type, true) + " and IsDeleted=" + FieldValue.Bool(conn.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(conn.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(conn.Type, isPassed) + " and IsPublished=" + FieldValue.Bool(conn.Type, isPublished);
-			string SQL = SqlString.SelectValue(conn.Type, "Other" + siteID, "count(ID)", s1, "", "ID");
+			string SQL = SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", s1, "", "ID");
 			return conn.SelectInt(SQL);
 		}
 
@@ -256,7 +256,7 @@ namespace LordaTor.CMSQuote.DAL
 			{
 				s1 += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
-			string SQL = SqlString.SelectValue(conn.Type, "Other" + siteID, "count(ID)", s1, "", "ID");
+			string SQL = SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", s1, "", "ID");
 			return conn.SelectInt(SQL);
 		}
 
@@ -288,7 +288,7 @@ namespace LordaTor.CMSQuote.DAL
 			// Same as the site-wide count, with the channel filter built first so the flag
 			// conditions can be joined on with "and".
 			s1 += " and IsOther=" + FieldValue.Bool(conn.Type, true) + " and IsDeleted=" + FieldValue.Bool(conn.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(conn.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(conn.Type, isPassed) + " and IsPublished=" + FieldValue.Bool(conn.Type, isPublished);
-			string SQL = SqlString.SelectValue(conn.Type, "Other" + siteID, "count(ID)", s1, "", "ID");
+			string SQL = SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", s1, "", "ID");
 			return conn.SelectInt(SQL);
 		}
 
@@ -378,7 +378,7 @@ namespace LordaTor.CMSQuote.DAL
 			{
 				s1 += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
-			string SQL = SqlString.SelectValue(conn.Type, "Other" + siteID, "count(ID)", s1, "", "ID");
+			string SQL = SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", s1, "", "ID");
 			return conn.SelectInt(SQL);
 		}
 
