@@ -79,10 +79,9 @@ namespace LordaTor.CMSQuote.DAL
 								DataTable dataTable=conn.SelectTop(sqlString);
 								Model.Quote quote=null;
 
-								// The key is added before the rows are read. If reading a row
-								// throws, the catch block can reach the second Add for the same
-								// siteID and throw ArgumentException.
-								_dataIndex.Add(siteID,new Dictionary<int,Model.Quote>());
+								// The rows are copied into a local cache first, and the key is
+								// added only once every row has been read.
+								Dictionary<int,Model.Quote> quoteIndex=new Dictionary<int,Model.Quote>();
 								if(dataTable!=null)
 								{
 									for(int i=0;i<dataTable.Rows.Count;i++)
@@ -91,11 +90,12 @@ namespace LordaTor.CMSQuote.DAL
 
 										quote.ID=System.Convert.ToInt32(dataTable.Rows[i]["ID"]);
 
-										_dataIndex[siteID].Add(quote.ID,quote);
+										quoteIndex.Add(quote.ID,quote);
 									}
 
 									dataTable.Dispose();
 								}
+								_dataIndex.Add(siteID,quoteIndex);
 							}
 							catch(Exception ex)
 							{
@@ -191,7 +191,7 @@ namespace LordaTor.CMSQuote.DAL
 										strSql.Append("UpdateDate datetime not null,");
 										strSql.Append("Source nvarchar(50) null,");
 										strSql.Append("Author nvarchar(50) null,");
-										strSql.Append("Summary nvarchar(50) null,");
+										strSql.Append("Summary nvarchar(255) null,");
 										strSql.Append("ImageUrl varchar(150) null,");
 										strSql.Append("Tags nvarchar(100) null,");
 										strSql.Append("TopNumber int not null,");
@@ -320,6 +320,8 @@ namespace LordaTor.CMSQuote.DAL
 			// the next lines.
 			Load(siteID);
 
+			lock(_dataLock)
+			{
 			int id;
 
 			id=1;
@@ -351,6 +353,7 @@ namespace LordaTor.CMSQuote.DAL
 			quote.ID=id;
 
 			_dataIndex[siteID].Add(id,quote);
+			}
 		}
 
 
