@@ -1104,9 +1104,10 @@ result.Append(GetUrl("pageno", _stringPaging1.PageCount.ToString()));
 result.Append("\">尾页</a>&nbsp;");
 }
 result.Append("\r\n");
-// The script accepts only 1..PageCount, excluding the current page. For pages above 1 it appends
-// "pageno" + n to the action from GetUrl("pageno", null), then always the literal ".shtml". The
-// box starts at the last page number.
+// The script accepts only 1..PageCount, excluding the current page. In static mode, for pages above
+// 1 it appends "pageno" + n to the action from GetUrl("pageno", null), then always the literal
+// ".shtml"; in active mode it appends "&pageno=" + n, as the page links have it. The box starts at
+// the last page number.
 if(_stringPaging1.PageCount > 10)
 {
 result.Append("<form id=\"");
@@ -1129,7 +1130,10 @@ result.Append("').");
 result.Append("pageno");
 result.Append(".value!=");
 result.Append(_stringPaging1.PageNo.ToString());
-result.Append("){if(document.getElementById('");
+result.Append("){");
+if(_isStaticMode)
+{
+result.Append("if(document.getElementById('");
 result.Append("pageno");
 result.Append("').");
 result.Append("pageno");
@@ -1141,7 +1145,19 @@ result.Append("').");
 result.Append("pageno");
 result.Append(".value;}document.getElementById('");
 result.Append("pageno");
-result.Append("').action+='.shtml';}else{return false;}\"><input name=\"");
+result.Append("').action+='.shtml';");
+}
+else
+{
+result.Append("document.getElementById('");
+result.Append("pageno");
+result.Append("').action+='&pageno='+document.getElementById('");
+result.Append("pageno");
+result.Append("').");
+result.Append("pageno");
+result.Append(".value;");
+}
+result.Append("}else{return false;}\"><input name=\"");
 result.Append("pageno");
 result.Append("\" type=\"text\" value=\"");
 result.Append(_stringPaging1.PageCount.ToString());
