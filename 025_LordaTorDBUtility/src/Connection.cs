@@ -483,6 +483,11 @@ namespace LordaTor.DBUtility
                     _accessConnection.Close();
                 }
             }
+            // A transaction ends with its connection, so a later BeginTransaction starts a new one.
+            _mySqlTransaction = null;
+            _oracleTransaction = null;
+            _sqlServerTransaction = null;
+            _accessTransaction = null;
         }
         /// <summary>
         /// 开始事务
@@ -537,36 +542,60 @@ namespace LordaTor.DBUtility
                 // commit so that a later BeginTransaction starts a new transaction.
                 if (_mySqlTransaction != null)
                 {
-                    _mySqlTransaction.Commit();
-                    _mySqlTransaction.Dispose();
-                    _mySqlTransaction = null;
+                    try
+                    {
+                        _mySqlTransaction.Commit();
+                    }
+                    finally
+                    {
+                        _mySqlTransaction.Dispose();
+                        _mySqlTransaction = null;
+                    }
                 }
             }
             else if (this.Type == ConnectionType.Oracle)
             {
                 if (_oracleTransaction != null)
                 {
-                    _oracleTransaction.Commit();
-                    _oracleTransaction.Dispose();
-                    _oracleTransaction = null;
+                    try
+                    {
+                        _oracleTransaction.Commit();
+                    }
+                    finally
+                    {
+                        _oracleTransaction.Dispose();
+                        _oracleTransaction = null;
+                    }
                 }
             }
             else if (this.Type == ConnectionType.SqlServer)
             {
                 if (_sqlServerTransaction != null)
                 {
-                    _sqlServerTransaction.Commit();
-                    _sqlServerTransaction.Dispose();
-                    _sqlServerTransaction = null;
+                    try
+                    {
+                        _sqlServerTransaction.Commit();
+                    }
+                    finally
+                    {
+                        _sqlServerTransaction.Dispose();
+                        _sqlServerTransaction = null;
+                    }
                 }
             }
             else
             {
                 if (_accessTransaction != null)
                 {
-                    _accessTransaction.Commit();
-                    _accessTransaction.Dispose();
-                    _accessTransaction = null;
+                    try
+                    {
+                        _accessTransaction.Commit();
+                    }
+                    finally
+                    {
+                        _accessTransaction.Dispose();
+                        _accessTransaction = null;
+                    }
                 }
             }
             // TransactionID returns to 0 whether or not a transaction was open.
@@ -1331,12 +1360,12 @@ namespace LordaTor.DBUtility
                 if (!tableOrView)
                 {
                     // The message names the table as the caller passed it.
-                    System.Exception ex = new System.Exception("数据库“" + this.ConnectionString + "”中不存在 " + tableName + " 表或视图");
+                    System.Exception ex = new System.Exception("数据库中不存在 " + tableName + " 表或视图");
                     throw ex;
                 }
                 // The table exists but has no column with this name. The message shows the
                 // lower-cased column name.
-                System.Exception ex2 = new System.Exception("数据库“" + this.ConnectionString + "”的 " + tableName + " 表中不存在 " + columnName + " 字段");
+                System.Exception ex2 = new System.Exception("数据库的 " + tableName + " 表中不存在 " + columnName + " 字段");
                 throw ex2;
             }
             return column;
@@ -1730,7 +1759,7 @@ namespace LordaTor.DBUtility
                 }
                 if (!tableOrView)
                 {
-                    System.Exception ex = new System.Exception("数据库“" + this.ConnectionString + "”中不存在 " + tableName + " 表或视图");
+                    System.Exception ex = new System.Exception("数据库中不存在 " + tableName + " 表或视图");
                     throw ex;
                 }
             }
@@ -1760,7 +1789,7 @@ namespace LordaTor.DBUtility
             }
             if (!tableOrView)
             {
-                System.Exception ex = new System.Exception("数据库“" + this.ConnectionString + "”中不存在 " + tableName + " 表或视图");
+                System.Exception ex = new System.Exception("数据库中不存在 " + tableName + " 表或视图");
                 throw ex;
             }
 
