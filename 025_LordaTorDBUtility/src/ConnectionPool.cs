@@ -498,10 +498,10 @@ namespace LordaTor.DBUtility
                 {
                     break;
                 }
-                // Otherwise a connection the current thread already holds is reused, even one with
-                // no transaction. It keeps its old TransactionID, which is not changed to the
-                // requested one.
-                if (connectionData.Connections[i].ThreadID == Thread.CurrentThread.ManagedThreadId)
+                // Otherwise a connection the current thread already holds is reused only when it
+                // is bound to the requested transaction.
+                if (connectionData.Connections[i].ThreadID == Thread.CurrentThread.ManagedThreadId
+                    && connectionData.Connections[i].TransactionID == transactionID)
                 {
                     connectionData.Connections[i].ThreadOpenCount++;
                     return connectionData.Connections[i];
@@ -647,9 +647,13 @@ namespace LordaTor.DBUtility
                 {
                     for (int i = 0; i < _connectionDatas.Count; i++)
                     {
+                        if (_connectionDatas.Keys[i] != name)
+                        {
+                            continue;
+                        }
                         ConnectionData connectionData = _connectionDatas.Values[i];
-                        // Every connection of every name is closed, whatever the name argument is,
-                        // and the slots stay in the pool for reuse.
+                        // Every connection of the given name is closed, and the slots stay in the
+                        // pool for reuse.
                         for (int n = connectionData.Connections.Length, j = 0; j < n; j++)
                         {
                             if (connectionData.Connections[j] == null)
