@@ -56,7 +56,7 @@ namespace LordaTor.DBUtility {
                     if (Text.Contains(orderArr[0], " desc")) {
                         for (int i = 0; i < distinctFieldListArr.Length; i++) {
                             for (int j = 0; j < orderArr.Length; j++) {
-                                if (distinctFieldListArr[i] == orderArr[j]) {
+                                if (distinctFieldListArr[i] == orderArr[j].Replace(" desc", "").Replace(" asc", "")) {
                                     break;
                                 } else {
                                     if (j == orderArr.Length - 1) {
@@ -68,7 +68,7 @@ namespace LordaTor.DBUtility {
                     } else {
                         for (int i = 0; i < distinctFieldListArr.Length; i++) {
                             for (int j = 0; j < orderArr.Length; j++) {
-                                if (distinctFieldListArr[i] == orderArr[j]) {
+                                if (distinctFieldListArr[i] == orderArr[j].Replace(" desc", "").Replace(" asc", "")) {
                                     break;
                                 } else {
                                     if (j == orderArr.Length - 1) {
@@ -133,15 +133,15 @@ namespace LordaTor.DBUtility {
                         r = r + ",";
                     }
                     if (fieldArr[i].StartsWith("min(")) {
-                        r = r + "min____" + fieldArr[i].Substring(5, fieldArr[i].Length - 5).TrimStart('[').TrimEnd(']');
+                        r = r + "min____" + fieldArr[i].Substring(4, fieldArr[i].Length - 5).TrimStart('[').TrimEnd(']');
                     } else if (fieldArr[i].StartsWith("max(")) {
-                        r = r + "max____" + fieldArr[i].Substring(5, fieldArr[i].Length - 5).TrimStart('[').TrimEnd(']');
+                        r = r + "max____" + fieldArr[i].Substring(4, fieldArr[i].Length - 5).TrimStart('[').TrimEnd(']');
                     } else if (fieldArr[i].StartsWith("sum(")) {
-                        r = r + "sum____" + fieldArr[i].Substring(5, fieldArr[i].Length - 5).TrimStart('[').TrimEnd(']');
+                        r = r + "sum____" + fieldArr[i].Substring(4, fieldArr[i].Length - 5).TrimStart('[').TrimEnd(']');
                     } else if (fieldArr[i].StartsWith("avg(")) {
-                        r = r + "avg____" + fieldArr[i].Substring(5, fieldArr[i].Length - 5).TrimStart('[').TrimEnd(']');
+                        r = r + "avg____" + fieldArr[i].Substring(4, fieldArr[i].Length - 5).TrimStart('[').TrimEnd(']');
                     } else if (fieldArr[i].StartsWith("count(")) {
-                        r = r + "cou____" + fieldArr[i].Substring(5, fieldArr[i].Length - 7).TrimStart('[').TrimEnd(']');
+                        r = r + "cou____" + fieldArr[i].Substring(6, fieldArr[i].Length - 7).TrimStart('[').TrimEnd(']');
                     } else {
                         r = r + fieldArr[i];
                     }
@@ -258,7 +258,7 @@ namespace LordaTor.DBUtility {
                         throw new Exception("sql语句order by 部分格式错误");
                     }
                     if (IsKeyName(info[0])) {
-                        result += FormatKeyName(connectionType, info[0]) + " " + info[1];
+                        result += FormatKeyName(connectionType, info[0]) + (info.Length > 1 ? " " + info[1] : "");
                     } else {
                         result += Str[i];
                     }
@@ -359,7 +359,7 @@ namespace LordaTor.DBUtility {
             count = 0;
             for (int i = 0; i < columnValues.Length; i++) {
                 //排除列或者值为空的键值
-                if (!String.IsNullOrEmpty(columnNames[i]) && !String.IsNullOrEmpty(columnValues[i])) {
+                if ((columnNames == null || !String.IsNullOrEmpty(columnNames[i])) && !String.IsNullOrEmpty(columnValues[i])) {
                     if (count == 0) {
                         strSql.Append(columnValues[i]);
                     } else {
@@ -518,7 +518,7 @@ namespace LordaTor.DBUtility {
                         strSql.Append(tableName);
                         if (!string.IsNullOrEmpty(where)) {
                             strSql.Append(" where ");
-                            strSql.Append(where);
+                            strSql.Append("(" + where + ")");
                             strSql.Append(" and rownum<2");
                         } else {
                             strSql.Append(" where rownum<2");
@@ -583,7 +583,7 @@ namespace LordaTor.DBUtility {
                             strSql.Append(" where ");
                             strSql.Append(where);
                         }
-                        order = UnionOrder(order, keyColumnName);
+                        order = keyColumnName == null ? order : UnionOrder(order, keyColumnName);
                         strSql.Append(" order by ");
                         strSql.Append(order);
                         return strSql.ToString();
@@ -818,7 +818,7 @@ namespace LordaTor.DBUtility {
                         strSql.Append(tableName);
                         if (!string.IsNullOrEmpty(where)) {
                             strSql.Append(" where ");
-                            strSql.Append(where);
+                            strSql.Append("(" + where + ")");
                             strSql.Append(" and rownum<2");
                         } else {
                             strSql.Append(" where rownum<2");
@@ -884,7 +884,7 @@ namespace LordaTor.DBUtility {
                             strSql.Append(" where ");
                             strSql.Append(where);
                         }
-                        order = UnionOrder(order, keyColumnName);
+                        order = keyColumnName == null ? order : UnionOrder(order, keyColumnName);
                         strSql.Append(" order by ");
                         strSql.Append(order);
 
@@ -1154,7 +1154,7 @@ namespace LordaTor.DBUtility {
                         strSql.Append(tableName);
                         if (!string.IsNullOrEmpty(where)) {
                             strSql.Append(" where ");
-                            strSql.Append(where);
+                            strSql.Append("(" + where + ")");
                             if (top > 0) {
                                 strSql.Append(" and rownum<");
                                 strSql.Append(top + 1);
@@ -1247,7 +1247,7 @@ namespace LordaTor.DBUtility {
                         if (distinct) {
                             order = UnionOrder(order, fieldList);
                         } else {
-                            order = UnionOrder(order, keyColumnName);
+                            order = keyColumnName == null ? order : UnionOrder(order, keyColumnName);
                         }
                         strSql.Append(" order by ");
                         strSql.Append(order);
@@ -2152,7 +2152,7 @@ namespace LordaTor.DBUtility {
             }
             int bottom = pageSize * pageNo;
 
-            StringBuilder strSql1 = new StringBuilder("select * from (select *,rownum as temprownum from (select ");
+            StringBuilder strSql1 = new StringBuilder("select * from (select t.*,rownum as temprownum from (select ");
             strSql1.Append(fieldList);
             strSql1.Append(" from ");
             strSql1.Append(tableName);
@@ -2170,7 +2170,7 @@ namespace LordaTor.DBUtility {
                 strSql1.Append(" order by ");
                 strSql1.Append(order);
             }
-            strSql1.Append(") where rownum<");
+            strSql1.Append(") t where rownum<");
             strSql1.Append(bottom + 1);
             strSql1.Append(") where temprownum>");
             strSql1.Append(bottom - pageSize);
@@ -2229,7 +2229,7 @@ namespace LordaTor.DBUtility {
             }
             int bottom = pageSize * pageNo;
 
-            StringBuilder strSql1 = new StringBuilder("select * from (select *,rownum as temprownum from (select distinct ");
+            StringBuilder strSql1 = new StringBuilder("select * from (select t.*,rownum as temprownum from (select distinct ");
             strSql1.Append(fieldList);
             strSql1.Append(" from ");
             strSql1.Append(tableName);
@@ -2241,7 +2241,7 @@ namespace LordaTor.DBUtility {
                 strSql1.Append(" order by ");
                 strSql1.Append(order);
             }
-            strSql1.Append(") where rownum<");
+            strSql1.Append(") t where rownum<");
             strSql1.Append(bottom + 1);
             strSql1.Append(") where temprownum>");
             strSql1.Append(bottom - pageSize);
@@ -2312,7 +2312,7 @@ namespace LordaTor.DBUtility {
             }
             int bottom = pageSize * pageNo;
 
-            StringBuilder strSql1 = new StringBuilder("select * from (select *,rownum as temprownum from (select distinct ");
+            StringBuilder strSql1 = new StringBuilder("select * from (select t.*,rownum as temprownum from (select distinct ");
             strSql1.Append(fieldList);
             strSql1.Append(" from ");
             strSql1.Append(tableName);
@@ -2330,7 +2330,7 @@ namespace LordaTor.DBUtility {
                 strSql1.Append(" order by ");
                 strSql1.Append(order);
             }
-            strSql1.Append(") where rownum<");
+            strSql1.Append(") t where rownum<");
             strSql1.Append(bottom + 1);
             strSql1.Append(") where temprownum>");
             strSql1.Append(bottom - pageSize);
@@ -2483,7 +2483,7 @@ namespace LordaTor.DBUtility {
                         strSql.Append(order);
                         strSql.Append(") temp order by ");
                         strSql.Append(orderChange);
-                        strSql.Append(") order by ");
+                        strSql.Append(") temp order by ");
                         strSql.Append(order);
                         return strSql.ToString();
                     } else {
