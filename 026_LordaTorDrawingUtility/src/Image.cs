@@ -110,7 +110,7 @@ namespace LordaTor.DrawingUtility
         /// </summary>
         public static System.Drawing.Image DownSize(System.Drawing.Image image, Int32 width, Int32 height)
         {
-            if (width >= image.Width && height >= image.Height)
+            if ((width <= 0 || width >= image.Width) && (height <= 0 || height >= image.Height))
             {
                 return image;
             }
