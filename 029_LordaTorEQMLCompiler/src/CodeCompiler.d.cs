@@ -764,10 +764,11 @@ namespace LordaTor.EQMLCompiler
      isConst=true;
      return str.ToString();
     }
-    // In the double and int builders an empty in() list still gives 1=1. isConst stays false here
-    // even though "1=1" is plain text.
+    // In the double and int builders an empty in() list still gives 1=1. "1=1" is plain text, so
+    // isConst is true here.
     if(val=="")
     {
+     isConst = true;
      str.Append("1=1");
     }
     else
@@ -1043,6 +1044,7 @@ namespace LordaTor.EQMLCompiler
     }
     if(val=="")
     {
+     isConst = true;
      str.Append("1=1");
     }
     else
@@ -1775,7 +1777,8 @@ namespace LordaTor.EQMLCompiler
    // trimming that one means there is something to split.
    if(input.StartsWith("in(") || input.StartsWith("not in("))
    {
-    if(!input.Trim().TrimEnd(')').Contains(")"))
+    string t=input.Trim();
+    if(!t.Substring(0,t.Length-1).Contains(")"))
     {
      return;
     }
