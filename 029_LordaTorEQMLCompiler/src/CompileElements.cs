@@ -307,6 +307,7 @@ namespace LordaTor.EQMLCompiler
             }
             else
             {
+                _outCompileElement = new OutCompileElement();
                 _outCompileElement.Value.Append("result.Append(\"" + TransformString(outerElement) + "\");\r\n");
                 return _outCompileElement.Value;
             }
