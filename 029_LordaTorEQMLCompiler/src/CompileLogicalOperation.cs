@@ -109,9 +109,9 @@ namespace LordaTor.EQMLCompiler
             {
                 return false;
             }
-            // The ^ and $ anchors bind only to the first and last alternatives, so the middle
-            // forms match anywhere in the input, e.g. "x 12:30 y" returns true.
-            Regex rx = new Regex(@"^\s*?(\d+\s*?-\s*?\d+\s*?-\s*?\d+\s+?\d+\s*?:\s*?\d+\s*?:\s*?\d+\s*?:\s*?\d+)|(\d+\s*?-\s*?\d+\s*?-\s*?\d+\s+?\d+\s*?:\s*?\d+\s*?:\s*?\d+)|(\d+\s*?-\s*?\d+\s*?-\s*?\d+\s+?\d+\s*?:\s*?\d+)|(\d+\s*?-\s*?\d+\s*?-\s*?\d+)|(\d+\s*?:\s*?\d+\s*?:\s*?\d+\s*?:\s*?\d+)|(\d+\s*?:\s*?\d+\s*?:\s*?\d+)|(\d+\s*?:\s*?\d+)\s*?$", RegexOptions.Singleline);
+            // The ^ and $ anchors apply to the whole alternation, so the entire input must be
+            // one date or time form, e.g. "x 12:30 y" returns false.
+            Regex rx = new Regex(@"^\s*?(?:(\d+\s*?-\s*?\d+\s*?-\s*?\d+\s+?\d+\s*?:\s*?\d+\s*?:\s*?\d+\s*?:\s*?\d+)|(\d+\s*?-\s*?\d+\s*?-\s*?\d+\s+?\d+\s*?:\s*?\d+\s*?:\s*?\d+)|(\d+\s*?-\s*?\d+\s*?-\s*?\d+\s+?\d+\s*?:\s*?\d+)|(\d+\s*?-\s*?\d+\s*?-\s*?\d+)|(\d+\s*?:\s*?\d+\s*?:\s*?\d+\s*?:\s*?\d+)|(\d+\s*?:\s*?\d+\s*?:\s*?\d+)|(\d+\s*?:\s*?\d+))\s*?$", RegexOptions.Singleline);
             MatchCollection matches = rx.Matches(input);
             if (matches.Count > 0)
             {
