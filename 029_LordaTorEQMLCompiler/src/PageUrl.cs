@@ -1732,7 +1732,7 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        code.Append("                this._" + IN.ID + " += \"" + staticDirectoryPath);
+                        code.Append("                this._" + IN.ID + " += \"" + staticDirectoryPath.TrimStart('|'));
                         isFirst = true;
                     }
 
