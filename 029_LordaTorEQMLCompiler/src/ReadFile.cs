@@ -282,14 +282,19 @@ namespace LordaTor.EQMLCompiler
                     else
                     {
                         OUT.ExtraText.Append("            this._" + IN.ID + "RootPath = " + IN.Owner.CompileString(RootPath, IN.Parent) + ";\r\n");
-                        // Here offsetPath is put before the evaluated root, so the prefix test
-                        // sees offsetPath's first character, not the template's.
-                        OUT.ExtraText.Append("            this._" + IN.ID + "RootPath = \"" + offsetPath + "\" + this._" + IN.ID + "RootPath.Trim();\r\n");
-                        OUT.ExtraText.Append("            if (this._" + IN.ID + "RootPath[this._" + IN.ID + "RootPath.Length - 1] != '/')\r\n");
+                        // The prefix test sees the evaluated root itself; offsetPath is added only
+                        // before relative roots, and an empty root gives the control's folder.
+                        OUT.ExtraText.Append("            this._" + IN.ID + "RootPath = this._" + IN.ID + "RootPath.Trim();\r\n");
+                        OUT.ExtraText.Append("            if (this._" + IN.ID + "RootPath != \"\" && this._" + IN.ID + "RootPath[this._" + IN.ID + "RootPath.Length - 1] != '/')\r\n");
                         OUT.ExtraText.Append("            {\r\n");
                         OUT.ExtraText.Append("                this._" + IN.ID + "RootPath += '/';\r\n");
                         OUT.ExtraText.Append("            }\r\n");
-                        OUT.ExtraText.Append("            if (this._" + IN.ID + "RootPath[0] == '/')\r\n");
+                        OUT.ExtraText.Append("            if (this._" + IN.ID + "RootPath == \"\")\r\n");
+                        OUT.ExtraText.Append("            {\r\n");
+                        OUT.ExtraText.Append("                this._" + IN.ID + "RootPath = this._directoryPath + \"" + offsetPath + "\";\r\n");
+                        OUT.ExtraText.Append("                this._" + IN.ID + "PhysicalRootPath = this._physicalDirectoryPath + \"" + offsetPath.Replace("/", "\\\\") + "\";\r\n");
+                        OUT.ExtraText.Append("            }\r\n");
+                        OUT.ExtraText.Append("            else if (this._" + IN.ID + "RootPath[0] == '/')\r\n");
                         OUT.ExtraText.Append("            {\r\n");
                         OUT.ExtraText.Append("                this._" + IN.ID + "RootPath = this._" + IN.ID + "RootPath.TrimStart('/');\r\n");
                         OUT.ExtraText.Append("                this._" + IN.ID + "PhysicalRootPath = this._physicalSitePath + this._" + IN.ID + "RootPath.Replace(\"/\", \"\\\\\");\r\n");
@@ -309,6 +314,7 @@ namespace LordaTor.EQMLCompiler
                         OUT.ExtraText.Append("            }\r\n");
                         OUT.ExtraText.Append("            else\r\n");
                         OUT.ExtraText.Append("            {\r\n");
+                        OUT.ExtraText.Append("                this._" + IN.ID + "RootPath = \"" + offsetPath + "\" + this._" + IN.ID + "RootPath;\r\n");
                         OUT.ExtraText.Append("                this._" + IN.ID + "PhysicalRootPath = this._physicalDirectoryPath + this._" + IN.ID + "RootPath.Replace(\"/\", \"\\\\\");\r\n");
                         OUT.ExtraText.Append("                this._" + IN.ID + "RootPath = this._directoryPath + this._" + IN.ID + "RootPath;\r\n");
                         OUT.ExtraText.Append("            }\r\n");
