@@ -314,11 +314,10 @@ namespace LordaTor.SearchEngine.Web
 						}
 						else if (text2[0] == '/')
 						{
-							text.Substring(text.IndexOf("://") + 3);
-							// A leading '/' means a server-relative path; the result keeps the
-							// scheme and then appends text up to its first '/', so check the
-							// output before relying on it for host extraction.
-							text2 = text.Substring(0, text.IndexOf("://") + 3) + text.Substring(0, text.IndexOf('/')) + text2;
+							string hostPart = text.Substring(text.IndexOf("://") + 3);
+							// A leading '/' means a server-relative path: the scheme and host of
+							// this page come before it.
+							text2 = text.Substring(0, text.IndexOf("://") + 3) + hostPart.Substring(0, hostPart.IndexOf('/')) + text2;
 						}
 						else if (text2.IndexOf("://") < 0)
 						{
@@ -341,8 +340,8 @@ namespace LordaTor.SearchEngine.Web
 						}
 						else if (text3[0] == '/')
 						{
-							text.Substring(text.IndexOf("://") + 3);
-							text3 = text.Substring(0, text.IndexOf("://") + 3) + text.Substring(0, text.IndexOf('/')) + text3;
+							string hostPart = text.Substring(text.IndexOf("://") + 3);
+							text3 = text.Substring(0, text.IndexOf("://") + 3) + hostPart.Substring(0, hostPart.IndexOf('/')) + text3;
 						}
 						else if (text3.IndexOf("://") < 0)
 						{
@@ -363,8 +362,8 @@ namespace LordaTor.SearchEngine.Web
 					}
 					else if (text4[0] == '/')
 					{
-						text.Substring(text.IndexOf("://") + 3);
-						text4 = text.Substring(0, text.IndexOf("://") + 3) + text.Substring(0, text.IndexOf('/')) + text4;
+						string hostPart = text.Substring(text.IndexOf("://") + 3);
+						text4 = text.Substring(0, text.IndexOf("://") + 3) + hostPart.Substring(0, hostPart.IndexOf('/')) + text4;
 					}
 					else if (text4.IndexOf("://") < 0)
 					{
