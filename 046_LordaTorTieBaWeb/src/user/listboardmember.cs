@@ -436,8 +436,8 @@ namespace LordaTor.TieBa.Web.user
 						}
 						else if (url[0] == '/')
 						{
-							webUrlPath.Substring(webUrlPath.IndexOf("://") + 3);
-							url = webUrlPath.Substring(0,webUrlPath.IndexOf("://") + 3) + webUrlPath.Substring(0,webUrlPath.IndexOf('/')) + url;
+							string hostPart = webUrlPath.Substring(webUrlPath.IndexOf("://") + 3);
+							url = webUrlPath.Substring(0,webUrlPath.IndexOf("://") + 3) + hostPart.Substring(0,hostPart.IndexOf('/')) + url;
 						}
 						else if (url.IndexOf("://") < 0)
 						{
@@ -460,8 +460,8 @@ namespace LordaTor.TieBa.Web.user
 						}
 						else if (url2[0] == '/')
 						{
-							webUrlPath.Substring(webUrlPath.IndexOf("://") + 3);
-							url2 = webUrlPath.Substring(0,webUrlPath.IndexOf("://") + 3) + webUrlPath.Substring(0,webUrlPath.IndexOf('/')) + url2;
+							string hostPart = webUrlPath.Substring(webUrlPath.IndexOf("://") + 3);
+							url2 = webUrlPath.Substring(0,webUrlPath.IndexOf("://") + 3) + hostPart.Substring(0,hostPart.IndexOf('/')) + url2;
 						}
 						else if (url2.IndexOf("://") < 0)
 						{
@@ -482,8 +482,8 @@ namespace LordaTor.TieBa.Web.user
 					}
 					else if (url3[0] == '/')
 					{
-						webUrlPath.Substring(webUrlPath.IndexOf("://") + 3);
-						url3 = webUrlPath.Substring(0,webUrlPath.IndexOf("://") + 3) + webUrlPath.Substring(0,webUrlPath.IndexOf('/')) + url3;
+						string hostPart = webUrlPath.Substring(webUrlPath.IndexOf("://") + 3);
+						url3 = webUrlPath.Substring(0,webUrlPath.IndexOf("://") + 3) + hostPart.Substring(0,hostPart.IndexOf('/')) + url3;
 					}
 					else if (url3.IndexOf("://") < 0)
 					{
