@@ -120,6 +120,10 @@ namespace LordaTor.Tests
             Assert.Equal(3, paging.PageCount);
             Assert.Contains("<p>bbbbbb</p>", paging.Value);
             Assert.DoesNotContain("aaaaaa", paging.Value);
+            // 自闭合的 <br/> 没有结束标记，不算开始标记，照样分页
+            paging = Text.Paging("<p>aaa<br/>aaa</p>\r\n<p>bbbbbb</p>\r\n<p>cccccc</p>\r\n", 10, 2);
+            Assert.Equal(3, paging.PageCount);
+            Assert.Contains("<p>bbbbbb</p>", paging.Value);
             Assert.Equal(html, Text.Paging(html, 1000, 1).Value);
             Assert.Equal("plain", Text.Paging("plain", 2, 5).Value);
             Assert.Null(Text.Paging(null, 10, 1));
