@@ -284,6 +284,12 @@ namespace LordaTor.Tests
                 Assert.Equal(400, image.Width);
             }
             Assert.True(File.Exists(_app + "site/" + siteID + "/upload/image/photos/icon/big.png"));
+            // 只限宽度(高度 0)时不放大
+            Assert.True(FAction.UploadFile(ref _message, _app, siteID, 3, "photos/", "wide.png", true, false, new MemoryStream(bytes), 2000, 0, 1), _message);
+            using (System.Drawing.Image image = System.Drawing.Image.FromFile(_app + "site/" + siteID + "/upload/image/photos/wide.png"))
+            {
+                Assert.Equal(1200, image.Width);
+            }
             // 右下角水印(模式 6)用网站的 app_data/watermark.gif
             Directory.CreateDirectory(_app + "app_data");
             File.Copy(TestDb.Root + "../../017_LordaTorCMSWebadmin/web/app_data/watermark.gif", _app + "app_data/watermark.gif");
