@@ -194,8 +194,6 @@ namespace LordaTor.TieBa.BLL
 			return fullPath.StartsWith(baseFullPath, StringComparison.OrdinalIgnoreCase);
 		}
 
-		private static System.Random _transactionID = new System.Random();
-
 		private static object _addBoardLock = new object();
 
 		private static object _replyLengthLock = new object();
@@ -1378,7 +1376,7 @@ namespace LordaTor.TieBa.BLL
 		/// </summary>
 		public static bool DeleteBoard(ref string message, int id)
 		{
-			int transactionID = _transactionID.Next(1, Int32.MaxValue);
+			int transactionID = Random.Next(1, Int32.MaxValue);
 
 			try
 			{
@@ -1929,7 +1927,7 @@ namespace LordaTor.TieBa.BLL
 				else
 				{
 					DateTime now = DateTime.GetNow();
-					fileName = now.GetYear(4) + now.GetMonth(2) + now.GetDay(2) + now.GetHour(2) + now.GetMinute(2) + now.GetSecond(2) + now.GetMillisecond(3) + "_" + _transactionID.Next(1, Int32.MaxValue) + fileName.Substring(fileName.LastIndexOf("."));
+					fileName = now.GetYear(4) + now.GetMonth(2) + now.GetDay(2) + now.GetHour(2) + now.GetMinute(2) + now.GetSecond(2) + now.GetMillisecond(3) + "_" + Random.Next(1, Int32.MaxValue) + fileName.Substring(fileName.LastIndexOf("."));
 				}
 
 				if (!IsInFolder(uploadFolderPath, uploadFolderPath + fileName) || !IsInFolder(uploadFolderPath + @"icon\", uploadFolderPath + @"icon\" + fileName))
@@ -2046,7 +2044,7 @@ namespace LordaTor.TieBa.BLL
 		/// </summary>
 		public static bool AddTopic(ref string message, string author, int boardID, string content, string imageUrl, string linkUrl, string mediaUrl, string title, int userID)
 		{
-			int transactionID = _transactionID.Next(1, Int32.MaxValue);
+			int transactionID = Random.Next(1, Int32.MaxValue);
 			try
 			{
 				if (title == null)
@@ -2258,7 +2256,7 @@ namespace LordaTor.TieBa.BLL
 		/// </summary>
 		public static bool CancelTopicTopNumber(ref string message, int id)
 		{
-			int transactionID = _transactionID.Next(1, Int32.MaxValue);
+			int transactionID = Random.Next(1, Int32.MaxValue);
 			lock (_setTopNumberLock)
 			{
 				try
@@ -2294,7 +2292,7 @@ namespace LordaTor.TieBa.BLL
 		/// </summary>
 		public static bool IncTopicTopNumber(ref string message, int id)
 		{
-			int transactionID = _transactionID.Next(1, Int32.MaxValue);
+			int transactionID = Random.Next(1, Int32.MaxValue);
 			lock (_setTopNumberLock)
 			{
 				try
@@ -2338,7 +2336,7 @@ namespace LordaTor.TieBa.BLL
 		/// </summary>
 		public static bool DecTopicTopNumber(ref string message, int id)
 		{
-			int transactionID = _transactionID.Next(1, Int32.MaxValue);
+			int transactionID = Random.Next(1, Int32.MaxValue);
 			lock (_setTopNumberLock)
 			{
 				try
@@ -2420,7 +2418,7 @@ namespace LordaTor.TieBa.BLL
 		/// </summary>
 		public static bool CancelTopicBoardTopNumber(ref string message, int id)
 		{
-			int transactionID = _transactionID.Next(1, Int32.MaxValue);
+			int transactionID = Random.Next(1, Int32.MaxValue);
 			lock (_setBoardTopNumberLock)
 			{
 				try
@@ -2457,7 +2455,7 @@ namespace LordaTor.TieBa.BLL
 		/// </summary>
 		public static bool IncTopicBoardTopNumber(ref string message, int id)
 		{
-			int transactionID = _transactionID.Next(1, Int32.MaxValue);
+			int transactionID = Random.Next(1, Int32.MaxValue);
 			lock (_setBoardTopNumberLock)
 			{
 				try
@@ -2502,7 +2500,7 @@ namespace LordaTor.TieBa.BLL
 		/// </summary>
 		public static bool DecTopicBoardTopNumber(ref string message, int id)
 		{
-			int transactionID = _transactionID.Next(1, Int32.MaxValue);
+			int transactionID = Random.Next(1, Int32.MaxValue);
 			lock (_setBoardTopNumberLock)
 			{
 				try
@@ -2623,7 +2621,7 @@ namespace LordaTor.TieBa.BLL
 		/// </summary>
 		public static bool PassTopic(ref string message, int id)
 		{
-			int transactionID = _transactionID.Next(1, Int32.MaxValue);
+			int transactionID = Random.Next(1, Int32.MaxValue);
 			try
 			{
 				LordaTor.TieBa.DAL.Topic topic = new LordaTor.TieBa.DAL.Topic(transactionID);
@@ -2659,7 +2657,7 @@ namespace LordaTor.TieBa.BLL
 		/// </summary>
 		public static bool PassTopic(ref string message, int[] ids)
 		{
-			int transactionID = _transactionID.Next(1, Int32.MaxValue);
+			int transactionID = Random.Next(1, Int32.MaxValue);
 			try
 			{
 				if (ids == null)
@@ -2704,7 +2702,7 @@ namespace LordaTor.TieBa.BLL
 		/// </summary>
 		public static bool UnPassTopic(ref string message, int[] ids)
 		{
-			int transactionID = _transactionID.Next(1, Int32.MaxValue);
+			int transactionID = Random.Next(1, Int32.MaxValue);
 			try
 			{
 				if (ids == null)
@@ -2737,7 +2735,7 @@ namespace LordaTor.TieBa.BLL
 		/// </summary>
 		public static bool UnPassTopic(ref string message, int id)
 		{
-			int transactionID = _transactionID.Next(1, Int32.MaxValue);
+			int transactionID = Random.Next(1, Int32.MaxValue);
 			try
 			{
 				Reply reply = new Reply(transactionID);
@@ -2804,7 +2802,7 @@ namespace LordaTor.TieBa.BLL
 		/// </summary>
 		public static bool DeleteTopic(ref string message, int id)
 		{
-			int transactionID = _transactionID.Next(1, Int32.MaxValue);
+			int transactionID = Random.Next(1, Int32.MaxValue);
 			try
 			{
 				LordaTor.TieBa.DAL.Topic topic = new LordaTor.TieBa.DAL.Topic(transactionID);
@@ -2862,7 +2860,7 @@ namespace LordaTor.TieBa.BLL
 		/// </summary>
 		public static bool DeleteTopic(ref string message, int[] ids)
 		{
-			int transactionID = _transactionID.Next(1, Int32.MaxValue);
+			int transactionID = Random.Next(1, Int32.MaxValue);
 			try
 			{
 				if (ids == null)
@@ -2931,7 +2929,7 @@ namespace LordaTor.TieBa.BLL
 		/// </summary>
 		public static bool AddReply(ref string message, string author, string content, string imageUrl, string linkUrl, string mediaUrl, int topicID, int userID)
 		{
-			int transactionID = _transactionID.Next(1, Int32.MaxValue);
+			int transactionID = Random.Next(1, Int32.MaxValue);
 			try
 			{
 				if (content != null && content.Trim() == "")
@@ -3155,7 +3153,7 @@ namespace LordaTor.TieBa.BLL
 		/// </summary>
 		public static bool PassReply(ref string message, int id)
 		{
-			int transactionID = _transactionID.Next(1, Int32.MaxValue);
+			int transactionID = Random.Next(1, Int32.MaxValue);
 			try
 			{
 				Reply reply = new Reply(transactionID);
@@ -3191,7 +3189,7 @@ namespace LordaTor.TieBa.BLL
 		/// </summary>
 		public static bool PassReply(ref string message, int[] ids)
 		{
-			int transactionID = _transactionID.Next(1, Int32.MaxValue);
+			int transactionID = Random.Next(1, Int32.MaxValue);
 			try
 			{
 				if (ids == null)
@@ -3323,7 +3321,7 @@ namespace LordaTor.TieBa.BLL
 		/// </summary>
 		public static bool DeleteReply(ref string message, int id)
 		{
-			int transactionID = _transactionID.Next(1, Int32.MaxValue);
+			int transactionID = Random.Next(1, Int32.MaxValue);
 			try
 			{
 				Reply reply = new Reply(transactionID);
@@ -3361,7 +3359,7 @@ namespace LordaTor.TieBa.BLL
 		/// </summary>
 		public static bool DeleteReply(ref string message, int[] ids)
 		{
-			int transactionID = _transactionID.Next(1, Int32.MaxValue);
+			int transactionID = Random.Next(1, Int32.MaxValue);
 			try
 			{
 				if (ids == null)
