@@ -17,8 +17,6 @@ namespace LordaTor.AdvertisementServer.BLL
 	/// <version>1.0</version>
 	public class Action
 	{
-		private static System.Random _transactionID = new System.Random();
-
 		#region AddAdvertisement
 		/// <summary>
 		/// 添加广告
@@ -738,7 +736,7 @@ namespace LordaTor.AdvertisementServer.BLL
 						+ _now.GetSecond(2)
 						+ _now.GetMillisecond(3)
 						+ "_"
-						+ _transactionID.Next(1, int.MaxValue)
+						+ Random.Next(1, int.MaxValue)
 						+ fileName.Substring(fileName.LastIndexOf("."));
 				}
 				if(!IsInsideDirectory(physicalPath, physicalPath + fileName)
