@@ -413,7 +413,7 @@ namespace LordaTor.SearchEngine.BLL
         /// </summary>
         public static bool CancelInfoTopNumber(ref string message, int id)
         { 
-            int transactionID=_transactionID.Next(1, int.MaxValue);
+            int transactionID=Random.Next(1, int.MaxValue);
             lock (_setTopNumberLock)
             {
                 try
@@ -453,7 +453,7 @@ namespace LordaTor.SearchEngine.BLL
         /// </summary>
         public static bool IncInfoTopNumber(ref string message, int id)
         {
-            int transactionID=_transactionID.Next(1, int.MaxValue);
+            int transactionID=Random.Next(1, int.MaxValue);
             lock (_setTopNumberLock)
             {
                 try
@@ -497,7 +497,7 @@ namespace LordaTor.SearchEngine.BLL
         /// </summary>
         public static bool DecInfoTopNumber(ref string message, int id)
         {
-            int transactionID = _transactionID.Next(1, int.MaxValue);
+            int transactionID = Random.Next(1, int.MaxValue);
             lock (_setTopNumberLock)
             {
                 try
@@ -709,7 +709,7 @@ namespace LordaTor.SearchEngine.BLL
 
         public static bool DeleteInfo(ref string message, int id)
         {
-            int transactionID = _transactionID.Next(1, int.MaxValue);
+            int transactionID = Random.Next(1, int.MaxValue);
             try
             {
                 Info info = new Info();
@@ -743,7 +743,7 @@ namespace LordaTor.SearchEngine.BLL
         /// </summary>
         public static bool DeleteInfo(ref string message, int[] ids)
         {
-            int transactionID = _transactionID.Next(1, int.MaxValue);
+            int transactionID = Random.Next(1, int.MaxValue);
             try
             {
                 Info info = new Info();
@@ -804,7 +804,7 @@ namespace LordaTor.SearchEngine.BLL
         /// </summary>
         public static bool ToBlackList(ref string message, int id)
         {
-            int transactionID=_transactionID.Next(1, int.MaxValue);
+            int transactionID=Random.Next(1, int.MaxValue);
             try
             {
                 Info info = new Info();
@@ -1086,7 +1086,7 @@ namespace LordaTor.SearchEngine.BLL
                     DateTime now = DateTime.GetNow();
                     fileName = now.GetYear(4) + now.GetMonth(2) + now.GetDay(2)
                           + now.GetHour(2) + now.GetMinute(2) + now.GetSecond(2) + now.GetMillisecond(3)
-                          + "_" + _transactionID.Next(1, int.MaxValue) + fileName.Substring(fileName.LastIndexOf("."));
+                          + "_" + Random.Next(1, int.MaxValue) + fileName.Substring(fileName.LastIndexOf("."));
                 }
 
                 if (!IsUnderPath(physicalPath, fileName))
@@ -1195,7 +1195,6 @@ namespace LordaTor.SearchEngine.BLL
                 && fullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase);
         }
 
-        private static System.Random _transactionID = new System.Random();
         private static object _setTopNumberLock = new object();
         private static object _importLock = new object();
     }
