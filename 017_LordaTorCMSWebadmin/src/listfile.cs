@@ -1407,21 +1407,21 @@ result.Append(_pathUrl);
 result.Append("=");
 result.Append(UrlEncode2());
 result.Append("\" target=\"_self\" title=\"");
-result.Append(name);
+result.Append(System.Web.HttpUtility.HtmlAttributeEncode(name));
 result.Append("&#13;修改时间:");
 result.Append(row["lastwritetime"].ToString());
 result.Append("&#13;\"><img src=\"images/dir.png\"/></a>\r\n</div>\r\n<span><input type=\"checkbox\" name=\"name\" value=\"");
-result.Append(name);
+result.Append(System.Web.HttpUtility.HtmlAttributeEncode(name));
 result.Append("/\"/><a href=\"");
 result.Append(_pathUrl);
 result.Append("=");
 result.Append(UrlEncode3());
 result.Append("\" target=\"_self\" title=\"");
-result.Append(name);
+result.Append(System.Web.HttpUtility.HtmlAttributeEncode(name));
 result.Append("&#13;创建时间:");
 result.Append(row["creationtime"].ToString());
 result.Append("&#13;\">");
-result.Append(name);
+result.Append(System.Web.HttpUtility.HtmlEncode(name));
 result.Append("</a></span>\r\n</div>\r\n");
 }
 result.Append("\r\n");
@@ -1453,14 +1453,14 @@ if (_serverType == 1 || _serverType == 2)
 {
 result.Append("\r\n<a href=\"");
 result.Append(_ftpUrl);
-result.Append(path);
+result.Append(System.Web.HttpUtility.HtmlAttributeEncode(path));
 result.Append("?");
 result.Append(System.DateTime.Now.ToString());
 result.Append("\" target=\"_blank\" title=\"");
 AppendFileTitle(result, row);
 result.Append("\"><img src=\"");
 result.Append(_ftpUrl);
-result.Append(path);
+result.Append(System.Web.HttpUtility.HtmlAttributeEncode(path));
 result.Append("?");
 result.Append(System.DateTime.Now.ToString());
 result.Append("\"/></a>\r\n");
@@ -1470,16 +1470,16 @@ if (_serverType == 3 || _serverType == 4 || _serverType == 5)
 {
 result.Append("\r\n<a href=\"");
 result.Append(_ftpUrl);
-result.Append(path);
+result.Append(System.Web.HttpUtility.HtmlAttributeEncode(path));
 result.Append("?");
 result.Append(System.DateTime.Now.ToString());
 result.Append("\" target=\"_blank\" title=\"");
 AppendFileTitle(result, row);
 result.Append("\"><img src=\"");
 result.Append(_ftpUrl);
-result.Append(_readTop1Path);
+result.Append(System.Web.HttpUtility.HtmlAttributeEncode(_readTop1Path));
 result.Append("icon/");
-result.Append(name);
+result.Append(System.Web.HttpUtility.HtmlAttributeEncode(name));
 result.Append("?");
 result.Append(System.DateTime.Now.ToString());
 result.Append("\"/></a>\r\n");
@@ -1547,27 +1547,25 @@ AppendFileLink(result, row, "images/other.png");
 }
 result.Append("\r\n");
 result.Append("\r\n</div>\r\n<span><input type=\"checkbox\" name=\"name\" value=\"");
-result.Append(name);
+result.Append(System.Web.HttpUtility.HtmlAttributeEncode(name));
 result.Append("\"/><a href=\"");
 result.Append(_ftpUrl);
-result.Append(path);
+result.Append(System.Web.HttpUtility.HtmlAttributeEncode(path));
 result.Append("\" target=\"_blank\" title=\"");
 AppendFileTitle(result, row);
 result.Append("\" onclick=\"return F('");
-result.Append(path);
+result.Append(System.Web.HttpUtility.HtmlAttributeEncode(System.Web.HttpUtility.JavaScriptStringEncode(path)));
 result.Append("','");
-result.Append(_ftpUrl);
-result.Append(_readTop1Path);
-result.Append(name);
+result.Append(System.Web.HttpUtility.HtmlAttributeEncode(System.Web.HttpUtility.JavaScriptStringEncode(_ftpUrl + _readTop1Path + name)));
 result.Append("');\">");
-result.Append(name);
+result.Append(System.Web.HttpUtility.HtmlEncode(name));
 result.Append("</a></span>\r\n</div>\r\n");
 }
 result.Append("\r\n");
 }
 private void AppendFileTitle(System.Text.StringBuilder result, System.Data.DataRow row)
 {
-result.Append(row["name"].ToString());
+result.Append(System.Web.HttpUtility.HtmlAttributeEncode(row["name"].ToString()));
 result.Append("&#13;修改时间:");
 result.Append(row["lastwritetime"].ToString());
 result.Append("&#13;大小:");
@@ -1577,7 +1575,7 @@ private void AppendFileLink(System.Text.StringBuilder result, System.Data.DataRo
 {
 result.Append("\r\n<a href=\"");
 result.Append(_ftpUrl);
-result.Append(row["path"].ToString());
+result.Append(System.Web.HttpUtility.HtmlAttributeEncode(row["path"].ToString()));
 result.Append("\" target=\"_blank\" title=\"");
 AppendFileTitle(result, row);
 result.Append("\"><img src=\"");
