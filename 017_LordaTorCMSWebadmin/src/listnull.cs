@@ -171,10 +171,10 @@ namespace LordaTor.CMS.Web.admin
 				if(urlEnd == true)
 				{
 					urlEnd = false;
-					url += "id=" + QueryStringid;
+					url += "id=" + HttpUtility.UrlEncode(QueryStringid);
 				}else
 				{
-					url += "&id=" + QueryStringid;
+					url += "&id=" + HttpUtility.UrlEncode(QueryStringid);
 				}
 			}
 			if(urlEnd == false)
