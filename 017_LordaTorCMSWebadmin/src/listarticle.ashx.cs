@@ -2087,7 +2087,7 @@ Result.Append(@"
 Result.Append(@"
 </td>
 <td>");
-Result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["CreateAccountName"].ToString());
+Result.Append(HttpUtility.HtmlEncode(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["CreateAccountName"].ToString()));
 Result.Append(@"</td>
 ");
 if(QueryStringchannelid==null)
@@ -2333,7 +2333,7 @@ Result.Append(@"
 Result.Append(@"
 </td>
 <td>");
-Result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["CreateAccountName"].ToString());
+Result.Append(HttpUtility.HtmlEncode(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["CreateAccountName"].ToString()));
 Result.Append(@"</td>
 ");
 if(QueryStringchannelid==null)
