@@ -193,7 +193,7 @@ namespace LordaTor.CMS.Web.admin{
 			//id
 			if(key!="id"&&QueryStringid!=null){
 				isNew=false;
-				result+="id="+QueryStringid;
+				result+="id="+System.Web.HttpUtility.UrlEncode(QueryStringid);
 			}
 			//siteid
 			if(key!="siteid"&&QueryStringsiteid!=null){
@@ -249,10 +249,10 @@ namespace LordaTor.CMS.Web.admin{
 			if(key!="pageno"&&_requestpageno!=null){
 				if(isNew){
 					isNew=false;
-					result+="pageno="+_requestpageno;
+					result+="pageno="+System.Web.HttpUtility.UrlEncode(_requestpageno);
 				}
 				else{
-					result+="&pageno="+_requestpageno;
+					result+="&pageno="+System.Web.HttpUtility.UrlEncode(_requestpageno);
 				}
 			}
 			if(!isNew){
@@ -381,7 +381,7 @@ namespace LordaTor.CMS.Web.admin{
 				}
 				else if(QueryStringid!=null){
 					isNew=false;
-					result+="id="+QueryStringid;
+					result+="id="+System.Web.HttpUtility.UrlEncode(QueryStringid);
 				}
 				//siteid
 				if(key=="siteid"){
@@ -503,10 +503,10 @@ namespace LordaTor.CMS.Web.admin{
 				else if(_requestpageno!=null){
 					if(isNew){
 						isNew=false;
-						result+="pageno="+_requestpageno;
+						result+="pageno="+System.Web.HttpUtility.UrlEncode(_requestpageno);
 					}
 					else{
-						result+="&pageno="+_requestpageno;
+						result+="&pageno="+System.Web.HttpUtility.UrlEncode(_requestpageno);
 					}
 				}
 			}
