@@ -239,11 +239,11 @@ result.Append("\r\n<!DOCTYPE html PUBLIC \"-//W3C//DTD XHTML 1.0 Transitional//E
                 if (isFirst)
                 {
                     isFirst = false;
-                    urlBuilder.Append("pageno=" + _requestpageno);
+                    urlBuilder.Append("pageno=" + System.Web.HttpUtility.UrlEncode(_requestpageno));
                 }
                 else
                 {
-                    urlBuilder.Append("&pageno=" + _requestpageno);
+                    urlBuilder.Append("&pageno=" + System.Web.HttpUtility.UrlEncode(_requestpageno));
                 }
             }
             if (!isFirst)
@@ -529,11 +529,11 @@ result.Append("\r\n<!DOCTYPE html PUBLIC \"-//W3C//DTD XHTML 1.0 Transitional//E
                     if (isFirst)
                     {
                         isFirst = false;
-                        url += "pageno=" + _requestpageno;
+                        url += "pageno=" + System.Web.HttpUtility.UrlEncode(_requestpageno);
                     }
                     else
                     {
-                        url += "&pageno=" + _requestpageno;
+                        url += "&pageno=" + System.Web.HttpUtility.UrlEncode(_requestpageno);
                     }
                 }
                 return url;
