@@ -457,7 +457,7 @@ namespace LordaTor.CMS.Web.admin
 						//out6
 						result.Append("\r\nmenu.add(0,-1,\"");
 						//write2
-						result.Append(HttpUtility.JavaScriptStringEncode(_dataRow1["FullName"].ToString()));
+						result.Append(HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(_dataRow1["FullName"].ToString())));
 						//out7
 						result.Append("\",false,\"listarticle.ashx?siteid=");
 						//write3
@@ -474,7 +474,7 @@ namespace LordaTor.CMS.Web.admin
 					//out11
 					result.Append("\r\nmenu.add(0,-1,\"");
 					//write4
-					result.Append(HttpUtility.JavaScriptStringEncode(_dataRow1["FullName"].ToString()));
+					result.Append(HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(_dataRow1["FullName"].ToString())));
 					//out12
 					result.Append("\",false);\r\n");
 				}
