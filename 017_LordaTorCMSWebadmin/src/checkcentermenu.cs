@@ -542,7 +542,7 @@ menu.getChildren(0);
 	{
 		// Each node is emitted as
 		// [ID,'FullName',ChildCount,'checkarticle.ashx?siteid=ID','site.gif','site.gif'], with
-		// FullName HTML-encoded inside the single quotes.
+		// FullName HTML-encoded and script-escaped inside the single quotes.
 		result.Append("[");
 		result.Append(_dataTable1.Rows[_dataTable1Rows1RowIndex]["ID"]);
 		result.Append(",'");
@@ -557,7 +557,7 @@ menu.getChildren(0);
 	{
 		StringBuilder buffer = new StringBuilder();
 		buffer.Append(_dataTable1.Rows[_dataTable1Rows1RowIndex]["FullName"]);
-		return HttpUtility.HtmlEncode(buffer.ToString());
+		return HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(buffer.ToString()));
 	}
 	private void DataTable1Rows1Row2(StringBuilder result)
 	{
@@ -575,7 +575,7 @@ menu.getChildren(0);
 	{
 		StringBuilder buffer = new StringBuilder();
 		buffer.Append(_dataTable1.Rows[_dataTable1Rows1RowIndex]["FullName"]);
-		return HttpUtility.HtmlEncode(buffer.ToString());
+		return HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(buffer.ToString()));
 	}
 	private void DataTable2(StringBuilder result)
 	{
