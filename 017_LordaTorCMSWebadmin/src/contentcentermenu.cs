@@ -484,7 +484,7 @@ private void DataTable1(StringBuilder result){
 private void DataTable1Rows1Row1(StringBuilder result){
 	// Each child is written as
 	// [ID,'FullName',ChildCount,'contentcentermenu2.ashx?siteid=ID','site.gif','site.gif']. The
-	// name is HTML-encoded inside single quotes.
+	// name is HTML-encoded and script-escaped inside single quotes.
 	result.Append(@"[");
 	result.Append(_dataTable1.Rows[_dataTable1Rows1RowIndex]["ID"].ToString());
 	result.Append(@",'");
@@ -499,7 +499,7 @@ private string HtmlEncode1()
 {
 	StringBuilder sb=new StringBuilder();
 	sb.Append(_dataTable1.Rows[_dataTable1Rows1RowIndex]["FullName"].ToString());
-	return HttpUtility.HtmlEncode(sb.ToString());
+	return HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(sb.ToString()));
 }
 
 private void DataTable1Rows1Row2(StringBuilder result){
@@ -517,7 +517,7 @@ private string HtmlEncode2()
 {
 	StringBuilder sb=new StringBuilder();
 	sb.Append(_dataTable1.Rows[_dataTable1Rows1RowIndex]["FullName"].ToString());
-	return HttpUtility.HtmlEncode(sb.ToString());
+	return HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(sb.ToString()));
 }
 
 private void DataTable2(StringBuilder result){
