@@ -533,7 +533,7 @@ if(_dataTable1!=null)
   {
 result.Append("[");
 // Each item is [id,'name',childCount,'link','icon','icon']. Only the name is quoted and
-// HTML-encoded; ID and ChildCount are written bare.
+// HTML-encoded and script-escaped; ID and ChildCount are written bare.
 result.Append(_dataTable1.Rows[_dataTable1Rows1RowIndex]["ID"].ToString());
 result.Append(",");
 result.Append("'");
@@ -562,7 +562,7 @@ result.Append("]");
    System.Text.StringBuilder source=new System.Text.StringBuilder();
    
    source.Append(_dataTable1.Rows[_dataTable1Rows1RowIndex]["FullName"].ToString());
-   return HttpUtility.HtmlEncode(source.ToString());
+   return HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(source.ToString()));
   }
   
   private void DataTable1Rows1Row2(StringBuilder result)
@@ -596,7 +596,7 @@ result.Append("]");
    System.Text.StringBuilder source=new System.Text.StringBuilder();
    
    source.Append(_dataTable1.Rows[_dataTable1Rows1RowIndex]["FullName"].ToString());
-   return HttpUtility.HtmlEncode(source.ToString());
+   return HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(source.ToString()));
   }
   
   private int _dataTable1Rows1RowIndex;
