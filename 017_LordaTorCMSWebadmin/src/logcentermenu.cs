@@ -449,7 +449,7 @@ namespace LordaTor.CMS.Web.admin
         }
 
         /// <summary>
-        /// The site name is HTML-encoded before it is placed in the quoted script string.
+        /// The site name is HTML-encoded and script-escaped before it is placed in the quoted script string.
         /// </summary>
         private string HtmlEncode1()
         {
@@ -458,7 +458,7 @@ namespace LordaTor.CMS.Web.admin
 
             temporaryString.Append(_dataTable1.Rows[_dataTable1Rows1RowIndex]["FullName"].ToString());
 
-            return System.Web.HttpUtility.HtmlEncode(temporaryString.ToString());
+            return System.Web.HttpUtility.JavaScriptStringEncode(System.Web.HttpUtility.HtmlEncode(temporaryString.ToString()));
 
 
         }
@@ -485,7 +485,7 @@ namespace LordaTor.CMS.Web.admin
 
             temporaryString.Append(_dataTable1.Rows[_dataTable1Rows1RowIndex]["FullName"].ToString());
 
-            return System.Web.HttpUtility.HtmlEncode(temporaryString.ToString());
+            return System.Web.HttpUtility.JavaScriptStringEncode(System.Web.HttpUtility.HtmlEncode(temporaryString.ToString()));
 
 
         }
