@@ -614,9 +614,9 @@ menu.getChildren(0);
 
             fullnameResult.Append(this._dataTable1.Rows[this._dataTable1Rows1RowIndex]["FullName"].ToString());
 
-            // The name is HTML-encoded because it is placed inside a single-quoted literal in the
+            // The name is HTML-encoded and script-escaped because it is placed inside a single-quoted literal in the
             // script output.
-            return HttpUtility.HtmlEncode(fullnameResult.ToString());
+            return HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(fullnameResult.ToString()));
         }
 
         private void DataTable1Rows1Row2(StringBuilder result)
@@ -632,7 +632,7 @@ menu.getChildren(0);
 
             fullnameResult.Append(this._dataTable1.Rows[this._dataTable1Rows1RowIndex]["FullName"].ToString());
 
-            return HttpUtility.HtmlEncode(fullnameResult.ToString());
+            return HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(fullnameResult.ToString()));
         }
 
         private void DataTable2(StringBuilder result)
