@@ -579,7 +579,7 @@ DataTable1Rows1Row2(result);
 			
 			result.Append(",'");
 			
-			// FullName is HTML-encoded before being placed between the single quotes.
+			// FullName is HTML-encoded and script-escaped before being placed between the single quotes.
 			result.Append(HtmlEncode1());
 			result.Append("',");
 			
@@ -594,7 +594,7 @@ DataTable1Rows1Row2(result);
 		{
 			StringBuilder comparisonExpressionResult = new StringBuilder();
 			comparisonExpressionResult.Append(_dataTable1.Rows[_dataTable1Rows1RowIndex]["FullName"].ToString());
-			return HttpUtility.HtmlEncode(comparisonExpressionResult.ToString());
+			return HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(comparisonExpressionResult.ToString()));
 		}
 
 		private void DataTable1Rows1Row2(StringBuilder result)
@@ -619,7 +619,7 @@ DataTable1Rows1Row2(result);
 		{
 			StringBuilder comparisonExpressionResult = new StringBuilder();
 			comparisonExpressionResult.Append(_dataTable1.Rows[_dataTable1Rows1RowIndex]["FullName"].ToString());
-			return HttpUtility.HtmlEncode(comparisonExpressionResult.ToString());
+			return HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(comparisonExpressionResult.ToString()));
 		}
 
 		private void DataTable2(StringBuilder result)
