@@ -556,7 +556,7 @@ namespace LordaTor.CMS.Web.admin
 			result.Append(@"[");
 			result.Append(_dataTable1.Rows[_dataTable1Rows1RowIndex]["ID"]);
 			result.Append(@",'");
-			// FullName is HTML-encoded, not JavaScript-escaped, before going inside the single
+			// FullName is HTML-encoded and JavaScript-escaped before going inside the single
 			// quotes.
 			result.Append(HtmlEncode1());
 			result.Append(@"',");
@@ -570,7 +570,7 @@ namespace LordaTor.CMS.Web.admin
 		{
 			System.Text.StringBuilder htmlString = new System.Text.StringBuilder();
 			htmlString.Append(_dataTable1.Rows[_dataTable1Rows1RowIndex]["FullName"]);
-			return HttpUtility.HtmlEncode(htmlString.ToString());
+			return HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(htmlString.ToString()));
 		}
 		private void DataTable1Rows1Row2(StringBuilder result)
 		{
@@ -589,7 +589,7 @@ namespace LordaTor.CMS.Web.admin
 		{
 			System.Text.StringBuilder htmlString = new System.Text.StringBuilder();
 			htmlString.Append(_dataTable1.Rows[_dataTable1Rows1RowIndex]["FullName"]);
-			return HttpUtility.HtmlEncode(htmlString.ToString());
+			return HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(htmlString.ToString()));
 		}
 		private void DataTable2(StringBuilder result)
 		{
