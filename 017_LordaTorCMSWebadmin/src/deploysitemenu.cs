@@ -625,9 +625,9 @@ private void DataTable1Rows1Row1(StringBuilder result)
 private string HtmlEncode1()
 {
 	StringBuilder sb = new StringBuilder();
-	// FullName is HTML-encoded before it goes inside the single-quoted script string.
+	// FullName is HTML-encoded and script-escaped before it goes inside the single-quoted script string.
 	sb.Append(_dataTable1.Rows[_dataTable1Rows1RowIndex]["FullName"].ToString());
-	return HttpUtility.HtmlEncode(sb.ToString());
+	return HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(sb.ToString()));
 }
 private void DataTable1Rows1Row2(StringBuilder result)
 {
@@ -645,7 +645,7 @@ private string HtmlEncode2()
 {
 	StringBuilder sb = new StringBuilder();
 	sb.Append(_dataTable1.Rows[_dataTable1Rows1RowIndex]["FullName"].ToString());
-	return HttpUtility.HtmlEncode(sb.ToString());
+	return HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(sb.ToString()));
 }
 private void DataTable2(StringBuilder result)
 {
