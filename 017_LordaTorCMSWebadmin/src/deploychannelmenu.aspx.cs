@@ -556,7 +556,7 @@ menu.getChildren(0);
 		{
 			StringBuilder temp=new StringBuilder();
 			temp.Append(_dataTable1.Rows[_dataTable1Rows1RowIndex]["FullName"].ToString());
-			return HttpUtility.HtmlEncode(temp.ToString());
+			return HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(temp.ToString()));
 		}
 		private void DataTable1Rows1Row2(StringBuilder result)
 		{
@@ -574,7 +574,7 @@ menu.getChildren(0);
 		{
 			StringBuilder temp=new StringBuilder();
 			temp.Append(_dataTable1.Rows[_dataTable1Rows1RowIndex]["FullName"].ToString());
-			return HttpUtility.HtmlEncode(temp.ToString());
+			return HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(temp.ToString()));
 		}
 		private void DataTable2(StringBuilder result)
 		{
