@@ -636,7 +636,7 @@ namespace LordaTor.CMS.Web.admin
         private void DataTable1Rows1Row1(StringBuilder result)
         {
             // One node as a script array: id, quoted name, child count, link to the site page, and
-            // two icon names. The name is HTML-encoded before it is placed between the single
+            // two icon names. The name is HTML-encoded and script-escaped before it is placed between the single
             // quotes.
             result.Append("[");
             result.Append(this._dataTable1.Rows[this._dataTable1Rows1RowIndex]["ID"].ToString());
@@ -653,7 +653,7 @@ namespace LordaTor.CMS.Web.admin
         {
             StringBuilder value = new StringBuilder();
             value.Append(this._dataTable1.Rows[this._dataTable1Rows1RowIndex]["FullName"].ToString());
-            return HttpUtility.HtmlEncode(value.ToString());
+            return HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(value.ToString()));
         }
         
         private void DataTable1Rows1Row2(StringBuilder result)
@@ -673,7 +673,7 @@ namespace LordaTor.CMS.Web.admin
         {
             StringBuilder value = new StringBuilder();
             value.Append(this._dataTable1.Rows[this._dataTable1Rows1RowIndex]["FullName"].ToString());
-            return HttpUtility.HtmlEncode(value.ToString());
+            return HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(value.ToString()));
         }
         
         private void DataTable2(StringBuilder result)
