@@ -510,7 +510,7 @@ else
 	{
 		StringBuilder stringBuilder1 = new StringBuilder();
 		stringBuilder1.Append(_dataTable1.Rows[_dataTable1Rows1RowIndex]["FullName"].ToString());
-		return HttpUtility.HtmlEncode(stringBuilder1.ToString());
+		return HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(stringBuilder1.ToString()));
 	}
 
 	private void DataTable1Rows1Row2(StringBuilder result)
@@ -530,7 +530,7 @@ else
 	{
 		StringBuilder stringBuilder1 = new StringBuilder();
 		stringBuilder1.Append(_dataTable1.Rows[_dataTable1Rows1RowIndex]["FullName"].ToString());
-		return HttpUtility.HtmlEncode(stringBuilder1.ToString());
+		return HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(stringBuilder1.ToString()));
 	}
 
 	private void DataTable2(StringBuilder result)
