@@ -128,9 +128,9 @@ namespace LordaTor.AdminServer.Web.admin
 						subPathArray = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie cookie = new HttpCookie("adminserveraccount");
 						// Scopes the replacement cookie to the last two host labels, e.g.
-						// admin.example.com gives ".example.com"; when the host is the client's
-						// own address or a single label, the domain is left empty.
-						cookie.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && subPathArray.Length > 1 ? "." + subPathArray[subPathArray.Length - 2] + "." + subPathArray[subPathArray.Length - 1] : "";
+						// admin.example.com gives ".example.com"; when the host is an IP address
+						// or a single label, the domain is left empty.
+						cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && subPathArray.Length > 1 ? "." + subPathArray[subPathArray.Length - 2] + "." + subPathArray[subPathArray.Length - 1] : "";
 						cookie.Path = "/";
 						// The replacement cookie carries no value, so the next request finds empty
 						// data, fails the two-item check and lands on login again.
@@ -159,7 +159,7 @@ namespace LordaTor.AdminServer.Web.admin
 							HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 							subPathArray = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
 							HttpCookie cookie = new HttpCookie("adminserveraccount");
-							cookie.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && subPathArray.Length > 1 ? "." + subPathArray[subPathArray.Length - 2] + "." + subPathArray[subPathArray.Length - 1] : "";
+							cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && subPathArray.Length > 1 ? "." + subPathArray[subPathArray.Length - 2] + "." + subPathArray[subPathArray.Length - 1] : "";
 							cookie.Path = "/";
 							cookie.Expires = System.DateTime.Now.AddDays(1);
 							cookie.HttpOnly = true;
