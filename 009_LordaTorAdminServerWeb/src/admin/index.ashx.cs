@@ -117,7 +117,7 @@ namespace LordaTor.AdminServer.Web.admin
 
 						string[] hosts = System.Web.HttpContext.Current.Request.Url.Host.Split(new Char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
 						System.Web.HttpCookie cookie = new System.Web.HttpCookie("adminserveraccount");
-						cookie.Domain = System.Web.HttpContext.Current.Request.Url.Host != System.Web.HttpContext.Current.Request.UserHostAddress && hosts.Length > 1 ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
+						cookie.Domain = System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hosts.Length > 1 ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
 						cookie.Path = "/";
 						cookie.Expires = System.DateTime.Now.AddDays(1.0);
 						cookie.HttpOnly = true;
@@ -145,7 +145,7 @@ namespace LordaTor.AdminServer.Web.admin
 
 						string[] hosts = System.Web.HttpContext.Current.Request.Url.Host.Split(new Char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
 						System.Web.HttpCookie cookie = new System.Web.HttpCookie("adminserveraccount");
-						cookie.Domain = System.Web.HttpContext.Current.Request.Url.Host != System.Web.HttpContext.Current.Request.UserHostAddress && hosts.Length > 1 ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
+						cookie.Domain = System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hosts.Length > 1 ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
 						cookie.Path = "/";
 						cookie.Expires = System.DateTime.Now.AddDays(1.0);
 						cookie.HttpOnly = true;
