@@ -475,7 +475,7 @@ result.Append(@"
 				System.Xml.XmlDocument application=ConfigFile.Read(_physicalApplicationPath+"application.config");
 				if(CurrentContext.GetApplication("adminserverurl")==null){
 					//生成程序根目录绝对URL
-					string applicationUrl=System.Web.HttpContext.Current.Request.Url.AbsoluteUri;
+					string applicationUrl=System.Web.HttpContext.Current.Request.Url.AbsolutePath;
 					//取得URL参数字符串前的部分(以?结束)
 					if(applicationUrl.IndexOf('?')>-1){
 						applicationUrl=applicationUrl.Substring(0,applicationUrl.IndexOf('?'));
@@ -512,7 +512,7 @@ result.Append(@"
 						//解密未通过，清除原cookie
 						System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 						//生成domain
-						cookieDomain=System.Web.HttpContext.Current.Request.Url.Host!=System.Web.HttpContext.Current.Request.UserHostAddress&&System.Web.HttpContext.Current.Request.Url.Host.Split(new Char[]{'.'},StringSplitOptions.RemoveEmptyEntries).Length > 1?""+'.'+System.Web.HttpContext.Current.Request.Url.Host.Split(new Char[]{'.'},StringSplitOptions.RemoveEmptyEntries)[System.Web.HttpContext.Current.Request.Url.Host.Split(new Char[]{'.'},StringSplitOptions.RemoveEmptyEntries).Length-2]+'.'+System.Web.HttpContext.Current.Request.Url.Host.Split(new Char[]{'.'},StringSplitOptions.RemoveEmptyEntries)[System.Web.HttpContext.Current.Request.Url.Host.Split(new Char[]{'.'},StringSplitOptions.RemoveEmptyEntries).Length-1]:"";
+						cookieDomain=System.Web.HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&System.Web.HttpContext.Current.Request.Url.Host.Split(new Char[]{'.'},StringSplitOptions.RemoveEmptyEntries).Length > 1?""+'.'+System.Web.HttpContext.Current.Request.Url.Host.Split(new Char[]{'.'},StringSplitOptions.RemoveEmptyEntries)[System.Web.HttpContext.Current.Request.Url.Host.Split(new Char[]{'.'},StringSplitOptions.RemoveEmptyEntries).Length-2]+'.'+System.Web.HttpContext.Current.Request.Url.Host.Split(new Char[]{'.'},StringSplitOptions.RemoveEmptyEntries)[System.Web.HttpContext.Current.Request.Url.Host.Split(new Char[]{'.'},StringSplitOptions.RemoveEmptyEntries).Length-1]:"";
 						//在响应中定义Cookie对象
 						defaultHttpCookie=new HttpCookie("adminserveraccount");
 						defaultHttpCookie.Domain=cookieDomain;
@@ -541,7 +541,7 @@ result.Append(@"
 						//重新登录失败，清除原cookie
 						System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 						//生成domain
-						cookieDomain1=System.Web.HttpContext.Current.Request.Url.Host!=System.Web.HttpContext.Current.Request.UserHostAddress&&System.Web.HttpContext.Current.Request.Url.Host.Split(new Char[]{'.'},StringSplitOptions.RemoveEmptyEntries).Length > 1?""+'.'+System.Web.HttpContext.Current.Request.Url.Host.Split(new Char[]{'.'},StringSplitOptions.RemoveEmptyEntries)[System.Web.HttpContext.Current.Request.Url.Host.Split(new Char[]{'.'},StringSplitOptions.RemoveEmptyEntries).Length-2]+'.'+System.Web.HttpContext.Current.Request.Url.Host.Split(new Char[]{'.'},StringSplitOptions.RemoveEmptyEntries)[System.Web.HttpContext.Current.Request.Url.Host.Split(new Char[]{'.'},StringSplitOptions.RemoveEmptyEntries).Length-1]:"";
+						cookieDomain1=System.Web.HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&System.Web.HttpContext.Current.Request.Url.Host.Split(new Char[]{'.'},StringSplitOptions.RemoveEmptyEntries).Length > 1?""+'.'+System.Web.HttpContext.Current.Request.Url.Host.Split(new Char[]{'.'},StringSplitOptions.RemoveEmptyEntries)[System.Web.HttpContext.Current.Request.Url.Host.Split(new Char[]{'.'},StringSplitOptions.RemoveEmptyEntries).Length-2]+'.'+System.Web.HttpContext.Current.Request.Url.Host.Split(new Char[]{'.'},StringSplitOptions.RemoveEmptyEntries)[System.Web.HttpContext.Current.Request.Url.Host.Split(new Char[]{'.'},StringSplitOptions.RemoveEmptyEntries).Length-1]:"";
 						//在响应中定义Cookie对象
 						defaultHttpCookie1=new HttpCookie("adminserveraccount");
 						defaultHttpCookie1.Domain=cookieDomain1;
