@@ -111,7 +111,7 @@ result.Append("\r\n</td>\r\n</tr>\r\n</tbody>\r\n</table>\r\n</form>\r\n</body>\
         private static bool IsWebUrl(string url)
         {
             Uri uri;
-            if (Uri.TryCreate(url, UriKind.Absolute, out uri))
+            if (Uri.TryCreate(url, UriKind.Absolute, out uri) && !uri.IsFile)
             {
                 return uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps;
             }
@@ -180,7 +180,7 @@ if (CurrentContext.GetApplication("adminserverfirstclienturl") == null)
 XmlDocument xmlApplication = ConfigFile.Read(_physicalApplicationPath + "application.config");
 if (CurrentContext.GetApplication("adminserverurl") == null)
 {
-string strRootUrl = HttpContext.Current.Request.Url.AbsoluteUri;
+string strRootUrl = HttpContext.Current.Request.Url.AbsolutePath;
 if (strRootUrl.IndexOf('?') > -1)
 {
   strRootUrl = strRootUrl.Substring(0, strRootUrl.IndexOf('?'));
@@ -208,7 +208,7 @@ if (aryArgs == null || aryArgs.Length < 2)
 HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 string[] aryArgs2 = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
 HttpCookie cookie = new HttpCookie("adminserveraccount");
-cookie.Domain = HttpContext.Current.Request.Url.Host == HttpContext.Current.Request.UserHostAddress || aryArgs2.Length <= 1 ? "" : "." + aryArgs2[aryArgs2.Length - 2] + "." + aryArgs2[aryArgs2.Length - 1];
+cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.IPv4 || HttpContext.Current.Request.Url.HostNameType == UriHostNameType.IPv6 || aryArgs2.Length <= 1 ? "" : "." + aryArgs2[aryArgs2.Length - 2] + "." + aryArgs2[aryArgs2.Length - 1];
 cookie.Path = "/";
 cookie.Expires = System.DateTime.Now.AddDays(1);
 cookie.HttpOnly = true;
@@ -229,7 +229,7 @@ else
 HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 string[] aryArgs2 = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
 HttpCookie cookie = new HttpCookie("adminserveraccount");
-cookie.Domain = HttpContext.Current.Request.Url.Host == HttpContext.Current.Request.UserHostAddress || aryArgs2.Length <= 1 ? "" : "." + aryArgs2[aryArgs2.Length - 2] + "." + aryArgs2[aryArgs2.Length - 1];
+cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.IPv4 || HttpContext.Current.Request.Url.HostNameType == UriHostNameType.IPv6 || aryArgs2.Length <= 1 ? "" : "." + aryArgs2[aryArgs2.Length - 2] + "." + aryArgs2[aryArgs2.Length - 1];
 cookie.Path = "/";
 cookie.Expires = System.DateTime.Now.AddDays(1);
 cookie.HttpOnly = true;
