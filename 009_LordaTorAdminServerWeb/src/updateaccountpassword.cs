@@ -167,7 +167,7 @@ namespace LordaTor.AdminServer.Web
 
 				if(CurrentContext.GetApplication("adminserverurl") == null)
 				{
-					string url = HttpContext.Current.Request.Url.AbsoluteUri;
+					string url = HttpContext.Current.Request.Url.AbsolutePath;
                     if (url.IndexOf('?') > -1) url = url.Substring(0, url.IndexOf('?'));
                     url = url.Substring(0, url.LastIndexOf('/') + 1);
 
@@ -203,7 +203,7 @@ namespace LordaTor.AdminServer.Web
 						// For a host such as "a.b.example.com" the domain becomes ".example.com"
 						// so the cookie covers sibling hosts; when browsing by IP address or a
 						// one-part host it is left empty.
-						cookie.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && host.Length > 1 ? "." + host[host.Length - 2] + "." + host[host.Length - 1] : "";
+						cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && host.Length > 1 ? "." + host[host.Length - 2] + "." + host[host.Length - 1] : "";
 						cookie.Path = "/";
 						// The replacement cookie carries no value and overwrites the stored login
 						// data on the client.
@@ -231,7 +231,7 @@ namespace LordaTor.AdminServer.Web
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 						string[] host = HttpContext.Current.Request.Url.Host.Split(new char[] {'.'}, StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie cookie = new HttpCookie("adminserveraccount");
-						cookie.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && host.Length > 1 ? "." + host[host.Length - 2] + "." + host[host.Length - 1] : "";
+						cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && host.Length > 1 ? "." + host[host.Length - 2] + "." + host[host.Length - 1] : "";
 						cookie.Path = "/";
 						cookie.Expires = DateTime.Now.AddDays(1);
 						cookie.HttpOnly = true;
