@@ -48,7 +48,7 @@ namespace LordaTor.WebUtility
             // 与 login.ashx 相同：域名取主机名的最后两段，IP 或单段主机名时为空
             string[] hosts = request.Url.Host.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
             HttpCookie cookie = new HttpCookie(_server + "account");
-            cookie.Domain = request.Url.Host != request.UserHostAddress && hosts.Length > 1 ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
+            cookie.Domain = request.Url.HostNameType == UriHostNameType.Dns && hosts.Length > 1 ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
             cookie.Path = "/";
             cookie.HttpOnly = true;
             if (action == "login")
