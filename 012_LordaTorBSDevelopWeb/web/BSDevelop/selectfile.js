@@ -9,11 +9,11 @@ function CreateUI()
     }
     for (var i = 0; i < ui[3].length; i++)
     {
-        html += "<tr><td class=\"directory\"><a href=\"javascript:Action('open', '" + ui[3][i].replace(/'/g, "\\'") + "');\">[" + ui[3][i] + "]</a></td></tr>";
+        html += "<tr><td class=\"directory\"><a href=\"javascript:Action('open', '" + HtmlAttribute(ui[3][i].replace(/'/g, "\\'")) + "');\">[" + ui[3][i] + "]</a></td></tr>";
     }
     for (var j = 0; j < ui[4].length; j++)
     {
-        html += "<tr><td class=\"file\"><a href=\"javascript:Select('" + ui[4][j].replace(/'/g, "\\'") + "');\">" + ui[4][j] + "</a></td></tr>";
+        html += "<tr><td class=\"file\"><a href=\"javascript:Select('" + HtmlAttribute(ui[4][j].replace(/'/g, "\\'")) + "');\">" + ui[4][j] + "</a></td></tr>";
     }
     document.body.innerHTML = html + "</table></div><div id=\"bottom\"><pre id=\"message\"></pre></div>";
 }

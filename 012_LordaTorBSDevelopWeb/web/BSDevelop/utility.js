@@ -37,6 +37,12 @@ function IsSucceed(text)
     return text.charAt(0) == " ";
 }
 
+//HTML 属性值中的文本
+function HtmlAttribute(text)
+{
+    return text.replace(/&/g, "&amp;").replace(/"/g, "&quot;");
+}
+
 //计算服务端返回的数组文本
 function Eval(text)
 {
