@@ -50,6 +50,21 @@ namespace LordaTor.Tests
             // LIKE：% 和 _ 按字面匹配
             Assert.Equal(1, _connection.SelectInt(SqlString.SelectValue(My, "foundationtest", "count(ID)", "Name like " + FieldValue.String(My, "%" + FieldValue.Format(My, "'Br") + "%"), "", "")));
             Assert.Equal(0, _connection.SelectInt(SqlString.SelectValue(My, "foundationtest", "count(ID)", "Name like " + FieldValue.String(My, "%" + FieldValue.Format(My, "_") + "%"), "", "")));
+            // 不给列名时按表的列顺序插入全部值
+            _connection.Insert(SqlString.Insert(My, "foundationtest", null, new string[] { "null", FieldValue.String(My, "all"), "null", "0" }));
+            Assert.Equal(1, _connection.SelectInt(SqlString.SelectValue(My, "foundationtest", "count(ID)", "Name='all'", "", "")));
+        }
+
+        [Fact]
+        public void Transaction_ends_with_Close_and_the_next_one_starts_anew()
+        {
+            _connection.BeginTransaction();
+            _connection.Insert(SqlString.Insert(My, "foundationtest", new string[] { "Name" }, new string[] { FieldValue.String(My, "a") }));
+            _connection.Close();
+            _connection.BeginTransaction();
+            _connection.Insert(SqlString.Insert(My, "foundationtest", new string[] { "Name" }, new string[] { FieldValue.String(My, "b") }));
+            _connection.RollbackTransaction();
+            Assert.Equal(0, _connection.SelectInt(SqlString.SelectValue(My, "foundationtest", "count(ID)", "", "", "")));
         }
 
         [Fact]
@@ -72,6 +87,9 @@ namespace LordaTor.Tests
                 Assert.Equal(c[1] - c[2] + 1, (int)paging.Value.Rows[c[2] - 1]["ID"]);
             }
             Assert.Null(_connection.SelectPaging(SqlString.SelectPaging(My, "foundationtest", "ID", "ID<0", "ID desc", false, 10, 1, 0, "ID"), 0, 1, 10));
+            // 排序里逗号后带空格、无方向的关键字列名
+            string order = SqlString.FormatOrder(My, "ID desc, Name");
+            Assert.Equal(85, (int)_connection.SelectPaging(SqlString.SelectPaging(My, "foundationtest", "ID,Name", "", order, false, 10, 2, rowsCount, "ID"), rowsCount, 2, 10).Value.Rows[0]["ID"]);
         }
 
         [Fact]
