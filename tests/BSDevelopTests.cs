@@ -231,6 +231,23 @@ namespace LordaTor.Tests
                 Assert.NotNull(code.GetEntry("myproject/news/list.cs"));
                 Assert.NotNull(code.GetEntry("myproject/myproject.csproj"));
             }
+            //模式2：有文件的目录各成一个项目，项目名带上级目录，bin 中的程序集放在项目的 bin\Release 下
+            Write("news/sub/item.cs", "class Item {}");
+            System.IO.File.WriteAllText(_bsdevelop + "develop.config", System.IO.File.ReadAllText(_bsdevelop + "develop.config").Replace("mode=\"1\"", "mode=\"2\""));
+            LordaTor.IOUtility.ConfigFile.ClearCache();
+            try
+            {
+                Assert.True(BSAction.Publish(ref message, _root, _bsdevelop, _bin), message);
+            }
+            finally
+            {
+                _pool.Start();
+            }
+            using (var code = new ICSharpCode.SharpZipLib.Zip.ZipFile(_root + "code.zip"))
+            {
+                Assert.NotNull(code.GetEntry("myproject.news.sub/myproject.news.sub.csproj"));
+                Assert.NotNull(code.GetEntry("myproject.news/bin/Release/LordaTor.dll"));
+            }
         }
 
         [Fact]
