@@ -57,7 +57,8 @@ namespace LordaTor.Tests
         [Fact]
         public void CompileFile_PageDllRendersRowsAndTags()
         {
-            CompileResult result = NewCompiler(CompileMode.MultiDllInASingleClassLib).CompileFile(true, "", "index.esp");
+            CodeCompiler cc = NewCompiler(CompileMode.MultiDllInASingleClassLib);
+            CompileResult result = cc.CompileFile(true, "", "index.esp");
 
             Assert.True(((CsToDllResult)result.CsToDll[0]).IsSucceed, ((CsToDllResult)result.CsToDll[0]).AllErrorMessage);
             Assert.True(File.Exists(((EspToCsResult)result.EspToCs[0]).AshxPath));
@@ -70,6 +71,11 @@ namespace LordaTor.Tests
             Assert.DoesNotContain("<li>1:", html);
             Assert.EndsWith("(第一条新闻)q1", html);
             Assert.Contains("not a", Run("eqmltest.index.dll", "eqmltest.index", "QueryStringname", "b", "QueryStringid", "1"));
+            // in(...) 是括号内最后一个条件
+            File.WriteAllText(cc.PhysicalTemplatePath + "where.esp", @"<eqml:selecttop from=""news"" where=""(title = 'x' or id in(1,2))"" top=""5"" order=""id"" connection=""easydemo""><eqml:rows><eqml:row>[{$row.id}]</eqml:row></eqml:rows></eqml:selecttop>");
+            result = cc.CompileFile(false, "", "where.esp");
+            Assert.True(((CsToDllResult)result.CsToDll[0]).IsSucceed, ((CsToDllResult)result.CsToDll[0]).AllErrorMessage);
+            Assert.Equal("[1][2]", Run("eqmltest.where.dll", "eqmltest.where"));
         }
 
         [Fact]
