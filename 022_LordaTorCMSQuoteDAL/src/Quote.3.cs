@@ -153,10 +153,10 @@ namespace LordaTor.CMSQuote.DAL
 			Load(siteID);
 			DBUtility.Connection conn = GetConnection(siteID); 
 			// IsImage is always fixed to true here; only the four state flags come from the
-			// caller. The table is "Other" plus the site ID.
+			// caller. The table is "Quote" plus the site ID.
 			string strWhere = "IsImage=" + DBUtility.FieldValue.Bool(conn.Type, true) + " and IsDeleted=" + DBUtility.FieldValue.Bool(conn.Type, isDeleted) + " and IsChecked=" + DBUtility.FieldValue.Bool(conn.Type, isChecked) + " and IsPassed=" + DBUtility.FieldValue.Bool(conn.Type, isPassed) + " and IsPublished=" + DBUtility.FieldValue.Bool(conn.Type, isPublished) + "";
-			// For siteID 3 this counts rows in Other3.
-			string strSql = DBUtility.SqlString.SelectValue(conn.Type, "Other" + siteID, "count(ID)", strWhere, "", "ID");
+			// For siteID 3 this counts rows in Quote3.
+			string strSql = DBUtility.SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", strWhere, "", "ID");
 			return conn.SelectInt(strSql);
 		}
 		/// <summary>
@@ -232,7 +232,7 @@ namespace LordaTor.CMSQuote.DAL
 			{
 				strWhere += " and CreateDate<=" + DBUtility.FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
-			string strSql = DBUtility.SqlString.SelectValue(conn.Type, "Other" + siteID, "count(ID)", strWhere, "", "ID");
+			string strSql = DBUtility.SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", strWhere, "", "ID");
 			return conn.SelectInt(strSql);
 		}
 		/// <summary>
@@ -254,7 +254,7 @@ namespace LordaTor.CMSQuote.DAL
 				strWhere = "ChannelID=" + DBUtility.FieldValue.Int(conn.Type, channelID);
 			}
 			strWhere += " and IsImage=" + DBUtility.FieldValue.Bool(conn.Type, true) + " and IsDeleted=" + DBUtility.FieldValue.Bool(conn.Type, isDeleted) + " and IsChecked=" + DBUtility.FieldValue.Bool(conn.Type, isChecked) + " and IsPassed=" + DBUtility.FieldValue.Bool(conn.Type, isPassed) + " and IsPublished=" + DBUtility.FieldValue.Bool(conn.Type, isPublished) + "";
-			string strSql = DBUtility.SqlString.SelectValue(conn.Type, "Other" + siteID, "count(ID)", strWhere, "", "ID");
+			string strSql = DBUtility.SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", strWhere, "", "ID");
 			return conn.SelectInt(strSql);
 		}
 		/// <summary>
@@ -340,7 +340,7 @@ namespace LordaTor.CMSQuote.DAL
 			{
 				strWhere += " and CreateDate<=" + DBUtility.FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
-			string strSql = DBUtility.SqlString.SelectValue(conn.Type, "Other" + siteID, "count(ID)", strWhere, "", "ID");
+			string strSql = DBUtility.SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", strWhere, "", "ID");
 			return conn.SelectInt(strSql);
 		}
 		#endregion
@@ -373,9 +373,9 @@ namespace LordaTor.CMSQuote.DAL
 		{
 			Load(siteID);
 			DBUtility.Connection conn = GetConnection(siteID); 
-			// IsMedia is always fixed to true; the table is "Other" plus the site ID.
+			// IsMedia is always fixed to true; the table is "Quote" plus the site ID.
 			string strWhere = "IsMedia=" + DBUtility.FieldValue.Bool(conn.Type, true) + " and IsDeleted=" + DBUtility.FieldValue.Bool(conn.Type, isDeleted) + " and IsChecked=" + DBUtility.FieldValue.Bool(conn.Type, isChecked) + " and IsPassed=" + DBUtility.FieldValue.Bool(conn.Type, isPassed) + " and IsPublished=" + DBUtility.FieldValue.Bool(conn.Type, isPublished) + "";
-			string strSql = DBUtility.SqlString.SelectValue(conn.Type, "Other" + siteID, "count(ID)", strWhere, "", "ID");
+			string strSql = DBUtility.SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", strWhere, "", "ID");
 			return conn.SelectInt(strSql);
 		}
 		/// <summary>
@@ -450,7 +450,7 @@ namespace LordaTor.CMSQuote.DAL
 			{
 				strWhere += " and CreateDate<=" + DBUtility.FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
-			string strSql = DBUtility.SqlString.SelectValue(conn.Type, "Other" + siteID, "count(ID)", strWhere, "", "ID");
+			string strSql = DBUtility.SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", strWhere, "", "ID");
 			return conn.SelectInt(strSql);
 		}
 		/// <summary>
@@ -473,7 +473,7 @@ namespace LordaTor.CMSQuote.DAL
 			}
 			// IsMedia is fixed to true, and each state flag must equal the value passed.
 			strWhere += " and IsMedia=" + DBUtility.FieldValue.Bool(conn.Type, true) + " and IsDeleted=" + DBUtility.FieldValue.Bool(conn.Type, isDeleted) + " and IsChecked=" + DBUtility.FieldValue.Bool(conn.Type, isChecked) + " and IsPassed=" + DBUtility.FieldValue.Bool(conn.Type, isPassed) + " and IsPublished=" + DBUtility.FieldValue.Bool(conn.Type, isPublished) + "";
-			string strSql = DBUtility.SqlString.SelectValue(conn.Type, "Other" + siteID, "count(ID)", strWhere, "", "ID");
+			string strSql = DBUtility.SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", strWhere, "", "ID");
 			return conn.SelectInt(strSql);
 		}
 		#endregion
