@@ -326,11 +326,11 @@ result.Append(@"
             if(segmentIsClosed)
             {
                 segmentIsClosed = false;
-                url += "pageno=" + _requestpageno;
+                url += "pageno=" + HttpUtility.UrlEncode(_requestpageno);
             }
             else
             {
-                url += "&pageno=" + _requestpageno;
+                url += "&pageno=" + HttpUtility.UrlEncode(_requestpageno);
             }
         }
         if(!segmentIsClosed)
@@ -877,11 +877,11 @@ result.Append(@"
                     if(segmentIsClosed)
                     {
                         segmentIsClosed = false;
-                        url += "pageno=" + _requestpageno;
+                        url += "pageno=" + HttpUtility.UrlEncode(_requestpageno);
                     }
                     else
                     {
-                        url += "&pageno=" + _requestpageno;
+                        url += "&pageno=" + HttpUtility.UrlEncode(_requestpageno);
                     }
                 }
             }
