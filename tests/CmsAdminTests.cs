@@ -212,6 +212,8 @@ namespace LordaTor.Tests
             Assert.Equal(new[] { second }, Ids(AUtility.GetMediaArticlePaging(siteID, news, false, false, true, true, "", null, null, "", 10, 1)));
             Assert.Single(Ids(QUtility.GetMediaQuotePaging(siteID, quotes, false, false, true, true, "", null, null, "", 10, 1)));
             Assert.Single(Ids(QUtility.GetOtherQuotePaging(siteID, quotes, false, false, true, true, "", null, null, "", 10, 1)));
+            // 模板的数量统计：带关键字的音视频引用数取自引用表
+            Assert.Equal(1, new LordaTor.CMSQuote.DAL.Quote().GetMediaCount(siteID, quotes, false, false, true, true, false, "引用", null, null));
 
             // 置顶排在前面
             Assert.True(AAction.SetArticleTopNumber(ref _message, siteID, first), _message);
@@ -223,6 +225,11 @@ namespace LordaTor.Tests
             _message = null;
             Assert.True(AAction.EliteArticle(ref _message, siteID, new[] { first }, siteID, quotes, 10001, "编辑"), _message);
             Assert.Equal(2, Ids(QUtility.GetQuotePaging(siteID, quotes, false, false, true, true, "", 10, 1)).Length);
+            // 引用复制到另一站点需审核的频道：按目标站点的频道设置进入待审核
+            int toSiteID = NewSite(NewName("站"));
+            int toQuotes = NewChannel(toSiteID, 0, "待审", 2, true);
+            Assert.True(QAction.EliteQuote(ref _message, siteID, Ids(QUtility.GetQuotePaging(siteID, quotes, false, false, true, true, "", 10, 1))[0], toSiteID, toQuotes, 10001, "编辑"), _message);
+            Assert.Single(Ids(QUtility.GetQuotePaging(toSiteID, toQuotes, false, false, false, false, "", 10, 1)));
 
             Assert.True(AAction.DeletedArticle(ref _message, siteID, new[] { second }), _message);
             Assert.Empty(Ids(AUtility.GetArticlePaging(siteID, other, false, false, true, true, "", null, null, "", 10, 1)));
