@@ -1051,7 +1051,10 @@ result.Append("').");
 result.Append("pageno");
 result.Append(".value!=");
 result.Append(_stringPaging1.PageNo.ToString());
-result.Append("){if(document.getElementById('");
+result.Append("){");
+if(_isStaticMode)
+{
+result.Append("if(document.getElementById('");
 result.Append("pageno");
 result.Append("').");
 result.Append("pageno");
@@ -1063,7 +1066,19 @@ result.Append("').");
 result.Append("pageno");
 result.Append(".value;}document.getElementById('");
 result.Append("pageno");
-result.Append("').action+='.shtml';}else{return false;}\"><input name=\"");
+result.Append("').action+='.shtml';");
+}
+else
+{
+result.Append("document.getElementById('");
+result.Append("pageno");
+result.Append("').action+='&pageno='+document.getElementById('");
+result.Append("pageno");
+result.Append("').");
+result.Append("pageno");
+result.Append(".value;");
+}
+result.Append("}else{return false;}\"><input name=\"");
 result.Append("pageno");
 result.Append("\" type=\"text\" value=\"");
 result.Append(_stringPaging1.PageCount.ToString());
