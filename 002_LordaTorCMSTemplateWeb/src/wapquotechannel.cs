@@ -766,19 +766,34 @@ namespace LordaTor.CMSTemplate.Web
                     result.Append ("pageno");
                     result.Append (".value!=");
                     result.Append (_dataPaging1.PageNo.ToString ());
-                    result.Append ("){if(document.getElementById('");
-                    result.Append ("pageno");
-                    result.Append ("').");
-                    result.Append ("pageno");
-                    result.Append (".value>1){document.getElementById('");
-                    result.Append ("pageno");
-                    result.Append ("').action+='pageno'+document.getElementById('");
-                    result.Append ("pageno");
-                    result.Append ("').");
-                    result.Append ("pageno");
-                    result.Append (".value;}document.getElementById('");
-                    result.Append ("pageno");
-                    result.Append ("').action+='.shtml';}else{return false;}\"><input name=\"");
+                    result.Append ("){");
+                    if (_isStaticMode)
+                    {
+                        result.Append ("if(document.getElementById('");
+                        result.Append ("pageno");
+                        result.Append ("').");
+                        result.Append ("pageno");
+                        result.Append (".value>1){document.getElementById('");
+                        result.Append ("pageno");
+                        result.Append ("').action+='pageno'+document.getElementById('");
+                        result.Append ("pageno");
+                        result.Append ("').");
+                        result.Append ("pageno");
+                        result.Append (".value;}document.getElementById('");
+                        result.Append ("pageno");
+                        result.Append ("').action+='.shtml';");
+                    }
+                    else
+                    {
+                        result.Append ("document.getElementById('");
+                        result.Append ("pageno");
+                        result.Append ("').action+='&pageno='+document.getElementById('");
+                        result.Append ("pageno");
+                        result.Append ("').");
+                        result.Append ("pageno");
+                        result.Append (".value;");
+                    }
+                    result.Append ("}else{return false;}\"><input name=\"");
                     result.Append ("pageno");
                     result.Append ("\" type=\"text\" value=\"");
                     result.Append (_dataPaging1.PageCount.ToString ());
