@@ -186,6 +186,49 @@ namespace LordaTor.Tests
         }
 
         [Fact]
+        public void ChannelPage_JumpForm_OpensPageNOfTheChannel_LiveAndPublished()
+        {
+            int siteID = NewSite();
+            int channelID = NewChannel(siteID, "新闻", 3);
+            int[] ids = Enumerable.Range(0, 201).Select(i => NewArticle(siteID, channelID, "跳页" + i, "内容")).ToArray();
+            Assert.True(CAction.PublishArticle(ref _message, _app, AppUrl, siteID, ids), _message);
+
+            // 动态频道页 articlechannel.ashx(页面类经动态页分发，和模板开发环境编译的 articlechannel.esp)：表单的地址接上 '&pageno=' 和页码
+            StringWriter page = new StringWriter();
+            HttpContext.Current = new HttpContext(new HttpRequest("articlechannel.ashx", "http://127.0.0.1/cms/articlechannel.ashx", "siteid=" + siteID + "&channelid=" + channelID), new HttpResponse(page));
+            new LordaTor.CMS.BLL.ActivePageHandler().ProcessRequest(HttpContext.Current);
+            HttpContext.Current = null;
+            Type type = CompileAsTheIde("articlechannel");
+            ConstructorInfo constructor = type.GetConstructors()[0];
+            object compiled = constructor.Invoke(constructor.GetParameters().Select(p => AppUrl).ToArray());
+            type.GetField("QueryStringsiteid").SetValue(compiled, siteID.ToString());
+            type.GetField("QueryStringchannelid").SetValue(compiled, channelID.ToString());
+            foreach (string html in new[] { page.ToString(), type.GetMethod("GenerateActivePage").Invoke(compiled, null).ToString() })
+            {
+                Match form = Regex.Match(html, "action=\"([^\"]*)\" method=\"post\" onsubmit=\"[^\"]*\\.action\\+='([^']*)'\\+document\\.getElementById\\('pageno'\\)\\.pageno\\.value;\\}else\\{return false;\\}\"");
+                Assert.True(form.Success, html);
+                Assert.Contains("<a href=\"" + form.Groups[1].Value + form.Groups[2].Value + "5\">5</a>", html);
+            }
+
+            // 发布的频道页：表单的地址接上 'pageno'、页码和 '.shtml'，是第5页的文件
+            LordaTor.CMSTemplate.Web.articlechannel published = new LordaTor.CMSTemplate.Web.articlechannel("../../", AppUrl);
+            published.QueryStringsiteid = siteID.ToString();
+            published.QueryStringchannelid = channelID.ToString();
+            published.QueryStringpageno = "1";
+            compiled = constructor.Invoke(constructor.GetParameters().Select(p => p.Name == "sitePath" ? "../../" : AppUrl).ToArray());
+            type.GetField("QueryStringsiteid").SetValue(compiled, siteID.ToString());
+            type.GetField("QueryStringchannelid").SetValue(compiled, channelID.ToString());
+            type.GetField("QueryStringpageno").SetValue(compiled, "1");
+            string fileName;
+            foreach (string html in new[] { published.GenerateStaticPage(out fileName, "channel/" + channelID + "/", ".shtml").ToString(), type.GetMethod("GenerateStaticPage").Invoke(compiled, new object[] { null, "channel/" + channelID + "/", ".shtml" }).ToString() })
+            {
+                Match form = Regex.Match(html, "action=\"([^\"]*)\" method=\"post\" onsubmit=\"[^\"]*\\.action\\+='pageno'\\+[^\"]*\\.action\\+='\\.shtml';\\}else\\{return false;\\}\"");
+                Assert.True(form.Success, html);
+                Assert.Contains("<a href=\"" + form.Groups[1].Value + "pageno5.shtml\">5</a>", html);
+            }
+        }
+
+        [Fact]
         public void GenerateTemplateMapDll_CompilesTheDefaultTemplates()
         {
             // 默认模板(app_data/template/*.esp)、每个模板的 DLL(bin/LordaTor.CMSTemplate.Web.模板.dll)和转发到它们的 LordaTor.CMSTemplate.Web.dll
