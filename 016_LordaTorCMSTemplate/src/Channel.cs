@@ -33,9 +33,8 @@ namespace LordaTor.CMS.Template {
 										ArticleChannelPage.QueryStringsiteid=siteID.ToString();
 										ArticleChannelPage.QueryStringchannelid=channelID.ToString();
 										ArticleChannelPage.QueryStringpageno=pageNo.ToString();
-										// A ThreadAbortException is caught here, but the runtime
-										// raises it again at the end of the catch block unless the
-										// abort is reset; Result is read before that happens.
+										// A ThreadAbortException is caught here and the abort is
+										// reset, so the text built so far in Result is returned.
 										try
 										{
 												_result=ArticleChannelPage.GenerateStaticPage(out fileName,baseFileName,".shtml");
@@ -43,6 +42,7 @@ namespace LordaTor.CMS.Template {
 										catch(ThreadAbortException e)
 										{
 											_result=ArticleChannelPage.Result;
+											Thread.ResetAbort();
 										}
 										// Paged channel templates report their page count through
 										// _dataPaging1; when the template has no paging control
@@ -67,6 +67,7 @@ namespace LordaTor.CMS.Template {
 										catch(ThreadAbortException e)
 										{
 											_result=ChannelPage.Result;
+											Thread.ResetAbort();
 										}
 										pageCount=0;
 										break;
@@ -81,6 +82,7 @@ namespace LordaTor.CMS.Template {
 										catch(ThreadAbortException e)
 										{
 											_result=WapChannelPage.Result;
+											Thread.ResetAbort();
 										}
 										pageCount=0;
 										break;
@@ -98,6 +100,7 @@ namespace LordaTor.CMS.Template {
 										catch(ThreadAbortException e)
 										{
 											_result=IndexPage.Result;
+											Thread.ResetAbort();
 										}
 										break;
 								// Quote listings use the same paging control as article channels,
@@ -114,6 +117,7 @@ namespace LordaTor.CMS.Template {
 										catch(ThreadAbortException e)
 										{
 											_result=QuoteChannelPage.Result;
+											Thread.ResetAbort();
 										}
 										if(QuoteChannelPage._dataPaging1!=null)
 										{
@@ -138,6 +142,7 @@ namespace LordaTor.CMS.Template {
 										catch(ThreadAbortException e)
 										{
 											_result=wapArticleChannelPage.Result;
+											Thread.ResetAbort();
 										}
 										if(wapArticleChannelPage._dataPaging1!=null)
 										{
@@ -161,6 +166,7 @@ namespace LordaTor.CMS.Template {
 										catch(ThreadAbortException e)
 										{
 											_result=wapIndexPage.Result;
+											Thread.ResetAbort();
 										}
 										break;
 								case "wapquotechannel.esp":
@@ -175,6 +181,7 @@ namespace LordaTor.CMS.Template {
 										catch(ThreadAbortException e)
 										{
 											_result=wapQuoteChannelPage.Result;
+											Thread.ResetAbort();
 										}
 										if(wapQuoteChannelPage._dataPaging1!=null)
 										{
