@@ -505,6 +505,7 @@ namespace LordaTor.CMS.BLL
 						channelPageCodeExecute.Append("        catch (System.Threading.ThreadAbortException e)" + "\r\n");
 						channelPageCodeExecute.Append("        {" + "\r\n");
 						channelPageCodeExecute.Append("            _result = esp" + channelPageTemplateCount + ".Result;" + "\r\n");
+						channelPageCodeExecute.Append("            System.Threading.Thread.ResetAbort();" + "\r\n");
 						channelPageCodeExecute.Append("        }" + "\r\n");
 						// If the paging field is null, pageCount becomes 0. If the template has no
 						// paging control at all, no assignment is emitted, and pageCount keeps the
@@ -642,6 +643,7 @@ namespace LordaTor.CMS.BLL
 						articlePageCodeExecute.Append("        catch (System.Threading.ThreadAbortException e)" + "\r\n");
 						articlePageCodeExecute.Append("        {" + "\r\n");
 						articlePageCodeExecute.Append("            _result = esp" + articlePageTemplateCount + ".Result;" + "\r\n");
+						articlePageCodeExecute.Append("            System.Threading.Thread.ResetAbort();" + "\r\n");
 						articlePageCodeExecute.Append("        }" + "\r\n");
 						if(isDataPaging)
 						{
@@ -768,6 +770,7 @@ namespace LordaTor.CMS.BLL
 						sitePageCodeExecute.Append("        catch (System.Threading.ThreadAbortException e)" + "\r\n");
 						sitePageCodeExecute.Append("        {" + "\r\n");
 						sitePageCodeExecute.Append("            _result = esp" + sitePageTemplateCount + ".Result;" + "\r\n");
+						sitePageCodeExecute.Append("            System.Threading.Thread.ResetAbort();" + "\r\n");
 						sitePageCodeExecute.Append("        }" + "\r\n");
 						if(isDataPaging)
 						{
