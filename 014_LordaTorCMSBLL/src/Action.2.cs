@@ -39,6 +39,7 @@ namespace LordaTor.CMS.BLL
                 //开始
                 lock (_addEditorLock)
                 {
+                    Utilty.BeginTransaction(identify);
                     //删除编辑人员信息
                     editor.Delete(siteID, accountID);
                     //删除编辑人员权限
