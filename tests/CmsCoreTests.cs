@@ -129,6 +129,10 @@ namespace LordaTor.Tests
             Assert.Contains("没有子频道", File.ReadAllText(_app + "site/" + siteID + "/channel/" + emptyChannelID + "/index.shtml"));
             Assert.Contains("没有子频道", File.ReadAllText(_app + "site/" + siteID + "/wap/channel/" + emptyChannelID + "/index.shtml"));
 
+            // 关闭频道撤销它发布的频道页
+            Assert.True(CAction.UpdateChannel(ref _message, _app, siteID, emptyChannelID, 0, "栏目", 1, "channel/" + emptyChannelID + "/", "", "", "", "", "", "", "", "", false, false, false), _message);
+            Assert.False(File.Exists(_app + "site/" + siteID + "/channel/" + emptyChannelID + "/index.shtml"));
+
             // 删除频道先撤销它发布的频道页和文章页
             Assert.True(CAction.DeleteChannel(ref _message, _app, siteID, channelID), _message);
             Assert.False(File.Exists(_app + "site/" + siteID + "/channel/" + channelID + "/index.shtml"));
