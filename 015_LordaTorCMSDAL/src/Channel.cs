@@ -2389,7 +2389,7 @@ namespace LordaTor.CMS.DAL
 					string[] fileServers = null;
 					string[] files = null;
 					System.Collections.Generic.List<int> idList = new System.Collections.Generic.List<int>();
-					if (mode == 3)
+					if (mode == 2 || mode == 3)
 					{
 						model = _dataIndex[siteID][id];
 						while (model != null)
@@ -2407,7 +2407,7 @@ namespace LordaTor.CMS.DAL
 					}
 					else if (mode == 4)
 					{
-						model = _dataIndex[siteID][_dataIndex[siteID][id].ParentID];
+						model = _dataIndex[siteID][id].ParentID > 0 ? _dataIndex[siteID][_dataIndex[siteID][id].ParentID] : null;
 						while (model != null)
 						{
 							idList.Insert(0, model.ID);
@@ -2466,7 +2466,7 @@ namespace LordaTor.CMS.DAL
 							{
 								row["ChildCount"] = 0;
 							}
-							row["IsFolded"] = (model.ID != idList[0]);
+							row["IsFolded"] = (mode != 1 && (idList.Count == 0 || model.ID != idList[0]));
 							row["Depth"] = 1;
 							result.Rows.Add(row);
 							if (mode == 1)
@@ -2489,7 +2489,7 @@ namespace LordaTor.CMS.DAL
 							}
 							else if (mode == 4)
 							{
-								if (model.ID == idList[0] && model.ID != id)
+								if (idList.Count > 0 && model.ID == idList[0] && model.ID != id)
 								{
 									GetTree(result, siteID, model.ID, type, idList, 2);
 								}
@@ -2719,7 +2719,7 @@ namespace LordaTor.CMS.DAL
 					string[] fileServers = null;
 					string[] files = null;
 					System.Collections.Generic.List<int> idList = new System.Collections.Generic.List<int>();
-					if (mode == 3)
+					if (mode == 2 || mode == 3)
 					{
 						model = _dataIndex[siteID][id];
 						while (model != null)
@@ -2737,7 +2737,7 @@ namespace LordaTor.CMS.DAL
 					}
 					else if (mode == 4)
 					{
-						model = _dataIndex[siteID][_dataIndex[siteID][id].ParentID];
+						model = _dataIndex[siteID][id].ParentID > 0 ? _dataIndex[siteID][_dataIndex[siteID][id].ParentID] : null;
 						while (model != null)
 						{
 							idList.Insert(0, model.ID);
@@ -2785,7 +2785,7 @@ namespace LordaTor.CMS.DAL
 							{
 								row["ChildCount"] = 0;
 							}
-							row["IsFolded"] = (model.ID != idList[0]);
+							row["IsFolded"] = (mode != 1 && (idList.Count == 0 || model.ID != idList[0]));
 							row["Depth"] = 1;
 							result.Rows.Add(row);
 							if (mode == 1)
@@ -2808,7 +2808,7 @@ namespace LordaTor.CMS.DAL
 							}
 							else if (mode == 4)
 							{
-								if (model.ID == idList[0] && model.ID != id)
+								if (idList.Count > 0 && model.ID == idList[0] && model.ID != id)
 								{
 									GetTree(result, siteID, model.ID, isOpened, idList, 2);
 								}
@@ -3040,7 +3040,7 @@ namespace LordaTor.CMS.DAL
 					string[] fileServers = null;
 					string[] files = null;
 					System.Collections.Generic.List<int> idList = new System.Collections.Generic.List<int>();
-					if (mode == 3)
+					if (mode == 2 || mode == 3)
 					{
 						model = _dataIndex[siteID][id];
 						while (model != null)
@@ -3058,7 +3058,7 @@ namespace LordaTor.CMS.DAL
 					}
 					else if (mode == 4)
 					{
-						model = _dataIndex[siteID][_dataIndex[siteID][id].ParentID];
+						model = _dataIndex[siteID][id].ParentID > 0 ? _dataIndex[siteID][_dataIndex[siteID][id].ParentID] : null;
 						while (model != null)
 						{
 							idList.Insert(0, model.ID);
@@ -3106,7 +3106,7 @@ namespace LordaTor.CMS.DAL
 							{
 								row["ChildCount"] = 0;
 							}
-							row["IsFolded"] = (model.ID != idList[0]);
+							row["IsFolded"] = (mode != 1 && (idList.Count == 0 || model.ID != idList[0]));
 							row["Depth"] = 1;
 							result.Rows.Add(row);
 							if (mode == 1)
@@ -3129,7 +3129,7 @@ namespace LordaTor.CMS.DAL
 							}
 							else if (mode == 4)
 							{
-								if (model.ID == idList[0] && model.ID != id)
+								if (idList.Count > 0 && model.ID == idList[0] && model.ID != id)
 								{
 									GetTree(result, siteID, model.ID, isOpened, type, idList, 2);
 								}
