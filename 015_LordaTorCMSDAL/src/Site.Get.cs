@@ -555,7 +555,7 @@ namespace LordaTor.CMS.DAL
 					}
 					else if(mode == 4)
 					{
-						model = _dataIndex[_dataIndex[id].ParentID];
+						model = _dataIndex[id].ParentID > 0 ? _dataIndex[_dataIndex[id].ParentID] : null;
 						while(model != null)
 						{
 							path.Insert(0, model.ID);
@@ -602,7 +602,7 @@ namespace LordaTor.CMS.DAL
 							row["Url"] = "#";
 							row["WapUrl"] = "#";
 						}
-						row["IsFolded"] = (mode == 1) ? false : ((model.ID == path[0]) ? false : true);
+						row["IsFolded"] = (mode == 1) ? false : ((path.Count > 0 && model.ID == path[0]) ? false : true);
 						row["Depth"] = 1;
 						if(_data.ContainsKey(model.ID))
 						{
@@ -636,7 +636,7 @@ namespace LordaTor.CMS.DAL
 						}
 						else if(mode == 4)
 						{
-							if(model.ID == path[0] && model.ID != id)
+							if(path.Count > 0 && model.ID == path[0] && model.ID != id)
 							{
 								this.GetTree(result, model.ID, path, 2);
 							}
@@ -880,7 +880,7 @@ namespace LordaTor.CMS.DAL
 					}
 					else if(mode == 4)
 					{
-						model = _dataIndex[_dataIndex[id].ParentID];
+						model = _dataIndex[id].ParentID > 0 ? _dataIndex[_dataIndex[id].ParentID] : null;
 						while(model != null)
 						{
 							path.Insert(0, model.ID);
@@ -928,7 +928,7 @@ namespace LordaTor.CMS.DAL
 							row["Url"] = "#";
 							row["WapUrl"] = "#";
 						}
-						row["IsFolded"] = (mode == 1) ? false : ((model.ID == path[0]) ? false : true);
+						row["IsFolded"] = (mode == 1) ? false : ((path.Count > 0 && model.ID == path[0]) ? false : true);
 						row["Depth"] = 1;
 						if(_data.ContainsKey(model.ID))
 						{
@@ -971,7 +971,7 @@ namespace LordaTor.CMS.DAL
 						}
 						else if(mode == 4)
 						{
-							if(model.ID == path[0] && model.ID != id)
+							if(path.Count > 0 && model.ID == path[0] && model.ID != id)
 							{
 								this.GetTree(result, model.ID, isOpened, path, 2);
 							}
