@@ -194,7 +194,10 @@ namespace LordaTor.CMS.DAL
             conn.Insert(commandText);
             // The cache is updated only after the insert returns; a duplicate account fails at the
             // primary key before reaching this line.
-            _dataIndex[siteID].Add(accountID);
+            lock (_dataLock)
+            {
+                _dataIndex[siteID].Add(accountID);
+            }
         }
 
         /// <summary>
@@ -207,7 +210,10 @@ namespace LordaTor.CMS.DAL
             string commandText = SqlString.Delete(conn.Type, "Editor" + siteID, "AccountID=" + FieldValue.Int(conn.Type, accountID));
             int result = conn.Delete(commandText);
             // The cache entry is removed whatever the affected row count is.
-            _dataIndex[siteID].Remove(accountID);
+            lock (_dataLock)
+            {
+                _dataIndex[siteID].Remove(accountID);
+            }
             return result;
         }
 
@@ -221,7 +227,10 @@ namespace LordaTor.CMS.DAL
             string commandText = SqlString.DropTable(conn.Type, "Editor" + siteID);
             conn.DropTable(commandText);
             // Dropping the key makes the next Load for this site go through table creation again.
-            _dataIndex.Remove(siteID);
+            lock (_dataLock)
+            {
+                _dataIndex.Remove(siteID);
+            }
         }
 
         /// <summary>
@@ -230,7 +239,10 @@ namespace LordaTor.CMS.DAL
         public bool Exists(int siteID, int accountID)
         {
             this.Load(siteID);
-            return _dataIndex[siteID].Contains(accountID);
+            lock (_dataLock)
+            {
+                return _dataIndex[siteID].Contains(accountID);
+            }
         }
 
         /// <summary>
@@ -240,9 +252,12 @@ namespace LordaTor.CMS.DAL
         {
             this.Load(siteID);
             // An empty list gives null, not an empty array, so callers must check for null.
-            if (_dataIndex[siteID].Count > 0)
+            lock (_dataLock)
             {
-                return _dataIndex[siteID].ToArray();
+                if (_dataIndex[siteID].Count > 0)
+                {
+                    return _dataIndex[siteID].ToArray();
+                }
             }
             return null;
         }
