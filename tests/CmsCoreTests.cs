@@ -75,6 +75,36 @@ namespace LordaTor.Tests
             Assert.Contains("已存在", _message);
         }
 
+        [Fact]
+        public void ChannelAndSiteTree_EveryMode()
+        {
+            int siteID = NewSite();
+            int a = NewChannel(siteID, "甲", 3);
+            int b = NewChannel(siteID, "乙", 3);
+            Func<int, string, int> child = (parentID, name) =>
+            {
+                Assert.True(CAction.AddChannel(ref _message, siteID, parentID, name, 3, null, null, null, null, null, null, null, null, null, true, false, false, "", "", "", "", "", "", "", "", "", ""), _message);
+                return new LordaTor.CMS.DAL.Channel().GetIDByFullName(siteID, parentID, name);
+            };
+            int a1 = child(a, "甲一");
+            int b1 = child(b, "乙一");
+            Func<DataTable, int[]> ids = table => table.Rows.Cast<DataRow>().Select(r => System.Convert.ToInt32(r["ID"])).ToArray();
+            // 1 全部展开，2 只展开 id 所在的顶层分支，4 顶层频道的平级
+            Assert.Equal(new[] { a, a1, b, b1 }, ids(LordaTor.CMS.Data.GetChannelTree(1, siteID, 0, a1)));
+            Assert.Equal(new[] { a, a1, b, b1 }, ids(LordaTor.CMS.Data.GetChannelTree(1, siteID, 0, a1, true)));
+            Assert.Equal(new[] { a, a1, b }, ids(LordaTor.CMS.Data.GetChannelTree(2, siteID, 0, a1)));
+            Assert.Equal(new[] { a, b }, ids(LordaTor.CMS.Data.GetChannelTree(4, siteID, 0, a)));
+
+            // 3 展开到选中的站点，选中的站点也在树里
+            string name1 = "站" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            Assert.True(CAction.AddSite(ref _message, AppUrl, siteID, name1, 1, "zh-CN", null, "", null, null, null, null, null, null, null, "hailicms", 1, 2, 3, 4, 5, true, "", "", "", "", "", "", "", ""), _message);
+            int site1 = new LordaTor.CMS.DAL.Site().GetIDByFullName(siteID, name1);
+            string name2 = "站" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            Assert.True(CAction.AddSite(ref _message, AppUrl, site1, name2, 1, "zh-CN", null, "", null, null, null, null, null, null, null, "hailicms", 1, 2, 3, 4, 5, true, "", "", "", "", "", "", "", ""), _message);
+            int site2 = new LordaTor.CMS.DAL.Site().GetIDByFullName(site1, name2);
+            Assert.Equal(new[] { siteID, site1, site2 }, ids(LordaTor.CMS.Data.GetSiteTree(3, siteID, site2)));
+        }
+
         /// <summary>
         /// 文章静态页的文件名：年/月-日/3_时分秒_ID.shtml(不补零)，第二页起加 pageno页号
         /// </summary>
@@ -101,6 +131,27 @@ namespace LordaTor.Tests
             Assert.False(File.Exists(ArticleFile(siteID, id, "", 1)));
             Assert.False(File.Exists(ArticleFile(siteID, id, "", 2)));
             Assert.False(File.Exists(ArticleFile(siteID, id, "wap/", 2)));
+        }
+
+        [Fact]
+        public void PublishedArticle_PrevAndNextFollowTheChannelListOrder()
+        {
+            int siteID = NewSite();
+            int channelID = NewChannel(siteID, "新闻", 3);
+            int pinned = NewArticle(siteID, channelID, "置顶文章", "一");
+            int second = NewArticle(siteID, channelID, "第二篇", "二");
+            int third = NewArticle(siteID, channelID, "第三篇", "三");
+            Assert.True(AAction.SetArticleTopNumber(ref _message, siteID, pinned), _message);
+            foreach (int id in new[] { pinned, second, third })
+            {
+                Assert.True(CAction.PublishArticle(ref _message, _app, AppUrl, siteID, id), _message);
+            }
+            // 频道列表：置顶在前，其余新的在前
+            Assert.Equal(new[] { pinned, third, second }, AUtility.GetArticlePaging(siteID, channelID, false, false, true, true, "", 20, 1).Value.Rows.Cast<DataRow>().Select(r => System.Convert.ToInt32(r["ID"])));
+            Assert.Equal(third, System.Convert.ToInt32(LordaTor.CMS.Data.GetPrevArticle(siteID, second)["ID"]));
+            Assert.Equal(pinned, System.Convert.ToInt32(LordaTor.CMS.Data.GetPrevArticle(siteID, third)["ID"]));
+            Assert.Equal(third, System.Convert.ToInt32(LordaTor.CMS.Data.GetNextArticle(siteID, pinned)["ID"]));
+            Assert.Equal(second, System.Convert.ToInt32(LordaTor.CMS.Data.GetNextArticle(siteID, third)["ID"]));
         }
 
         [Fact]
