@@ -225,11 +225,13 @@ namespace LordaTor.Tests
             _message = null;
             Assert.True(AAction.EliteArticle(ref _message, siteID, new[] { first }, siteID, quotes, 10001, "编辑"), _message);
             Assert.Equal(2, Ids(QUtility.GetQuotePaging(siteID, quotes, false, false, true, true, "", 10, 1)).Length);
-            // 引用复制到另一站点需审核的频道：按目标站点的频道设置进入待审核
+            // 文章、引用复制到另一站点需审核的频道：按目标站点的频道设置进入待审核
             int toSiteID = NewSite(NewName("站"));
             int toQuotes = NewChannel(toSiteID, 0, "待审", 2, true);
             Assert.True(QAction.EliteQuote(ref _message, siteID, Ids(QUtility.GetQuotePaging(siteID, quotes, false, false, true, true, "", 10, 1))[0], toSiteID, toQuotes, 10001, "编辑"), _message);
-            Assert.Single(Ids(QUtility.GetQuotePaging(toSiteID, toQuotes, false, false, false, false, "", 10, 1)));
+            _message = null;
+            Assert.True(AAction.EliteArticle(ref _message, siteID, new[] { first }, toSiteID, toQuotes, 10001, "编辑"), _message);
+            Assert.Equal(2, Ids(QUtility.GetQuotePaging(toSiteID, toQuotes, false, false, false, false, "", 10, 1)).Length);
 
             Assert.True(AAction.DeletedArticle(ref _message, siteID, new[] { second }), _message);
             Assert.Empty(Ids(AUtility.GetArticlePaging(siteID, other, false, false, true, true, "", null, null, "", 10, 1)));
