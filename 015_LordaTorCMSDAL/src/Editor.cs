@@ -69,17 +69,18 @@ namespace LordaTor.CMS.DAL
                         try
                         {
                             DataTable table = conn.SelectTop(commandText);
-                            // The list is added before the rows are read, so an empty table still
-                            // leaves an empty cached list.
-                            _dataIndex.Add(siteID, new List<int>());
+                            // The list is filled first and added after the rows are read, so another
+                            // thread never sees it half filled; an empty table leaves an empty list.
+                            List<int> accountIDs = new List<int>();
                             if (table != null)
                             {
                                 for (int i = 0; i < table.Rows.Count; i++)
                                 {
-                                    _dataIndex[siteID].Add(System.Convert.ToInt32(table.Rows[i]["AccountID"]));
+                                    accountIDs.Add(System.Convert.ToInt32(table.Rows[i]["AccountID"]));
                                 }
                                 table.Dispose();
                             }
+                            _dataIndex.Add(siteID, accountIDs);
                         }
                         catch (Exception ex)
                         {
