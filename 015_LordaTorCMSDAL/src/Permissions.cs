@@ -67,9 +67,10 @@ namespace LordaTor.CMS.DAL
                         {
                             DataTable dt = conn.SelectTop(strSql);
 
-                            // The site entry is added before the rows are read, so a site whose
-                            // table is empty is still cached and is never queried again.
-                            _dataIndex.Add(siteID, new SortedList<int, SortedList<int, List<byte>>>());
+                            // The site entry is filled first and added after the rows are read, so
+                            // another thread never sees it half filled. A site whose table is empty
+                            // is still cached and is never queried again.
+                            SortedList<int, SortedList<int, List<byte>>> channels = new SortedList<int, SortedList<int, List<byte>>>();
                             if (dt != null)
                             {
                                 for (int i = 0; i < dt.Rows.Count; i++)
@@ -80,20 +81,21 @@ namespace LordaTor.CMS.DAL
 
                                     // A new channel always starts with this row's account, so the
                                     // else branch is needed only when the channel already exists.
-                                    if (!_dataIndex[siteID].ContainsKey(channelID))
+                                    if (!channels.ContainsKey(channelID))
                                     {
-                                        _dataIndex[siteID].Add(channelID, new SortedList<int, List<byte>>());
-                                        _dataIndex[siteID][channelID].Add(accountID, new List<byte>());
+                                        channels.Add(channelID, new SortedList<int, List<byte>>());
+                                        channels[channelID].Add(accountID, new List<byte>());
                                     }
-                                    else if (!_dataIndex[siteID][channelID].ContainsKey(accountID))
+                                    else if (!channels[channelID].ContainsKey(accountID))
                                     {
-                                        _dataIndex[siteID][channelID].Add(accountID, new List<byte>());
+                                        channels[channelID].Add(accountID, new List<byte>());
                                     }
 
-                                    _dataIndex[siteID][channelID][accountID].Add(operation);
+                                    channels[channelID][accountID].Add(operation);
                                 }
                                 dt.Dispose();
                             }
+                            _dataIndex.Add(siteID, channels);
                         }
                         catch (Exception exception)
                         {
