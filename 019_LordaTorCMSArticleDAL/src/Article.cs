@@ -70,10 +70,9 @@ namespace LordaTor.CMSArticle.DAL
                             DataTable dt = conn.SelectTop(cmdText);
                             Model.Article model = null;
 
-                            // The site entry is registered before the rows are read. If reading
-                            // fails after this point, the catch path's second Add for the same key
-                            // throws ArgumentException.
-                            _dataIndex.Add(siteID, new Dictionary<int, Model.Article>());
+                            // The site entry is filled first and registered after the rows are
+                            // read, so another thread never sees it half filled.
+                            Dictionary<int, Model.Article> articles = new Dictionary<int, Model.Article>();
 
                             if (dt != null)
                             {
@@ -83,11 +82,12 @@ namespace LordaTor.CMSArticle.DAL
                                     // Only the ID of each row reaches the cache. The index exists
                                     // so Add can find free IDs without querying the table.
                                     model.ID = System.Convert.ToInt32(dt.Rows[i]["ID"]);
-                                    _dataIndex[siteID].Add(model.ID, model);
+                                    articles.Add(model.ID, model);
                                 }
 
                                 dt.Dispose();
                             }
+                            _dataIndex.Add(siteID, articles);
                         }
                         catch (Exception ex)
                         {
