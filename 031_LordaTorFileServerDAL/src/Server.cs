@@ -215,10 +215,11 @@ namespace LordaTor.FileServer.DAL
                         {
                             DataTable dataTable = connection.SelectTop(selectString);
                             LordaTor.FileServer.DAL.Model.Server model = null;
-                            // The maps are filled only after the select succeeds. If the select
-                            // throws, the catch block adds them instead, or rethrows.
-                            _data.Add(siteID, new SortedList<int, LordaTor.FileServer.DAL.Model.Server>());
-                            _dataIndex.Add(siteID, new Dictionary<int, LordaTor.FileServer.DAL.Model.Server>());
+                            // The maps are filled first and registered after every row is read, so
+                            // another thread never sees them half filled. If the select throws, the
+                            // catch block adds them instead, or rethrows.
+                            SortedList<int, LordaTor.FileServer.DAL.Model.Server> servers = new SortedList<int, LordaTor.FileServer.DAL.Model.Server>();
+                            Dictionary<int, LordaTor.FileServer.DAL.Model.Server> serverIndex = new Dictionary<int, LordaTor.FileServer.DAL.Model.Server>();
                             if (dataTable != null)
                             {
                                 for (int i = 0; i < dataTable.Rows.Count; i++)
@@ -259,11 +260,13 @@ namespace LordaTor.FileServer.DAL
 
                                     // The same instance goes into both maps, so in-place updates
                                     // stay consistent between them.
-                                    _data[siteID].Add(model.ID, model);//编号-LordaTor.FileServer.DAL.Model.Server
-                                    _dataIndex[siteID].Add(model.ID, model);//编号-LordaTor.FileServer.DAL.Model.Server
+                                    servers.Add(model.ID, model);//编号-LordaTor.FileServer.DAL.Model.Server
+                                    serverIndex.Add(model.ID, model);//编号-LordaTor.FileServer.DAL.Model.Server
                                 }
                                 dataTable.Dispose();
                             }
+                            _data.Add(siteID, servers);
+                            _dataIndex.Add(siteID, serverIndex);
                         }
                         catch (Exception ex)
                         {
