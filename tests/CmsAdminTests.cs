@@ -225,13 +225,20 @@ namespace LordaTor.Tests
             _message = null;
             Assert.True(AAction.EliteArticle(ref _message, siteID, new[] { first }, siteID, quotes, 10001, "编辑"), _message);
             Assert.Equal(2, Ids(QUtility.GetQuotePaging(siteID, quotes, false, false, true, true, "", 10, 1)).Length);
-            // 文章、引用复制到另一站点需审核的频道：按目标站点的频道设置进入待审核
+            // 引用复制到另一站点需审核的频道：按目标站点的频道设置进入待审核
             int toSiteID = NewSite(NewName("站"));
             int toQuotes = NewChannel(toSiteID, 0, "待审", 2, true);
             Assert.True(QAction.EliteQuote(ref _message, siteID, Ids(QUtility.GetQuotePaging(siteID, quotes, false, false, true, true, "", 10, 1))[0], toSiteID, toQuotes, 10001, "编辑"), _message);
+            Assert.Single(Ids(QUtility.GetQuotePaging(toSiteID, toQuotes, false, false, false, false, "", 10, 1)));
+            // 文章复制到另一站点需要审核的引用频道：按目标频道的设置待审核
+            int toArticleSiteID = NewSite(NewName("站"));
+            int toArticleQuotes = NewChannel(toArticleSiteID, 0, "待审推荐", 2, true);
             _message = null;
-            Assert.True(AAction.EliteArticle(ref _message, siteID, new[] { first }, toSiteID, toQuotes, 10001, "编辑"), _message);
-            Assert.Equal(2, Ids(QUtility.GetQuotePaging(toSiteID, toQuotes, false, false, false, false, "", 10, 1)).Length);
+            Assert.True(AAction.EliteArticle(ref _message, siteID, new[] { first }, toArticleSiteID, toArticleQuotes, 10001, "编辑"), _message);
+            Assert.Single(Ids(QUtility.GetQuotePaging(toArticleSiteID, toArticleQuotes, false, false, false, false, "", 10, 1)));
+            // 修改文章也改它在另一站点的引用
+            Assert.True(AAction.UpdateArticle(ref _message, _app, siteID, first, "第一篇改", "", true, false, false, "<p>改</p>", "", "", LordaTor.DateTime.GetNow(), "", "", "", "", "", "", "", "", 10001, "编辑"), _message);
+            Assert.Equal("第一篇改", QUtility.GetQuotePaging(toArticleSiteID, false, "", 10, 1).Value.Rows[0]["Title"]);
 
             Assert.True(AAction.DeletedArticle(ref _message, siteID, new[] { second }), _message);
             Assert.Empty(Ids(AUtility.GetArticlePaging(siteID, other, false, false, true, true, "", null, null, "", 10, 1)));
