@@ -563,7 +563,7 @@ namespace LordaTor.CMS.Web.admin
 								"."
 							}, StringSplitOptions.RemoveEmptyEntries);
 							HttpCookie cookieAdminServer = new HttpCookie("adminserveraccount");
-							cookieAdminServer.Domain = ((HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && tempHost.Length > 1) ? ("." + tempHost[tempHost.Length - 2] + "." + tempHost[tempHost.Length - 1]) : "");
+							cookieAdminServer.Domain = ((HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && tempHost.Length > 1) ? ("." + tempHost[tempHost.Length - 2] + "." + tempHost[tempHost.Length - 1]) : "");
 							cookieAdminServer.Path = "/";
 							cookieAdminServer.Expires = System.DateTime.Now.AddDays(1.0);
 							cookieAdminServer.HttpOnly = true;
@@ -587,7 +587,7 @@ namespace LordaTor.CMS.Web.admin
 							"."
 						}, StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie cookieAdminServer2 = new HttpCookie("adminserveraccount");
-						cookieAdminServer2.Domain = ((HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && tempHost2.Length > 1) ? ("." + tempHost2[tempHost2.Length - 2] + "." + tempHost2[tempHost2.Length - 1]) : "");
+						cookieAdminServer2.Domain = ((HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && tempHost2.Length > 1) ? ("." + tempHost2[tempHost2.Length - 2] + "." + tempHost2[tempHost2.Length - 1]) : "");
 						cookieAdminServer2.Path = "/";
 						cookieAdminServer2.Expires = System.DateTime.Now.AddDays(1.0);
 						cookieAdminServer2.HttpOnly = true;

@@ -566,8 +566,8 @@ if(CurrentContext.GetSession("adminserveraccountid")==null)
         string[] strs=HttpContext.Current.Request.Url.Host.Split(new string[]{"."},StringSplitOptions.RemoveEmptyEntries);
         HttpCookie cookie=new HttpCookie("adminserveraccount");
         // The domain is the last two host labels, so "cms.example.com" gives ".example.com". It is
-        // left empty when the host equals UserHostAddress or has a single label.
-        cookie.Domain=(HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&strs.Length>1)?("."+strs[strs.Length-2]+"."+strs[strs.Length-1]):"";
+        // left empty when the host is an IP address or has a single label.
+        cookie.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&strs.Length>1)?("."+strs[strs.Length-2]+"."+strs[strs.Length-1]):"";
         cookie.Path="/";
         cookie.Expires=DateTime.Now.AddDays(1);
         cookie.HttpOnly=true;
@@ -587,7 +587,7 @@ if(CurrentContext.GetSession("adminserveraccountid")==null)
         //删除cookie
         string[] strs=HttpContext.Current.Request.Url.Host.Split(new string[]{"."},StringSplitOptions.RemoveEmptyEntries);
         HttpCookie cookie=new HttpCookie("adminserveraccount");
-        cookie.Domain=(HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&strs.Length>1)?("."+strs[strs.Length-2]+"."+strs[strs.Length-1]):"";
+        cookie.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&strs.Length>1)?("."+strs[strs.Length-2]+"."+strs[strs.Length-1]):"";
         cookie.Path="/";
         cookie.Expires=DateTime.Now.AddDays(1);
         cookie.HttpOnly=true;

@@ -556,7 +556,7 @@ namespace LordaTor.CMS.Web.admin
                             HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
                             string[] domainSplit = HttpContext.Current.Request.Url.Host.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
                             HttpCookie adminserveraccountCookie = new HttpCookie("adminserveraccount");
-                            if ((HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress) && (domainSplit.Length > 1))
+                            if ((HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) && (domainSplit.Length > 1))
                             {
                                 adminserveraccountCookie.Domain = "." + domainSplit[domainSplit.Length - 2] + "." + domainSplit[domainSplit.Length - 1];
                             }
@@ -577,7 +577,7 @@ namespace LordaTor.CMS.Web.admin
                         HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
                         string[] domainSplit = HttpContext.Current.Request.Url.Host.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
                         HttpCookie adminserveraccountCookie = new HttpCookie("adminserveraccount");
-                        if ((HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress) && (domainSplit.Length > 1))
+                        if ((HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) && (domainSplit.Length > 1))
                         {
                             adminserveraccountCookie.Domain = "." + domainSplit[domainSplit.Length - 2] + "." + domainSplit[domainSplit.Length - 1];
                         }

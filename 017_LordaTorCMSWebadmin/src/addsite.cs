@@ -575,7 +575,7 @@ namespace LordaTor.CMS.Web.admin
 							HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 							string[] hostarray=HttpContext.Current.Request.Url.Host.Split(new Char []{'.'},StringSplitOptions.RemoveEmptyEntries);
 							HttpCookie cookie=new HttpCookie("adminserveraccount");
-							cookie.Domain=(HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&hostarray.Length>1)?("."+hostarray[hostarray.Length-2]+"."+hostarray[hostarray.Length-1]):"";
+							cookie.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&hostarray.Length>1)?("."+hostarray[hostarray.Length-2]+"."+hostarray[hostarray.Length-1]):"";
 							cookie.Path="/";
 							cookie.Expires=DateTime.Now.AddDays(1);
 							cookie.HttpOnly=true;
@@ -589,7 +589,7 @@ namespace LordaTor.CMS.Web.admin
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 						string[] hostarray=HttpContext.Current.Request.Url.Host.Split(new Char []{'.'},StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie cookie=new HttpCookie("adminserveraccount");
-						cookie.Domain=(HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&hostarray.Length>1)?("."+hostarray[hostarray.Length-2]+"."+hostarray[hostarray.Length-1]):"";
+						cookie.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&hostarray.Length>1)?("."+hostarray[hostarray.Length-2]+"."+hostarray[hostarray.Length-1]):"";
 						cookie.Path="/";
 						cookie.Expires=DateTime.Now.AddDays(1);
 						cookie.HttpOnly=true;

@@ -819,7 +819,7 @@ namespace LordaTor.CMS.Web.admin
 							// matches the cookie the login server set. For example, "a.b.c" gives
 							// ".b.c". A host given as an IP address, or a single label, gets no
 							// domain.
-							cookie.Domain = (HttpContext.Current.Request.Url.Host == HttpContext.Current.Request.UserHostAddress || topDomain.Length < 2) ? "" :  "." + topDomain[topDomain.Length -2] + "." + topDomain[topDomain.Length -1];//domian没有点，则加点
+							cookie.Domain = (HttpContext.Current.Request.Url.HostNameType != UriHostNameType.Dns || topDomain.Length < 2) ? "" :  "." + topDomain[topDomain.Length -2] + "." + topDomain[topDomain.Length -1];//domian没有点，则加点
 							cookie.Path = "/";
 							cookie.Expires = System.DateTime.Now.AddDays(1);
 							cookie.HttpOnly = true;
@@ -844,7 +844,7 @@ namespace LordaTor.CMS.Web.admin
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 						string[] topDomain = HttpContext.Current.Request.Url.Host.Split(new char[1]{'.'},StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie cookie = new HttpCookie("adminserveraccount");
-						cookie.Domain = (HttpContext.Current.Request.Url.Host == HttpContext.Current.Request.UserHostAddress || topDomain.Length < 2) ? "" :  "." + topDomain[topDomain.Length -2] + "." + topDomain[topDomain.Length -1];//domian没有点，则加点
+						cookie.Domain = (HttpContext.Current.Request.Url.HostNameType != UriHostNameType.Dns || topDomain.Length < 2) ? "" :  "." + topDomain[topDomain.Length -2] + "." + topDomain[topDomain.Length -1];//domian没有点，则加点
 						cookie.Path = "/";
 						cookie.Expires = System.DateTime.Now.AddDays(1);
 						cookie.HttpOnly = true;

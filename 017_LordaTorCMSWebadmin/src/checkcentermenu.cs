@@ -471,11 +471,11 @@ menu.getChildren(0);
 					{
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 						string[] domainArray = HttpContext.Current.Request.Url.Host.Split(new char[] {'.'}, StringSplitOptions.RemoveEmptyEntries);
-						// When the host is a name rather than the client address and has at least
+						// When the host is a name rather than an IP address and has at least
 						// two labels, the cookie is scoped to the last two labels. For example,
 						// "cms.example.org" gives ".example.org", so it replaces a cookie shared
 						// across subdomains.
-						HttpContext.Current.Response.Cookies.Add(new HttpCookie("adminserveraccount") { Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && domainArray.Length > 1 ? "." + domainArray[domainArray.Length - 2] + "." + domainArray[domainArray.Length - 1] : "", Path = "/", Expires = DateTime.Now.AddDays(1), HttpOnly = true });
+						HttpContext.Current.Response.Cookies.Add(new HttpCookie("adminserveraccount") { Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && domainArray.Length > 1 ? "." + domainArray[domainArray.Length - 2] + "." + domainArray[domainArray.Length - 1] : "", Path = "/", Expires = DateTime.Now.AddDays(1), HttpOnly = true });
 						HttpContext.Current.Response.Write("<script>top.location='" + CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?backurl=" + HttpUtility.UrlEncode(CurrentContext.GetApplicationString("cmsadminurl") + "index.html") + "';</script>");
 						HttpContext.Current.Response.End();
 					}
@@ -484,7 +484,7 @@ menu.getChildren(0);
 				{
 					HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 					string[] domainArray = HttpContext.Current.Request.Url.Host.Split(new char[] {'.'}, StringSplitOptions.RemoveEmptyEntries);
-					HttpContext.Current.Response.Cookies.Add(new HttpCookie("adminserveraccount") { Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && domainArray.Length > 1 ? "." + domainArray[domainArray.Length - 2] + "." + domainArray[domainArray.Length - 1] : "", Path = "/", Expires = DateTime.Now.AddDays(1), HttpOnly = true });
+					HttpContext.Current.Response.Cookies.Add(new HttpCookie("adminserveraccount") { Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && domainArray.Length > 1 ? "." + domainArray[domainArray.Length - 2] + "." + domainArray[domainArray.Length - 1] : "", Path = "/", Expires = DateTime.Now.AddDays(1), HttpOnly = true });
 					HttpContext.Current.Response.Write("<script>top.location='" + CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?backurl=" + HttpUtility.UrlEncode(CurrentContext.GetApplicationString("cmsadminurl") + "index.html") + "';</script>");
 					HttpContext.Current.Response.End();
 				}

@@ -408,9 +408,9 @@ try {
 		string[] resultSplitArray=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'}, StringSplitOptions.RemoveEmptyEntries);
 		HttpCookie accountCookie=new HttpCookie("adminserveraccount");
 		// The domain is the host's last two labels, so "admin.example.com" gives ".example.com"
-		// and the cookie covers its subdomains. It stays empty when the host equals the client
+		// and the cookie covers its subdomains. It stays empty when the host is an IP
 		// address or has a single label.
-		accountCookie.Domain=(HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && resultSplitArray.Length > 1)?("." + resultSplitArray[resultSplitArray.Length - 2] + "." + resultSplitArray[resultSplitArray.Length - 1]) : "";
+		accountCookie.Domain=(HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && resultSplitArray.Length > 1)?("." + resultSplitArray[resultSplitArray.Length - 2] + "." + resultSplitArray[resultSplitArray.Length - 1]) : "";
 		accountCookie.Path="/";
 		accountCookie.Expires=DateTime.Now.AddDays(1D);
 		accountCookie.HttpOnly=true;
@@ -427,7 +427,7 @@ try {
 		
 		string[] resultSplitArray=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'}, StringSplitOptions.RemoveEmptyEntries);
 		HttpCookie accountCookie=new HttpCookie("adminserveraccount");
-		accountCookie.Domain=(HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && resultSplitArray.Length > 1)?("." + resultSplitArray[resultSplitArray.Length - 2] + "." + resultSplitArray[resultSplitArray.Length - 1]) : "";
+		accountCookie.Domain=(HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && resultSplitArray.Length > 1)?("." + resultSplitArray[resultSplitArray.Length - 2] + "." + resultSplitArray[resultSplitArray.Length - 1]) : "";
 		accountCookie.Path="/";
 		accountCookie.Expires=DateTime.Now.AddDays(1D);
 		accountCookie.HttpOnly=true;

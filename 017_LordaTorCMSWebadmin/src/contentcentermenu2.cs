@@ -351,7 +351,7 @@ namespace LordaTor.CMS.Web.admin
 							HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 							string[] hosts=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
 							HttpCookie cookie=new HttpCookie("adminserveraccount");
-							cookie.Domain=(HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&hosts.Length>1)?"."+hosts[hosts.Length-2]+"."+hosts[hosts.Length-1]:"";
+							cookie.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&hosts.Length>1)?"."+hosts[hosts.Length-2]+"."+hosts[hosts.Length-1]:"";
 							cookie.Path="/";
 							cookie.Expires=DateTime.Now.AddDays(1);
 							cookie.HttpOnly=true;
@@ -366,7 +366,7 @@ namespace LordaTor.CMS.Web.admin
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 						string[] hosts1=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie cookie1=new HttpCookie("adminserveraccount");
-						cookie1.Domain=(HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&hosts1.Length>1)?"."+hosts1[hosts1.Length-2]+"."+hosts1[hosts1.Length-1]:"";
+						cookie1.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&hosts1.Length>1)?"."+hosts1[hosts1.Length-2]+"."+hosts1[hosts1.Length-1]:"";
 						cookie1.Path="/";
 						cookie1.Expires=DateTime.Now.AddDays(1);
 						cookie1.HttpOnly=true;

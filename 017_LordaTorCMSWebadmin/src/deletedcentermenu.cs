@@ -476,11 +476,11 @@ namespace LordaTor.CMS.Web.admin
 							HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 							string[] hostName = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
 							HttpCookie c = new HttpCookie("adminserveraccount");
-							// When the host differs from UserHostAddress and has at least two
+							// When the host is not an IP address and has at least two
 							// labels, the domain is the last two labels. For example,
 							// "cms.example.com" gives ".example.com". Otherwise the domain is
 							// empty.
-							c.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && hostName.Length > 1 ? "." + hostName[hostName.Length - 2] + "." + hostName[hostName.Length - 1] : "";
+							c.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hostName.Length > 1 ? "." + hostName[hostName.Length - 2] + "." + hostName[hostName.Length - 1] : "";
 							c.Path = "/";
 							c.Expires = DateTime.Now.AddDays(1.0);
 							c.HttpOnly = true;
@@ -494,7 +494,7 @@ namespace LordaTor.CMS.Web.admin
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 						string[] hostName = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie c = new HttpCookie("adminserveraccount");
-						c.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && hostName.Length > 1 ? "." + hostName[hostName.Length - 2] + "." + hostName[hostName.Length - 1] : "";
+						c.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hostName.Length > 1 ? "." + hostName[hostName.Length - 2] + "." + hostName[hostName.Length - 1] : "";
 						c.Path = "/";
 						c.Expires = DateTime.Now.AddDays(1.0);
 						c.HttpOnly = true;

@@ -461,10 +461,10 @@ menu.getChildren(0);
 							string[] hostStrings=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
 							HttpCookie serveraccountCookie=new HttpCookie("adminserveraccount");
 							// A host such as "cms.example.com" gives the domain ".example.com". A
-							// single-label host, or a host equal to the client address, gives ""
+							// single-label host, or an IP address, gives ""
 							// so the cookie stays host-only. The new empty cookie replaces the
 							// stored login data.
-							serveraccountCookie.Domain=(HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&hostStrings.Length>1?"."+hostStrings[hostStrings.Length-2]+"."+hostStrings[hostStrings.Length-1]:"");
+							serveraccountCookie.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&hostStrings.Length>1?"."+hostStrings[hostStrings.Length-2]+"."+hostStrings[hostStrings.Length-1]:"");
 							serveraccountCookie.Path="/";
 							serveraccountCookie.Expires=System.DateTime.Now.AddDays(1);
 							serveraccountCookie.HttpOnly=true;
@@ -478,7 +478,7 @@ menu.getChildren(0);
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 						string[] hostStrings=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie serveraccountCookie=new HttpCookie("adminserveraccount");
-						serveraccountCookie.Domain=(HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&hostStrings.Length>1?"."+hostStrings[hostStrings.Length-2]+"."+hostStrings[hostStrings.Length-1]:"");
+						serveraccountCookie.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&hostStrings.Length>1?"."+hostStrings[hostStrings.Length-2]+"."+hostStrings[hostStrings.Length-1]:"");
 						serveraccountCookie.Path="/";
 						serveraccountCookie.Expires=System.DateTime.Now.AddDays(1);
 						serveraccountCookie.HttpOnly=true;

@@ -398,7 +398,7 @@ namespace LordaTor.CMS.Web.admin
               "."
             }, StringSplitOptions.RemoveEmptyEntries);
             HttpCookie httpCookie = new HttpCookie("adminserveraccount");
-            httpCookie.Domain = !(HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress) || strArray.Length <= 1 ? "" : "." + strArray[strArray.Length - 2] + "." + strArray[strArray.Length - 1];
+            httpCookie.Domain = !(HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) || strArray.Length <= 1 ? "" : "." + strArray[strArray.Length - 2] + "." + strArray[strArray.Length - 1];
             httpCookie.Path = "/";
             httpCookie.Expires = DateTime.Now.AddDays(1.0);
             httpCookie.HttpOnly = true;
@@ -417,7 +417,7 @@ namespace LordaTor.CMS.Web.admin
             "."
           }, StringSplitOptions.RemoveEmptyEntries);
           HttpCookie httpCookie = new HttpCookie("adminserveraccount");
-          httpCookie.Domain = !(HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress) || strArray.Length <= 1 ? "" : "." + strArray[strArray.Length - 2] + "." + strArray[strArray.Length - 1];
+          httpCookie.Domain = !(HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) || strArray.Length <= 1 ? "" : "." + strArray[strArray.Length - 2] + "." + strArray[strArray.Length - 1];
           httpCookie.Path = "/";
           httpCookie.Expires = DateTime.Now.AddDays(1.0);
           httpCookie.HttpOnly = true;

@@ -551,7 +551,7 @@ namespace LordaTor.CMS.Web.admin
                             // last two labels: host "a.b.c" gives ".b.c", so the cookie covers
                             // sibling subdomains. Otherwise the domain is empty and the cookie is
                             // host-only.
-                            cookie.Domain = ((HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress) 
+                            cookie.Domain = ((HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) 
                                         && (attr.Length > 1)) ? (("." + attr[(attr.Length - 2)]) + ("." + attr[(attr.Length - 1)])) : "";
                             cookie.Path = "/";
                             cookie.Expires = (DateTime.Now.AddDays(1));
@@ -569,7 +569,7 @@ namespace LordaTor.CMS.Web.admin
                         HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
                         attr = (HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries));
                         HttpCookie cookie = new HttpCookie("adminserveraccount");
-                        cookie.Domain = ((HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress) 
+                        cookie.Domain = ((HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) 
                                     && (attr.Length > 1)) ? (("." + attr[(attr.Length - 2)]) + ("." + attr[(attr.Length - 1)])) : "";
                         cookie.Path = "/";
                         cookie.Expires = (DateTime.Now.AddDays(1));

@@ -450,8 +450,8 @@ namespace LordaTor.CMS.Web.admin
 							HttpCookie ck = new HttpCookie("adminserveraccount");
 							// Sets the cookie on the last two host labels, e.g. "a.b.example.com"
 							// gives ".example.com". The domain is left empty when the host has a
-							// single label or equals the client's address.
-							ck.Domain = (System.Web.HttpContext.Current.Request.Url.Host != System.Web.HttpContext.Current.Request.UserHostAddress && hosts.Length > 1) ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
+							// single label or is an IP address.
+							ck.Domain = (System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hosts.Length > 1) ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
 							ck.Path = "/";
 							ck.Expires = DateTime.Now.AddDays(1);
 							ck.HttpOnly = true;
@@ -465,7 +465,7 @@ namespace LordaTor.CMS.Web.admin
 						System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 						string[] hosts = System.Web.HttpContext.Current.Request.Url.Host.Split(new string[]{"."}, StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie ck = new HttpCookie("adminserveraccount");
-						ck.Domain = (System.Web.HttpContext.Current.Request.Url.Host != System.Web.HttpContext.Current.Request.UserHostAddress && hosts.Length > 1) ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
+						ck.Domain = (System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hosts.Length > 1) ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
 						ck.Path = "/";
 						ck.Expires = DateTime.Now.AddDays(1);
 						ck.HttpOnly = true;

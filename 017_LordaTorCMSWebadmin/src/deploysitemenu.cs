@@ -528,10 +528,10 @@ if (WebUtility.CurrentContext.GetCookie("adminserveraccount", "data") != null)
 		HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 		string[] hosts = HttpContext.Current.Request.Url.Host.Split(new char[] {'.'}, StringSplitOptions.RemoveEmptyEntries);
 		HttpCookie cookie = new HttpCookie("adminserveraccount");
-		// A host name with at least two labels that differs from UserHostAddress gets a domain
+		// A host name with at least two labels that is not an IP address gets a domain
 		// cookie on its last two labels, e.g. "admin.example.com" gives ".example.com"; otherwise
 		// the cookie is host-only.
-		cookie.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && hosts.Length > 1 ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
+		cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hosts.Length > 1 ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
 		cookie.Path = "/";
 		cookie.Expires = DateTime.Now.AddDays(1);
 		cookie.HttpOnly = true;
@@ -549,7 +549,7 @@ if (WebUtility.CurrentContext.GetCookie("adminserveraccount", "data") != null)
 		HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 		string[] hosts = HttpContext.Current.Request.Url.Host.Split(new char[] {'.'}, StringSplitOptions.RemoveEmptyEntries);
 		HttpCookie cookie = new HttpCookie("adminserveraccount");
-		cookie.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && hosts.Length > 1 ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
+		cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hosts.Length > 1 ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
 		cookie.Path = "/";
 		cookie.Expires = DateTime.Now.AddDays(1);
 		cookie.HttpOnly = true;

@@ -441,9 +441,9 @@ if(this.QueryStringsiteid!=null)
 
     HttpCookie cookie=new HttpCookie("adminserveraccount");
     // Uses the last two host labels, so "a.b.c" gives ".b.c" and the empty cookie replaces one
-    // shared across subdomains. When the host is the client address or has a single label, the
+    // shared across subdomains. When the host is an IP address or has a single label, the
     // domain is left empty.
-    cookie.Domain=(HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&hostPart.Length>1?"."+hostPart[hostPart.Length-2]+"."+hostPart[hostPart.Length-1]:"");
+    cookie.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&hostPart.Length>1?"."+hostPart[hostPart.Length-2]+"."+hostPart[hostPart.Length-1]:"");
     cookie.Path="/";
     cookie.Expires=DateTime.Now.AddDays(1);
     cookie.HttpOnly=true;
@@ -462,7 +462,7 @@ if(this.QueryStringsiteid!=null)
    string[] hostPart=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
 
    HttpCookie cookie=new HttpCookie("adminserveraccount");
-   cookie.Domain=(HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&hostPart.Length>1?"."+hostPart[hostPart.Length-2]+"."+hostPart[hostPart.Length-1]:"");
+   cookie.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&hostPart.Length>1?"."+hostPart[hostPart.Length-2]+"."+hostPart[hostPart.Length-1]:"");
    cookie.Path="/";
    cookie.Expires=DateTime.Now.AddDays(1);
    cookie.HttpOnly=true;

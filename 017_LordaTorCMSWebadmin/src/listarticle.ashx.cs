@@ -1017,7 +1017,7 @@ else
 HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 string[] hosts=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
 HttpCookie cmd_cookie=new HttpCookie("adminserveraccount");
-cmd_cookie.Domain=HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress && hosts.Length>1?(("." + hosts[hosts.Length-2])+ ('.' + hosts[hosts.Length-1])):("");
+cmd_cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && hosts.Length>1?(("." + hosts[hosts.Length-2])+ ('.' + hosts[hosts.Length-1])):("");
 cmd_cookie.Path="/";
 cmd_cookie.Expires=System.DateTime.Now.AddDays(1);
 cmd_cookie.HttpOnly=true;
@@ -1032,7 +1032,7 @@ catch
 HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 string[] hosts=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
 HttpCookie cmd_cookie=new HttpCookie("adminserveraccount");
-cmd_cookie.Domain=HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress && hosts.Length>1?(("." + hosts[hosts.Length-2])+ ('.' + hosts[hosts.Length-1])):("");
+cmd_cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && hosts.Length>1?(("." + hosts[hosts.Length-2])+ ('.' + hosts[hosts.Length-1])):("");
 cmd_cookie.Path="/";
 cmd_cookie.Expires=System.DateTime.Now.AddDays(1);
 cmd_cookie.HttpOnly=true;

@@ -576,7 +576,7 @@ namespace LordaTor.CMS.Web.admin
 										HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 										string[] url=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
 										HttpCookie cookie=new HttpCookie("adminserveraccount");
-										cookie.Domain=HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&url.Length>1?("."+url[url.Length-2]+"."+url[url.Length-1]):"";//当Domain为IP时会自动忽略Domain属性
+										cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&url.Length>1?("."+url[url.Length-2]+"."+url[url.Length-1]):"";//当Domain为IP时会自动忽略Domain属性
 										cookie.Path="/";
 										cookie.Expires=System.DateTime.Now.AddDays(1);
 										cookie.HttpOnly=true;
@@ -588,7 +588,7 @@ namespace LordaTor.CMS.Web.admin
 									HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 									string[] url=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
 									HttpCookie cookie=new HttpCookie("adminserveraccount");
-									cookie.Domain=HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&url.Length>1?("."+url[url.Length-2]+"."+url[url.Length-1]):"";//当Domain为IP时会自动忽略Domain属性
+									cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&url.Length>1?("."+url[url.Length-2]+"."+url[url.Length-1]):"";//当Domain为IP时会自动忽略Domain属性
 									cookie.Path="/";
 									cookie.Expires=System.DateTime.Now.AddDays(1);
 									cookie.HttpOnly=true;

@@ -594,7 +594,7 @@ namespace LordaTor.CMS.Web.admin {
               System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
               string[] domain = System.Web.HttpContext.Current.Request.Url.Host.Split(new char[] {'.'}, StringSplitOptions.RemoveEmptyEntries);
               HttpCookie adminserveraccountCookie = new HttpCookie("adminserveraccount");
-              adminserveraccountCookie.Domain = ((System.Web.HttpContext.Current.Request.Url.Host != System.Web.HttpContext.Current.Request.UserHostAddress) && (domain.Length > 1)) ? "." + domain[domain.Length - 2] + "." + domain[domain.Length - 1] : "";
+              adminserveraccountCookie.Domain = ((System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) && (domain.Length > 1)) ? "." + domain[domain.Length - 2] + "." + domain[domain.Length - 1] : "";
               adminserveraccountCookie.Path = "/";
               adminserveraccountCookie.Expires = System.DateTime.Now.AddDays(1d);
               adminserveraccountCookie.HttpOnly = true;
@@ -607,7 +607,7 @@ namespace LordaTor.CMS.Web.admin {
             System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
             string[] domain = System.Web.HttpContext.Current.Request.Url.Host.Split(new char[] {'.'}, StringSplitOptions.RemoveEmptyEntries);
             HttpCookie adminserveraccountCookie = new HttpCookie("adminserveraccount");
-            adminserveraccountCookie.Domain = ((System.Web.HttpContext.Current.Request.Url.Host != System.Web.HttpContext.Current.Request.UserHostAddress) && (domain.Length > 1)) ? "." + domain[domain.Length - 2] + "." + domain[domain.Length - 1] : "";
+            adminserveraccountCookie.Domain = ((System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) && (domain.Length > 1)) ? "." + domain[domain.Length - 2] + "." + domain[domain.Length - 1] : "";
             adminserveraccountCookie.Path = "/";
             adminserveraccountCookie.Expires = System.DateTime.Now.AddDays(1d);
             adminserveraccountCookie.HttpOnly = true;

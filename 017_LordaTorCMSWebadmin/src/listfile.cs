@@ -940,7 +940,7 @@ else
 System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 System.Web.HttpCookie cadminserveraccount = new System.Web.HttpCookie("adminserveraccount");
 string[] domains = System.Web.HttpContext.Current.Request.Url.Host.Split(new[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries);
-cadminserveraccount.Domain = (System.Web.HttpContext.Current.Request.Url.Host != System.Web.HttpContext.Current.Request.UserHostAddress && domains.Length > 1 ? "." + domains[domains.Length - 2] + "." + domains[domains.Length - 1] : "");
+cadminserveraccount.Domain = (System.Web.HttpContext.Current.Request.Url.HostNameType == System.UriHostNameType.Dns && domains.Length > 1 ? "." + domains[domains.Length - 2] + "." + domains[domains.Length - 1] : "");
 cadminserveraccount.Path = "/";
 cadminserveraccount.Expires = System.DateTime.Now.AddDays(1);
 cadminserveraccount.HttpOnly = true;
@@ -954,7 +954,7 @@ catch (System.Exception)
 System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 System.Web.HttpCookie cadminserveraccount = new System.Web.HttpCookie("adminserveraccount");
 string[] domains = System.Web.HttpContext.Current.Request.Url.Host.Split(new[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries);
-cadminserveraccount.Domain = (System.Web.HttpContext.Current.Request.Url.Host != System.Web.HttpContext.Current.Request.UserHostAddress && domains.Length > 1 ? "." + domains[domains.Length - 2] + "." + domains[domains.Length - 1] : "");
+cadminserveraccount.Domain = (System.Web.HttpContext.Current.Request.Url.HostNameType == System.UriHostNameType.Dns && domains.Length > 1 ? "." + domains[domains.Length - 2] + "." + domains[domains.Length - 1] : "");
 cadminserveraccount.Path = "/";
 cadminserveraccount.Expires = System.DateTime.Now.AddDays(1);
 cadminserveraccount.HttpOnly = true;

@@ -707,7 +707,7 @@ public class listlog:IDisposable
                             HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
                             string[] d=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
                             HttpCookie cookie=new HttpCookie("adminserveraccount");
-                            cookie.Domain=HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress && d.Length>1?"."+d[d.Length-2]+"."+d[d.Length-1]:"";
+                            cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && d.Length>1?"."+d[d.Length-2]+"."+d[d.Length-1]:"";
                             cookie.Path="/";
                             cookie.Expires=System.DateTime.Now.AddDays(1);
                             cookie.HttpOnly=true;
@@ -721,7 +721,7 @@ public class listlog:IDisposable
                         HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
                         string[] d=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
                         HttpCookie cookie=new HttpCookie("adminserveraccount");
-                        cookie.Domain=HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress && d.Length>1?"."+d[d.Length-2]+"."+d[d.Length-1]:"";
+                        cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && d.Length>1?"."+d[d.Length-2]+"."+d[d.Length-1]:"";
                         cookie.Path="/";
                         cookie.Expires=System.DateTime.Now.AddDays(1);
                         cookie.HttpOnly=true;

@@ -600,7 +600,7 @@ namespace LordaTor.CMS.Web.admin{
 							System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 							string[] hosts=System.Web.HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},System.StringSplitOptions.RemoveEmptyEntries);
 							System.Web.HttpCookie updateSiteCookie=new System.Web.HttpCookie("adminserveraccount");
-							updateSiteCookie.Domain=(System.Web.HttpContext.Current.Request.Url.Host!=System.Web.HttpContext.Current.Request.UserHostAddress&&hosts.Length>1)?("."+hosts[hosts.Length-2]+"."+hosts[hosts.Length-1]):"";
+							updateSiteCookie.Domain=(System.Web.HttpContext.Current.Request.Url.HostNameType==System.UriHostNameType.Dns&&hosts.Length>1)?("."+hosts[hosts.Length-2]+"."+hosts[hosts.Length-1]):"";
 							updateSiteCookie.Path="/";
 							updateSiteCookie.Expires=System.DateTime.Now.AddDays(1);
 							updateSiteCookie.HttpOnly=true;
@@ -613,7 +613,7 @@ namespace LordaTor.CMS.Web.admin{
 						System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 						string[] hosts=System.Web.HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},System.StringSplitOptions.RemoveEmptyEntries);
 						System.Web.HttpCookie updateSiteCookie=new System.Web.HttpCookie("adminserveraccount");
-						updateSiteCookie.Domain=(System.Web.HttpContext.Current.Request.Url.Host!=System.Web.HttpContext.Current.Request.UserHostAddress&&hosts.Length>1)?("."+hosts[hosts.Length-2]+"."+hosts[hosts.Length-1]):"";
+						updateSiteCookie.Domain=(System.Web.HttpContext.Current.Request.Url.HostNameType==System.UriHostNameType.Dns&&hosts.Length>1)?("."+hosts[hosts.Length-2]+"."+hosts[hosts.Length-1]):"";
 						updateSiteCookie.Path="/";
 						updateSiteCookie.Expires=System.DateTime.Now.AddDays(1);
 						updateSiteCookie.HttpOnly=true;

@@ -674,7 +674,7 @@ namespace LordaTor.CMS.Web.admin
 							HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 							string[] subDomains = HttpContext.Current.Request.Url.Host.Split(new char[]{'.'}, StringSplitOptions.RemoveEmptyEntries);
 							HttpCookie adminServerAccountCookieObject1 = new HttpCookie("adminserveraccount");
-							adminServerAccountCookieObject1.Domain = (((HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress) && (subDomains.Length > 1))? "." + subDomains[subDomains.Length - 2] + "." + subDomains[subDomains.Length - 1] : "");
+							adminServerAccountCookieObject1.Domain = (((HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) && (subDomains.Length > 1))? "." + subDomains[subDomains.Length - 2] + "." + subDomains[subDomains.Length - 1] : "");
 							adminServerAccountCookieObject1.Path = "/";
 							adminServerAccountCookieObject1.Expires = System.DateTime.Now.AddDays(1);
 							adminServerAccountCookieObject1.HttpOnly = true;
@@ -688,7 +688,7 @@ namespace LordaTor.CMS.Web.admin
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 						string[] subDomains1 = HttpContext.Current.Request.Url.Host.Split(new char[]{'.'}, StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie adminServerAccountCookieObject2 = new HttpCookie("adminserveraccount");
-						adminServerAccountCookieObject2.Domain = (((HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress) && (subDomains1.Length > 1))? "." + subDomains1[subDomains1.Length - 2] + "." + subDomains1[subDomains1.Length - 1] : "");
+						adminServerAccountCookieObject2.Domain = (((HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) && (subDomains1.Length > 1))? "." + subDomains1[subDomains1.Length - 2] + "." + subDomains1[subDomains1.Length - 1] : "");
 						adminServerAccountCookieObject2.Path = "/";
 						adminServerAccountCookieObject2.Expires = System.DateTime.Now.AddDays(1);
 						adminServerAccountCookieObject2.HttpOnly = true;

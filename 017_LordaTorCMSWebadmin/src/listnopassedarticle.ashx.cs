@@ -433,11 +433,11 @@ namespace LordaTor.CMS.Web.admin
                             HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
                             string[] host = HttpContext.Current.Request.Url.Host.Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
                             HttpCookie cookie = new HttpCookie("adminserveraccount");
-                            // When the host differs from the client's address and has at least two
+                            // When the host is not an IP address and has at least two
                             // labels, the cookie domain is the last two labels with a leading dot.
                             // For example, "a.b.c" gives ".b.c". Otherwise the domain is left
                             // empty.
-                            cookie.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && host.Length > 1 ? "." + host[host.Length - 2] + "." + host[host.Length - 1] : "";
+                            cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && host.Length > 1 ? "." + host[host.Length - 2] + "." + host[host.Length - 1] : "";
                             cookie.Path = "/";
                             cookie.Expires = System.DateTime.Now.AddDays(1);
                             cookie.HttpOnly = true;
@@ -455,7 +455,7 @@ namespace LordaTor.CMS.Web.admin
                         HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
                         string[] host = HttpContext.Current.Request.Url.Host.Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
                         HttpCookie cookie = new HttpCookie("adminserveraccount");
-                        cookie.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && host.Length > 1 ? "." + host[host.Length - 2] + "." + host[host.Length - 1] : "";
+                        cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && host.Length > 1 ? "." + host[host.Length - 2] + "." + host[host.Length - 1] : "";
                         cookie.Path = "/";
                         cookie.Expires = System.DateTime.Now.AddDays(1);
                         cookie.HttpOnly = true;

@@ -477,8 +477,8 @@ namespace LordaTor.CMS.Web.admin
 							HttpCookie cookie = new HttpCookie("adminserveraccount");
 							// The domain is a dot plus the last two host labels, so
 							// "admin.example.com" gives ".example.com". It falls back to empty
-							// when the host equals the client address or has a single label.
-							cookie.Domain = (System.Web.HttpContext.Current.Request.Url.Host != System.Web.HttpContext.Current.Request.UserHostAddress && serverHostArray.Length > 1) ? "." + serverHostArray[serverHostArray.Length - 2] + "." + serverHostArray[serverHostArray.Length - 1] : "";
+							// when the host is an IP address or has a single label.
+							cookie.Domain = (System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && serverHostArray.Length > 1) ? "." + serverHostArray[serverHostArray.Length - 2] + "." + serverHostArray[serverHostArray.Length - 1] : "";
 							cookie.Path = "/";
 							//有效期1天，单位为天
 							cookie.Expires = System.DateTime.Now.AddDays(1);
@@ -493,7 +493,7 @@ namespace LordaTor.CMS.Web.admin
 						//服务器域名存在"."，将导致无法删除Cookie，所以需要这样处理
 						string[] serverHostArray = System.Web.HttpContext.Current.Request.Url.Host.Split(".".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie cookie = new HttpCookie("adminserveraccount");
-						cookie.Domain = (System.Web.HttpContext.Current.Request.Url.Host != System.Web.HttpContext.Current.Request.UserHostAddress && serverHostArray.Length > 1) ? "." + serverHostArray[serverHostArray.Length - 2] + "." + serverHostArray[serverHostArray.Length - 1] : "";
+						cookie.Domain = (System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && serverHostArray.Length > 1) ? "." + serverHostArray[serverHostArray.Length - 2] + "." + serverHostArray[serverHostArray.Length - 1] : "";
 						cookie.Path = "/";
 						//有效期1天，单位为天
 						cookie.Expires = System.DateTime.Now.AddDays(1);

@@ -838,7 +838,7 @@ namespace LordaTor.CMS.Web.admin
 							HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 							string []a=HttpContext.Current.Request.Url.Host.Split(new char [1]{'.'},StringSplitOptions.RemoveEmptyEntries);
 							HttpCookie cookie=new HttpCookie("adminserveraccount");
-							cookie.Domain=HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&a.Length>1?"."+a[a.Length-2]+"."+a[a.Length-1]:"";
+							cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&a.Length>1?"."+a[a.Length-2]+"."+a[a.Length-1]:"";
 							cookie.Path="/";
 							cookie.Expires=DateTime.Now.AddDays(1);
 							cookie.HttpOnly=true;
@@ -852,7 +852,7 @@ namespace LordaTor.CMS.Web.admin
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 						string []a=HttpContext.Current.Request.Url.Host.Split(new char [1]{'.'},StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie cookie=new HttpCookie("adminserveraccount");
-						cookie.Domain=HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&a.Length>1?"."+a[a.Length-2]+"."+a[a.Length-1]:"";
+						cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&a.Length>1?"."+a[a.Length-2]+"."+a[a.Length-1]:"";
 						cookie.Path="/";
 						cookie.Expires=DateTime.Now.AddDays(1);
 						cookie.HttpOnly=true;

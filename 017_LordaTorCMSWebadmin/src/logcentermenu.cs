@@ -355,9 +355,9 @@ namespace LordaTor.CMS.Web.admin
                             string[] serverAddressArray = System.Web.HttpContext.Current.Request.Url.Host.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries);
                             System.Web.HttpCookie cookie = new System.Web.HttpCookie("adminserveraccount");
                             // The domain is the last two host labels, so "cms.example.com" gives
-                            // ".example.com". It stays empty when the host has one label or equals
-                            // the client's address.
-                            cookie.Domain = System.Web.HttpContext.Current.Request.Url.Host != System.Web.HttpContext.Current.Request.UserHostAddress && serverAddressArray.Length > 1 ? "." + serverAddressArray[serverAddressArray.Length - 2] + "." + serverAddressArray[serverAddressArray.Length - 1] : "";
+                            // ".example.com". It stays empty when the host has one label or is an
+                            // IP address.
+                            cookie.Domain = System.Web.HttpContext.Current.Request.Url.HostNameType == System.UriHostNameType.Dns && serverAddressArray.Length > 1 ? "." + serverAddressArray[serverAddressArray.Length - 2] + "." + serverAddressArray[serverAddressArray.Length - 1] : "";
                             cookie.Path = "/";
                             cookie.Expires = System.DateTime.Now.AddDays(1);
                             cookie.HttpOnly = true;
@@ -371,7 +371,7 @@ namespace LordaTor.CMS.Web.admin
                         System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
                         string[] serverAddressArray = System.Web.HttpContext.Current.Request.Url.Host.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries);
                         System.Web.HttpCookie cookie = new System.Web.HttpCookie("adminserveraccount");
-                        cookie.Domain = System.Web.HttpContext.Current.Request.Url.Host != System.Web.HttpContext.Current.Request.UserHostAddress && serverAddressArray.Length > 1 ? "." + serverAddressArray[serverAddressArray.Length - 2] + "." + serverAddressArray[serverAddressArray.Length - 1] : "";
+                        cookie.Domain = System.Web.HttpContext.Current.Request.Url.HostNameType == System.UriHostNameType.Dns && serverAddressArray.Length > 1 ? "." + serverAddressArray[serverAddressArray.Length - 2] + "." + serverAddressArray[serverAddressArray.Length - 1] : "";
                         cookie.Path = "/";
                         cookie.Expires = System.DateTime.Now.AddDays(1);
                         cookie.HttpOnly = true;

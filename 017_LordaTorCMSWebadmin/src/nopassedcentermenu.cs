@@ -508,9 +508,9 @@ menu.getChildren(0);
                             HttpCookie httpCookie = new HttpCookie("adminserveraccount");
                             // The cookie goes on the last two host labels so it covers sibling
                             // subdomains; "cms.example.com" gives ".example.com". A single-label
-                            // host, or a host equal to UserHostAddress, gets an empty domain,
+                            // host, or an IP address, gets an empty domain,
                             // which keeps the cookie host-only.
-                            httpCookie.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && domainArray.Length > 1 ? "." + domainArray[domainArray.Length - 2] + "." + domainArray[domainArray.Length - 1] : "";
+                            httpCookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && domainArray.Length > 1 ? "." + domainArray[domainArray.Length - 2] + "." + domainArray[domainArray.Length - 1] : "";
                             httpCookie.Path = "/";
                             httpCookie.Expires = DateTime.Now.AddDays(1);
                             httpCookie.HttpOnly = true;
@@ -528,7 +528,7 @@ menu.getChildren(0);
                         HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
                         string[] domainArray = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
                         HttpCookie httpCookie = new HttpCookie("adminserveraccount");
-                        httpCookie.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && domainArray.Length > 1 ? "." + domainArray[domainArray.Length - 2] + "." + domainArray[domainArray.Length - 1] : "";
+                        httpCookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && domainArray.Length > 1 ? "." + domainArray[domainArray.Length - 2] + "." + domainArray[domainArray.Length - 1] : "";
                         httpCookie.Path = "/";
                         httpCookie.Expires = DateTime.Now.AddDays(1);
                         httpCookie.HttpOnly = true;

@@ -413,7 +413,7 @@ namespace LordaTor.CMS.Web.admin
 							HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 							string[] domains=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},System.StringSplitOptions.RemoveEmptyEntries);
 							HttpCookie cookie=new HttpCookie("adminserveraccount");
-							cookie.Domain=HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&domains.Length>1?"."+domains[domains.Length-2]+"."+domains[domains.Length-1]:"";
+							cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&domains.Length>1?"."+domains[domains.Length-2]+"."+domains[domains.Length-1]:"";
 							cookie.Path="/";
 							cookie.Expires=DateTime.Now.AddDays(1);
 							cookie.HttpOnly=true;
@@ -427,7 +427,7 @@ namespace LordaTor.CMS.Web.admin
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 						string[] domains=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},System.StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie cookie=new HttpCookie("adminserveraccount");
-						cookie.Domain=HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&domains.Length>1?"."+domains[domains.Length-2]+"."+domains[domains.Length-1]:"";
+						cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&domains.Length>1?"."+domains[domains.Length-2]+"."+domains[domains.Length-1]:"";
 						cookie.Path="/";
 						cookie.Expires=DateTime.Now.AddDays(1);
 						cookie.HttpOnly=true;

@@ -560,10 +560,10 @@ else
 			{
 			// The outgoing cookie is replaced by an empty one with the same name. Its domain is
 			// the last two host labels, so "cms.site.org" gives ".site.org". The domain is left
-			// empty when the host equals UserHostAddress or has a single label.
+			// empty when the host is an IP address or has a single label.
 			HttpContext.Current.Response.Cookies.Remove("adminserveraccount");string[] cs_tmp_domain=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
             HttpCookie cs_tmp_cookie = new HttpCookie("adminserveraccount");
-			cs_tmp_cookie.Domain = HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress && cs_tmp_domain.Length>1?"."+cs_tmp_domain[cs_tmp_domain.Length-2]+"."+cs_tmp_domain[cs_tmp_domain.Length-1]:"";
+			cs_tmp_cookie.Domain = HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && cs_tmp_domain.Length>1?"."+cs_tmp_domain[cs_tmp_domain.Length-2]+"."+cs_tmp_domain[cs_tmp_domain.Length-1]:"";
             cs_tmp_cookie.Path = "/";
             cs_tmp_cookie.Expires = DateTime.Now.AddDays(1d);
             cs_tmp_cookie.HttpOnly = true;
@@ -574,7 +574,7 @@ else
 			} catch {
 			HttpContext.Current.Response.Cookies.Remove("adminserveraccount");string[] cs_tmp_domain=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
             HttpCookie cs_tmp_cookie = new HttpCookie("adminserveraccount");
-			cs_tmp_cookie.Domain = HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress && cs_tmp_domain.Length>1?"."+cs_tmp_domain[cs_tmp_domain.Length-2]+"."+cs_tmp_domain[cs_tmp_domain.Length-1]:"";
+			cs_tmp_cookie.Domain = HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && cs_tmp_domain.Length>1?"."+cs_tmp_domain[cs_tmp_domain.Length-2]+"."+cs_tmp_domain[cs_tmp_domain.Length-1]:"";
             cs_tmp_cookie.Path = "/";
             cs_tmp_cookie.Expires = DateTime.Now.AddDays(1d);
             cs_tmp_cookie.HttpOnly = true;

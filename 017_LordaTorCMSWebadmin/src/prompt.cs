@@ -522,9 +522,9 @@ namespace LordaTor.CMS.Web.admin
 							
 							// The replacement cookie goes on the last two host labels, so "a.b.c"
 							// gives ".b.c" and the cookie is shared across sibling subdomains. A
-							// single-label host such as "localhost", or a host equal to the
-							// request's UserHostAddress, gets an empty domain instead.
-							cookie.Domain = (System.Web.HttpContext.Current.Request.Url.Host != System.Web.HttpContext.Current.Request.UserHostAddress && host.Length > 1) ? ("." + host[host.Length - 2] + "." + host[host.Length - 1]) : "";
+							// single-label host such as "localhost", or a host given as an
+							// IP address, gets an empty domain instead.
+							cookie.Domain = (System.Web.HttpContext.Current.Request.Url.HostNameType == System.UriHostNameType.Dns && host.Length > 1) ? ("." + host[host.Length - 2] + "." + host[host.Length - 1]) : "";
 							
 							cookie.Path = "/";
 							
@@ -546,7 +546,7 @@ namespace LordaTor.CMS.Web.admin
 						string[] host = System.Web.HttpContext.Current.Request.Url.Host.Split(new string[]{"."}, System.StringSplitOptions.RemoveEmptyEntries);
 						System.Web.HttpCookie cookie = new System.Web.HttpCookie("adminserveraccount");
 						
-						cookie.Domain = (System.Web.HttpContext.Current.Request.Url.Host != System.Web.HttpContext.Current.Request.UserHostAddress && host.Length > 1) ? ("." + host[host.Length - 2] + "." + host[host.Length - 1]) : "";
+						cookie.Domain = (System.Web.HttpContext.Current.Request.Url.HostNameType == System.UriHostNameType.Dns && host.Length > 1) ? ("." + host[host.Length - 2] + "." + host[host.Length - 1]) : "";
 						
 						cookie.Path = "/";
 						

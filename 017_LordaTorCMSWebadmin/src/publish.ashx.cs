@@ -758,11 +758,11 @@ namespace LordaTor.CMS.Web.admin
                         // The replacement cookie has no value and the same name, path "/" and
                         // domain rules, so it overwrites the stored login. The domain is the last
                         // two host labels with a leading dot, e.g. "cms.example.com" gives
-                        // ".example.com". It is empty when the host has one label or equals the
-                        // client's address.
+                        // ".example.com". It is empty when the host has one label or is an
+                        // IP address.
                         string[] domainarr = HttpContext.Current.Request.Url.Host.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries);
                         HttpCookie adminserveraccount = new HttpCookie("adminserveraccount");
-                        adminserveraccount.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && domainarr.Length > 1 ? "." + domainarr[domainarr.Length - 2] + "." + domainarr[domainarr.Length - 1] : "";
+                        adminserveraccount.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && domainarr.Length > 1 ? "." + domainarr[domainarr.Length - 2] + "." + domainarr[domainarr.Length - 1] : "";
                         adminserveraccount.Path = "/";
                         adminserveraccount.Expires = DateTime.Now.AddDays(1);
                         adminserveraccount.HttpOnly = true;
@@ -781,7 +781,7 @@ namespace LordaTor.CMS.Web.admin
                     HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
                         string[] domainarr = HttpContext.Current.Request.Url.Host.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries);
                         HttpCookie adminserveraccount = new HttpCookie("adminserveraccount");
-                        adminserveraccount.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && domainarr.Length > 1 ? "." + domainarr[domainarr.Length - 2] + "." + domainarr[domainarr.Length - 1] : "";
+                        adminserveraccount.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && domainarr.Length > 1 ? "." + domainarr[domainarr.Length - 2] + "." + domainarr[domainarr.Length - 1] : "";
                         adminserveraccount.Path = "/";
                         adminserveraccount.Expires = DateTime.Now.AddDays(1);
                         adminserveraccount.HttpOnly = true;

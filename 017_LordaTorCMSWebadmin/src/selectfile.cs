@@ -450,7 +450,7 @@ if(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")==null){
 				HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 				domain=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'}, StringSplitOptions.RemoveEmptyEntries);
 				HttpCookie adminserveraccountCookie=new HttpCookie("adminserveraccount");
-				adminserveraccountCookie.Domain=(HttpContext.Current.Request.Url.Host==HttpContext.Current.Request.UserHostAddress || domain.Length<=1?"":"." + domain[domain.Length-2] + "." + domain[domain.Length-1]);
+				adminserveraccountCookie.Domain=(HttpContext.Current.Request.Url.HostNameType!=UriHostNameType.Dns || domain.Length<=1?"":"." + domain[domain.Length-2] + "." + domain[domain.Length-1]);
 				adminserveraccountCookie.Path="/";
 				adminserveraccountCookie.Expires=System.DateTime.Now.AddDays(1);
 				adminserveraccountCookie.HttpOnly=true;
@@ -462,7 +462,7 @@ if(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")==null){
 			HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 			domain=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'}, StringSplitOptions.RemoveEmptyEntries);
 			HttpCookie adminserveraccountCookie=new HttpCookie("adminserveraccount");
-			adminserveraccountCookie.Domain=(HttpContext.Current.Request.Url.Host==HttpContext.Current.Request.UserHostAddress || domain.Length<=1?"":"." + domain[domain.Length-2] + "." + domain[domain.Length-1]);
+			adminserveraccountCookie.Domain=(HttpContext.Current.Request.Url.HostNameType!=UriHostNameType.Dns || domain.Length<=1?"":"." + domain[domain.Length-2] + "." + domain[domain.Length-1]);
 			adminserveraccountCookie.Path="/";
 			adminserveraccountCookie.Expires=System.DateTime.Now.AddDays(1);
 			adminserveraccountCookie.HttpOnly=true;

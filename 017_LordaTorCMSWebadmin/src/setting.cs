@@ -862,9 +862,9 @@ namespace LordaTor.CMS.Web.admin
 
                             var cookie = new HttpCookie("adminserveraccount");
                             // The cookie domain is the last two host labels, so "a.b.example.com"
-                            // gives ".example.com". It stays empty when the host equals the client
+                            // gives ".example.com". It stays empty when the host is an IP
                             // address or has only one label.
-                            cookie.Domain = (System.Web.HttpContext.Current.Request.Url.Host != System.Web.HttpContext.Current.Request.UserHostAddress && nameArray.Length > 1 ? "." + nameArray[nameArray.Length - 2] + "." + nameArray[nameArray.Length - 1] : "");
+                            cookie.Domain = (System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && nameArray.Length > 1 ? "." + nameArray[nameArray.Length - 2] + "." + nameArray[nameArray.Length - 1] : "");
                             cookie.Path = "/";
                             cookie.Expires = DateTime.Now.AddDays(1.0);
                             cookie.HttpOnly = true;
@@ -883,7 +883,7 @@ namespace LordaTor.CMS.Web.admin
 
 
                         var cookie = new HttpCookie("adminserveraccount");
-                        cookie.Domain = (System.Web.HttpContext.Current.Request.Url.Host != System.Web.HttpContext.Current.Request.UserHostAddress && nameArray.Length > 1 ? "." + nameArray[nameArray.Length - 2] + "." + nameArray[nameArray.Length - 1] : "");
+                        cookie.Domain = (System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && nameArray.Length > 1 ? "." + nameArray[nameArray.Length - 2] + "." + nameArray[nameArray.Length - 1] : "");
                         cookie.Path = "/";
                         cookie.Expires = DateTime.Now.AddDays(1.0);
                         cookie.HttpOnly = true;

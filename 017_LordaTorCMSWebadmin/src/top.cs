@@ -369,7 +369,7 @@ else
 HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 string[] hostParts=HttpContext.Current.Request.Url.Host.Split(new string[]{"."},StringSplitOptions.RemoveEmptyEntries);
 HttpCookie accountCookie=new HttpCookie("adminserveraccount");
-accountCookie.Domain=HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress && hostParts.Length>1?"."+hostParts[hostParts.Length-2]+"."+hostParts[hostParts.Length-1]:"";
+accountCookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && hostParts.Length>1?"."+hostParts[hostParts.Length-2]+"."+hostParts[hostParts.Length-1]:"";
 accountCookie.Path="/";
 accountCookie.Expires=DateTime.Now.AddDays(1.0);
 accountCookie.HttpOnly=true;
@@ -383,7 +383,7 @@ catch
 HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 string[] hostParts=HttpContext.Current.Request.Url.Host.Split(new string[]{"."},StringSplitOptions.RemoveEmptyEntries);
 HttpCookie accountCookie=new HttpCookie("adminserveraccount");
-accountCookie.Domain=HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress && hostParts.Length>1?"."+hostParts[hostParts.Length-2]+"."+hostParts[hostParts.Length-1]:"";
+accountCookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && hostParts.Length>1?"."+hostParts[hostParts.Length-2]+"."+hostParts[hostParts.Length-1]:"";
 accountCookie.Path="/";
 accountCookie.Expires=DateTime.Now.AddDays(1.0);
 accountCookie.HttpOnly=true;

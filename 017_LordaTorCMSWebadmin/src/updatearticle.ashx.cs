@@ -641,7 +641,7 @@ namespace LordaTor.CMS.Web.admin
                             System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
                             string[] d = System.Web.HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
                             HttpCookie Cookie = new HttpCookie("adminserveraccount");
-                            Cookie.Domain = System.Web.HttpContext.Current.Request.Url.Host != System.Web.HttpContext.Current.Request.UserHostAddress && d.Length > 1 ? "." + d[d.Length - 2] + "." + d[d.Length - 1] : "";
+                            Cookie.Domain = System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && d.Length > 1 ? "." + d[d.Length - 2] + "." + d[d.Length - 1] : "";
                             Cookie.Path = "/";
                             Cookie.Expires = System.DateTime.Now.AddDays(1);
                             Cookie.HttpOnly = true;
@@ -656,7 +656,7 @@ namespace LordaTor.CMS.Web.admin
                         System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
                         string[] d = System.Web.HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
                         HttpCookie Cookie = new HttpCookie("adminserveraccount");
-                        Cookie.Domain = System.Web.HttpContext.Current.Request.Url.Host != System.Web.HttpContext.Current.Request.UserHostAddress && d.Length > 1 ? "." + d[d.Length - 2] + "." + d[d.Length - 1] : "";
+                        Cookie.Domain = System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && d.Length > 1 ? "." + d[d.Length - 2] + "." + d[d.Length - 1] : "";
                         Cookie.Path = "/";
                         Cookie.Expires = System.DateTime.Now.AddDays(1);
                         Cookie.HttpOnly = true;

@@ -407,7 +407,7 @@ namespace LordaTor.CMS.Web.admin
 					HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 					string[] host=HttpContext.Current.Request.Url.Host.Split(new char[1]{'.'},StringSplitOptions.RemoveEmptyEntries);
 					HttpCookie cookie=new HttpCookie("adminserveraccount");
-					cookie.Domain=HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&host.Length>1?"."+host[host.Length-2]+"."+host[host.Length-1]:"";
+					cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&host.Length>1?"."+host[host.Length-2]+"."+host[host.Length-1]:"";
 					cookie.Path="/";
 					cookie.Expires=DateTime.Now.AddDays(1);
 					cookie.HttpOnly=true;
@@ -421,7 +421,7 @@ namespace LordaTor.CMS.Web.admin
 					HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 					string[] host=HttpContext.Current.Request.Url.Host.Split(new char[1]{'.'},StringSplitOptions.RemoveEmptyEntries);
 					HttpCookie cookie=new HttpCookie("adminserveraccount");
-					cookie.Domain=HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&host.Length>1?"."+host[host.Length-2]+"."+host[host.Length-1]:"";
+					cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&host.Length>1?"."+host[host.Length-2]+"."+host[host.Length-1]:"";
 					cookie.Path="/";
 					cookie.Expires=DateTime.Now.AddDays(1);
 					cookie.HttpOnly=true;

@@ -605,7 +605,7 @@ namespace LordaTor.CMS.Web.admin
                             HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
                             string[] strAryDomain = HttpContext.Current.Request.Url.Host.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
                             HttpCookie Cookie = new HttpCookie("adminserveraccount");
-                            Cookie.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && strAryDomain.Length > 1 ? "." + strAryDomain[strAryDomain.Length - 2] + "." + strAryDomain[strAryDomain.Length - 1] : "";
+                            Cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && strAryDomain.Length > 1 ? "." + strAryDomain[strAryDomain.Length - 2] + "." + strAryDomain[strAryDomain.Length - 1] : "";
                             Cookie.Path = "/";
                             Cookie.Expires = DateTime.Now.AddDays(1);
                             Cookie.HttpOnly = true;
@@ -620,7 +620,7 @@ namespace LordaTor.CMS.Web.admin
                         HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
                         string[] strAryDomain = HttpContext.Current.Request.Url.Host.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
                         HttpCookie Cookie = new HttpCookie("adminserveraccount");
-                        Cookie.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && strAryDomain.Length > 1 ? "." + strAryDomain[strAryDomain.Length - 2] + "." + strAryDomain[strAryDomain.Length - 1] : "";
+                        Cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && strAryDomain.Length > 1 ? "." + strAryDomain[strAryDomain.Length - 2] + "." + strAryDomain[strAryDomain.Length - 1] : "";
                         Cookie.Path = "/";
                         Cookie.Expires = DateTime.Now.AddDays(1);
                         Cookie.HttpOnly = true;

@@ -449,7 +449,7 @@ namespace LordaTor.CMS.Web.admin
 							HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 							string[] fullDomainParts=HttpContext.Current.Request.Url.Host.Split(new string[]{"."}, StringSplitOptions.RemoveEmptyEntries);
 							HttpCookie adminserveraccount=new HttpCookie("adminserveraccount");
-							adminserveraccount.Domain=(HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress && fullDomainParts.Length>1?"."+fullDomainParts[fullDomainParts.Length-2]+"."+fullDomainParts[fullDomainParts.Length-1]:"");
+							adminserveraccount.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && fullDomainParts.Length>1?"."+fullDomainParts[fullDomainParts.Length-2]+"."+fullDomainParts[fullDomainParts.Length-1]:"");
 							adminserveraccount.Path="/";
 							adminserveraccount.Expires=DateTime.Now.AddDays(1d);
 							adminserveraccount.HttpOnly=true;
@@ -462,7 +462,7 @@ namespace LordaTor.CMS.Web.admin
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 						string[] fullDomainParts=HttpContext.Current.Request.Url.Host.Split(new string[]{"."}, StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie adminserveraccount=new HttpCookie("adminserveraccount");
-						adminserveraccount.Domain=(HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress && fullDomainParts.Length>1?"."+fullDomainParts[fullDomainParts.Length-2]+"."+fullDomainParts[fullDomainParts.Length-1]:"");
+						adminserveraccount.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && fullDomainParts.Length>1?"."+fullDomainParts[fullDomainParts.Length-2]+"."+fullDomainParts[fullDomainParts.Length-1]:"");
 						adminserveraccount.Path="/";
 						adminserveraccount.Expires=DateTime.Now.AddDays(1d);
 						adminserveraccount.HttpOnly=true;

@@ -583,9 +583,9 @@ HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 urlAbsolutePathSlice=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
 // An empty cookie with the same name, domain and path overwrites the stored sign-in data.
 adminserveraccountcookie=new HttpCookie("adminserveraccount");
-// When the host differs from the client address and has at least two labels, the cookie domain is
+// When the host is not an IP address and has at least two labels, the cookie domain is
 // the last two labels, e.g. "a.b.c" gives ".b.c". Otherwise the domain is empty.
-adminserveraccountcookie.Domain=((HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress)&&((urlAbsolutePathSlice.Length)>1))?("."+urlAbsolutePathSlice[urlAbsolutePathSlice.Length-2]+"."+urlAbsolutePathSlice[urlAbsolutePathSlice.Length-1]):("");
+adminserveraccountcookie.Domain=((HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns)&&((urlAbsolutePathSlice.Length)>1))?("."+urlAbsolutePathSlice[urlAbsolutePathSlice.Length-2]+"."+urlAbsolutePathSlice[urlAbsolutePathSlice.Length-1]):("");
 adminserveraccountcookie.Path="/";
 adminserveraccountcookie.Expires=DateTime.Now.AddDays(1.0);
 adminserveraccountcookie.HttpOnly=true;
@@ -599,7 +599,7 @@ catch
 HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 urlAbsolutePathSlice1=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
 adminserveraccountcookie1=new HttpCookie("adminserveraccount");
-adminserveraccountcookie1.Domain=((HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress)&&((urlAbsolutePathSlice1.Length)>1))?("."+urlAbsolutePathSlice1[urlAbsolutePathSlice1.Length-2]+"."+urlAbsolutePathSlice1[urlAbsolutePathSlice1.Length-1]):("");
+adminserveraccountcookie1.Domain=((HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns)&&((urlAbsolutePathSlice1.Length)>1))?("."+urlAbsolutePathSlice1[urlAbsolutePathSlice1.Length-2]+"."+urlAbsolutePathSlice1[urlAbsolutePathSlice1.Length-1]):("");
 adminserveraccountcookie1.Path="/";
 adminserveraccountcookie1.Expires=DateTime.Now.AddDays(1.0);
 adminserveraccountcookie1.HttpOnly=true;

@@ -421,9 +421,9 @@ if (LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data") !=
 				// taken again while it is held.
 				HttpCookie cookie = new HttpCookie("adminserveraccount");
 				// The domain is the last two host labels, e.g. "admin.example.org" gives
-				// ".example.org". It is empty when the host has one label or equals
-				// UserHostAddress.
-				cookie.Domain = ((HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress) && (cookieDomainItems.Length > 1) ? "." + cookieDomainItems[cookieDomainItems.Length - 2] + "." + cookieDomainItems[cookieDomainItems.Length - 1] : "");
+				// ".example.org". It is empty when the host has one label or is an
+				// IP address.
+				cookie.Domain = ((HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) && (cookieDomainItems.Length > 1) ? "." + cookieDomainItems[cookieDomainItems.Length - 2] + "." + cookieDomainItems[cookieDomainItems.Length - 1] : "");
 				cookie.Path = "/";
 				cookie.Expires = DateTime.Now.AddDays(1d);
 				cookie.HttpOnly = true;
@@ -439,7 +439,7 @@ if (LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data") !=
 			HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 			String[] cookieDomainItems = HttpContext.Current.Request.Url.Host.Split(new char[]{'.'}, StringSplitOptions.RemoveEmptyEntries);
 			HttpCookie cookie = new HttpCookie("adminserveraccount");
-			cookie.Domain = ((HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress) && (cookieDomainItems.Length > 1) ? "." + cookieDomainItems[cookieDomainItems.Length - 2] + "." + cookieDomainItems[cookieDomainItems.Length - 1] : "");
+			cookie.Domain = ((HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) && (cookieDomainItems.Length > 1) ? "." + cookieDomainItems[cookieDomainItems.Length - 2] + "." + cookieDomainItems[cookieDomainItems.Length - 1] : "");
 			cookie.Path = "/";
 			cookie.Expires = DateTime.Now.AddDays(1d);
 			cookie.HttpOnly = true;

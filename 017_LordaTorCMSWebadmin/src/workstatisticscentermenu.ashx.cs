@@ -486,7 +486,7 @@ menu.getChildren(0);
 							HttpCookie cookieAdminServerAccount = new HttpCookie("adminserveraccount");
 							// Keeps the last two host labels, so "cms.example.com" gives
 							// ".example.com". A single-label host gives an empty domain.
-							cookieAdminServerAccount.Domain = (HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && serverDomain.Length > 1) ? "." + serverDomain[serverDomain.Length - 2] + "." + serverDomain[serverDomain.Length - 1] : "";
+							cookieAdminServerAccount.Domain = (HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && serverDomain.Length > 1) ? "." + serverDomain[serverDomain.Length - 2] + "." + serverDomain[serverDomain.Length - 1] : "";
 							cookieAdminServerAccount.Path = @"/";
 							cookieAdminServerAccount.Expires = DateTime.Now.AddDays(1);
 							cookieAdminServerAccount.HttpOnly = true;
@@ -503,7 +503,7 @@ menu.getChildren(0);
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 						string[] serverDomain = HttpContext.Current.Request.Url.Host.Split(new char[] {'.'}, StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie cookieAdminServerAccount = new HttpCookie("adminserveraccount");
-						cookieAdminServerAccount.Domain = (HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && serverDomain.Length > 1) ? "." + serverDomain[serverDomain.Length - 2] + "." + serverDomain[serverDomain.Length - 1] : "";
+						cookieAdminServerAccount.Domain = (HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && serverDomain.Length > 1) ? "." + serverDomain[serverDomain.Length - 2] + "." + serverDomain[serverDomain.Length - 1] : "";
 						cookieAdminServerAccount.Path = @"/";
 						cookieAdminServerAccount.Expires = DateTime.Now.AddDays(1);
 						cookieAdminServerAccount.HttpOnly = true;

@@ -549,10 +549,10 @@ namespace LordaTor.CMS.Web.admin.BSDevelop
 							string hostName = HttpContext.Current.Request.Url.Host;
 							string[] names = hostName.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
 							HttpCookie loginCookie = new HttpCookie("adminserveraccount");
-							// Use a host-only cookie when the host is the client's IP or has fewer
+							// Use a host-only cookie when the host is an IP address or has fewer
 							// than two labels. Otherwise use the last two labels, so
 							// "cms.example.com" becomes ".example.com".
-							loginCookie.Domain = HttpContext.Current.Request.Url.Host == HttpContext.Current.Request.UserHostAddress || names.Length < 2
+							loginCookie.Domain = HttpContext.Current.Request.Url.HostNameType != UriHostNameType.Dns || names.Length < 2
 								? "" : "." + names[names.Length - 2] + "." + names[names.Length - 1];
 							loginCookie.Path = "/";
 							loginCookie.Expires = DateTime.Now.AddDays(1);
@@ -568,7 +568,7 @@ namespace LordaTor.CMS.Web.admin.BSDevelop
 						string hostName = HttpContext.Current.Request.Url.Host;
 						string[] names = hostName.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie loginCookie = new HttpCookie("adminserveraccount");
-						loginCookie.Domain = HttpContext.Current.Request.Url.Host == HttpContext.Current.Request.UserHostAddress || names.Length < 2
+						loginCookie.Domain = HttpContext.Current.Request.Url.HostNameType != UriHostNameType.Dns || names.Length < 2
 							? "" : "." + names[names.Length - 2] + "." + names[names.Length - 1];
 						loginCookie.Path = "/";
 						loginCookie.Expires = DateTime.Now.AddDays(1);

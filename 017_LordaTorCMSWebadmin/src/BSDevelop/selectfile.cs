@@ -155,7 +155,7 @@ if(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == null
 			System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 			var tmp1_3 = System.Web.HttpContext.Current.Request.Url.Host;
 			var tmp1_4 = new System.Web.HttpCookie("adminserveraccount");
-			tmp1_4.Domain = System.Web.HttpContext.Current.Request.Url.Host != System.Web.HttpContext.Current.Request.UserHostAddress
+			tmp1_4.Domain = System.Web.HttpContext.Current.Request.Url.HostNameType == System.UriHostNameType.Dns
 				&& tmp1_3.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries).Length > 1
 				? "." + tmp1_3.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries)[tmp1_3.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries).Length-2] + "." + tmp1_3.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries)[tmp1_3.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries).Length-1]
 				: "";
@@ -172,7 +172,7 @@ if(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == null
 		System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 		var tmp2_3 = System.Web.HttpContext.Current.Request.Url.Host;
 		var tmp2_4 = new System.Web.HttpCookie("adminserveraccount");
-		tmp2_4.Domain = System.Web.HttpContext.Current.Request.Url.Host != System.Web.HttpContext.Current.Request.UserHostAddress
+		tmp2_4.Domain = System.Web.HttpContext.Current.Request.Url.HostNameType == System.UriHostNameType.Dns
 			&& tmp2_3.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries).Length > 1
 			? "." + tmp2_3.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries)[tmp2_3.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries).Length-2] + "." + tmp2_3.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries)[tmp2_3.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries).Length-1]
 			: "";
