@@ -144,7 +144,7 @@ namespace LordaTor.AdvertisementServer.Web.admin
 							HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 							string[] topdomain = HttpContext.Current.Request.Url.Host.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
 							HttpCookie accountcookie = new HttpCookie("adminserveraccount");
-							accountcookie.Domain = (HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && topdomain.Length > 1) ? "." + topdomain[topdomain.Length - 2] + "." + topdomain[topdomain.Length - 1] : "";
+							accountcookie.Domain = (HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && topdomain.Length > 1) ? "." + topdomain[topdomain.Length - 2] + "." + topdomain[topdomain.Length - 1] : "";
 							accountcookie.Path = "/";
 							accountcookie.Expires = DateTime.Now.AddDays(1);
 							accountcookie.HttpOnly = true;
@@ -158,7 +158,7 @@ namespace LordaTor.AdvertisementServer.Web.admin
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 						string[] topdomain = HttpContext.Current.Request.Url.Host.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie accountcookie = new HttpCookie("adminserveraccount");
-						accountcookie.Domain = (HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && topdomain.Length > 1) ? "." + topdomain[topdomain.Length - 2] + "." + topdomain[topdomain.Length - 1] : "";
+						accountcookie.Domain = (HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && topdomain.Length > 1) ? "." + topdomain[topdomain.Length - 2] + "." + topdomain[topdomain.Length - 1] : "";
 						accountcookie.Path = "/";
 						accountcookie.Expires = DateTime.Now.AddDays(1);
 						accountcookie.HttpOnly = true;

@@ -548,7 +548,7 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
 
 							string[] Domains = HttpContext.Current.Request.Url.Host.Split(new char[] {'.'}, StringSplitOptions.RemoveEmptyEntries);
 							HttpCookie newcookie1 = new HttpCookie("adminserveraccount");
-							newcookie1.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && Domains.Length > 1 ?
+							newcookie1.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && Domains.Length > 1 ?
 								"." + Domains[Domains.Length - 2] + "." + Domains[Domains.Length - 1] : 
 								"";
 							newcookie1.Path = "/";
@@ -565,7 +565,7 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
 
 						string[] Domains = HttpContext.Current.Request.Url.Host.Split(new char[] {'.'}, StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie newcookie1 = new HttpCookie("adminserveraccount");
-						newcookie1.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && Domains.Length > 1 ?
+						newcookie1.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && Domains.Length > 1 ?
 							"." + Domains[Domains.Length - 2] + "." + Domains[Domains.Length - 1] : 
 							"";
 						newcookie1.Path = "/";

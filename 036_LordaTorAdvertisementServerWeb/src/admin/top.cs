@@ -205,7 +205,7 @@ namespace LordaTor.AdvertisementServer.Web.admin
 								// admin.example.com gives .example.com, so the cleared cookie
 								// matches one shared across subdomains; left empty when the host
 								// is an IP address or a single label.
-								c.Domain=HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&sub.Length>1?"."+sub[sub.Length-2]+"."+sub[sub.Length-1]:"";
+								c.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&sub.Length>1?"."+sub[sub.Length-2]+"."+sub[sub.Length-1]:"";
 								c.Path="/";
 								c.Expires=DateTime.Now.AddDays(1);
 								c.HttpOnly=true;
@@ -225,7 +225,7 @@ namespace LordaTor.AdvertisementServer.Web.admin
 							HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 							string[] sub=HttpContext.Current.Request.Url.Host.Split(new string[]{"."},StringSplitOptions.RemoveEmptyEntries);
 							HttpCookie c=new HttpCookie("adminserveraccount");
-							c.Domain=HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&sub.Length>1?"."+sub[sub.Length-2]+"."+sub[sub.Length-1]:"";
+							c.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&sub.Length>1?"."+sub[sub.Length-2]+"."+sub[sub.Length-1]:"";
 							c.Path="/";
 							c.Expires=DateTime.Now.AddDays(1);
 							c.HttpOnly=true;

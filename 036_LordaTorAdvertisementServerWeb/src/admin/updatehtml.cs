@@ -213,7 +213,7 @@ namespace LordaTor.AdvertisementServer.Web.admin
 								HttpCookie c=new HttpCookie("adminserveraccount");
 								// Shares the cookie across the last two host labels so the cleared
 								// value replaces the shared cookie; empty for IP hosts.
-								c.Domain=HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&sub.Length>1?"."+sub[sub.Length-2]+"."+sub[sub.Length-1]:"";
+								c.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&sub.Length>1?"."+sub[sub.Length-2]+"."+sub[sub.Length-1]:"";
 								c.Path="/";
 								c.Expires=DateTime.Now.AddDays(1);
 								c.HttpOnly=true;
@@ -230,7 +230,7 @@ namespace LordaTor.AdvertisementServer.Web.admin
 							HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 							string[] sub=HttpContext.Current.Request.Url.Host.Split(new string[]{"."},StringSplitOptions.RemoveEmptyEntries);
 							HttpCookie c=new HttpCookie("adminserveraccount");
-							c.Domain=HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&sub.Length>1?"."+sub[sub.Length-2]+"."+sub[sub.Length-1]:"";
+							c.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&sub.Length>1?"."+sub[sub.Length-2]+"."+sub[sub.Length-1]:"";
 							c.Path="/";
 							c.Expires=DateTime.Now.AddDays(1);
 							c.HttpOnly=true;
