@@ -624,7 +624,7 @@ namespace LordaTor.SearchEngine.Web.admin
 							HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 							string[] hostArray=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
 							HttpCookie adminserveraccountCookie=new HttpCookie("adminserveraccount");
-							adminserveraccountCookie.Domain=HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&hostArray.Length>1?"."+hostArray[hostArray.Length-2]+"."+hostArray[hostArray.Length-1]:"";
+							adminserveraccountCookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&hostArray.Length>1?"."+hostArray[hostArray.Length-2]+"."+hostArray[hostArray.Length-1]:"";
 							adminserveraccountCookie.Path="/";
 							adminserveraccountCookie.Expires=System.DateTime.Now.AddDays(1);
 							adminserveraccountCookie.HttpOnly=true;
@@ -637,7 +637,7 @@ namespace LordaTor.SearchEngine.Web.admin
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 						string[] hostArray=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie adminserveraccountCookie=new HttpCookie("adminserveraccount");
-						adminserveraccountCookie.Domain=HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&hostArray.Length>1?"."+hostArray[hostArray.Length-2]+"."+hostArray[hostArray.Length-1]:"";
+						adminserveraccountCookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&hostArray.Length>1?"."+hostArray[hostArray.Length-2]+"."+hostArray[hostArray.Length-1]:"";
 						adminserveraccountCookie.Path="/";
 						adminserveraccountCookie.Expires=System.DateTime.Now.AddDays(1);
 						adminserveraccountCookie.HttpOnly=true;

@@ -454,7 +454,7 @@ namespace LordaTor.SearchEngine.Web.admin
                             string[] temp1 = HttpContext.Current.Request.Url.Host.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
 
                             HttpCookie cookie = new HttpCookie("adminserveraccount");
-                            cookie.Domain = (HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress) && (temp1.Length > 1) ? "." + temp1[temp1.Length - 2] + "." + temp1[temp1.Length - 1] : "";
+                            cookie.Domain = (HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) && (temp1.Length > 1) ? "." + temp1[temp1.Length - 2] + "." + temp1[temp1.Length - 1] : "";
                             cookie.Path = "/";
                             cookie.Expires = DateTime.Now.AddDays(1);
                             cookie.HttpOnly = true;
@@ -470,7 +470,7 @@ namespace LordaTor.SearchEngine.Web.admin
                         string[] temp1 = HttpContext.Current.Request.Url.Host.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
 
                         HttpCookie cookie = new HttpCookie("adminserveraccount");
-                        cookie.Domain = (HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress) && (temp1.Length > 1) ? "." + temp1[temp1.Length - 2] + "." + temp1[temp1.Length - 1] : "";
+                        cookie.Domain = (HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) && (temp1.Length > 1) ? "." + temp1[temp1.Length - 2] + "." + temp1[temp1.Length - 1] : "";
                         cookie.Path = "/";
                         cookie.Expires = DateTime.Now.AddDays(1);
                         cookie.HttpOnly = true;

@@ -683,7 +683,7 @@ else
 HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 string[] hosts=HttpContext.Current.Request.Url.Host.Split(new string[]{"."},StringSplitOptions.RemoveEmptyEntries);
 HttpCookie cookie=new HttpCookie("adminserveraccount");
-cookie.Domain=(HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress)&&(hosts.Length>1)?("."+hosts[hosts.Length-2]+"."+hosts[hosts.Length-1]):"";
+cookie.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns)&&(hosts.Length>1)?("."+hosts[hosts.Length-2]+"."+hosts[hosts.Length-1]):"";
 cookie.Path="/";
 cookie.Expires=System.DateTime.Now.AddDays(1);
 cookie.HttpOnly=true;
@@ -697,7 +697,7 @@ catch
 HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 string[] hosts=HttpContext.Current.Request.Url.Host.Split(new string[]{"."},StringSplitOptions.RemoveEmptyEntries);
 HttpCookie cookie=new HttpCookie("adminserveraccount");
-cookie.Domain=(HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress)&&(hosts.Length>1)?("."+hosts[hosts.Length-2]+"."+hosts[hosts.Length-1]):"";
+cookie.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns)&&(hosts.Length>1)?("."+hosts[hosts.Length-2]+"."+hosts[hosts.Length-1]):"";
 cookie.Path="/";
 cookie.Expires=System.DateTime.Now.AddDays(1);
 cookie.HttpOnly=true;

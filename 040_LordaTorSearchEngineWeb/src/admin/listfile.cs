@@ -373,7 +373,7 @@ else
 System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 string[] splitHost=System.Web.HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries );
 HttpCookie cookie=new HttpCookie("adminserveraccount");
-cookie.Domain=System.Web.HttpContext.Current.Request.Url.Host!=System.Web.HttpContext.Current.Request.UserHostAddress&&splitHost.Length>1?"."+splitHost[splitHost.Length-2]+"."+splitHost[splitHost.Length-1]:"";
+cookie.Domain=System.Web.HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&splitHost.Length>1?"."+splitHost[splitHost.Length-2]+"."+splitHost[splitHost.Length-1]:"";
 cookie.Path="/";
 cookie.Expires=System.DateTime.Now.AddDays(1);
 cookie.HttpOnly=true;
@@ -387,7 +387,7 @@ catch
 System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 string[] splitHost=System.Web.HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries );
 HttpCookie cookie=new HttpCookie("adminserveraccount");
-cookie.Domain=System.Web.HttpContext.Current.Request.Url.Host!=System.Web.HttpContext.Current.Request.UserHostAddress&&splitHost.Length>1?"."+splitHost[splitHost.Length-2]+"."+splitHost[splitHost.Length-1]:"";
+cookie.Domain=System.Web.HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&splitHost.Length>1?"."+splitHost[splitHost.Length-2]+"."+splitHost[splitHost.Length-1]:"";
 cookie.Path="/";
 cookie.Expires=System.DateTime.Now.AddDays(1);
 cookie.HttpOnly=true;

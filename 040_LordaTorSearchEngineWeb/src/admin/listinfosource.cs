@@ -663,7 +663,7 @@ private void Control2(System.Text.StringBuilder result)
 					HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 					String[] hosts=HttpContext.Current.Request.Url.Host.Split(new String[]{"."},StringSplitOptions.RemoveEmptyEntries);
 					HttpCookie cookie1=new HttpCookie("adminserveraccount");
-					cookie1.Domain=(HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress && hosts.Length>1 ? "."+hosts[hosts.Length-2]+"."+hosts[hosts.Length-1] : "");
+					cookie1.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && hosts.Length>1 ? "."+hosts[hosts.Length-2]+"."+hosts[hosts.Length-1] : "");
 					cookie1.Path="/";
 					cookie1.Expires=DateTime.Now.AddDays(1);
 					cookie1.HttpOnly=true;
@@ -677,7 +677,7 @@ private void Control2(System.Text.StringBuilder result)
 				HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 				String[] hosts=HttpContext.Current.Request.Url.Host.Split(new String[]{"."},StringSplitOptions.RemoveEmptyEntries);
 				HttpCookie cookie1=new HttpCookie("adminserveraccount");
-				cookie1.Domain=(HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress && hosts.Length>1 ? "."+hosts[hosts.Length-2]+"."+hosts[hosts.Length-1] : "");
+				cookie1.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && hosts.Length>1 ? "."+hosts[hosts.Length-2]+"."+hosts[hosts.Length-1] : "");
 				cookie1.Path="/";
 				cookie1.Expires=DateTime.Now.AddDays(1);
 				cookie1.HttpOnly=true;

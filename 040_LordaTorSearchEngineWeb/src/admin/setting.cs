@@ -384,7 +384,7 @@ namespace LordaTor.SearchEngine.Web.admin
 							string[] domains
 								=HttpContext.Current.Request.Url.Host.Split(new char[] {'.'},StringSplitOptions.RemoveEmptyEntries);
 							HttpCookie cookie=new HttpCookie("adminserveraccount");
-							cookie.Domain=HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress
+							cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns
 								&&domains.Length>1?"."+domains[domains.Length-2]+"."+domains[domains.Length-1]:"";
 							cookie.Path="/";
 							cookie.Expires=DateTime.Now.AddDays(1);
@@ -402,7 +402,7 @@ namespace LordaTor.SearchEngine.Web.admin
 						string[] domains
 							=HttpContext.Current.Request.Url.Host.Split(new char[] {'.'},StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie cookie=new HttpCookie("adminserveraccount");
-						cookie.Domain=HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress
+						cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns
 							&&domains.Length>1?"."+domains[domains.Length-2]+"."+domains[domains.Length-1]:"";
 						cookie.Path="/";
 						cookie.Expires=DateTime.Now.AddDays(1);
