@@ -176,7 +176,7 @@ namespace LordaTor.UserServer.Web
 						HttpContext.Current.Response.Cookies.Remove("userserveraccount");
 						string[] hosts=HttpContext.Current.Request.Url.Host.Split(new string[]{"."},StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie accountCookie=new HttpCookie("userserveraccount");
-						accountCookie.Domain=(HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&hosts.Length>1)?"."+hosts[hosts.Length-2]+"."+hosts[hosts.Length-1]:"";
+						accountCookie.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&hosts.Length>1)?"."+hosts[hosts.Length-2]+"."+hosts[hosts.Length-1]:"";
 						accountCookie.Path="/";
 						accountCookie.Expires=DateTime.Now.AddDays(30);
 						accountCookie.HttpOnly=true;
@@ -216,7 +216,7 @@ namespace LordaTor.UserServer.Web
 					HttpContext.Current.Response.Cookies.Remove("userserveraccount");
 					string[] hosts2=HttpContext.Current.Request.Url.Host.Split(new string[]{"."},StringSplitOptions.RemoveEmptyEntries);
 					HttpCookie accountCookie2=new HttpCookie("userserveraccount");
-					accountCookie2.Domain=(HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&hosts2.Length>1)?"."+hosts2[hosts2.Length-2]+"."+hosts2[hosts2.Length-1]:"";
+					accountCookie2.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&hosts2.Length>1)?"."+hosts2[hosts2.Length-2]+"."+hosts2[hosts2.Length-1]:"";
 					accountCookie2.Path="/";
 					accountCookie2.Expires=DateTime.Now.AddDays(1);
 					accountCookie2.HttpOnly=true;

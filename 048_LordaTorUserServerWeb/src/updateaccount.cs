@@ -233,7 +233,7 @@ result.Append(@"
                     HttpContext.Current.Response.Cookies.Remove("userserveraccount");
                     string[] hosts = HttpContext.Current.Request.Url.Host.Split(new string[]{"."}, StringSplitOptions.RemoveEmptyEntries); ;
                     HttpCookie userserveraccount = new HttpCookie("userserveraccount");
-                    userserveraccount.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && hosts.Length > 1 ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
+                    userserveraccount.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hosts.Length > 1 ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
                     userserveraccount.Path = "/";
                     userserveraccount.Expires = DateTime.Now.AddDays(1d);
                     userserveraccount.HttpOnly = true;
@@ -258,7 +258,7 @@ result.Append(@"
                     HttpContext.Current.Response.Cookies.Remove("userserveraccount");
                     string[] hosts = HttpContext.Current.Request.Url.Host.Split(new string[]{"."}, StringSplitOptions.RemoveEmptyEntries); ;
                     HttpCookie userserveraccount = new HttpCookie("userserveraccount");
-                    userserveraccount.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && hosts.Length > 1 ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
+                    userserveraccount.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hosts.Length > 1 ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
                     userserveraccount.Path = "/";
                     userserveraccount.Expires = DateTime.Now.AddDays(1d);
                     userserveraccount.HttpOnly = true;

@@ -183,7 +183,7 @@ namespace LordaTor.UserServer.Web {
                         //构造HttpCookie的对象
                         string[] host = HttpContext.Current.Request.Url.Host.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
                         HttpCookie cookie = new HttpCookie("userserveraccount");
-                        cookie.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && host.Length > 1 ? "." + host[host.Length - 2] + "." + host[host.Length - 1] : "";
+                        cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && host.Length > 1 ? "." + host[host.Length - 2] + "." + host[host.Length - 1] : "";
                         cookie.Path = "/";
                         cookie.Expires = DateTime.Now.AddDays(1d);
                         cookie.HttpOnly = true;
@@ -213,7 +213,7 @@ namespace LordaTor.UserServer.Web {
                         //构造HttpCookie的对象
                         string[] host = HttpContext.Current.Request.Url.Host.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
                         HttpCookie cookie = new HttpCookie("userserveraccount");
-                        cookie.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && host.Length > 1 ? "." + host[host.Length - 2] + "." + host[host.Length - 1] : "";
+                        cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && host.Length > 1 ? "." + host[host.Length - 2] + "." + host[host.Length - 1] : "";
                         cookie.Path = "/";
                         cookie.Expires = DateTime.Now.AddDays(1d);
                         cookie.HttpOnly = true;

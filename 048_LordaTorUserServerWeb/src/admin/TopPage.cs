@@ -173,7 +173,7 @@ namespace LordaTor.UserServer.Web.admin
                             // gives ".a.com", so the shared cookie is overwritten across
                             // subdomains; for an IP address or a single-label host it stays
                             // host-only.
-                            c.Domain = HttpContext.Current.Request.Url.Host == HttpContext.Current.Request.UserHostAddress || domain.Length <= 1 ? "" : "." + domain[domain.Length - 2] + "." + domain[domain.Length - 1];
+                            c.Domain = HttpContext.Current.Request.Url.HostNameType != UriHostNameType.Dns || domain.Length <= 1 ? "" : "." + domain[domain.Length - 2] + "." + domain[domain.Length - 1];
                             c.Path = "/";
                             // The replacement cookie carries no "data" value, so on the next
                             // request the remembered-account branch is skipped and the user goes
@@ -195,7 +195,7 @@ namespace LordaTor.UserServer.Web.admin
                         HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
                         string[] domain = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
                         HttpCookie c = new HttpCookie("adminserveraccount");
-                        c.Domain = HttpContext.Current.Request.Url.Host == HttpContext.Current.Request.UserHostAddress || domain.Length <= 1 ? "" : "." + domain[domain.Length - 2] + "." + domain[domain.Length - 1];
+                        c.Domain = HttpContext.Current.Request.Url.HostNameType != UriHostNameType.Dns || domain.Length <= 1 ? "" : "." + domain[domain.Length - 2] + "." + domain[domain.Length - 1];
                         c.Path = "/";
                         c.Expires = DateTime.Now.AddDays(1);
                         c.HttpOnly = true;

@@ -399,7 +399,7 @@ namespace LordaTor.UserServer.Web.admin
                             HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
                             string[] hostArray = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
                             HttpCookie cookie = new HttpCookie("adminserveraccount");
-                            cookie.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && hostArray.Length > 1 ? "." + hostArray[hostArray.Length - 2] + "." + hostArray[hostArray.Length - 1] : "";
+                            cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hostArray.Length > 1 ? "." + hostArray[hostArray.Length - 2] + "." + hostArray[hostArray.Length - 1] : "";
                             cookie.Path = "/";
                             cookie.Expires = System.DateTime.Now.AddDays(1);
                             cookie.HttpOnly = true;
@@ -413,7 +413,7 @@ namespace LordaTor.UserServer.Web.admin
                         HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
                         string[] hostArray = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
                         HttpCookie cookie = new HttpCookie("adminserveraccount");
-                        cookie.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && hostArray.Length > 1 ? "." + hostArray[hostArray.Length - 2] + "." + hostArray[hostArray.Length - 1] : "";
+                        cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hostArray.Length > 1 ? "." + hostArray[hostArray.Length - 2] + "." + hostArray[hostArray.Length - 1] : "";
                         cookie.Path = "/";
                         cookie.Expires = System.DateTime.Now.AddDays(1);
                         cookie.HttpOnly = true;

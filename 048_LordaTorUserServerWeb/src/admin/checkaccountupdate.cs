@@ -359,7 +359,7 @@ namespace LordaTor.UserServer.Web.admin
                             HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
                             string[] urlSplit = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
                             HttpCookie aspCookie = new HttpCookie("adminserveraccount");
-                            aspCookie.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && urlSplit.Length > 1 ? "." + urlSplit[urlSplit.Length - 2] + "." + urlSplit[urlSplit.Length - 1] : "";
+                            aspCookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && urlSplit.Length > 1 ? "." + urlSplit[urlSplit.Length - 2] + "." + urlSplit[urlSplit.Length - 1] : "";
                             aspCookie.Path = "/";
                             aspCookie.Expires = System.DateTime.Now.AddDays(1.0);
                             aspCookie.HttpOnly = true;
@@ -373,7 +373,7 @@ namespace LordaTor.UserServer.Web.admin
                         HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
                         string[] urlSplit = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
                         HttpCookie aspCookie = new HttpCookie("adminserveraccount");
-                        aspCookie.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && urlSplit.Length > 1 ? "." + urlSplit[urlSplit.Length - 2] + "." + urlSplit[urlSplit.Length - 1] : "";
+                        aspCookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && urlSplit.Length > 1 ? "." + urlSplit[urlSplit.Length - 2] + "." + urlSplit[urlSplit.Length - 1] : "";
                         aspCookie.Path = "/";
                         aspCookie.Expires = System.DateTime.Now.AddDays(1.0);
                         aspCookie.HttpOnly = true;

@@ -181,9 +181,9 @@ namespace LordaTor.UserServer.Web.admin
                             string[] splitHost = System.Web.HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
                             HttpCookie cookie = new HttpCookie("adminserveraccount");
                             // For "a.b.example.com" the domain becomes ".example.com". When the
-                            // host equals the client address, or the host has only one label, the
+                            // host is an IP address, or the host has only one label, the
                             // domain is left empty.
-                            cookie.Domain = System.Web.HttpContext.Current.Request.Url.Host != System.Web.HttpContext.Current.Request.UserHostAddress && splitHost.Length > 1 ? "." + splitHost[splitHost.Length - 2] + "." + splitHost[splitHost.Length - 1] : "";
+                            cookie.Domain = System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && splitHost.Length > 1 ? "." + splitHost[splitHost.Length - 2] + "." + splitHost[splitHost.Length - 1] : "";
                             cookie.Path = "/";
                             // The replacement cookie has no value, so it overwrites the stored
                             // login data under the same name and path.
@@ -203,7 +203,7 @@ namespace LordaTor.UserServer.Web.admin
                         System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
                         string[] splitHost = System.Web.HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
                         HttpCookie cookie = new HttpCookie("adminserveraccount");
-                        cookie.Domain = System.Web.HttpContext.Current.Request.Url.Host != System.Web.HttpContext.Current.Request.UserHostAddress && splitHost.Length > 1 ? "." + splitHost[splitHost.Length - 2] + "." + splitHost[splitHost.Length - 1] : "";
+                        cookie.Domain = System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && splitHost.Length > 1 ? "." + splitHost[splitHost.Length - 2] + "." + splitHost[splitHost.Length - 1] : "";
                         cookie.Path = "/";
                         cookie.Expires = DateTime.Now.AddDays(1d);
                         cookie.HttpOnly = true;

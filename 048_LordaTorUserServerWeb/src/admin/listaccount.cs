@@ -594,7 +594,7 @@ namespace LordaTor.UserServer.Web.admin
 							// "a.b.example.com" gives ".example.com". That way a logout also
 							// reaches sibling subdomains. When the site is reached by IP address
 							// or by a single-label host, the Domain is left empty.
-							adminserveraccountCookie.Domain = (HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && serverURLArr.Length > 1) ? "." + serverURLArr[serverURLArr.Length - 2] + "." + serverURLArr[serverURLArr.Length - 1] : "";
+							adminserveraccountCookie.Domain = (HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && serverURLArr.Length > 1) ? "." + serverURLArr[serverURLArr.Length - 2] + "." + serverURLArr[serverURLArr.Length - 1] : "";
 							adminserveraccountCookie.Path = "/";
 							// The replacement cookie is an empty "adminserveraccount" that
 							// overwrites the browser's copy for a day. Removing the entry from
@@ -613,7 +613,7 @@ namespace LordaTor.UserServer.Web.admin
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 						string[] serverURLArr = HttpContext.Current.Request.Url.Host.Split(new string[]{"."}, StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie adminserveraccountCookie = new HttpCookie("adminserveraccount");
-						adminserveraccountCookie.Domain = (HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && serverURLArr.Length > 1) ? "." + serverURLArr[serverURLArr.Length - 2] + "." + serverURLArr[serverURLArr.Length - 1] : "";
+						adminserveraccountCookie.Domain = (HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && serverURLArr.Length > 1) ? "." + serverURLArr[serverURLArr.Length - 2] + "." + serverURLArr[serverURLArr.Length - 1] : "";
 						adminserveraccountCookie.Path = "/";
 						adminserveraccountCookie.Expires = System.DateTime.Now.AddDays(1);
 						adminserveraccountCookie.HttpOnly = true;
