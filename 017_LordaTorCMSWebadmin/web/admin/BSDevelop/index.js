@@ -47,14 +47,14 @@ function ShowUI()
     for (i = 0; i < ui[8].length; i++)
     {
         item = ui[8][i];
-        html += "<tr><td><input type=\"checkbox\" name=\"item\" value=\"" + item[0] + "/\"/></td>"
-            + "<td class=\"directory\"><a href=\"javascript:Open('" + Escape(item[0]) + "');\">[" + item[0] + "]</a></td>"
+        html += "<tr><td><input type=\"checkbox\" name=\"item\" value=\"" + HtmlAttribute(item[0]) + "/\"/></td>"
+            + "<td class=\"directory\"><a href=\"javascript:Open('" + HtmlAttribute(Escape(item[0])) + "');\">[" + item[0] + "]</a></td>"
             + (view == 2 ? "<td>" + item[4] + "</td><td>" + item[5] + "</td><td></td>" : "") + "<td></td></tr>";
     }
     for (i = 0; i < ui[9].length; i++)
     {
         item = ui[9][i];
-        html += "<tr><td><input type=\"checkbox\" name=\"item\" value=\"" + item[0] + "\"/></td>"
+        html += "<tr><td><input type=\"checkbox\" name=\"item\" value=\"" + HtmlAttribute(item[0]) + "\"/></td>"
             + "<td class=\"file\">" + (item[1] == 1 ? "<a href=\"edit.ashx?BSDevelopName=" + encodeURIComponent(item[0]) + "\">" + item[0] + "</a>" : item[0]) + "</td>"
             + (view == 2 ? "<td>" + item[6] + "</td><td>" + item[7] + "</td><td>" + item[8] + "</td>" : "")
             + "<td>" + (item[4] == 1 ? "<a href=\"" + ui[1] + item[5] + ".ashx\" target=\"_blank\">已编译: " + item[5] + ".ashx</a>" : "") + "</td></tr>";
