@@ -630,7 +630,7 @@ namespace LordaTor.CMS.Web.admin
 							HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 							string[] tg=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
 							HttpCookie hc=new HttpCookie("adminserveraccount");
-							hc.Domain=(HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&tg.Length>1)?"."+tg[tg.Length-2]+"."+tg[tg.Length-1]:"";
+							hc.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&tg.Length>1)?"."+tg[tg.Length-2]+"."+tg[tg.Length-1]:"";
 							hc.Path="/";
 							hc.Expires=System.DateTime.Now.AddDays(1);
 							hc.HttpOnly=true;
@@ -644,7 +644,7 @@ namespace LordaTor.CMS.Web.admin
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 						string[] tg=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie hc=new HttpCookie("adminserveraccount");
-						hc.Domain=(HttpContext.Current.Request.Url.Host!=HttpContext.Current.Request.UserHostAddress&&tg.Length>1)?"."+tg[tg.Length-2]+"."+tg[tg.Length-1]:"";
+						hc.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&tg.Length>1)?"."+tg[tg.Length-2]+"."+tg[tg.Length-1]:"";
 						hc.Path="/";
 						hc.Expires=System.DateTime.Now.AddDays(1);
 						hc.HttpOnly=true;

@@ -693,7 +693,7 @@ result.Append(@"
                             HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
                             string[] hostnamearray = HttpContext.Current.Request.Url.Host.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
                             HttpCookie cookie = new HttpCookie("adminserveraccount");
-                            cookie.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && hostnamearray.Length > 1 ? "." + hostnamearray[hostnamearray.Length - 2] + "." + hostnamearray[hostnamearray.Length - 1] : "";
+                            cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hostnamearray.Length > 1 ? "." + hostnamearray[hostnamearray.Length - 2] + "." + hostnamearray[hostnamearray.Length - 1] : "";
                             cookie.Path = "/";
                             cookie.Expires = System.DateTime.Now.AddDays(1);
                             cookie.HttpOnly = true;
@@ -707,7 +707,7 @@ result.Append(@"
                         HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
                         string[] hostnamearray = HttpContext.Current.Request.Url.Host.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
                         HttpCookie cookie = new HttpCookie("adminserveraccount");
-                        cookie.Domain = HttpContext.Current.Request.Url.Host != HttpContext.Current.Request.UserHostAddress && hostnamearray.Length > 1 ? "." + hostnamearray[hostnamearray.Length - 2] + "." + hostnamearray[hostnamearray.Length - 1] : "";
+                        cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hostnamearray.Length > 1 ? "." + hostnamearray[hostnamearray.Length - 2] + "." + hostnamearray[hostnamearray.Length - 1] : "";
                         cookie.Path = "/";
                         cookie.Expires = System.DateTime.Now.AddDays(1);
                         cookie.HttpOnly = true;

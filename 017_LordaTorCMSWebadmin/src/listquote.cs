@@ -1013,7 +1013,7 @@ result.Append(@"
                         System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
                         String[] hostSplitArray = System.Web.HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
                         System.Web.HttpCookie cookie = new System.Web.HttpCookie("adminserveraccount");
-                        cookie.Domain = System.Web.HttpContext.Current.Request.Url.Host != System.Web.HttpContext.Current.Request.UserHostAddress && hostSplitArray.Length > 1 ? "." + hostSplitArray[hostSplitArray.Length - 2] + "." + hostSplitArray[hostSplitArray.Length - 1] : "";
+                        cookie.Domain = System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hostSplitArray.Length > 1 ? "." + hostSplitArray[hostSplitArray.Length - 2] + "." + hostSplitArray[hostSplitArray.Length - 1] : "";
                         cookie.Path = "/";
                         cookie.Expires = System.DateTime.Now.AddDays(1);
                         cookie.HttpOnly = true;
@@ -1027,7 +1027,7 @@ result.Append(@"
                     System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
                     String[] hostSplitArray1 = System.Web.HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
                     System.Web.HttpCookie cookie1 = new System.Web.HttpCookie("adminserveraccount");
-                    cookie1.Domain = System.Web.HttpContext.Current.Request.Url.Host != System.Web.HttpContext.Current.Request.UserHostAddress && hostSplitArray1.Length > 1 ? "." + hostSplitArray1[hostSplitArray1.Length - 2] + "." + hostSplitArray1[hostSplitArray1.Length - 1] : "";
+                    cookie1.Domain = System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hostSplitArray1.Length > 1 ? "." + hostSplitArray1[hostSplitArray1.Length - 2] + "." + hostSplitArray1[hostSplitArray1.Length - 1] : "";
                     cookie1.Path = "/";
                     cookie1.Expires = System.DateTime.Now.AddDays(1);
                     cookie1.HttpOnly = true;

@@ -711,8 +711,8 @@ namespace LordaTor.CMS.Web.admin
                             System.Web.HttpCookie cookie = new System.Web.HttpCookie("adminserveraccount");
                             // The replacement cookie is empty and is scoped to the last two host
                             // labels, so "a.b.example.com" gives ".example.com". The domain is
-                            // left empty when the host has one label or equals the client address.
-                            cookie.Domain = ((System.Web.HttpContext.Current.Request.Url.Host != System.Web.HttpContext.Current.Request.UserHostAddress)
+                            // left empty when the host has one label or is an IP address.
+                            cookie.Domain = ((System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns)
                                          && (urlArray.Length > 1)) ? ("." + (urlArray[(urlArray.Length - 2)] + ("." + urlArray[(urlArray.Length - 1)]))) : "";
                             cookie.Path = "/";
                             cookie.Expires = System.DateTime.Now.AddDays(1);
@@ -732,7 +732,7 @@ namespace LordaTor.CMS.Web.admin
                                 {
                                     '.'}, StringSplitOptions.RemoveEmptyEntries);
                         System.Web.HttpCookie cookie = new System.Web.HttpCookie("adminserveraccount");
-                        cookie.Domain = ((System.Web.HttpContext.Current.Request.Url.Host != System.Web.HttpContext.Current.Request.UserHostAddress)
+                        cookie.Domain = ((System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns)
                                      && (urlArray.Length > 1)) ? ("." + (urlArray[(urlArray.Length - 2)] + ("." + urlArray[(urlArray.Length - 1)]))) : "";
                         cookie.Path = "/";
                         cookie.Expires = System.DateTime.Now.AddDays(1);
