@@ -2633,7 +2633,7 @@ result.Append(@"
 result.Append(QueryStringsiteid);
 result.Append(@"&channelid=");
 result.Append(QueryStringchannelid);
-result.Append(@""" target=""_blank"">WEB</a>/<a href=""preview.ashx?type=1&iswap=true&siteid=");
+result.Append(@""" target=""_blank"">WEB</a>/<a href=""preview.ashx?type=2&iswap=true&siteid=");
 result.Append(QueryStringsiteid);
 result.Append(@"&channelid=");
 result.Append(QueryStringchannelid);
@@ -2742,7 +2742,7 @@ result.Append(@"
 result.Append(QueryStringsiteid);
 result.Append(@"&channelid=");
 result.Append(QueryStringchannelid);
-result.Append(@""" target=""_blank"">WEB</a>/<a href=""preview.ashx?type=1&iswap=true&siteid=");
+result.Append(@""" target=""_blank"">WEB</a>/<a href=""preview.ashx?type=2&iswap=true&siteid=");
 result.Append(QueryStringsiteid);
 result.Append(@"&channelid=");
 result.Append(QueryStringchannelid);
