@@ -2165,7 +2165,7 @@ result.Append(@"
 result.Append(@"
 </td>
 <td>");
-result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["CreateAccountName"].ToString());
+result.Append(HttpUtility.HtmlEncode(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["CreateAccountName"].ToString()));
 result.Append(@"</td>
 ");
         if(QueryStringchannelid == null)
@@ -2388,7 +2388,7 @@ result.Append(@"
 result.Append(@"
 </td>
 <td>");
-result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["CreateAccountName"].ToString());
+result.Append(HttpUtility.HtmlEncode(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["CreateAccountName"].ToString()));
 result.Append(@"</td>
 ");
         if(QueryStringchannelid == null)
