@@ -1072,7 +1072,7 @@ result.Append(@"
 result.Append(@"
 </td>
 <td>");
-result.Append(_dataPaging.Value.Rows[_datapaging_rows1_rowindex]["CreateAccountName"]);
+result.Append(HttpUtility.HtmlEncode(_dataPaging.Value.Rows[_datapaging_rows1_rowindex]["CreateAccountName"].ToString()));
 result.Append(@"</td>
 <td>");
 result.Append(htmlencode3());
@@ -1230,7 +1230,7 @@ result.Append(@"
 result.Append(@"
 </td>
 <td>");
-result.Append(_dataPaging.Value.Rows[_datapaging_rows1_rowindex]["CreateAccountName"]);
+result.Append(HttpUtility.HtmlEncode(_dataPaging.Value.Rows[_datapaging_rows1_rowindex]["CreateAccountName"].ToString()));
 result.Append(@"</td>
 <td>");
 result.Append(htmlencode5());
