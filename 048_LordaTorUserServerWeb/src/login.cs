@@ -225,7 +225,7 @@ namespace LordaTor.UserServer.Web
 					{
 						HttpContext.Current.Response.Redirect(LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverfirstclienturl")+"userclient.ashx?_action=exit&backurl="+HttpUtility.UrlEncode(QueryStringbackurl));
 					}
-					else
+					else if(!string.IsNullOrEmpty(QueryStringbackurl))
 					{
 						HttpContext.Current.Response.Redirect(QueryStringbackurl);
 					}
