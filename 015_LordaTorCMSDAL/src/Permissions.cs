@@ -359,33 +359,32 @@ namespace LordaTor.CMS.DAL
         public int[] GetChannelIDs(int siteID, int accountID, byte operation)
         {
             Load(siteID);
-            List<int> channelIDList = new List<int>();
-            int count;
             lock (_dataLock)
             {
-                count = _dataIndex[siteID].Count;
-                for (int i = 0; i < count; i++)
+                int count = _dataIndex[siteID].Count;
+                if (count > 0)
                 {
-                    if (_dataIndex[siteID].Values[i].ContainsKey(accountID) && _dataIndex[siteID].Values[i][accountID].Contains(operation))
+                    List<int> channelIDList = new List<int>();
+                    for (int i = 0; i < count; i++)
                     {
-                        channelIDList.Add(_dataIndex[siteID].Keys[i]);
+                        if (_dataIndex[siteID].Values[i].ContainsKey(accountID) && _dataIndex[siteID].Values[i][accountID].Contains(operation))
+                        {
+                            channelIDList.Add(_dataIndex[siteID].Keys[i]);
+                        }
                     }
-                }
-            }
-            if (count > 0)
-            {
-                if (channelIDList.Count > 0)
-                {
-                    return channelIDList.ToArray();
+                    if (channelIDList.Count > 0)
+                    {
+                        return channelIDList.ToArray();
+                    }
+                    else
+                    {
+                        return null;
+                    }
                 }
                 else
                 {
                     return null;
                 }
-            }
-            else
-            {
-                return null;
             }
         }
 

@@ -643,25 +643,18 @@ namespace LordaTor.DBUtility
         {
             lock (_physicalConfigFilePaths)
             {
-                if (_connectionDatas.Count > 0)
+                if (_connectionDatas.ContainsKey(name))
                 {
-                    for (int i = 0; i < _connectionDatas.Count; i++)
+                    ConnectionData connectionData = _connectionDatas[name];
+                    // Every connection of the given name is closed, and the slots stay in the
+                    // pool for reuse.
+                    for (int n = connectionData.Connections.Length, j = 0; j < n; j++)
                     {
-                        if (_connectionDatas.Keys[i] != name)
+                        if (connectionData.Connections[j] == null)
                         {
-                            continue;
+                            break;
                         }
-                        ConnectionData connectionData = _connectionDatas.Values[i];
-                        // Every connection of the given name is closed, and the slots stay in the
-                        // pool for reuse.
-                        for (int n = connectionData.Connections.Length, j = 0; j < n; j++)
-                        {
-                            if (connectionData.Connections[j] == null)
-                            {
-                                break;
-                            }
-                            connectionData.Connections[j].Close();
-                        }
+                        connectionData.Connections[j].Close();
                     }
                 }
             }
