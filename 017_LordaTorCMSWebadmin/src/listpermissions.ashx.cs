@@ -155,7 +155,7 @@ namespace LordaTor.CMS.Web.admin
 				_requestpageno=string.Join(",",Formpageno);
 			}
 			_Url=GetBaseUrl(null);
-			_accountidUrl=GetBaseUrl("accountid")+"_token="+GetActionToken()+"&accountid";
+			_accountidUrl=GetBaseUrl("accountid")+"_token="+LordaTor.WebUtility.CurrentContext.GetSessionToken("listpermissionstoken")+"&accountid";
 			StringBuilder result=this.Result;
 			if(result.Length>0)result.Remove(0,result.Length);
 			if(QueryStringsiteid!=null&&QueryStringid!=null)
@@ -874,7 +874,7 @@ namespace LordaTor.CMS.Web.admin
 		{
 			result.Append(@"
 ");
-			if(QueryString_action!=null&&HttpContext.Current.Request.QueryString["_token"]==GetActionToken())
+			if(QueryString_action!=null&&HttpContext.Current.Request.QueryString["_token"]==LordaTor.WebUtility.CurrentContext.GetSessionToken("listpermissionstoken"))
 			{
 				switch(QueryString_action)
 				{
@@ -886,16 +886,6 @@ namespace LordaTor.CMS.Web.admin
 						break;
 				}
 			}
-		}
-		private string GetActionToken()
-		{
-			string token=HttpContext.Current.Session["listpermissionstoken"] as string;
-			if(token==null)
-			{
-				token=Guid.NewGuid().ToString("N");
-				HttpContext.Current.Session["listpermissionstoken"]=token;
-			}
-			return token;
 		}
 		#endregion
 		#region DataRow1

@@ -479,7 +479,7 @@ namespace LordaTor.CMS.Web.admin
 				}
 				break;
 			case "deleteserver":
-				if(HttpContext.Current.Session["updateserveractiontoken"]!=null&&HttpContext.Current.Request.QueryString["token"]==(string)HttpContext.Current.Session["updateserveractiontoken"])
+				if(HttpContext.Current.Request.QueryString["token"]==CurrentContext.GetSessionToken("updateserveractiontoken"))
 				_actionResult=FileServer.BLL.Action.DeleteServer(ref _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
 				break;
 			}

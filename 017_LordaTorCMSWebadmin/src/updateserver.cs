@@ -2,7 +2,6 @@ namespace LordaTor.CMS.Web.admin
 {
 	using System;
 	using System.Text;
-	using System.Security.Cryptography;
 	using System.IO;
 	using System.Data;
 	using System.Data.SqlClient;
@@ -513,7 +512,7 @@ namespace LordaTor.CMS.Web.admin
 						}
 						break;
 					case("deleteserver"):
-						if(HttpContext.Current.Request.QueryString["token"]==this.GetActionToken())
+						if(HttpContext.Current.Request.QueryString["token"]==CurrentContext.GetSessionToken("updateserveractiontoken"))
 						{
 							this._actionResult=LordaTor.FileServer.BLL.Action.DeleteServer(ref this._message, int.Parse(QueryStringsiteid), int.Parse(QueryStringid));
 						}
@@ -571,7 +570,7 @@ namespace LordaTor.CMS.Web.admin
 				result.Append("\" target=\"_self\">新建文件服务器</a>");if(Convert.ToInt32(_dataRow1["ID"])!=1 && Convert.ToInt32(_dataRow1["ID"])!=2 && Convert.ToInt32(_dataRow1["ID"])!=3 && Convert.ToInt32(_dataRow1["ID"])!=4 && Convert.ToInt32(_dataRow1["ID"])!=5){ result.Append("&nbsp;&nbsp;<a href=\"#\" onclick=\"UrlActionConfirm('删除','");
 				result.Append(this.__actionUrl);
 				result.Append("=deleteserver&token=");
-				result.Append(this.GetActionToken());
+				result.Append(CurrentContext.GetSessionToken("updateserveractiontoken"));
 				result.Append("')\">删除</a>");}result.Append("</td></tr>\r\n</table>\r\n</form>\r\n");
 				_dataRow1.Table.Dispose();
 				_dataRow1=null;
@@ -606,21 +605,6 @@ namespace LordaTor.CMS.Web.admin
 			StringBuilder stringBuilder=new StringBuilder();
 			stringBuilder.Append(_dataRow1["RootPath"].ToString());
 			return HttpUtility.HtmlEncode(stringBuilder.ToString());
-		}
-		private string GetActionToken()
-		{
-			string token=HttpContext.Current.Session["updateserveractiontoken"] as string;
-			if(token==null)
-			{
-				byte[] bytes=new byte[16];
-				using(RandomNumberGenerator rng=RandomNumberGenerator.Create())
-				{
-					rng.GetBytes(bytes);
-				}
-				token=BitConverter.ToString(bytes).Replace("-", "");
-				HttpContext.Current.Session["updateserveractiontoken"]=token;
-			}
-			return token;
 		}
 
 	}

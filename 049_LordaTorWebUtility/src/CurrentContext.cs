@@ -58,6 +58,20 @@ namespace LordaTor.WebUtility
         }
 
         /// <summary>
+        /// 读取 Session 中的操作令牌，不存在时生成一个随机令牌写入
+        /// </summary>
+        public static string GetSessionToken(string key)
+        {
+            string token = GetSessionString(key);
+            if (token == null)
+            {
+                token = System.Guid.NewGuid().ToString("N");
+                WriteSession(key, token);
+            }
+            return token;
+        }
+
+        /// <summary>
         /// 写入 Session 变量
         /// </summary>
         public static void WriteSession(string key, object value)
