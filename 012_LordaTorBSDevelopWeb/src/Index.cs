@@ -407,7 +407,7 @@ namespace LordaTor.BSDevelop.Web
                             FileInfo fileInfo = new FileInfo(_physicalPath + name2);
                             string lastWriteTime = fileInfo.CreationTime.Year.ToString() + "-" + fileInfo.CreationTime.Month.ToString() + "-" + fileInfo.CreationTime.Day.ToString();
                             string time = fileInfo.CreationTime.Hour.ToString() + ":" + fileInfo.CreationTime.Minute.ToString();
-                            data = "['" + JsEscape(fileInfo.Name) + "','" + lastWriteTime + "','" + time + "'," + fileInfo.Length + "]";
+                            data = "['" + HttpUtility.JavaScriptStringEncode(fileInfo.Name) + "','" + lastWriteTime + "','" + time + "'," + fileInfo.Length + "]";
                             CurrentContext.WriteResponse("<script>parent.UploadEnd(\"" + _message + "\"," + data + ");</script>");
                         }
                         else
@@ -505,8 +505,8 @@ namespace LordaTor.BSDevelop.Web
             string path = "";
             string path2 = "";
             ui.Append("[");
-            ui.Append("'" + JsEscape(_path) + "'");
-            ui.Append(",'" + JsEscape(_templatePath + _path) + "'");
+            ui.Append("'" + HttpUtility.JavaScriptStringEncode(_path) + "'");
+            ui.Append(",'" + HttpUtility.JavaScriptStringEncode(_templatePath + _path) + "'");
             if (_path != "")
             {
                 ui.Append(",1");
@@ -574,7 +574,7 @@ namespace LordaTor.BSDevelop.Web
                             ui.Append(",");
                         }
                         ui.Append("[");
-                        ui.Append("'" + JsEscape(directoryArray[i].Name) + "'");
+                        ui.Append("'" + HttpUtility.JavaScriptStringEncode(directoryArray[i].Name) + "'");
                         if (directoryArray[i].Name == "bin")
                         {
                             ui.Append(",1,0,0");
@@ -620,7 +620,7 @@ namespace LordaTor.BSDevelop.Web
                             ui.Append(",");
                         }
                         ui.Append("[");
-                        ui.Append("'" + JsEscape(fileArray[i].Name) + "'");
+                        ui.Append("'" + HttpUtility.JavaScriptStringEncode(fileArray[i].Name) + "'");
                         if (hasClass)
                         {
                             ui.Append(",1,1,1,1,'" + className + "'");
@@ -651,7 +651,7 @@ namespace LordaTor.BSDevelop.Web
                             ui.Append(",");
                         }
                         ui.Append("[");
-                        ui.Append("'" + JsEscape(directoryArray[i].Name) + "'");
+                        ui.Append("'" + HttpUtility.JavaScriptStringEncode(directoryArray[i].Name) + "'");
                         if (directoryArray[i].Name == "bin")
                         {
                             ui.Append(",1,0,0");
@@ -700,7 +700,7 @@ namespace LordaTor.BSDevelop.Web
                             ui.Append(",");
                         }
                         ui.Append("[");
-                        ui.Append("'" + JsEscape(fileArray[i].Name) + "'");
+                        ui.Append("'" + HttpUtility.JavaScriptStringEncode(fileArray[i].Name) + "'");
                         if (hasClass)
                         {
                             ui.Append(",1,1,1,1,'" + className + "'");
@@ -727,7 +727,7 @@ namespace LordaTor.BSDevelop.Web
                             ui.Append(",");
                         }
                         ui.Append("[");
-                        ui.Append("'" + JsEscape(directoryArray[i].Name) + "'");
+                        ui.Append("'" + HttpUtility.JavaScriptStringEncode(directoryArray[i].Name) + "'");
                         ui.Append(",1,1,1");
                         ui.Append("]");
                     }
@@ -741,7 +741,7 @@ namespace LordaTor.BSDevelop.Web
                             ui.Append(",");
                         }
                         ui.Append("[");
-                        ui.Append("'" + JsEscape(fileArray[i].Name) + "'");
+                        ui.Append("'" + HttpUtility.JavaScriptStringEncode(fileArray[i].Name) + "'");
                         fileLower = fileArray[i].Name.ToLower();
                         if (fileLower == "lordator.dll" ||
                             fileLower == "lordator.dbutility.dll" ||
@@ -782,7 +782,7 @@ namespace LordaTor.BSDevelop.Web
                             ui.Append(",");
                         }
                         ui.Append("[");
-                        ui.Append("'" + JsEscape(directoryArray[i].Name) + "'");
+                        ui.Append("'" + HttpUtility.JavaScriptStringEncode(directoryArray[i].Name) + "'");
                         ui.Append(",1,1,1");
                         ui.Append(",'" + lastWriteTime + "','" + time + "'");
                         ui.Append("]");
@@ -799,7 +799,7 @@ namespace LordaTor.BSDevelop.Web
                             ui.Append(",");
                         }
                         ui.Append("[");
-                        ui.Append("'" + JsEscape(fileArray[i].Name) + "'");
+                        ui.Append("'" + HttpUtility.JavaScriptStringEncode(fileArray[i].Name) + "'");
                         fileLower = fileArray[i].Name.ToLower();
                         if (fileLower == "lordator.dll" ||
                             fileLower == "lordator.dbutility.dll" ||
@@ -838,7 +838,7 @@ namespace LordaTor.BSDevelop.Web
                         ui.Append(",");
                     }
                     ui.Append("[");
-                    ui.Append("'" + JsEscape(directoryArray[i].Name) + "'");
+                    ui.Append("'" + HttpUtility.JavaScriptStringEncode(directoryArray[i].Name) + "'");
                     ui.Append(",1,1,1");
                     ui.Append("]");
                 }
@@ -877,7 +877,7 @@ namespace LordaTor.BSDevelop.Web
                         ui.Append(",");
                     }
                     ui.Append("[");
-                    ui.Append("'" + JsEscape(fileArray[i].Name) + "'");
+                    ui.Append("'" + HttpUtility.JavaScriptStringEncode(fileArray[i].Name) + "'");
                     if (hasClass)
                     {
                         ui.Append(",1,1,1,1,'" + className + "'");
@@ -904,7 +904,7 @@ namespace LordaTor.BSDevelop.Web
                     lastWriteTime = directoryArray[i].LastWriteTime.Year.ToString() + "-" + directoryArray[i].LastWriteTime.Month.ToString() + "-" + directoryArray[i].LastWriteTime.Day.ToString();
                     time = directoryArray[i].LastWriteTime.Hour.ToString() + ":" + directoryArray[i].LastWriteTime.Minute.ToString();
                     ui.Append("[");
-                    ui.Append("'" + JsEscape(directoryArray[i].Name) + "'");
+                    ui.Append("'" + HttpUtility.JavaScriptStringEncode(directoryArray[i].Name) + "'");
                     ui.Append(",1,1,1");
                     ui.Append(",'" + lastWriteTime + "','" + time + "'");
                     ui.Append("]");
@@ -946,7 +946,7 @@ namespace LordaTor.BSDevelop.Web
                         ui.Append(",");
                     }
                     ui.Append("[");
-                    ui.Append("'" + JsEscape(fileArray[i].Name) + "'");
+                    ui.Append("'" + HttpUtility.JavaScriptStringEncode(fileArray[i].Name) + "'");
                     if (hasClass)
                     {
                         ui.Append(",1,1,1,1,'" + className + "'");
@@ -963,12 +963,6 @@ namespace LordaTor.BSDevelop.Web
             ui.Append("," + _view + "");
             ui.Append("]");
             return ui;
-        }
-
-        //转义脚本字符串
-        static string JsEscape(string s)
-        {
-            return s.Replace("\\", "\\\\").Replace("'", "\\'");
         }
 
         private bool ExistAshxFileName(string fileName)

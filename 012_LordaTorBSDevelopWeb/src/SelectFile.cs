@@ -171,11 +171,6 @@ namespace LordaTor.BSDevelop.Web
                 return false;
             }
         }
-        //转义脚本字符串
-        static string JsEscape(string s)
-        {
-            return s.Replace("\\", "\\\\").Replace("'", "\\'");
-        }
         //创建并输出
         StringBuilder Load()
         {
@@ -205,8 +200,8 @@ namespace LordaTor.BSDevelop.Web
             DirectoryInfo[] dirs = dir.GetDirectories();
             FileInfo[] files = dir.GetFiles();
             builder.Append("[");
-            builder.Append("'" + JsEscape(_path) + "'");
-            builder.Append(",'" + JsEscape(_templatePath + _path) + "'");
+            builder.Append("'" + HttpUtility.JavaScriptStringEncode(_path) + "'");
+            builder.Append(",'" + HttpUtility.JavaScriptStringEncode(_templatePath + _path) + "'");
             if (_path != "")
             {
                 builder.Append(",1");
@@ -225,7 +220,7 @@ namespace LordaTor.BSDevelop.Web
                     if (pos != 0)
                         builder.Append(",");
                     pos++;
-                    builder.Append("'" + JsEscape(dirs[i].Name) + "'");
+                    builder.Append("'" + HttpUtility.JavaScriptStringEncode(dirs[i].Name) + "'");
                 }
             }
 
@@ -238,7 +233,7 @@ namespace LordaTor.BSDevelop.Web
                 {
                     if (i != 0)
                         builder.Append(",");
-                    builder.Append("'" + JsEscape(files[i].Name) + "'");
+                    builder.Append("'" + HttpUtility.JavaScriptStringEncode(files[i].Name) + "'");
                 }
             }
             else if (string.IsNullOrEmpty(_except))
@@ -251,7 +246,7 @@ namespace LordaTor.BSDevelop.Web
                         if (pos != 0)
                             builder.Append(",");
                         pos++;
-                        builder.Append("'" + JsEscape(files[i].Name) + "'");
+                        builder.Append("'" + HttpUtility.JavaScriptStringEncode(files[i].Name) + "'");
                     }
                 }
             }
@@ -265,7 +260,7 @@ namespace LordaTor.BSDevelop.Web
                         if (pos != 0)
                             builder.Append(",");
                         pos++;
-                        builder.Append("'" + JsEscape(files[i].Name) + "'");
+                        builder.Append("'" + HttpUtility.JavaScriptStringEncode(files[i].Name) + "'");
                     }
                 }
             }
