@@ -31,6 +31,10 @@ namespace LordaTor.DBUtility {
 
         //合并排序语句
         private static string UnionOrder(string input, string distinctFieldList) {
+            // With no field list there is nothing to add, so the order stays as it is.
+            if (distinctFieldList == null) {
+                return input;
+            }
             if (input == null) {
                 string s = distinctFieldList;
                 string[] orderArr = s.Split(new String[] { "," }, StringSplitOptions.None);
@@ -583,7 +587,7 @@ namespace LordaTor.DBUtility {
                             strSql.Append(" where ");
                             strSql.Append(where);
                         }
-                        order = keyColumnName == null ? order : UnionOrder(order, keyColumnName);
+                        order = UnionOrder(order, keyColumnName);
                         strSql.Append(" order by ");
                         strSql.Append(order);
                         return strSql.ToString();
@@ -884,7 +888,7 @@ namespace LordaTor.DBUtility {
                             strSql.Append(" where ");
                             strSql.Append(where);
                         }
-                        order = keyColumnName == null ? order : UnionOrder(order, keyColumnName);
+                        order = UnionOrder(order, keyColumnName);
                         strSql.Append(" order by ");
                         strSql.Append(order);
 
@@ -1247,7 +1251,7 @@ namespace LordaTor.DBUtility {
                         if (distinct) {
                             order = UnionOrder(order, fieldList);
                         } else {
-                            order = keyColumnName == null ? order : UnionOrder(order, keyColumnName);
+                            order = UnionOrder(order, keyColumnName);
                         }
                         strSql.Append(" order by ");
                         strSql.Append(order);
