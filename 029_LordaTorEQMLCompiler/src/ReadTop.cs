@@ -289,7 +289,7 @@ namespace LordaTor.EQMLCompiler
                 // The local read uses the physical root plus the relative Path. The literal-host
                 // FTP read uses the virtual RootPath instead.
                 if (string.IsNullOrEmpty(ftpHost)) OUT.ExtraText.Append("            this._" + IN.ID + " = LordaTor.IOUtility.Directory.ReadTop(this._" + IN.ID + "PhysicalRootPath, this._" + IN.ID + "Path, isReadChild, isGetDirectoryInfo, isGetFileInfo, name, content, extension, minCreationTime, maxCreationTime, minLastWriteTime, maxLastWriteTime, minLastAccessTime, maxLastAccessTime, minLength, maxLength, this._" + IN.ID + "Order, top);\r\n");
-                else if (!TagExpander.IsWholeTag(ftpHost) && !TagExpander.HasTemplateTokens(ftpHost)) OUT.ExtraText.Append("            this._" + IN.ID + " = new LordaTor.NetUtility.Ftp(ftpHost, ftpUserName, ftpPassword).ReadTop(this._" + IN.ID + "RootPath, this._" + IN.ID + "Path, isReadChild, isGetDirectoryInfo, isGetFileInfo, name, content, extension, minCreationTime, maxCreationTime, minLastWriteTime, maxLastWriteTime, minLastAccessTime, maxLastAccessTime, minLength, maxLength, this._" + IN.ID + "Order, top);\r\n");
+                else if (!TagExpander.IsWholeTag(ftpHost) && !TagExpander.HasTemplateTokens(ftpHost)) OUT.ExtraText.Append("            this._" + IN.ID + " = new LordaTor.NetUtility.Ftp(ftpHost, ftpUserName, ftpPassword).ReadTop(ftpRootPath + this._" + IN.ID + "RootPath, this._" + IN.ID + "Path, isReadChild, isGetDirectoryInfo, isGetFileInfo, name, content, extension, minCreationTime, maxCreationTime, minLastWriteTime, maxLastWriteTime, minLastAccessTime, maxLastAccessTime, minLength, maxLength, this._" + IN.ID + "Order, top);\r\n");
                 else
                 {
                     OUT.ExtraText.Append("            if (string.IsNullOrEmpty(ftpHost))\r\n");
@@ -299,8 +299,7 @@ namespace LordaTor.EQMLCompiler
                     OUT.ExtraText.Append("            else\r\n");
                     OUT.ExtraText.Append("            {\r\n");
                     // In the runtime-host branch ftpRootPath is prefixed to RootPath in the call.
-                    // In the literal-host branch above it is not; there ftpRootPath only appears
-                    // inside PhysicalRootPath.
+                    // The literal-host branch above does the same.
                     OUT.ExtraText.Append("                this._" + IN.ID + " = new LordaTor.NetUtility.Ftp(ftpHost, ftpUserName, ftpPassword).ReadTop(ftpRootPath + this._" + IN.ID + "RootPath, this._" + IN.ID + "Path, isReadChild, isGetDirectoryInfo, isGetFileInfo, name, content, extension, minCreationTime, maxCreationTime, minLastWriteTime, maxLastWriteTime, minLastAccessTime, maxLastAccessTime, minLength, maxLength, this._" + IN.ID + "Order, top);\r\n");
                     OUT.ExtraText.Append("            }\r\n");
                 }
