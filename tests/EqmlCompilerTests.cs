@@ -76,6 +76,11 @@ namespace LordaTor.Tests
             result = cc.CompileFile(false, "", "where.esp");
             Assert.True(((CsToDllResult)result.CsToDll[0]).IsSucceed, ((CsToDllResult)result.CsToDll[0]).AllErrorMessage);
             Assert.Equal("[1][2]", Run("eqmltest.where.dll", "eqmltest.where"));
+            // 行号和 sum/avg 在算式中：行号加括号，int 列的 sum/avg 按数值转换
+            File.WriteAllText(cc.PhysicalTemplatePath + "sum.esp", @"<eqml:selecttop from=""news"" where=""id <= 3"" top=""3"" order=""id"" connection=""easydemo""><eqml:rows><eqml:row><eqml:if test=""{$rowno} % 2 == 0"">[{$row.id}]</eqml:if></eqml:row></eqml:rows></eqml:selecttop><eqml:selectrow from=""news"" where=""id <= 3"" connection=""easydemo""><eqml:if test=""{$sum.star} == 12 && {$avg.star} == 4"">12/4</eqml:if></eqml:selectrow>");
+            result = cc.CompileFile(false, "", "sum.esp");
+            Assert.True(((CsToDllResult)result.CsToDll[0]).IsSucceed, ((CsToDllResult)result.CsToDll[0]).AllErrorMessage);
+            Assert.Equal("[2]12/4", Run("eqmltest.sum.dll", "eqmltest.sum"));
         }
 
         [Fact]

@@ -1607,7 +1607,7 @@ namespace LordaTor.EQMLCompiler
 
                         // There is no ToString here, so the result is an int expression, and
                         // cursor 0 gives 1.
-                        OUT.Replacement = rowIndex + "+1";
+                        OUT.Replacement = "(" + rowIndex + "+1)";
                         OUT.IsReplaced = true;
                         OUT.StopProcessing = true;
                         return;
@@ -1636,7 +1636,7 @@ namespace LordaTor.EQMLCompiler
 
                                 // This is the same cross-page formula as in String, left as an int
                                 // expression. Example: PageSize 10, PageNo 2, cursor 0 gives 11.
-                                OUT.Replacement = "this._" + sel.ID + ".PageSize*(this._" + sel.ID + ".PageNo-1)+" + rowIndex + "+1";
+                                OUT.Replacement = "(this._" + sel.ID + ".PageSize*(this._" + sel.ID + ".PageNo-1)+" + rowIndex + "+1)";
                                 OUT.IsReplaced = true;
                                 OUT.StopProcessing = true;
                                 return;
@@ -1645,7 +1645,7 @@ namespace LordaTor.EQMLCompiler
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
 
-                                OUT.Replacement = rowIndex + "+1";
+                                OUT.Replacement = "(" + rowIndex + "+1)";
                                 OUT.IsReplaced = true;
                                 OUT.StopProcessing = true;
                                 return;
@@ -2401,9 +2401,9 @@ namespace LordaTor.EQMLCompiler
 
         private void ArithmeticSum(CompileContext IN, TagResult OUT)
         {
-            // This resolves {$sum.col} as a double through an unboxing cast. The cast succeeds
-            // only when the provider returns the sum boxed as a double. A decimal or int result,
-            // or DBNull from a sum over no rows, throws InvalidCastException.
+            // This resolves {$sum.col} as a double through System.Convert.ToDouble, so an int,
+            // decimal or double result is accepted. DBNull from a sum over no rows throws
+            // InvalidCastException.
             if (OUT.StopProcessing)
             {
                 return;
@@ -2443,8 +2443,8 @@ namespace LordaTor.EQMLCompiler
                             ColumnType type = column.Type;
                             if (type == ColumnType.Int || type == ColumnType.Double || type == ColumnType.DateTime)
                             {
-                                // This is an unbox of the aliased cell, not a numeric conversion.
-                                OUT.Replacement = "((double)this._" + parent.ID + "[\"sum____" + IN.TagContent + "\"])";
+                                // This is a numeric conversion of the aliased cell.
+                                OUT.Replacement = "System.Convert.ToDouble(this._" + parent.ID + "[\"sum____" + IN.TagContent + "\"])";
 
                                 parent.Replace[0] = CodeCompiler.c3(parent.Replace[0], "sum(" + column.Name + ") as sum____" + column.Name);
 
@@ -2476,7 +2476,7 @@ namespace LordaTor.EQMLCompiler
                                     ColumnType type = column.Type;
                                     if (type == ColumnType.Int || type == ColumnType.Double || type == ColumnType.DateTime)
                                     {
-                                        OUT.Replacement = "((double)this._" + par.ID + ".Rows[" + rowIndex + "][\"sum____" + IN.TagContent + "\"])";
+                                        OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Rows[" + rowIndex + "][\"sum____" + IN.TagContent + "\"])";
 
                                         par.Replace[0] = CodeCompiler.c3(par.Replace[0], "sum(" + column.Name + ") as sum____" + column.Name);
 
@@ -2501,7 +2501,7 @@ namespace LordaTor.EQMLCompiler
                                     ColumnType type = column.Type;
                                     if (type == ColumnType.Int || type == ColumnType.Double || type == ColumnType.DateTime)
                                     {
-                                        OUT.Replacement = "((double)this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"sum____" + IN.TagContent + "\"])";
+                                        OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"sum____" + IN.TagContent + "\"])";
 
                                         par.Replace[0] = CodeCompiler.c3(par.Replace[0], "sum(" + column.Name + ") as sum____" + column.Name);
 
@@ -2519,8 +2519,8 @@ namespace LordaTor.EQMLCompiler
 
         private void ArithmeticAvg(CompileContext IN, TagResult OUT)
         {
-            // This resolves {$avg.col} as a double, with the same unboxing requirement as sum. An
-            // average over no rows yields DBNull, and the cast then throws.
+            // This resolves {$avg.col} as a double, with the same numeric conversion as sum. An
+            // average over no rows yields DBNull, and the conversion then throws.
             if (OUT.StopProcessing)
             {
                 return;
@@ -2560,7 +2560,7 @@ namespace LordaTor.EQMLCompiler
                             ColumnType type = column.Type;
                             if (type == ColumnType.Int || type == ColumnType.Double || type == ColumnType.DateTime)
                             {
-                                OUT.Replacement = "((double)this._" + parent.ID + "[\"avg____" + IN.TagContent + "\"])";
+                                OUT.Replacement = "System.Convert.ToDouble(this._" + parent.ID + "[\"avg____" + IN.TagContent + "\"])";
 
                                 parent.Replace[0] = CodeCompiler.c3(parent.Replace[0], "avg(" + column.Name + ") as avg____" + column.Name);
 
@@ -2592,7 +2592,7 @@ namespace LordaTor.EQMLCompiler
                                     ColumnType type = column.Type;
                                     if (type == ColumnType.Int || type == ColumnType.Double || type == ColumnType.DateTime)
                                     {
-                                        OUT.Replacement = "((double)this._" + par.ID + ".Rows[" + rowIndex + "][\"avg____" + IN.TagContent + "\"])";
+                                        OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Rows[" + rowIndex + "][\"avg____" + IN.TagContent + "\"])";
 
                                         par.Replace[0] = CodeCompiler.c3(par.Replace[0], "avg(" + column.Name + ") as avg____" + column.Name);
 
@@ -2617,7 +2617,7 @@ namespace LordaTor.EQMLCompiler
                                     ColumnType type = column.Type;
                                     if (type == ColumnType.Int || type == ColumnType.Double || type == ColumnType.DateTime)
                                     {
-                                        OUT.Replacement = "((double)this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"avg____" + IN.TagContent + "\"])";
+                                        OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"avg____" + IN.TagContent + "\"])";
 
                                         par.Replace[0] = CodeCompiler.c3(par.Replace[0], "avg(" + column.Name + ") as avg____" + column.Name);
 
