@@ -88,9 +88,9 @@ namespace LordaTor.EQMLCompiler
                 return false;
             }
             
-            // The anchors bind only to the first and last alternatives, so the middle forms match
-            // anywhere in the input; "x 12:30" and "2020-1-2" both pass.
-            Regex regex = new Regex(@"^\s*?(\d+\s*?\-\s*?\d+\s*?\-\s*?\d+\s+?\d+\s*?\:\s*?\d+\s*?\:\s*?\d+\s*?\:\s*?\d+)|(\d+\s*?\-\s*?\d+\s*?\-\s*?\d+\s+?\d+\s*?\:\s*?\d+\s*?\:\s*?\d+)|(\d+\s*?\-\s*?\d+\s*?\-\s*?\d+\s+?\d+\s*?\:\s*?\d+)|(\d+\s*?\-\s*?\d+\s*?\-\s*?\d+)|(\d+\s*?\:\s*?\d+\s*?\:\s*?\d+\s*?\:\s*?\d+)|(\d+\s*?\:\s*?\d+\s*?\:\s*?\d+)|(\d+\s*?\:\s*?\d+)\s*?$", RegexOptions.Singleline);
+            // The anchors apply to every alternative, so the whole input must be one of the
+            // forms; "2020-1-2" passes but "x 12:30" does not.
+            Regex regex = new Regex(@"^\s*?(?:(\d+\s*?\-\s*?\d+\s*?\-\s*?\d+\s+?\d+\s*?\:\s*?\d+\s*?\:\s*?\d+\s*?\:\s*?\d+)|(\d+\s*?\-\s*?\d+\s*?\-\s*?\d+\s+?\d+\s*?\:\s*?\d+\s*?\:\s*?\d+)|(\d+\s*?\-\s*?\d+\s*?\-\s*?\d+\s+?\d+\s*?\:\s*?\d+)|(\d+\s*?\-\s*?\d+\s*?\-\s*?\d+)|(\d+\s*?\:\s*?\d+\s*?\:\s*?\d+\s*?\:\s*?\d+)|(\d+\s*?\:\s*?\d+\s*?\:\s*?\d+)|(\d+\s*?\:\s*?\d+))\s*?$", RegexOptions.Singleline);
             MatchCollection matches = regex.Matches(input);
             if (matches.Count > 0)
                 return true;
