@@ -292,8 +292,7 @@ namespace LordaTor.EQMLCompiler {
                 return currentOutput.BodyText;
 			}
 			// else
-			currentOutput.BodyText.Append("result.Append(\"" + EscapeLiteral(case1) + "\");\r\n");
-            return currentOutput.BodyText;
+			return new StringBuilder("result.Append(\"" + EscapeLiteral(case1) + "\");\r\n");
 		}
 		
 		private string ProtectNestedTags(string input) {
@@ -308,7 +307,7 @@ namespace LordaTor.EQMLCompiler {
 			
 			// Default Regex
 			if (string.IsNullOrEmpty(TagName)) {
-				ra = @"<\w*?>|<.*?""\s*?>";
+				ra = @"<\w*?>|<[^/].*?""\s*?>";
 				rm = @"</\w*?>";
 			} else if (TagName[TagName.Length - 1] == ':') {
 				// These patterns are looser than the ones in CompileMatchedTags, because they
