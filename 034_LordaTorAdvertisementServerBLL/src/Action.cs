@@ -717,6 +717,11 @@ namespace LordaTor.AdvertisementServer.BLL
 				}
 
 				fileName = fileName.ToLower();
+				if(!IsAllowedExtension(fileName))
+				{
+					message = "不允许上传该类型的文件";
+					return false;
+				}
 				if(isKeepOriginalName)
 				{
 					if(File.Exists(physicalPath + fileName))
@@ -884,6 +889,17 @@ namespace LordaTor.AdvertisementServer.BLL
 				_page.Dispose();
 				GC.Collect();
 			}
+		}
+		#endregion
+		#region IsAllowedExtension
+		private static bool IsAllowedExtension(string fileName)
+		{
+			if(fileName.IndexOf(';') >= 0)
+			{
+				return false;
+			}
+			string _extension = System.IO.Path.GetExtension(fileName);
+			return Array.IndexOf(new string[] { ".gif", ".jpg", ".jpeg", ".bmp", ".png", ".swf", ".flv", ".mp3", ".wma", ".wav", ".mid", ".wmv", ".avi", ".asf", ".mpg", ".mpeg", ".mp4", ".mov", ".rm", ".rmvb" }, _extension) >= 0;
 		}
 		#endregion
 		#region IsInsideDirectory
