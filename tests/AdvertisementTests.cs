@@ -116,6 +116,37 @@ namespace LordaTor.Tests
         }
 
         [Fact]
+        public void AdsSharingATitleKeepTheirOwnIDs()
+        {
+            string keyword = Guid.NewGuid().ToString("N").Substring(0, 8);
+            string title = "同名" + keyword;
+            AddTextAd(title, null, null, 30);
+            AddTextAd(title, null, null, 30);
+            AddTextAd(title, null, null, -1);
+            Connection connection = ConnectionPool.GetConnection("hailiadvertisementserver");
+            DataTable rows = connection.SelectTop(SqlString.SelectTop(connection.Type, "Advertisement", "ID", "Title=" + FieldValue.String(connection.Type, title), "ID asc", false, 0, "ID"));
+            int expiredID = (int)rows.Rows[2]["ID"];
+
+            Assert.True(AdAction.UpdateAdvertisement(ref _message, _root, expiredID, "内容", null, Days(30), null, null, null, 90, null, 700, title), _message);
+            DataTable list = AdUtility.GetAdvertisementValidTextTop(keyword, 20);
+            Assert.Equal(rows.Rows.Cast<DataRow>().Select(r => (int)r["ID"]), list.Rows.Cast<DataRow>().Select(r => System.Convert.ToInt32(r["ID"])).OrderBy(id => id));
+        }
+
+        [Fact]
+        public void MediaKeywordSearchReturnsCustomAds()
+        {
+            string keyword = Guid.NewGuid().ToString("N").Substring(0, 8);
+            string media = AddTextAd(NewTitle("图") + keyword, null, "upload/c.gif", 30);
+            string customTitle = NewTitle("代码");
+            Assert.True(AdAction.AddAdvertisement(ref _message, _root, "<b>code</b>", Days(30), customTitle), _message);
+
+            DataTable list = AdUtility.GetAdvertisementValidMediaTop(keyword, -1);
+            Assert.True(AdAction.DeleteAdvertisement(ref _message, _root, (int)Row(customTitle)["ID"]), _message);
+            Assert.True(Listed(list, media));
+            Assert.True(Listed(list, customTitle));
+        }
+
+        [Fact]
         public void ExpiredAdIsNotListed()
         {
             string keyword = Guid.NewGuid().ToString("N").Substring(0, 8);

@@ -235,6 +235,8 @@ namespace LordaTor.AdvertisementServer.DAL
         /// </summary>
         public int Add(string content, string contentAbstract, DateTime createDate, DateTime expirationDate, string imageUrl, bool isCustom,string keywords,string linkUrl,short mediaHeight,string mediaUrl,short mediaWidth,string title)
         {
+            lock (_dataLock)
+            {
             #region SQL
              // Load runs first so that the in-memory index is filled before this ad is added to
              // it.
@@ -248,10 +250,9 @@ namespace LordaTor.AdvertisementServer.DAL
             connection.Insert(sqlString);
 
             //广告主数据表主键值
-            sqlString = SqlString.SelectValue(connection.Type, "Advertisement", "ID", "Title=" + FieldValue.String(connection.Type, title), null, "ID");
+            sqlString = SqlString.SelectValue(connection.Type, "Advertisement", "ID", "Title=" + FieldValue.String(connection.Type, title), "ID desc", "ID");
             // The new ID is read back by searching on the title. If several rows have the same
-            // title, the value returned depends on the ordering that SqlString.SelectValue
-            // applies.
+            // title, the highest ID is taken.
             int masterID = connection.SelectInt(sqlString);
             #endregion
 
@@ -295,7 +296,7 @@ namespace LordaTor.AdvertisementServer.DAL
                     _validTextDataIndex.Add(masterModel.ID, masterModel);
                     _searchTextCache = null;
                     //添加非文字广告数据
-                    if (imageUrl != null || mediaUrl != null)
+                    if (!string.IsNullOrEmpty(imageUrl) || !string.IsNullOrEmpty(mediaUrl))
                     {
                         _validMediaDataIndex.Add(masterModel.ID, masterModel);
                         _searchMediaCache = null;
@@ -305,12 +306,15 @@ namespace LordaTor.AdvertisementServer.DAL
             #endregion
             // The return value is the ID read back by title, not a row count.
             return masterID;
+            }
         }
         /// <summary>
         /// 更新一条文本数据
         /// </summary>
         public int Update(int id, string content, string contentAbstract, DateTime expirationDate,string imageUrl, string keywords, string linkUrl, short mediaHeight, string mediaUrl, short mediaWidth, string title)
         {
+            lock (_dataLock)
+            {
             #region SQL
              Load();
             Connection connection = this.GetConnection();
@@ -350,14 +354,14 @@ namespace LordaTor.AdvertisementServer.DAL
                     //更新后包含非文本的数据
                     if (_validMediaDataIndex.ContainsKey(id))
                     {
-                        if (imageUrl == null && mediaUrl == null)
+                        if (string.IsNullOrEmpty(imageUrl) && string.IsNullOrEmpty(mediaUrl))
                         {
                             _validMediaDataIndex.Remove(id);
                         }
                     }
                     else
                     {
-                        if (imageUrl != null || mediaUrl != null)
+                        if (!string.IsNullOrEmpty(imageUrl) || !string.IsNullOrEmpty(mediaUrl))
                         {
                             _validMediaDataIndex.Add(id, masterModel);
                         }
@@ -398,7 +402,7 @@ namespace LordaTor.AdvertisementServer.DAL
                     // is not in the text index, and this Add cannot hit a duplicate key.
                     _validTextDataIndex.Add(id, masterModel);
                     //更新后不包含非文本的数据
-                    if (imageUrl == null && mediaUrl == null)
+                    if (string.IsNullOrEmpty(imageUrl) && string.IsNullOrEmpty(mediaUrl))
                     {
                         _validMediaDataIndex.Remove(id);
                     }
@@ -418,9 +422,8 @@ namespace LordaTor.AdvertisementServer.DAL
                 if (expirationDate > DateTime.GetNow())
                 {
                     // The ad was not in memory, which means it had expired or had never been
-                    // loaded. Its ID and create date are re-read by title rather than taken from
-                    // the id argument.
-                    sqlString = SqlString.SelectRow(connection.Type, "Advertisement", "CreateDate,ID", "Title=" + FieldValue.String(connection.Type, title), null, "ID");
+                    // loaded. Its ID and create date are re-read from the row with the given ID.
+                    sqlString = SqlString.SelectRow(connection.Type, "Advertisement", "CreateDate,ID", "ID=" + FieldValue.Int(connection.Type, id), null, "ID");
                     DataRow row = connection.SelectRow(sqlString);
                     Model.Advertisement masterModel = new Model.Advertisement();
                     masterModel.ContentAbstract = contentAbstract;
@@ -442,7 +445,7 @@ namespace LordaTor.AdvertisementServer.DAL
                     _validTextDataIndex.Add(masterModel.ID, masterModel);
                     _searchTextCache = null;
                     //更新后包含非文本的数据
-                    if (imageUrl != null || mediaUrl != null)
+                    if (!string.IsNullOrEmpty(imageUrl) || !string.IsNullOrEmpty(mediaUrl))
                     {
                         _validMediaDataIndex.Add(masterModel.ID, masterModel);
                         _searchMediaCache = null;
@@ -456,12 +459,15 @@ namespace LordaTor.AdvertisementServer.DAL
             // Returns the row count reported by the update, whatever happens to the in-memory
             // index.
             return ret;
+            }
         }
         /// <summary>
         /// 更新一条非文本数据
         /// </summary>
         public int Update(int id, string content, DateTime expirationDate, string title)
         {
+            lock (_dataLock)
+            {
             #region SQL
              Load();
             Connection connection = this.GetConnection();
@@ -531,9 +537,8 @@ namespace LordaTor.AdvertisementServer.DAL
                 //如果在有效期内
                 if (expirationDate > DateTime.GetNow())
                 {
-                    // As in the other overload, the row is found by title, so the title must
-                    // identify the updated ad.
-                    sqlString = SqlString.SelectRow(connection.Type, "Advertisement", "CreateDate,ID", "Title=" + FieldValue.String(connection.Type, title), null, "ID");
+                    // As in the other overload, the row is found by its ID.
+                    sqlString = SqlString.SelectRow(connection.Type, "Advertisement", "CreateDate,ID", "ID=" + FieldValue.Int(connection.Type, id), null, "ID");
                     DataRow row = connection.SelectRow(sqlString);
                     Model.Advertisement masterModel = new Model.Advertisement();
                     masterModel.Content = content;
@@ -552,12 +557,15 @@ namespace LordaTor.AdvertisementServer.DAL
             }
             #endregion
             return ret;
+            }
         }
         /// <summary>
         /// 删除一条数据
         /// </summary>
         public int Delete(int id)
         {
+            lock (_dataLock)
+            {
             // Load runs before the delete so that the removal below acts on the indexes that are
             // in use.
             Load();
@@ -579,6 +587,7 @@ namespace LordaTor.AdvertisementServer.DAL
                 _searchMediaCache = null;
             }
             return ret;
+            }
         }
         /// <summary>
         /// 获得指定广告的初始日期
@@ -587,6 +596,8 @@ namespace LordaTor.AdvertisementServer.DAL
         /// <returns></returns>
         public DateTime GetCreateDate(int id)
         {
+            lock (_dataLock)
+            {
             // Ads in memory are answered without a database query. Expired or unknown IDs fall
             // back to reading the row.
             Load();
@@ -606,6 +617,7 @@ namespace LordaTor.AdvertisementServer.DAL
                 Connection connection = this.GetConnection();
                 string sqlString = SqlString.SelectValue(connection.Type, "Advertisement", "CreateDate", "ID=" + FieldValue.Int(connection.Type, id), "", "ID");
                 return connection.SelectDateTime(sqlString);
+            }
             }
         }
         /// <summary>
@@ -733,6 +745,8 @@ namespace LordaTor.AdvertisementServer.DAL
         /// <param name="top">返回数据行数。小于0时返回全部符合条件的数据</param>
         public DataTable GetValidTextTop(int top)
         {
+            lock (_dataLock)
+            {
             Load();
             //如果索引中有数据
             if (_validTextDataIndex.Count > 0)
@@ -783,6 +797,7 @@ namespace LordaTor.AdvertisementServer.DAL
                 // No ads in memory gives null, not an empty table. Callers must check for null.
                 return null;
             }
+            }
         }
         /// <summary>
         /// 获得有效的文字广告列表
@@ -791,6 +806,8 @@ namespace LordaTor.AdvertisementServer.DAL
         /// <param name="top">返回数据行数。小于0时返回全部符合条件的数据</param>
         public DataTable GetValidTextTop(string keyword, int top)
         {
+            lock (_dataLock)
+            {
             // A null or empty keyword means no filter.
             if (string.IsNullOrEmpty(keyword))
             {
@@ -939,6 +956,7 @@ namespace LordaTor.AdvertisementServer.DAL
             {
                 return null;
             }
+            }
         }
         /// <summary>
         /// 获得有效的非文字广告列表
@@ -946,6 +964,8 @@ namespace LordaTor.AdvertisementServer.DAL
         /// <param name="top">返回数据行数。小于0时返回全部符合条件的数据</param>
         public DataTable GetValidMediaTop(int top)
         {
+            lock (_dataLock)
+            {
             Load();
             //如果索引中有数据
             if (_validMediaDataIndex.Count > 0)
@@ -984,6 +1004,7 @@ namespace LordaTor.AdvertisementServer.DAL
             {
                 return null;
             }
+            }
         }
         /// <summary>
         /// 获得有效的非文字广告列表
@@ -992,6 +1013,8 @@ namespace LordaTor.AdvertisementServer.DAL
         /// <param name="top">返回数据行数。小于0时返回全部符合条件的数据</param>
         public DataTable GetValidMediaTop(string keyword, int top)
         {
+            lock (_dataLock)
+            {
             if (string.IsNullOrEmpty(keyword))
             {
                 return GetValidMediaTop(top);
@@ -1058,7 +1081,7 @@ namespace LordaTor.AdvertisementServer.DAL
                     {
                         for (int i = tmpCache.EndIndex + 1, j = tmpCache.BeginIndex; j < i; j++)
                         {
-                            if (Text.Contains(_validMediaDataIndex.Values[j].LowerTitle, keyword) || Text.Contains(_validMediaDataIndex.Values[j].LowerContentAbstract, keyword))
+                            if (_validMediaDataIndex.Values[j].IsCustom || Text.Contains(_validMediaDataIndex.Values[j].LowerTitle, keyword) || Text.Contains(_validMediaDataIndex.Values[j].LowerContentAbstract, keyword))
                             {
                                 rows++;
                                 if ((rows >= headEndRow && rows <= tailStartRows) || (rows >= startRows && rows <= endRows))
@@ -1076,7 +1099,7 @@ namespace LordaTor.AdvertisementServer.DAL
                     {
                         for (int i = tmpCache.EndIndex + 1, j = tmpCache.BeginIndex; j < i; j++)
                         {
-                            if (Text.Contains(_validMediaDataIndex.Values[j].LowerTitle, keyword) || Text.Contains(_validMediaDataIndex.Values[j].LowerContentAbstract, keyword))
+                            if (_validMediaDataIndex.Values[j].IsCustom || Text.Contains(_validMediaDataIndex.Values[j].LowerTitle, keyword) || Text.Contains(_validMediaDataIndex.Values[j].LowerContentAbstract, keyword))
                             {
                                 rows++;
                                 if (rows >= startRows && rows <= endRows)
@@ -1096,7 +1119,7 @@ namespace LordaTor.AdvertisementServer.DAL
                         endRows = tmpCache.RowsCount - endRows + 1;
                         for (int i = tmpCache.BeginIndex - 1, j = tmpCache.EndIndex; j > i; j--)
                         {
-                            if (Text.Contains(_validMediaDataIndex.Values[j].LowerTitle, keyword) || Text.Contains(_validMediaDataIndex.Values[j].LowerContentAbstract, keyword))
+                            if (_validMediaDataIndex.Values[j].IsCustom || Text.Contains(_validMediaDataIndex.Values[j].LowerTitle, keyword) || Text.Contains(_validMediaDataIndex.Values[j].LowerContentAbstract, keyword))
                             {
                                 rows++;
                                 if (rows >= endRows && rows <= startRows)
@@ -1123,6 +1146,7 @@ namespace LordaTor.AdvertisementServer.DAL
             {
                 return null;
             }
+            }
         }
         /// <summary>
         /// 获得有效的Html广告列表
@@ -1132,6 +1156,8 @@ namespace LordaTor.AdvertisementServer.DAL
         /// </returns>
         public DataTable GetValidHtmlTop()
         {
+            lock (_dataLock)
+            {
             Load();
             //如果索引中有数据
             if (_validTextDataIndex.Count > 0)
@@ -1164,6 +1190,7 @@ namespace LordaTor.AdvertisementServer.DAL
             else
             {
                 return null;
+            }
             }
         }
     }
