@@ -316,9 +316,9 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
                 if (hasQueryString)
                 {
                     hasQueryString = false;
-                    currentUrl += "iscustom=" + QueryStringiscustom;
+                    currentUrl += "iscustom=" + HttpUtility.UrlEncode(QueryStringiscustom).Replace("'", "%27");
                 }
-                else currentUrl += "&iscustom=" + QueryStringiscustom;
+                else currentUrl += "&iscustom=" + HttpUtility.UrlEncode(QueryStringiscustom).Replace("'", "%27");
             }
             if (key != "keyword" && !string.IsNullOrEmpty(_requestkeyword))
             {
@@ -437,9 +437,9 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
                     if (hasQueryString)
                     {
                         hasQueryString = false;
-                        currentUrl += "iscustom=" + QueryStringiscustom;
+                        currentUrl += "iscustom=" + HttpUtility.UrlEncode(QueryStringiscustom).Replace("'", "%27");
                     }
-                    else currentUrl += "&iscustom=" + QueryStringiscustom;
+                    else currentUrl += "&iscustom=" + HttpUtility.UrlEncode(QueryStringiscustom).Replace("'", "%27");
                 }
 
                 if (key == "keyword")
