@@ -101,6 +101,8 @@ namespace LordaTor.Tests
             string newTitle = "修改" + NewKey();
             Assert.True(SAction.UpdateInfo(ref _message, id, null, "测试", 1, "新内容", LordaTor.DateTime.GetNow(), null, "http://127.0.0.1/info/" + NewKey() + ".html", 1, newTitle), _message);
             Assert.Equal(id, (int)InfoByTitle(newTitle)["ID"]);
+            // 添加时可用的本地路径，修改时同样可用
+            Assert.True(SAction.UpdateInfo(ref _message, id, null, "测试", 1, "新内容", LordaTor.DateTime.GetNow(), null, "info/" + NewKey() + ".html", 1, newTitle), _message);
 
             Assert.True(SAction.SetInfoTopNumber(ref _message, id), _message);
             Assert.True((int)InfoByTitle(newTitle)["TopNumber"] <= 2000000000);

@@ -624,7 +624,7 @@ namespace LordaTor.SearchEngine.BLL
                 message = "网页地址不能超过255个字符";
                 return false;
             }
-            if (!Validator.IsUrl(linkUrl))
+            if (!Validator.IsUrl(linkUrl) && !Validator.IsPath(linkUrl))
             {
                 message = "网页地址含有非法字符";
                 return false;
@@ -1092,6 +1092,12 @@ namespace LordaTor.SearchEngine.BLL
                 if (!IsUnderPath(physicalPath, fileName))
                 {
                     message = "文件名含有非法字符";
+                    return false;
+                }
+
+                if (!System.Text.RegularExpressions.Regex.IsMatch(fileName, @"^[^;]*\.(gif|jpg|jpeg|bmp|png|swf|asf|wmv|mpeg|wma|mp3|zip|rar|shtml|html|htm|txt|doc|xls)$"))
+                {
+                    message = "上传失败,请选择类型正确的文件";
                     return false;
                 }
 
