@@ -18,6 +18,7 @@ namespace LordaTor.SearchEngine.DAL
 		private static string[] _hotKeywords;
 		private static DataTable _filterKeywordData;
 		private static DataTable _hotKeywordData;
+		private static readonly object _syncRoot = new object();
 		private int _transactionID;
         private LordaTor.DBUtility.Connection _connection;
 		
@@ -62,6 +63,8 @@ namespace LordaTor.SearchEngine.DAL
 		/// </summary>
 		private void Load()
 		{
+			lock (_syncRoot)
+			{
 			if (_data == null)
 			{
 				Connection connection = GetConnection();
@@ -112,6 +115,7 @@ namespace LordaTor.SearchEngine.DAL
 						_hotKeywordData.Rows.Add(new object[]{_hotKeywords[i]});
 				}
 			}
+			}
 		}
 		
 		#endregion Load
@@ -137,10 +141,13 @@ namespace LordaTor.SearchEngine.DAL
 			int obj = connection.Update(sqlString);
 			// Dropping _data after the write makes the next read reload settings and both keyword
 			// lists.
-			if (_data != null)
+			lock (_syncRoot)
 			{
-				_data.Table.Dispose();
-				_data = null;
+				if (_data != null)
+				{
+					_data.Table.Dispose();
+					_data = null;
+				}
 			}
 			return obj;
 	    }
@@ -164,8 +171,11 @@ namespace LordaTor.SearchEngine.DAL
 		
 		public DataRow GetRow(int id)
 		{
-			Load();
-			return _data;
+			lock (_syncRoot)
+			{
+				Load();
+				return _data;
+			}
 		}
 
 		public string[] GetFilterKeywords(int id)
