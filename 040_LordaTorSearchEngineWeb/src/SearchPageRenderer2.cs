@@ -732,7 +732,7 @@ namespace LordaTor.SearchEngine.Web
 				if (this._dataRow10["Menu"].ToString() != "")
 				{
 					result.Append("\r\n<div>\r\n");
-					result.Append(this._dataRow10["Menu"].ToString().Replace("{$keyword}", this._keyword).Replace("{$urlencodekeyword}", System.Web.HttpUtility.UrlEncode(this._keyword)));
+					result.Append(this._dataRow10["Menu"].ToString().Replace("{$keyword}", System.Web.HttpUtility.HtmlEncode(this._keyword)).Replace("{$urlencodekeyword}", System.Web.HttpUtility.UrlEncode(this._keyword)));
 					result.Append("\r\n</div>\r\n");
 				}
 				result.Append("\r\n");
@@ -916,7 +916,7 @@ namespace LordaTor.SearchEngine.Web
 		private void DataPaging1Rows1Row1(StringBuilder result)
 		{
 			result.Append("\r\n<table border=\"0\" cellpadding=\"0\" cellspacing=\"0\">\r\n<tr>\r\n<td>\r\n<span class=\"title\"><a href=\"");
-			result.Append(this._dataPaging1.Value.Rows[this._dataPaging1Rows1RowIndex]["LinkUrl"].ToString());
+			result.Append(HttpUtility.HtmlAttributeEncode(this._dataPaging1.Value.Rows[this._dataPaging1Rows1RowIndex]["LinkUrl"].ToString()));
 			result.Append("\" class=\"bluelink\" target=\"_blank\">");
 			result.Append(Text.HighlightSubstring(this._dataPaging1.Value.Rows[this._dataPaging1Rows1RowIndex]["Title"].ToString(), this._keyword, 64, ""));
 			result.Append("</a></span><br/>\r\n");
@@ -957,7 +957,7 @@ namespace LordaTor.SearchEngine.Web
 				result.Append("<br/>");
 			}
 			result.Append("\r\n<font class=\"green\">");
-			result.Append(this.GetShortUrl(this._dataPaging1.Value.Rows[this._dataPaging1Rows1RowIndex]["LinkUrl"].ToString()));
+			result.Append(HttpUtility.HtmlEncode(this.GetShortUrl(this._dataPaging1.Value.Rows[this._dataPaging1Rows1RowIndex]["LinkUrl"].ToString())));
 			result.Append(" ");
 			this._dateFormat1 = Convert.ToDateTime(this._dataPaging1.Value.Rows[this._dataPaging1Rows1RowIndex]["CreateDate"]);
 			if (this._dateFormat1 != null)
