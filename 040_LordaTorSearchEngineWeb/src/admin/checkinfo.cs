@@ -1268,6 +1268,10 @@ namespace LordaTor.SearchEngine.Web.admin
 			if(QueryStringprovinceid!=null)
 			{
 				result=result+" and ProvinceID="+FieldValue.Int(type,int.Parse(QueryStringprovinceid));
+				if(QueryStringcityid!=null)
+				{
+					int.Parse(QueryStringcityid);
+				}
 			}
 			else if(QueryStringcityid!=null)
 			{
