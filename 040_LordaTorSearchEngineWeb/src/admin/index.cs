@@ -133,6 +133,18 @@ else if(Formkeyword!=null)
 {
 _requestkeyword=string.Join(",",Formkeyword);
 }
+if(QueryStringprovinceid!=null)
+{
+int provinceId;
+int.TryParse(QueryStringprovinceid,out provinceId);
+QueryStringprovinceid=provinceId.ToString();
+}
+if(QueryStringcityid!=null)
+{
+int cityId;
+int.TryParse(QueryStringcityid,out cityId);
+QueryStringcityid=cityId.ToString();
+}
 
 _Url=GetBaseUrl(null);
 __actionUrl=GetBaseUrl("_action")+"_action";
@@ -1311,9 +1323,26 @@ result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToStr
 #line default
 			result.Append("')\">删除</a></td>\r\n<td><a href=\"");
 #line 374 "index.ashx"
-result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["LinkUrl"].ToString());
+result.Append(SafeLinkUrl(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["LinkUrl"].ToString()));
 #line default
 			result.Append("\" target=\"_blank\">访问</a></td>\r\n</tr>\r\n");
+		}
+		private static string SafeLinkUrl(string url)
+		{
+			int colon=url.IndexOf(':');
+			if(colon>-1)
+			{
+				int end=url.IndexOfAny(new char[]{'/','?','#'});
+				if(end<0||colon<end)
+				{
+					string scheme=url.Substring(0,colon).Trim().ToLower();
+					if(scheme!="http"&&scheme!="https")
+					{
+						return "#";
+					}
+				}
+			}
+			return HttpUtility.HtmlAttributeEncode(url);
 		}
 		private string HtmlEncode4()
 		{
@@ -1478,7 +1507,7 @@ result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToStr
 #line default
 			result.Append("')\">删除</a></td>\r\n<td><a href=\"");
 #line 374 "index.ashx"
-result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["LinkUrl"].ToString());
+result.Append(SafeLinkUrl(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["LinkUrl"].ToString()));
 #line default
 			result.Append("\" target=\"_blank\">访问</a></td>\r\n</tr>\r\n");
 		}
