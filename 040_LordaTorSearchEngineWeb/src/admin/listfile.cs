@@ -115,7 +115,7 @@ namespace LordaTor.SearchEngine.Web.admin
         result.Append("\r\n</div>\r\n</body>\r\n</html>\r\n");
         if(!_actionResult&&!string.IsNullOrEmpty(_message)){
         result.Append("\r\n<script>ShowMessageDialog(\"提示\",\"");
-        result.Append(_message);
+        result.Append(HttpUtility.JavaScriptStringEncode(_message));
         result.Append("\");</script>\r\n");
         }
         result.Append("\r\n\r\n");
@@ -460,7 +460,7 @@ break;
             if (BeginReadTop1())
             {
             result.Append("\r\n<script>\r\nfunction F(path){parent.FileSelected(\"upload/\"+path);}\r\n</script>\r\n<h2 id=\"title\">/");
-            result.Append(_readTop1Path);
+            result.Append(HttpUtility.HtmlEncode(_readTop1Path));
             result.Append("</h2><hr/>\r\n");
             if (!string.IsNullOrEmpty(_readTop1Path))
             {
@@ -591,7 +591,7 @@ break;
             return;
             }
             result.Append("\r\n<h2 id=\"title\">/");
-            result.Append(_readTop1Path);
+            result.Append(HttpUtility.HtmlEncode(_readTop1Path));
             result.Append("</h2><hr/>\r\n");
             if (!string.IsNullOrEmpty(_readTop1Path))
             {
@@ -820,21 +820,21 @@ break;
             result.Append("=");
             result.Append(UrlEncode2());
             result.Append("\" target=\"_self\" title=\"");
-            result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+            result.Append(HttpUtility.HtmlAttributeEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
             result.Append("&#13;创建时间:");
             result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
             result.Append("&#13;\"><img src=\"images/dir.gif\"/></a>\r\n</div>\r\n<span><input type=\"checkbox\" name=\"name\" value=\"");
-            result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+            result.Append(HttpUtility.HtmlAttributeEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
             result.Append("/\"/><a href=\"");
             result.Append(_pathUrl);
             result.Append("=");
             result.Append(UrlEncode3());
             result.Append("\" target=\"_self\" title=\"");
-            result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+            result.Append(HttpUtility.HtmlAttributeEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
             result.Append("&#13;创建时间:");
             result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
             result.Append("&#13;\">");
-            result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+            result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
             result.Append("</a></span>\r\n</div>\r\n");
             }
             result.Append("\r\n");
@@ -850,18 +850,18 @@ break;
             _choose1IsBreak = true;
             result.Append("\r\n<a href=\"");
             result.Append(_readTop1RootPath);
-            result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString());
+            result.Append(HttpUtility.HtmlAttributeEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString()));
             result.Append("\" target=\"_blank\" title=\"");
-            result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+            result.Append(HttpUtility.HtmlAttributeEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
             result.Append("&#13;创建时间:");
             result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
             result.Append("&#13;大小:");
             result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
             result.Append("\"><img src=\"");
             result.Append(_readTop1RootPath);
-            result.Append(_readTop1Path);
+            result.Append(HttpUtility.HtmlAttributeEncode(_readTop1Path));
             result.Append("icon/");
-            result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+            result.Append(HttpUtility.HtmlAttributeEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
             result.Append("\"/></a>\r\n");
             }
             }
@@ -871,9 +871,9 @@ break;
             _choose1IsBreak = true;
             result.Append("\r\n<a href=\"");
             result.Append(_readTop1RootPath);
-            result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString());
+            result.Append(HttpUtility.HtmlAttributeEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString()));
             result.Append("\" target=\"_blank\" title=\"");
-            result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+            result.Append(HttpUtility.HtmlAttributeEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
             result.Append("&#13;创建时间:");
             result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
             result.Append("&#13;大小:");
@@ -888,9 +888,9 @@ break;
             _choose1IsBreak = true;
             result.Append("\r\n<a href=\"");
             result.Append(_readTop1RootPath);
-            result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString());
+            result.Append(HttpUtility.HtmlAttributeEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString()));
             result.Append("\" target=\"_blank\" title=\"");
-            result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+            result.Append(HttpUtility.HtmlAttributeEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
             result.Append("&#13;创建时间:");
             result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
             result.Append("&#13;大小:");
@@ -906,9 +906,9 @@ break;
             _choose1IsBreak = true;
             result.Append("\r\n<a href=\"");
             result.Append(_readTop1RootPath);
-            result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString());
+            result.Append(HttpUtility.HtmlAttributeEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString()));
             result.Append("\" target=\"_blank\" title=\"");
-            result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+            result.Append(HttpUtility.HtmlAttributeEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
             result.Append("&#13;创建时间:");
             result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
             result.Append("&#13;大小:");
@@ -922,9 +922,9 @@ break;
             _choose1IsBreak = true;
             result.Append("\r\n<a href=\"");
             result.Append(_readTop1RootPath);
-            result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString());
+            result.Append(HttpUtility.HtmlAttributeEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString()));
             result.Append("\" target=\"_blank\" title=\"");
-            result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+            result.Append(HttpUtility.HtmlAttributeEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
             result.Append("&#13;创建时间:");
             result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
             result.Append("&#13;大小:");
@@ -936,9 +936,9 @@ break;
             {
             result.Append("\r\n<a href=\"");
             result.Append(_readTop1RootPath);
-            result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString());
+            result.Append(HttpUtility.HtmlAttributeEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString()));
             result.Append("\" target=\"_blank\" title=\"");
-            result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+            result.Append(HttpUtility.HtmlAttributeEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
             result.Append("&#13;创建时间:");
             result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
             result.Append("&#13;大小:");
@@ -947,17 +947,17 @@ break;
             }
             result.Append("\r\n");
             result.Append("\r\n</div>\r\n<span><input type=\"checkbox\" name=\"name\" value=\"");
-            result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+            result.Append(HttpUtility.HtmlAttributeEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
             result.Append("\"/><a href=\"#\" title=\"");
-            result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+            result.Append(HttpUtility.HtmlAttributeEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
             result.Append("&#13;创建时间:");
             result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
             result.Append("&#13;大小:");
             result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
             result.Append("\" onclick=\"F('");
-            result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString());
+            result.Append(HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString())));
             result.Append("');return false;\">");
-            result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+            result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
             result.Append("</a></span>\r\n</div>\r\n");
             }
             result.Append("\r\n");
