@@ -1199,7 +1199,7 @@ private void SelectRow1(System.Text.StringBuilder result)
 		result.Append(HtmlEncode7());
 		result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
 <tr><td>来源地址:</td><td><input type=""text"" name=""linkurl"" value=""");
-		result.Append(_selectRow1["LinkUrl"].ToString());
+		result.Append(HttpUtility.HtmlEncode(_selectRow1["LinkUrl"].ToString()));
 		result.Append(@""" maxlength=""1000"" class=""textbox""/></td></tr>
 <tr><td>超时时间(毫秒):</td><td><input type=""text"" name=""timeout"" maxlength=""10"" class=""textbox"" value=""");
 		result.Append(_selectRow1["Timeout"].ToString());
