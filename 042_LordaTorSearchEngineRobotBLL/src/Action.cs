@@ -425,7 +425,18 @@ namespace LordaTor.SearchEngineRobot.BLL
             // the delete runs under the new ID.
             SearchEngine.DAL.Info info = new SearchEngine.DAL.Info(Utility.TransactionID);
 
-            info.Delete(-1);            
+            try
+            {
+                info.Delete(-1);
+            }
+            catch (Exception e)
+            {
+                Utility.IsCollecting = false;
+
+                message = e.Message;
+
+                return false;
+            }
 
             // Region and city are stored in shared static state rather than passed to the thread,
             // so they must be set before the thread starts or Utility.CollectInfos could read the
