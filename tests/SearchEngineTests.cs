@@ -288,6 +288,23 @@ namespace LordaTor.Tests
         }
 
         [Fact]
+        public void RobotKeepsSecureLinks()
+        {
+            string key = NewKey();
+            string secureLink = "https://127.0.0.1/" + key + "/d1.html";
+            using (LocalSite site = new LocalSite())
+            {
+                site.Pages["/" + key + "/list1.html"] = Encoding.UTF8.GetBytes("<html><head></head><body><a href=\"" + secureLink + "\">丙" + key + "</a><b>正文</b> pages:1</body></html>");
+                string linkUrl = site.Url + key + "/list{$no1}.html";
+                new LordaTor.SearchEngineRobot.DAL.InfoSource().Add("安全" + key.Substring(0, 6), 0, "(?<=<b>)[^<]+", "", "", true, linkUrl, "https://[^\"]+", 0, 10, "(?<=pages:)\\d+", 0, 5000, "(?<=\\.html\">)[^<]+", 7);
+
+                Collect();
+                RAction.DeleteInfoSource(ref _message, SourceID(linkUrl));
+            }
+            Assert.NotNull(InfoByLink(secureLink));
+        }
+
+        [Fact]
         public void SettingsWithLogoAndFileManager()
         {
             string root = TestDb.NewFolder();

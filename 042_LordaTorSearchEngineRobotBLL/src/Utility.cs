@@ -391,12 +391,12 @@ namespace LordaTor.SearchEngineRobot.BLL
                 // baseUrl is the prefix for each extracted link. Absolute links need none,
                 // root-relative ones get scheme and host, and "../" links climb one directory per
                 // "../".
-                if (uc.StartsWith("http://")) {
+                if (uc.StartsWith("http://") || uc.StartsWith("https://")) {
                     baseUrl = "";
                 } 
                 else if (uc.StartsWith("/")) {
-                    baseUrl = linkUrl.Remove(0, 7);
-                    baseUrl = "http://" + baseUrl.Substring(0, baseUrl.IndexOf('/'));
+                    baseUrl = linkUrl.Remove(0, linkUrl.IndexOf("://") + 3);
+                    baseUrl = linkUrl.Substring(0, linkUrl.IndexOf("://") + 3) + baseUrl.Substring(0, baseUrl.IndexOf('/'));
                 }
                 else if (uc.StartsWith("../")) {
                     // Counts "../" segments. For "../../n.html", splitting on ".." gives 3 parts,
