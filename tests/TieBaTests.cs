@@ -204,5 +204,22 @@ namespace LordaTor.Tests
             Assert.False(TAction.UpdateSetting(ref _message, TestDb.NewFolder(), "", 100, "", "", "", true, true, "", true, "", null, 1024, 10240, 1024, " ", "", ""));
             Assert.True(TAction.UpdateSetting(ref _message, TestDb.NewFolder(), "", 100, "", "", "", true, true, "", true, "", null, 1024, 10240, 1024, siteName, siteName, ""), _message);
         }
+
+        [Fact]
+        public void ClosedBoardStaysOffOpenAndRecommendedListsUntilOpened()
+        {
+            string name = NewName("关");
+            Assert.True(TAction.AddBoard(ref _message, "user", name, 600001), _message);
+            int boardID = (int)TUtility.GetBoard(name)["ID"];
+            Assert.True(TAction.CloseBoard(ref _message, boardID), _message);
+            Assert.True(TAction.RecommendBoard(ref _message, boardID), _message);
+            Assert.True(TAction.PassBoard(ref _message, boardID), _message);
+            Assert.False(Contains(TUtility.GetOpenedBoardPaging("ID desc", 10, 1), boardID));
+            DataTable recommended = TUtility.GetRecommendedBoardTop();
+            Assert.True(recommended == null || !recommended.Rows.Cast<DataRow>().Any(r => (int)r["ID"] == boardID));
+            Assert.True(TAction.OpenBoard(ref _message, boardID), _message);
+            Assert.True(Contains(TUtility.GetOpenedBoardPaging("ID desc", 10, 1), boardID));
+            Assert.Contains(TUtility.GetRecommendedBoardTop().Rows.Cast<DataRow>(), r => (int)r["ID"] == boardID);
+        }
     }
 }

@@ -408,23 +408,26 @@ namespace LordaTor.TieBa.DAL
             board.IsRecommended = isRecommended;
             board.ReplyCount = replyCount;
             board.TopicCount = topicCount;
-            _data.Add(board.ID, board);
-            _dataIndex.Add(board.ID, board);
-            // The name key is lower-cased to match the lookups in Exists and GetRow(string). A
-            // name that duplicates an existing one, ignoring case, throws here after the database
-            // insert has already happened.
-            _dataIndexByName.Add(boardName.ToLower(), board);
-            // The new board is placed into the nested indexes under the same passed, then opened,
-            // then recommended rule that Load uses.
-            if (isPassed)
+            lock (_dataLock)
             {
-                _passedDataIndex.Add(board.ID, board);
-                if (isOpened)
+                _data.Add(board.ID, board);
+                _dataIndex.Add(board.ID, board);
+                // The name key is lower-cased to match the lookups in Exists and GetRow(string). A
+                // name that duplicates an existing one, ignoring case, throws here after the database
+                // insert has already happened.
+                _dataIndexByName.Add(boardName.ToLower(), board);
+                // The new board is placed into the nested indexes under the same passed, then opened,
+                // then recommended rule that Load uses.
+                if (isPassed)
                 {
-                    _openDataIndex.Add(board.ID, board);
-                    if (isRecommended)
+                    _passedDataIndex.Add(board.ID, board);
+                    if (isOpened)
                     {
-                        _recommendedDataIndex.Add(board.ID, board);
+                        _openDataIndex.Add(board.ID, board);
+                        if (isRecommended)
+                        {
+                            _recommendedDataIndex.Add(board.ID, board);
+                        }
                     }
                 }
             }
@@ -492,12 +495,13 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Update(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].IsRecommended = isRecommended;
                 if (isRecommended)
                 {
-                    if (!_recommendedDataIndex.ContainsKey(id))
+                    if (!_recommendedDataIndex.ContainsKey(id) && _openDataIndex.ContainsKey(id))
                     {
                         _recommendedDataIndex.Add(id, _dataIndex[id]);
                     }
@@ -512,7 +516,7 @@ namespace LordaTor.TieBa.DAL
         }
 
         /// <summary>
-        /// Opening a board re-adds it to the open index, and to the recommended index if it is
+        /// Opening a passed board re-adds it to the open index, and to the recommended index if it is
         /// flagged recommended. Closing removes it from both, because recommended boards must be
         /// open.
         /// </summary>
@@ -527,10 +531,11 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Update(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].IsOpened = isOpened;
-                if (isOpened)
+                if (isOpened && _dataIndex[id].IsPassed)
                 {
                     if (!_openDataIndex.ContainsKey(id))
                     {
@@ -566,6 +571,7 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Update(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].IsPassed = isPassed;
@@ -576,9 +582,13 @@ namespace LordaTor.TieBa.DAL
                         _passedDataIndex.Add(id, _dataIndex[id]);
                     }
 
-                    if (!_openDataIndex.ContainsKey(id))
+                    if (_dataIndex[id].IsOpened && !_openDataIndex.ContainsKey(id))
                     {
                         _openDataIndex.Add(id, _dataIndex[id]);
+                    }
+                    if (_dataIndex[id].IsOpened && _dataIndex[id].IsRecommended && !_recommendedDataIndex.ContainsKey(id))
+                    {
+                        _recommendedDataIndex.Add(id, _dataIndex[id]);
                     }
                 }
                 else
@@ -608,6 +618,7 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Update(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.Count > 0)
             {
                 int id = 0;
@@ -624,9 +635,13 @@ namespace LordaTor.TieBa.DAL
                                 _passedDataIndex.Add(id, _dataIndex[id]);
                             }
 
-                            if (!_openDataIndex.ContainsKey(id))
+                            if (_dataIndex[id].IsOpened && !_openDataIndex.ContainsKey(id))
                             {
                                 _openDataIndex.Add(id, _dataIndex[id]);
+                            }
+                            if (_dataIndex[id].IsOpened && _dataIndex[id].IsRecommended && !_recommendedDataIndex.ContainsKey(id))
+                            {
+                                _recommendedDataIndex.Add(id, _dataIndex[id]);
                             }
                         }
                         else
@@ -753,6 +768,7 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Update(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].EnableGuestViewTopic = enable;
@@ -1020,6 +1036,7 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Update(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].EnableUserViewTopic = enable;
@@ -1075,6 +1092,7 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Update(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].ReplyCount = _dataIndex[id].ReplyCount + addCount;
@@ -1113,6 +1131,7 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Update(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].TopicCount = _dataIndex[id].TopicCount + addCount;
@@ -1133,6 +1152,7 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Delete(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _recommendedDataIndex.Remove(id);
@@ -1158,6 +1178,7 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Delete(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.Count > 0)
             {
                 int id = 0;
@@ -1187,6 +1208,7 @@ namespace LordaTor.TieBa.DAL
         {
             boardName = boardName.ToLower();
             Load();
+            lock (_dataLock)
             return _dataIndexByName.ContainsKey(boardName);
         }
 
@@ -1197,24 +1219,28 @@ namespace LordaTor.TieBa.DAL
         public string GetBoardName(int id)
         {
             Load();
+            lock (_dataLock)
             return _dataIndex[id].BoardName;
         }
 
         public DateTime GetCreateDate(int id)
         {
             Load();
+            lock (_dataLock)
             return _dataIndex[id].CreateDate;
         }
 
         public bool GetIsCheckReply(int id)
         {
             Load();
+            lock (_dataLock)
             return _dataIndex[id].IsCheckReply;
         }
 
         public bool GetIsCheckTopic(int id)
         {
             Load();
+            lock (_dataLock)
             return _dataIndex[id].IsCheckTopic;
         }
 
@@ -1226,6 +1252,7 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 return _dataIndex[id];
@@ -1244,6 +1271,7 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 LordaTor.TieBa.DAL.Model.Board board = _dataIndex[id];
@@ -1294,6 +1322,7 @@ namespace LordaTor.TieBa.DAL
         {
             boardName = boardName.ToLower();
             Load();
+            lock (_dataLock)
             if (_dataIndexByName.ContainsKey(boardName))
             {
                 LordaTor.TieBa.DAL.Model.Board board = _dataIndexByName[boardName];
@@ -1342,6 +1371,7 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
             if (_openDataIndex.Count > 0)
             {
                 // Clone copies only the schema, so each caller gets its own empty table and the
@@ -1407,6 +1437,7 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
             if (_openDataIndex.Count > 0)
             {
                 DataTable dt = _dataStruct.Clone();
@@ -1518,6 +1549,7 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
             if (_recommendedDataIndex.Count > 0)
             {
                 DataTable dt = _dataStruct.Clone();
@@ -1577,6 +1609,7 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
             if (_passedDataIndex.Count > 0)
             {
                 // A null or empty order, "ID" and "ID asc" are all treated as ascending ID, which
@@ -1759,6 +1792,7 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
+            lock (_dataLock)
             if (_passedDataIndex.Count > 0)
             {
                 if (string.IsNullOrEmpty(order) || order == "ID asc" || order == "ID")
@@ -1963,6 +1997,7 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
             if (_openDataIndex.Count > 0)
             {
                 if (string.IsNullOrEmpty(order) || order == "ID asc" || order == "ID")
@@ -2124,6 +2159,7 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
+            lock (_dataLock)
             if (_openDataIndex.Count > 0)
             {
                 if (string.IsNullOrEmpty(order) || order == "ID asc" || order == "ID")
