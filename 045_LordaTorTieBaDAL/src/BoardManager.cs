@@ -210,6 +210,8 @@ namespace LordaTor.TieBa.DAL
             // unique; a second record for the same pair would give an ambiguous ID.
             sqlString = SqlString.SelectValue(connection.Type, "BoardManager", "ID", "BoardID=" + FieldValue.Int(connection.Type, boardID) + " and UserID=" + FieldValue.Int(connection.Type, userID), null, "ID");
             int id = connection.SelectInt(sqlString);
+            lock (_dataLock)
+            {
             DataRow row = _data.NewRow();
             row["BoardID"] = boardID;
             row["ID"] = id;
@@ -237,6 +239,7 @@ namespace LordaTor.TieBa.DAL
             if (!_userDataIndex.ContainsKey(userID))
                 _userDataIndex.Add(userID, new SortedList<int, DataRow>());
             _userDataIndex[userID].Add(id, _dataIndex[id]);
+            }
 
             return id;
         }
@@ -262,6 +265,7 @@ namespace LordaTor.TieBa.DAL
             // load, the loaded row already has the new value, and the ContainsKey checks below
             // then skip any move.
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id]["IsPassed"] = isPassed;
@@ -314,6 +318,7 @@ namespace LordaTor.TieBa.DAL
             Load();
             // An empty cache has nothing to move. IDs that are not cached are skipped, although
             // the database update still applied to them.
+            lock (_dataLock)
             if (_dataIndex.Count > 0)
             {
                 int id = 0;
@@ -370,6 +375,8 @@ namespace LordaTor.TieBa.DAL
             );
             int num = connection.Delete(sqlString);
             Load();
+            lock (_dataLock)
+            {
             DataRow _row = null;
             int id = 0;
             // Removing entries while walking Values by index shifts later entries down by one, so
@@ -408,6 +415,7 @@ namespace LordaTor.TieBa.DAL
                     }
                 }
             }
+            }
             return num;
         }
 
@@ -428,6 +436,7 @@ namespace LordaTor.TieBa.DAL
             Load();
             // The record is cleared from whichever approval map holds it; checking both avoids
             // relying on the cached IsPassed value.
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 DataRow row = _dataIndex[id];
@@ -463,6 +472,7 @@ namespace LordaTor.TieBa.DAL
             int _userID = 0;
             int _boardID = 0;
             DataRow _row = null;
+            lock (_dataLock)
             for (int i = 0; i < ids.Length; i++)
             {
                 _id = ids[i];
@@ -498,6 +508,7 @@ namespace LordaTor.TieBa.DAL
             );
             int num = connection.Delete(sqlString);
             Load();
+            lock (_dataLock)
             if (_userDataIndex.ContainsKey(userID))
             {
                 DataRow _row = null;
@@ -541,6 +552,8 @@ namespace LordaTor.TieBa.DAL
             );
             int num = connection.Delete(sqlString);
             Load();
+            lock (_dataLock)
+            {
             DataRow row = null;
             int id = 0;
             if (_passedBoardDataIndex.ContainsKey(boardID))
@@ -569,6 +582,7 @@ namespace LordaTor.TieBa.DAL
                 }
                 _noPassedBoardDataIndex.Remove(boardID);
             }
+            }
 
             return num;
         }
@@ -584,6 +598,8 @@ namespace LordaTor.TieBa.DAL
         public bool Exists(int boardID, int userID)
         {
             Load();
+            lock (_dataLock)
+            {
             if (_passedBoardDataIndex.ContainsKey(boardID))
             {
                 for (int i = 0; i < _passedBoardDataIndex[boardID].Count; i++)
@@ -602,6 +618,7 @@ namespace LordaTor.TieBa.DAL
                 }
             }
             return false;
+            }
         }
 
         /// <summary>
@@ -614,6 +631,7 @@ namespace LordaTor.TieBa.DAL
         public bool Exists(int boardID, bool isPassed, int userID)
         {
             Load();
+            lock (_dataLock)
             if (isPassed)
             {
                 if (_passedBoardDataIndex.ContainsKey(boardID))
@@ -648,6 +666,7 @@ namespace LordaTor.TieBa.DAL
         public int[] GetBoardIDs(int userID, bool isPassed)
         {
             Load();
+            lock (_dataLock)
             if (_userDataIndex.ContainsKey(userID))
             {
                 List<int> list = new List<int>();
@@ -674,6 +693,8 @@ namespace LordaTor.TieBa.DAL
         public bool GetIsPassed(int boardID, int userID)
         {
             Load();
+            lock (_dataLock)
+            {
             if (_passedBoardDataIndex.ContainsKey(boardID))
             {
                 for (int i = 0; i < _passedBoardDataIndex[boardID].Count; i++)
@@ -691,6 +712,7 @@ namespace LordaTor.TieBa.DAL
                         return false;
                 }
             }
+            }
             // Unlike GetRow, a missing pair throws here instead of returning a default.
             throw new Exception("不存在 BoardID=" + boardID + ",UserID=" + userID + " 的记录");
         }
@@ -704,6 +726,7 @@ namespace LordaTor.TieBa.DAL
         public DataRow GetRow(int id)
         {
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
                 return _dataIndex[id];
             return null;
@@ -720,6 +743,8 @@ namespace LordaTor.TieBa.DAL
         public DataRow GetRow(int boardID, int userID)
         {
             Load();
+            lock (_dataLock)
+            {
             DataRow row = null;
             if (_passedBoardDataIndex.ContainsKey(boardID))
             {
@@ -740,6 +765,7 @@ namespace LordaTor.TieBa.DAL
                         return row;
                 }
             }
+            }
             return null;
 
         }
@@ -752,6 +778,7 @@ namespace LordaTor.TieBa.DAL
         public DataTable GetTop(int boardID, bool isPassed, int top)
         {
             Load();
+            lock (_dataLock)
             if (isPassed)
             {
                 if (_passedBoardDataIndex.ContainsKey(boardID))
@@ -804,6 +831,7 @@ namespace LordaTor.TieBa.DAL
         public DataTable GetTop(int userID, bool isPassed)
         {
             Load();
+            lock (_dataLock)
             if (_userDataIndex.ContainsKey(userID))
             {
                 SortedList<int, DataRow> list = _userDataIndex[userID];
@@ -837,6 +865,8 @@ namespace LordaTor.TieBa.DAL
         public DataPaging GetPaging(int boardID, bool isPassed, string order, int pageSize, int pageNo)
         {
             Load();
+            lock (_dataLock)
+            {
             SortedList<int, DataRow> dics = null;
             if (isPassed)
             {
@@ -961,6 +991,7 @@ namespace LordaTor.TieBa.DAL
                 return result;
             }
             return DataTableTool.SelectPaging(_data, "BoardID=" + boardID + " and IsPassed=" + isPassed, order, pageSize, pageNo);
+            }
         }
         #endregion
     }
