@@ -212,6 +212,8 @@ namespace LordaTor.TieBa.DAL
 				"ID", "BoardID=" + FieldValue.Int(connection.Type, boardID) + " and " + "UserID=" + FieldValue.Int(connection.Type, userID), null, "ID");
 			int id = connection.SelectInt(sqlString);
 
+            lock (_dataLock)
+            {
             DataRow row = _data.NewRow();
             row["BoardID"] = boardID;
             row["ID"] = id;
@@ -246,6 +248,7 @@ namespace LordaTor.TieBa.DAL
                 _userDataIndex.Add(userID, new SortedList<int, DataRow>());
             }
             _userDataIndex[userID].Add(id, _dataIndex[id]);
+            }
 
 			return id;
 		}
@@ -263,6 +266,8 @@ namespace LordaTor.TieBa.DAL
 			);
 			int result = connection.Update(sqlString);
 
+            lock (_dataLock)
+            {
             Load();
 			// IDs not in the cache are left alone.
 			if (_dataIndex.ContainsKey(id))
@@ -298,6 +303,7 @@ namespace LordaTor.TieBa.DAL
 				}
 			}
 
+            }
 			return result;
 		}
 
@@ -314,6 +320,8 @@ namespace LordaTor.TieBa.DAL
 			);
 			int result = connection.Update(sqlString);
 
+            lock (_dataLock)
+            {
             Load();
 			if (_dataIndex.Count > 0)
 			{
@@ -356,6 +364,7 @@ namespace LordaTor.TieBa.DAL
 				}
 			}
 
+            }
 			return result;
 		}
 
@@ -370,6 +379,8 @@ namespace LordaTor.TieBa.DAL
 			);
 			int result = connection.Delete(sqlString);
 
+            lock (_dataLock)
+            {
             Load();
             DataRow row = null;
             int id = 0;
@@ -412,6 +423,7 @@ namespace LordaTor.TieBa.DAL
                     }
                 }
             }
+            }
 
 			return result;
 		}
@@ -424,6 +436,8 @@ namespace LordaTor.TieBa.DAL
 			);
 			int result = connection.Delete(sqlString);
 
+            lock (_dataLock)
+            {
             Load();
 			if (_dataIndex.ContainsKey(id))
 			{
@@ -447,6 +461,7 @@ namespace LordaTor.TieBa.DAL
 
                 _data.Rows.Remove(row);
 			}
+            }
 
 			return result;
 		}
@@ -459,6 +474,8 @@ namespace LordaTor.TieBa.DAL
 			);
 			int result = connection.Delete(sqlString);
 
+            lock (_dataLock)
+            {
 			Load();
             int id = 0;
             int boardID = 0;
@@ -487,6 +504,7 @@ namespace LordaTor.TieBa.DAL
                     _data.Rows.Remove(row);
                 }
             }
+            }
 
             return result;
 		}
@@ -503,6 +521,8 @@ namespace LordaTor.TieBa.DAL
 			);
 			int result = connection.Delete(sqlString);
 
+            lock (_dataLock)
+            {
             Load();
             if (_userDataIndex.ContainsKey(userID))
             {
@@ -533,6 +553,7 @@ namespace LordaTor.TieBa.DAL
 
                 _userDataIndex.Remove(userID);
             }
+            }
 
 			return result;
 		}
@@ -549,6 +570,8 @@ namespace LordaTor.TieBa.DAL
 			);
 			int result = connection.Delete(sqlString);
 
+            lock (_dataLock)
+            {
 			Load();
             DataRow row = null;
             int id = 0;
@@ -584,6 +607,7 @@ namespace LordaTor.TieBa.DAL
                 }
                 _noPassedBoardDataIndex.Remove(boardID);
             }
+            }
 
             return result;
 		}
@@ -601,6 +625,8 @@ namespace LordaTor.TieBa.DAL
 
             Load();
             
+            lock (_dataLock)
+            {
             if (_dataIndex.ContainsKey(id))
             {
                 int boardID = (int)_dataIndex[id]["BoardID"];
@@ -613,6 +639,7 @@ namespace LordaTor.TieBa.DAL
                     }
                 }
             }
+            }
 
             return false;
         }
@@ -622,6 +649,8 @@ namespace LordaTor.TieBa.DAL
         /// </summary>
         public bool Exists(int boardID, int userID)
         {
+            lock (_dataLock)
+            {
             Load();
 
             if (_passedBoardDataIndex.ContainsKey(boardID))
@@ -647,10 +676,13 @@ namespace LordaTor.TieBa.DAL
             }
 
             return false;
+            }
         }
 
         public bool Exists(int boardID, bool isPassed, int userID)
         {
+            lock (_dataLock)
+            {
             Load();
 
             if (isPassed)
@@ -681,10 +713,13 @@ namespace LordaTor.TieBa.DAL
             }
 
             return false;
+            }
         }
 
         public int GetCount(int boardID, bool isPassed)
         {
+            lock (_dataLock)
+            {
             Load();
 
             if (isPassed)
@@ -703,6 +738,7 @@ namespace LordaTor.TieBa.DAL
             }
 
             return 0;
+            }
         }
         
         /// <summary>
@@ -710,6 +746,8 @@ namespace LordaTor.TieBa.DAL
         /// </summary>
         public int[] GetUserIDs(int boardID, bool isPassed)
         {
+            lock (_dataLock)
+            {
             Load();
 
             if (isPassed)
@@ -754,6 +792,7 @@ namespace LordaTor.TieBa.DAL
             }
 
             return null;
+            }
         }
 
         /// <summary>
@@ -791,6 +830,8 @@ namespace LordaTor.TieBa.DAL
         /// </summary>
         public bool GetIsPassed(int boardID, int userID)
         {
+            lock (_dataLock)
+            {
             Load();
 
             if (_passedBoardDataIndex.ContainsKey(boardID))
@@ -816,6 +857,7 @@ namespace LordaTor.TieBa.DAL
             }
 
             throw new Exception("不存在 BoardID=" + boardID + ",UserID=" + userID + " 的记录");
+            }
         }
 
 		/// <summary>
@@ -823,6 +865,8 @@ namespace LordaTor.TieBa.DAL
 		/// </summary>
 		public DataRow GetRow(int id)
 		{
+			lock (_dataLock)
+			{
 			Load();
 
             if (_dataIndex.ContainsKey(id))
@@ -831,10 +875,13 @@ namespace LordaTor.TieBa.DAL
             }
 
             return null;
+			}
 		}
 
         public DataRow GetRow(int boardID, int userID)
         {
+            lock (_dataLock)
+            {
             Load();
 
             DataRow row = null;
@@ -864,6 +911,7 @@ namespace LordaTor.TieBa.DAL
             }
 
             return null;
+            }
         }
 
         /// <summary>
@@ -873,6 +921,8 @@ namespace LordaTor.TieBa.DAL
         /// </summary>
         public DataPaging GetPaging(int boardID, bool isPassed, string order, int pageSize, int pageNo)
         {
+            lock (_dataLock)
+            {
             Load();
             
             //截取链表。
@@ -1051,6 +1101,7 @@ namespace LordaTor.TieBa.DAL
                 // Any other order filters and sorts the whole cached table by board and approval
                 // state.
                 return DataTableTool.SelectPaging(_data, "BoardID=" + boardID + " and " + "IsPassed=" + isPassed, order, pageSize, pageNo);
+            }
             }
         }
 
