@@ -221,5 +221,17 @@ namespace LordaTor.Tests
             Assert.True(Contains(TUtility.GetOpenedBoardPaging("ID desc", 10, 1), boardID));
             Assert.Contains(TUtility.GetRecommendedBoardTop().Rows.Cast<DataRow>(), r => (int)r["ID"] == boardID);
         }
+
+        [Fact]
+        public void RejectedReplyLeavesTheTopicsPendingList()
+        {
+            int boardID = NewBoard();
+            Assert.True(TAction.OpenBoardCheckReply(ref _message, boardID), _message);
+            int topicID = NewTopic(boardID, NewName("审"), null, 0);
+            Assert.True(TAction.AddReply(ref _message, "a", "待审回复", null, null, null, topicID, 0), _message);
+            Assert.Equal(1, TUtility.GetReplyPaging(topicID, false, 30, 1).RowsCount);
+            Assert.True(TAction.UnPassReply(ref _message, (int)Row("Reply", "ID", "TopicID=" + topicID + " and Floor=2")["ID"]), _message);
+            Assert.Null(TUtility.GetReplyPaging(topicID, false, 30, 1));
+        }
     }
 }

@@ -221,6 +221,8 @@ namespace LordaTor.TieBa.DAL
                 model.LowerTitle = topic.GetLowerTitle(topicID);
             }
             model.UserID = userID;
+            lock (_dataLock)
+            {
             // The ID read back is used as the key in every index. If it already exists there, the
             // Add calls throw.
             _data.Add(model.ID, model);
@@ -253,6 +255,7 @@ namespace LordaTor.TieBa.DAL
                     _noPassedTopicDataIndex.Add(topicID, new SortedList<int, Model.Reply>());
                 }
                 _noPassedTopicDataIndex[topicID].Add(model.ID, model);
+            }
             }
             return model.ID;
         }
@@ -291,6 +294,7 @@ namespace LordaTor.TieBa.DAL
             // returned covers only rows that really changed.
             int returnValue = connection.Update(sqlStr);
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 LordaTor.TieBa.DAL.Model.Reply model = _dataIndex[id];
@@ -319,6 +323,19 @@ namespace LordaTor.TieBa.DAL
                         // topic, so that list exists here.
                         _noPassedTopicDataIndex[model.TopicID].Remove(id);
                     }
+                    else
+                    {
+                        if (model.UserID > 0 && model.Floor>1)
+                        {
+                            _userDataIndex[model.UserID].Remove(id);
+                        }
+                        _passedTopicDataIndex[model.TopicID].Remove(id);
+                        if (!_noPassedTopicDataIndex.ContainsKey(model.TopicID))
+                        {
+                            _noPassedTopicDataIndex.Add(model.TopicID, new SortedList<int, Model.Reply>());
+                        }
+                        _noPassedTopicDataIndex[model.TopicID].Add(id, model);
+                    }
                 }
             }
             return returnValue;
@@ -338,6 +355,7 @@ namespace LordaTor.TieBa.DAL
             int returnValue = connection.Update(sqlStr);
             Load();
             int id = 0;
+            lock (_dataLock)
             for (int i = 0; i < ids.Length; i++)
             {
                 id = ids[i];
@@ -365,6 +383,19 @@ namespace LordaTor.TieBa.DAL
                             _passedTopicDataIndex[model.TopicID].Add(id, model);
                             _noPassedTopicDataIndex[model.TopicID].Remove(id);
                         }
+                        else
+                        {
+                            if (model.UserID > 0 && model.Floor>1)
+                            {
+                                _userDataIndex[model.UserID].Remove(id);
+                            }
+                            _passedTopicDataIndex[model.TopicID].Remove(id);
+                            if (!_noPassedTopicDataIndex.ContainsKey(model.TopicID))
+                            {
+                                _noPassedTopicDataIndex.Add(model.TopicID, new SortedList<int, Model.Reply>());
+                            }
+                            _noPassedTopicDataIndex[model.TopicID].Add(id, model);
+                        }
                     }
                 }
             }
@@ -385,7 +416,8 @@ namespace LordaTor.TieBa.DAL
                 "TopicID=" + FieldValue.Int(connection.Type, topicID) + " and Floor=" + FieldValue.Int(connection.Type, 1));
             int returnValue = connection.Update(sqlStr);
             Load();
-            if (_noPassedTopicDataIndex.ContainsKey(topicID))
+            lock (_dataLock)
+            if (_noPassedTopicDataIndex.ContainsKey(topicID) && _noPassedTopicDataIndex[topicID].Count > 0 && _noPassedTopicDataIndex[topicID].Values[0].Floor == 1)
             {
                 // Values[0] is the not-passed reply of this topic with the lowest ID. When the
                 // first floor is still not passed, that reply is the first floor.
@@ -424,6 +456,7 @@ namespace LordaTor.TieBa.DAL
             Load();
             // The reply stays in _data and in the board index. Setting BoardID to 0 marks it as
             // deleted, and every paging loop skips models whose BoardID is 0.
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 LordaTor.TieBa.DAL.Model.Reply model = _dataIndex[id];
@@ -437,7 +470,7 @@ namespace LordaTor.TieBa.DAL
                 {
                     _passedTopicDataIndex[model.TopicID].Remove(id);
                 }
-                else if (_noPassedTopicDataIndex.ContainsKey(model.TopicID))
+                if (_noPassedTopicDataIndex.ContainsKey(model.TopicID))
                 {
                     _noPassedTopicDataIndex[model.TopicID].Remove(id);
                 }
@@ -453,6 +486,7 @@ namespace LordaTor.TieBa.DAL
             int returnValue = connection.Delete(sqlStr);
             int id = 0;
             Load();
+            lock (_dataLock)
             for (int i = 0; i < ids.Length; i++)
             {
                 id = ids[i];
@@ -467,7 +501,7 @@ namespace LordaTor.TieBa.DAL
                     {
                         _passedTopicDataIndex[model.TopicID].Remove(id);
                     }
-                    else if (_noPassedTopicDataIndex.ContainsKey(model.TopicID))
+                    if (_noPassedTopicDataIndex.ContainsKey(model.TopicID))
                     {
                         _noPassedTopicDataIndex[model.TopicID].Remove(id);
                     }
@@ -488,6 +522,7 @@ namespace LordaTor.TieBa.DAL
             Load();
             // When the cache holds replies of this board, every index is rebuilt from the database
             // instead of being cleaned up one entry at a time.
+            lock (_dataLock)
             if (_boardDataIndex.ContainsKey(boardID))
             {
                 ReLoad();
@@ -503,7 +538,9 @@ namespace LordaTor.TieBa.DAL
             string sqlStr = SqlString.Delete(connection.Type, "Reply", "TopicID=" + FieldValue.Int(connection.Type, topicID) + " and IsPassed=" + FieldValue.Bool(connection.Type, isPassed));
             int returnValue = connection.Delete(sqlStr);
             Load();
-            if (_passedTopicDataIndex.ContainsKey(topicID))
+            lock (_dataLock)
+            {
+            if (isPassed && _passedTopicDataIndex.ContainsKey(topicID))
             {
                 SortedList<int, LordaTor.TieBa.DAL.Model.Reply> models = _passedTopicDataIndex[topicID];
                 for (int i = 0; i < models.Count; i++)
@@ -522,7 +559,7 @@ namespace LordaTor.TieBa.DAL
                 // would shift the indexes used by the loop.
                 _passedTopicDataIndex.Remove(topicID);
             }
-            if (_noPassedTopicDataIndex.ContainsKey(topicID))
+            if (!isPassed && _noPassedTopicDataIndex.ContainsKey(topicID))
             {
                 SortedList<int, LordaTor.TieBa.DAL.Model.Reply> models = _noPassedTopicDataIndex[topicID];
                 for (int i = 0; i < models.Count; i++)
@@ -537,6 +574,7 @@ namespace LordaTor.TieBa.DAL
                 }
                 _noPassedTopicDataIndex.Remove(topicID);
             }
+            }
             return returnValue;
         }
         /// <summary>
@@ -550,10 +588,11 @@ namespace LordaTor.TieBa.DAL
             int topicID = 0;
             SortedList<int, LordaTor.TieBa.DAL.Model.Reply> models = null;
             Load();
+            lock (_dataLock)
             for (int i = 0; i < topicIDs.Length; i++)
             {
                 topicID = topicIDs[i];
-                if (_passedTopicDataIndex.ContainsKey(topicID))
+                if (isPassed && _passedTopicDataIndex.ContainsKey(topicID))
                 {
                     models = _passedTopicDataIndex[topicID];
                     for (int n = 0; n < models.Count; n++)
@@ -568,7 +607,7 @@ namespace LordaTor.TieBa.DAL
                     }
                     _passedTopicDataIndex.Remove(topicID);
                 }
-                if (_noPassedTopicDataIndex.ContainsKey(topicID))
+                if (!isPassed && _noPassedTopicDataIndex.ContainsKey(topicID))
                 {
                     models = _noPassedTopicDataIndex[topicID];
                     for (int n = 0; n < models.Count; n++)
@@ -595,6 +634,7 @@ namespace LordaTor.TieBa.DAL
         public bool Exists(int id)
         {
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 return true;
@@ -613,6 +653,7 @@ namespace LordaTor.TieBa.DAL
             }
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 int boardID = _dataIndex[id].BoardID;
@@ -635,6 +676,7 @@ namespace LordaTor.TieBa.DAL
         public int GetBoardID(int id)
         {
             Load();
+            lock (_dataLock)
             return _dataIndex[id].BoardID;
         }
 
@@ -644,7 +686,8 @@ namespace LordaTor.TieBa.DAL
         public int GetBoardIDByTopicID(int topicID)
         {
             Load();
-            if (_passedTopicDataIndex.ContainsKey(topicID))
+            lock (_dataLock)
+            if (_passedTopicDataIndex.ContainsKey(topicID) && _passedTopicDataIndex[topicID].Count > 0)
             {
                 return _passedTopicDataIndex[topicID].Values[0].BoardID;
             }
@@ -679,6 +722,7 @@ namespace LordaTor.TieBa.DAL
         public int GetCount(int topicID, int maxID, bool isPassed)
         {
             Load();
+            lock (_dataLock)
             if (isPassed)
             {
                 if (_passedTopicDataIndex.ContainsKey(topicID) && _passedTopicDataIndex[topicID].ContainsKey(maxID))
@@ -735,6 +779,8 @@ namespace LordaTor.TieBa.DAL
             int floor = 0;
 
             Load();
+            lock (_dataLock)
+            {
             if (_passedTopicDataIndex.ContainsKey(topicID) && _passedTopicDataIndex[topicID].Count > 0)
             {
                 floor = _passedTopicDataIndex[topicID].Values[_passedTopicDataIndex[topicID].Count - 1].Floor;
@@ -747,6 +793,7 @@ namespace LordaTor.TieBa.DAL
                     floor = tempFloor;
                 }
             }
+            }
 
             return floor;
         }
@@ -754,6 +801,7 @@ namespace LordaTor.TieBa.DAL
         public int GetTopicID(int id)
         {
             Load();
+            lock (_dataLock)
             return _dataIndex[id].TopicID;
         }
 
@@ -825,6 +873,7 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
             if (_dataIndex.Count > 0)
             {
                 keyword = keyword.ToLower();
@@ -949,6 +998,7 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
+            lock (_dataLock)
             if (_dataIndex.Count > 0)
             {
                 keyword = keyword.ToLower();
@@ -1087,6 +1137,7 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
             
+            lock (_dataLock)
             if (_boardDataIndex.ContainsKey(boardID))
             {
                 SortedList<int, LordaTor.TieBa.DAL.Model.Reply> topics = _boardDataIndex[boardID];
@@ -1196,6 +1247,8 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
+            {
             SortedList<int, LordaTor.TieBa.DAL.Model.Reply> topics = null;
             if (isPassed)
             {
@@ -1293,6 +1346,7 @@ namespace LordaTor.TieBa.DAL
             {
                 return null;
             }
+            }
         }
 
         /// <summary>
@@ -1303,6 +1357,7 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
             if (_userDataIndex.ContainsKey(userID))
             {
                 SortedList<int, LordaTor.TieBa.DAL.Model.Reply> topics = _userDataIndex[userID];
