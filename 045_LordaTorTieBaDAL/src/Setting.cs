@@ -83,8 +83,8 @@ namespace LordaTor.TieBa.DAL
 		#region Public methods
 		
         /// <summary>
-        /// The cached row is dropped before the write, so the next read reloads the saved values
-        /// from the database.
+        /// The cached row is dropped before and after the write, so the next read reloads the saved
+        /// values from the database.
         /// </summary>
         public int Update(int id, string about, double boardUploadSize, string closeReason, string copyright, string description, bool enableApplyBoardManager, bool enableCreateBoard, string icp, bool isOpened, string keywords, double maxUploadImageFileSize, double maxUploadMediaFileSize, double maxUploadOtherFileSize, string siteName, string title, string trackingCodes)
         {
@@ -134,7 +134,9 @@ namespace LordaTor.TieBa.DAL
 				}, "ID="+FieldValue.Int(connection.Type, id)
 			);
 
-            return connection.Update(sqlString);
+            int result = connection.Update(sqlString);
+            _data = null;
+            return result;
         }
 
 		public double GetBoardUploadSize(int id)
