@@ -269,7 +269,7 @@ namespace LordaTor.TieBa.Web.admin
 			if (key != "boardid" && !string.IsNullOrEmpty(QueryStringboardid))
 			{
 				separator = false;
-				url += "boardid=" + QueryStringboardid;
+				url += "boardid=" + HttpUtility.UrlEncode(QueryStringboardid).Replace("'", "%27");
 			}
 			if (key != "selectpaging1order" && !string.IsNullOrEmpty(QueryStringselectpaging1order))
 			{
@@ -366,7 +366,7 @@ namespace LordaTor.TieBa.Web.admin
 				else if (!string.IsNullOrEmpty(QueryStringboardid))
 				{
 					separator = false;
-					url += "boardid=" + QueryStringboardid;
+					url += "boardid=" + HttpUtility.UrlEncode(QueryStringboardid).Replace("'", "%27");
 				}
 				if (key == "selectpaging1order")
 				{
