@@ -163,7 +163,7 @@ namespace LordaTor.TieBa.Web.admin
 			{
 				url_IsFirstQueryString = false;
 				url = url +
-				"boardid=" + QueryStringboardid;
+				"boardid=" + HttpUtility.UrlEncode(QueryStringboardid);
 			}
 			if (key != "selectpaging1order" && !string.IsNullOrEmpty(QueryStringselectpaging1order))
 			{
@@ -276,7 +276,7 @@ namespace LordaTor.TieBa.Web.admin
 				{
 					url_IsFirstQueryString = false;
 					url = url +
-					"boardid=" + QueryStringboardid;
+					"boardid=" + HttpUtility.UrlEncode(QueryStringboardid);
 				}
 				if (key == "selectpaging1order")
 				{
