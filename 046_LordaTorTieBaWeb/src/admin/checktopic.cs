@@ -1301,7 +1301,7 @@ DataRow2(result);
 					{
 						result.Append(@"<embed src=""");
 						result.Append(UrlAttribute(_selectRow1["MediaUrl"].ToString()));
-						result.Append(@""" autostart=""false"" wmode=""opaque"" allowfullscreen=""true"" allowscriptaccess=""always"" pluginspage=""http://www.macromedia.com/go/getflashplayer""></embed>");
+						result.Append(@""" autostart=""false"" wmode=""opaque"" allowfullscreen=""true"" allowscriptaccess=""never"" pluginspage=""http://www.macromedia.com/go/getflashplayer""></embed>");
 					}
 					result.Append(@"
 ");
