@@ -233,5 +233,49 @@ namespace LordaTor.Tests
             Assert.True(TAction.UnPassReply(ref _message, (int)Row("Reply", "ID", "TopicID=" + topicID + " and Floor=2")["ID"]), _message);
             Assert.Null(TUtility.GetReplyPaging(topicID, false, 30, 1));
         }
+
+        /// <summary>
+        /// 后台权限设置页:吧名带撇号时,打开主题对话框的脚本字符串仍然完整
+        /// </summary>
+        [Fact]
+        public void AdminBoardListKeepsApostropheOfBoardNameInsideScriptString()
+        {
+            string key = NewName("");
+            Assert.True(TAction.AddBoard(ref _message, "admin", "Bob's " + key), _message);
+            int boardID = (int)TUtility.GetBoard("Bob's " + key)["ID"];
+            NewTopic(boardID, NewName("题"), null, 0);
+            string html = Page("adminserveraccountid", 10002, () =>
+            {
+                using (LordaTor.TieBa.Web.admin.listboard page = new LordaTor.TieBa.Web.admin.listboard(TestDb.Root, ""))
+                {
+                    page.QueryStringkeyword = key;
+                    return page.GenerateActivePage().ToString();
+                }
+            });
+            // 浏览器先解开属性里的 HTML 编码,再运行脚本
+            html = System.Web.HttpUtility.HtmlDecode(html);
+            Assert.Contains("ListTopic(" + boardID + ",'", html);
+            Assert.DoesNotContain(",'Bob's " + key + "'", html);
+        }
+
+        /// <summary>
+        /// 以已登录的会话生成一个贴吧页面
+        /// </summary>
+        private static string Page(string sessionName, int accountID, Func<string> generate)
+        {
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.HttpRequest("", "http://127.0.0.1/tieba/page.ashx", ""), new System.Web.HttpResponse(new StringWriter()));
+            try
+            {
+                System.Web.SessionState.SessionStateUtility.AddHttpSessionStateToContext(System.Web.HttpContext.Current, new System.Web.SessionState.HttpSessionStateContainer("tieba", new System.Web.SessionState.SessionStateItemCollection(), new System.Web.HttpStaticObjectsCollection(), 20, true, System.Web.HttpCookieMode.UseCookies, System.Web.SessionState.SessionStateMode.InProc, false));
+                System.Web.HttpContext.Current.Session[sessionName] = accountID;
+                System.Web.HttpContext.Current.Application["htiebaurl"] = "http://127.0.0.1/tieba/";
+                System.Web.HttpContext.Current.Application["htiebaadminurl"] = "http://127.0.0.1/tieba/admin/";
+                return generate();
+            }
+            finally
+            {
+                System.Web.HttpContext.Current = null;
+            }
+        }
     }
 }

@@ -1321,7 +1321,7 @@ namespace LordaTor.TieBa.Web.admin
 		{
 			StringBuilder result = new StringBuilder();
 			result.Append(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["BoardName"].ToString());
-			return HttpUtility.HtmlEncode(result.ToString());
+			return HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(result.ToString()));
 		}
 		private string HtmlEncode3()
 		{
@@ -1762,7 +1762,7 @@ namespace LordaTor.TieBa.Web.admin
 		{
 			StringBuilder result = new StringBuilder();
 			result.Append(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["BoardName"].ToString());
-			return HttpUtility.HtmlEncode(result.ToString());
+			return HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(result.ToString()));
 		}
 		private string HtmlEncode6()
 		{
