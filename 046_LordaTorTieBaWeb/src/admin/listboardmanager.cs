@@ -599,7 +599,7 @@ namespace LordaTor.TieBa.Web.admin
 		private void DataTable1Rows1Row1(StringBuilder result)
 		{
 			result.Append("\r\n");
-			result.Append(_dataTable1.Rows[_dataTable1Rows1RowIndex]["UserName"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_dataTable1.Rows[_dataTable1Rows1RowIndex]["UserName"].ToString()));
 			result.Append("&nbsp;&nbsp;\r\n");
 		}
 		private string HtmlEncode1()
@@ -850,7 +850,7 @@ namespace LordaTor.TieBa.Web.admin
 <td class=""title""><a href=""../user.ashx?id=");
 			result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 			result.Append(@""" target=""_blank"">");
-			result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["AccountName"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["AccountName"].ToString()));
 			result.Append("</a></td>\r\n<td>");
 			result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["Sex"].ToString());
 			result.Append("</td>\r\n<td>\r\n");
@@ -1006,7 +1006,7 @@ namespace LordaTor.TieBa.Web.admin
 <td class=""title""><a href=""../user.ashx?id=");
 			result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 			result.Append(@""" target=""_blank"">");
-			result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["AccountName"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["AccountName"].ToString()));
 			result.Append("</a></td>\r\n<td>");
 			result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["Sex"].ToString());
 			result.Append("</td>\r\n<td>\r\n");
