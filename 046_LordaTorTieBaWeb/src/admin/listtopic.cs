@@ -831,7 +831,7 @@ result.Append(@"</a></td>
 ");
             if(System.Convert.ToInt32(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["UserID"])==0)
             {
-                result.Append(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["Author"]);
+                result.Append(HttpUtility.HtmlEncode(System.Convert.ToString(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["Author"])));
             }
             result.Append(@"
 ");
@@ -840,7 +840,7 @@ result.Append(@"</a></td>
 result.Append(@"<a href=""../user.ashx?id=");
                 result.Append(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["UserID"]);
 result.Append(@""" target=""_blank"">");
-                result.Append(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["Author"]);
+                result.Append(HttpUtility.HtmlEncode(System.Convert.ToString(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["Author"])));
 result.Append(@"</a>");
             }
             result.Append(@"
@@ -1070,7 +1070,7 @@ result.Append(@""" target=""_blank"">网站</a></td>
         {
             StringBuilder Temp=new StringBuilder();
             Temp.Append(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["Title"]);
-            return HttpUtility.HtmlEncode(Temp.ToString());
+            return HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(Temp.ToString()));
         }
         private string HtmlEncode3()
         {
@@ -1101,7 +1101,7 @@ result.Append(@"</a></td>
 ");
             if(System.Convert.ToInt32(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["UserID"])==0)
             {
-                result.Append(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["Author"]);
+                result.Append(HttpUtility.HtmlEncode(System.Convert.ToString(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["Author"])));
             }
             result.Append(@"
 ");
@@ -1110,7 +1110,7 @@ result.Append(@"</a></td>
 result.Append(@"<a href=""../user.ashx?id=");
                 result.Append(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["UserID"]);
 result.Append(@""" target=""_blank"">");
-                result.Append(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["Author"]);
+                result.Append(HttpUtility.HtmlEncode(System.Convert.ToString(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["Author"])));
 result.Append(@"</a>");
             }
             result.Append(@"
@@ -1340,7 +1340,7 @@ result.Append(@""" target=""_blank"">网站</a></td>
         {
             StringBuilder Temp=new StringBuilder();
             Temp.Append(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["Title"]);
-            return HttpUtility.HtmlEncode(Temp.ToString());
+            return HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(Temp.ToString()));
         }
         private string HtmlEncode5()
         {
