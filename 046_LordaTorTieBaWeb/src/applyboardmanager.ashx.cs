@@ -460,7 +460,7 @@ namespace LordaTor.TieBa.Web
             // The application is submitted only when the request's action equals
             // "applyboardmanager". Its content is the posted form values joined with commas. On
             // failure, _message receives the text that DataRow6 shows in a dialog.
-            if (QueryString_action == "applyboardmanager")
+            if (QueryString_action == "applyboardmanager" && CurrentContext.GetSession("userserveraccountid") != null)
             {
                 _actionResult = LordaTor.TieBa.BLL.Action.ApplyBoardManager(ref this._message, int.Parse(QueryStringboardid), Text.Join(Formcontent, ","), (int)CurrentContext.GetSession("userserveraccountid"), CurrentContext.GetSessionString("userserveraccountname"));
             }
