@@ -277,5 +277,23 @@ namespace LordaTor.Tests
                 System.Web.HttpContext.Current = null;
             }
         }
+
+        [Fact]
+        public void SignedOutApplySubmitShowsLoginPrompt()
+        {
+            int boardID = NewBoard();
+            string root = TestDb.Root + "../../046_LordaTorTieBaWeb/web/";
+            foreach (string page in new[] { "applyboardmanager", "applyboardmember" })
+            {
+                StringWriter output = new StringWriter();
+                System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.HttpRequest(page + ".ashx", "http://127.0.0.1/tieba/" + page + ".ashx", "boardid=" + boardID + "&_action=" + page), new System.Web.HttpResponse(output));
+                System.Web.SessionState.SessionStateUtility.AddHttpSessionStateToContext(System.Web.HttpContext.Current, new System.Web.SessionState.HttpSessionStateContainer("s", new System.Web.SessionState.SessionStateItemCollection(), new System.Web.HttpStaticObjectsCollection(), 20, true, System.Web.HttpCookieMode.UseCookies, System.Web.SessionState.SessionStateMode.InProc, false));
+                string html = page == "applyboardmanager"
+                    ? new LordaTor.TieBa.Web.applyboardmanager(root, "") { QueryStringboardid = boardID.ToString(), QueryString_action = page, Formcontent = new[] { "申请" } }.GenerateActivePage().ToString()
+                    : new LordaTor.TieBa.Web.applyboardmember(root, "") { QueryStringboardid = boardID.ToString(), QueryString_action = page, Formcontent = new[] { "申请" } }.GenerateActivePage().ToString();
+                System.Web.HttpContext.Current = null;
+                Assert.Contains("您需要先登录", html);
+            }
+        }
     }
 }

@@ -410,10 +410,9 @@ namespace LordaTor.TieBa.Web
 		private void Control4(StringBuilder result)
 		{
 			result.Append("\r\n");
-			// The application is submitted only on the posted action. The session id is cast
-			// without a check, so this path depends on the user being signed in. Multiple content
-			// fields are joined with commas.
-			if(QueryString_action == "applyboardmember")
+			// The application is submitted only on the posted action by a signed-in user.
+			// Multiple content fields are joined with commas.
+			if(QueryString_action == "applyboardmember" && CurrentContext.GetSession("userserveraccountid") != null)
 			{
 				this._actionResult = BLL.Action.ApplyBoardMember(ref this._message,Int32.Parse(QueryStringboardid),Text.Join(Formcontent,","),(Int32)CurrentContext.GetSession("userserveraccountid"),CurrentContext.GetSessionString("userserveraccountname"));
 			}
