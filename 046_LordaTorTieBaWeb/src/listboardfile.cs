@@ -626,7 +626,7 @@ result.Append("\r\n");
 		private void Control4(StringBuilder result)
 		{
 result.Append("\r\n");
-if(QueryString_action=="uploadboardfile")
+if(QueryString_action=="uploadboardfile"&&_enableUploadFile)
 {
 string originalName=null;
 if(!string.IsNullOrEmpty(HttpContext.Current.Request.Files[0].FileName))
@@ -661,7 +661,7 @@ result.Append("\r\n</div>\r\n</body>\r\n</html>\r\n");
 if(!_actionResult&&!string.IsNullOrEmpty(_message))
 {
 result.Append("\r\n<script>ShowMessageDialog(\"提示\",\"");
-				result.Append(_message);
+				result.Append(HttpUtility.JavaScriptStringEncode(_message));
 				result.Append("\");</script>\r\n");
 }
 result.Append("\r\n");
@@ -678,7 +678,7 @@ result.Append("\r\n<script>\r\nfunction F(path){parent.FileSelected(\"");
 			result.Append("\"+path);}\r\n</script>\r\n<h2 id=\"title\">");
 			result.Append(HtmlEncode1());
 			result.Append("吧/");
-			result.Append(_readTop1Path);
+			result.Append(HttpUtility.HtmlEncode(_readTop1Path));
 			result.Append("</h2><hr/>\r\n");
 if(!string.IsNullOrEmpty(_readTop1Path))
 {
@@ -820,7 +820,7 @@ else
 result.Append("\r\n<h2 id=\"title\">");
 			result.Append(HtmlEncode2());
 			result.Append("吧/");
-			result.Append(_readTop1Path);
+			result.Append(HttpUtility.HtmlEncode(_readTop1Path));
 			result.Append("</h2><hr/>\r\n");
 if(!string.IsNullOrEmpty(_readTop1Path))
 {
@@ -1108,7 +1108,7 @@ result.Append("\r\n<div>\r\n<div class=\"box\">\r\n<a href=\"");
 				result.Append("=");
 				result.Append(UrlEncode2());
 				result.Append("\" target=\"_self\" title=\"");
-				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+				result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 				result.Append("&#13;创建时间:");
 				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 				result.Append("&#13;\"><img src=\"images/dir.gif\"/></a>\r\n</div>\r\n<span><a href=\"");
@@ -1116,11 +1116,11 @@ result.Append("\r\n<div>\r\n<div class=\"box\">\r\n<a href=\"");
 				result.Append("=");
 				result.Append(UrlEncode3());
 				result.Append("\" target=\"_self\" title=\"");
-				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+				result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 				result.Append("&#13;创建时间:");
 				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 				result.Append("&#13;\">");
-				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+				result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 				result.Append("</a></span>\r\n</div>\r\n");
 }
 result.Append("\r\n");
@@ -1140,18 +1140,18 @@ _choose2IsBreak=false;
 _choose2IsBreak=true;
 				result.Append("\r\n<a href=\"");
 				result.Append(_readTop1RootPath);
-				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString());
+				result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString()));
 				result.Append("\" target=\"_blank\" title=\"");
-				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+				result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 				result.Append("&#13;创建时间:");
 				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 				result.Append("&#13;大小:");
 				result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
 				result.Append("\"><img src=\"");
 				result.Append(_readTop1RootPath);
-				result.Append(_readTop1Path);
+				result.Append(HttpUtility.HtmlEncode(_readTop1Path));
 				result.Append("icon/");
-				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+				result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 				result.Append("\"/></a>\r\n");
 					}
 				}
@@ -1168,9 +1168,9 @@ _choose2IsBreak=true;
 _choose2IsBreak=true;
 				result.Append("\r\n<a href=\"");
 				result.Append(_readTop1RootPath);
-				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString());
+				result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString()));
 				result.Append("\" target=\"_blank\" title=\"");
-				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+				result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 				result.Append("&#13;创建时间:");
 				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 				result.Append("&#13;大小:");
@@ -1187,9 +1187,9 @@ _choose2IsBreak=true;
 _choose2IsBreak=true;
 				result.Append("\r\n<a href=\"");
 				result.Append(_readTop1RootPath);
-				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString());
+				result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString()));
 				result.Append("\" target=\"_blank\" title=\"");
-				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+				result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 				result.Append("&#13;创建时间:");
 				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 				result.Append("&#13;大小:");
@@ -1207,9 +1207,9 @@ _choose2IsBreak=true;
 _choose2IsBreak=true;
 				result.Append("\r\n<a href=\"");
 				result.Append(_readTop1RootPath);
-				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString());
+				result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString()));
 				result.Append("\" target=\"_blank\" title=\"");
-				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+				result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 				result.Append("&#13;创建时间:");
 				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 				result.Append("&#13;大小:");
@@ -1223,9 +1223,9 @@ _choose2IsBreak=true;
 _choose2IsBreak=true;
 				result.Append("\r\n<a href=\"");
 				result.Append(_readTop1RootPath);
-				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString());
+				result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString()));
 				result.Append("\" target=\"_blank\" title=\"");
-				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+				result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 				result.Append("&#13;创建时间:");
 				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 				result.Append("&#13;大小:");
@@ -1237,9 +1237,9 @@ _choose2IsBreak=true;
 				{
 				result.Append("\r\n<a href=\"");
 				result.Append(_readTop1RootPath);
-				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString());
+				result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString()));
 				result.Append("\" target=\"_blank\" title=\"");
-				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+				result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 				result.Append("&#13;创建时间:");
 				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 				result.Append("&#13;大小:");
@@ -1248,15 +1248,15 @@ _choose2IsBreak=true;
 				}
 				result.Append("\r\n");
 result.Append("\r\n</div>\r\n<span><a href=\"#\" title=\"");
-				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+				result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 				result.Append("&#13;创建时间:");
 				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 				result.Append("&#13;大小:");
 				result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
 				result.Append("\" onclick=\"F('");
-				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString());
+				result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString().Replace("\\","\\\\").Replace("'","\\'")));
 				result.Append("');return false;\">");
-				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+				result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 				result.Append("</a></span>\r\n</div>\r\n");
 }
 result.Append("\r\n");
