@@ -115,6 +115,10 @@ namespace LordaTor.TieBa.Web
             {
                 result.Remove(0, result.Length);
             }
+            _isDisplayMember = true;
+            _isDisplayMemberTip = null;
+            _isBoardMember = false;
+            _isBoardManager = false;
 
 
             // Control1 must run before DataRow5. It checks access and sets _isDisplayMember and
