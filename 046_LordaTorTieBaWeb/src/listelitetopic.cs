@@ -1427,7 +1427,7 @@ namespace LordaTor.TieBa.Web
 			result.Append("\r\n<a href=\"listreply.ashx?topicid=");
 			result.Append(this._dataTable2.Rows[this._dataTable2Rows1RowIndex]["ID"].ToString());
 			result.Append("\" target=\"_blank\"><img src=\"");
-			result.Append(this._dataTable2.Rows[this._dataTable2Rows1RowIndex]["ImageUrl"].ToString());
+			result.Append(System.Web.HttpUtility.HtmlEncode(this._dataTable2.Rows[this._dataTable2Rows1RowIndex]["ImageUrl"].ToString()));
 			result.Append("\" title=\"");
 			result.Append(this.HtmlEncode12());
 			result.Append("\"></a>");
@@ -1443,7 +1443,7 @@ namespace LordaTor.TieBa.Web
 			result.Append("<a href=\"listreply.ashx?topicid=");
 			result.Append(this._dataTable2.Rows[this._dataTable2Rows1RowIndex]["ID"].ToString());
 			result.Append("\" target=\"_blank\" style=\"display:none;\"><img src=\"");
-			result.Append(this._dataTable2.Rows[this._dataTable2Rows1RowIndex]["ImageUrl"].ToString());
+			result.Append(System.Web.HttpUtility.HtmlEncode(this._dataTable2.Rows[this._dataTable2Rows1RowIndex]["ImageUrl"].ToString()));
 			result.Append("\" title=\"");
 			result.Append(this.HtmlEncode13());
 			result.Append("\"></a>\r\n");
