@@ -1421,7 +1421,7 @@ namespace LordaTor.TieBa.Web{
 			result.Append("\r\n<a href=\"listreply.ashx?topicid=");
 			result.Append(_dataTable2.Rows[_dataTable2Rows1RowIndex]["ID"].ToString());
 			result.Append("\" target=\"_blank\"><img src=\"");
-			result.Append(_dataTable2.Rows[_dataTable2Rows1RowIndex]["ImageUrl"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_dataTable2.Rows[_dataTable2Rows1RowIndex]["ImageUrl"].ToString()));
 			result.Append("\" title=\"");
 			result.Append(HtmlEncode12());
 			result.Append("\"></a>");
@@ -1436,7 +1436,7 @@ namespace LordaTor.TieBa.Web{
 			result.Append("<a href=\"listreply.ashx?topicid=");
 			result.Append(_dataTable2.Rows[_dataTable2Rows1RowIndex]["ID"].ToString());
 			result.Append("\" target=\"_blank\" style=\"display:none;\"><img src=\"");
-			result.Append(_dataTable2.Rows[_dataTable2Rows1RowIndex]["ImageUrl"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_dataTable2.Rows[_dataTable2Rows1RowIndex]["ImageUrl"].ToString()));
 			result.Append("\" title=\"");
 			result.Append(HtmlEncode13());
 			result.Append("\"></a>\r\n");
