@@ -706,7 +706,7 @@ result.Append("</font>”相关的结果<br/>\r\n</div>\r\n");
 result.Append("<a onclick=\"AddFavorite('");
 result.Append(_dataRow4["SiteName"].ToString());
 result.Append("','");
-result.Append(HttpContext.Current.Request.Url.AbsoluteUri.Substring(0, HttpContext.Current.Request.Url.AbsoluteUri.LastIndexOf('/') + 1));
+result.Append(HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(HttpContext.Current.Request.Url.AbsoluteUri.Substring(0, HttpContext.Current.Request.Url.AbsoluteUri.LastIndexOf('/') + 1))));
 result.Append("');return false;\" href=\"#\" style=\"color:rgb(0,0,0);\">加入收藏</a>");
 				_dataRow4 = null;
 			}
@@ -1100,7 +1100,7 @@ result.Append("\r\n</div>\r\n");
 result.Append("&nbsp;&nbsp;<a onclick=\"AddFavorite('");
 result.Append(_dataRow13["SiteName"].ToString());
 result.Append("','");
-result.Append(HttpContext.Current.Request.Url.ToString().Substring(0, HttpContext.Current.Request.Url.ToString().LastIndexOf('/') + 1));
+result.Append(HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(HttpContext.Current.Request.Url.ToString().Substring(0, HttpContext.Current.Request.Url.ToString().LastIndexOf('/') + 1))));
 result.Append("');return false;\" href=\"#\" style=\"color: rgb(0, 0, 0);\">收藏本站</a>");
 				_dataRow13 = null;
 			}
