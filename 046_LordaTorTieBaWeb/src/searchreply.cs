@@ -1036,7 +1036,8 @@ namespace LordaTor.TieBa.Web
                 result.Append("<a onclick=\"AddFavorite('");
                 result.Append(_dataRow8["SiteName"].ToString());
                 result.Append("','");
-                result.Append(System.Web.HttpContext.Current.Request.Url.AbsoluteUri.Substring(0, System.Web.HttpContext.Current.Request.Url.AbsoluteUri.LastIndexOf('/') + 1));
+                string pageUrl = System.Web.HttpContext.Current.Request.Url.GetLeftPart(UriPartial.Path);
+                result.Append(HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(pageUrl.Substring(0, pageUrl.LastIndexOf('/') + 1))));
                 result.Append("');return false;\" href=\"#\" style=\"color:rgb(0,0,0);\">加入收藏</a>");
                 _dataRow8 = null;
             }
@@ -1391,7 +1392,8 @@ namespace LordaTor.TieBa.Web
                 result.Append("&nbsp;&nbsp;<a onclick=\"AddFavorite('");
                 result.Append(_dataRow16["SiteName"].ToString());
                 result.Append("','");
-                result.Append(System.Web.HttpContext.Current.Request.Url.ToString().Substring(0, System.Web.HttpContext.Current.Request.Url.ToString().LastIndexOf('/') + 1));
+                string pageUrl = System.Web.HttpContext.Current.Request.Url.GetLeftPart(UriPartial.Path);
+                result.Append(HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(pageUrl.Substring(0, pageUrl.LastIndexOf('/') + 1))));
                 result.Append("');return false;\" href=\"#\" style=\"color: rgb(0, 0, 0);\">收藏本站</a>");
                 _dataRow16 = null;
             }
@@ -1432,7 +1434,8 @@ namespace LordaTor.TieBa.Web
                 result.Append("<a onclick=\"AddFavorite('");
                 result.Append(_dataRow18["SiteName"].ToString());
                 result.Append("','");
-                result.Append(System.Web.HttpContext.Current.Request.Url.AbsoluteUri.Substring(0, System.Web.HttpContext.Current.Request.Url.AbsoluteUri.LastIndexOf('/') + 1));
+                string pageUrl = System.Web.HttpContext.Current.Request.Url.GetLeftPart(UriPartial.Path);
+                result.Append(HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(pageUrl.Substring(0, pageUrl.LastIndexOf('/') + 1))));
                 result.Append("');return false;\" href=\"#\" style=\"color: rgb(0, 0, 0);\">收藏本站</a>");
                 _dataRow18 = null;
             }
