@@ -235,6 +235,30 @@ namespace LordaTor.Tests
         }
 
         /// <summary>
+        /// 吧主审核会员申请页(user/checkboardmember.ashx?id=)只显示本吧申请的附言
+        /// </summary>
+        [Fact]
+        public void ManagerReadsApplicationTextOfOwnBoardsOnly()
+        {
+            int boardID = NewBoard();
+            int otherBoardID = NewBoard();
+            int managerID = 600000 + new System.Random().Next(1, 99999);
+            Assert.True(TAction.AddBoardManager(ref _message, boardID, managerID, "manager"), _message);
+            Assert.True(TAction.ApplyBoardMember(ref _message, boardID, "本吧的申请附言", managerID + 1, "user"), _message);
+            Assert.True(TAction.ApplyBoardMember(ref _message, otherBoardID, "他吧的申请附言", managerID + 1, "user"), _message);
+            Func<int, string> detail = id => Page("userserveraccountid", managerID, () =>
+            {
+                using (LordaTor.TieBa.Web.user.checkboardmember page = new LordaTor.TieBa.Web.user.checkboardmember(TestDb.Root, ""))
+                {
+                    page.QueryStringid = id.ToString();
+                    return page.GenerateActivePage().ToString();
+                }
+            });
+            Assert.Contains("本吧的申请附言", detail((int)TUtility.GetBoardMember(boardID, managerID + 1)["ID"]));
+            Assert.DoesNotContain("他吧的申请附言", detail((int)TUtility.GetBoardMember(otherBoardID, managerID + 1)["ID"]));
+        }
+
+        /// <summary>
         /// 后台权限设置页:吧名带撇号时,打开主题对话框的脚本字符串仍然完整
         /// </summary>
         [Fact]

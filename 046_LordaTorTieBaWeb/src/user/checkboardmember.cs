@@ -249,7 +249,7 @@ namespace LordaTor.TieBa.Web.user
             if (key != "boardid" && !String.IsNullOrEmpty(QueryStringboardid))
             {
                 isQuestionMarkAtTheEndOfBaseUrl = false;
-                baseUrl += "boardid=" + QueryStringboardid + "";
+                baseUrl += "boardid=" + HttpUtility.UrlEncode(QueryStringboardid) + "";
             }
             if (key != "selectpaging1order" && !String.IsNullOrEmpty(QueryStringselectpaging1order))
             {
@@ -871,7 +871,7 @@ namespace LordaTor.TieBa.Web.user
 <td><a href=""../user.ashx?id=");
             result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["UserID"].ToString());
             result.Append("\" target=\"_blank\">");
-            result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["UserName"].ToString());
+            result.Append(HttpUtility.HtmlEncode(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["UserName"].ToString()));
             result.Append(@"</a></td>
 <td>
 ");
@@ -981,7 +981,7 @@ namespace LordaTor.TieBa.Web.user
 <td><a href=""../user.ashx?id=");
             result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["UserID"].ToString());
             result.Append("\" target=\"_blank\">");
-            result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["UserName"].ToString());
+            result.Append(HttpUtility.HtmlEncode(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["UserName"].ToString()));
             result.Append(@"</a></td>
 <td>
 ");
@@ -1173,7 +1173,7 @@ namespace LordaTor.TieBa.Web.user
             Connection connection = _connectionhailitieba;
             string tableName = "BoardMember";
             string columnNames = "content";
-            string filterExpression = "ID=" + FieldValue.Int(connection.Type, int.Parse(QueryStringid)) + " and IsPassed=" + FieldValue.Bool(connection.Type, false) + "";
+            string filterExpression = "ID=" + FieldValue.Int(connection.Type, int.Parse(QueryStringid)) + " and IsPassed=" + FieldValue.Bool(connection.Type, false) + " and  BoardID in(" + FieldValue.Ints(connection.Type, (int[])CurrentContext.GetSession("enablemanageboardids")) + ")";
             string orderExpression = "";
             string keyColumnName = "ID";
             string sql = SqlString.SelectRow(connection.Type, tableName, columnNames, filterExpression, orderExpression, keyColumnName);
