@@ -801,7 +801,7 @@ namespace LordaTor.TieBa.Web.user {
 				if( ! _choose2IsBreak ) {
 					result.Append("<embed src=\"");
 					result.Append( HttpUtility.HtmlAttributeEncode( _selectPaging1.Value.Rows[ _selectPaging1Rows1RowIndex ]["MediaUrl"].ToString() ) );
-					result.Append("\" autostart=\"false\" wmode=\"opaque\" allowfullscreen=\"true\" allowscriptaccess=\"always\" pluginspage=\"http://www.macromedia.com/go/getflashplayer\"></embed>");
+					result.Append("\" autostart=\"false\" wmode=\"opaque\" allowfullscreen=\"true\" allowscriptaccess=\"never\" pluginspage=\"http://www.macromedia.com/go/getflashplayer\"></embed>");
 				}
 				result.Append("\r\n");
 				result.Append("\r\n<br/>\r\n");
