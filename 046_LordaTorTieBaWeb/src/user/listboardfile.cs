@@ -523,7 +523,7 @@ namespace LordaTor.TieBa.Web.user
 			if (!_actionResult && !string.IsNullOrEmpty(_message))
 			{
 			result.Append("\r\n<script>ShowMessageDialog(\"提示\",\"");
-			result.Append(_message);
+			result.Append(HttpUtility.JavaScriptStringEncode(_message));
 			result.Append("\");</script>\r\n");
 			}
 			result.Append("\r\n");
@@ -608,7 +608,7 @@ namespace LordaTor.TieBa.Web.user
 			result.Append("\r\n<h2 id=\"title\">");
 			result.Append(HtmlEncode1());
 			result.Append("吧/");
-			result.Append(_readTop1Path);
+			result.Append(HttpUtility.HtmlEncode(_readTop1Path));
 			result.Append("</h2><hr/>\r\n");
 			if (!string.IsNullOrEmpty(_readTop1Path))
 			{
@@ -726,7 +726,7 @@ namespace LordaTor.TieBa.Web.user
 			result.Append("\r\n<h2 id=\"title\">");
 			result.Append(HtmlEncode2());
 			result.Append("吧/");
-			result.Append(_readTop1Path);
+			result.Append(HttpUtility.HtmlEncode(_readTop1Path));
 			result.Append("</h2><hr/>\r\n");
 			if (!string.IsNullOrEmpty(_readTop1Path))
 			{
@@ -991,21 +991,21 @@ namespace LordaTor.TieBa.Web.user
 			result.Append("=");
 			result.Append(UrlEncode2());
 			result.Append("\" target=\"_self\" title=\"");
-			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 			result.Append("&#13;创建时间:");
 			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 			result.Append("&#13;\"><img src=\"../images/dir.gif\"/></a>\r\n</div>\r\n<span><input type=\"checkbox\" name=\"name\" value=\"");
-			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 			result.Append("/\"/><a href=\"");
 			result.Append(_pathUrl);
 			result.Append("=");
 			result.Append(UrlEncode3());
 			result.Append("\" target=\"_self\" title=\"");
-			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 			result.Append("&#13;创建时间:");
 			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 			result.Append("&#13;\">");
-			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 			result.Append("</a></span>\r\n</div>\r\n");
 			}
 			result.Append("\r\n");
@@ -1021,18 +1021,18 @@ namespace LordaTor.TieBa.Web.user
 			_choose1IsBreak = true;
 			result.Append("\r\n<a href=\"");
 			result.Append(_readTop1RootPath);
-			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString()));
 			result.Append("\" target=\"_blank\" title=\"");
-			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 			result.Append("&#13;创建时间:");
 			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 			result.Append("&#13;大小:");
 			result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
 			result.Append("\"><img src=\"");
 			result.Append(_readTop1RootPath);
-			result.Append(_readTop1Path);
+			result.Append(HttpUtility.HtmlEncode(_readTop1Path));
 			result.Append("icon/");
-			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 			result.Append("\"/></a>\r\n");
 			}
 			}
@@ -1044,9 +1044,9 @@ namespace LordaTor.TieBa.Web.user
 			_choose1IsBreak = true;
 			result.Append("\r\n<a href=\"");
 			result.Append(_readTop1RootPath);
-			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString()));
 			result.Append("\" target=\"_blank\" title=\"");
-			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 			result.Append("&#13;创建时间:");
 			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 			result.Append("&#13;大小:");
@@ -1062,9 +1062,9 @@ namespace LordaTor.TieBa.Web.user
 			_choose1IsBreak = true;
 			result.Append("\r\n<a href=\"");
 			result.Append(_readTop1RootPath);
-			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString()));
 			result.Append("\" target=\"_blank\" title=\"");
-			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 			result.Append("&#13;创建时间:");
 			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 			result.Append("&#13;大小:");
@@ -1080,9 +1080,9 @@ namespace LordaTor.TieBa.Web.user
 			_choose1IsBreak = true;
 			result.Append("\r\n<a href=\"");
 			result.Append(_readTop1RootPath);
-			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString()));
 			result.Append("\" target=\"_blank\" title=\"");
-			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 			result.Append("&#13;创建时间:");
 			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 			result.Append("&#13;大小:");
@@ -1096,9 +1096,9 @@ namespace LordaTor.TieBa.Web.user
 			_choose1IsBreak = true;
 			result.Append("\r\n<a href=\"");
 			result.Append(_readTop1RootPath);
-			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString()));
 			result.Append("\" target=\"_blank\" title=\"");
-			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 			result.Append("&#13;创建时间:");
 			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 			result.Append("&#13;大小:");
@@ -1110,9 +1110,9 @@ namespace LordaTor.TieBa.Web.user
 			{
 			result.Append("\r\n<a href=\"");
 			result.Append(_readTop1RootPath);
-			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString()));
 			result.Append("\" target=\"_blank\" title=\"");
-			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 			result.Append("&#13;创建时间:");
 			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 			result.Append("&#13;大小:");
@@ -1121,18 +1121,18 @@ namespace LordaTor.TieBa.Web.user
 			}
 			result.Append("\r\n");
 			result.Append("\r\n</div>\r\n<span><input type=\"checkbox\" name=\"name\" value=\"");
-			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 			result.Append("\"/><a href=\"");
 			result.Append(_readTop1RootPath);
-			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString()));
 			result.Append("\" target=\"_blank\" title=\"");
-			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 			result.Append("&#13;创建时间:");
 			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 			result.Append("&#13;大小:");
 			result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
 			result.Append("\">");
-			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 			result.Append("</a></span>\r\n</div>\r\n");
 			}
 			result.Append("\r\n");
