@@ -685,7 +685,7 @@ string getRowSql = SqlString.SelectRow(connection.Type,table,columns,whereClause
 				if(_selectPaging1.PageCount > 1)
 				{
 					result.Append("" + "\r\n");
-					if(_selectPaging1.PageNo != 1 && _selectPaging1.PageCount > 10)
+					if(_selectPaging1.PageNo != 1)
 					{
 						result.Append("" + "\r\n" + "<a href=\"");
 						result.Append(GetUrl("selectpaging1pageno","1"));
@@ -695,7 +695,7 @@ string getRowSql = SqlString.SelectRow(connection.Type,table,columns,whereClause
 						);
 					}
 					result.Append("" + "\r\n");
-					if(_selectPaging1.PageCount != _selectPaging1.PageNo && _selectPaging1.PageCount > 10)
+					if(_selectPaging1.PageCount != _selectPaging1.PageNo)
 					{
 						result.Append("" + "\r\n" + "<a href=\"");
 						result.Append(GetUrl("selectpaging1pageno",_selectPaging1.NextPageNo.ToString()));
