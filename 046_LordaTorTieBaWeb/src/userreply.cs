@@ -736,12 +736,12 @@ namespace LordaTor.TieBa.Web
 					_dataPaging1Rows1RowIndex++;
 				}
 				result.Append("\r\n</ul>\r\n<div class=\"pager\">\r\n");
-				// Page links appear only when there are more than 10 pages. First and previous are
+				// Page links appear only when there is more than one page. First and previous are
 				// left out on page 1, next and last on the final page.
 				if (_dataPaging1.PageCount > 1)
 				{
 					result.Append("\r\n");
-					if (_dataPaging1.PageNo != 1 && _dataPaging1.PageCount > 10)
+					if (_dataPaging1.PageNo != 1)
 					{
 						result.Append("\r\n<a href=\"");
 						result.Append(GetUrl("pageno", "1"));
@@ -750,7 +750,7 @@ namespace LordaTor.TieBa.Web
 						result.Append("\">上一页</a>\r\n");
 					}
 					result.Append("\r\n");
-					if (_dataPaging1.PageCount != _dataPaging1.PageNo && _dataPaging1.PageCount > 10)
+					if (_dataPaging1.PageCount != _dataPaging1.PageNo)
 					{
 						result.Append("\r\n<a href=\"");
 						result.Append(GetUrl("pageno", _dataPaging1.NextPageNo.ToString()));
