@@ -779,7 +779,7 @@ namespace LordaTor.TieBa.Web
 
                     #region If File10
 
-                    if (_dataPaging1.PageNo != 1 && _dataPaging1.PageCount > 10)
+                    if (_dataPaging1.PageNo != 1)
                     {
                         result.Append("\r\n<a href=\"");
                         result.Append(GetUrl("pageno", "1"));
@@ -796,7 +796,7 @@ namespace LordaTor.TieBa.Web
 
                     #region If File11
 
-                    if (_dataPaging1.PageCount != _dataPaging1.PageNo && _dataPaging1.PageCount > 10)
+                    if (_dataPaging1.PageCount != _dataPaging1.PageNo)
                     {
                         result.Append("\r\n<a href=\"");
                         result.Append(GetUrl("pageno", _dataPaging1.NextPageNo.ToString()));
