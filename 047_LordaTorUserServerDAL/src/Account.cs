@@ -146,10 +146,11 @@ namespace LordaTor.UserServer.DAL
                 "AccountName=" + FieldValue.String(conn.Type, accountName), "", "ID");
             int id = conn.SelectInt(cmdText);
 
-            // This write to the shared dictionary happens outside the lock. It also runs even if
+            // This write to the shared dictionary happens under the lock. It also runs even if
             // the surrounding transaction is later rolled back, leaving the cache ahead of the
             // table.
-            _dataIndex.Add(id, createDate);
+            lock (_dataLock)
+                _dataIndex.Add(id, createDate);
 
             return id;
         }
@@ -368,7 +369,8 @@ namespace LordaTor.UserServer.DAL
             // not present is harmless.
             int result = conn.Delete(cmdText);
 
-            _dataIndex.Remove(id);
+            lock (_dataLock)
+                _dataIndex.Remove(id);
 
             return result;
         }
@@ -381,9 +383,12 @@ namespace LordaTor.UserServer.DAL
             // Every listed ID leaves the cache, even ones that matched no row.
             int result = conn.Delete(cmdText);
 
-            for (int i = 0; i < ids.Length; i++)
+            lock (_dataLock)
             {
-                _dataIndex.Remove(ids[i]);
+                for (int i = 0; i < ids.Length; i++)
+                {
+                    _dataIndex.Remove(ids[i]);
+                }
             }
 
             return result;
@@ -410,7 +415,8 @@ namespace LordaTor.UserServer.DAL
             // Answers only from the in-memory index, so rows added outside this class after the
             // load are not seen.
             Load();
-            return _dataIndex.ContainsKey(id);
+            lock (_dataLock)
+                return _dataIndex.ContainsKey(id);
         }
         #endregion
 
@@ -427,7 +433,8 @@ namespace LordaTor.UserServer.DAL
         {
             // Throws KeyNotFoundException when the ID is not in the cache.
             Load();
-            return _dataIndex[id];
+            lock (_dataLock)
+                return _dataIndex[id];
         }
 
         public int GetID(string accountName)
