@@ -265,7 +265,7 @@ if (string.IsNullOrEmpty(CurrentContext.GetApplicationString("adminserverfirstcl
 {
 HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("adminserverfirstclienturl") + "adminclient.ashx?_action=login&data=" + dataExy + "&backurl=" + System.Web.HttpUtility.UrlEncode(QueryStringbackurl == null ? null : new Uri(HttpContext.Current.Request.Url, QueryStringbackurl).AbsoluteUri));
 }
-else if (string.IsNullOrEmpty(QueryStringbackurl) == false && IsWebUrl(QueryStringbackurl))
+else if (string.IsNullOrEmpty(QueryStringbackurl) == false && IsWebUrl(QueryStringbackurl) && CurrentContext.IsLocalUrl(QueryStringbackurl))
 {
 HttpContext.Current.Response.Redirect(QueryStringbackurl);
 }
@@ -319,7 +319,7 @@ if (string.IsNullOrEmpty(CurrentContext.GetApplicationString("adminserverfirstcl
 {
 HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("adminserverfirstclienturl") + "adminclient.ashx?_action=exit&backurl=" + System.Web.HttpUtility.UrlEncode(QueryStringbackurl == null ? null : new Uri(HttpContext.Current.Request.Url, QueryStringbackurl).AbsoluteUri));
 }
-else if (string.IsNullOrEmpty(QueryStringbackurl) == false && IsWebUrl(QueryStringbackurl))
+else if (string.IsNullOrEmpty(QueryStringbackurl) == false && IsWebUrl(QueryStringbackurl) && CurrentContext.IsLocalUrl(QueryStringbackurl))
 {
 HttpContext.Current.Response.Redirect(QueryStringbackurl);
 }

@@ -186,7 +186,7 @@ namespace LordaTor.UserServer.Web
 						if(!string.IsNullOrEmpty(LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverfirstclienturl"))){
 							HttpContext.Current.Response.Redirect(LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverfirstclienturl")+"userclient.ashx?_action=login&data="+data+"&backurl="+HttpUtility.UrlEncode(QueryStringbackurl));
 						}else{
-							if(!string.IsNullOrEmpty(QueryStringbackurl))HttpContext.Current.Response.Redirect(QueryStringbackurl);
+							if(!string.IsNullOrEmpty(QueryStringbackurl)&&LordaTor.WebUtility.CurrentContext.IsLocalUrl(QueryStringbackurl))HttpContext.Current.Response.Redirect(QueryStringbackurl);
 							else HttpContext.Current.Response.End();
 						}
 					}
@@ -227,7 +227,8 @@ namespace LordaTor.UserServer.Web
 					}
 					else if(!string.IsNullOrEmpty(QueryStringbackurl))
 					{
-						HttpContext.Current.Response.Redirect(QueryStringbackurl);
+						if(LordaTor.WebUtility.CurrentContext.IsLocalUrl(QueryStringbackurl))HttpContext.Current.Response.Redirect(QueryStringbackurl);
+						else HttpContext.Current.Response.End();
 					}
 					break;
 			}

@@ -72,6 +72,25 @@ namespace LordaTor.WebUtility
         }
 
         /// <summary>
+        /// 返回地址是否在本主机，或登录 cookie 所在域(主机名的最后两段)中的其他程序：相对地址，或 http/https 的这些主机
+        /// </summary>
+        public static bool IsLocalUrl(string value)
+        {
+            if (string.IsNullOrEmpty(value) || value[0] == '\\' || value.IndexOfAny(new char[] { '\t', '\r', '\n' }) >= 0) return false;
+            if (value[0] == '/') return value.Length == 1 || (value[1] != '/' && value[1] != '\\');
+            System.Uri uri;
+            if (System.Uri.TryCreate(value, System.UriKind.Absolute, out uri))
+            {
+                if (uri.Scheme != System.Uri.UriSchemeHttp && uri.Scheme != System.Uri.UriSchemeHttps) return false;
+                System.Uri url = HttpContext.Current.Request.Url;
+                string[] hosts = url.Host.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries);
+                string domain = url.HostNameType == System.UriHostNameType.Dns && hosts.Length > 1 ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : null;
+                return string.Equals(uri.Host, url.Host, System.StringComparison.OrdinalIgnoreCase) || (domain != null && ("." + uri.Host).EndsWith(domain, System.StringComparison.OrdinalIgnoreCase));
+            }
+            return System.Uri.TryCreate(value, System.UriKind.Relative, out uri);
+        }
+
+        /// <summary>
         /// 写入 Session 变量
         /// </summary>
         public static void WriteSession(string key, object value)
