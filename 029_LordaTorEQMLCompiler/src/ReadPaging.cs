@@ -497,8 +497,7 @@ namespace LordaTor.EQMLCompiler
                 if (string.IsNullOrEmpty(ftpHost))
                 {
                     // Local folders are read through the physical root path. FTP reads use the
-                    // logical root path, and for a runtime host, the ftprootpath value is prefixed
-                    // to it.
+                    // logical root path with the ftprootpath value prefixed to it.
                     OUT.ExtraText.Append("            this._" + IN.ID + " = LordaTor.IOUtility.Directory.ReadPaging("
                                 + "this._" + IN.ID + "PhysicalRootPath, this._" + IN.ID + "Path, "
                                 + "isReadChild, isGetDirectoryInfo, isGetFileInfo, name, content, extension, "
@@ -510,7 +509,7 @@ namespace LordaTor.EQMLCompiler
                 else if (TagExpander.IsWholeTag(ftpHost) == false && TagExpander.HasTemplateTokens(ftpHost) == false)
                 {
                     OUT.ExtraText.Append("            this._" + IN.ID + " = new LordaTor.NetUtility.Ftp(ftpHost, ftpUserName, ftpPassword).ReadPaging("
-                                + "this._" + IN.ID + "RootPath, this._" + IN.ID + "Path, "
+                                + "ftpRootPath + this._" + IN.ID + "RootPath, this._" + IN.ID + "Path, "
                                 + "isReadChild, isGetDirectoryInfo, isGetFileInfo, name, content, extension, "
                                 + "minCreationTime, maxCreationTime, minLastWriteTime, maxLastWriteTime, minLastAccessTime, maxLastAccessTime, "
                                 + "minLength, maxLength, "
