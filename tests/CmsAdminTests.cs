@@ -146,6 +146,24 @@ namespace LordaTor.Tests
             Assert.Equal("upload/photo2/", FUtility.GetServer(siteID, id)["RootPath"]);
             Assert.True(FAction.DeleteServer(ref _message, siteID, id), _message);
             Assert.Null(FUtility.GetServer(siteID, id));
+
+            // 本站页面里，另一主机上的服务器给出完整地址
+            Assert.True(FAction.AddServer(ref _message, siteID, "图片主机", 3, 3, "", "", "", "photo/", 3, "http://img.example.com/photo/"), _message);
+            int imageID = System.Convert.ToInt32(FUtility.GetServerTop(siteID, 0).Rows.Cast<DataRow>().Single(r => (string)r["FullName"] == "图片主机")["ID"]);
+            int thread = System.Threading.Thread.CurrentThread.ManagedThreadId;
+            LordaTor.CMS.DAL.Site.CurrentSiteID[thread] = siteID;
+            LordaTor.CMS.DAL.Site.CurrentHomePath[thread] = "";
+            LordaTor.CMS.DAL.Site.CurrentIsWapPage[thread] = false;
+            try
+            {
+                Assert.Equal("http://img.example.com/photo/", new LordaTor.FileServer.DAL.Server().GetUrl(siteID, imageID));
+            }
+            finally
+            {
+                LordaTor.CMS.DAL.Site.CurrentSiteID.Remove(thread);
+                LordaTor.CMS.DAL.Site.CurrentHomePath.Remove(thread);
+                LordaTor.CMS.DAL.Site.CurrentIsWapPage.Remove(thread);
+            }
         }
 
         [Fact]

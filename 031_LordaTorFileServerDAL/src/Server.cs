@@ -14,8 +14,8 @@ namespace LordaTor.FileServer.DAL
     public class Server
     {
         /// <summary>
-        /// Guards the first load of a site's cache. Writes after the load (Add, Delete,
-        /// DeleteBySiteID) do not take this lock.
+        /// Guards the first load of a site's cache and every later write (Add, Delete,
+        /// DeleteBySiteID). Writes publish new map copies, so readers never see a map change.
         /// </summary>
         static object _dataLock = new object();
 
@@ -28,12 +28,12 @@ namespace LordaTor.FileServer.DAL
         /// Per site, records sorted by ID. GetTop and the name lookups walk this in ascending ID
         /// order.
         /// </summary>
-        static Dictionary<int, SortedList<int, LordaTor.FileServer.DAL.Model.Server>> _data = new Dictionary<int, SortedList<int, LordaTor.FileServer.DAL.Model.Server>>();
+        static volatile Dictionary<int, SortedList<int, LordaTor.FileServer.DAL.Model.Server>> _data = new Dictionary<int, SortedList<int, LordaTor.FileServer.DAL.Model.Server>>();
         /// <summary>
         /// Per site, records keyed by ID for direct lookup. It holds the same model objects as
         /// _data, so an edit through one map is seen in the other.
         /// </summary>
-        static Dictionary<int, Dictionary<int, LordaTor.FileServer.DAL.Model.Server>> _dataIndex = new Dictionary<int, Dictionary<int, LordaTor.FileServer.DAL.Model.Server>>();
+        static volatile Dictionary<int, Dictionary<int, LordaTor.FileServer.DAL.Model.Server>> _dataIndex = new Dictionary<int, Dictionary<int, LordaTor.FileServer.DAL.Model.Server>>();
 
         /// <summary>
         /// Zero means no transaction. Any other value makes connections come from the pool bound to
@@ -73,13 +73,14 @@ namespace LordaTor.FileServer.DAL
 
             }
             //如果不在同一个站点，返回绝对地址
+            string absolutePath = toPath;
             fromPath = fromPath.Substring(fromPath.IndexOf("//") + 2);
             toPath = toPath.Substring(toPath.IndexOf("//") + 2);
             // Compares the host part up to and including the first '/'. A different host returns
-            // the target with its scheme removed, not a relative path.
+            // the full target address, not a relative path.
             if (fromPath.Substring(0, fromPath.IndexOf('/') + 1) != toPath.Substring(0, toPath.IndexOf('/') + 1))
             {
-                return toPath;
+                return absolutePath;
             }
 
             string result = homePath;
@@ -192,6 +193,25 @@ namespace LordaTor.FileServer.DAL
             return siteDAL.Exists(siteID);
         }
 
+        // 调用方须持有 _dataLock；null 表示移除该站点
+        private static void Publish(int siteID, SortedList<int, LordaTor.FileServer.DAL.Model.Server> siteData, Dictionary<int, LordaTor.FileServer.DAL.Model.Server> siteIndex)
+        {
+            Dictionary<int, SortedList<int, LordaTor.FileServer.DAL.Model.Server>> data = new Dictionary<int, SortedList<int, LordaTor.FileServer.DAL.Model.Server>>(_data);
+            Dictionary<int, Dictionary<int, LordaTor.FileServer.DAL.Model.Server>> dataIndex = new Dictionary<int, Dictionary<int, LordaTor.FileServer.DAL.Model.Server>>(_dataIndex);
+            if (siteIndex == null)
+            {
+                data.Remove(siteID);
+                dataIndex.Remove(siteID);
+            }
+            else
+            {
+                data[siteID] = siteData;
+                dataIndex[siteID] = siteIndex;
+            }
+            _data = data;
+            _dataIndex = dataIndex;
+        }
+
         /// <summary>
         /// Double-checked load, so a site's table is read from the database once per process. For a
         /// positive site that does not exist, nothing is cached, and callers that then index
@@ -265,8 +285,7 @@ namespace LordaTor.FileServer.DAL
                                 }
                                 dataTable.Dispose();
                             }
-                            _data.Add(siteID, servers);
-                            _dataIndex.Add(siteID, serverIndex);
+                            Publish(siteID, servers, serverIndex);
                         }
                         catch (Exception ex)
                         {
@@ -384,8 +403,7 @@ namespace LordaTor.FileServer.DAL
                                     connection.CreateTable(sqlCreate.ToString());
                                 }
                                 // The new table is empty, so the site is cached with no records.
-                                _data.Add(siteID, new SortedList<int, LordaTor.FileServer.DAL.Model.Server>());
-                                _dataIndex.Add(siteID, new Dictionary<int, LordaTor.FileServer.DAL.Model.Server>());
+                                Publish(siteID, new SortedList<int, LordaTor.FileServer.DAL.Model.Server>(), new Dictionary<int, LordaTor.FileServer.DAL.Model.Server>());
                             }
                             else
                             {
@@ -460,8 +478,14 @@ namespace LordaTor.FileServer.DAL
 
             // The stored model keeps the original URL in the database but the lower-cased URL in
             // the cache.
-            _dataIndex[siteID].Add(model.ID, model);
-            _data[siteID].Add(model.ID, model);
+            lock (_dataLock)
+            {
+                Dictionary<int, LordaTor.FileServer.DAL.Model.Server> siteIndex = new Dictionary<int, LordaTor.FileServer.DAL.Model.Server>(_dataIndex[siteID]);
+                SortedList<int, LordaTor.FileServer.DAL.Model.Server> siteData = new SortedList<int, LordaTor.FileServer.DAL.Model.Server>(_data[siteID]);
+                siteIndex.Add(model.ID, model);
+                siteData.Add(model.ID, model);
+                Publish(siteID, siteData, siteIndex);
+            }
         }
 
         //更新一条记录
@@ -527,10 +551,16 @@ namespace LordaTor.FileServer.DAL
             Connection connection = GetConnection(siteID);
             string deleteString = SqlString.Delete(connection.Type, siteID >= 1 ? "FileServer" + siteID : "FileServer", "ID=" + FieldValue.Int(connection.Type, id));
             int result = connection.Delete(deleteString);
-            if (_dataIndex[siteID].ContainsKey(id))
+            lock (_dataLock)
             {
-                _dataIndex[siteID].Remove(id);
-                _data[siteID].Remove(id);
+                if (_dataIndex[siteID].ContainsKey(id))
+                {
+                    Dictionary<int, LordaTor.FileServer.DAL.Model.Server> siteIndex = new Dictionary<int, LordaTor.FileServer.DAL.Model.Server>(_dataIndex[siteID]);
+                    SortedList<int, LordaTor.FileServer.DAL.Model.Server> siteData = new SortedList<int, LordaTor.FileServer.DAL.Model.Server>(_data[siteID]);
+                    siteIndex.Remove(id);
+                    siteData.Remove(id);
+                    Publish(siteID, siteData, siteIndex);
+                }
             }
             return result;
         }
@@ -544,8 +574,10 @@ namespace LordaTor.FileServer.DAL
             Connection connection = GetConnection(siteID);
             string dropTableString = SqlString.DropTable(connection.Type, siteID >= 1 ? "FileServer" + siteID : "FileServer");
             connection.DropTable(dropTableString);
-            _dataIndex.Remove(siteID);
-            _data.Remove(siteID);
+            lock (_dataLock)
+            {
+                Publish(siteID, null, null);
+            }
         }
 
         //是否存在记录
