@@ -851,7 +851,7 @@ namespace LordaTor.TieBa.Web.user
 			result.Append("\r\n<tr>\r\n<td class=\"title\"><a href=\"../user.ashx?id=");
 			result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 			result.Append("\" target=\"_blank\">");
-			result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["AccountName"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["AccountName"].ToString()));
 			result.Append("</a></td>\r\n<td>");
 			result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["Sex"].ToString());
 			result.Append("</td>\r\n<td>\r\n");
@@ -980,7 +980,7 @@ namespace LordaTor.TieBa.Web.user
 			result.Append("\r\n<tr class=\"thread_alt\">\r\n<td class=\"title\"><a href=\"../user.ashx?id=");
 			result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 			result.Append("\" target=\"_blank\">");
-			result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["AccountName"].ToString());
+			result.Append(HttpUtility.HtmlEncode(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["AccountName"].ToString()));
 			result.Append("</a></td>\r\n<td>");
 			result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["Sex"].ToString());
 			result.Append("</td>\r\n<td>\r\n");
