@@ -1529,7 +1529,7 @@ namespace LordaTor.TieBa.Web.admin
         private string HtmlEncode2()
         {
             StringBuilder html=new StringBuilder();html.Append(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["BoardName"].ToString());
-            return HttpUtility.HtmlEncode(html.ToString());
+            return HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(html.ToString()));
         }
         private string HtmlEncode3()
         {
@@ -1544,12 +1544,12 @@ namespace LordaTor.TieBa.Web.admin
         private string HtmlEncode5()
         {
             StringBuilder html=new StringBuilder();html.Append(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["BoardName"].ToString());
-            return HttpUtility.HtmlEncode(html.ToString());
+            return HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(html.ToString()));
         }
         private string HtmlEncode6()
         {
             StringBuilder html=new StringBuilder();html.Append(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["BoardName"].ToString());
-            return HttpUtility.HtmlEncode(html.ToString());
+            return HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(html.ToString()));
         }
         private void DataPaging1Rows1Row2(StringBuilder result)
         {
@@ -1748,7 +1748,7 @@ namespace LordaTor.TieBa.Web.admin
         private string HtmlEncode7()
         {
             StringBuilder html=new StringBuilder();html.Append(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["BoardName"].ToString());
-            return HttpUtility.HtmlEncode(html.ToString());
+            return HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(html.ToString()));
         }
         private string HtmlEncode8()
         {
@@ -1763,12 +1763,12 @@ namespace LordaTor.TieBa.Web.admin
         private string HtmlEncode10()
         {
             StringBuilder html=new StringBuilder();html.Append(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["BoardName"].ToString());
-            return HttpUtility.HtmlEncode(html.ToString());
+            return HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(html.ToString()));
         }
         private string HtmlEncode11()
         {
             StringBuilder html=new StringBuilder();html.Append(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["BoardName"].ToString());
-            return HttpUtility.HtmlEncode(html.ToString());
+            return HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(html.ToString()));
         }
         private void DataPaging1PagingNo1(StringBuilder result)
         {
