@@ -923,7 +923,7 @@ namespace LordaTor.TieBa.Web.admin
         private string HtmlEncode2(){
             StringBuilder strBld = new StringBuilder();
             strBld.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["Title"].ToString());
-            return HttpUtility.HtmlEncode(strBld.ToString());
+            return HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(strBld.ToString()));
         }
         private string HtmlEncode3(){
             StringBuilder strBld = new StringBuilder();
@@ -948,7 +948,7 @@ namespace LordaTor.TieBa.Web.admin
         private string HtmlEncode4(){
             StringBuilder strBld = new StringBuilder();
             strBld.Append(_dataRow1["BoardName"].ToString());
-            return HttpUtility.HtmlEncode(strBld.ToString());
+            return HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(strBld.ToString()));
         }
         private string HtmlEncode5(){
             StringBuilder strBld = new StringBuilder();
@@ -1080,7 +1080,7 @@ namespace LordaTor.TieBa.Web.admin
         private string HtmlEncode6(){
             StringBuilder strBld = new StringBuilder();
             strBld.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["Title"].ToString());
-            return HttpUtility.HtmlEncode(strBld.ToString());
+            return HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(strBld.ToString()));
         }
         private string HtmlEncode7(){
             StringBuilder strBld = new StringBuilder();
@@ -1105,7 +1105,7 @@ namespace LordaTor.TieBa.Web.admin
         private string HtmlEncode8(){
             StringBuilder strBld = new StringBuilder();
             strBld.Append(_dataRow2["BoardName"].ToString());
-            return HttpUtility.HtmlEncode(strBld.ToString());
+            return HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(strBld.ToString()));
         }
         private string HtmlEncode9(){
             StringBuilder strBld = new StringBuilder();
