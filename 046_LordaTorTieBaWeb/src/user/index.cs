@@ -293,7 +293,7 @@ result.Append ("</td>\r\n<td>");
 result.Append ("</td>\r\n<td><a href=\"#\" onclick=\"ListTopic(");
 				result.Append (id);
 result.Append (",'");
-				result.Append (name);
+				result.Append (HttpUtility.HtmlEncode (HttpUtility.JavaScriptStringEncode (_dataRow2 ["BoardName"].ToString ())));
 result.Append ("');return false;\">主题</a> | <a href=\"#\" onclick=\"ListBoardMember(");
 				result.Append (id);
 result.Append (");return false;\">会员</a> | <a href=\"#\" onclick=\"ListBoardFile(");
