@@ -952,7 +952,7 @@ namespace LordaTor.TieBa.Web.admin
                 {
                     result.Append(@"<embed src=""");
                     result.Append(HttpUtility.HtmlEncode(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["MediaUrl"].ToString()));
-                    result.Append(@""" autostart=""false"" wmode=""opaque"" allowfullscreen=""true"" allowscriptaccess=""always"" pluginspage=""http://www.macromedia.com/go/getflashplayer""></embed>");
+                    result.Append(@""" autostart=""false"" wmode=""opaque"" allowfullscreen=""true"" allowscriptaccess=""never"" pluginspage=""http://www.macromedia.com/go/getflashplayer""></embed>");
                 }
                 result.Append(@"
 ");
