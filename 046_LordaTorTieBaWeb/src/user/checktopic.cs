@@ -963,7 +963,7 @@ result.Append ("\r\n");
 		if (!_choose4IsBreak) {
 result.Append ("<embed src=\"");
 			result.Append (HttpUtility.HtmlAttributeEncode (_selectRow1["MediaUrl"].ToString ()));
-result.Append ("\" autostart=\"false\" wmode=\"opaque\" allowfullscreen=\"true\" allowscriptaccess=\"always\" pluginspage=\"http://www.macromedia.com/go/getflashplayer\"></embed>");
+result.Append ("\" autostart=\"false\" wmode=\"opaque\" allowfullscreen=\"true\" allowscriptaccess=\"never\" pluginspage=\"http://www.macromedia.com/go/getflashplayer\"></embed>");
 		}
 result.Append ("\r\n");
 result.Append ("\r\n<br/>\r\n");
