@@ -319,5 +319,18 @@ namespace LordaTor.Tests
                 Assert.Contains("您需要先登录", html);
             }
         }
+
+        [Fact]
+        public void EliteTopicAwaitingReviewIsListedOnlyOncePassed()
+        {
+            int boardID = NewBoard();
+            Assert.True(TAction.OpenBoardCheckTopic(ref _message, boardID), _message);
+            int topicID = NewTopic(boardID, NewName("精"), null, 0);
+            Assert.True(TAction.EliteTopic(ref _message, topicID), _message);
+            Assert.False(Contains(TUtility.GetEliteTopicPaging(boardID, true, 50, 1), topicID));
+            Assert.True(TAction.PassTopic(ref _message, topicID), _message);
+            Assert.True(LordaTor.Convert.ToBool(Row("Topic", "IsPassed", "ID=" + topicID)["IsPassed"]));
+            Assert.True(Contains(TUtility.GetEliteTopicPaging(boardID, true, 50, 1), topicID));
+        }
     }
 }

@@ -333,6 +333,8 @@ namespace LordaTor.TieBa.DAL
             item.LowerTitle = title.ToLower();
             item.UserID = userID;
 
+            lock (_dataLock)
+            {
             _dataIndex.Add(item.ID, item);
 
             // The same index rules as in Load are repeated here. A change to either place must be
@@ -422,6 +424,7 @@ namespace LordaTor.TieBa.DAL
             }
 
             return item.ID;
+            }
         }
 
         /// <summary>
@@ -441,6 +444,7 @@ namespace LordaTor.TieBa.DAL
             // the new value. The in-memory shift below then applies it a second time.
             Load();
 
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 // GetBoardID throws when the id is unknown, which the ContainsKey test above rules
@@ -476,6 +480,8 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
+            lock (_dataLock)
+            {
             int id = 0;
             int index = 0;
             double boardTopNumber = 0;
@@ -495,6 +501,7 @@ namespace LordaTor.TieBa.DAL
             }
 
             return num;
+            }
         }
 
         /// <summary>
@@ -512,6 +519,7 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id) && _topDataIndex.ContainsValue(_dataIndex[id]))
             {
                 int index = _topDataIndex.IndexOfValue(_dataIndex[id]);
@@ -538,6 +546,8 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
+            lock (_dataLock)
+            {
             int id = 0;
             int index = 0;
             double topNumber = 0;
@@ -553,6 +563,7 @@ namespace LordaTor.TieBa.DAL
             }
 
             return num;
+            }
         }
 
         /// <summary>
@@ -570,6 +581,7 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 int boardID = GetBoardID(id);
@@ -615,6 +627,7 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id) && _topDataIndex.ContainsValue(_dataIndex[id]))
             {
                 int index = _topDataIndex.IndexOfValue(_dataIndex[id]);
@@ -641,6 +654,7 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 Model.Topic item = _dataIndex[id];
@@ -715,6 +729,7 @@ namespace LordaTor.TieBa.DAL
 
             // Unpassed topics are also added to the link list here, unlike in Load and Add, which
             // index only passed topics.
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 int boardID = _dataIndex[id].BoardID;
@@ -754,6 +769,7 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 int boardID = _dataIndex[id].BoardID;
@@ -795,6 +811,7 @@ namespace LordaTor.TieBa.DAL
 
             // The cached Model.Topic.ImageUrl is not changed here. A value already cached by the
             // image listing methods stays as it was.
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 int boardID = _dataIndex[id].BoardID;
@@ -834,8 +851,10 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
+            lock (_dataLock)
+            {
             int boardID = GetBoardID(id);
-            if (isElite)
+            if (isElite && _dataIndex[id].IsPassed)
             {
                 if (!_boardEliteDataIndex.ContainsKey(boardID))
                 {
@@ -853,6 +872,7 @@ namespace LordaTor.TieBa.DAL
             }
 
             return num;
+            }
         }
 
         /// <summary>
@@ -870,6 +890,7 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].IsOpened = isOpened;
@@ -893,6 +914,7 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 Model.Topic item = _dataIndex[id];
@@ -1000,6 +1022,7 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
+            lock (_dataLock)
             if (isPassed)
             {
                 // Full rows for all ids are read in one query, so the per-topic flags come from
@@ -1106,8 +1129,10 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
+            lock (_dataLock)
+            {
             int boardID = GetBoardID(id);
-            if (isRecommended)
+            if (isRecommended && _dataIndex[id].IsPassed)
             {
                 if (!_boardRecommendedDataIndex.ContainsKey(boardID))
                 {
@@ -1125,6 +1150,7 @@ namespace LordaTor.TieBa.DAL
             }
 
             return num;
+            }
         }
 
         /// <summary>
@@ -1186,6 +1212,7 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 Model.Topic item = _dataIndex[id];
@@ -1230,6 +1257,7 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 Model.Topic item = _dataIndex[id];
@@ -1306,6 +1334,8 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
+            lock (_dataLock)
+            {
             int id = 0;
             Model.Topic item = null;
             int index = 0;
@@ -1369,6 +1399,7 @@ namespace LordaTor.TieBa.DAL
             }
 
             return num;
+            }
         }
 
         /// <summary>
@@ -1382,6 +1413,8 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
+            lock (_dataLock)
+            {
             _boardMediaDataIndex.Remove(boardID);
             _boardImageDataIndex.Remove(boardID);
             _boardLinkDataIndex.Remove(boardID);
@@ -1441,6 +1474,7 @@ namespace LordaTor.TieBa.DAL
             _boardDataIndex.Remove(boardID);
 
             return num;
+            }
         }
         #endregion
 
@@ -1452,6 +1486,7 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 return true;
@@ -1472,6 +1507,7 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 int boardID = _dataIndex[id].BoardID;
@@ -1495,6 +1531,7 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
             if (_boardTopDataIndex.ContainsKey(boardID))
             {
                 // Raising the bound by one lets the whole number pass with its ID fraction. With
@@ -1519,6 +1556,8 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
+            {
             maxTopNumber++;
             for (int index = _topDataIndex.Count - 1; index > -1; index--)
             {
@@ -1529,6 +1568,7 @@ namespace LordaTor.TieBa.DAL
             }
 
             return false;
+            }
         }
         #endregion
 
@@ -1543,6 +1583,8 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
+            {
             if (_boardTopDataIndex.ContainsKey(boardID))
             {
                 maxBoardTopNumber++;
@@ -1559,6 +1601,7 @@ namespace LordaTor.TieBa.DAL
             // maxBoardTopNumber has already been raised by one here, so the message shows one more
             // than the caller passed.
             throw new Exception("不存在 BoardID=" + boardID + ",BoardTopNumber<=" + maxBoardTopNumber + " 的记录");
+            }
         }
 
         /// <summary>
@@ -1568,6 +1611,8 @@ namespace LordaTor.TieBa.DAL
         public int GetMaxTopNumber(int maxTopNumber)
         {
             Load();
+            lock (_dataLock)
+            {
             maxTopNumber++;
             for (int index = _topDataIndex.Count - 1; index > -1; index--)
             {
@@ -1578,6 +1623,7 @@ namespace LordaTor.TieBa.DAL
             }
 
             throw new Exception("不存在 TopNumber<=" + maxTopNumber + " 的记录");
+            }
         }
         #endregion
 
@@ -1590,6 +1636,7 @@ namespace LordaTor.TieBa.DAL
             Load();
 
             // The Dictionary indexer throws KeyNotFoundException for an id that is not loaded.
+            lock (_dataLock)
             return _dataIndex[id].BoardID;
         }
 
@@ -1619,6 +1666,8 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
+            {
             Model.Topic item = _dataIndex[id];
             if (_boardTopDataIndex.ContainsKey(item.BoardID))
             {
@@ -1636,6 +1685,7 @@ namespace LordaTor.TieBa.DAL
             {
                 return Int32.MaxValue;
             }
+            }
         }
 
         /// <summary>
@@ -1645,6 +1695,8 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
+            {
             Model.Topic item = _dataIndex[id];
             if (_boardImageDataIndex.ContainsKey(item.BoardID) && _boardImageDataIndex[item.BoardID].ContainsKey(id))
             {
@@ -1652,6 +1704,7 @@ namespace LordaTor.TieBa.DAL
             }
 
             return false;
+            }
         }
 
         /// <summary>
@@ -1661,6 +1714,8 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
+            {
             Model.Topic item = _dataIndex[id];
             if (_boardLinkDataIndex.ContainsKey(item.BoardID) && _boardLinkDataIndex[item.BoardID].ContainsKey(id))
             {
@@ -1668,6 +1723,7 @@ namespace LordaTor.TieBa.DAL
             }
 
             return false;
+            }
         }
 
         /// <summary>
@@ -1677,6 +1733,8 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
+            {
             Model.Topic item = _dataIndex[id];
             if (_boardMediaDataIndex.ContainsKey(item.BoardID) && _boardMediaDataIndex[item.BoardID].ContainsKey(id))
             {
@@ -1684,6 +1742,7 @@ namespace LordaTor.TieBa.DAL
             }
 
             return false;
+            }
         }
 
         /// <summary>
@@ -1704,6 +1763,8 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
+            {
             int nextTopNumber = topNumber + 1;
             for (int i = 0; i < _topDataIndex.Count; i++)
             {
@@ -1714,6 +1775,7 @@ namespace LordaTor.TieBa.DAL
             }
 
             throw new Exception("不存在 TopNumber=" + topNumber + " 的记录");
+            }
         }
 
         /// <summary>
@@ -1724,6 +1786,8 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
+            {
             int nextBoardTopNumber = boardTopNumber + 1;
             SortedList<double, Model.Topic> list = _boardTopDataIndex[boardID];
             for (int i = 0; i < list.Count; i++)
@@ -1735,6 +1799,7 @@ namespace LordaTor.TieBa.DAL
             }
 
             throw new Exception("不存在 BoardID=" + boardID + ",BoardTopNumber=" + boardTopNumber + " 的记录");
+            }
         }
 
         /// <summary>
@@ -1812,6 +1877,8 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
+            {
             if (_topDataIndex.ContainsValue(_dataIndex[id]))
             {
                 int index = _topDataIndex.IndexOfValue(_dataIndex[id]);
@@ -1819,6 +1886,7 @@ namespace LordaTor.TieBa.DAL
             }
 
             return Int32.MaxValue;
+            }
         }
 
         /// <summary>
@@ -1842,6 +1910,7 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
             return _dataIndex[id].Title;
         }
 
@@ -1852,6 +1921,7 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
             return _dataIndex[id].LowerTitle;
         }
 
@@ -1862,6 +1932,7 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
             return _dataIndex[id].UserID;
         }
 
@@ -1907,6 +1978,7 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 // NewRow creates a detached row and does not add it to the shared _dataStruct
@@ -2066,6 +2138,8 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
+            {
             SortedList<int, Model.Topic> recommendedList = null;
             SortedList<int, Model.Topic> boardList = null;
             SortedList<int, Model.Topic> imageList = null;
@@ -2200,6 +2274,7 @@ namespace LordaTor.TieBa.DAL
                 return null;
             }
             return null;
+            }
         }
 
         /// <summary>
@@ -2211,6 +2286,8 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
+            {
             SortedList<int, Model.Topic> recommendedList = null;
             SortedList<int, Model.Topic> boardList = null;
             SortedList<int, Model.Topic> imageList = null;
@@ -2438,6 +2515,7 @@ namespace LordaTor.TieBa.DAL
                 return null;
             }
             return null;
+            }
         }
 
         /// <summary>
@@ -2448,6 +2526,8 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
+            {
             SortedList<int, Model.Topic> recommendedList = null;
             SortedList<int, Model.Topic> boardList = null;
             SortedList<int, Model.Topic> imageList = null;
@@ -2582,6 +2662,7 @@ namespace LordaTor.TieBa.DAL
                 return null;
             }
             return null;
+            }
         }
 
         /// <summary>
@@ -2592,6 +2673,7 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
             if (_topDataIndex.Count > 0)
             {
                 if (top <= 0 || top > _topDataIndex.Count)
@@ -2652,6 +2734,7 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
             if (_topDataIndex.Count > 0)
             {
                 if (top <= 0 || top > _topDataIndex.Count)
@@ -2704,6 +2787,8 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
+            {
             SortedList<double, Model.Topic> topList = null;
             SortedList<int, Model.Topic> boardList = null;
             if (_boardTopDataIndex.ContainsKey(boardID))
@@ -2996,6 +3081,7 @@ namespace LordaTor.TieBa.DAL
                 return dataPaging;
             }
             return null;
+            }
         }
 
         /// <summary>
@@ -3015,6 +3101,8 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
+            lock (_dataLock)
+            {
             SortedList<double, Model.Topic> topList = null;
             SortedList<int, Model.Topic> boardList = null;
             if (_boardTopDataIndex.ContainsKey(boardID))
@@ -3144,6 +3232,7 @@ namespace LordaTor.TieBa.DAL
             }
 
             return null;
+            }
         }
 
         /// <summary>
@@ -3154,6 +3243,7 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
             if (_boardRecommendedDataIndex.ContainsKey(boardID))
             {
                 SortedList<int, Model.Topic> list = _boardRecommendedDataIndex[boardID];
@@ -3251,6 +3341,7 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
+            lock (_dataLock)
             if (_boardRecommendedDataIndex.ContainsKey(boardID))
             {
                 SortedList<int, Model.Topic> list = _boardRecommendedDataIndex[boardID];
@@ -3352,6 +3443,7 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
             if (_boardEliteDataIndex.ContainsKey(boardID))
             {
                 SortedList<int, Model.Topic> list = _boardEliteDataIndex[boardID];
@@ -3447,6 +3539,7 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
+            lock (_dataLock)
             if (_boardEliteDataIndex.ContainsKey(boardID))
             {
                 SortedList<int, Model.Topic> list = _boardEliteDataIndex[boardID];
@@ -3548,6 +3641,7 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
             if (_boardLinkDataIndex.ContainsKey(boardID))
             {
                 SortedList<int, Model.Topic> list = _boardLinkDataIndex[boardID];
@@ -3643,6 +3737,7 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
+            lock (_dataLock)
             if (_boardLinkDataIndex.ContainsKey(boardID))
             {
                 keyword = keyword.ToLower();
@@ -3745,6 +3840,7 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
             if (_boardImageDataIndex.ContainsKey(boardID))
             {
                 SortedList<int, Model.Topic> list = _boardImageDataIndex[boardID];
@@ -3840,6 +3936,7 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
+            lock (_dataLock)
             if (_boardImageDataIndex.ContainsKey(boardID))
             {
                 SortedList<int, Model.Topic> list = _boardImageDataIndex[boardID];
@@ -3941,6 +4038,7 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
             if (_boardMediaDataIndex.ContainsKey(boardID))
             {
                 SortedList<int, Model.Topic> list = _boardMediaDataIndex[boardID];
@@ -4036,6 +4134,7 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
+            lock (_dataLock)
             if (_boardMediaDataIndex.ContainsKey(boardID))
             {
                 SortedList<int, Model.Topic> list = _boardMediaDataIndex[boardID];
@@ -4138,6 +4237,7 @@ namespace LordaTor.TieBa.DAL
         {
             Load();
 
+            lock (_dataLock)
             if (_userDataIndex.ContainsKey(userID))
             {
                 SortedList<int, Model.Topic> list = _userDataIndex[userID];
