@@ -45,10 +45,9 @@ namespace LordaTor.WebUtility
             string action = request.QueryString["_action"];
             string data = request.QueryString["data"];
             string backurl = request.QueryString["backurl"];
-            // 与 login.ashx 相同：域名取主机名的最后两段，IP 或单段主机名时为空
-            string[] hosts = request.Url.Host.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
+            // 与 login.ashx 相同的 cookie 域
             HttpCookie cookie = new HttpCookie(_server + "account");
-            cookie.Domain = request.Url.HostNameType == UriHostNameType.Dns && hosts.Length > 1 ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
+            cookie.Domain = CurrentContext.GetCookieDomain(request.Url);
             cookie.Path = "/";
             cookie.HttpOnly = true;
             if (action == "login")

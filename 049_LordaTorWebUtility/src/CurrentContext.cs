@@ -72,6 +72,15 @@ namespace LordaTor.WebUtility
         }
 
         /// <summary>
+        /// 登录 cookie 的域：主机名的最后两段，IP 或单段主机名时为空
+        /// </summary>
+        public static string GetCookieDomain(System.Uri url)
+        {
+            string[] hosts = url.Host.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries);
+            return url.HostNameType == System.UriHostNameType.Dns && hosts.Length > 1 ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
+        }
+
+        /// <summary>
         /// 返回地址是否在本主机，或登录 cookie 所在域(主机名的最后两段)中的其他程序：相对地址，或 http/https 的这些主机
         /// </summary>
         public static bool IsLocalUrl(string value)
@@ -83,9 +92,8 @@ namespace LordaTor.WebUtility
             {
                 if (uri.Scheme != System.Uri.UriSchemeHttp && uri.Scheme != System.Uri.UriSchemeHttps) return false;
                 System.Uri url = HttpContext.Current.Request.Url;
-                string[] hosts = url.Host.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries);
-                string domain = url.HostNameType == System.UriHostNameType.Dns && hosts.Length > 1 ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : null;
-                return string.Equals(uri.Host, url.Host, System.StringComparison.OrdinalIgnoreCase) || (domain != null && ("." + uri.Host).EndsWith(domain, System.StringComparison.OrdinalIgnoreCase));
+                string domain = GetCookieDomain(url);
+                return string.Equals(uri.Host, url.Host, System.StringComparison.OrdinalIgnoreCase) || (domain != "" && ("." + uri.Host).EndsWith(domain, System.StringComparison.OrdinalIgnoreCase));
             }
             return System.Uri.TryCreate(value, System.UriKind.Relative, out uri);
         }
