@@ -122,9 +122,6 @@ namespace LordaTor.EQMLCompiler
         internal int NominalContentLength { get { return c37; } set { c37 = value; } }
         internal List<string> QueryString { get { return _UsedQueryStringStringList; } }
 
-        internal static string GetRelativePath(string currentPath, string controlPath) { return c1(currentPath, controlPath); }
-        internal static string ResolveControlPath(string currentPath, string controlPath) { return c1(currentPath, controlPath); }
-        internal static string DeleteControlPath(string currentPath, string controlPath) { return c1(currentPath, controlPath); }
         internal static bool HasBracket(string name) { return c2(name); }
         internal static bool IsEspInlineElement(string name) { return c2(name); }
         internal static string ReplaceOrderWithSelect(string fieldListCode, string column) { return c3(fieldListCode, column); }
@@ -167,7 +164,7 @@ namespace LordaTor.EQMLCompiler
         /// <summary>
         /// 从页面目录到控件目录的相对路径（两者都相对模板根目录，以/结尾），相同时为空。
         /// </summary>
-        internal static string c1(string currentPath, string controlPath)
+        internal static string GetRelativePath(string currentPath, string controlPath)
         {
             string[] from = (currentPath ?? "").Split(new char[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries);
             string[] to = (controlPath ?? "").Split(new char[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries);

@@ -2829,7 +2829,7 @@ namespace LordaTor.EQMLCompiler
             //向上查找所在的control元素
             InCompileElement tParent = IN.Parent;
             // The nearest enclosing "control" element supplies the path passed to
-            // DeleteControlPath in place of the class path. If there is none, the class's own
+            // GetRelativePath in place of the class path. If there is none, the class's own
             // CurrentPath is used.
             while (tParent != null)
             {
@@ -2843,7 +2843,7 @@ namespace LordaTor.EQMLCompiler
 
             // tClassDirectoryPath is the part appended after this._directoryPath. When it is
             // empty, nothing is emitted for it.
-            string tClassDirectoryPath = CodeCompiler.DeleteControlPath(IN.Owner.CurrentPath, urlDirectoryPath);
+            string tClassDirectoryPath = CodeCompiler.GetRelativePath(IN.Owner.CurrentPath, urlDirectoryPath);
 
             if (count == 0)
             {

@@ -261,7 +261,7 @@ namespace LordaTor.EQMLCompiler
                             break;
                         }
                     }
-                    control = CodeCompiler.ResolveControlPath(IN.Owner.CurrentPath, control);
+                    control = CodeCompiler.GetRelativePath(IN.Owner.CurrentPath, control);
                 }
                 else
                 {
@@ -281,7 +281,7 @@ namespace LordaTor.EQMLCompiler
                         }
                     }
 
-                    control = CodeCompiler.ResolveControlPath(IN.Owner.CurrentPath, control);
+                    control = CodeCompiler.GetRelativePath(IN.Owner.CurrentPath, control);
                 }
 
 

@@ -179,7 +179,7 @@ namespace LordaTor.EQMLCompiler
                 // Without any control, CurrentPath itself is used.
                 if (!TagExpander.IsEscapeTag(rootPath))
                 {
-                    // Default when no control tag encloses this one; c1 is then given CurrentPath
+                    // Default when no control tag encloses this one; GetRelativePath is then given CurrentPath
                     // twice.
                     string rootName = IN.Owner.CurrentPath;
                     InCompileElement conl = IN.Parent;
@@ -193,7 +193,7 @@ namespace LordaTor.EQMLCompiler
                         }
                         conl = conl.Parent;
                     }
-                    basePath = CodeCompiler.c1(IN.Owner.CurrentPath, rootName);
+                    basePath = CodeCompiler.GetRelativePath(IN.Owner.CurrentPath, rootName);
                 }
                 else
                 {
@@ -216,7 +216,7 @@ namespace LordaTor.EQMLCompiler
                         }
                         conl = conl.Parent;
                     }
-                    basePath = CodeCompiler.c1(IN.Owner.CurrentPath, controlPath);
+                    basePath = CodeCompiler.GetRelativePath(IN.Owner.CurrentPath, controlPath);
                 }
                 // Three cases. With no ftphost, the read is local only (Compile1). A literal host
                 // means FTP only (Compile2). A host holding tokens or a whole tag is only known at
