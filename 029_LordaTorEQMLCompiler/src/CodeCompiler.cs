@@ -122,8 +122,6 @@ namespace LordaTor.EQMLCompiler
         internal int NominalContentLength { get { return c37; } set { c37 = value; } }
         internal List<string> QueryString { get { return _UsedQueryStringStringList; } }
 
-        internal static bool HasBracket(string name) { return c2(name); }
-        internal static bool IsEspInlineElement(string name) { return c2(name); }
         internal static string ReplaceOrderWithSelect(string fieldListCode, string column) { return c3(fieldListCode, column); }
         internal static string VariableToCode(string value) { return GetValue(value); }
         internal Connection GetConnection(string connectionName) { return GetServerCache(connectionName); }
@@ -188,7 +186,7 @@ namespace LordaTor.EQMLCompiler
         /// <summary>
         /// 表名或列名是否须用 SqlString.FormatKeyName 转义（与 SqlString 的关键字表相同）。
         /// </summary>
-        internal static bool c2(string name)
+        internal static bool IsKeyName(string name)
         {
             switch ((name ?? "").ToLower())
             {
@@ -208,7 +206,7 @@ namespace LordaTor.EQMLCompiler
         /// </summary>
         internal static string c3(string fieldListCode, string column)
         {
-            string item = c2(column) ? "LordaTor.DBUtility.SqlString.FormatKeyName(connection.Type, \"" + column + "\")" : "\"" + column + "\"";
+            string item = IsKeyName(column) ? "LordaTor.DBUtility.SqlString.FormatKeyName(connection.Type, \"" + column + "\")" : "\"" + column + "\"";
             if (string.IsNullOrEmpty(fieldListCode) || fieldListCode == "\"\"")
             {
                 return item;
@@ -217,7 +215,7 @@ namespace LordaTor.EQMLCompiler
             {
                 return fieldListCode;
             }
-            return fieldListCode + (c2(column) ? " + \",\" + " + item : " + \"," + column + "\"");
+            return fieldListCode + (IsKeyName(column) ? " + \",\" + " + item : " + \"," + column + "\"");
         }
 
         /// <summary>

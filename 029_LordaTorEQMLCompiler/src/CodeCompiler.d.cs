@@ -329,7 +329,7 @@ namespace LordaTor.EQMLCompiler
    }
    // Key names are wrapped so they are quoted for the connection type at run time. The wrapper
    // ends with " + \"", which reopens a literal for the operator that follows.
-   if ( CodeCompiler.c2(fieldName))
+   if ( CodeCompiler.IsKeyName(fieldName))
    {
     fieldName="LordaTor.DBUtility.SqlString.FormatKeyName(connection.Type, \"" + fieldName+ "\") + \"";
    }
@@ -379,7 +379,7 @@ namespace LordaTor.EQMLCompiler
    {
     return "";
    }
-   if ( CodeCompiler.c2(fieldName))
+   if ( CodeCompiler.IsKeyName(fieldName))
    {
     fieldName="LordaTor.DBUtility.SqlString.FormatKeyName(connection.Type, \"" + fieldName+ "\") + \"";
    }
@@ -652,7 +652,7 @@ namespace LordaTor.EQMLCompiler
    {
     return "";
    }
-   if ( CodeCompiler.c2(fieldName))
+   if ( CodeCompiler.IsKeyName(fieldName))
    {
     fieldName="LordaTor.DBUtility.SqlString.FormatKeyName(connection.Type, \"" + fieldName+ "\") + \"";
    }
@@ -930,7 +930,7 @@ namespace LordaTor.EQMLCompiler
    {
     return "";
    }
-   if ( CodeCompiler.c2(fieldName))
+   if ( CodeCompiler.IsKeyName(fieldName))
    {
     fieldName="LordaTor.DBUtility.SqlString.FormatKeyName(connection.Type, \"" + fieldName+ "\") + \"";
    }
@@ -1205,7 +1205,7 @@ namespace LordaTor.EQMLCompiler
    {
     return "";
    }
-   if ( CodeCompiler.c2(fieldName))
+   if ( CodeCompiler.IsKeyName(fieldName))
    {
     fieldName="LordaTor.DBUtility.SqlString.FormatKeyName(connection.Type, \"" + fieldName+ "\") + \"";
    }

@@ -118,7 +118,7 @@ namespace LordaTor.EQMLCompiler
 
                 // A bracketed table name is formatted per database type at run time; otherwise the
                 // attribute text is pasted straight into a string literal.
-                if (CodeCompiler.HasBracket(from))
+                if (CodeCompiler.IsKeyName(from))
                 {
                     OUT.ExtraText.Append("            string from = LordaTor.DBUtility.SqlString.FormatKeyName(connection.Type, \"" + from + "\");\r\n");
                 }
@@ -212,7 +212,7 @@ namespace LordaTor.EQMLCompiler
                     {
                         OUT.ExtraText.Append("            string keyColumnName = null;\r\n");
                     }
-                    else if (CodeCompiler.HasBracket(keyColumnName))
+                    else if (CodeCompiler.IsKeyName(keyColumnName))
                     {
                         OUT.ExtraText.Append("            string keyColumnName = LordaTor.DBUtility.SqlString.FormatKeyName(connection.Type, \"" + keyColumnName + "\");\r\n");
                     }

@@ -63,7 +63,7 @@ namespace LordaTor.EQMLCompiler
             OUT.ExtraText.Append("        private void " + methodName + "(System.Text.StringBuilder result)\r\n");
             OUT.ExtraText.Append("        {\r\n");
             OUT.ExtraText.Append("            LordaTor.DBUtility.Connection connection = this._connection" + connectionString + ";\r\n");
-            if (CodeCompiler.c2(from))
+            if (CodeCompiler.IsKeyName(from))
             {
                 OUT.ExtraText.Append("            string from = LordaTor.DBUtility.SqlString.FormatKeyName(connection.Type, \"" + from + "\");\r\n");
             }

@@ -172,7 +172,7 @@ namespace LordaTor.EQMLCompiler
 
                 // An inline-element table name is wrapped with a dialect-specific key-name format
                 // at run time. Anything else is emitted as a raw string literal.
-                if (CodeCompiler.IsEspInlineElement(from))
+                if (CodeCompiler.IsKeyName(from))
                 {
                     OUT.ExtraText.Append("            string from = LordaTor.DBUtility.SqlString.FormatKeyName(connection.Type, \"" + from + "\");\r\n");
                 }
@@ -356,7 +356,7 @@ namespace LordaTor.EQMLCompiler
                         OUT.ExtraText.Append("            if(connection.Type == LordaTor.DBUtility.ConnectionType.SqlServer || connection.Type == LordaTor.DBUtility.ConnectionType.Access || connection.Type == LordaTor.DBUtility.ConnectionType.Excel)\r\n");
                         OUT.ExtraText.Append("            {\r\n");
 
-                        if (CodeCompiler.IsEspInlineElement(primaryKeyName))
+                        if (CodeCompiler.IsKeyName(primaryKeyName))
                         {
                             OUT.ExtraText.Append("                keyColumnName = LordaTor.DBUtility.SqlString.FormatKeyName(connection.Type, \"" + primaryKeyName + "\");\r\n");
                         }
@@ -369,7 +369,7 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        if (CodeCompiler.IsEspInlineElement(primaryKeyName))
+                        if (CodeCompiler.IsKeyName(primaryKeyName))
                         {
                             OUT.ExtraText.Append("            string keyColumnName = LordaTor.DBUtility.SqlString.FormatKeyName(connection.Type, \"" + primaryKeyName + "\");\r\n");
                         }
