@@ -122,7 +122,6 @@ namespace LordaTor.EQMLCompiler
         internal int NominalContentLength { get { return c37; } set { c37 = value; } }
         internal List<string> QueryString { get { return _UsedQueryStringStringList; } }
 
-        internal static string ReplaceOrderWithSelect(string fieldListCode, string column) { return c3(fieldListCode, column); }
         internal static string VariableToCode(string value) { return GetValue(value); }
         internal Connection GetConnection(string connectionName) { return GetServerCache(connectionName); }
 
@@ -204,7 +203,7 @@ namespace LordaTor.EQMLCompiler
         /// <summary>
         /// 把列加入查询字段列表的c#代码（初值为 ""），已有的列不重复加入。
         /// </summary>
-        internal static string c3(string fieldListCode, string column)
+        internal static string AddSelectColumn(string fieldListCode, string column)
         {
             string item = IsKeyName(column) ? "LordaTor.DBUtility.SqlString.FormatKeyName(connection.Type, \"" + column + "\")" : "\"" + column + "\"";
             if (string.IsNullOrEmpty(fieldListCode) || fieldListCode == "\"\"")

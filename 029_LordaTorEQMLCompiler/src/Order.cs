@@ -53,7 +53,7 @@ namespace LordaTor.EQMLCompiler
                                     IN.Owner.Databases_selected.Add(connection);
                                 }
                                 //替换
-                                parent.Replace[0] = CodeCompiler.ReplaceOrderWithSelect(parent.Replace[0], by);
+                                parent.Replace[0] = CodeCompiler.AddSelectColumn(parent.Replace[0], by);
                             }
                             // Replace[1] doubles as a guard: the sort fields and parsing code are
                             // emitted only for the first order tag under a given parent.

@@ -597,7 +597,7 @@ namespace LordaTor.EQMLCompiler
                             // data elements that slot gathers what the query has to select. On a
                             // rows element the same slot is the fixed row count, so the two uses
                             // must stay on their own elements.
-                            parent.Replace[0] = CodeCompiler.c3(parent.Replace[0], column.Name);
+                            parent.Replace[0] = CodeCompiler.AddSelectColumn(parent.Replace[0], column.Name);
 
                             OUT.IsReplaced = true;
                             OUT.StopProcessing = true;
@@ -633,7 +633,7 @@ namespace LordaTor.EQMLCompiler
                                     // cursor of the block.
                                     OUT.Replacement = "this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"].ToString()";
 
-                                    par.Replace[0] = CodeCompiler.c3(par.Replace[0], column.Name);
+                                    par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], column.Name);
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -656,7 +656,7 @@ namespace LordaTor.EQMLCompiler
                                     // comes from the current page only.
                                     OUT.Replacement = "this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"].ToString()";
 
-                                    par.Replace[0] = CodeCompiler.c3(par.Replace[0], column.Name);
+                                    par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], column.Name);
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -826,7 +826,7 @@ namespace LordaTor.EQMLCompiler
                         {
                             OUT.Replacement = "this._" + parent.ID + "[\"" + IN.TagContent + "\"].ToString()";
 
-                            parent.Replace[0] = CodeCompiler.c3(parent.Replace[0], column.Name);
+                            parent.Replace[0] = CodeCompiler.AddSelectColumn(parent.Replace[0], column.Name);
 
                             OUT.IsReplaced = true;
                             OUT.StopProcessing = true;
@@ -857,7 +857,7 @@ namespace LordaTor.EQMLCompiler
                                 {
                                     OUT.Replacement = "this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"].ToString()";
 
-                                    par.Replace[0] = CodeCompiler.c3(par.Replace[0], column.Name);
+                                    par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], column.Name);
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -878,7 +878,7 @@ namespace LordaTor.EQMLCompiler
                                 {
                                     OUT.Replacement = "this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"].ToString()";
 
-                                    par.Replace[0] = CodeCompiler.c3(par.Replace[0], column.Name);
+                                    par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], column.Name);
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -991,7 +991,7 @@ namespace LordaTor.EQMLCompiler
                                 // The four underscores join the function prefix to the column
                                 // name, so column Price gives "sum(Price) as sum____Price" and the
                                 // key "sum____Price".
-                                parent.Replace[0] = CodeCompiler.c3(parent.Replace[0], "sum(" + column.Name + ") as sum____" + column.Name);
+                                parent.Replace[0] = CodeCompiler.AddSelectColumn(parent.Replace[0], "sum(" + column.Name + ") as sum____" + column.Name);
 
                                 OUT.IsReplaced = true;
                                 OUT.StopProcessing = true;
@@ -1026,7 +1026,7 @@ namespace LordaTor.EQMLCompiler
                                         // selecttop query below.
                                         OUT.Replacement = "this._" + par.ID + ".Rows[" + rowIndex + "][\"sum____" + IN.TagContent + "\"].ToString()";
 
-                                        par.Replace[0] = CodeCompiler.c3(par.Replace[0], "sum(" + column.Name + ") as sum____" + column.Name);
+                                        par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "sum(" + column.Name + ") as sum____" + column.Name);
 
                                         OUT.IsReplaced = true;
                                         OUT.StopProcessing = true;
@@ -1053,7 +1053,7 @@ namespace LordaTor.EQMLCompiler
                                         // table.
                                         OUT.Replacement = "this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"sum____" + IN.TagContent + "\"].ToString()";
 
-                                        par.Replace[0] = CodeCompiler.c3(par.Replace[0], "sum(" + column.Name + ") as sum____" + column.Name);
+                                        par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "sum(" + column.Name + ") as sum____" + column.Name);
 
                                         OUT.IsReplaced = true;
                                         OUT.StopProcessing = true;
@@ -1115,7 +1115,7 @@ namespace LordaTor.EQMLCompiler
                                 // query.
                                 OUT.Replacement = "this._" + parent.ID + "[\"avg____" + IN.TagContent + "\"].ToString()";
 
-                                parent.Replace[0] = CodeCompiler.c3(parent.Replace[0], "avg(" + column.Name + ") as avg____" + column.Name);
+                                parent.Replace[0] = CodeCompiler.AddSelectColumn(parent.Replace[0], "avg(" + column.Name + ") as avg____" + column.Name);
 
                                 OUT.IsReplaced = true;
                                 OUT.StopProcessing = true;
@@ -1147,7 +1147,7 @@ namespace LordaTor.EQMLCompiler
                                     {
                                         OUT.Replacement = "this._" + par.ID + ".Rows[" + rowIndex + "][\"avg____" + IN.TagContent + "\"].ToString()";
 
-                                        par.Replace[0] = CodeCompiler.c3(par.Replace[0], "avg(" + column.Name + ") as avg____" + column.Name);
+                                        par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "avg(" + column.Name + ") as avg____" + column.Name);
 
                                         OUT.IsReplaced = true;
                                         OUT.StopProcessing = true;
@@ -1172,7 +1172,7 @@ namespace LordaTor.EQMLCompiler
                                     {
                                         OUT.Replacement = "this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"avg____" + IN.TagContent + "\"].ToString()";
 
-                                        par.Replace[0] = CodeCompiler.c3(par.Replace[0], "avg(" + column.Name + ") as avg____" + column.Name);
+                                        par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "avg(" + column.Name + ") as avg____" + column.Name);
 
                                         OUT.IsReplaced = true;
                                         OUT.StopProcessing = true;
@@ -1231,7 +1231,7 @@ namespace LordaTor.EQMLCompiler
                             {
                                 OUT.Replacement = "this._" + parent.ID + "[\"min____" + IN.TagContent + "\"].ToString()";
 
-                                parent.Replace[0] = CodeCompiler.c3(parent.Replace[0], "min(" + column.Name + ") as min____" + column.Name);
+                                parent.Replace[0] = CodeCompiler.AddSelectColumn(parent.Replace[0], "min(" + column.Name + ") as min____" + column.Name);
 
                                 OUT.IsReplaced = true;
                                 OUT.StopProcessing = true;
@@ -1263,7 +1263,7 @@ namespace LordaTor.EQMLCompiler
                                     {
                                         OUT.Replacement = "this._" + par.ID + ".Rows[" + rowIndex + "][\"min____" + IN.TagContent + "\"].ToString()";
 
-                                        par.Replace[0] = CodeCompiler.c3(par.Replace[0], "min(" + column.Name + ") as min____" + column.Name);
+                                        par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "min(" + column.Name + ") as min____" + column.Name);
 
                                         OUT.IsReplaced = true;
                                         OUT.StopProcessing = true;
@@ -1288,7 +1288,7 @@ namespace LordaTor.EQMLCompiler
                                     {
                                         OUT.Replacement = "this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"min____" + IN.TagContent + "\"].ToString()";
 
-                                        par.Replace[0] = CodeCompiler.c3(par.Replace[0], "min(" + column.Name + ") as min____" + column.Name);
+                                        par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "min(" + column.Name + ") as min____" + column.Name);
 
                                         OUT.IsReplaced = true;
                                         OUT.StopProcessing = true;
@@ -1347,7 +1347,7 @@ namespace LordaTor.EQMLCompiler
                             {
                                 OUT.Replacement = "this._" + parent.ID + "[\"max____" + IN.TagContent + "\"].ToString()";
 
-                                parent.Replace[0] = CodeCompiler.c3(parent.Replace[0], "max(" + column.Name + ") as max____" + column.Name);
+                                parent.Replace[0] = CodeCompiler.AddSelectColumn(parent.Replace[0], "max(" + column.Name + ") as max____" + column.Name);
 
                                 OUT.IsReplaced = true;
                                 OUT.StopProcessing = true;
@@ -1379,7 +1379,7 @@ namespace LordaTor.EQMLCompiler
                                     {
                                         OUT.Replacement = "this._" + par.ID + ".Rows[" + rowIndex + "][\"max____" + IN.TagContent + "\"].ToString()";
 
-                                        par.Replace[0] = CodeCompiler.c3(par.Replace[0], "max(" + column.Name + ") as max____" + column.Name);
+                                        par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "max(" + column.Name + ") as max____" + column.Name);
 
                                         OUT.IsReplaced = true;
                                         OUT.StopProcessing = true;
@@ -1404,7 +1404,7 @@ namespace LordaTor.EQMLCompiler
                                     {
                                         OUT.Replacement = "this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"max____" + IN.TagContent + "\"].ToString()";
 
-                                        par.Replace[0] = CodeCompiler.c3(par.Replace[0], "max(" + column.Name + ") as max____" + column.Name);
+                                        par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "max(" + column.Name + ") as max____" + column.Name);
 
                                         OUT.IsReplaced = true;
                                         OUT.StopProcessing = true;
@@ -1463,7 +1463,7 @@ namespace LordaTor.EQMLCompiler
 
                             // In SQL, count(col) counts only the non-NULL values of that column.
                             // It does not count rows the way count(*) does.
-                            parent.Replace[0] = CodeCompiler.c3(parent.Replace[0], "count(" + column.Name + ") as cou____" + column.Name);
+                            parent.Replace[0] = CodeCompiler.AddSelectColumn(parent.Replace[0], "count(" + column.Name + ") as cou____" + column.Name);
 
                             OUT.IsReplaced = true;
                             OUT.StopProcessing = true;
@@ -1492,7 +1492,7 @@ namespace LordaTor.EQMLCompiler
                                     ColumnType type = column.Type;
                                     OUT.Replacement = "this._" + par.ID + ".Rows[" + rowIndex + "][\"cou____" + IN.TagContent + "\"].ToString()";
 
-                                    par.Replace[0] = CodeCompiler.c3(par.Replace[0], "count(" + column.Name + ") as cou____" + column.Name);
+                                    par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "count(" + column.Name + ") as cou____" + column.Name);
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -1514,7 +1514,7 @@ namespace LordaTor.EQMLCompiler
                                     ColumnType type = column.Type;
                                     OUT.Replacement = "this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"cou____" + IN.TagContent + "\"].ToString()";
 
-                                    par.Replace[0] = CodeCompiler.c3(par.Replace[0], "count(" + column.Name + ") as cou____" + column.Name);
+                                    par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "count(" + column.Name + ") as cou____" + column.Name);
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -1748,7 +1748,7 @@ namespace LordaTor.EQMLCompiler
                                 OUT.Replacement = "this._" + parent.ID + "[\"" + IN.TagContent + "\"]";
                             }
 
-                            parent.Replace[0] = CodeCompiler.c3(parent.Replace[0], column.Name);
+                            parent.Replace[0] = CodeCompiler.AddSelectColumn(parent.Replace[0], column.Name);
 
                             OUT.IsReplaced = true;
                             OUT.StopProcessing = true;
@@ -1800,7 +1800,7 @@ namespace LordaTor.EQMLCompiler
                                         OUT.Replacement = "this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"]";
                                     }
 
-                                    par.Replace[0] = CodeCompiler.c3(par.Replace[0], column.Name);
+                                    par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], column.Name);
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -1845,7 +1845,7 @@ namespace LordaTor.EQMLCompiler
                                         OUT.Replacement = "this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"]";
                                     }
 
-                                    par.Replace[0] = CodeCompiler.c3(par.Replace[0], column.Name);
+                                    par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], column.Name);
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -2045,7 +2045,7 @@ namespace LordaTor.EQMLCompiler
                                 OUT.Replacement = "int.Parse(this._" + parent.ID + "[\"" + IN.TagContent + "\"].ToString())";
                             }
 
-                            parent.Replace[0] = CodeCompiler.c3(parent.Replace[0], column.Name);
+                            parent.Replace[0] = CodeCompiler.AddSelectColumn(parent.Replace[0], column.Name);
 
                             OUT.IsReplaced = true;
                             OUT.StopProcessing = true;
@@ -2085,7 +2085,7 @@ namespace LordaTor.EQMLCompiler
                                         OUT.Replacement = "int.Parse(this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"].ToString())";
                                     }
 
-                                    par.Replace[0] = CodeCompiler.c3(par.Replace[0], column.Name);
+                                    par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], column.Name);
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -2118,7 +2118,7 @@ namespace LordaTor.EQMLCompiler
                                         OUT.Replacement = "int.Parse(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"].ToString())";
                                     }
 
-                                    par.Replace[0] = CodeCompiler.c3(par.Replace[0], column.Name);
+                                    par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], column.Name);
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -2264,7 +2264,7 @@ namespace LordaTor.EQMLCompiler
                                 OUT.Replacement = "double.Parse(this._" + parent.ID + "[\"" + IN.TagContent + "\"].ToString())";
                             }
 
-                            parent.Replace[0] = CodeCompiler.c3(parent.Replace[0], column.Name);
+                            parent.Replace[0] = CodeCompiler.AddSelectColumn(parent.Replace[0], column.Name);
 
                             OUT.IsReplaced = true;
                             OUT.StopProcessing = true;
@@ -2304,7 +2304,7 @@ namespace LordaTor.EQMLCompiler
                                         OUT.Replacement = "double.Parse(this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"].ToString())";
                                     }
 
-                                    par.Replace[0] = CodeCompiler.c3(par.Replace[0], column.Name);
+                                    par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], column.Name);
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -2337,7 +2337,7 @@ namespace LordaTor.EQMLCompiler
                                         OUT.Replacement = "double.Parse(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"].ToString())";
                                     }
 
-                                    par.Replace[0] = CodeCompiler.c3(par.Replace[0], column.Name);
+                                    par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], column.Name);
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -2446,7 +2446,7 @@ namespace LordaTor.EQMLCompiler
                                 // This is a numeric conversion of the aliased cell.
                                 OUT.Replacement = "System.Convert.ToDouble(this._" + parent.ID + "[\"sum____" + IN.TagContent + "\"])";
 
-                                parent.Replace[0] = CodeCompiler.c3(parent.Replace[0], "sum(" + column.Name + ") as sum____" + column.Name);
+                                parent.Replace[0] = CodeCompiler.AddSelectColumn(parent.Replace[0], "sum(" + column.Name + ") as sum____" + column.Name);
 
                                 OUT.IsReplaced = true;
                                 OUT.StopProcessing = true;
@@ -2478,7 +2478,7 @@ namespace LordaTor.EQMLCompiler
                                     {
                                         OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Rows[" + rowIndex + "][\"sum____" + IN.TagContent + "\"])";
 
-                                        par.Replace[0] = CodeCompiler.c3(par.Replace[0], "sum(" + column.Name + ") as sum____" + column.Name);
+                                        par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "sum(" + column.Name + ") as sum____" + column.Name);
 
                                         OUT.IsReplaced = true;
                                         OUT.StopProcessing = true;
@@ -2503,7 +2503,7 @@ namespace LordaTor.EQMLCompiler
                                     {
                                         OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"sum____" + IN.TagContent + "\"])";
 
-                                        par.Replace[0] = CodeCompiler.c3(par.Replace[0], "sum(" + column.Name + ") as sum____" + column.Name);
+                                        par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "sum(" + column.Name + ") as sum____" + column.Name);
 
                                         OUT.IsReplaced = true;
                                         OUT.StopProcessing = true;
@@ -2562,7 +2562,7 @@ namespace LordaTor.EQMLCompiler
                             {
                                 OUT.Replacement = "System.Convert.ToDouble(this._" + parent.ID + "[\"avg____" + IN.TagContent + "\"])";
 
-                                parent.Replace[0] = CodeCompiler.c3(parent.Replace[0], "avg(" + column.Name + ") as avg____" + column.Name);
+                                parent.Replace[0] = CodeCompiler.AddSelectColumn(parent.Replace[0], "avg(" + column.Name + ") as avg____" + column.Name);
 
                                 OUT.IsReplaced = true;
                                 OUT.StopProcessing = true;
@@ -2594,7 +2594,7 @@ namespace LordaTor.EQMLCompiler
                                     {
                                         OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Rows[" + rowIndex + "][\"avg____" + IN.TagContent + "\"])";
 
-                                        par.Replace[0] = CodeCompiler.c3(par.Replace[0], "avg(" + column.Name + ") as avg____" + column.Name);
+                                        par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "avg(" + column.Name + ") as avg____" + column.Name);
 
                                         OUT.IsReplaced = true;
                                         OUT.StopProcessing = true;
@@ -2619,7 +2619,7 @@ namespace LordaTor.EQMLCompiler
                                     {
                                         OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"avg____" + IN.TagContent + "\"])";
 
-                                        par.Replace[0] = CodeCompiler.c3(par.Replace[0], "avg(" + column.Name + ") as avg____" + column.Name);
+                                        par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "avg(" + column.Name + ") as avg____" + column.Name);
 
                                         OUT.IsReplaced = true;
                                         OUT.StopProcessing = true;
@@ -2682,7 +2682,7 @@ namespace LordaTor.EQMLCompiler
                                 // minimum over no rows yields.
                                 OUT.Replacement = "System.Convert.ToInt32(this._" + parent.ID + "[\"min____" + IN.TagContent + "\"])";
 
-                                parent.Replace[0] = CodeCompiler.c3(parent.Replace[0], "min(" + column.Name + ") as min____" + column.Name);
+                                parent.Replace[0] = CodeCompiler.AddSelectColumn(parent.Replace[0], "min(" + column.Name + ") as min____" + column.Name);
 
                                 OUT.IsReplaced = true;
                                 OUT.StopProcessing = true;
@@ -2692,7 +2692,7 @@ namespace LordaTor.EQMLCompiler
                             {
                                 OUT.Replacement = "System.Convert.ToDouble(this._" + parent.ID + "[\"min____" + IN.TagContent + "\"])";
 
-                                parent.Replace[0] = CodeCompiler.c3(parent.Replace[0], "min(" + column.Name + ") as min____" + column.Name);
+                                parent.Replace[0] = CodeCompiler.AddSelectColumn(parent.Replace[0], "min(" + column.Name + ") as min____" + column.Name);
 
                                 OUT.IsReplaced = true;
                                 OUT.StopProcessing = true;
@@ -2702,7 +2702,7 @@ namespace LordaTor.EQMLCompiler
                             {
                                 OUT.Replacement = "LordaTor.Convert.ToDateTime(this._" + parent.ID + "[\"min____" + IN.TagContent + "\"])";
 
-                                parent.Replace[0] = CodeCompiler.c3(parent.Replace[0], "min(" + column.Name + ") as min____" + column.Name);
+                                parent.Replace[0] = CodeCompiler.AddSelectColumn(parent.Replace[0], "min(" + column.Name + ") as min____" + column.Name);
 
                                 OUT.IsReplaced = true;
                                 OUT.StopProcessing = true;
@@ -2734,7 +2734,7 @@ namespace LordaTor.EQMLCompiler
                                     {
                                         OUT.Replacement = "System.Convert.ToInt32(this._" + par.ID + ".Rows[" + rowIndex + "][\"min____" + IN.TagContent + "\"])";
 
-                                        par.Replace[0] = CodeCompiler.c3(par.Replace[0], "min(" + column.Name + ") as min____" + column.Name);
+                                        par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "min(" + column.Name + ") as min____" + column.Name);
 
                                         OUT.IsReplaced = true;
                                         OUT.StopProcessing = true;
@@ -2744,7 +2744,7 @@ namespace LordaTor.EQMLCompiler
                                     {
                                         OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Rows[" + rowIndex + "][\"min____" + IN.TagContent + "\"])";
 
-                                        par.Replace[0] = CodeCompiler.c3(par.Replace[0], "min(" + column.Name + ") as min____" + column.Name);
+                                        par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "min(" + column.Name + ") as min____" + column.Name);
 
                                         OUT.IsReplaced = true;
                                         OUT.StopProcessing = true;
@@ -2754,7 +2754,7 @@ namespace LordaTor.EQMLCompiler
                                     {
                                         OUT.Replacement = "LordaTor.Convert.ToDateTime(this._" + par.ID + ".Rows[" + rowIndex + "][\"min____" + IN.TagContent + "\"])";
 
-                                        par.Replace[0] = CodeCompiler.c3(par.Replace[0], "min(" + column.Name + ") as min____" + column.Name);
+                                        par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "min(" + column.Name + ") as min____" + column.Name);
 
                                         OUT.IsReplaced = true;
                                         OUT.StopProcessing = true;
@@ -2779,7 +2779,7 @@ namespace LordaTor.EQMLCompiler
                                     {
                                         OUT.Replacement = "System.Convert.ToInt32(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"min____" + IN.TagContent + "\"])";
 
-                                        par.Replace[0] = CodeCompiler.c3(par.Replace[0], "min(" + column.Name + ") as min____" + column.Name);
+                                        par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "min(" + column.Name + ") as min____" + column.Name);
 
                                         OUT.IsReplaced = true;
                                         OUT.StopProcessing = true;
@@ -2789,7 +2789,7 @@ namespace LordaTor.EQMLCompiler
                                     {
                                         OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"min____" + IN.TagContent + "\"])";
 
-                                        par.Replace[0] = CodeCompiler.c3(par.Replace[0], "min(" + column.Name + ") as min____" + column.Name);
+                                        par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "min(" + column.Name + ") as min____" + column.Name);
 
                                         OUT.IsReplaced = true;
                                         OUT.StopProcessing = true;
@@ -2799,7 +2799,7 @@ namespace LordaTor.EQMLCompiler
                                     {
                                         OUT.Replacement = "LordaTor.Convert.ToDateTime(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"min____" + IN.TagContent + "\"])";
 
-                                        par.Replace[0] = CodeCompiler.c3(par.Replace[0], "min(" + column.Name + ") as min____" + column.Name);
+                                        par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "min(" + column.Name + ") as min____" + column.Name);
 
                                         OUT.IsReplaced = true;
                                         OUT.StopProcessing = true;
@@ -2858,7 +2858,7 @@ namespace LordaTor.EQMLCompiler
                             {
                                 OUT.Replacement = "System.Convert.ToInt32(this._" + parent.ID + "[\"max____" + IN.TagContent + "\"])";
 
-                                parent.Replace[0] = CodeCompiler.c3(parent.Replace[0], "max(" + column.Name + ") as max____" + column.Name);
+                                parent.Replace[0] = CodeCompiler.AddSelectColumn(parent.Replace[0], "max(" + column.Name + ") as max____" + column.Name);
 
                                 OUT.IsReplaced = true;
                                 OUT.StopProcessing = true;
@@ -2868,7 +2868,7 @@ namespace LordaTor.EQMLCompiler
                             {
                                 OUT.Replacement = "System.Convert.ToDouble(this._" + parent.ID + "[\"max____" + IN.TagContent + "\"])";
 
-                                parent.Replace[0] = CodeCompiler.c3(parent.Replace[0], "max(" + column.Name + ") as max____" + column.Name);
+                                parent.Replace[0] = CodeCompiler.AddSelectColumn(parent.Replace[0], "max(" + column.Name + ") as max____" + column.Name);
 
                                 OUT.IsReplaced = true;
                                 OUT.StopProcessing = true;
@@ -2878,7 +2878,7 @@ namespace LordaTor.EQMLCompiler
                             {
                                 OUT.Replacement = "LordaTor.Convert.ToDateTime(this._" + parent.ID + "[\"max____" + IN.TagContent + "\"])";
 
-                                parent.Replace[0] = CodeCompiler.c3(parent.Replace[0], "max(" + column.Name + ") as max____" + column.Name);
+                                parent.Replace[0] = CodeCompiler.AddSelectColumn(parent.Replace[0], "max(" + column.Name + ") as max____" + column.Name);
 
                                 OUT.IsReplaced = true;
                                 OUT.StopProcessing = true;
@@ -2910,7 +2910,7 @@ namespace LordaTor.EQMLCompiler
                                     {
                                         OUT.Replacement = "System.Convert.ToInt32(this._" + par.ID + ".Rows[" + rowIndex + "][\"max____" + IN.TagContent + "\"])";
 
-                                        par.Replace[0] = CodeCompiler.c3(par.Replace[0], "max(" + column.Name + ") as max____" + column.Name);
+                                        par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "max(" + column.Name + ") as max____" + column.Name);
 
                                         OUT.IsReplaced = true;
                                         OUT.StopProcessing = true;
@@ -2920,7 +2920,7 @@ namespace LordaTor.EQMLCompiler
                                     {
                                         OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Rows[" + rowIndex + "][\"max____" + IN.TagContent + "\"])";
 
-                                        par.Replace[0] = CodeCompiler.c3(par.Replace[0], "max(" + column.Name + ") as max____" + column.Name);
+                                        par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "max(" + column.Name + ") as max____" + column.Name);
 
                                         OUT.IsReplaced = true;
                                         OUT.StopProcessing = true;
@@ -2930,7 +2930,7 @@ namespace LordaTor.EQMLCompiler
                                     {
                                         OUT.Replacement = "LordaTor.Convert.ToDateTime(this._" + par.ID + ".Rows[" + rowIndex + "][\"max____" + IN.TagContent + "\"])";
 
-                                        par.Replace[0] = CodeCompiler.c3(par.Replace[0], "max(" + column.Name + ") as max____" + column.Name);
+                                        par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "max(" + column.Name + ") as max____" + column.Name);
 
                                         OUT.IsReplaced = true;
                                         OUT.StopProcessing = true;
@@ -2955,7 +2955,7 @@ namespace LordaTor.EQMLCompiler
                                     {
                                         OUT.Replacement = "System.Convert.ToInt32(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"max____" + IN.TagContent + "\"])";
 
-                                        par.Replace[0] = CodeCompiler.c3(par.Replace[0], "max(" + column.Name + ") as max____" + column.Name);
+                                        par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "max(" + column.Name + ") as max____" + column.Name);
 
                                         OUT.IsReplaced = true;
                                         OUT.StopProcessing = true;
@@ -2965,7 +2965,7 @@ namespace LordaTor.EQMLCompiler
                                     {
                                         OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"max____" + IN.TagContent + "\"])";
 
-                                        par.Replace[0] = CodeCompiler.c3(par.Replace[0], "max(" + column.Name + ") as max____" + column.Name);
+                                        par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "max(" + column.Name + ") as max____" + column.Name);
 
                                         OUT.IsReplaced = true;
                                         OUT.StopProcessing = true;
@@ -2975,7 +2975,7 @@ namespace LordaTor.EQMLCompiler
                                     {
                                         OUT.Replacement = "LordaTor.Convert.ToDateTime(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"max____" + IN.TagContent + "\"])";
 
-                                        par.Replace[0] = CodeCompiler.c3(par.Replace[0], "max(" + column.Name + ") as max____" + column.Name);
+                                        par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "max(" + column.Name + ") as max____" + column.Name);
 
                                         OUT.IsReplaced = true;
                                         OUT.StopProcessing = true;
@@ -3036,7 +3036,7 @@ namespace LordaTor.EQMLCompiler
                             // next statement adds to the query.
                             OUT.Replacement = "((int)this._" + parent.ID + "[\"cou____" + IN.TagContent + "\"])";
 
-                            parent.Replace[0] = CodeCompiler.c3(parent.Replace[0], "count(" + column.Name + ") as cou____" + column.Name);
+                            parent.Replace[0] = CodeCompiler.AddSelectColumn(parent.Replace[0], "count(" + column.Name + ") as cou____" + column.Name);
 
                             OUT.IsReplaced = true;
                             OUT.StopProcessing = true;
@@ -3066,7 +3066,7 @@ namespace LordaTor.EQMLCompiler
 
                                     OUT.Replacement = "((int)this._" + par.ID + ".Rows[" + rowIndex + "][\"cou____" + IN.TagContent + "\"])";
 
-                                    par.Replace[0] = CodeCompiler.c3(par.Replace[0], "count(" + column.Name + ") as cou____" + column.Name);
+                                    par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "count(" + column.Name + ") as cou____" + column.Name);
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -3089,7 +3089,7 @@ namespace LordaTor.EQMLCompiler
 
                                     OUT.Replacement = "((int)this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"cou____" + IN.TagContent + "\"])";
 
-                                    par.Replace[0] = CodeCompiler.c3(par.Replace[0], "count(" + column.Name + ") as cou____" + column.Name);
+                                    par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], "count(" + column.Name + ") as cou____" + column.Name);
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -3228,7 +3228,7 @@ namespace LordaTor.EQMLCompiler
                                 OUT.Replacement = "this._" + parent.ID + "[\"" + IN.TagContent + "\"]";
                             }
 
-                            parent.Replace[0] = CodeCompiler.c3(parent.Replace[0], column.Name);
+                            parent.Replace[0] = CodeCompiler.AddSelectColumn(parent.Replace[0], column.Name);
 
                             OUT.IsReplaced = true;
                             OUT.StopProcessing = true;
@@ -3280,7 +3280,7 @@ namespace LordaTor.EQMLCompiler
                                         OUT.Replacement = "this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"]";
                                     }
 
-                                    par.Replace[0] = CodeCompiler.c3(par.Replace[0], column.Name);
+                                    par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], column.Name);
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -3325,7 +3325,7 @@ namespace LordaTor.EQMLCompiler
                                         OUT.Replacement = "this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"]";
                                     }
 
-                                    par.Replace[0] = CodeCompiler.c3(par.Replace[0], column.Name);
+                                    par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], column.Name);
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -3515,7 +3515,7 @@ namespace LordaTor.EQMLCompiler
                             // found is sent through ToDateTime.
                             OUT.Replacement = "LordaTor.Convert.ToDateTime(this._" + parent.ID + "[\"" + IN.TagContent + "\"])";
 
-                            parent.Replace[0] = CodeCompiler.c3(parent.Replace[0], column.Name);
+                            parent.Replace[0] = CodeCompiler.AddSelectColumn(parent.Replace[0], column.Name);
 
                             OUT.IsReplaced = true;
                             OUT.StopProcessing = true;
@@ -3543,7 +3543,7 @@ namespace LordaTor.EQMLCompiler
                                 {
                                     OUT.Replacement = "LordaTor.Convert.ToDateTime(this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
 
-                                    par.Replace[0] = CodeCompiler.c3(par.Replace[0], column.Name);
+                                    par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], column.Name);
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -3564,7 +3564,7 @@ namespace LordaTor.EQMLCompiler
                                 {
                                     OUT.Replacement = "LordaTor.Convert.ToDateTime(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
 
-                                    par.Replace[0] = CodeCompiler.c3(par.Replace[0], column.Name);
+                                    par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], column.Name);
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -3726,7 +3726,7 @@ namespace LordaTor.EQMLCompiler
                                 OUT.Replacement = "this._" + parent.ID + "[\"" + IN.TagContent + "\"]";
                             }
 
-                            parent.Replace[0] = CodeCompiler.c3(parent.Replace[0], column.Name);
+                            parent.Replace[0] = CodeCompiler.AddSelectColumn(parent.Replace[0], column.Name);
 
                             OUT.IsReplaced = true;
                             OUT.StopProcessing = true;
@@ -3778,7 +3778,7 @@ namespace LordaTor.EQMLCompiler
                                         OUT.Replacement = "this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"]";
                                     }
 
-                                    par.Replace[0] = CodeCompiler.c3(par.Replace[0], column.Name);
+                                    par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], column.Name);
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -3823,7 +3823,7 @@ namespace LordaTor.EQMLCompiler
                                         OUT.Replacement = "this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"]";
                                     }
 
-                                    par.Replace[0] = CodeCompiler.c3(par.Replace[0], column.Name);
+                                    par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], column.Name);
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -4054,7 +4054,7 @@ namespace LordaTor.EQMLCompiler
                         {
                             OUT.Replacement = "this._" + parent.ID + "[\"" + IN.TagContent + "\"]";
 
-                            parent.Replace[0] = CodeCompiler.c3(parent.Replace[0], column.Name);
+                            parent.Replace[0] = CodeCompiler.AddSelectColumn(parent.Replace[0], column.Name);
 
                             OUT.IsReplaced = true;
                             OUT.StopProcessing = true;
@@ -4084,7 +4084,7 @@ namespace LordaTor.EQMLCompiler
                                     // but its value is left as an object.
                                     OUT.Replacement = "this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"]";
 
-                                    par.Replace[0] = CodeCompiler.c3(par.Replace[0], column.Name);
+                                    par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], column.Name);
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -4105,7 +4105,7 @@ namespace LordaTor.EQMLCompiler
                                 {
                                     OUT.Replacement = "this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"]";
 
-                                    par.Replace[0] = CodeCompiler.c3(par.Replace[0], column.Name);
+                                    par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], column.Name);
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -4202,7 +4202,7 @@ namespace LordaTor.EQMLCompiler
                             // found goes through ToBool.
                             OUT.Replacement = "LordaTor.Convert.ToBool(this._" + parent.ID + "[\"" + IN.TagContent + "\"])";
 
-                            parent.Replace[0] = CodeCompiler.c3(parent.Replace[0], column.Name);
+                            parent.Replace[0] = CodeCompiler.AddSelectColumn(parent.Replace[0], column.Name);
 
                             OUT.IsReplaced = true;
                             OUT.StopProcessing = true;
@@ -4244,7 +4244,7 @@ namespace LordaTor.EQMLCompiler
                                 {
                                     OUT.Replacement = "LordaTor.Convert.ToBool(this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
 
-                                    par.Replace[0] = CodeCompiler.c3(par.Replace[0], column.Name);
+                                    par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], column.Name);
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -4265,7 +4265,7 @@ namespace LordaTor.EQMLCompiler
                                 {
                                     OUT.Replacement = "LordaTor.Convert.ToBool(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
 
-                                    par.Replace[0] = CodeCompiler.c3(par.Replace[0], column.Name);
+                                    par.Replace[0] = CodeCompiler.AddSelectColumn(par.Replace[0], column.Name);
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
