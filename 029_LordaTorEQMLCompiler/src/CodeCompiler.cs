@@ -122,7 +122,6 @@ namespace LordaTor.EQMLCompiler
         internal int NominalContentLength { get { return c37; } set { c37 = value; } }
         internal List<string> QueryString { get { return _UsedQueryStringStringList; } }
 
-        internal static string VariableToCode(string value) { return GetValue(value); }
         internal Connection GetConnection(string connectionName) { return GetServerCache(connectionName); }
 
         internal string CompileString(string eqml, InCompileElement scope) { return c61(eqml, scope); }
@@ -220,7 +219,7 @@ namespace LordaTor.EQMLCompiler
         /// <summary>
         /// 文本转为c#字符串常量代码。
         /// </summary>
-        internal static string GetValue(string value)
+        internal static string ToStringLiteral(string value)
         {
             if (value == null)
             {
@@ -564,7 +563,7 @@ namespace LordaTor.EQMLCompiler
             code.Append("        public System.Text.StringBuilder GenerateStaticPage(out string fileName, string baseFileName, string extension)\r\n        {\r\n");
             code.Append("            this._isStaticMode = true;\r\n");
             code.Append("            this._hasBaseFileName = baseFileName != null;\r\n");
-            code.Append("            this._generateBaseFileName = baseFileName == null ? " + GetValue(baseFileName) + " : baseFileName;\r\n");
+            code.Append("            this._generateBaseFileName = baseFileName == null ? " + ToStringLiteral(baseFileName) + " : baseFileName;\r\n");
             code.Append("            this._generateFileExtension = extension;\r\n            this.Load();\r\n");
             code.Append("            fileName = this.GetUrl(null, null);\r\n            return this.Result;\r\n        }\r\n\r\n");
 
@@ -585,7 +584,7 @@ namespace LordaTor.EQMLCompiler
 
             // GetBaseUrl/GetUrl：带上页面用到的地址参数，替换 key 的值
             code.Append("        private string GetBaseUrl(string key)\r\n        {\r\n");
-            code.Append("            string url = " + GetValue(baseFileName + ".ashx?") + ";\r\n");
+            code.Append("            string url = " + ToStringLiteral(baseFileName + ".ashx?") + ";\r\n");
             foreach (string name in urlNames)
             {
                 string value = requestNames.Contains(name) ? "this._request" + name : "this.QueryString" + name;

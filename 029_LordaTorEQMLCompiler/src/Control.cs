@@ -100,11 +100,11 @@ namespace LordaTor.EQMLCompiler
                         code = isExpression ? IN.Owner.c64(value, IN.Parent).ToString() : value.ToLower();
                         break;
                     case "LordaTor.DateTime":
-                        code = isExpression ? IN.Owner.c63(value, IN.Parent) : "LordaTor.DateTime.Parse(" + CodeCompiler.GetValue(value) + ")";
+                        code = isExpression ? IN.Owner.c63(value, IN.Parent) : "LordaTor.DateTime.Parse(" + CodeCompiler.ToStringLiteral(value) + ")";
                         break;
                     case "string":
                     case "object":
-                        code = isExpression ? IN.Owner.c61(value, IN.Parent) : CodeCompiler.GetValue(value);
+                        code = isExpression ? IN.Owner.c61(value, IN.Parent) : CodeCompiler.ToStringLiteral(value);
                         break;
                     default:
                         continue;

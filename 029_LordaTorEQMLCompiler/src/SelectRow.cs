@@ -157,7 +157,7 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        OUT.ExtraText.Append("            string group = " + CodeCompiler.VariableToCode(group) + ";\r\n");
+                        OUT.ExtraText.Append("            string group = " + CodeCompiler.ToStringLiteral(group) + ";\r\n");
                     }
 
                     if (string.IsNullOrEmpty(having))
@@ -185,7 +185,7 @@ namespace LordaTor.EQMLCompiler
                 }
                 else
                 {
-                    OUT.ExtraText.Append("            string order = " + CodeCompiler.VariableToCode(order) + ";\r\n");
+                    OUT.ExtraText.Append("            string order = " + CodeCompiler.ToStringLiteral(order) + ";\r\n");
                 }
 
                 // Without grouping a key column is looked up at compile time against the live

@@ -75,7 +75,7 @@ namespace LordaTor.EQMLCompiler
             OUT.ExtraText.Append("            string where = " + (string.IsNullOrEmpty(where) ? "\"\"" : IN.Owner.CompileCondition(where, IN).ToString()) + ";\r\n");
             if (!string.IsNullOrEmpty(group))
             {
-                OUT.ExtraText.Append("            string group = " + (TagExpander.HasTemplateTokens(group) ? "LordaTor.DBUtility.SqlString.FormatGroup(connection.Type, " + IN.Owner.c61(group, IN) + ")" : CodeCompiler.GetValue(group)) + ";\r\n");
+                OUT.ExtraText.Append("            string group = " + (TagExpander.HasTemplateTokens(group) ? "LordaTor.DBUtility.SqlString.FormatGroup(connection.Type, " + IN.Owner.c61(group, IN) + ")" : CodeCompiler.ToStringLiteral(group)) + ";\r\n");
                 OUT.ExtraText.Append("            string having = " + (string.IsNullOrEmpty(having) ? "\"\"" : IN.Owner.CompileCondition(having, IN).ToString()) + ";\r\n");
             }
             if (string.IsNullOrEmpty(order))
@@ -88,7 +88,7 @@ namespace LordaTor.EQMLCompiler
             }
             else
             {
-                OUT.ExtraText.Append("            this._" + IN.ID + "Order = " + CodeCompiler.GetValue(order) + ";\r\n");
+                OUT.ExtraText.Append("            this._" + IN.ID + "Order = " + CodeCompiler.ToStringLiteral(order) + ";\r\n");
             }
             OUT.ExtraText.Append("{--replace1--}");
             OUT.ExtraText.Append("            bool distinct = " + (string.IsNullOrEmpty(distinct) ? "false" : distinct) + ";\r\n");

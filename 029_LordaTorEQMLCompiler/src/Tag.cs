@@ -212,7 +212,7 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        OUT.ExtraText.Append("            string group = " + CodeCompiler.GetValue(group) + ";\r\n");
+                        OUT.ExtraText.Append("            string group = " + CodeCompiler.ToStringLiteral(group) + ";\r\n");
                     }
 
                     if (string.IsNullOrEmpty(having))
@@ -240,7 +240,7 @@ namespace LordaTor.EQMLCompiler
                 }
                 else
                 {
-                    OUT.ExtraText.Append("            this._" + IN.ID + "Order = " + CodeCompiler.GetValue(order) + ";\r\n");
+                    OUT.ExtraText.Append("            this._" + IN.ID + "Order = " + CodeCompiler.ToStringLiteral(order) + ";\r\n");
                 }
 
                 OUT.ExtraText.Append("{--replace1--}");
