@@ -122,7 +122,6 @@ namespace LordaTor.EQMLCompiler
         internal int NominalContentLength { get { return c37; } set { c37 = value; } }
         internal List<string> QueryString { get { return _UsedQueryStringStringList; } }
 
-        internal Connection GetConnection(string connectionName) { return GetServerCache(connectionName); }
 
         internal string CompileString(string eqml, InCompileElement scope) { return c61(eqml, scope); }
         internal string ToStringExpression(string eqml, InCompileElement scope) { return c61(eqml, scope); }
@@ -231,7 +230,7 @@ namespace LordaTor.EQMLCompiler
         /// <summary>
         /// 编译时读取表结构用的连接。
         /// </summary>
-        internal Connection GetServerCache(string connectionName)
+        internal Connection GetConnection(string connectionName)
         {
             Connection connection;
             if (!_serverCaches.TryGetValue(connectionName, out connection))
@@ -249,7 +248,7 @@ namespace LordaTor.EQMLCompiler
         {
             try
             {
-                return GetServerCache(connectionName).ShowColumn(from, column);
+                return GetConnection(connectionName).ShowColumn(from, column);
             }
             catch (Exception)
             {

@@ -290,13 +290,13 @@ namespace LordaTor.EQMLCompiler
                 {
                     string primaryKeyName;
                     string keyColumnName = "";
-                    primaryKeyName = IN.Owner.GetServerCache(connectionString).ShowPrimaryKey(from);
+                    primaryKeyName = IN.Owner.GetConnection(connectionString).ShowPrimaryKey(from);
 
                     if (primaryKeyName == null)
                     {
                         try
                         {
-                            IN.Owner.GetServerCache(connectionString).ShowColumn(from, "ID");
+                            IN.Owner.GetConnection(connectionString).ShowColumn(from, "ID");
                             primaryKeyName = "ID";
                         }
                         catch (Exception)
@@ -306,7 +306,7 @@ namespace LordaTor.EQMLCompiler
 
                     if (primaryKeyName == null)
                     {
-                        keyColumnName = IN.Owner.GetServerCache(connectionString).ShowColumns(from)[0].Name;
+                        keyColumnName = IN.Owner.GetConnection(connectionString).ShowColumns(from)[0].Name;
                     }
                     else
                     {
@@ -352,7 +352,7 @@ namespace LordaTor.EQMLCompiler
                     if (primaryKeyName == null)
                     {
                         OUT.ExtraText.Append("            string keyColumnName = null;\r\n");
-                        primaryKeyName = IN.Owner.GetServerCache(connectionString).ShowColumns(from)[0].Name;
+                        primaryKeyName = IN.Owner.GetConnection(connectionString).ShowColumns(from)[0].Name;
                         OUT.ExtraText.Append("            if(connection.Type == LordaTor.DBUtility.ConnectionType.SqlServer || connection.Type == LordaTor.DBUtility.ConnectionType.Access || connection.Type == LordaTor.DBUtility.ConnectionType.Excel)\r\n");
                         OUT.ExtraText.Append("            {\r\n");
 
