@@ -47,7 +47,7 @@ namespace LordaTor.EQMLCompiler
         #endregion
 
         #region 编译一个页面时的状态（元素和标签编译器使用）
-        internal string[] c10;
+        internal string[] ConnectionNames;
         internal List<string> c14 = new List<string>();
         internal List<string> c16 = new List<string>();
         internal List<string> c17 = new List<string>();
@@ -78,9 +78,6 @@ namespace LordaTor.EQMLCompiler
         #endregion
 
         #region 处理器使用的别名
-        internal string[] ConnectionStrings { get { return c10; } }
-        internal string[] Database { get { return c10; } }
-        internal string[] _connectionNumbers { get { return c10; } }
         internal List<string> UsedConnections { get { return c14; } }
         internal List<string> Databases_selected { get { return c14; } }
         internal List<string> ConnectionKeys { get { return c14; } }
@@ -366,10 +363,10 @@ namespace LordaTor.EQMLCompiler
             catch (Exception)
             {
             }
-            c10 = names ?? new string[0];
-            for (int i = 0; i < c10.Length; i++)
+            ConnectionNames = names ?? new string[0];
+            for (int i = 0; i < ConnectionNames.Length; i++)
             {
-                c10[i] = c10[i].ToLower();
+                ConnectionNames[i] = ConnectionNames[i].ToLower();
             }
             c14.Clear(); c16.Clear(); c17.Clear(); c23.Clear(); c24.Clear();
             c25.Length = 0; _fieldDeclarations.Length = 0; _extraText.Length = 0;

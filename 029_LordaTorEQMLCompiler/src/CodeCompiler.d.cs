@@ -34,9 +34,9 @@ namespace LordaTor.EQMLCompiler
    {
     return owner.c64(input, parent.Parent);
    }
-   // The connection attribute defaults to owner.c10[0] when it is absent, and the name is
+   // The connection attribute defaults to owner.ConnectionNames[0] when it is absent, and the name is
    // lowercased before lookup. The from attribute is passed along with it.
-   string aa = owner.c10[0];
+   string aa = owner.ConnectionNames[0];
    parent.GetAttribute(ref aa, "connection");
    aa = aa.ToLower();
    string bb = parent.GetAttribute("from");

@@ -41,7 +41,7 @@ namespace LordaTor.EQMLCompiler
                             if (parent.Name == "selecttop" || parent.Name == "selectpaging")
                             {
                                 //取得数据库连接
-                                string connection = IN.Owner.Database[0];
+                                string connection = IN.Owner.ConnectionNames[0];
                                 // The parent's connection attribute overrides the first configured
                                 // database when present.
                                 parent.GetAttribute(ref connection, "connection");

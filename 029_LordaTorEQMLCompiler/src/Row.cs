@@ -574,10 +574,10 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        // The connection starts from c10[0] and is passed by ref so that the
+                        // The connection starts from ConnectionNames[0] and is passed by ref so that the
                         // element's connection attribute can replace it. It is lower-cased so that
                         // names differing only in case become one key.
-                        string connection = IN.Compiler.c10[0];
+                        string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
                         string from = parent.GetAttribute("from");
@@ -619,7 +619,7 @@ namespace LordaTor.EQMLCompiler
                             if (par.Name == "selecttop")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -643,7 +643,7 @@ namespace LordaTor.EQMLCompiler
                             else if (par.Name == "selectpaging")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -815,7 +815,7 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        string connection = IN.Compiler.c10[0];
+                        string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
                         string from = parent.GetAttribute("from");
@@ -846,7 +846,7 @@ namespace LordaTor.EQMLCompiler
                             if (par.Name == "selecttop")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -867,7 +867,7 @@ namespace LordaTor.EQMLCompiler
                             else if (par.Name == "selectpaging")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -963,7 +963,7 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        string connection = IN.Compiler.c10[0];
+                        string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
 
@@ -1009,7 +1009,7 @@ namespace LordaTor.EQMLCompiler
                             if (par.Name == "selecttop")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -1037,7 +1037,7 @@ namespace LordaTor.EQMLCompiler
                             else if (par.Name == "selectpaging")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -1096,7 +1096,7 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        string connection = IN.Compiler.c10[0];
+                        string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
                         if (!IN.Compiler.c14.Contains(connection))
@@ -1133,7 +1133,7 @@ namespace LordaTor.EQMLCompiler
                             if (par.Name == "selecttop")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -1158,7 +1158,7 @@ namespace LordaTor.EQMLCompiler
                             else if (par.Name == "selectpaging")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -1214,7 +1214,7 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        string connection = IN.Compiler.c10[0];
+                        string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
                         if (!IN.Compiler.c14.Contains(connection))
@@ -1249,7 +1249,7 @@ namespace LordaTor.EQMLCompiler
                             if (par.Name == "selecttop")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -1274,7 +1274,7 @@ namespace LordaTor.EQMLCompiler
                             else if (par.Name == "selectpaging")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -1330,7 +1330,7 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        string connection = IN.Compiler.c10[0];
+                        string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
                         if (!IN.Compiler.c14.Contains(connection))
@@ -1365,7 +1365,7 @@ namespace LordaTor.EQMLCompiler
                             if (par.Name == "selecttop")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -1390,7 +1390,7 @@ namespace LordaTor.EQMLCompiler
                             else if (par.Name == "selectpaging")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -1446,7 +1446,7 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        string connection = IN.Compiler.c10[0];
+                        string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
                         if (!IN.Compiler.c14.Contains(connection))
@@ -1480,7 +1480,7 @@ namespace LordaTor.EQMLCompiler
                             if (par.Name == "selecttop")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -1502,7 +1502,7 @@ namespace LordaTor.EQMLCompiler
                             else if (par.Name == "selectpaging")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -1709,7 +1709,7 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        string connection = IN.Compiler.c10[0];
+                        string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
                         string from = parent.GetAttribute("from");
@@ -1765,7 +1765,7 @@ namespace LordaTor.EQMLCompiler
                             if (par.Name == "selecttop")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -1810,7 +1810,7 @@ namespace LordaTor.EQMLCompiler
                             else if (par.Name == "selectpaging")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -2016,7 +2016,7 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        string connection = IN.Compiler.c10[0];
+                        string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
                         string from = parent.GetAttribute("from");
@@ -2062,7 +2062,7 @@ namespace LordaTor.EQMLCompiler
                             if (par.Name == "selecttop")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -2095,7 +2095,7 @@ namespace LordaTor.EQMLCompiler
                             else if (par.Name == "selectpaging")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -2238,7 +2238,7 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        string connection = IN.Compiler.c10[0];
+                        string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
                         string from = parent.GetAttribute("from");
@@ -2281,7 +2281,7 @@ namespace LordaTor.EQMLCompiler
                             if (par.Name == "selecttop")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -2314,7 +2314,7 @@ namespace LordaTor.EQMLCompiler
                             else if (par.Name == "selectpaging")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -2428,7 +2428,7 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        string connection = IN.Compiler.c10[0];
+                        string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
                         if (!IN.Compiler.c14.Contains(connection))
@@ -2464,7 +2464,7 @@ namespace LordaTor.EQMLCompiler
                             if (par.Name == "selecttop")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -2489,7 +2489,7 @@ namespace LordaTor.EQMLCompiler
                             else if (par.Name == "selectpaging")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -2545,7 +2545,7 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        string connection = IN.Compiler.c10[0];
+                        string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
                         if (!IN.Compiler.c14.Contains(connection))
@@ -2580,7 +2580,7 @@ namespace LordaTor.EQMLCompiler
                             if (par.Name == "selecttop")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -2605,7 +2605,7 @@ namespace LordaTor.EQMLCompiler
                             else if (par.Name == "selectpaging")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -2662,7 +2662,7 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        string connection = IN.Compiler.c10[0];
+                        string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
                         if (!IN.Compiler.c14.Contains(connection))
@@ -2720,7 +2720,7 @@ namespace LordaTor.EQMLCompiler
                             if (par.Name == "selecttop")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -2765,7 +2765,7 @@ namespace LordaTor.EQMLCompiler
                             else if (par.Name == "selectpaging")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -2841,7 +2841,7 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        string connection = IN.Compiler.c10[0];
+                        string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
                         if (!IN.Compiler.c14.Contains(connection))
@@ -2896,7 +2896,7 @@ namespace LordaTor.EQMLCompiler
                             if (par.Name == "selecttop")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -2941,7 +2941,7 @@ namespace LordaTor.EQMLCompiler
                             else if (par.Name == "selectpaging")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -3018,7 +3018,7 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        string connection = IN.Compiler.c10[0];
+                        string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
                         if (!IN.Compiler.c14.Contains(connection))
@@ -3053,7 +3053,7 @@ namespace LordaTor.EQMLCompiler
                             if (par.Name == "selecttop")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -3076,7 +3076,7 @@ namespace LordaTor.EQMLCompiler
                             else if (par.Name == "selectpaging")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -3193,7 +3193,7 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        string connection = IN.Compiler.c10[0];
+                        string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
                         string from = parent.GetAttribute("from");
@@ -3245,7 +3245,7 @@ namespace LordaTor.EQMLCompiler
                             if (par.Name == "selecttop")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -3290,7 +3290,7 @@ namespace LordaTor.EQMLCompiler
                             else if (par.Name == "selectpaging")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -3502,7 +3502,7 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        string connection = IN.Compiler.c10[0];
+                        string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
                         string from = parent.GetAttribute("from");
@@ -3532,7 +3532,7 @@ namespace LordaTor.EQMLCompiler
                             if (par.Name == "selecttop")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -3553,7 +3553,7 @@ namespace LordaTor.EQMLCompiler
                             else if (par.Name == "selectpaging")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -3691,7 +3691,7 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        string connection = IN.Compiler.c10[0];
+                        string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
                         string from = parent.GetAttribute("from");
@@ -3743,7 +3743,7 @@ namespace LordaTor.EQMLCompiler
                             if (par.Name == "selecttop")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -3788,7 +3788,7 @@ namespace LordaTor.EQMLCompiler
                             else if (par.Name == "selectpaging")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -4043,7 +4043,7 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        string connection = IN.Compiler.c10[0];
+                        string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
                         string from = parent.GetAttribute("from");
@@ -4071,7 +4071,7 @@ namespace LordaTor.EQMLCompiler
                             if (par.Name == "selecttop")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -4094,7 +4094,7 @@ namespace LordaTor.EQMLCompiler
                             else if (par.Name == "selectpaging")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -4189,7 +4189,7 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        string connection = IN.Compiler.c10[0];
+                        string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
                         string from = parent.GetAttribute("from");
@@ -4233,7 +4233,7 @@ namespace LordaTor.EQMLCompiler
                             if (par.Name == "selecttop")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
@@ -4254,7 +4254,7 @@ namespace LordaTor.EQMLCompiler
                             else if (par.Name == "selectpaging")
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
-                                string connection = IN.Compiler.c10[0];
+                                string connection = IN.Compiler.ConnectionNames[0];
                                 par.GetAttribute(ref connection, "connection");
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");

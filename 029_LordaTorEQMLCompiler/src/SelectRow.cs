@@ -68,7 +68,7 @@ namespace LordaTor.EQMLCompiler
 
                 // Defaults to the first connection number; a connection attribute overrides it,
                 // even with an empty value.
-                string connectionNumber = IN.Owner._connectionNumbers[0];
+                string connectionNumber = IN.Owner.ConnectionNames[0];
                 IN.GetAttribute(ref connectionNumber, "connection");
                 connectionNumber = connectionNumber.ToLower();
 

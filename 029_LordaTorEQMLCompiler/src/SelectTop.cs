@@ -18,7 +18,7 @@ namespace LordaTor.EQMLCompiler
                 return;
             }
 
-            string connectionString = IN.Owner.c10[0];
+            string connectionString = IN.Owner.ConnectionNames[0];
             string from = IN.GetAttribute("from");
             string where = IN.GetAttribute("where");
             string group = IN.GetAttribute("group");

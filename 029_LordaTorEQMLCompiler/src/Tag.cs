@@ -30,7 +30,7 @@ namespace LordaTor.EQMLCompiler
             {
                 // The first connection string is the default. The connection attribute read
                 // further down may override it.
-                string connectionString = IN.Owner.ConnectionStrings[0];
+                string connectionString = IN.Owner.ConnectionNames[0];
                 string from = IN.GetAttribute("from");
                 string where = IN.GetAttribute("where");
                 string group = IN.GetAttribute("group");
