@@ -48,7 +48,7 @@ namespace LordaTor.EQMLCompiler
 
         #region 编译一个页面时的状态（元素和标签编译器使用）
         internal string[] ConnectionNames;
-        internal List<string> c14 = new List<string>();
+        internal List<string> UsedConnections = new List<string>();
         internal List<string> c16 = new List<string>();
         internal List<string> c17 = new List<string>();
         internal List<string> c23 = new List<string>();
@@ -78,9 +78,6 @@ namespace LordaTor.EQMLCompiler
         #endregion
 
         #region 处理器使用的别名
-        internal List<string> UsedConnections { get { return c14; } }
-        internal List<string> Databases_selected { get { return c14; } }
-        internal List<string> ConnectionKeys { get { return c14; } }
         internal List<string> RequestSIDs { get { return c16; } }
         internal List<string> InStr { get { return c16; } }
         internal List<string> RequestParameterNames { get { return c16; } }
@@ -368,7 +365,7 @@ namespace LordaTor.EQMLCompiler
             {
                 ConnectionNames[i] = ConnectionNames[i].ToLower();
             }
-            c14.Clear(); c16.Clear(); c17.Clear(); c23.Clear(); c24.Clear();
+            UsedConnections.Clear(); c16.Clear(); c17.Clear(); c23.Clear(); c24.Clear();
             c25.Length = 0; _fieldDeclarations.Length = 0; _extraText.Length = 0;
             c29 = c30 = c31 = c32 = c33 = c34 = c35 = c36 = _IsUsedIsStatic = false;
             c37 = content == null ? 0 : content.Length;
@@ -520,7 +517,7 @@ namespace LordaTor.EQMLCompiler
             {
                 code.Append("        private string _" + name + "Url;\r\n");
             }
-            foreach (string name in c14)
+            foreach (string name in UsedConnections)
             {
                 code.Append("        private LordaTor.DBUtility.Connection _connection" + name + ";\r\n");
             }
@@ -539,7 +536,7 @@ namespace LordaTor.EQMLCompiler
                 }
             }
             code.Replace("{--parameters--}", parameters.ToString());
-            foreach (string name in c14)
+            foreach (string name in UsedConnections)
             {
                 code.Append("            this._connection" + name + " = LordaTor.DBUtility.ConnectionPool.GetConnection(\"" + name + "\");\r\n");
             }

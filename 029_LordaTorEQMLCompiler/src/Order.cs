@@ -48,9 +48,9 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 // Each connection name is recorded once, lower-cased, so repeated
                                 // order tags do not duplicate entries.
-                                if (!IN.Owner.Databases_selected.Contains(connection))
+                                if (!IN.Owner.UsedConnections.Contains(connection))
                                 {
-                                    IN.Owner.Databases_selected.Add(connection);
+                                    IN.Owner.UsedConnections.Add(connection);
                                 }
                                 //替换
                                 parent.Replace[0] = CodeCompiler.AddSelectColumn(parent.Replace[0], by);

@@ -967,12 +967,12 @@ namespace LordaTor.EQMLCompiler
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
 
-                        // An aggregate tag on a selectrow records its connection in c14, adding it
+                        // An aggregate tag on a selectrow records its connection in UsedConnections, adding it
                         // only when it is not already there. The rows branch of this method
-                        // records nothing in c14.
-                        if (!IN.Compiler.c14.Contains(connection))
+                        // records nothing in UsedConnections.
+                        if (!IN.Compiler.UsedConnections.Contains(connection))
                         {
-                            IN.Compiler.c14.Add(connection);
+                            IN.Compiler.UsedConnections.Add(connection);
                         }
 
                         string from = parent.GetAttribute("from");
@@ -1099,9 +1099,9 @@ namespace LordaTor.EQMLCompiler
                         string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
-                        if (!IN.Compiler.c14.Contains(connection))
+                        if (!IN.Compiler.UsedConnections.Contains(connection))
                         {
-                            IN.Compiler.c14.Add(connection);
+                            IN.Compiler.UsedConnections.Add(connection);
                         }
                         string from = parent.GetAttribute("from");
                         Column column = IN.Compiler.c59(connection, from, IN.TagContent);
@@ -1217,9 +1217,9 @@ namespace LordaTor.EQMLCompiler
                         string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
-                        if (!IN.Compiler.c14.Contains(connection))
+                        if (!IN.Compiler.UsedConnections.Contains(connection))
                         {
-                            IN.Compiler.c14.Add(connection);
+                            IN.Compiler.UsedConnections.Add(connection);
                         }
                         string from = parent.GetAttribute("from");
                         Column column = IN.Compiler.c59(connection, from, IN.TagContent);
@@ -1333,9 +1333,9 @@ namespace LordaTor.EQMLCompiler
                         string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
-                        if (!IN.Compiler.c14.Contains(connection))
+                        if (!IN.Compiler.UsedConnections.Contains(connection))
                         {
-                            IN.Compiler.c14.Add(connection);
+                            IN.Compiler.UsedConnections.Add(connection);
                         }
                         string from = parent.GetAttribute("from");
                         Column column = IN.Compiler.c59(connection, from, IN.TagContent);
@@ -1449,9 +1449,9 @@ namespace LordaTor.EQMLCompiler
                         string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
-                        if (!IN.Compiler.c14.Contains(connection))
+                        if (!IN.Compiler.UsedConnections.Contains(connection))
                         {
-                            IN.Compiler.c14.Add(connection);
+                            IN.Compiler.UsedConnections.Add(connection);
                         }
                         string from = parent.GetAttribute("from");
                         Column column = IN.Compiler.c59(connection, from, IN.TagContent);
@@ -2431,9 +2431,9 @@ namespace LordaTor.EQMLCompiler
                         string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
-                        if (!IN.Compiler.c14.Contains(connection))
+                        if (!IN.Compiler.UsedConnections.Contains(connection))
                         {
-                            IN.Compiler.c14.Add(connection);
+                            IN.Compiler.UsedConnections.Add(connection);
                         }
                         string from = parent.GetAttribute("from");
                         Column column = IN.Compiler.c59(connection, from, IN.TagContent);
@@ -2548,9 +2548,9 @@ namespace LordaTor.EQMLCompiler
                         string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
-                        if (!IN.Compiler.c14.Contains(connection))
+                        if (!IN.Compiler.UsedConnections.Contains(connection))
                         {
-                            IN.Compiler.c14.Add(connection);
+                            IN.Compiler.UsedConnections.Add(connection);
                         }
                         string from = parent.GetAttribute("from");
                         Column column = IN.Compiler.c59(connection, from, IN.TagContent);
@@ -2665,9 +2665,9 @@ namespace LordaTor.EQMLCompiler
                         string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
-                        if (!IN.Compiler.c14.Contains(connection))
+                        if (!IN.Compiler.UsedConnections.Contains(connection))
                         {
-                            IN.Compiler.c14.Add(connection);
+                            IN.Compiler.UsedConnections.Add(connection);
                         }
                         string from = parent.GetAttribute("from");
                         Column column = IN.Compiler.c59(connection, from, IN.TagContent);
@@ -2844,9 +2844,9 @@ namespace LordaTor.EQMLCompiler
                         string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
-                        if (!IN.Compiler.c14.Contains(connection))
+                        if (!IN.Compiler.UsedConnections.Contains(connection))
                         {
-                            IN.Compiler.c14.Add(connection);
+                            IN.Compiler.UsedConnections.Add(connection);
                         }
                         string from = parent.GetAttribute("from");
                         Column column = IN.Compiler.c59(connection, from, IN.TagContent);
@@ -3021,9 +3021,9 @@ namespace LordaTor.EQMLCompiler
                         string connection = IN.Compiler.ConnectionNames[0];
                         parent.GetAttribute(ref connection, "connection");
                         connection = connection.ToLower();
-                        if (!IN.Compiler.c14.Contains(connection))
+                        if (!IN.Compiler.UsedConnections.Contains(connection))
                         {
-                            IN.Compiler.c14.Add(connection);
+                            IN.Compiler.UsedConnections.Add(connection);
                         }
                         string from = parent.GetAttribute("from");
                         Column column = IN.Compiler.c59(connection, from, IN.TagContent);

@@ -51,9 +51,9 @@ namespace LordaTor.EQMLCompiler
 
             IN.GetAttribute(ref connectionString, "connection");
             connectionString = connectionString.ToLower();
-            if (!IN.Owner.c14.Contains(connectionString))
+            if (!IN.Owner.UsedConnections.Contains(connectionString))
             {
-                IN.Owner.c14.Add(connectionString);
+                IN.Owner.UsedConnections.Add(connectionString);
             }
 
             OUT.BodyText.Append("            this." + methodName + "(result);\r\n");

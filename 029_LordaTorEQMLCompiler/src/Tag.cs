@@ -137,9 +137,9 @@ namespace LordaTor.EQMLCompiler
                 IN.GetAttribute(ref connectionString, "connection");
                 connectionString = connectionString.ToLower();
 
-                if (!IN.Owner.ConnectionKeys.Contains(connectionString))
+                if (!IN.Owner.UsedConnections.Contains(connectionString))
                 {
-                    IN.Owner.ConnectionKeys.Add(connectionString);
+                    IN.Owner.UsedConnections.Add(connectionString);
                 }
 
                 // The page body calls the generated method. That method runs the inner template
