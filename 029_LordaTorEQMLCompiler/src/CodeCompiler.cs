@@ -49,7 +49,7 @@ namespace LordaTor.EQMLCompiler
         #region 编译一个页面时的状态（元素和标签编译器使用）
         internal string[] ConnectionNames;
         internal List<string> UsedConnections = new List<string>();
-        internal List<string> c16 = new List<string>();
+        internal List<string> RequestParameterNames = new List<string>();
         internal List<string> c17 = new List<string>();
         internal List<string> c23 = new List<string>();
         internal List<string> c24 = new List<string>();
@@ -78,9 +78,6 @@ namespace LordaTor.EQMLCompiler
         #endregion
 
         #region 处理器使用的别名
-        internal List<string> RequestSIDs { get { return c16; } }
-        internal List<string> InStr { get { return c16; } }
-        internal List<string> RequestParameterNames { get { return c16; } }
         internal List<string> URIBuilderConstructClearSIDs { get { return c17; } }
         internal List<string> OutStr { get { return c17; } }
         internal List<string> UrlParameterNames { get { return c17; } }
@@ -365,7 +362,7 @@ namespace LordaTor.EQMLCompiler
             {
                 ConnectionNames[i] = ConnectionNames[i].ToLower();
             }
-            UsedConnections.Clear(); c16.Clear(); c17.Clear(); c23.Clear(); c24.Clear();
+            UsedConnections.Clear(); RequestParameterNames.Clear(); c17.Clear(); c23.Clear(); c24.Clear();
             c25.Length = 0; _fieldDeclarations.Length = 0; _extraText.Length = 0;
             c29 = c30 = c31 = c32 = c33 = c34 = c35 = c36 = _IsUsedIsStatic = false;
             c37 = content == null ? 0 : content.Length;
@@ -478,7 +475,7 @@ namespace LordaTor.EQMLCompiler
         /// </summary>
         private StringBuilder GenerateClass(string baseFileName, string nameSpace, string className, StringBuilder body)
         {
-            List<string> requestNames = Union(_UsedRequestStringList, _UsedRequestStringParseIntList, c16);
+            List<string> requestNames = Union(_UsedRequestStringList, _UsedRequestStringParseIntList, RequestParameterNames);
             List<string> queryStringNames = Union(_UsedQueryStringStringList, _UsedQueryStringParseIntList, requestNames);
             List<string> formNames = Union(_UsedFormStringList, _UsedFormStringParseIntList, requestNames);
             List<string> urlNames = Union(_UsedQueryStringStringList, _UsedRequestStringList, c17);
@@ -1052,7 +1049,7 @@ namespace LordaTor.EQMLCompiler
             {
                 throw new Exception(result.ErrorMessage);
             }
-            List<string> requestNames = Union(_UsedRequestStringList, _UsedRequestStringParseIntList, c16);
+            List<string> requestNames = Union(_UsedRequestStringList, _UsedRequestStringParseIntList, RequestParameterNames);
             return Union(_UsedQueryStringStringList, _UsedFormStringList, requestNames).ToArray();
         }
         #endregion

@@ -109,9 +109,9 @@ namespace LordaTor.EQMLCompiler
 
                 // The "pageno" parameter name is registered once for input and output even when
                 // several tags would add it.
-                if (IN.Owner.InStr.Contains(IN.SID + "pageno") == false)
+                if (IN.Owner.RequestParameterNames.Contains(IN.SID + "pageno") == false)
                 {
-                    IN.Owner.InStr.Add(IN.SID + "pageno");
+                    IN.Owner.RequestParameterNames.Add(IN.SID + "pageno");
                 }
 
                 if (IN.Owner.OutStr.Contains(IN.SID + "pageno") == false)

@@ -121,9 +121,9 @@ namespace LordaTor.EQMLCompiler
                 // The page number is read from the request parameter "<SID>pageno". Registering it
                 // here makes the generated class declare _request<SID>pageno and clear it when
                 // building URIs. Both lists skip duplicates.
-                if (!IN.Owner.RequestSIDs.Contains(IN.SID + "pageno"))
+                if (!IN.Owner.RequestParameterNames.Contains(IN.SID + "pageno"))
                 {
-                    IN.Owner.RequestSIDs.Add(IN.SID + "pageno");
+                    IN.Owner.RequestParameterNames.Add(IN.SID + "pageno");
                 }
 
                 if (!IN.Owner.URIBuilderConstructClearSIDs.Contains(IN.SID + "pageno"))
