@@ -50,7 +50,7 @@ namespace LordaTor.EQMLCompiler
         internal string[] ConnectionNames;
         internal List<string> UsedConnections = new List<string>();
         internal List<string> RequestParameterNames = new List<string>();
-        internal List<string> c17 = new List<string>();
+        internal List<string> UrlParameterNames = new List<string>();
         internal List<string> c23 = new List<string>();
         internal List<string> c24 = new List<string>();
         internal StringBuilder c25 = new StringBuilder();
@@ -78,9 +78,6 @@ namespace LordaTor.EQMLCompiler
         #endregion
 
         #region 处理器使用的别名
-        internal List<string> URIBuilderConstructClearSIDs { get { return c17; } }
-        internal List<string> OutStr { get { return c17; } }
-        internal List<string> UrlParameterNames { get { return c17; } }
         internal List<string> ElementIDs { get { return c23; } }
         internal List<string> UsedIds { get { return c23; } }
         internal List<string> Functions { get { return c23; } }
@@ -362,7 +359,7 @@ namespace LordaTor.EQMLCompiler
             {
                 ConnectionNames[i] = ConnectionNames[i].ToLower();
             }
-            UsedConnections.Clear(); RequestParameterNames.Clear(); c17.Clear(); c23.Clear(); c24.Clear();
+            UsedConnections.Clear(); RequestParameterNames.Clear(); UrlParameterNames.Clear(); c23.Clear(); c24.Clear();
             c25.Length = 0; _fieldDeclarations.Length = 0; _extraText.Length = 0;
             c29 = c30 = c31 = c32 = c33 = c34 = c35 = c36 = _IsUsedIsStatic = false;
             c37 = content == null ? 0 : content.Length;
@@ -478,7 +475,7 @@ namespace LordaTor.EQMLCompiler
             List<string> requestNames = Union(_UsedRequestStringList, _UsedRequestStringParseIntList, RequestParameterNames);
             List<string> queryStringNames = Union(_UsedQueryStringStringList, _UsedQueryStringParseIntList, requestNames);
             List<string> formNames = Union(_UsedFormStringList, _UsedFormStringParseIntList, requestNames);
-            List<string> urlNames = Union(_UsedQueryStringStringList, _UsedRequestStringList, c17);
+            List<string> urlNames = Union(_UsedQueryStringStringList, _UsedRequestStringList, UrlParameterNames);
             string[] pathNames = new string[] { "sitePath", "physicalSitePath", "virtualDirectoryPath", "physicalVirtualDirectoryPath", "applicationPath", "physicalApplicationPath", "directoryPath", "physicalDirectoryPath" };
             bool[] pathUsed = new bool[] { c29, c30, c31, c32, c33, c34, c35, c36 };
             bool isDisposable = c25.Length > 0;

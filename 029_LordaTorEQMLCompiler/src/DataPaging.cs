@@ -73,10 +73,10 @@ namespace LordaTor.EQMLCompiler
 
                 IN.GetAttribute(ref isDispose, "isdispose");
 
-                // Each SID's "pageno" name is registered once in RequestParameterNames and c17, even when several
+                // Each SID's "pageno" name is registered once in RequestParameterNames and UrlParameterNames, even when several
                 // elements share it.
                 if (IN.Owner.RequestParameterNames.Contains(IN.SID + "pageno") == false) IN.Owner.RequestParameterNames.Add(IN.SID + "pageno");
-                if (IN.Owner.c17.Contains(IN.SID + "pageno") == false) IN.Owner.c17.Add(IN.SID + "pageno");
+                if (IN.Owner.UrlParameterNames.Contains(IN.SID + "pageno") == false) IN.Owner.UrlParameterNames.Add(IN.SID + "pageno");
 
                 OUT.BodyText.Append("            this." + methodID + "(result);\r\n");
 

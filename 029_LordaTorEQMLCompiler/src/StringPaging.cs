@@ -114,9 +114,9 @@ namespace LordaTor.EQMLCompiler
                     IN.Owner.RequestParameterNames.Add(IN.SID + "pageno");
                 }
 
-                if (IN.Owner.OutStr.Contains(IN.SID + "pageno") == false)
+                if (IN.Owner.UrlParameterNames.Contains(IN.SID + "pageno") == false)
                 {
-                    IN.Owner.OutStr.Add(IN.SID + "pageno");
+                    IN.Owner.UrlParameterNames.Add(IN.SID + "pageno");
                 }
 
                 OUT.BodyText.Append("            this." + ClassName + "(result);\r\n");

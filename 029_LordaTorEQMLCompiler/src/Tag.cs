@@ -126,9 +126,9 @@ namespace LordaTor.EQMLCompiler
                     IN.Owner.RequestParameterNames.Add(IN.SID + "pageno");
                 }
 
-                if (!IN.Owner.URIBuilderConstructClearSIDs.Contains(IN.SID + "pageno"))
+                if (!IN.Owner.UrlParameterNames.Contains(IN.SID + "pageno"))
                 {
-                    IN.Owner.URIBuilderConstructClearSIDs.Add(IN.SID + "pageno");
+                    IN.Owner.UrlParameterNames.Add(IN.SID + "pageno");
                 }
 
                 // The key is lower-cased before it is used in the generated field name
