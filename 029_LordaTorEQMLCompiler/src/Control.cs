@@ -23,9 +23,9 @@ namespace LordaTor.EQMLCompiler
             {
                 No++;
             }
-            while (IN.Owner.c23.Contains("control" + No));
+            while (IN.Owner.UsedIds.Contains("control" + No));
             IN.ID = "control" + No;
-            IN.Owner.c23.Add(IN.ID);
+            IN.Owner.UsedIds.Add(IN.ID);
             IN.Sign = new string[2];
 
             string path = IN.GetAttribute("path");

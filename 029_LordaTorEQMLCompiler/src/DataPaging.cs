@@ -38,13 +38,13 @@ namespace LordaTor.EQMLCompiler
                 if (IN.GetAttribute(ref IN.ID, "id") == true)
                 {
                     IN.SID = IN.ID.ToLower();
-                    if (IN.Owner.c23.Contains("datapaging" + IN.SID) == true)
+                    if (IN.Owner.UsedIds.Contains("datapaging" + IN.SID) == true)
                     {
                         // A duplicate explicit id falls back to the next free number from No, so
                         // generated member names stay unique; SID keeps the lowercased requested
                         // id.
                         do { No++; IN.ID = No.ToString(); }
-                        while (IN.Owner.c23.Contains("datapaging" + IN.ID) == true);
+                        while (IN.Owner.UsedIds.Contains("datapaging" + IN.ID) == true);
                     }
                 }
                 else if (IN.Owner.c24.Contains("") == false)
@@ -52,23 +52,23 @@ namespace LordaTor.EQMLCompiler
                     // While c24 holds no empty SID, the first id-less paging gets an empty SID, so
                     // its query parameter is plain "pageno".
                     do { No++; IN.ID = No.ToString(); }
-                    while (IN.Owner.c23.Contains("datapaging" + IN.ID) == true);
+                    while (IN.Owner.UsedIds.Contains("datapaging" + IN.ID) == true);
                     IN.SID = "";
                 }
                 else
                 {
-                    // Later id-less pagings take a number free in both c23 and c24 and use
+                    // Later id-less pagings take a number free in both UsedIds and c24 and use
                     // "datapaging" + number as SID, e.g. "datapaging2", giving
                     // "datapaging2pageno".
                     do { No++; IN.ID = No.ToString(); }
-                    while (IN.Owner.c23.Contains("datapaging" + IN.ID) == true || IN.Owner.c24.Contains("datapaging" + IN.ID) == true);
+                    while (IN.Owner.UsedIds.Contains("datapaging" + IN.ID) == true || IN.Owner.c24.Contains("datapaging" + IN.ID) == true);
                     IN.SID = "datapaging" + IN.ID.ToLower();
                 }
                 string methodID = "DataPaging" + IN.ID;
                 // The element ID becomes the camel-case prefix of the generated fields, e.g.
                 // "dataPaging2" for field _dataPaging2, while the method is named DataPaging2.
                 IN.ID = "dataPaging" + IN.ID;
-                IN.Owner.c23.Add(IN.ID.ToLower());
+                IN.Owner.UsedIds.Add(IN.ID.ToLower());
                 IN.Owner.c24.Add(IN.SID);
 
                 IN.GetAttribute(ref isDispose, "isdispose");

@@ -30,14 +30,14 @@ namespace LordaTor.EQMLCompiler
                 {
                     // A clash with an existing id is settled by moving to the next free number, as
                     // for datatable.
-                    if (IN.Owner.c23.Contains("datarow" + IN.ID.ToLower()))
+                    if (IN.Owner.UsedIds.Contains("datarow" + IN.ID.ToLower()))
                     {
                         do
                         {
                             Sequence++;
                             IN.ID = Sequence.ToString();
                         }
-                        while (IN.Owner.c23.Contains("datarow" + IN.ID));
+                        while (IN.Owner.UsedIds.Contains("datarow" + IN.ID));
                     }
                 }
                 else
@@ -47,12 +47,12 @@ namespace LordaTor.EQMLCompiler
                         Sequence++;
                         IN.ID = Sequence.ToString();
                     }
-                    while (IN.Owner.c23.Contains("datarow" + IN.ID));
+                    while (IN.Owner.UsedIds.Contains("datarow" + IN.ID));
                 }
                 string Up_ID = "DataRow" + IN.ID;
                 IN.ID = "dataRow" + IN.ID;
-                // Only c23 gets this ID; c24 is filled by datatable alone.
-                IN.Owner.c23.Add(IN.ID.ToLower());
+                // Only UsedIds gets this ID; c24 is filled by datatable alone.
+                IN.Owner.UsedIds.Add(IN.ID.ToLower());
 
                 bool isdispose = true;
                 IN.GetAttribute(ref isdispose, "isdispose");

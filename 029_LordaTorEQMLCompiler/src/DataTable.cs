@@ -37,26 +37,26 @@ namespace LordaTor.EQMLCompiler
                 {
                     // A taken id is dropped for the next free number; the lookup lowercases the id
                     // because the set holds lowercase SIDs.
-                    if (IN.Owner.c23.Contains("datatable" + IN.ID.ToLower()))
+                    if (IN.Owner.UsedIds.Contains("datatable" + IN.ID.ToLower()))
                     {
                         do
                         {
                             Sequence++;
                             IN.ID = Sequence.ToString();
                         }
-                        while (IN.Owner.c23.Contains("datatable" + IN.ID));
+                        while (IN.Owner.UsedIds.Contains("datatable" + IN.ID));
                     }
                 }
                 else
                 {
-                    // Without an id, the first number whose "datatable" + n is not yet in c23 is
+                    // Without an id, the first number whose "datatable" + n is not yet in UsedIds is
                     // taken.
                     do
                     {
                         Sequence++;
                         IN.ID = Sequence.ToString();
                     }
-                    while (IN.Owner.c23.Contains("datatable" + IN.ID));
+                    while (IN.Owner.UsedIds.Contains("datatable" + IN.ID));
                 }
                 // Up_ID names the generated method and IN.ID the fields, so id 3 gives method
                 // DataTable3 and field _dataTable3.
@@ -65,7 +65,7 @@ namespace LordaTor.EQMLCompiler
                 // The lowercase SID feeds the url parameter name, giving for example
                 // "datatable3order" in GetUrl.
                 IN.SID = IN.ID.ToLower();//for url
-                IN.Owner.c23.Add(IN.SID);
+                IN.Owner.UsedIds.Add(IN.SID);
                 IN.Owner.c24.Add(IN.SID);
 
                 IN.GetAttribute(ref isdispose, "isdispose");

@@ -28,13 +28,13 @@ namespace LordaTor.EQMLCompiler
                 // gets a distinct field.
                 if (IN.GetNotEmptyAttribute(ref IN.ID, "id"))
                 {
-                    if (IN.Owner.Functions.Contains("for" + IN.ID.ToLower()))
+                    if (IN.Owner.UsedIds.Contains("for" + IN.ID.ToLower()))
                     {
                         do
                         {
                             this.No++;
                             IN.ID = this.No.ToString();
-                        } while (IN.Owner.Functions.Contains("for" + IN.ID));
+                        } while (IN.Owner.UsedIds.Contains("for" + IN.ID));
                     }
                 }
                 else
@@ -43,10 +43,10 @@ namespace LordaTor.EQMLCompiler
                     {
                         this.No++;
                         IN.ID = this.No.ToString();
-                    } while (IN.Owner.Functions.Contains("for" + IN.ID));
+                    } while (IN.Owner.UsedIds.Contains("for" + IN.ID));
                 }
                 IN.ID = "for" + IN.ID;
-                IN.Owner.Functions.Add(IN.ID.ToLower());
+                IN.Owner.UsedIds.Add(IN.ID.ToLower());
                 // from and to are evaluated against the parent element, so expressions see the
                 // enclosing scope rather than this loop.
                 string from = IN.GetAttribute("from");

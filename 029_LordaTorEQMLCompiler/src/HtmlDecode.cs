@@ -29,13 +29,13 @@ namespace LordaTor.EQMLCompiler
                 // number from the shared counter No.
                 if (IN.GetNotEmptyAttribute(ref IN.ID, "id"))
                 {
-                    if (IN.Owner.Functions.Contains("htmldecode" + IN.ID.ToLower()))
+                    if (IN.Owner.UsedIds.Contains("htmldecode" + IN.ID.ToLower()))
                     {
                         do
                         {
                             this.No++;
                             IN.ID = this.No.ToString();
-                        } while (IN.Owner.Functions.Contains("htmldecode" + IN.ID));
+                        } while (IN.Owner.UsedIds.Contains("htmldecode" + IN.ID));
                     }
                 }
                 else
@@ -44,13 +44,13 @@ namespace LordaTor.EQMLCompiler
                     {
                         this.No++;
                         IN.ID = this.No.ToString();
-                    } while (IN.Owner.Functions.Contains("htmldecode" + IN.ID));
+                    } while (IN.Owner.UsedIds.Contains("htmldecode" + IN.ID));
                 }
                 // The method name is capitalised while the registered name stays lower-case, so
                 // later lookups match regardless of id case.
                 string ID = "HtmlDecode" + IN.ID;
                 IN.ID = "htmlDecode" + IN.ID;
-                IN.Owner.Functions.Add(IN.ID.ToLower());
+                IN.Owner.UsedIds.Add(IN.ID.ToLower());
                 // The inner markup is rendered into a separate method and decoded as a whole, not
                 // piece by piece.
                 OUT.BodyText.Append("            result.Append(this." + ID + "());\r\n");

@@ -29,13 +29,13 @@ namespace LordaTor.EQMLCompiler
                 // number from the shared counter No.
                 if (IN.GetNotEmptyAttribute(ref IN.ID, "id"))
                 {
-                    if (IN.Owner.Functions.Contains("htmlencode" + IN.ID.ToLower()))
+                    if (IN.Owner.UsedIds.Contains("htmlencode" + IN.ID.ToLower()))
                     {
                         do
                         {
                             this.No++;
                             IN.ID = this.No.ToString();
-                        } while (IN.Owner.Functions.Contains("htmlencode" + IN.ID));
+                        } while (IN.Owner.UsedIds.Contains("htmlencode" + IN.ID));
                     }
                 }
                 else
@@ -44,13 +44,13 @@ namespace LordaTor.EQMLCompiler
                     {
                         this.No++;
                         IN.ID = this.No.ToString();
-                    } while (IN.Owner.Functions.Contains("htmlencode" + IN.ID));
+                    } while (IN.Owner.UsedIds.Contains("htmlencode" + IN.ID));
                 }
                 // The method name is capitalised while the registered name stays lower-case, so
                 // later lookups match regardless of id case.
                 string ID = "HtmlEncode" + IN.ID;
                 IN.ID = "htmlEncode" + IN.ID;
-                IN.Owner.Functions.Add(IN.ID.ToLower());
+                IN.Owner.UsedIds.Add(IN.ID.ToLower());
                 // The inner markup is rendered into a separate method and encoded as a whole after
                 // it is built.
                 OUT.BodyText.Append("            result.Append(this." + ID + "());\r\n");

@@ -23,22 +23,22 @@ namespace LordaTor.EQMLCompiler
             {
                 if (IN.GetNotEmptyAttribute(ref IN.ID, "id") == true)
                 {
-                    // An id already in c23 is replaced with the next free number, the same way as
+                    // An id already in UsedIds is replaced with the next free number, the same way as
                     // in DataPaging.
-                    if (IN.Owner.c23.Contains("htmltotext" + IN.ID.ToLower()) == true)
+                    if (IN.Owner.UsedIds.Contains("htmltotext" + IN.ID.ToLower()) == true)
                     {
                         do { No++; IN.ID = No.ToString(); }
-                        while (IN.Owner.c23.Contains("htmltotext" + IN.ID) == true);
+                        while (IN.Owner.UsedIds.Contains("htmltotext" + IN.ID) == true);
                     }
                 }
                 else
                 {
                     do { No++; IN.ID = No.ToString(); }
-                    while (IN.Owner.c23.Contains("htmltotext" + IN.ID) == true);
+                    while (IN.Owner.UsedIds.Contains("htmltotext" + IN.ID) == true);
                 }
                 string methodID = "HtmlToText" + IN.ID;
                 IN.ID = "htmlToText" + IN.ID;
-                IN.Owner.c23.Add(IN.ID.ToLower());
+                IN.Owner.UsedIds.Add(IN.ID.ToLower());
 
                 // The generated method's local result is separate from the caller's, so only the
                 // converted text is appended to the page output.

@@ -26,7 +26,7 @@ namespace LordaTor.EQMLCompiler
     {
         /// <summary>
         /// Counter for generated ids; it only grows, so repeated numbers are skipped via the
-        /// ElementIDs check.
+        /// UsedIds check.
         /// </summary>
         public Int32 No;
 
@@ -42,15 +42,15 @@ namespace LordaTor.EQMLCompiler
                 if (IN.GetNotEmptyAttribute(ref IN.ID, "id") == true)
                 {
                     // A clashing user id is replaced with a number; the check uses the lowercase
-                    // form because ElementIDs holds lowercase entries.
-                    if (IN.Owner.ElementIDs.Contains("language" + IN.ID.ToLower()) == true)
+                    // form because UsedIds holds lowercase entries.
+                    if (IN.Owner.UsedIds.Contains("language" + IN.ID.ToLower()) == true)
                     {
                         do
                         {
                             No++;
                             IN.ID = No.ToString();
                         }
-                        while (IN.Owner.ElementIDs.Contains("language" + IN.ID) == true);
+                        while (IN.Owner.UsedIds.Contains("language" + IN.ID) == true);
                     }
                 }
                 else
@@ -60,13 +60,13 @@ namespace LordaTor.EQMLCompiler
                         No++;
                         IN.ID = No.ToString();
                     }
-                    while (IN.Owner.ElementIDs.Contains("language" + IN.ID) == true);
+                    while (IN.Owner.UsedIds.Contains("language" + IN.ID) == true);
                 }
 
                 String ClassName = "Language" + IN.ID;
                 IN.ID = "language" + IN.ID;
 
-                IN.Owner.ElementIDs.Add(IN.ID.ToLower());
+                IN.Owner.UsedIds.Add(IN.ID.ToLower());
 
                 String Source = IN.GetAttribute("source");
                 if (String.IsNullOrEmpty(Source))

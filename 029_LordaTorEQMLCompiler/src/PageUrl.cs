@@ -73,9 +73,9 @@ namespace LordaTor.EQMLCompiler
                 PageUrlCount++;
                 
                 IN.ID = "pageUrl" + PageUrlCount;
-                // The ID is registered in lower case. Any lookup in m_oAllIDs therefore has to
+                // The ID is registered in lower case. Any lookup in UsedIds therefore has to
                 // lower-case the name before comparing.
-                IN.Owner.m_oAllIDs.Add(IN.ID.ToLower());//添加到编译类的所有ID集合中
+                IN.Owner.UsedIds.Add(IN.ID.ToLower());//添加到编译类的所有ID集合中
                 
                 // The backing field is declared once per tag. The builders below only assign it,
                 // and {$url} inside the tag reads it back as this._pageUrlN.

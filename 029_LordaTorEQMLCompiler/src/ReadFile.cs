@@ -47,7 +47,7 @@ namespace LordaTor.EQMLCompiler
                 {
                     // The lookup lowercases the given id because names are registered in lowercase
                     // below.
-                    if (IN.Owner.ClientPropertyNames.Contains("readfile" + IN.ID.ToLower()))
+                    if (IN.Owner.UsedIds.Contains("readfile" + IN.ID.ToLower()))
                     {
                         do
                         {
@@ -56,7 +56,7 @@ namespace LordaTor.EQMLCompiler
                             this.No += 1;
                             IN.ID = this.No.ToString();
                         }
-                        while (IN.Owner.ClientPropertyNames.Contains("readfile" + IN.ID));
+                        while (IN.Owner.UsedIds.Contains("readfile" + IN.ID));
                     }
                 }
                 else
@@ -66,14 +66,14 @@ namespace LordaTor.EQMLCompiler
                         this.No += 1;
                         IN.ID = this.No.ToString();
                     }
-                    while (IN.Owner.ClientPropertyNames.Contains("readfile" + IN.ID));
+                    while (IN.Owner.UsedIds.Contains("readfile" + IN.ID));
                 }
                 // The method name keeps the bare id while IN.ID gains the "readFile" prefix; both
                 // name the same generated members, so this order matters.
                 string tempfunname = "ReadFile" + IN.ID;
                 IN.ID = "readFile" + IN.ID;
                 // Registering the lowercase name makes later readfile tags skip this id.
-                IN.Owner.ClientPropertyNames.Add(IN.ID.ToLower());
+                IN.Owner.UsedIds.Add(IN.ID.ToLower());
 
                 // The generated body passes its result builder so the outer method can append to
                 // it.

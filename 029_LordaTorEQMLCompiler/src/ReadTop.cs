@@ -69,25 +69,25 @@ namespace LordaTor.EQMLCompiler
                 IN.Replace = new string[3];
                 IN.Sign = new string[5];
 
-                // A given id is kept unless "readtop" plus its lower-cased form is already in c23.
+                // A given id is kept unless "readtop" plus its lower-cased form is already in UsedIds.
                 // On a clash, or with no id, the next free counter number is taken. Example: ids 1
                 // and 2 taken, No at 0, gives id 3.
                 if (IN.GetNotEmptyAttribute(ref IN.ID, "id"))
                 {
-                    // The check lower-cases the id because c23 stores lower-cased SIDs. Two tags
+                    // The check lower-cases the id because UsedIds stores lower-cased SIDs. Two tags
                     // whose ids differ only in case therefore count as a duplicate.
-                    if (IN.Owner.c23.Contains("readtop" + IN.ID.ToLower()))
+                    if (IN.Owner.UsedIds.Contains("readtop" + IN.ID.ToLower()))
                     {
                         // Loops until the numeric id is unused. The user's clashing id is dropped,
                         // not suffixed.
-                        do { this.No++; IN.ID = No.ToString(); } while (IN.Owner.c23.Contains("readtop" + IN.ID));
+                        do { this.No++; IN.ID = No.ToString(); } while (IN.Owner.UsedIds.Contains("readtop" + IN.ID));
                     }
                 }
                 else
                 {
                     // Same search as for a duplicate id, so every readtop gets a unique id even
                     // without the attribute.
-                    do { this.No++; IN.ID = No.ToString(); } while (IN.Owner.c23.Contains("readtop" + IN.ID));
+                    do { this.No++; IN.ID = No.ToString(); } while (IN.Owner.UsedIds.Contains("readtop" + IN.ID));
                 }
                 // The method name keeps the id's case ("ReadTop7"), while the field prefix becomes
                 // "readTop7" and the SID "readtop7". The field names, the Begin method and the
@@ -97,7 +97,7 @@ namespace LordaTor.EQMLCompiler
                 IN.SID = IN.ID.ToLower();
                 // Recording the SID here is what makes the uniqueness loop above see this tag for
                 // later readtop elements.
-                IN.Owner.c23.Add(IN.SID);
+                IN.Owner.UsedIds.Add(IN.SID);
                 IN.Owner.c24.Add(IN.SID);
 
                 // Only literal whitespace is trimmed here; token-bearing roots are trimmed again

@@ -34,19 +34,19 @@ namespace LordaTor.EQMLCompiler
             IN.Sign = new string[5];
             IN.Replace[0] = "\"\"";
 
-            if (!IN.GetNotEmptyAttribute(ref IN.ID, "id") || IN.Owner.c23.Contains("selecttop" + IN.ID.ToLower()))
+            if (!IN.GetNotEmptyAttribute(ref IN.ID, "id") || IN.Owner.UsedIds.Contains("selecttop" + IN.ID.ToLower()))
             {
                 do
                 {
                     No++;
                     IN.ID = No.ToString();
                 }
-                while (IN.Owner.c23.Contains("selecttop" + IN.ID));
+                while (IN.Owner.UsedIds.Contains("selecttop" + IN.ID));
             }
             string methodName = "SelectTop" + IN.ID;
             IN.ID = "selectTop" + IN.ID;
             IN.SID = IN.ID.ToLower();
-            IN.Owner.c23.Add(IN.SID);
+            IN.Owner.UsedIds.Add(IN.SID);
             IN.Owner.c24.Add(IN.SID);
 
             IN.GetAttribute(ref connectionString, "connection");

@@ -58,14 +58,14 @@ namespace LordaTor.EQMLCompiler
                     // A user id that is already taken is dropped in favour of a number, but SID
                     // keeps the user's lowercase id, so the query parameter still follows the
                     // markup.
-                    if (IN.Owner.ElementIDs.Contains("stringpaging" + IN.SID) == true)
+                    if (IN.Owner.UsedIds.Contains("stringpaging" + IN.SID) == true)
                     {
                         do
                         {
                             No++;
                             IN.ID = No.ToString();
                         }
-                        while (IN.Owner.ElementIDs.Contains("stringpaging" + IN.ID) == true);
+                        while (IN.Owner.UsedIds.Contains("stringpaging" + IN.ID) == true);
                     }
                 }
                 else
@@ -79,7 +79,7 @@ namespace LordaTor.EQMLCompiler
                             No++;
                             IN.ID = No.ToString();
                         }
-                        while (IN.Owner.ElementIDs.Contains("stringpaging" + IN.ID) == true);
+                        while (IN.Owner.UsedIds.Contains("stringpaging" + IN.ID) == true);
                         IN.SID = "";
                     }
                     else
@@ -91,7 +91,7 @@ namespace LordaTor.EQMLCompiler
                         }
                         // The numbered SID must clash neither with an element id nor with a SID
                         // already taken, or two pagers would share one "pageno" parameter.
-                        while (IN.Owner.ElementIDs.Contains("stringpaging" + IN.ID) == true ||
+                        while (IN.Owner.UsedIds.Contains("stringpaging" + IN.ID) == true ||
                             IN.Owner.StringPagingSIDs.Contains("stringpaging" + IN.ID) == true);
                         IN.SID = "stringpaging" + IN.ID.ToLower();
                     }
@@ -104,7 +104,7 @@ namespace LordaTor.EQMLCompiler
 
                 // Stored lowercased so the Contains checks above, which compare lowercase ids, see
                 // it.
-                IN.Owner.ElementIDs.Add(IN.ID.ToLower());
+                IN.Owner.UsedIds.Add(IN.ID.ToLower());
                 IN.Owner.StringPagingSIDs.Add(IN.SID);
 
                 // The "pageno" parameter name is registered once for input and output even when

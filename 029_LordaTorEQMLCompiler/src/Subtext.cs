@@ -33,12 +33,12 @@ namespace LordaTor.EQMLCompiler
                         No += 1;
                         IN.ID = No.ToString();
                     }
-                    while (IN.Owner.CreatedELements.Contains("subtext" + IN.ID));
+                    while (IN.Owner.UsedIds.Contains("subtext" + IN.ID));
                 }
                 else
                 {
                     //如果定义了id属性，但已经存在了标签，则自动给id标签加上编号。
-                    if (IN.Owner.CreatedELements.Contains("subtext" + IN.ID.ToLower()))
+                    if (IN.Owner.UsedIds.Contains("subtext" + IN.ID.ToLower()))
                     {
                         // A clashing explicit id is replaced by a numeric one, not suffixed, so
                         // the generated method name no longer carries the given id.
@@ -47,7 +47,7 @@ namespace LordaTor.EQMLCompiler
                             No += 1;
                             IN.ID = No.ToString();
                         }
-                        while (IN.Owner.CreatedELements.Contains("subtext" + IN.ID));
+                        while (IN.Owner.UsedIds.Contains("subtext" + IN.ID));
                     }
                 }
                 string FunctionName = "Subtext" + IN.ID;
@@ -55,7 +55,7 @@ namespace LordaTor.EQMLCompiler
 
                 // Stored lower-cased, which is why the explicit-id check lower-cases before
                 // looking up.
-                IN.Owner.CreatedELements.Add(IN.ID.ToLower());
+                IN.Owner.UsedIds.Add(IN.ID.ToLower());
 
                 OUT.BodyText.Append("            result.Append(this." + FunctionName + "());\r\n");
 

@@ -71,14 +71,14 @@ namespace LordaTor.EQMLCompiler
                 {
                     IN.SID = IN.ID.ToLower();
 
-                    if (IN.Owner.QueryIDs.Contains("selectpaging" + IN.SID))
+                    if (IN.Owner.UsedIds.Contains("selectpaging" + IN.SID))
                     {
                         do
                         {
                             No++;
                             IN.ID = No.ToString();
                         }
-                        while (IN.Owner.QueryIDs.Contains("selectpaging" + IN.ID));
+                        while (IN.Owner.UsedIds.Contains("selectpaging" + IN.ID));
                     }
                 }
                 else
@@ -93,7 +93,7 @@ namespace LordaTor.EQMLCompiler
                             No++;
                             IN.ID = No.ToString();
                         }
-                        while (IN.Owner.QueryIDs.Contains("selectpaging" + IN.ID));
+                        while (IN.Owner.UsedIds.Contains("selectpaging" + IN.ID));
 
                         IN.SID = "";
                     }
@@ -104,7 +104,7 @@ namespace LordaTor.EQMLCompiler
                             No++;
                             IN.ID = No.ToString();
                         }
-                        while (IN.Owner.QueryIDs.Contains("selectpaging" + IN.ID) || IN.Owner.QuerySIDs.Contains("selectpaging" + IN.ID));
+                        while (IN.Owner.UsedIds.Contains("selectpaging" + IN.ID) || IN.Owner.QuerySIDs.Contains("selectpaging" + IN.ID));
 
                         IN.SID = "selectpaging" + IN.ID.ToLower();
                     }
@@ -115,7 +115,7 @@ namespace LordaTor.EQMLCompiler
                 // lower-cased ID is then registered so that later elements avoid it.
                 string classId = "SelectPaging" + IN.ID;
                 IN.ID = "selectPaging" + IN.ID;
-                IN.Owner.QueryIDs.Add(IN.ID.ToLower());
+                IN.Owner.UsedIds.Add(IN.ID.ToLower());
                 IN.Owner.QuerySIDs.Add(IN.SID);
 
                 // The page number is read from the request parameter "<SID>pageno". Registering it
@@ -869,14 +869,14 @@ namespace LordaTor.EQMLCompiler
                 // by the next free number from the shared counter.
                 if (IN.GetNotEmptyAttribute(ref IN.ID, "id"))
                 {
-                    if (IN.Owner.QueryIDs.Contains("choose" + IN.ID.ToLower()))
+                    if (IN.Owner.UsedIds.Contains("choose" + IN.ID.ToLower()))
                     {
                         do
                         {
                             No++;
                             IN.ID = No.ToString();
                         }
-                        while (IN.Owner.QueryIDs.Contains("choose" + IN.ID));
+                        while (IN.Owner.UsedIds.Contains("choose" + IN.ID));
                     }
                 }
                 else
@@ -886,11 +886,11 @@ namespace LordaTor.EQMLCompiler
                         No++;
                         IN.ID = No.ToString();
                     }
-                    while (IN.Owner.QueryIDs.Contains("choose" + IN.ID));
+                    while (IN.Owner.UsedIds.Contains("choose" + IN.ID));
                 }
 
                 IN.ID = "choose" + IN.ID;
-                IN.Owner.QueryIDs.Add(IN.ID.ToLower());
+                IN.Owner.UsedIds.Add(IN.ID.ToLower());
 
                 OUT.FieldDeclarations.Append("        private bool _" + IN.ID + "IsBreak = false;\r\n");
                 OUT.BodyText.Append("            this._" + IN.ID + "IsBreak = false;\r\n");
