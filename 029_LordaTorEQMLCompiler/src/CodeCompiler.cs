@@ -52,7 +52,7 @@ namespace LordaTor.EQMLCompiler
         internal List<string> RequestParameterNames = new List<string>();
         internal List<string> UrlParameterNames = new List<string>();
         internal List<string> UsedIds = new List<string>();
-        internal List<string> c24 = new List<string>();
+        internal List<string> QuerySIDs = new List<string>();
         internal StringBuilder c25 = new StringBuilder();
         internal StringBuilder c26 = new StringBuilder();
         internal StringBuilder c27 = new StringBuilder();
@@ -78,9 +78,6 @@ namespace LordaTor.EQMLCompiler
         #endregion
 
         #region 处理器使用的别名
-        internal List<string> QuerySIDs { get { return c24; } }
-        internal List<string> StringPagingSIDs { get { return c24; } }
-        internal List<string> UsedGroupIds { get { return c24; } }
         internal StringBuilder DisposeAll { get { return c25; } }
         internal StringBuilder DisposeCode { get { return c25; } }
         internal bool UseSite { get { return c29; } set { c29 = value; } }
@@ -352,7 +349,7 @@ namespace LordaTor.EQMLCompiler
             {
                 ConnectionNames[i] = ConnectionNames[i].ToLower();
             }
-            UsedConnections.Clear(); RequestParameterNames.Clear(); UrlParameterNames.Clear(); UsedIds.Clear(); c24.Clear();
+            UsedConnections.Clear(); RequestParameterNames.Clear(); UrlParameterNames.Clear(); UsedIds.Clear(); QuerySIDs.Clear();
             c25.Length = 0; _fieldDeclarations.Length = 0; _extraText.Length = 0;
             c29 = c30 = c31 = c32 = c33 = c34 = c35 = c36 = _IsUsedIsStatic = false;
             c37 = content == null ? 0 : content.Length;

@@ -47,9 +47,9 @@ namespace LordaTor.EQMLCompiler
                         while (IN.Owner.UsedIds.Contains("datapaging" + IN.ID) == true);
                     }
                 }
-                else if (IN.Owner.c24.Contains("") == false)
+                else if (IN.Owner.QuerySIDs.Contains("") == false)
                 {
-                    // While c24 holds no empty SID, the first id-less paging gets an empty SID, so
+                    // While QuerySIDs holds no empty SID, the first id-less paging gets an empty SID, so
                     // its query parameter is plain "pageno".
                     do { No++; IN.ID = No.ToString(); }
                     while (IN.Owner.UsedIds.Contains("datapaging" + IN.ID) == true);
@@ -57,11 +57,11 @@ namespace LordaTor.EQMLCompiler
                 }
                 else
                 {
-                    // Later id-less pagings take a number free in both UsedIds and c24 and use
+                    // Later id-less pagings take a number free in both UsedIds and QuerySIDs and use
                     // "datapaging" + number as SID, e.g. "datapaging2", giving
                     // "datapaging2pageno".
                     do { No++; IN.ID = No.ToString(); }
-                    while (IN.Owner.UsedIds.Contains("datapaging" + IN.ID) == true || IN.Owner.c24.Contains("datapaging" + IN.ID) == true);
+                    while (IN.Owner.UsedIds.Contains("datapaging" + IN.ID) == true || IN.Owner.QuerySIDs.Contains("datapaging" + IN.ID) == true);
                     IN.SID = "datapaging" + IN.ID.ToLower();
                 }
                 string methodID = "DataPaging" + IN.ID;
@@ -69,7 +69,7 @@ namespace LordaTor.EQMLCompiler
                 // "dataPaging2" for field _dataPaging2, while the method is named DataPaging2.
                 IN.ID = "dataPaging" + IN.ID;
                 IN.Owner.UsedIds.Add(IN.ID.ToLower());
-                IN.Owner.c24.Add(IN.SID);
+                IN.Owner.QuerySIDs.Add(IN.SID);
 
                 IN.GetAttribute(ref isDispose, "isdispose");
 

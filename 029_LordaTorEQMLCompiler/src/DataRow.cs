@@ -51,7 +51,7 @@ namespace LordaTor.EQMLCompiler
                 }
                 string Up_ID = "DataRow" + IN.ID;
                 IN.ID = "dataRow" + IN.ID;
-                // Only UsedIds gets this ID; c24 is filled by datatable alone.
+                // Only UsedIds gets this ID; QuerySIDs is filled by datatable alone.
                 IN.Owner.UsedIds.Add(IN.ID.ToLower());
 
                 bool isdispose = true;

@@ -66,7 +66,7 @@ namespace LordaTor.EQMLCompiler
                 // "datatable3order" in GetUrl.
                 IN.SID = IN.ID.ToLower();//for url
                 IN.Owner.UsedIds.Add(IN.SID);
-                IN.Owner.c24.Add(IN.SID);
+                IN.Owner.QuerySIDs.Add(IN.SID);
 
                 IN.GetAttribute(ref isdispose, "isdispose");
 

@@ -96,7 +96,7 @@ namespace LordaTor.EQMLCompiler
                     }
                 }
                 //沒有編組且未使用過標籤
-                else if (IN.Owner.UsedGroupIds.Contains("") == false)
+                else if (IN.Owner.QuerySIDs.Contains("") == false)
                 {
                     //尋找還沒被用到的 ID
                     do
@@ -116,7 +116,7 @@ namespace LordaTor.EQMLCompiler
                         No++;
                         IN.ID = No.ToString();
                     } while (IN.Owner.UsedIds.Contains("readpaging" + IN.ID)
-                        || IN.Owner.UsedGroupIds.Contains("readpaging" + IN.ID));
+                        || IN.Owner.QuerySIDs.Contains("readpaging" + IN.ID));
 
                     // For example, with keys for 1 and 2 taken, the SID becomes "readpaging3" and
                     // the parameter becomes "readpaging3pageno".
@@ -133,7 +133,7 @@ namespace LordaTor.EQMLCompiler
                 IN.Owner.UsedIds.Add(IN.ID.ToLower());
                 // Recording SID, including the empty string, is what sends the next ungrouped
                 // listing into the numbered branch.
-                IN.Owner.UsedGroupIds.Add(IN.SID);
+                IN.Owner.QuerySIDs.Add(IN.SID);
                 
                 //紀錄參數來源位置
                 if (IN.Owner.RequestParameterNames.Contains(IN.SID + "pageno") == false)

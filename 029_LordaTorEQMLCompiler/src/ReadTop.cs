@@ -98,7 +98,7 @@ namespace LordaTor.EQMLCompiler
                 // Recording the SID here is what makes the uniqueness loop above see this tag for
                 // later readtop elements.
                 IN.Owner.UsedIds.Add(IN.SID);
-                IN.Owner.c24.Add(IN.SID);
+                IN.Owner.QuerySIDs.Add(IN.SID);
 
                 // Only literal whitespace is trimmed here; token-bearing roots are trimmed again
                 // at run time by the generated code.

@@ -47,7 +47,7 @@ namespace LordaTor.EQMLCompiler
             IN.ID = "selectTop" + IN.ID;
             IN.SID = IN.ID.ToLower();
             IN.Owner.UsedIds.Add(IN.SID);
-            IN.Owner.c24.Add(IN.SID);
+            IN.Owner.QuerySIDs.Add(IN.SID);
 
             IN.GetAttribute(ref connectionString, "connection");
             connectionString = connectionString.ToLower();

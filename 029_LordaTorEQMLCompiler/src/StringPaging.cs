@@ -72,7 +72,7 @@ namespace LordaTor.EQMLCompiler
                 {
                     // Only the first stringpaging without an id gets the empty SID, so its query
                     // parameter is plain "pageno"; later id-less ones get a numbered SID.
-                    if (IN.Owner.StringPagingSIDs.Contains("") == false)
+                    if (IN.Owner.QuerySIDs.Contains("") == false)
                     {
                         do
                         {
@@ -92,7 +92,7 @@ namespace LordaTor.EQMLCompiler
                         // The numbered SID must clash neither with an element id nor with a SID
                         // already taken, or two pagers would share one "pageno" parameter.
                         while (IN.Owner.UsedIds.Contains("stringpaging" + IN.ID) == true ||
-                            IN.Owner.StringPagingSIDs.Contains("stringpaging" + IN.ID) == true);
+                            IN.Owner.QuerySIDs.Contains("stringpaging" + IN.ID) == true);
                         IN.SID = "stringpaging" + IN.ID.ToLower();
                     }
                 }
@@ -105,7 +105,7 @@ namespace LordaTor.EQMLCompiler
                 // Stored lowercased so the Contains checks above, which compare lowercase ids, see
                 // it.
                 IN.Owner.UsedIds.Add(IN.ID.ToLower());
-                IN.Owner.StringPagingSIDs.Add(IN.SID);
+                IN.Owner.QuerySIDs.Add(IN.SID);
 
                 // The "pageno" parameter name is registered once for input and output even when
                 // several tags would add it.
