@@ -53,7 +53,7 @@ namespace LordaTor.EQMLCompiler
         internal List<string> UrlParameterNames = new List<string>();
         internal List<string> UsedIds = new List<string>();
         internal List<string> QuerySIDs = new List<string>();
-        internal StringBuilder c25 = new StringBuilder();
+        internal StringBuilder DisposeCode = new StringBuilder();
         internal StringBuilder c26 = new StringBuilder();
         internal StringBuilder c27 = new StringBuilder();
         internal StringBuilder _stringCompiler = new StringBuilder();
@@ -78,8 +78,6 @@ namespace LordaTor.EQMLCompiler
         #endregion
 
         #region 处理器使用的别名
-        internal StringBuilder DisposeAll { get { return c25; } }
-        internal StringBuilder DisposeCode { get { return c25; } }
         internal bool UseSite { get { return c29; } set { c29 = value; } }
         internal bool UsePhysicalSite { get { return c30; } set { c30 = value; } }
         internal bool UseVirtualDirectory { get { return c31; } set { c31 = value; } }
@@ -350,7 +348,7 @@ namespace LordaTor.EQMLCompiler
                 ConnectionNames[i] = ConnectionNames[i].ToLower();
             }
             UsedConnections.Clear(); RequestParameterNames.Clear(); UrlParameterNames.Clear(); UsedIds.Clear(); QuerySIDs.Clear();
-            c25.Length = 0; _fieldDeclarations.Length = 0; _extraText.Length = 0;
+            DisposeCode.Length = 0; _fieldDeclarations.Length = 0; _extraText.Length = 0;
             c29 = c30 = c31 = c32 = c33 = c34 = c35 = c36 = _IsUsedIsStatic = false;
             c37 = content == null ? 0 : content.Length;
             _UsedQueryStringStringList.Clear(); _UsedQueryStringParseIntList.Clear();
@@ -468,7 +466,7 @@ namespace LordaTor.EQMLCompiler
             List<string> urlNames = Union(_UsedQueryStringStringList, _UsedRequestStringList, UrlParameterNames);
             string[] pathNames = new string[] { "sitePath", "physicalSitePath", "virtualDirectoryPath", "physicalVirtualDirectoryPath", "applicationPath", "physicalApplicationPath", "directoryPath", "physicalDirectoryPath" };
             bool[] pathUsed = new bool[] { c29, c30, c31, c32, c33, c34, c35, c36 };
-            bool isDisposable = c25.Length > 0;
+            bool isDisposable = DisposeCode.Length > 0;
 
             StringBuilder code = new StringBuilder();
             code.Append("namespace " + nameSpace + "\r\n{\r\n");
@@ -531,7 +529,7 @@ namespace LordaTor.EQMLCompiler
                 code.Append("        ~" + className + "()\r\n        {\r\n            this.Dispose(false);\r\n        }\r\n\r\n");
                 code.Append("        public void Dispose()\r\n        {\r\n            this.Dispose(true);\r\n            System.GC.SuppressFinalize(this);\r\n        }\r\n\r\n");
                 code.Append("        protected virtual void Dispose(bool disposing)\r\n        {\r\n            if (disposing)\r\n            {\r\n");
-                code.Append(c25);
+                code.Append(DisposeCode);
                 code.Append("            }\r\n        }\r\n\r\n");
             }
 

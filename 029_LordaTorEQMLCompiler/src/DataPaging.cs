@@ -107,15 +107,15 @@ namespace LordaTor.EQMLCompiler
                     OUT.ExtraText.Append("            }\r\n");
                 }
                 OUT.ExtraText.Append("        }\r\n\r\n");
-                // The same disposal is also appended to c25, and there the field is additionally
+                // The same disposal is also appended to DisposeCode, and there the field is additionally
                 // set to null.
                 if (isDispose == true)
                 {
-                    IN.Owner.c25.Append("            if (this._" + IN.ID + " != null)\r\n");
-                    IN.Owner.c25.Append("            {\r\n");
-                    IN.Owner.c25.Append("                this._" + IN.ID + ".Dispose();\r\n");
-                    IN.Owner.c25.Append("                this._" + IN.ID + " = null;\r\n");
-                    IN.Owner.c25.Append("            }\r\n");
+                    IN.Owner.DisposeCode.Append("            if (this._" + IN.ID + " != null)\r\n");
+                    IN.Owner.DisposeCode.Append("            {\r\n");
+                    IN.Owner.DisposeCode.Append("                this._" + IN.ID + ".Dispose();\r\n");
+                    IN.Owner.DisposeCode.Append("                this._" + IN.ID + " = null;\r\n");
+                    IN.Owner.DisposeCode.Append("            }\r\n");
                 }
 
                 OUT.Handled = true;

@@ -88,14 +88,14 @@ namespace LordaTor.EQMLCompiler
                 // Single placeholder, matching the two-slot Replace array with one slot used here.
                 OUT.ExtraText.Append("{--replace1--}");
                 OUT.ExtraText.Append("        }\r\n\r\n");
-                // Dispose code also goes into c25, the same cleanup pattern as datatable.
+                // Dispose code also goes into DisposeCode, the same cleanup pattern as datatable.
                 if (isdispose)
                 {
-                    IN.Owner.c25.Append("            if (this._" + IN.ID + " != null)\r\n");
-                    IN.Owner.c25.Append("            {\r\n");
-                    IN.Owner.c25.Append("                this._" + IN.ID + ".Table.Dispose();\r\n");
-                    IN.Owner.c25.Append("                this._" + IN.ID + " = null;\r\n");
-                    IN.Owner.c25.Append("            }\r\n");
+                    IN.Owner.DisposeCode.Append("            if (this._" + IN.ID + " != null)\r\n");
+                    IN.Owner.DisposeCode.Append("            {\r\n");
+                    IN.Owner.DisposeCode.Append("                this._" + IN.ID + ".Table.Dispose();\r\n");
+                    IN.Owner.DisposeCode.Append("                this._" + IN.ID + " = null;\r\n");
+                    IN.Owner.DisposeCode.Append("            }\r\n");
                 }
                 OUT.Handled = true;
                 OUT.Finished = true;

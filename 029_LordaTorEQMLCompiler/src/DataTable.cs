@@ -123,15 +123,15 @@ namespace LordaTor.EQMLCompiler
                 }
                 OUT.ExtraText.Append("        }\r\n\r\n");
 
-                // The same dispose code also goes into c25, so the table is released even if the
+                // The same dispose code also goes into DisposeCode, so the table is released even if the
                 // method does not reach its end.
                 if (isdispose)
                 {
-                    IN.Owner.c25.Append("            if (this._" + IN.ID + " != null)\r\n");
-                    IN.Owner.c25.Append("            {\r\n");
-                    IN.Owner.c25.Append("                this._" + IN.ID + ".Dispose();\r\n");
-                    IN.Owner.c25.Append("                this._" + IN.ID + " = null;\r\n");
-                    IN.Owner.c25.Append("            }\r\n");
+                    IN.Owner.DisposeCode.Append("            if (this._" + IN.ID + " != null)\r\n");
+                    IN.Owner.DisposeCode.Append("            {\r\n");
+                    IN.Owner.DisposeCode.Append("                this._" + IN.ID + ".Dispose();\r\n");
+                    IN.Owner.DisposeCode.Append("                this._" + IN.ID + " = null;\r\n");
+                    IN.Owner.DisposeCode.Append("            }\r\n");
                 }
 
                 OUT.Handled = true;

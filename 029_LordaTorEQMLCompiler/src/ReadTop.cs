@@ -143,13 +143,13 @@ namespace LordaTor.EQMLCompiler
                 // the method's closing brace, must be kept.
                 OUT.ExtraText.Append("            }\r\n{--replace2--}");
                 OUT.ExtraText.Append("        }\r\n\r\n");
-                // Also appends cleanup to c25 that disposes the table if it is still set. This
+                // Also appends cleanup to DisposeCode that disposes the table if it is still set. This
                 // covers the case where the inner template does not reach the Dispose above.
-                IN.Owner.c25.Append("            if (this._" + IN.ID + " != null)\r\n");
-                IN.Owner.c25.Append("            {\r\n");
-                IN.Owner.c25.Append("                this._" + IN.ID + ".Dispose();\r\n");
-                IN.Owner.c25.Append("                this._" + IN.ID + " = null;\r\n");
-                IN.Owner.c25.Append("            }\r\n");
+                IN.Owner.DisposeCode.Append("            if (this._" + IN.ID + " != null)\r\n");
+                IN.Owner.DisposeCode.Append("            {\r\n");
+                IN.Owner.DisposeCode.Append("                this._" + IN.ID + ".Dispose();\r\n");
+                IN.Owner.DisposeCode.Append("                this._" + IN.ID + " = null;\r\n");
+                IN.Owner.DisposeCode.Append("            }\r\n");
                 // Begin<Method> computes all paths and filters and returns whether ReadTop
                 // produced a table. The path code from Compile1–4 must come before the filter
                 // locals, since the filters do not depend on it but the final ReadTop call uses

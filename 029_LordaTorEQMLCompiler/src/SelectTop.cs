@@ -113,11 +113,11 @@ namespace LordaTor.EQMLCompiler
             OUT.ExtraText.Append("            }\r\n");
             OUT.ExtraText.Append("        }\r\n\r\n");
 
-            IN.Owner.c25.Append("            if (this._" + IN.ID + " != null)\r\n");
-            IN.Owner.c25.Append("            {\r\n");
-            IN.Owner.c25.Append("                this._" + IN.ID + ".Dispose();\r\n");
-            IN.Owner.c25.Append("                this._" + IN.ID + " = null;\r\n");
-            IN.Owner.c25.Append("            }\r\n");
+            IN.Owner.DisposeCode.Append("            if (this._" + IN.ID + " != null)\r\n");
+            IN.Owner.DisposeCode.Append("            {\r\n");
+            IN.Owner.DisposeCode.Append("                this._" + IN.ID + ".Dispose();\r\n");
+            IN.Owner.DisposeCode.Append("                this._" + IN.ID + " = null;\r\n");
+            IN.Owner.DisposeCode.Append("            }\r\n");
 
             OUT.Handled = true;
             OUT.Finished = true;

@@ -155,16 +155,16 @@ namespace LordaTor.EQMLCompiler
                 OUT.ExtraText.Append("            {\r\n");
                 OUT.ExtraText.Append(IN.Owner.GenerateCode(IN.InnerEQML, IN));
                 // The paging object is disposed right after the inner content is rendered.
-                // DisposeAll below disposes it again and nulls it, but only while it is non-null.
+                // DisposeCode below disposes it again and nulls it, but only while it is non-null.
                 OUT.ExtraText.Append("            this._" + IN.ID + ".Dispose();\r\n");
                 OUT.ExtraText.Append("            }\r\n{--replace2--}");
                 OUT.ExtraText.Append("        }\r\n\r\n");
 
-                IN.Owner.DisposeAll.Append("            if (this._" + IN.ID + " != null)\r\n");
-                IN.Owner.DisposeAll.Append("            {\r\n");
-                IN.Owner.DisposeAll.Append("                this._" + IN.ID + ".Dispose();\r\n");
-                IN.Owner.DisposeAll.Append("                this._" + IN.ID + " = null;\r\n");
-                IN.Owner.DisposeAll.Append("            }\r\n");
+                IN.Owner.DisposeCode.Append("            if (this._" + IN.ID + " != null)\r\n");
+                IN.Owner.DisposeCode.Append("            {\r\n");
+                IN.Owner.DisposeCode.Append("                this._" + IN.ID + ".Dispose();\r\n");
+                IN.Owner.DisposeCode.Append("                this._" + IN.ID + " = null;\r\n");
+                IN.Owner.DisposeCode.Append("            }\r\n");
 
                 OUT.ExtraText.Append("        private bool Begin" + classId + "()\r\n");
                 OUT.ExtraText.Append("        {\r\n");
