@@ -128,14 +128,14 @@ namespace LordaTor.EQMLCompiler
         {
             // The output buffer is owned by the compiler and shared, so each call clears it and
             // any builder returned earlier is overwritten.
-            if (Compiler.c26.Length > 0)
+            if (Compiler.ExpandBuffer.Length > 0)
             {
-                Compiler.c26.Remove(0, Compiler.c26.Length);
+                Compiler.ExpandBuffer.Remove(0, Compiler.ExpandBuffer.Length);
             }
 
-            // The returned builder is Compiler.c26 itself; copy its text before the next
+            // The returned builder is Compiler.ExpandBuffer itself; copy its text before the next
             // expansion.
-            StringBuilder ret = Compiler.c26;
+            StringBuilder ret = Compiler.ExpandBuffer;
             if (SourceText == null || SourceText == "") // don't need to deal empty string.
                 return ret;
 

@@ -24,14 +24,14 @@ namespace LordaTor.EQMLCompiler
 
         public StringBuilder ExpandTags()
         {
-            // The output buffer is the compiler's shared c26, cleared on each call; the returned
+            // The output buffer is the compiler's shared ExpandBuffer, cleared on each call; the returned
             // builder is that same object.
-            if (Compiler.c26.Length > 0)
+            if (Compiler.ExpandBuffer.Length > 0)
             {
-                Compiler.c26.Remove(0, Compiler.c26.Length);
+                Compiler.ExpandBuffer.Remove(0, Compiler.ExpandBuffer.Length);
             }
 
-            StringBuilder ret = Compiler.c26;
+            StringBuilder ret = Compiler.ExpandBuffer;
             if (SourceText == null || SourceText == "") // don't need to deal empty string.
                 return ret;
 
