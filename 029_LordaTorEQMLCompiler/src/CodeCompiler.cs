@@ -55,7 +55,7 @@ namespace LordaTor.EQMLCompiler
         internal List<string> QuerySIDs = new List<string>();
         internal StringBuilder DisposeCode = new StringBuilder();
         internal StringBuilder ExpandBuffer = new StringBuilder();
-        internal StringBuilder c27 = new StringBuilder();
+        internal StringBuilder ConditionBuffer = new StringBuilder();
         internal StringBuilder _stringCompiler = new StringBuilder();
         internal bool c29, c30, c31, c32, c33, c34, c35, c36;
         internal bool _IsUsedIsStatic;

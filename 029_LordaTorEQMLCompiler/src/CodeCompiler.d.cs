@@ -11,18 +11,18 @@ namespace LordaTor.EQMLCompiler
   /// <summary>
   /// Produces C# source text for a string expression that builds a SQL WHERE clause. Constant SQL
   /// text is written inside C# string literals, and values that are only known at run time are
-  /// spliced in with " + ... + ". The result is always the owner's shared builder c27, so the
+  /// spliced in with " + ... + ". The result is always the owner's shared builder ConditionBuffer, so the
   /// caller must use it before the next call clears it.
   /// </summary>
   public static StringBuilder BuildCondition(CodeCompiler owner,string input,InCompileElement parent)
   {
    // The builder is shared with the owner and reused on every call, so it is emptied first.
    // Otherwise text from the previous condition would remain.
-   if(owner.c27.Length>0)
+   if(owner.ConditionBuffer.Length>0)
    {
-    owner.c27.Remove(0,owner.c27.Length);
+    owner.ConditionBuffer.Remove(0,owner.ConditionBuffer.Length);
    }
-   StringBuilder list = owner.c27;
+   StringBuilder list = owner.ConditionBuffer;
    // Empty or null input gives an empty builder, and no literal is opened.
    if(input==null || input=="")
    {
