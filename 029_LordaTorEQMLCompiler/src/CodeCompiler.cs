@@ -57,7 +57,7 @@ namespace LordaTor.EQMLCompiler
         internal StringBuilder ExpandBuffer = new StringBuilder();
         internal StringBuilder ConditionBuffer = new StringBuilder();
         internal StringBuilder _stringCompiler = new StringBuilder();
-        internal bool c29, c30, c31, c32, c33, c34, c35, c36;
+        internal bool _IsUsedSitePath, _IsUsedPhysicalSitePath, _IsUsedVirtualDirectoryPath, _IsUsedPhysicalVirtualDirectoryPath, _IsUsedApplicationPath, _IsUsedPhysicalApplicationPath, _IsUsedDirectoryPath, _IsUsedPhysicalDirectoryPath;
         internal bool _IsUsedIsStatic;
         internal int c37;
         internal List<string> _UsedQueryStringStringList = new List<string>();
@@ -78,22 +78,6 @@ namespace LordaTor.EQMLCompiler
         #endregion
 
         #region 处理器使用的别名
-        internal bool UseSite { get { return c29; } set { c29 = value; } }
-        internal bool UsePhysicalSite { get { return c30; } set { c30 = value; } }
-        internal bool UseVirtualDirectory { get { return c31; } set { c31 = value; } }
-        internal bool UsePhysicalVirtualDirectory { get { return c32; } set { c32 = value; } }
-        internal bool UseApplication { get { return c33; } set { c33 = value; } }
-        internal bool UsePhysicalApplication { get { return c34; } set { c34 = value; } }
-        internal bool UseDirectory { get { return c35; } set { c35 = value; } }
-        internal bool UsePhysicalDirectory { get { return c36; } set { c36 = value; } }
-        internal bool _IsUsedSitePath { get { return c29; } set { c29 = value; } }
-        internal bool _IsUsedPhysicalSitePath { get { return c30; } set { c30 = value; } }
-        internal bool _IsUsedVirtualDirectoryPath { get { return c31; } set { c31 = value; } }
-        internal bool _IsUsedPhysicalVirtualDirectoryPath { get { return c32; } set { c32 = value; } }
-        internal bool _IsUsedApplicationPath { get { return c33; } set { c33 = value; } }
-        internal bool _IsUsedPhysicalApplicationPath { get { return c34; } set { c34 = value; } }
-        internal bool _IsUsedDirectoryPath { get { return c35; } set { c35 = value; } }
-        internal bool _IsUsedPhysicalDirectoryPath { get { return c36; } set { c36 = value; } }
         internal int EstimatedLength { get { return c37; } set { c37 = value; } }
         internal int NominalContentLength { get { return c37; } set { c37 = value; } }
         internal List<string> QueryString { get { return _UsedQueryStringStringList; } }
@@ -349,7 +333,7 @@ namespace LordaTor.EQMLCompiler
             }
             UsedConnections.Clear(); RequestParameterNames.Clear(); UrlParameterNames.Clear(); UsedIds.Clear(); QuerySIDs.Clear();
             DisposeCode.Length = 0; _fieldDeclarations.Length = 0; _extraText.Length = 0;
-            c29 = c30 = c31 = c32 = c33 = c34 = c35 = c36 = _IsUsedIsStatic = false;
+            _IsUsedSitePath = _IsUsedPhysicalSitePath = _IsUsedVirtualDirectoryPath = _IsUsedPhysicalVirtualDirectoryPath = _IsUsedApplicationPath = _IsUsedPhysicalApplicationPath = _IsUsedDirectoryPath = _IsUsedPhysicalDirectoryPath = _IsUsedIsStatic = false;
             c37 = content == null ? 0 : content.Length;
             _UsedQueryStringStringList.Clear(); _UsedQueryStringParseIntList.Clear();
             _UsedFormStringList.Clear(); _UsedFormStringParseIntList.Clear();
@@ -465,7 +449,7 @@ namespace LordaTor.EQMLCompiler
             List<string> formNames = Union(_UsedFormStringList, _UsedFormStringParseIntList, requestNames);
             List<string> urlNames = Union(_UsedQueryStringStringList, _UsedRequestStringList, UrlParameterNames);
             string[] pathNames = new string[] { "sitePath", "physicalSitePath", "virtualDirectoryPath", "physicalVirtualDirectoryPath", "applicationPath", "physicalApplicationPath", "directoryPath", "physicalDirectoryPath" };
-            bool[] pathUsed = new bool[] { c29, c30, c31, c32, c33, c34, c35, c36 };
+            bool[] pathUsed = new bool[] { _IsUsedSitePath, _IsUsedPhysicalSitePath, _IsUsedVirtualDirectoryPath, _IsUsedPhysicalVirtualDirectoryPath, _IsUsedApplicationPath, _IsUsedPhysicalApplicationPath, _IsUsedDirectoryPath, _IsUsedPhysicalDirectoryPath };
             bool isDisposable = DisposeCode.Length > 0;
 
             StringBuilder code = new StringBuilder();

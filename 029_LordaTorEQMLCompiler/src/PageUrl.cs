@@ -785,7 +785,7 @@ namespace LordaTor.EQMLCompiler
 
 
             //激活通过URL标记设定过绝对路径属性
-            IN.Owner.c29 = true;
+            IN.Owner._IsUsedSitePath = true;
 
 
             // Leading '/' characters are stripped, and the remainder is appended after
@@ -1453,7 +1453,7 @@ namespace LordaTor.EQMLCompiler
             string urlExtension = ".html";
 
             //激活通过URL标记设定过绝对路径属性
-            IN.Owner.c31 = true;
+            IN.Owner._IsUsedVirtualDirectoryPath = true;
 
 
             // For example, "|news/list.esp" becomes "news/list.esp", which splits into the
@@ -2112,7 +2112,7 @@ namespace LordaTor.EQMLCompiler
             string urlExtension = ".html";
 
             //激活通过URL标记设定过绝对路径属性
-            IN.Owner.c33 = true;
+            IN.Owner._IsUsedApplicationPath = true;
 
 
             // For example, ":admin/edit.aspx" becomes "admin/edit.aspx", which splits into
@@ -2767,7 +2767,7 @@ namespace LordaTor.EQMLCompiler
             string urlExtension = ".html";
 
             //激活通过URL标记设定过绝对路径属性
-            IN.Owner.c35 = true;
+            IN.Owner._IsUsedDirectoryPath = true;
 
 
             // In this builder pagePath still holds the lower-cased text as given. Nothing is

@@ -142,8 +142,8 @@ namespace LordaTor.EQMLCompiler
                 // owner is told it needs the directory paths.
                 if (string.IsNullOrEmpty(RootPath))
                 {
-                    IN.Owner.UseDirectory = true;
-                    IN.Owner.UsePhysicalDirectory = true;
+                    IN.Owner._IsUsedDirectoryPath = true;
+                    IN.Owner._IsUsedPhysicalDirectoryPath = true;
                     if (offsetPath == "")
                     {
                         OUT.ExtraText.Append("            this._" + IN.ID + "RootPath = this._directoryPath;\r\n");
@@ -167,8 +167,8 @@ namespace LordaTor.EQMLCompiler
                     }
                     if (RootPath[0] == '/')
                     {
-                        IN.Owner.UseSite = true;
-                        IN.Owner.UsePhysicalSite = true;
+                        IN.Owner._IsUsedSitePath = true;
+                        IN.Owner._IsUsedPhysicalSitePath = true;
                         RootPath = RootPath.TrimStart('/');
                         if (RootPath == "")
                         {
@@ -183,8 +183,8 @@ namespace LordaTor.EQMLCompiler
                     }
                     else if (RootPath[0] == '|')
                     {
-                        IN.Owner.UseVirtualDirectory = true;
-                        IN.Owner.UsePhysicalVirtualDirectory = true;
+                        IN.Owner._IsUsedVirtualDirectoryPath = true;
+                        IN.Owner._IsUsedPhysicalVirtualDirectoryPath = true;
                         RootPath = RootPath.TrimStart('|');
                         if (RootPath == "")
                         {
@@ -199,8 +199,8 @@ namespace LordaTor.EQMLCompiler
                     }
                     else if (RootPath[0] == ':')
                     {
-                        IN.Owner.UseApplication = true;
-                        IN.Owner.UsePhysicalApplication = true;
+                        IN.Owner._IsUsedApplicationPath = true;
+                        IN.Owner._IsUsedPhysicalApplicationPath = true;
                         RootPath = RootPath.TrimStart(':');
                         if (RootPath == "")
                         {
@@ -215,8 +215,8 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        IN.Owner.UseDirectory = true;
-                        IN.Owner.UsePhysicalDirectory = true;
+                        IN.Owner._IsUsedDirectoryPath = true;
+                        IN.Owner._IsUsedPhysicalDirectoryPath = true;
                         // Relative roots also take offsetPath, as in "sub/" plus "docs/" giving
                         // "sub/docs/".
                         OUT.ExtraText.Append("            this._" + IN.ID + "RootPath = this._directoryPath + \"" + offsetPath + RootPath + "\";\r\n");
@@ -227,14 +227,14 @@ namespace LordaTor.EQMLCompiler
                 {
                     // A root holding template tags is only known at run time, so every base path
                     // is requested and the prefix test is emitted into the generated code.
-                    IN.Owner.UseSite = true;
-                    IN.Owner.UsePhysicalSite = true;
-                    IN.Owner.UseVirtualDirectory = true;
-                    IN.Owner.UsePhysicalVirtualDirectory = true;
-                    IN.Owner.UseApplication = true;
-                    IN.Owner.UsePhysicalApplication = true;
-                    IN.Owner.UseDirectory = true;
-                    IN.Owner.UsePhysicalDirectory = true;
+                    IN.Owner._IsUsedSitePath = true;
+                    IN.Owner._IsUsedPhysicalSitePath = true;
+                    IN.Owner._IsUsedVirtualDirectoryPath = true;
+                    IN.Owner._IsUsedPhysicalVirtualDirectoryPath = true;
+                    IN.Owner._IsUsedApplicationPath = true;
+                    IN.Owner._IsUsedPhysicalApplicationPath = true;
+                    IN.Owner._IsUsedDirectoryPath = true;
+                    IN.Owner._IsUsedPhysicalDirectoryPath = true;
                     if (offsetPath == "")
                     {
                         OUT.ExtraText.Append("            this._" + IN.ID + "RootPath = " + IN.Owner.CompileString(RootPath, IN.Parent) + ";\r\n");

@@ -455,11 +455,11 @@ namespace LordaTor.EQMLCompiler
         /// </summary>
         internal void Compile1(InCompileElement IN, CompileOutput OUT, string basePath, string rootPath, string path)
         {
-            // No rootpath: the current directory plus basePath, marked through c35/c36.
+            // No rootpath: the current directory plus basePath, marked through _IsUsedDirectoryPath/_IsUsedPhysicalDirectoryPath.
             if (string.IsNullOrEmpty(rootPath))
             {
-                IN.Owner.c35 = true;
-                IN.Owner.c36 = true;
+                IN.Owner._IsUsedDirectoryPath = true;
+                IN.Owner._IsUsedPhysicalDirectoryPath = true;
                 if (basePath == "")
                 {
                     OUT.ExtraText.Append("            this._" + IN.ID + "RootPath = this._directoryPath;\r\n");
@@ -482,8 +482,8 @@ namespace LordaTor.EQMLCompiler
                 if (rootPath[rootPath.Length - 1] != '/' && rootPath != "|" && rootPath != ":") rootPath = rootPath + '/';
                 if (rootPath[0] == '/')
                 {
-                    IN.Owner.c29 = true;
-                    IN.Owner.c30 = true;
+                    IN.Owner._IsUsedSitePath = true;
+                    IN.Owner._IsUsedPhysicalSitePath = true;
                     // TrimStart removes every leading '/', so "//a/" and "/a/" both become "a/".
                     rootPath = rootPath.TrimStart('/');
                     if (rootPath == "")
@@ -499,8 +499,8 @@ namespace LordaTor.EQMLCompiler
                 }
                 else if (rootPath[0] == '|')
                 {
-                    IN.Owner.c31 = true;
-                    IN.Owner.c32 = true;
+                    IN.Owner._IsUsedVirtualDirectoryPath = true;
+                    IN.Owner._IsUsedPhysicalVirtualDirectoryPath = true;
                     rootPath = rootPath.TrimStart('|');
                     if (rootPath == "")
                     {
@@ -515,8 +515,8 @@ namespace LordaTor.EQMLCompiler
                 }
                 else if (rootPath[0] == ':')
                 {
-                    IN.Owner.c33 = true;
-                    IN.Owner.c34 = true;
+                    IN.Owner._IsUsedApplicationPath = true;
+                    IN.Owner._IsUsedPhysicalApplicationPath = true;
                     rootPath = rootPath.TrimStart(':');
                     if (rootPath == "")
                     {
@@ -531,8 +531,8 @@ namespace LordaTor.EQMLCompiler
                 }
                 else
                 {
-                    IN.Owner.c35 = true;
-                    IN.Owner.c36 = true;
+                    IN.Owner._IsUsedDirectoryPath = true;
+                    IN.Owner._IsUsedPhysicalDirectoryPath = true;
                     // A plain relative root is appended after basePath, not after the directory
                     // itself. Root "data" with basePath "sub/" gives _directoryPath + "sub/data/".
                     OUT.ExtraText.Append("            this._" + IN.ID + "RootPath = this._directoryPath + \"" + basePath + rootPath + "\";\r\n");
@@ -543,14 +543,14 @@ namespace LordaTor.EQMLCompiler
             {
                 // When the root is only known at run time, any of the four bases may be needed, so
                 // all flag pairs are set.
-                IN.Owner.c29 = true;
-                IN.Owner.c30 = true;
-                IN.Owner.c31 = true;
-                IN.Owner.c32 = true;
-                IN.Owner.c33 = true;
-                IN.Owner.c34 = true;
-                IN.Owner.c35 = true;
-                IN.Owner.c36 = true;
+                IN.Owner._IsUsedSitePath = true;
+                IN.Owner._IsUsedPhysicalSitePath = true;
+                IN.Owner._IsUsedVirtualDirectoryPath = true;
+                IN.Owner._IsUsedPhysicalVirtualDirectoryPath = true;
+                IN.Owner._IsUsedApplicationPath = true;
+                IN.Owner._IsUsedPhysicalApplicationPath = true;
+                IN.Owner._IsUsedDirectoryPath = true;
+                IN.Owner._IsUsedPhysicalDirectoryPath = true;
                 if (basePath == "")
                 {
                     OUT.ExtraText.Append("            this._" + IN.ID + "RootPath = " + IN.Owner.c61(rootPath, IN.Parent) + ";\r\n");
@@ -810,8 +810,8 @@ namespace LordaTor.EQMLCompiler
         {
             if (string.IsNullOrEmpty(rootPath))
             {
-                IN.Owner.c35 = true;
-                IN.Owner.c36 = true;
+                IN.Owner._IsUsedDirectoryPath = true;
+                IN.Owner._IsUsedPhysicalDirectoryPath = true;
                 if (basePath == "")
                 {
                     OUT.ExtraText.Append("                this._" + IN.ID + "RootPath = this._directoryPath;\r\n");
@@ -828,8 +828,8 @@ namespace LordaTor.EQMLCompiler
                 if (rootPath[rootPath.Length - 1] != '/' && rootPath != "|" && rootPath != ":") rootPath = rootPath + '/';
                 if (rootPath[0] == '/')
                 {
-                    IN.Owner.c29 = true;
-                    IN.Owner.c30 = true;
+                    IN.Owner._IsUsedSitePath = true;
+                    IN.Owner._IsUsedPhysicalSitePath = true;
                     rootPath = rootPath.TrimStart('/');
                     if (rootPath == "")
                     {
@@ -844,8 +844,8 @@ namespace LordaTor.EQMLCompiler
                 }
                 else if (rootPath[0] == '|')
                 {
-                    IN.Owner.c31 = true;
-                    IN.Owner.c32 = true;
+                    IN.Owner._IsUsedVirtualDirectoryPath = true;
+                    IN.Owner._IsUsedPhysicalVirtualDirectoryPath = true;
                     rootPath = rootPath.TrimStart('|');
                     if (rootPath == "")
                     {
@@ -860,8 +860,8 @@ namespace LordaTor.EQMLCompiler
                 }
                 else if (rootPath[0] == ':')
                 {
-                    IN.Owner.c33 = true;
-                    IN.Owner.c34 = true;
+                    IN.Owner._IsUsedApplicationPath = true;
+                    IN.Owner._IsUsedPhysicalApplicationPath = true;
                     rootPath = rootPath.TrimStart(':');
                     if (rootPath == "")
                     {
@@ -876,22 +876,22 @@ namespace LordaTor.EQMLCompiler
                 }
                 else
                 {
-                    IN.Owner.c35 = true;
-                    IN.Owner.c36 = true;
+                    IN.Owner._IsUsedDirectoryPath = true;
+                    IN.Owner._IsUsedPhysicalDirectoryPath = true;
                     OUT.ExtraText.Append("                this._" + IN.ID + "RootPath = this._directoryPath + \"" + basePath + rootPath + "\";\r\n");
                     OUT.ExtraText.Append("                this._" + IN.ID + "PhysicalRootPath = this._physicalDirectoryPath + \"" + ((basePath + rootPath).Replace("/", "\\\\")) + "\";\r\n");
                 }
             }
             else
             {
-                IN.Owner.c29 = true;
-                IN.Owner.c30 = true;
-                IN.Owner.c31 = true;
-                IN.Owner.c32 = true;
-                IN.Owner.c33 = true;
-                IN.Owner.c34 = true;
-                IN.Owner.c35 = true;
-                IN.Owner.c36 = true;
+                IN.Owner._IsUsedSitePath = true;
+                IN.Owner._IsUsedPhysicalSitePath = true;
+                IN.Owner._IsUsedVirtualDirectoryPath = true;
+                IN.Owner._IsUsedPhysicalVirtualDirectoryPath = true;
+                IN.Owner._IsUsedApplicationPath = true;
+                IN.Owner._IsUsedPhysicalApplicationPath = true;
+                IN.Owner._IsUsedDirectoryPath = true;
+                IN.Owner._IsUsedPhysicalDirectoryPath = true;
                 if (basePath == "")
                 {
                     OUT.ExtraText.Append("                this._" + IN.ID + "RootPath = " + IN.Owner.c61(rootPath, IN.Parent) + ";\r\n");
