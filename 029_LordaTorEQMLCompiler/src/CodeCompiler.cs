@@ -59,7 +59,7 @@ namespace LordaTor.EQMLCompiler
         internal StringBuilder _stringCompiler = new StringBuilder();
         internal bool _IsUsedSitePath, _IsUsedPhysicalSitePath, _IsUsedVirtualDirectoryPath, _IsUsedPhysicalVirtualDirectoryPath, _IsUsedApplicationPath, _IsUsedPhysicalApplicationPath, _IsUsedDirectoryPath, _IsUsedPhysicalDirectoryPath;
         internal bool _IsUsedIsStatic;
-        internal int c37;
+        internal int EstimatedLength;
         internal List<string> _UsedQueryStringStringList = new List<string>();
         internal List<string> _UsedQueryStringParseIntList = new List<string>();
         internal List<string> _UsedFormStringList = new List<string>();
@@ -78,8 +78,6 @@ namespace LordaTor.EQMLCompiler
         #endregion
 
         #region 处理器使用的别名
-        internal int EstimatedLength { get { return c37; } set { c37 = value; } }
-        internal int NominalContentLength { get { return c37; } set { c37 = value; } }
         internal List<string> QueryString { get { return _UsedQueryStringStringList; } }
 
 
@@ -334,7 +332,7 @@ namespace LordaTor.EQMLCompiler
             UsedConnections.Clear(); RequestParameterNames.Clear(); UrlParameterNames.Clear(); UsedIds.Clear(); QuerySIDs.Clear();
             DisposeCode.Length = 0; _fieldDeclarations.Length = 0; _extraText.Length = 0;
             _IsUsedSitePath = _IsUsedPhysicalSitePath = _IsUsedVirtualDirectoryPath = _IsUsedPhysicalVirtualDirectoryPath = _IsUsedApplicationPath = _IsUsedPhysicalApplicationPath = _IsUsedDirectoryPath = _IsUsedPhysicalDirectoryPath = _IsUsedIsStatic = false;
-            c37 = content == null ? 0 : content.Length;
+            EstimatedLength = content == null ? 0 : content.Length;
             _UsedQueryStringStringList.Clear(); _UsedQueryStringParseIntList.Clear();
             _UsedFormStringList.Clear(); _UsedFormStringParseIntList.Clear();
             _UsedRequestStringList.Clear(); _UsedRequestStringParseIntList.Clear();
@@ -455,7 +453,7 @@ namespace LordaTor.EQMLCompiler
             StringBuilder code = new StringBuilder();
             code.Append("namespace " + nameSpace + "\r\n{\r\n");
             code.Append("    public class " + className + (isDisposable ? " : System.IDisposable" : "") + "\r\n    {\r\n");
-            code.Append("        public System.Text.StringBuilder Result = new System.Text.StringBuilder(" + c37 + ");\r\n");
+            code.Append("        public System.Text.StringBuilder Result = new System.Text.StringBuilder(" + EstimatedLength + ");\r\n");
             foreach (string name in queryStringNames)
             {
                 code.Append("        public string QueryString" + name + ";\r\n");

@@ -27,8 +27,8 @@ namespace LordaTor.EQMLCompiler
                 data = IN.GetAttribute("data");
                 order = IN.GetAttribute("order");
 
-                // Grows the owner's c37 by ten per character of the inner template.
-                IN.Owner.c37 += IN.InnerEQML.Length * 10;
+                // Grows the owner's EstimatedLength by ten per character of the inner template.
+                IN.Owner.EstimatedLength += IN.InnerEQML.Length * 10;
 
                 // Replace slots are filled by child elements; nodata writes slot 2, which stands
                 // in for the {--replace2--} marker after the rows block.

@@ -28,9 +28,9 @@ namespace LordaTor.EQMLCompiler
                 bool isdispose = true;
                 string il_data = IN.GetAttribute("data");
                 string il_os = IN.GetAttribute("order");
-                // Grows c37 by ten times the inner markup length, so 200 characters of inner
+                // Grows EstimatedLength by ten times the inner markup length, so 200 characters of inner
                 // markup add 2000.
-                IN.Owner.c37 += IN.InnerEQML.Length * 10;
+                IN.Owner.EstimatedLength += IN.InnerEQML.Length * 10;
                 IN.Replace = new String[3];
                 IN.Sign = new String[5];
                 if (IN.GetNotEmptyAttribute(ref IN.ID, "id"))

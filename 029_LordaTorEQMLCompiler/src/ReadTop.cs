@@ -54,15 +54,15 @@ namespace LordaTor.EQMLCompiler
                 string maxLength = IN.GetAttribute("maxlength");
                 string order = IN.GetAttribute("order");
 
-                // The top value both weights c37 below and becomes the generated int top.
+                // The top value both weights EstimatedLength below and becomes the generated int top.
                 string Top = IN.GetAttribute("top");
-                // Adds to c37 a weight of inner template length times the expected row count. With
+                // Adds to EstimatedLength a weight of inner template length times the expected row count. With
                 // no top, or a top that holds template tokens, 10 rows are assumed: 200 inner
                 // characters add 2000. A literal top of 5 adds 1000. A literal top that is not an
                 // integer makes int.Parse throw at compile time.
-                if (string.IsNullOrEmpty(Top)) IN.Owner.c37 += (IN.InnerEQML.Length * 10);
-                else if (TagExpander.HasTemplateTokens(Top)) IN.Owner.c37 += (IN.InnerEQML.Length * 10);
-                else IN.Owner.c37 += (IN.InnerEQML.Length * int.Parse(Top));
+                if (string.IsNullOrEmpty(Top)) IN.Owner.EstimatedLength += (IN.InnerEQML.Length * 10);
+                else if (TagExpander.HasTemplateTokens(Top)) IN.Owner.EstimatedLength += (IN.InnerEQML.Length * 10);
+                else IN.Owner.EstimatedLength += (IN.InnerEQML.Length * int.Parse(Top));
 
                 // Sized slots for this element; Replace gets three and Sign five. Nothing in this
                 // method writes them, so their use lies with the code that reads them.

@@ -27,7 +27,7 @@ namespace LordaTor.EQMLCompiler
             string distinct = IN.GetAttribute("distinct");
             string top = IN.GetAttribute("top");
 
-            IN.Owner.c37 += IN.InnerEQML.Length * (string.IsNullOrEmpty(top) || TagExpander.HasTemplateTokens(top) ? 10 : int.Parse(top));
+            IN.Owner.EstimatedLength += IN.InnerEQML.Length * (string.IsNullOrEmpty(top) || TagExpander.HasTemplateTokens(top) ? 10 : int.Parse(top));
 
             // Replace[0] 查询字段列表代码，Replace[1] order 元素的排序代码，Replace[2] nodata 的 else 分支
             IN.Replace = new string[4];

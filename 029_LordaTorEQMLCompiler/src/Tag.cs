@@ -40,22 +40,22 @@ namespace LordaTor.EQMLCompiler
                 string pageSize = IN.GetAttribute("pagesize");
                 string pageNo = IN.GetAttribute("pageno");
 
-                // NominalContentLength is an output size estimate of inner length times rows per
+                // EstimatedLength is an output size estimate of inner length times rows per
                 // page. If pagesize is missing or built from template tokens, 10 rows are assumed.
                 // For example, 200 characters with pagesize "20" adds 4000.
                 if (string.IsNullOrEmpty(pageSize))
                 {
-                    IN.Owner.NominalContentLength += IN.InnerEQML.Length * 10;
+                    IN.Owner.EstimatedLength += IN.InnerEQML.Length * 10;
                 }
                 else if (TagExpander.HasTemplateTokens(pageSize))
                 {
-                    IN.Owner.NominalContentLength += IN.InnerEQML.Length * 10;
+                    IN.Owner.EstimatedLength += IN.InnerEQML.Length * 10;
                 }
                 else
                 {
                     // This branch runs only when pagesize is plain text with no template tokens. A
                     // value that is not an integer makes int.Parse throw here at compile time.
-                    IN.Owner.NominalContentLength += IN.InnerEQML.Length * int.Parse(pageSize);
+                    IN.Owner.EstimatedLength += IN.InnerEQML.Length * int.Parse(pageSize);
                 }
 
                 // Replace and Sign are sized for the {--replace0--}, {--replace1--} and
