@@ -78,7 +78,6 @@ namespace LordaTor.EQMLCompiler
         #endregion
 
         #region 处理器使用的别名
-        internal List<string> QueryString { get { return _UsedQueryStringStringList; } }
 
 
         internal string CompileString(string eqml, InCompileElement scope) { return c61(eqml, scope); }

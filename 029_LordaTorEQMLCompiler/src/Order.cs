@@ -59,9 +59,9 @@ namespace LordaTor.EQMLCompiler
                             // emitted only for the first order tag under a given parent.
                             if (string.IsNullOrEmpty(parent.Replace[1]))
                             {
-                                if (!IN.Owner.QueryString.Contains(parent.SID + "order"))
+                                if (!IN.Owner._UsedQueryStringStringList.Contains(parent.SID + "order"))
                                 {
-                                    IN.Owner.QueryString.Add(parent.SID + "order");
+                                    IN.Owner._UsedQueryStringStringList.Add(parent.SID + "order");
                                 }
                                 // These field names carry parent.ID, so two lists on one page keep
                                 // separate sort state.
