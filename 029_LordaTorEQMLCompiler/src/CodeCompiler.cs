@@ -201,7 +201,7 @@ namespace LordaTor.EQMLCompiler
         /// <summary>
         /// 列信息，列不存在时为 null。
         /// </summary>
-        internal Column c59(string connectionName, string from, string column)
+        internal Column FindColumn(string connectionName, string from, string column)
         {
             try
             {
@@ -218,7 +218,7 @@ namespace LordaTor.EQMLCompiler
         /// </summary>
         internal Column c60(string input, string connectionName, string from, string field)
         {
-            Column column = c59(connectionName, from, field);
+            Column column = FindColumn(connectionName, from, field);
             if (column == null)
             {
                 throw new Exception("条件 \"" + input + "\" 中的列 " + field + " 在表 " + from + " 中不存在");

@@ -582,9 +582,9 @@ namespace LordaTor.EQMLCompiler
                         connection = connection.ToLower();
                         string from = parent.GetAttribute("from");
 
-                        // When c59 returns null, this selectrow does not take the tag, and the
+                        // When FindColumn returns null, this selectrow does not take the tag, and the
                         // walk continues to outer elements.
-                        Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                        Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                         if (column != null)
                         {
@@ -611,7 +611,7 @@ namespace LordaTor.EQMLCompiler
                     // a data block further up clears it.
                     if (!IN.IsHandled)
                     {
-                        // From the rows element the inner walk climbs to a data block. If c59
+                        // From the rows element the inner walk climbs to a data block. If FindColumn
                         // returns null for a select block, the inner walk keeps climbing and can
                         // match an outer block with a different table.
                         for (InCompileElement par = parent.Parent; par != null; par = par.Parent)
@@ -624,7 +624,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -648,7 +648,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -665,7 +665,7 @@ namespace LordaTor.EQMLCompiler
                             }
                             else if (par.Name == "readtop")
                             {
-                                // readtop cells are read without any c59 check. A name missing
+                                // readtop cells are read without any FindColumn check. A name missing
                                 // from the table throws ArgumentException from the DataRow indexer
                                 // when the page runs. Nothing is added to a query here.
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
@@ -798,7 +798,7 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        // datarow cells are read by the template name with no c59 check, and
+                        // datarow cells are read by the template name with no FindColumn check, and
                         // nothing is recorded for a query.
                         OUT.Replacement = "this._" + parent.ID + "[\"" + IN.TagContent + "\"].ToString()";
                         OUT.IsReplaced = true;
@@ -820,7 +820,7 @@ namespace LordaTor.EQMLCompiler
                         connection = connection.ToLower();
                         string from = parent.GetAttribute("from");
 
-                        Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                        Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                         if (column != null)
                         {
@@ -839,7 +839,7 @@ namespace LordaTor.EQMLCompiler
                     if (!IN.IsHandled)
                     {
                         // The inner walk takes the first data block above the rows element that it
-                        // can match. Select kinds also need a c59 match, while read and data kinds
+                        // can match. Select kinds also need a FindColumn match, while read and data kinds
                         // are taken on sight.
                         for (InCompileElement par = parent.Parent; par != null; par = par.Parent)
                         {
@@ -851,7 +851,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -872,7 +872,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -907,7 +907,7 @@ namespace LordaTor.EQMLCompiler
                             }
                             else if (par.Name == "datatable")
                             {
-                                // datatable rows are read by name with no c59 check. A missing
+                                // datatable rows are read by name with no FindColumn check. A missing
                                 // column throws ArgumentException at run time.
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
 
@@ -976,7 +976,7 @@ namespace LordaTor.EQMLCompiler
                         }
 
                         string from = parent.GetAttribute("from");
-                        Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                        Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                         if (column != null)
                         {
@@ -1014,7 +1014,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -1042,7 +1042,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -1104,7 +1104,7 @@ namespace LordaTor.EQMLCompiler
                             IN.Compiler.UsedConnections.Add(connection);
                         }
                         string from = parent.GetAttribute("from");
-                        Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                        Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                         if (column != null)
                         {
@@ -1138,7 +1138,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -1163,7 +1163,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -1222,7 +1222,7 @@ namespace LordaTor.EQMLCompiler
                             IN.Compiler.UsedConnections.Add(connection);
                         }
                         string from = parent.GetAttribute("from");
-                        Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                        Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                         if (column != null)
                         {
@@ -1254,7 +1254,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -1279,7 +1279,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -1338,7 +1338,7 @@ namespace LordaTor.EQMLCompiler
                             IN.Compiler.UsedConnections.Add(connection);
                         }
                         string from = parent.GetAttribute("from");
-                        Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                        Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                         if (column != null)
                         {
@@ -1370,7 +1370,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -1395,7 +1395,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -1421,7 +1421,7 @@ namespace LordaTor.EQMLCompiler
         private void StringCou(CompileContext IN, TagResult OUT)
         {
             // This resolves {$cou.col} as a string. A column of any type is accepted, as long as
-            // c59 finds it.
+            // FindColumn finds it.
             if (OUT.StopProcessing)
             {
                 return;
@@ -1454,7 +1454,7 @@ namespace LordaTor.EQMLCompiler
                             IN.Compiler.UsedConnections.Add(connection);
                         }
                         string from = parent.GetAttribute("from");
-                        Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                        Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                         if (column != null)
                         {
@@ -1485,7 +1485,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -1507,7 +1507,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -1659,7 +1659,7 @@ namespace LordaTor.EQMLCompiler
         private void ArithmeticRow(CompileContext IN, TagResult OUT)
         {
             // This resolves {$row.*} for arithmetic. For select blocks the C# type follows the
-            // column type from c59: String becomes string, Int becomes int, Double becomes double,
+            // column type from FindColumn: String becomes string, Int becomes int, Double becomes double,
             // DateTime and Bool go through LordaTor.Convert, and anything else stays the raw
             // object. For readfile, only {$row.length} is resolved here.
             if (OUT.StopProcessing)
@@ -1714,7 +1714,7 @@ namespace LordaTor.EQMLCompiler
                         connection = connection.ToLower();
                         string from = parent.GetAttribute("from");
 
-                        Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                        Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                         if (column != null)
                         {
@@ -1770,7 +1770,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -1815,7 +1815,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -1854,7 +1854,7 @@ namespace LordaTor.EQMLCompiler
                             }
                             else if (par.Name == "readtop")
                             {
-                                // No c59 lookup is made for readtop rows, so the result type comes
+                                // No FindColumn lookup is made for readtop rows, so the result type comes
                                 // from the tag name. Tag names not listed here pass on.
                                 if (IN.TagName == "{$row.isfile}")
                                 {
@@ -2021,7 +2021,7 @@ namespace LordaTor.EQMLCompiler
                         connection = connection.ToLower();
                         string from = parent.GetAttribute("from");
 
-                        Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                        Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                         if (column != null)
                         {
@@ -2067,7 +2067,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -2100,7 +2100,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -2156,7 +2156,7 @@ namespace LordaTor.EQMLCompiler
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
 
-                                // datatable cells go through Convert.ToInt32 with no c59 check,
+                                // datatable cells go through Convert.ToInt32 with no FindColumn check,
                                 // with the same rounding and parsing rules as above.
                                 OUT.Replacement = "System.Convert.ToInt32(this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
 
@@ -2243,7 +2243,7 @@ namespace LordaTor.EQMLCompiler
                         connection = connection.ToLower();
                         string from = parent.GetAttribute("from");
 
-                        Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                        Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                         if (column != null)
                         {
@@ -2286,7 +2286,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -2319,7 +2319,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -2436,7 +2436,7 @@ namespace LordaTor.EQMLCompiler
                             IN.Compiler.UsedConnections.Add(connection);
                         }
                         string from = parent.GetAttribute("from");
-                        Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                        Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                         if (column != null)
                         {
@@ -2469,7 +2469,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -2494,7 +2494,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -2553,7 +2553,7 @@ namespace LordaTor.EQMLCompiler
                             IN.Compiler.UsedConnections.Add(connection);
                         }
                         string from = parent.GetAttribute("from");
-                        Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                        Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                         if (column != null)
                         {
@@ -2585,7 +2585,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -2610,7 +2610,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -2670,7 +2670,7 @@ namespace LordaTor.EQMLCompiler
                             IN.Compiler.UsedConnections.Add(connection);
                         }
                         string from = parent.GetAttribute("from");
-                        Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                        Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                         if (column != null)
                         {
@@ -2725,7 +2725,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -2770,7 +2770,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -2849,7 +2849,7 @@ namespace LordaTor.EQMLCompiler
                             IN.Compiler.UsedConnections.Add(connection);
                         }
                         string from = parent.GetAttribute("from");
-                        Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                        Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                         if (column != null)
                         {
@@ -2901,7 +2901,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -2946,7 +2946,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -3026,7 +3026,7 @@ namespace LordaTor.EQMLCompiler
                             IN.Compiler.UsedConnections.Add(connection);
                         }
                         string from = parent.GetAttribute("from");
-                        Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                        Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                         if (column != null)
                         {
@@ -3058,7 +3058,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -3081,7 +3081,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -3198,7 +3198,7 @@ namespace LordaTor.EQMLCompiler
                         connection = connection.ToLower();
                         string from = parent.GetAttribute("from");
 
-                        Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                        Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                         if (column != null)
                         {
@@ -3250,7 +3250,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -3295,7 +3295,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -3507,11 +3507,11 @@ namespace LordaTor.EQMLCompiler
                         connection = connection.ToLower();
                         string from = parent.GetAttribute("from");
 
-                        Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                        Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                         if (column != null)
                         {
-                            // The column's type from c59 is not checked here. Any column that is
+                            // The column's type from FindColumn is not checked here. Any column that is
                             // found is sent through ToDateTime.
                             OUT.Replacement = "LordaTor.Convert.ToDateTime(this._" + parent.ID + "[\"" + IN.TagContent + "\"])";
 
@@ -3537,7 +3537,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -3558,7 +3558,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -3604,7 +3604,7 @@ namespace LordaTor.EQMLCompiler
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
 
                                 // datatable cells go through LordaTor.Convert.ToDateTime with no
-                                // c59 check.
+                                // FindColumn check.
                                 OUT.Replacement = "LordaTor.Convert.ToDateTime(this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
 
                                 OUT.IsReplaced = true;
@@ -3696,7 +3696,7 @@ namespace LordaTor.EQMLCompiler
                         connection = connection.ToLower();
                         string from = parent.GetAttribute("from");
 
-                        Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                        Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                         if (column != null)
                         {
@@ -3748,7 +3748,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -3793,7 +3793,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -4048,7 +4048,7 @@ namespace LordaTor.EQMLCompiler
                         connection = connection.ToLower();
                         string from = parent.GetAttribute("from");
 
-                        Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                        Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                         if (column != null)
                         {
@@ -4076,11 +4076,11 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
-                                    // The column is checked with c59 and recorded for the query,
+                                    // The column is checked with FindColumn and recorded for the query,
                                     // but its value is left as an object.
                                     OUT.Replacement = "this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"]";
 
@@ -4099,7 +4099,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -4114,7 +4114,7 @@ namespace LordaTor.EQMLCompiler
                             }
                             else if (par.Name == "readtop")
                             {
-                                // readtop cells are taken by name with no c59 check and no
+                                // readtop cells are taken by name with no FindColumn check and no
                                 // conversion.
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
 
@@ -4194,11 +4194,11 @@ namespace LordaTor.EQMLCompiler
                         connection = connection.ToLower();
                         string from = parent.GetAttribute("from");
 
-                        Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                        Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                         if (column != null)
                         {
-                            // The column's type from c59 is not checked here. Any column that is
+                            // The column's type from FindColumn is not checked here. Any column that is
                             // found goes through ToBool.
                             OUT.Replacement = "LordaTor.Convert.ToBool(this._" + parent.ID + "[\"" + IN.TagContent + "\"])";
 
@@ -4238,7 +4238,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -4259,7 +4259,7 @@ namespace LordaTor.EQMLCompiler
                                 connection = connection.ToLower();
                                 string from = par.GetAttribute("from");
 
-                                Column column = IN.Compiler.c59(connection, from, IN.TagContent);
+                                Column column = IN.Compiler.FindColumn(connection, from, IN.TagContent);
 
                                 if (column != null)
                                 {
@@ -4304,7 +4304,7 @@ namespace LordaTor.EQMLCompiler
                             {
                                 string rowIndex = "this._" + parent.ID + "RowIndex";
 
-                                // datatable cells go through LordaTor.Convert.ToBool with no c59
+                                // datatable cells go through LordaTor.Convert.ToBool with no FindColumn
                                 // check.
                                 OUT.Replacement = "LordaTor.Convert.ToBool(this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
 
