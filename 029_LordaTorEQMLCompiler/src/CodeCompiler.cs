@@ -216,7 +216,7 @@ namespace LordaTor.EQMLCompiler
         /// <summary>
         /// 列信息，列不存在时抛出含条件原文的异常。
         /// </summary>
-        internal Column c60(string input, string connectionName, string from, string field)
+        internal Column GetColumn(string input, string connectionName, string from, string field)
         {
             Column column = FindColumn(connectionName, from, field);
             if (column == null)

@@ -86,7 +86,7 @@ namespace LordaTor.EQMLCompiler
      // "max(price)" looks up "price". min and max keep the column's own type.
      if(fieldName.StartsWith("min(")||fieldName.StartsWith("max("))
      {
-      column = owner.c60(input, aa, bb, fieldName.Substring(fieldName.LastIndexOf("(")+1).Replace(")","") );
+      column = owner.GetColumn(input, aa, bb, fieldName.Substring(fieldName.LastIndexOf("(")+1).Replace(")","") );
       DBUtility.ColumnType type = column.Type;
       if( type == DBUtility.ColumnType.Bool) 
       {
@@ -112,7 +112,7 @@ namespace LordaTor.EQMLCompiler
      else
       if(fieldName.StartsWith("avg("))
      {
-      column = owner.c60(input, aa, bb, fieldName.Substring(fieldName.LastIndexOf("(")+1).Replace(")","") );
+      column = owner.GetColumn(input, aa, bb, fieldName.Substring(fieldName.LastIndexOf("(")+1).Replace(")","") );
       DBUtility.ColumnType type = column.Type;
       if( type == DBUtility.ColumnType.Bool) 
       {
@@ -138,7 +138,7 @@ namespace LordaTor.EQMLCompiler
      else
       if(fieldName.StartsWith("sum("))
      {
-      column = owner.c60(input, aa, bb, fieldName.Substring(fieldName.LastIndexOf("(")+1).Replace(")","") );
+      column = owner.GetColumn(input, aa, bb, fieldName.Substring(fieldName.LastIndexOf("(")+1).Replace(")","") );
       DBUtility.ColumnType type = column.Type;
       if( type == DBUtility.ColumnType.Bool) 
       {
@@ -164,7 +164,7 @@ namespace LordaTor.EQMLCompiler
      else
       if(fieldName.StartsWith("count("))
      {
-      column = owner.c60(input, aa, bb, fieldName.Substring(fieldName.LastIndexOf("(")+1).Replace(")","") );
+      column = owner.GetColumn(input, aa, bb, fieldName.Substring(fieldName.LastIndexOf("(")+1).Replace(")","") );
       DBUtility.ColumnType type = column.Type;
       if( type == DBUtility.ColumnType.Bool) 
       {
@@ -189,7 +189,7 @@ namespace LordaTor.EQMLCompiler
      }
      else
      {
-      column = owner.c60(input , aa, bb, fieldName);
+      column = owner.GetColumn(input , aa, bb, fieldName);
       DBUtility.ColumnType type = column.Type;
       if( type == DBUtility.ColumnType.Bool) 
       {
