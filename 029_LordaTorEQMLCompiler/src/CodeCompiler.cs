@@ -80,14 +80,6 @@ namespace LordaTor.EQMLCompiler
         #region 处理器使用的别名
 
 
-        internal string CompileString(string eqml, InCompileElement scope) { return c61(eqml, scope); }
-        internal string ToStringExpression(string eqml, InCompileElement scope) { return c61(eqml, scope); }
-        internal string ReplaceSafely(string eqml, InCompileElement scope) { return c61(eqml, scope); }
-        internal string GenerateValueCode(string eqml, InCompileElement scope) { return c61(eqml, scope); }
-        internal string CompileExpression(string eqml, InCompileElement scope) { return c61(eqml, scope); }
-        internal string CompileStringExpression(string eqml, InCompileElement scope) { return c61(eqml, scope); }
-        internal string GetSign(string eqml, InCompileElement scope) { return c61(eqml, scope); }
-        internal string GetClientCodeCompileValue(string eqml, InCompileElement scope) { return c61(eqml, scope); }
         internal string ToIntExpression(string eqml, InCompileElement scope) { return c62(eqml, scope); }
         internal string GenerateIntegerCode(string eqml, InCompileElement scope) { return c62(eqml, scope); }
         internal string EQMLArithmetic(string eqml, InCompileElement scope) { return c62(eqml, scope); }
@@ -229,7 +221,7 @@ namespace LordaTor.EQMLCompiler
         /// <summary>
         /// 属性表达式转为c#字符串表达式。
         /// </summary>
-        internal string c61(string eqml, InCompileElement scope)
+        internal string ToStringExpression(string eqml, InCompileElement scope)
         {
             return Expand(eqml, scope, _stringHandlers).ToString();
         }

@@ -543,9 +543,9 @@ namespace LordaTor.EQMLCompiler
      else
      {
       // A single non-code item that is not split by commas is expanded into a list at run time
-      // through c61 and FieldValue.DateTimes.
+      // through ToStringExpression and FieldValue.DateTimes.
       str.Append(fieldName + " in(\" + LordaTor.DBUtility.FieldValue.DateTimes(connection.Type, ");
-      str.Append(owner.c61(val,parent));
+      str.Append(owner.ToStringExpression(val,parent));
       str.Append(")");
       str.Append(" + \")");
       isConst=true;
@@ -605,7 +605,7 @@ namespace LordaTor.EQMLCompiler
      else
      {
       str.Append(fieldName + " not in(\" + LordaTor.DBUtility.FieldValue.DateTimes(connection.Type, ");
-      str.Append(owner.c61(val,parent));
+      str.Append(owner.ToStringExpression(val,parent));
       str.Append(")");
       str.Append(" + \")");
       isConst=true;
@@ -816,7 +816,7 @@ namespace LordaTor.EQMLCompiler
       else
       {
        str.Append(fieldName + " in(\" + LordaTor.DBUtility.FieldValue.Doubles(connection.Type, ");
-       str.Append(owner.c61(val,parent));
+       str.Append(owner.ToStringExpression(val,parent));
        str.Append(")");
        str.Append(" + \")");
        isConst=true;
@@ -885,7 +885,7 @@ namespace LordaTor.EQMLCompiler
       else
       {
        str.Append(fieldName + " not in(\" + LordaTor.DBUtility.FieldValue.Doubles(connection.Type, ");
-       str.Append(owner.c61(val,parent));
+       str.Append(owner.ToStringExpression(val,parent));
        str.Append(")");
        str.Append(" + \")");
        isConst=true;
@@ -1092,7 +1092,7 @@ namespace LordaTor.EQMLCompiler
       else
       {
        str.Append(fieldName + " in(\" + LordaTor.DBUtility.FieldValue.Ints(connection.Type, ");
-       str.Append(owner.c61(val,parent));
+       str.Append(owner.ToStringExpression(val,parent));
        str.Append(")");
        str.Append(" + \")");
        isConst=true;
@@ -1160,7 +1160,7 @@ namespace LordaTor.EQMLCompiler
       else
       {
        str.Append(fieldName + " not in(\" + LordaTor.DBUtility.FieldValue.Ints(connection.Type, ");
-       str.Append(owner.c61(val,parent));
+       str.Append(owner.ToStringExpression(val,parent));
        str.Append(")");
        str.Append(" + \")");
        isConst=true;
@@ -1306,7 +1306,7 @@ namespace LordaTor.EQMLCompiler
      else
      {
       str.Append(fieldName + " in(\" + LordaTor.DBUtility.FieldValue.Strings(connection.Type, ");
-      str.Append(owner.c61(val,parent));
+      str.Append(owner.ToStringExpression(val,parent));
       str.Append(")");
       str.Append(" + \")");
       isConst=true;
@@ -1370,7 +1370,7 @@ namespace LordaTor.EQMLCompiler
      else
      {
       str.Append(fieldName + " not in(\" + LordaTor.DBUtility.FieldValue.Strings(connection.Type, ");
-      str.Append(owner.c61(val,parent));
+      str.Append(owner.ToStringExpression(val,parent));
       str.Append(")");
       str.Append(" + \")");
       isConst=true;

@@ -104,7 +104,7 @@ namespace LordaTor.EQMLCompiler
                         break;
                     case "string":
                     case "object":
-                        code = isExpression ? IN.Owner.c61(value, IN.Parent) : CodeCompiler.ToStringLiteral(value);
+                        code = isExpression ? IN.Owner.ToStringExpression(value, IN.Parent) : CodeCompiler.ToStringLiteral(value);
                         break;
                     default:
                         continue;

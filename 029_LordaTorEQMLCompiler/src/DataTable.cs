@@ -86,7 +86,7 @@ namespace LordaTor.EQMLCompiler
                 }
                 else
                 {
-                    OUT.ExtraText.Append("            this._" + IN.ID + "Order = " + IN.Owner.c61(il_os, IN.Parent) + ";\r\n");
+                    OUT.ExtraText.Append("            this._" + IN.ID + "Order = " + IN.Owner.ToStringExpression(il_os, IN.Parent) + ";\r\n");
                 }
                 // Placeholder slot matching IN.Replace[0]; later stages put code here, between the
                 // order and the data load.

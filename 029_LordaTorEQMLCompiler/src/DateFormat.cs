@@ -55,13 +55,13 @@ namespace LordaTor.EQMLCompiler {
 						// another missing zone and no conversion is emitted.
 						strInGMT = "\"\"";
 					} else {
-						strInGMT = IN.Owner.CompileStringExpression(strInGMT, IN.Parent);
+						strInGMT = IN.Owner.ToStringExpression(strInGMT, IN.Parent);
 					}
 					string strOutGMT = IN.GetAttribute("outgmt");
 					if (string.IsNullOrEmpty(strOutGMT)) {
 						strOutGMT = "\"\"";
 					} else {
-						strOutGMT = IN.Owner.CompileStringExpression(strOutGMT, IN.Parent);
+						strOutGMT = IN.Owner.ToStringExpression(strOutGMT, IN.Parent);
 					}
 					// This compares generated expression text rather than runtime values: two
 					// identical zone expressions skip ConvertTimeZone, while equivalent but

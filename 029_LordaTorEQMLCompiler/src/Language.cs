@@ -77,9 +77,9 @@ namespace LordaTor.EQMLCompiler
                 }
                 else
                 {
-                    // A given attribute goes through GetSign, which turns it into a C# expression
+                    // A given attribute goes through ToStringExpression, which turns it into a C# expression
                     // for the parent's context rather than a literal.
-                    Source = IN.Owner.GetSign(Source, IN.Parent);
+                    Source = IN.Owner.ToStringExpression(Source, IN.Parent);
                 }
 
                 String Dest = IN.GetAttribute("dest");
@@ -89,7 +89,7 @@ namespace LordaTor.EQMLCompiler
                 }
                 else
                 {
-                    Dest = IN.Owner.GetSign(Dest, IN.Parent);
+                    Dest = IN.Owner.ToStringExpression(Dest, IN.Parent);
                 }
 
                 OUT.BodyText.Append("            result.Append(this." + ClassName + "());\r\n");

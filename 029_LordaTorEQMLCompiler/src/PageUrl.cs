@@ -288,7 +288,7 @@ namespace LordaTor.EQMLCompiler
                     if (TagExpander.HasTemplateTokens(staticDirectoryPath))
                     {
                         code.Append("            this._" + IN.ID + " = \"" + urlDirectoryPath + "\";\r\n");
-                        code.Append("            this._" + IN.ID + " += " + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ";\r\n");
+                        code.Append("            this._" + IN.ID + " += " + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ";\r\n");
                         if (urlFileName != null)
                         {
                             code.Append("            this._" + IN.ID + " += \"" + urlFileName + urlExtension + "\";\r\n");
@@ -317,7 +317,7 @@ namespace LordaTor.EQMLCompiler
                     if (TagExpander.HasTemplateTokens(staticDirectoryPath))
                     {
                         code.Append("                this._" + IN.ID + " = \"" + urlDirectoryPath + "\";\r\n");
-                        code.Append("                this._" + IN.ID + " += " + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ";\r\n");
+                        code.Append("                this._" + IN.ID + " += " + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ";\r\n");
                         if (urlFileName != null)
                         {
                             code.Append("                this._" + IN.ID + " += \"" + urlFileName + urlExtension + "\";\r\n");
@@ -348,7 +348,7 @@ namespace LordaTor.EQMLCompiler
                     if (TagExpander.HasTemplateTokens(staticDirectoryPath))
                     {
                         code.Append("            this._" + IN.ID + " = \"" + urlDirectoryPath + "\";\r\n");
-                        code.Append("            this._" + IN.ID + " += " + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ";\r\n");
+                        code.Append("            this._" + IN.ID + " += " + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ";\r\n");
                         if (urlFileName != null)
                         {
                             code.Append("            this._" + IN.ID + " += \"" + urlFileName);
@@ -374,9 +374,9 @@ namespace LordaTor.EQMLCompiler
                         }
                         // A value that is null or empty at run time adds nothing to the URL, but
                         // ".html" is still appended afterwards.
-                        code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ") == false)\r\n");
+                        code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ") == false)\r\n");
                         code.Append("            {\r\n");
-                        code.Append("                this._" + IN.ID + " += \"" + attributeNames[0] + "\" + " + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ";\r\n");
+                        code.Append("                this._" + IN.ID + " += \"" + attributeNames[0] + "\" + " + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ";\r\n");
                         code.Append("            }\r\n");
                         isFirst = false;
                     }
@@ -414,9 +414,9 @@ namespace LordaTor.EQMLCompiler
                         code.Append("            this._" + IN.ID + " = \"" + urlDirectoryPath + urlFileName + urlRealFileName + "\";\r\n");
                         // The query is added only when the run-time value is not empty. An empty
                         // value leaves the bare page URL.
-                        code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ") == false)\r\n");
+                        code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ") == false)\r\n");
                         code.Append("            {\r\n");
-                        code.Append("                this._" + IN.ID + " += \"?" + attributeNames[0] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ";\r\n");
+                        code.Append("                this._" + IN.ID + " += \"?" + attributeNames[0] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ";\r\n");
                         code.Append("            }\r\n");
                     }
                     else
@@ -436,7 +436,7 @@ namespace LordaTor.EQMLCompiler
                     if (TagExpander.HasTemplateTokens(staticDirectoryPath))
                     {
                         code.Append("                this._" + IN.ID + " = \"" + urlDirectoryPath + "\";\r\n");
-                        code.Append("                this._" + IN.ID + " += " + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ";\r\n");
+                        code.Append("                this._" + IN.ID + " += " + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ";\r\n");
                         if (urlFileName != null)
                         {
                             code.Append("                this._" + IN.ID + " += \"" + urlFileName);
@@ -455,9 +455,9 @@ namespace LordaTor.EQMLCompiler
                         {
                             code.Append("\";\r\n");
                         }
-                        code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ") == false)\r\n");
+                        code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ") == false)\r\n");
                         code.Append("                {\r\n");
-                        code.Append("                    this._" + IN.ID + " += \"" + attributeNames[0] + "\" + " + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ";\r\n");
+                        code.Append("                    this._" + IN.ID + " += \"" + attributeNames[0] + "\" + " + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ";\r\n");
                         code.Append("                }\r\n");
                         isFirst = false;
                     }
@@ -489,9 +489,9 @@ namespace LordaTor.EQMLCompiler
                     if (TagExpander.HasTemplateTokens(attributeValues[0]))
                     {
                         code.Append("                this._" + IN.ID + " = \"" + urlDirectoryPath + urlFileName + urlRealFileName + "\";\r\n");
-                        code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ") == false)\r\n");
+                        code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ") == false)\r\n");
                         code.Append("                {\r\n");
-                        code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[0] + "=\"" + " + " + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ";\r\n");
+                        code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[0] + "=\"" + " + " + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ";\r\n");
                         code.Append("                }\r\n");
                     }
                     else
@@ -514,7 +514,7 @@ namespace LordaTor.EQMLCompiler
                     if (TagExpander.HasTemplateTokens(staticDirectoryPath))
                     {
                         code.Append("            this._" + IN.ID + " = \"" + urlDirectoryPath + "\";\r\n");
-                        code.Append("            this._" + IN.ID + " += " + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ";\r\n");
+                        code.Append("            this._" + IN.ID + " += " + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ";\r\n");
                         if (urlFileName != null)
                         {
                             code.Append("            this._" + IN.ID + " += \"" + urlFileName);
@@ -539,9 +539,9 @@ namespace LordaTor.EQMLCompiler
                             {
                                 code.Append("\";\r\n");
                             }
-                            code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                            code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                             code.Append("            {\r\n");
-                            code.Append("                this._" + IN.ID + " += \"" + attributeNames[i] + "\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                            code.Append("                this._" + IN.ID + " += \"" + attributeNames[i] + "\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                             code.Append("            }\r\n");
                             isFirst = false;
                         }
@@ -585,10 +585,10 @@ namespace LordaTor.EQMLCompiler
                                 code.Append("            bool " + IN.ID + "IsFirstKey = true;\r\n");
                                 code.Append("            this._" + IN.ID + " = \"" + urlDirectoryPath + urlFileName + urlRealFileName + "\";\r\n");
 
-                                code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                                code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                                 code.Append("            {\r\n");
                                 code.Append("                " + IN.ID + "IsFirstKey = false;\r\n");
-                                code.Append("                this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("            }\r\n");
                             }
                             else
@@ -605,16 +605,16 @@ namespace LordaTor.EQMLCompiler
                             // the flag decides between '?' and '&'.
                             if (TagExpander.HasTemplateTokens(attributeValues[i]))
                             {
-                                code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                                code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                                 code.Append("            {\r\n");
                                 code.Append("                if (" + IN.ID + "IsFirstKey)\r\n");
                                 code.Append("                {\r\n");
                                 code.Append("                    " + IN.ID + "IsFirstKey = false;\r\n");
-                                code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("                }\r\n");
                                 code.Append("                else\r\n");
                                 code.Append("                {\r\n");
-                                code.Append("                    this._" + IN.ID + " += \"&" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                    this._" + IN.ID + " += \"&" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("                }\r\n");
                                 code.Append("            }\r\n");
                             }
@@ -648,7 +648,7 @@ namespace LordaTor.EQMLCompiler
                     if (TagExpander.HasTemplateTokens(staticDirectoryPath))
                     {
                         code.Append("                this._" + IN.ID + " = \"" + urlDirectoryPath + "\";\r\n");
-                        code.Append("                this._" + IN.ID + " += " + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ";\r\n");
+                        code.Append("                this._" + IN.ID + " += " + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ";\r\n");
                         if (urlFileName != null)
                         {
                             code.Append("                this._" + IN.ID + " += \"" + urlFileName);
@@ -671,9 +671,9 @@ namespace LordaTor.EQMLCompiler
                             {
                                 code.Append("\";\r\n");
                             }
-                            code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                            code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                             code.Append("                {\r\n");
-                            code.Append("                    this._" + IN.ID + " += \"" + attributeNames[i] + "\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                            code.Append("                    this._" + IN.ID + " += \"" + attributeNames[i] + "\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                             code.Append("                }\r\n");
                             isFirst = false;
                         }
@@ -712,10 +712,10 @@ namespace LordaTor.EQMLCompiler
                                 code.Append("                bool " + IN.ID + "IsFirstKey = true;\r\n");
                                 code.Append("                this._" + IN.ID + " = \"" + urlDirectoryPath + urlFileName + urlRealFileName + "\";\r\n");
 
-                                code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                                code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                                 code.Append("                {\r\n");
                                 code.Append("                    " + IN.ID + "IsFirstKey = false;\r\n");
-                                code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("                }\r\n");
                             }
                             else
@@ -728,16 +728,16 @@ namespace LordaTor.EQMLCompiler
                         {
                             if (TagExpander.HasTemplateTokens(attributeValues[i]))
                             {
-                                code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                                code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                                 code.Append("                {\r\n");
                                 code.Append("                    if (" + IN.ID + "IsFirstKey)\r\n");
                                 code.Append("                    {\r\n");
                                 code.Append("                        " + IN.ID + "IsFirstKey = false;\r\n");
-                                code.Append("                        this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                        this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("                    }\r\n");
                                 code.Append("                    else\r\n");
                                 code.Append("                    {\r\n");
-                                code.Append("                        this._" + IN.ID + " += \"&" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                        this._" + IN.ID + " += \"&" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("                    }\r\n");
                                 code.Append("                }\r\n");
                             }
@@ -863,7 +863,7 @@ namespace LordaTor.EQMLCompiler
                     {
                         // The run-time static directory is trimmed of leading '/' in the generated
                         // code, just as the literal one is trimmed at compile time.
-                        code.Append("            this._" + IN.ID + " += (" + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ").TrimStart('/');\r\n");
+                        code.Append("            this._" + IN.ID + " += (" + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ").TrimStart('/');\r\n");
                     }
                     else
                     {
@@ -910,7 +910,7 @@ namespace LordaTor.EQMLCompiler
                     bool isFirst = false;
                     if (TagExpander.HasTemplateTokens(staticDirectoryPath))
                     {
-                        code.Append("                this._" + IN.ID + " += (" + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ").TrimStart('/');\r\n");
+                        code.Append("                this._" + IN.ID + " += (" + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ").TrimStart('/');\r\n");
                     }
                     else
                     {
@@ -960,7 +960,7 @@ namespace LordaTor.EQMLCompiler
 
                     if (TagExpander.HasTemplateTokens(staticDirectoryPath))
                     {
-                        code.Append("            this._" + IN.ID + " += (" + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ").TrimStart('/');\r\n");
+                        code.Append("            this._" + IN.ID + " += (" + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ").TrimStart('/');\r\n");
                     }
                     else
                     {
@@ -989,9 +989,9 @@ namespace LordaTor.EQMLCompiler
                         {
                             code.Append("\";\r\n");
                         }
-                        code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ") == false)\r\n");
+                        code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ") == false)\r\n");
                         code.Append("            {\r\n");
-                        code.Append("                this._" + IN.ID + " += \"" + attributeNames[0] + "\" + " + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ";\r\n");
+                        code.Append("                this._" + IN.ID + " += \"" + attributeNames[0] + "\" + " + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ";\r\n");
                         code.Append("            }\r\n");
                         isFirst = false;
                     }
@@ -1040,9 +1040,9 @@ namespace LordaTor.EQMLCompiler
                         {
                             code.Append("\";\r\n");
                         }
-                        code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ") == false)\r\n");
+                        code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ") == false)\r\n");
                         code.Append("            {\r\n");
-                        code.Append("                this._" + IN.ID + " += \"?" + attributeNames[0] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ";\r\n");
+                        code.Append("                this._" + IN.ID + " += \"?" + attributeNames[0] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ";\r\n");
                         code.Append("            }\r\n");
                     }
                     else
@@ -1068,7 +1068,7 @@ namespace LordaTor.EQMLCompiler
                     bool isFirst = false;
                     if (TagExpander.HasTemplateTokens(staticDirectoryPath))
                     {
-                        code.Append("                this._" + IN.ID + " += (" + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ").TrimStart('/');\r\n");
+                        code.Append("                this._" + IN.ID + " += (" + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ").TrimStart('/');\r\n");
                     }
                     else
                     {
@@ -1096,9 +1096,9 @@ namespace LordaTor.EQMLCompiler
                         {
                             code.Append("\";\r\n");
                         }
-                        code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ") == false)\r\n");
+                        code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ") == false)\r\n");
                         code.Append("                {\r\n");
-                        code.Append("                    this._" + IN.ID + " += \"" + attributeNames[0] + "\" + " + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ";\r\n");
+                        code.Append("                    this._" + IN.ID + " += \"" + attributeNames[0] + "\" + " + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ";\r\n");
                         code.Append("                }\r\n");
                         isFirst = false;
                     }
@@ -1142,9 +1142,9 @@ namespace LordaTor.EQMLCompiler
                         {
                             code.Append("\";\r\n");
                         }
-                        code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ") == false)\r\n");
+                        code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ") == false)\r\n");
                         code.Append("                {\r\n");
-                        code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[0] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ";\r\n");
+                        code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[0] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ";\r\n");
                         code.Append("                }\r\n");
                     }
                     else
@@ -1172,7 +1172,7 @@ namespace LordaTor.EQMLCompiler
 
                     if (TagExpander.HasTemplateTokens(staticDirectoryPath))
                     {
-                        code.Append("            this._" + IN.ID + " += (" + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ").TrimStart('/');\r\n");
+                        code.Append("            this._" + IN.ID + " += (" + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ").TrimStart('/');\r\n");
                     }
                     else
                     {
@@ -1202,9 +1202,9 @@ namespace LordaTor.EQMLCompiler
                             {
                                 code.Append("\";\r\n");
                             }
-                            code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                            code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                             code.Append("            {\r\n");
-                            code.Append("                this._" + IN.ID + " += \"" + attributeNames[i] + "\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                            code.Append("                this._" + IN.ID + " += \"" + attributeNames[i] + "\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                             code.Append("            }\r\n");
                             isFirst = false;
                         }
@@ -1251,10 +1251,10 @@ namespace LordaTor.EQMLCompiler
                                     code.Append("            this._" + IN.ID + " += \"" + urlDirectoryPath + urlFileName + urlRealFileName + "\";\r\n");
                                 }
                                 
-                                code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                                code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                                 code.Append("            {\r\n");
                                 code.Append("                " + IN.ID + "IsFirstKey = false;\r\n");
-                                code.Append("                this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("            }\r\n");
                             }
                             else
@@ -1271,16 +1271,16 @@ namespace LordaTor.EQMLCompiler
                         {
                             if (TagExpander.HasTemplateTokens(attributeValues[i]))
                             {
-                                code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                                code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                                 code.Append("            {\r\n");
                                 code.Append("                if (" + IN.ID + "IsFirstKey)\r\n");
                                 code.Append("                {\r\n");
                                 code.Append("                    " + IN.ID + "IsFirstKey = false;\r\n");
-                                code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("                }\r\n");
                                 code.Append("                else\r\n");
                                 code.Append("                {\r\n");
-                                code.Append("                    this._" + IN.ID + " += \"&" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                    this._" + IN.ID + " += \"&" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("                }\r\n");
                                 code.Append("            }\r\n");
                             }
@@ -1309,7 +1309,7 @@ namespace LordaTor.EQMLCompiler
                     bool isFirst = false;
                     if (TagExpander.HasTemplateTokens(staticDirectoryPath))
                     {
-                        code.Append("                this._" + IN.ID + " += (" + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ").TrimStart('/');\r\n");
+                        code.Append("                this._" + IN.ID + " += (" + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ").TrimStart('/');\r\n");
                     }
                     else
                     {
@@ -1338,9 +1338,9 @@ namespace LordaTor.EQMLCompiler
                             {
                                 code.Append("\";\r\n");
                             }
-                            code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                            code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                             code.Append("                {\r\n");
-                            code.Append("                    this._" + IN.ID + " += \"" + attributeNames[i] + "\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                            code.Append("                    this._" + IN.ID + " += \"" + attributeNames[i] + "\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                             code.Append("                }\r\n");
                             isFirst = false;
                         }
@@ -1382,10 +1382,10 @@ namespace LordaTor.EQMLCompiler
                                     code.Append("                this._" + IN.ID + " += \"" + urlDirectoryPath + urlFileName + urlRealFileName + "\";\r\n");
                                 }
                                 
-                                code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                                code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                                 code.Append("                {\r\n");
                                 code.Append("                    " + IN.ID + "IsFirstKey = false;\r\n");
-                                code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("                }\r\n");
                             }
                             else
@@ -1399,16 +1399,16 @@ namespace LordaTor.EQMLCompiler
                         {
                             if (TagExpander.HasTemplateTokens(attributeValues[i]))
                             {
-                                code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                                code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                                 code.Append("                {\r\n");
                                 code.Append("                    if (" + IN.ID + "IsFirstKey)\r\n");
                                 code.Append("                    {\r\n");
                                 code.Append("                        " + IN.ID + "IsFirstKey = false;\r\n");
-                                code.Append("                        this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                        this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("                    }\r\n");
                                 code.Append("                    else\r\n");
                                 code.Append("                    {\r\n");
-                                code.Append("                        this._" + IN.ID + " += \"&" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                        this._" + IN.ID + " += \"&" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("                    }\r\n");
                                 code.Append("                }\r\n");
                             }
@@ -1529,7 +1529,7 @@ namespace LordaTor.EQMLCompiler
                     {
                         // Leading '|' is removed from a run-time static directory so that a value
                         // written with the same marker can be used here.
-                        code.Append("            this._" + IN.ID + " += (" + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ").TrimStart('|');\r\n");
+                        code.Append("            this._" + IN.ID + " += (" + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ").TrimStart('|');\r\n");
                     }
                     else
                     {
@@ -1577,7 +1577,7 @@ namespace LordaTor.EQMLCompiler
                     bool isFirst = false;
                     if (TagExpander.HasTemplateTokens(staticDirectoryPath))
                     {
-                        code.Append("                this._" + IN.ID + " += (" + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ").TrimStart('|');\r\n");
+                        code.Append("                this._" + IN.ID + " += (" + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ").TrimStart('|');\r\n");
                     }
                     else
                     {
@@ -1626,7 +1626,7 @@ namespace LordaTor.EQMLCompiler
 
                     if (TagExpander.HasTemplateTokens(staticDirectoryPath))
                     {
-                        code.Append("            this._" + IN.ID + " += (" + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ").TrimStart('|');\r\n");
+                        code.Append("            this._" + IN.ID + " += (" + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ").TrimStart('|');\r\n");
                     }
                     else
                     {
@@ -1653,9 +1653,9 @@ namespace LordaTor.EQMLCompiler
                         {
                             code.Append("\";\r\n");
                         }
-                        code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ") == false)\r\n");
+                        code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ") == false)\r\n");
                         code.Append("            {\r\n");
-                        code.Append("                this._" + IN.ID + " += \"" + attributeNames[0] + "\" + " + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ";\r\n");
+                        code.Append("                this._" + IN.ID + " += \"" + attributeNames[0] + "\" + " + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ";\r\n");
                         code.Append("            }\r\n");
                         isFirst = false;
                     }
@@ -1702,9 +1702,9 @@ namespace LordaTor.EQMLCompiler
                         {
                             code.Append("\";\r\n");
                         }
-                        code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ") == false)\r\n");
+                        code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ") == false)\r\n");
                         code.Append("            {\r\n");
-                        code.Append("                this._" + IN.ID + " += \"?" + attributeNames[0] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ";\r\n");
+                        code.Append("                this._" + IN.ID + " += \"?" + attributeNames[0] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ";\r\n");
                         code.Append("            }\r\n");
                     }
                     else
@@ -1728,7 +1728,7 @@ namespace LordaTor.EQMLCompiler
                     bool isFirst = false;
                     if (TagExpander.HasTemplateTokens(staticDirectoryPath))
                     {
-                        code.Append("                this._" + IN.ID + " += (" + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ").TrimStart('|');\r\n");
+                        code.Append("                this._" + IN.ID + " += (" + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ").TrimStart('|');\r\n");
                     }
                     else
                     {
@@ -1756,9 +1756,9 @@ namespace LordaTor.EQMLCompiler
                         {
                             code.Append("\";\r\n");
                         }
-                        code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ") == false)\r\n");
+                        code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ") == false)\r\n");
                         code.Append("                {\r\n");
-                        code.Append("                    this._" + IN.ID + " += \"" + attributeNames[0] + "\" + " + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ";\r\n");
+                        code.Append("                    this._" + IN.ID + " += \"" + attributeNames[0] + "\" + " + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ";\r\n");
                         code.Append("                }\r\n");
                         isFirst = false;
                     }
@@ -1803,9 +1803,9 @@ namespace LordaTor.EQMLCompiler
                         {
                             code.Append("\";\r\n");
                         }
-                        code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ") == false)\r\n");
+                        code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ") == false)\r\n");
                         code.Append("                {\r\n");
-                        code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[0] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ";\r\n");
+                        code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[0] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ";\r\n");
                         code.Append("                }\r\n");
                     }
                     else
@@ -1837,7 +1837,7 @@ namespace LordaTor.EQMLCompiler
 
                     if (TagExpander.HasTemplateTokens(staticDirectoryPath))
                     {
-                        code.Append("            this._" + IN.ID + " += (" + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ").TrimStart('|');\r\n");
+                        code.Append("            this._" + IN.ID + " += (" + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ").TrimStart('|');\r\n");
                     }
                     else
                     {
@@ -1867,9 +1867,9 @@ namespace LordaTor.EQMLCompiler
                             {
                                 code.Append("\";\r\n");
                             }
-                            code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                            code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                             code.Append("            {\r\n");
-                            code.Append("                this._" + IN.ID + " += \"" + attributeNames[i] + "\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                            code.Append("                this._" + IN.ID + " += \"" + attributeNames[i] + "\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                             code.Append("            }\r\n");
                             isFirst = false;
                         }
@@ -1912,10 +1912,10 @@ namespace LordaTor.EQMLCompiler
                                     code.Append("            this._" + IN.ID + " += \"" + urlDirectoryPath + urlFileName + urlRealFileName + "\";\r\n");
                                 }
                                 
-                                code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                                code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                                 code.Append("            {\r\n");
                                 code.Append("                " + IN.ID + "IsFirstKey = false;\r\n");
-                                code.Append("                this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("            }\r\n");
                             }
                             else
@@ -1929,16 +1929,16 @@ namespace LordaTor.EQMLCompiler
                         {
                             if (TagExpander.HasTemplateTokens(attributeValues[i]))
                             {
-                                code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                                code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                                 code.Append("            {\r\n");
                                 code.Append("                if (" + IN.ID + "IsFirstKey)\r\n");
                                 code.Append("                {\r\n");
                                 code.Append("                    " + IN.ID + "IsFirstKey = false;\r\n");
-                                code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("                }\r\n");
                                 code.Append("                else\r\n");
                                 code.Append("                {\r\n");
-                                code.Append("                    this._" + IN.ID + " += \"&" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                    this._" + IN.ID + " += \"&" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("                }\r\n");
                                 code.Append("            }\r\n");
                             }
@@ -1967,7 +1967,7 @@ namespace LordaTor.EQMLCompiler
                     bool isFirst = false;
                     if (TagExpander.HasTemplateTokens(staticDirectoryPath))
                     {
-                        code.Append("                this._" + IN.ID + " += (" + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ").TrimStart('|');\r\n");
+                        code.Append("                this._" + IN.ID + " += (" + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ").TrimStart('|');\r\n");
                     }
                     else
                     {
@@ -1996,9 +1996,9 @@ namespace LordaTor.EQMLCompiler
                             {
                                 code.Append("\";\r\n");
                             }
-                            code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                            code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                             code.Append("                {\r\n");
-                            code.Append("                    this._" + IN.ID + " += \"" + attributeNames[i] + "\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                            code.Append("                    this._" + IN.ID + " += \"" + attributeNames[i] + "\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                             code.Append("                }\r\n");
                             isFirst = false;
                         }
@@ -2041,10 +2041,10 @@ namespace LordaTor.EQMLCompiler
                                     code.Append("                this._" + IN.ID + " += \"" + urlDirectoryPath + urlFileName + urlRealFileName + "\";\r\n");
                                 }
                                 
-                                code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                                code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                                 code.Append("                {\r\n");
                                 code.Append("                    " + IN.ID + "IsFirstKey = false;\r\n");
-                                code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("                }\r\n");
                             }
                             else
@@ -2058,16 +2058,16 @@ namespace LordaTor.EQMLCompiler
                         {
                             if (TagExpander.HasTemplateTokens(attributeValues[i]))
                             {
-                                code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                                code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                                 code.Append("                {\r\n");
                                 code.Append("                    if (" + IN.ID + "IsFirstKey)\r\n");
                                 code.Append("                    {\r\n");
                                 code.Append("                        " + IN.ID + "IsFirstKey = false;\r\n");
-                                code.Append("                        this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                        this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("                    }\r\n");
                                 code.Append("                    else\r\n");
                                 code.Append("                    {\r\n");
-                                code.Append("                        this._" + IN.ID + " += \"&" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                        this._" + IN.ID + " += \"&" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("                    }\r\n");
                                 code.Append("                }\r\n");
                             }
@@ -2188,7 +2188,7 @@ namespace LordaTor.EQMLCompiler
                     {
                         // Leading ':' is removed from a run-time static directory, matching the
                         // compile-time trim of the literal value.
-                        code.Append("            this._" + IN.ID + " += (" + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ").TrimStart(':');\r\n");
+                        code.Append("            this._" + IN.ID + " += (" + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ").TrimStart(':');\r\n");
                     }
                     else
                     {
@@ -2236,7 +2236,7 @@ namespace LordaTor.EQMLCompiler
                     bool isFirst = false;
                     if (TagExpander.HasTemplateTokens(staticDirectoryPath))
                     {
-                        code.Append("                this._" + IN.ID + " += (" + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ").TrimStart(':');\r\n");
+                        code.Append("                this._" + IN.ID + " += (" + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ").TrimStart(':');\r\n");
                     }
                     else
                     {
@@ -2285,7 +2285,7 @@ namespace LordaTor.EQMLCompiler
 
                     if (TagExpander.HasTemplateTokens(staticDirectoryPath))
                     {
-                        code.Append("            this._" + IN.ID + " += (" + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ").TrimStart(':');\r\n");
+                        code.Append("            this._" + IN.ID + " += (" + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ").TrimStart(':');\r\n");
                     }
                     else
                     {
@@ -2312,9 +2312,9 @@ namespace LordaTor.EQMLCompiler
                         {
                             code.Append("\";\r\n");
                         }
-                        code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ") == false)\r\n");
+                        code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ") == false)\r\n");
                         code.Append("            {\r\n");
-                        code.Append("                this._" + IN.ID + " += \"" + attributeNames[0] + "\" + " + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ";\r\n");
+                        code.Append("                this._" + IN.ID + " += \"" + attributeNames[0] + "\" + " + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ";\r\n");
                         code.Append("            }\r\n");
                         isFirst = false;
                     }
@@ -2361,9 +2361,9 @@ namespace LordaTor.EQMLCompiler
                         {
                             code.Append("\";\r\n");
                         }
-                        code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ") == false)\r\n");
+                        code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ") == false)\r\n");
                         code.Append("            {\r\n");
-                        code.Append("                this._" + IN.ID + " += \"?" + attributeNames[0] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ";\r\n");
+                        code.Append("                this._" + IN.ID + " += \"?" + attributeNames[0] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ";\r\n");
                         code.Append("            }\r\n");
                     }
                     else
@@ -2387,7 +2387,7 @@ namespace LordaTor.EQMLCompiler
                     bool isFirst = false;
                     if (TagExpander.HasTemplateTokens(staticDirectoryPath))
                     {
-                        code.Append("                this._" + IN.ID + " += (" + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ").TrimStart(':');\r\n");
+                        code.Append("                this._" + IN.ID + " += (" + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ").TrimStart(':');\r\n");
                     }
                     else
                     {
@@ -2414,9 +2414,9 @@ namespace LordaTor.EQMLCompiler
                         {
                             code.Append("\";\r\n");
                         }
-                        code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ") == false)\r\n");
+                        code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ") == false)\r\n");
                         code.Append("                {\r\n");
-                        code.Append("                    this._" + IN.ID + " += \"" + attributeNames[0] + "\" + " + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ";\r\n");
+                        code.Append("                    this._" + IN.ID + " += \"" + attributeNames[0] + "\" + " + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ";\r\n");
                         code.Append("                }\r\n");
                         isFirst = false;
                     }
@@ -2461,9 +2461,9 @@ namespace LordaTor.EQMLCompiler
                         {
                             code.Append("\";\r\n");
                         }
-                        code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ") == false)\r\n");
+                        code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ") == false)\r\n");
                         code.Append("                {\r\n");
-                        code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[0] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ";\r\n");
+                        code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[0] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ";\r\n");
                         code.Append("                }\r\n");
                     }
                     else
@@ -2493,7 +2493,7 @@ namespace LordaTor.EQMLCompiler
 
                     if (TagExpander.HasTemplateTokens(staticDirectoryPath))
                     {
-                        code.Append("            this._" + IN.ID + " += (" + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ").TrimStart(':');\r\n");
+                        code.Append("            this._" + IN.ID + " += (" + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ").TrimStart(':');\r\n");
                     }
                     else
                     {
@@ -2523,9 +2523,9 @@ namespace LordaTor.EQMLCompiler
                             {
                                 code.Append("\";\r\n");
                             }
-                            code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                            code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                             code.Append("            {\r\n");
-                            code.Append("                this._" + IN.ID + " += \"" + attributeNames[i] + "\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                            code.Append("                this._" + IN.ID + " += \"" + attributeNames[i] + "\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                             code.Append("            }\r\n");
                             isFirst = false;
                         }
@@ -2567,10 +2567,10 @@ namespace LordaTor.EQMLCompiler
                                     code.Append("            this._" + IN.ID + " += \"" + urlDirectoryPath + urlFileName + urlRealFileName + "\";\r\n");
                                 }
                                 
-                                code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                                code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                                 code.Append("            {\r\n");
                                 code.Append("                " + IN.ID + "IsFirstKey = false;\r\n");
-                                code.Append("                this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("            }\r\n");
                             }
                             else
@@ -2584,16 +2584,16 @@ namespace LordaTor.EQMLCompiler
                         {
                             if (TagExpander.HasTemplateTokens(attributeValues[i]))
                             {
-                                code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                                code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                                 code.Append("            {\r\n");
                                 code.Append("                if (" + IN.ID + "IsFirstKey)\r\n");
                                 code.Append("                {\r\n");
                                 code.Append("                    " + IN.ID + "IsFirstKey = false;\r\n");
-                                code.Append("                    this._" + IN.ID + "+= \"?" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                    this._" + IN.ID + "+= \"?" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("                }\r\n");
                                 code.Append("                else\r\n");
                                 code.Append("                {\r\n");
-                                code.Append("                    this._" + IN.ID + "+= \"&" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                    this._" + IN.ID + "+= \"&" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("                }\r\n");
                                 code.Append("            }\r\n");
                             }
@@ -2622,7 +2622,7 @@ namespace LordaTor.EQMLCompiler
                     bool isFirst = false;
                     if (TagExpander.HasTemplateTokens(staticDirectoryPath))
                     {
-                        code.Append("                this._" + IN.ID + " += (" + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ").TrimStart(':');\r\n");
+                        code.Append("                this._" + IN.ID + " += (" + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ").TrimStart(':');\r\n");
                     }
                     else
                     {
@@ -2651,9 +2651,9 @@ namespace LordaTor.EQMLCompiler
                             {
                                 code.Append("\";\r\n");
                             }
-                            code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                            code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                             code.Append("                {\r\n");
-                            code.Append("                    this._" + IN.ID + " += \"" + attributeNames[i] + "\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                            code.Append("                    this._" + IN.ID + " += \"" + attributeNames[i] + "\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                             code.Append("                }\r\n");
                             isFirst = false;
                         }
@@ -2696,10 +2696,10 @@ namespace LordaTor.EQMLCompiler
                                     code.Append("                this._" + IN.ID + " += \"" + urlDirectoryPath + urlFileName + urlRealFileName + "\";\r\n");
                                 }
 
-                                code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                                code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                                 code.Append("                {\r\n");
                                 code.Append("                    " + IN.ID + "IsFirstKey = false;\r\n");
-                                code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("                }\r\n");
                             }
                             else
@@ -2713,16 +2713,16 @@ namespace LordaTor.EQMLCompiler
                         {
                             if (TagExpander.HasTemplateTokens(attributeValues[i]))
                             {
-                                code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                                code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                                 code.Append("                {\r\n");
                                 code.Append("                    if (" + IN.ID + "IsFirstKey)\r\n");
                                 code.Append("                    {\r\n");
                                 code.Append("                        " + IN.ID + "IsFirstKey = false;\r\n");
-                                code.Append("                        this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                        this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("                    }\r\n");
                                 code.Append("                    else\r\n");
                                 code.Append("                    {\r\n");
-                                code.Append("                        this._" + IN.ID + " += \"&" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                        this._" + IN.ID + " += \"&" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("                    }\r\n");
                                 code.Append("                }\r\n");
                             }
@@ -2874,7 +2874,7 @@ namespace LordaTor.EQMLCompiler
                         {
                             code.Append("\";\r\n");
                         }
-                        code.Append("            this._" + IN.ID + " += " + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ";\r\n");
+                        code.Append("            this._" + IN.ID + " += " + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ";\r\n");
                         isFirst = false;
                     }
                     else
@@ -2948,7 +2948,7 @@ namespace LordaTor.EQMLCompiler
                         {
                             code.Append("\";\r\n");
                         }
-                        code.Append("                this._" + IN.ID + " += " + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ";\r\n");
+                        code.Append("                this._" + IN.ID + " += " + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ";\r\n");
                         isFirst = false;
                     }
                     else
@@ -3017,7 +3017,7 @@ namespace LordaTor.EQMLCompiler
                         {
                             code.Append("\";\r\n");
                         }
-                        code.Append("            this._" + IN.ID + " += " + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ";\r\n");
+                        code.Append("            this._" + IN.ID + " += " + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ";\r\n");
                         isFirst = false;
                     }
                     else
@@ -3054,9 +3054,9 @@ namespace LordaTor.EQMLCompiler
                         {
                             code.Append("\";\r\n");
                         }
-                        code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ") == false)\r\n");
+                        code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ") == false)\r\n");
                         code.Append("            {\r\n");
-                        code.Append("                this._" + IN.ID + " += \"" + attributeNames[0] + "\" + " + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ";\r\n");
+                        code.Append("                this._" + IN.ID + " += \"" + attributeNames[0] + "\" + " + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ";\r\n");
                         code.Append("            }\r\n");
                         isFirst = false;
                     }
@@ -3105,9 +3105,9 @@ namespace LordaTor.EQMLCompiler
                         {
                             code.Append("\";\r\n");
                         }
-                        code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ") == false)\r\n");
+                        code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ") == false)\r\n");
                         code.Append("            {\r\n");
-                        code.Append("                this._" + IN.ID + " += \"?" + attributeNames[0] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ";\r\n");
+                        code.Append("                this._" + IN.ID + " += \"?" + attributeNames[0] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ";\r\n");
                         code.Append("            }\r\n");
                     }
                     else
@@ -3144,7 +3144,7 @@ namespace LordaTor.EQMLCompiler
                         {
                             code.Append("\";\r\n");
                         }
-                        code.Append("                this._" + IN.ID + " += " + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ";\r\n");
+                        code.Append("                this._" + IN.ID + " += " + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ";\r\n");
                         isFirst = false;
                     }
                     else
@@ -3180,9 +3180,9 @@ namespace LordaTor.EQMLCompiler
                         {
                             code.Append("\";\r\n");
                         }
-                        code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ") == false)\r\n");
+                        code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ") == false)\r\n");
                         code.Append("                {\r\n");
-                        code.Append("                    this._" + IN.ID + " += \"" + attributeNames[0] + "\" + " + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ";\r\n");
+                        code.Append("                    this._" + IN.ID + " += \"" + attributeNames[0] + "\" + " + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ";\r\n");
                         code.Append("                }\r\n");
                         isFirst = false;
                     }
@@ -3228,9 +3228,9 @@ namespace LordaTor.EQMLCompiler
                         {
                             code.Append("\";\r\n");
                         }
-                        code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ") == false)\r\n");
+                        code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ") == false)\r\n");
                         code.Append("                {\r\n");
-                        code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[0] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[0], IN.Parent) + ";\r\n");
+                        code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[0] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[0], IN.Parent) + ";\r\n");
                         code.Append("                }\r\n");
                     }
                     else
@@ -3268,7 +3268,7 @@ namespace LordaTor.EQMLCompiler
                         {
                             code.Append("\";\r\n");
                         }
-                        code.Append("            this._" + IN.ID + " += " + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ";\r\n");
+                        code.Append("            this._" + IN.ID + " += " + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ";\r\n");
                         isFirst = false;
                     }
                     else
@@ -3307,9 +3307,9 @@ namespace LordaTor.EQMLCompiler
                             {
                                 code.Append("\";\r\n");
                             }
-                            code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                            code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                             code.Append("            {\r\n");
-                            code.Append("                this._" + IN.ID + " += \"" + attributeNames[i] + "\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                            code.Append("                this._" + IN.ID + " += \"" + attributeNames[i] + "\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                             code.Append("            }\r\n");
                             isFirst = false;
                         }
@@ -3356,10 +3356,10 @@ namespace LordaTor.EQMLCompiler
                                     code.Append("            this._" + IN.ID + " += \"" + tClassDirectoryPath + urlFileName + urlFileAppendString + urlRealFileName + "\";\r\n");
                                 }
                                 
-                                code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                                code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                                 code.Append("            {\r\n");
                                 code.Append("                " + IN.ID + "IsFirstKey = false;\r\n");
-                                code.Append("                this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("            }\r\n");
                             }
                             else
@@ -3373,16 +3373,16 @@ namespace LordaTor.EQMLCompiler
                         {
                             if (TagExpander.HasTemplateTokens(attributeValues[i]))
                             {
-                                code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                                code.Append("            if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                                 code.Append("            {\r\n");
                                 code.Append("                if (" + IN.ID + "IsFirstKey)\r\n");
                                 code.Append("                {\r\n");
                                 code.Append("                    " + IN.ID + "IsFirstKey = false;\r\n");
-                                code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("                }\r\n");
                                 code.Append("                else\r\n");
                                 code.Append("                {\r\n");
-                                code.Append("                    this._" + IN.ID + " += \"&" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                    this._" + IN.ID + " += \"&" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("                }\r\n");
                                 code.Append("            }\r\n");
                             }
@@ -3423,7 +3423,7 @@ namespace LordaTor.EQMLCompiler
                         {
                             code.Append("\";\r\n");
                         }
-                        code.Append("                this._" + IN.ID + " += " + IN.Owner.ReplaceSafely(staticDirectoryPath, IN.Parent) + ";\r\n");
+                        code.Append("                this._" + IN.ID + " += " + IN.Owner.ToStringExpression(staticDirectoryPath, IN.Parent) + ";\r\n");
                         isFirst = false;
                     }
                     else
@@ -3462,9 +3462,9 @@ namespace LordaTor.EQMLCompiler
                             {
                                 code.Append("\";\r\n");
                             }
-                            code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                            code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                             code.Append("                {\r\n");
-                            code.Append("                    this._" + IN.ID + " += \"" + attributeNames[i] + "\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                            code.Append("                    this._" + IN.ID + " += \"" + attributeNames[i] + "\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                             code.Append("                }\r\n");
                             isFirst = false;
                         }
@@ -3507,10 +3507,10 @@ namespace LordaTor.EQMLCompiler
                                     code.Append("                this._" + IN.ID + " += \"" + tClassDirectoryPath + urlFileName + urlFileAppendString + urlRealFileName + "\";\r\n");
                                 }
                                 
-                                code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                                code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                                 code.Append("                {\r\n");
                                 code.Append("                    " + IN.ID + "IsFirstKey = false;\r\n");
-                                code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                    this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("                }\r\n");
                             }
                             else
@@ -3524,16 +3524,16 @@ namespace LordaTor.EQMLCompiler
                         {
                             if (TagExpander.HasTemplateTokens(attributeValues[i]))
                             {
-                                code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ") == false)\r\n");
+                                code.Append("                if (string.IsNullOrEmpty(" + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ") == false)\r\n");
                                 code.Append("                {\r\n");
                                 code.Append("                    if (" + IN.ID + "IsFirstKey)\r\n");
                                 code.Append("                    {\r\n");
                                 code.Append("                        " + IN.ID + "IsFirstKey = false;\r\n");
-                                code.Append("                        this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                        this._" + IN.ID + " += \"?" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("                    }\r\n");
                                 code.Append("                    else\r\n");
                                 code.Append("                    {\r\n");
-                                code.Append("                        this._" + IN.ID + " += \"&" + attributeNames[i] + "=\" + " + IN.Owner.ReplaceSafely(attributeValues[i], IN.Parent) + ";\r\n");
+                                code.Append("                        this._" + IN.ID + " += \"&" + attributeNames[i] + "=\" + " + IN.Owner.ToStringExpression(attributeValues[i], IN.Parent) + ";\r\n");
                                 code.Append("                    }\r\n");
                                 code.Append("                }\r\n");
                             }

@@ -237,7 +237,7 @@ namespace LordaTor.EQMLCompiler
                     IN.Owner._IsUsedPhysicalDirectoryPath = true;
                     if (offsetPath == "")
                     {
-                        OUT.ExtraText.Append("            this._" + IN.ID + "RootPath = " + IN.Owner.CompileString(RootPath, IN.Parent) + ";\r\n");
+                        OUT.ExtraText.Append("            this._" + IN.ID + "RootPath = " + IN.Owner.ToStringExpression(RootPath, IN.Parent) + ";\r\n");
                         OUT.ExtraText.Append("            this._" + IN.ID + "RootPath = this._" + IN.ID + "RootPath.Trim();\r\n");
                         // A template that evaluates to an empty or all-space string falls back to
                         // the page folder.
@@ -281,7 +281,7 @@ namespace LordaTor.EQMLCompiler
                     }
                     else
                     {
-                        OUT.ExtraText.Append("            this._" + IN.ID + "RootPath = " + IN.Owner.CompileString(RootPath, IN.Parent) + ";\r\n");
+                        OUT.ExtraText.Append("            this._" + IN.ID + "RootPath = " + IN.Owner.ToStringExpression(RootPath, IN.Parent) + ";\r\n");
                         // The prefix test sees the evaluated root itself; offsetPath is added only
                         // before relative roots, and an empty root gives the control's folder.
                         OUT.ExtraText.Append("            this._" + IN.ID + "RootPath = this._" + IN.ID + "RootPath.Trim();\r\n");
@@ -328,7 +328,7 @@ namespace LordaTor.EQMLCompiler
                 }
                 else
                 {
-                    OUT.ExtraText.Append("            string path = " + IN.Owner.CompileString(Path, IN.Parent) + ";\r\n");
+                    OUT.ExtraText.Append("            string path = " + IN.Owner.ToStringExpression(Path, IN.Parent) + ";\r\n");
                 }
                 OUT.ExtraText.Append("            this._" + IN.ID + " = LordaTor.IOUtility.File.ReadInfo(this._" + IN.ID + "PhysicalRootPath, path);\r\n");
                 // A null info makes Begin return false, so the inner markup is not rendered.

@@ -161,15 +161,15 @@ namespace LordaTor.EQMLCompiler
                 // name, so they exist only in that case.
                 if (!string.IsNullOrEmpty(ftpHost))
                 {
-                    OUT.ExtraText.Append("            string ftpHost = " + IN.Owner.c61(ftpHost, IN.Parent) + ";\r\n");
+                    OUT.ExtraText.Append("            string ftpHost = " + IN.Owner.ToStringExpression(ftpHost, IN.Parent) + ";\r\n");
                     // A missing user name, password or root becomes "", so the generated locals
                     // are always assigned.
                     if (string.IsNullOrEmpty(ftpUserName)) OUT.ExtraText.Append("            string ftpUserName = \"\";\r\n");
-                    else OUT.ExtraText.Append("            string ftpUserName = " + IN.Owner.c61(ftpUserName, IN.Parent) + ";\r\n");
+                    else OUT.ExtraText.Append("            string ftpUserName = " + IN.Owner.ToStringExpression(ftpUserName, IN.Parent) + ";\r\n");
                     if (string.IsNullOrEmpty(ftpPassword)) OUT.ExtraText.Append("            string ftpPassword = \"\";\r\n");
-                    else OUT.ExtraText.Append("            string ftpPassword = " + IN.Owner.c61(ftpPassword, IN.Parent) + ";\r\n");
+                    else OUT.ExtraText.Append("            string ftpPassword = " + IN.Owner.ToStringExpression(ftpPassword, IN.Parent) + ";\r\n");
                     if (string.IsNullOrEmpty(ftpRootPath)) OUT.ExtraText.Append("            string ftpRootPath = \"\";\r\n");
-                    else OUT.ExtraText.Append("            string ftpRootPath = " + IN.Owner.c61(ftpRootPath, IN.Parent) + ";\r\n");
+                    else OUT.ExtraText.Append("            string ftpRootPath = " + IN.Owner.ToStringExpression(ftpRootPath, IN.Parent) + ";\r\n");
                 }
                 // basePath is the folder, relative to the current template, that a relative
                 // rootpath is resolved against. It is derived from the nearest enclosing control
@@ -252,11 +252,11 @@ namespace LordaTor.EQMLCompiler
                 if (string.IsNullOrEmpty(isGetFileInfo)) OUT.ExtraText.Append("            bool isGetFileInfo = true;\r\n");
                 else OUT.ExtraText.Append("            bool isGetFileInfo = " + IN.Owner.c64(isGetFileInfo, IN.Parent) + ";\r\n");
                 if (string.IsNullOrEmpty(name)) OUT.ExtraText.Append("            string name = \"\";\r\n");
-                else OUT.ExtraText.Append("            string name = " + IN.Owner.c61(name, IN.Parent) + ";\r\n");
+                else OUT.ExtraText.Append("            string name = " + IN.Owner.ToStringExpression(name, IN.Parent) + ";\r\n");
                 if (string.IsNullOrEmpty(content)) OUT.ExtraText.Append("            string content = \"\";\r\n");
-                else OUT.ExtraText.Append("            string content = " + IN.Owner.c61(content, IN.Parent) + ";\r\n");
+                else OUT.ExtraText.Append("            string content = " + IN.Owner.ToStringExpression(content, IN.Parent) + ";\r\n");
                 if (string.IsNullOrEmpty(extension)) OUT.ExtraText.Append("            string extension = \"\";\r\n");
-                else OUT.ExtraText.Append("            string extension = " + IN.Owner.c61(extension, IN.Parent) + ";\r\n");
+                else OUT.ExtraText.Append("            string extension = " + IN.Owner.ToStringExpression(extension, IN.Parent) + ";\r\n");
                 // A null LordaTor.DateTime bound means that bound is not applied. The generated
                 // call always receives all six date arguments.
                 if (string.IsNullOrEmpty(minCreationTime)) OUT.ExtraText.Append("            LordaTor.DateTime minCreationTime = null;\r\n");
@@ -279,7 +279,7 @@ namespace LordaTor.EQMLCompiler
                 else OUT.ExtraText.Append("            int maxLength = " + IN.Owner.c62(maxLength, IN.Parent) + ";\r\n");
                 // Order is kept in a field, not a local, and passed to ReadTop as this._<id>Order.
                 if (string.IsNullOrEmpty(order)) OUT.ExtraText.Append("            this._" + IN.ID + "Order = \"\";\r\n");
-                else OUT.ExtraText.Append("            this._" + IN.ID + "Order = " + IN.Owner.c61(order, IN.Parent) + ";\r\n");
+                else OUT.ExtraText.Append("            this._" + IN.ID + "Order = " + IN.Owner.ToStringExpression(order, IN.Parent) + ";\r\n");
                 // The {--replace1--} marker sits between the filters and top. Code substituted for
                 // it later can still change anything declared above before the read happens.
                 OUT.ExtraText.Append("{--replace1--}");
@@ -553,7 +553,7 @@ namespace LordaTor.EQMLCompiler
                 IN.Owner._IsUsedPhysicalDirectoryPath = true;
                 if (basePath == "")
                 {
-                    OUT.ExtraText.Append("            this._" + IN.ID + "RootPath = " + IN.Owner.c61(rootPath, IN.Parent) + ";\r\n");
+                    OUT.ExtraText.Append("            this._" + IN.ID + "RootPath = " + IN.Owner.ToStringExpression(rootPath, IN.Parent) + ";\r\n");
                     // An empty runtime root falls back to the current directory. The later
                     // character checks index [0] and [Length-1] and need a non-empty string, which
                     // this guarantees.
@@ -599,7 +599,7 @@ namespace LordaTor.EQMLCompiler
                 }
                 else
                 {
-                    OUT.ExtraText.Append("            this._" + IN.ID + "RootPath = " + IN.Owner.c61(rootPath, IN.Parent) + ";\r\n");
+                    OUT.ExtraText.Append("            this._" + IN.ID + "RootPath = " + IN.Owner.ToStringExpression(rootPath, IN.Parent) + ";\r\n");
                     // With a non-empty basePath, basePath is prepended before the prefix checks.
                     // The checks then see basePath's first character, not the user's '/', '|' or
                     // ':'.
@@ -669,7 +669,7 @@ namespace LordaTor.EQMLCompiler
             {
                 // The runtime version repeats the compile-time rules: trim, "/" becomes empty, add
                 // the trailing slash, take the parent up to the last '/'.
-                OUT.ExtraText.Append("            this._" + IN.ID + "Path = " + IN.Owner.c61(path, IN.Parent) + ";\r\n");
+                OUT.ExtraText.Append("            this._" + IN.ID + "Path = " + IN.Owner.ToStringExpression(path, IN.Parent) + ";\r\n");
                 OUT.ExtraText.Append("            if (string.IsNullOrEmpty(this._" + IN.ID + "Path) == false)\r\n");
                 OUT.ExtraText.Append("            {\r\n");
                 OUT.ExtraText.Append("                this._" + IN.ID + "Path = this._" + IN.ID + "Path.Trim();\r\n");
@@ -723,7 +723,7 @@ namespace LordaTor.EQMLCompiler
             }
             else
             {
-                OUT.ExtraText.Append("            this._" + IN.ID + "RootPath = " + IN.Owner.c61(rootPath, IN.Parent) + ";\r\n");
+                OUT.ExtraText.Append("            this._" + IN.ID + "RootPath = " + IN.Owner.ToStringExpression(rootPath, IN.Parent) + ";\r\n");
                 OUT.ExtraText.Append("            this._" + IN.ID + "RootPath = this._" + IN.ID + "RootPath.Trim();\r\n");
                 OUT.ExtraText.Append("            if (this._" + IN.ID + "RootPath == \"\")\r\n");
                 OUT.ExtraText.Append("            {\r\n");
@@ -765,7 +765,7 @@ namespace LordaTor.EQMLCompiler
             }
             else
             {
-                OUT.ExtraText.Append("            this._" + IN.ID + "Path = " + IN.Owner.c61(path, IN.Parent) + ";\r\n");
+                OUT.ExtraText.Append("            this._" + IN.ID + "Path = " + IN.Owner.ToStringExpression(path, IN.Parent) + ";\r\n");
                 OUT.ExtraText.Append("            if (string.IsNullOrEmpty(this._" + IN.ID + "Path) == false)\r\n");
                 OUT.ExtraText.Append("            {\r\n");
                 OUT.ExtraText.Append("                this._" + IN.ID + "Path = this._" + IN.ID + "Path.Trim();\r\n");
@@ -894,7 +894,7 @@ namespace LordaTor.EQMLCompiler
                 IN.Owner._IsUsedPhysicalDirectoryPath = true;
                 if (basePath == "")
                 {
-                    OUT.ExtraText.Append("                this._" + IN.ID + "RootPath = " + IN.Owner.c61(rootPath, IN.Parent) + ";\r\n");
+                    OUT.ExtraText.Append("                this._" + IN.ID + "RootPath = " + IN.Owner.ToStringExpression(rootPath, IN.Parent) + ";\r\n");
                     OUT.ExtraText.Append("                this._" + IN.ID + "RootPath = this._" + IN.ID + "RootPath.Trim();\r\n");
                     OUT.ExtraText.Append("                if (this._" + IN.ID + "RootPath == \"\")\r\n");
                     OUT.ExtraText.Append("                {\r\n");
@@ -934,7 +934,7 @@ namespace LordaTor.EQMLCompiler
                 }
                 else
                 {
-                    OUT.ExtraText.Append("                this._" + IN.ID + "RootPath = " + IN.Owner.c61(rootPath, IN.Parent) + ";\r\n");
+                    OUT.ExtraText.Append("                this._" + IN.ID + "RootPath = " + IN.Owner.ToStringExpression(rootPath, IN.Parent) + ";\r\n");
                     OUT.ExtraText.Append("                this._" + IN.ID + "RootPath = \"" + basePath + "\" + this._" + IN.ID + "RootPath.Trim();\r\n");
                     OUT.ExtraText.Append("                if (this._" + IN.ID + "RootPath[this._" + IN.ID + "RootPath.Length - 1] != '/' && this._" + IN.ID + "RootPath != \"|\" && this._" + IN.ID + "RootPath != \":\")\r\n");
                     OUT.ExtraText.Append("                {\r\n");
@@ -990,7 +990,7 @@ namespace LordaTor.EQMLCompiler
             }
             else
             {
-                OUT.ExtraText.Append("                this._" + IN.ID + "Path = " + IN.Owner.c61(path, IN.Parent) + ";\r\n");
+                OUT.ExtraText.Append("                this._" + IN.ID + "Path = " + IN.Owner.ToStringExpression(path, IN.Parent) + ";\r\n");
                 OUT.ExtraText.Append("                if (string.IsNullOrEmpty(this._" + IN.ID + "Path) == false)\r\n");
                 OUT.ExtraText.Append("                {\r\n");
                 OUT.ExtraText.Append("                    this._" + IN.ID + "Path = this._" + IN.ID + "Path.Trim();\r\n");
@@ -1047,7 +1047,7 @@ namespace LordaTor.EQMLCompiler
             }
             else
             {
-                OUT.ExtraText.Append("                this._" + IN.ID + "RootPath = " + IN.Owner.c61(rootPath, IN.Parent) + ";\r\n");
+                OUT.ExtraText.Append("                this._" + IN.ID + "RootPath = " + IN.Owner.ToStringExpression(rootPath, IN.Parent) + ";\r\n");
                 OUT.ExtraText.Append("                this._" + IN.ID + "RootPath = this._" + IN.ID + "RootPath.Trim();\r\n");
                 OUT.ExtraText.Append("                if (this._" + IN.ID + "RootPath == \"\")\r\n");
                 OUT.ExtraText.Append("                {\r\n");
@@ -1088,7 +1088,7 @@ namespace LordaTor.EQMLCompiler
             }
             else
             {
-                OUT.ExtraText.Append("                this._" + IN.ID + "Path = " + IN.Owner.c61(path, IN.Parent) + ";\r\n");
+                OUT.ExtraText.Append("                this._" + IN.ID + "Path = " + IN.Owner.ToStringExpression(path, IN.Parent) + ";\r\n");
                 OUT.ExtraText.Append("                if (string.IsNullOrEmpty(this._" + IN.ID + "Path) == false)\r\n");
                 OUT.ExtraText.Append("                {\r\n");
                 OUT.ExtraText.Append("                    this._" + IN.ID + "Path = this._" + IN.ID + "Path.Trim();\r\n");

@@ -153,7 +153,7 @@ namespace LordaTor.EQMLCompiler
                     // emitted as a constant.
                     if (TagExpander.HasTemplateTokens(group))
                     {
-                        OUT.ExtraText.Append("            string group = LordaTor.DBUtility.SqlString.FormatGroup(connection.Type, " + IN.Owner.CompileExpression(group, IN) + ");\r\n");
+                        OUT.ExtraText.Append("            string group = LordaTor.DBUtility.SqlString.FormatGroup(connection.Type, " + IN.Owner.ToStringExpression(group, IN) + ");\r\n");
                     }
                     else
                     {
@@ -181,7 +181,7 @@ namespace LordaTor.EQMLCompiler
                 }
                 else if (TagExpander.HasTemplateTokens(order))
                 {
-                    OUT.ExtraText.Append("            string order = LordaTor.DBUtility.SqlString.FormatOrder(connection.Type, " + IN.Owner.CompileExpression(order, IN) + ");\r\n");
+                    OUT.ExtraText.Append("            string order = LordaTor.DBUtility.SqlString.FormatOrder(connection.Type, " + IN.Owner.ToStringExpression(order, IN) + ");\r\n");
                 }
                 else
                 {

@@ -75,7 +75,7 @@ namespace LordaTor.EQMLCompiler
             OUT.ExtraText.Append("            string where = " + (string.IsNullOrEmpty(where) ? "\"\"" : IN.Owner.CompileCondition(where, IN).ToString()) + ";\r\n");
             if (!string.IsNullOrEmpty(group))
             {
-                OUT.ExtraText.Append("            string group = " + (TagExpander.HasTemplateTokens(group) ? "LordaTor.DBUtility.SqlString.FormatGroup(connection.Type, " + IN.Owner.c61(group, IN) + ")" : CodeCompiler.ToStringLiteral(group)) + ";\r\n");
+                OUT.ExtraText.Append("            string group = " + (TagExpander.HasTemplateTokens(group) ? "LordaTor.DBUtility.SqlString.FormatGroup(connection.Type, " + IN.Owner.ToStringExpression(group, IN) + ")" : CodeCompiler.ToStringLiteral(group)) + ";\r\n");
                 OUT.ExtraText.Append("            string having = " + (string.IsNullOrEmpty(having) ? "\"\"" : IN.Owner.CompileCondition(having, IN).ToString()) + ";\r\n");
             }
             if (string.IsNullOrEmpty(order))
@@ -84,7 +84,7 @@ namespace LordaTor.EQMLCompiler
             }
             else if (TagExpander.HasTemplateTokens(order))
             {
-                OUT.ExtraText.Append("            this._" + IN.ID + "Order = LordaTor.DBUtility.SqlString.FormatOrder(connection.Type, " + IN.Owner.c61(order, IN) + ");\r\n");
+                OUT.ExtraText.Append("            this._" + IN.ID + "Order = LordaTor.DBUtility.SqlString.FormatOrder(connection.Type, " + IN.Owner.ToStringExpression(order, IN) + ");\r\n");
             }
             else
             {

@@ -77,7 +77,7 @@ namespace LordaTor.EQMLCompiler
                 }
                 else
                 {
-                    moretext = IN.Owner.GetClientCodeCompileValue(moretextcode, IN.Parent);
+                    moretext = IN.Owner.ToStringExpression(moretextcode, IN.Parent);
                 }
                 OUT.ExtraText.Append("        private string " + FunctionName + "()\r\n");
                 OUT.ExtraText.Append("        {\r\n");

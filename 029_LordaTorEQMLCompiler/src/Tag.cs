@@ -208,7 +208,7 @@ namespace LordaTor.EQMLCompiler
                 {
                     if (TagExpander.HasTemplateTokens(group))
                     {
-                        OUT.ExtraText.Append("            string group = LordaTor.DBUtility.SqlString.FormatGroup(connection.Type, " + IN.Owner.GenerateValueCode(group, IN) + ");\r\n");
+                        OUT.ExtraText.Append("            string group = LordaTor.DBUtility.SqlString.FormatGroup(connection.Type, " + IN.Owner.ToStringExpression(group, IN) + ");\r\n");
                     }
                     else
                     {
@@ -236,7 +236,7 @@ namespace LordaTor.EQMLCompiler
                 }
                 else if (TagExpander.HasTemplateTokens(order))
                 {
-                    OUT.ExtraText.Append("            this._" + IN.ID + "Order = LordaTor.DBUtility.SqlString.FormatOrder(connection.Type, " + IN.Owner.GenerateValueCode(order, IN) + ");\r\n");
+                    OUT.ExtraText.Append("            this._" + IN.ID + "Order = LordaTor.DBUtility.SqlString.FormatOrder(connection.Type, " + IN.Owner.ToStringExpression(order, IN) + ");\r\n");
                 }
                 else
                 {
