@@ -80,11 +80,6 @@ namespace LordaTor.EQMLCompiler
         #region 处理器使用的别名
 
 
-        internal string ToIntExpression(string eqml, InCompileElement scope) { return c62(eqml, scope); }
-        internal string GenerateIntegerCode(string eqml, InCompileElement scope) { return c62(eqml, scope); }
-        internal string EQMLArithmetic(string eqml, InCompileElement scope) { return c62(eqml, scope); }
-        internal string GetArithmetic(string eqml, InCompileElement scope) { return c62(eqml, scope); }
-        internal string GetCodeCompileValue(string eqml, InCompileElement scope) { return c62(eqml, scope); }
         internal string ToDateTimeExpression(string eqml, InCompileElement scope) { return c63(eqml, scope); }
         internal StringBuilder ToBoolExpression(string eqml, InCompileElement scope) { return c64(eqml, scope); }
         internal StringBuilder GetTestCode(string eqml, InCompileElement scope) { return c64(eqml, scope); }
@@ -229,7 +224,7 @@ namespace LordaTor.EQMLCompiler
         /// <summary>
         /// 属性表达式转为c#数值表达式。
         /// </summary>
-        internal string c62(string eqml, InCompileElement scope)
+        internal string ToArithmeticExpression(string eqml, InCompileElement scope)
         {
             return Expand(eqml, scope, _arithmeticHandlers).ToString();
         }

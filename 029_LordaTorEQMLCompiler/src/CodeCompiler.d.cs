@@ -1569,7 +1569,7 @@ namespace LordaTor.EQMLCompiler
      }
      else
      {
-      list.Append("\" + LordaTor.DBUtility.FieldValue.Double(connection.Type, "+ owner.c62(code, parent) +") + \"");
+      list.Append("\" + LordaTor.DBUtility.FieldValue.Double(connection.Type, "+ owner.ToArithmeticExpression(code, parent) +") + \"");
      }
     }
     for (int i = 0; i < count; i++)
@@ -1588,7 +1588,7 @@ namespace LordaTor.EQMLCompiler
        else
        {
         isConst=false;
-        list.Append( "\" + LordaTor.DBUtility.FieldValue.Double(connection.Type, "+ owner.c62(code, parent) +")");
+        list.Append( "\" + LordaTor.DBUtility.FieldValue.Double(connection.Type, "+ owner.ToArithmeticExpression(code, parent) +")");
        }
       }
       else
@@ -1605,7 +1605,7 @@ namespace LordaTor.EQMLCompiler
       }
       else
       {
-       list.Append( "\" + LordaTor.DBUtility.FieldValue.Double(connection.Type, "+ owner.c62(code,parent) +") + \"");
+       list.Append( "\" + LordaTor.DBUtility.FieldValue.Double(connection.Type, "+ owner.ToArithmeticExpression(code,parent) +") + \"");
       }
      }
     }
@@ -1614,7 +1614,7 @@ namespace LordaTor.EQMLCompiler
    else
    {
     isConst=false;
-    return "\" + LordaTor.DBUtility.FieldValue.Double(connection.Type, " + owner.c62(input,parent) + ")";
+    return "\" + LordaTor.DBUtility.FieldValue.Double(connection.Type, " + owner.ToArithmeticExpression(input,parent) + ")";
    }
   }
   /// <summary>
@@ -1646,7 +1646,7 @@ namespace LordaTor.EQMLCompiler
      }
      else
      {
-      list.Append("\" + LordaTor.DBUtility.FieldValue.Int(connection.Type, "+ owner.c62(code, parent) +") + \"");
+      list.Append("\" + LordaTor.DBUtility.FieldValue.Int(connection.Type, "+ owner.ToArithmeticExpression(code, parent) +") + \"");
      }
     }
     for (int i = 0; i < count; i++)
@@ -1665,7 +1665,7 @@ namespace LordaTor.EQMLCompiler
        else
        {
         isConst=false;
-        list.Append( "\" + LordaTor.DBUtility.FieldValue.Int(connection.Type, "+ owner.c62(code, parent) +")");
+        list.Append( "\" + LordaTor.DBUtility.FieldValue.Int(connection.Type, "+ owner.ToArithmeticExpression(code, parent) +")");
        }
       }
       else
@@ -1682,7 +1682,7 @@ namespace LordaTor.EQMLCompiler
       }
       else
       {
-       list.Append( "\" + LordaTor.DBUtility.FieldValue.Int(connection.Type, "+ owner.c62(code,parent) +") + \"");
+       list.Append( "\" + LordaTor.DBUtility.FieldValue.Int(connection.Type, "+ owner.ToArithmeticExpression(code,parent) +") + \"");
       }
      }
     }
@@ -1691,7 +1691,7 @@ namespace LordaTor.EQMLCompiler
    else
    {
     isConst=false;
-    return "\" + LordaTor.DBUtility.FieldValue.Int(connection.Type, " + owner.c62(input,parent) + ")";
+    return "\" + LordaTor.DBUtility.FieldValue.Int(connection.Type, " + owner.ToArithmeticExpression(input,parent) + ")";
    }
   }
   /// <summary>

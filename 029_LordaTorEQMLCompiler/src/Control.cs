@@ -94,7 +94,7 @@ namespace LordaTor.EQMLCompiler
                 {
                     case "int":
                     case "double":
-                        code = isExpression ? IN.Owner.c62(value, IN.Parent) : value;
+                        code = isExpression ? IN.Owner.ToArithmeticExpression(value, IN.Parent) : value;
                         break;
                     case "bool":
                         code = isExpression ? IN.Owner.c64(value, IN.Parent).ToString() : value.ToLower();

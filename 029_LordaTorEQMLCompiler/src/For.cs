@@ -51,8 +51,8 @@ namespace LordaTor.EQMLCompiler
                 // enclosing scope rather than this loop.
                 string from = IN.GetAttribute("from");
                 string to = IN.GetAttribute("to");
-                string FromValue = IN.Owner.EQMLArithmetic(from, IN.Parent).ToString();
-                string ToValue = IN.Owner.EQMLArithmetic(to, IN.Parent).ToString();
+                string FromValue = IN.Owner.ToArithmeticExpression(from, IN.Parent).ToString();
+                string ToValue = IN.Owner.ToArithmeticExpression(to, IN.Parent).ToString();
                 // If either bound is missing no loop and no inner markup are emitted, yet the tag
                 // still counts as handled.
                 if (!string.IsNullOrEmpty(from) && !string.IsNullOrEmpty(to))

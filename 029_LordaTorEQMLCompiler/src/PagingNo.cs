@@ -110,7 +110,7 @@ namespace LordaTor.EQMLCompiler
                             // compile time; otherwise the arithmetic expression is emitted as is
                             // and evaluated at run time.
                             IsExistCount = TagExpander.IsInteger(Count);
-                            count = IN.Owner.GetArithmetic(Count, IN.Parent).ToString();
+                            count = IN.Owner.ToArithmeticExpression(Count, IN.Parent).ToString();
                         }
                         else
                         {
@@ -122,7 +122,7 @@ namespace LordaTor.EQMLCompiler
                         if (IN.GetNotEmptyAttribute(ref Index, "index"))
                         {
                             IsExistIndex = TagExpander.IsInteger(Index);
-                            index = IN.Owner.GetArithmetic(Index, IN.Parent).ToString();
+                            index = IN.Owner.ToArithmeticExpression(Index, IN.Parent).ToString();
                         }
                         else
                         {

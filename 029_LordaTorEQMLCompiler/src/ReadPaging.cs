@@ -438,7 +438,7 @@ namespace LordaTor.EQMLCompiler
                 }
                 else
                 {
-                    OUT.ExtraText.Append("            int minLength = " + IN.Owner.ToIntExpression(minLength, IN.Parent) + ";\r\n");
+                    OUT.ExtraText.Append("            int minLength = " + IN.Owner.ToArithmeticExpression(minLength, IN.Parent) + ";\r\n");
                 }
 
                 //設定檔案大小
@@ -448,7 +448,7 @@ namespace LordaTor.EQMLCompiler
                 }
                 else
                 {
-                    OUT.ExtraText.Append("            int maxLength = " + IN.Owner.ToIntExpression(maxLength, IN.Parent) + ";\r\n");
+                    OUT.ExtraText.Append("            int maxLength = " + IN.Owner.ToArithmeticExpression(maxLength, IN.Parent) + ";\r\n");
                 }
 
                 //設定排序式
@@ -473,7 +473,7 @@ namespace LordaTor.EQMLCompiler
                 }
                 else
                 {
-                    OUT.ExtraText.Append("            int pageSize = " + IN.Owner.ToIntExpression(pageSize, IN.Parent) + ";\r\n");
+                    OUT.ExtraText.Append("            int pageSize = " + IN.Owner.ToArithmeticExpression(pageSize, IN.Parent) + ";\r\n");
                 }
 
                 if (string.IsNullOrEmpty(pageNo))
@@ -482,7 +482,7 @@ namespace LordaTor.EQMLCompiler
                 }
                 else
                 {
-                    OUT.ExtraText.Append("            int pageNo = " + IN.Owner.ToIntExpression(pageNo, IN.Parent) + ";\r\n");
+                    OUT.ExtraText.Append("            int pageNo = " + IN.Owner.ToArithmeticExpression(pageNo, IN.Parent) + ";\r\n");
                 }
 
                 // A page number present in the request overrides the attribute or default.

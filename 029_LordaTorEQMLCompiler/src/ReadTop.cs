@@ -274,9 +274,9 @@ namespace LordaTor.EQMLCompiler
                 // A length of 0 is the default when the attribute is absent. The same 0 is passed
                 // whether the template omitted the bound or wrote 0.
                 if (string.IsNullOrEmpty(minLength)) OUT.ExtraText.Append("            int minLength = 0;\r\n");
-                else OUT.ExtraText.Append("            int minLength = " + IN.Owner.c62(minLength, IN.Parent) + ";\r\n");
+                else OUT.ExtraText.Append("            int minLength = " + IN.Owner.ToArithmeticExpression(minLength, IN.Parent) + ";\r\n");
                 if (string.IsNullOrEmpty(maxLength)) OUT.ExtraText.Append("            int maxLength = 0;\r\n");
-                else OUT.ExtraText.Append("            int maxLength = " + IN.Owner.c62(maxLength, IN.Parent) + ";\r\n");
+                else OUT.ExtraText.Append("            int maxLength = " + IN.Owner.ToArithmeticExpression(maxLength, IN.Parent) + ";\r\n");
                 // Order is kept in a field, not a local, and passed to ReadTop as this._<id>Order.
                 if (string.IsNullOrEmpty(order)) OUT.ExtraText.Append("            this._" + IN.ID + "Order = \"\";\r\n");
                 else OUT.ExtraText.Append("            this._" + IN.ID + "Order = " + IN.Owner.ToStringExpression(order, IN.Parent) + ";\r\n");
@@ -285,7 +285,7 @@ namespace LordaTor.EQMLCompiler
                 OUT.ExtraText.Append("{--replace1--}");
                 // top defaults to 0 when absent. What 0 means is decided by ReadTop, not here.
                 if (string.IsNullOrEmpty(Top)) OUT.ExtraText.Append("            int top = 0;\r\n");
-                else OUT.ExtraText.Append("            int top = " + IN.Owner.c62(Top, IN.Parent) + ";\r\n");
+                else OUT.ExtraText.Append("            int top = " + IN.Owner.ToArithmeticExpression(Top, IN.Parent) + ";\r\n");
                 // The local read uses the physical root plus the relative Path. The literal-host
                 // FTP read uses the virtual RootPath instead.
                 if (string.IsNullOrEmpty(ftpHost)) OUT.ExtraText.Append("            this._" + IN.ID + " = LordaTor.IOUtility.Directory.ReadTop(this._" + IN.ID + "PhysicalRootPath, this._" + IN.ID + "Path, isReadChild, isGetDirectoryInfo, isGetFileInfo, name, content, extension, minCreationTime, maxCreationTime, minLastWriteTime, maxLastWriteTime, minLastAccessTime, maxLastAccessTime, minLength, maxLength, this._" + IN.ID + "Order, top);\r\n");

@@ -92,7 +92,7 @@ namespace LordaTor.EQMLCompiler
             }
             OUT.ExtraText.Append("{--replace1--}");
             OUT.ExtraText.Append("            bool distinct = " + (string.IsNullOrEmpty(distinct) ? "false" : distinct) + ";\r\n");
-            OUT.ExtraText.Append("            int top = " + (string.IsNullOrEmpty(top) ? "10" : IN.Owner.c62(top, IN.Parent)) + ";\r\n");
+            OUT.ExtraText.Append("            int top = " + (string.IsNullOrEmpty(top) ? "10" : IN.Owner.ToArithmeticExpression(top, IN.Parent)) + ";\r\n");
             if (string.IsNullOrEmpty(group))
             {
                 OUT.ExtraText.Append("            string sql = LordaTor.DBUtility.SqlString.SelectTop(connection.Type, from, fieldList, where, this._" + IN.ID + "Order, distinct, top, null);\r\n");

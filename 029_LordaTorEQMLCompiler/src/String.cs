@@ -33,13 +33,13 @@ namespace LordaTor.EQMLCompiler
                         string PageLengthValue = "1000";
                         if (!string.IsNullOrEmpty(PageLength))
                         {
-                            PageLengthValue = IN.Owner.EQMLArithmetic(PageLength, IN.Parent).ToString();
+                            PageLengthValue = IN.Owner.ToArithmeticExpression(PageLength, IN.Parent).ToString();
                         }
                         string PageNo = parent.GetAttribute("pageno");
                         string PageNoValue = "1";
                         if (!string.IsNullOrEmpty(PageNo))
                         {
-                            PageNoValue = IN.Owner.EQMLArithmetic(PageNo, IN.Parent).ToString();
+                            PageNoValue = IN.Owner.ToArithmeticExpression(PageNo, IN.Parent).ToString();
                         }
                         // The generated method name derives from the parent id by capitalising its
                         // stringPaging prefix.

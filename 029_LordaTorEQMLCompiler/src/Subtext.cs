@@ -65,7 +65,7 @@ namespace LordaTor.EQMLCompiler
                 {
                     // Without a length attribute the content is returned whole and moretext is
                     // ignored.
-                    length = IN.Owner.GetCodeCompileValue(lengthcode, IN.Parent).ToString();
+                    length = IN.Owner.ToArithmeticExpression(lengthcode, IN.Parent).ToString();
                 }
                 string moretextcode = IN.GetAttribute("moretext");
                 string moretext = "";

@@ -264,7 +264,7 @@ namespace LordaTor.EQMLCompiler
                 {
                     // Both integer expressions are generated against the parent element, so tokens
                     // resolve in the scope that encloses this tag.
-                    OUT.ExtraText.Append("            int pageSize = " + IN.Owner.GenerateIntegerCode(pageSize, IN.Parent) + ";\r\n");
+                    OUT.ExtraText.Append("            int pageSize = " + IN.Owner.ToArithmeticExpression(pageSize, IN.Parent) + ";\r\n");
                 }
 
                 if (string.IsNullOrEmpty(pageNo))
@@ -273,7 +273,7 @@ namespace LordaTor.EQMLCompiler
                 }
                 else
                 {
-                    OUT.ExtraText.Append("            int pageNo = " + IN.Owner.GenerateIntegerCode(pageNo, IN.Parent) + ";\r\n");
+                    OUT.ExtraText.Append("            int pageNo = " + IN.Owner.ToArithmeticExpression(pageNo, IN.Parent) + ";\r\n");
                 }
 
                 // A page number in the request overrides the pageno attribute. A non-numeric value
