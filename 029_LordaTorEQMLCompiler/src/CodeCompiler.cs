@@ -80,7 +80,6 @@ namespace LordaTor.EQMLCompiler
         #region 处理器使用的别名
 
 
-        internal string ToDateTimeExpression(string eqml, InCompileElement scope) { return c63(eqml, scope); }
         internal StringBuilder ToBoolExpression(string eqml, InCompileElement scope) { return c64(eqml, scope); }
         internal StringBuilder GetTestCode(string eqml, InCompileElement scope) { return c64(eqml, scope); }
         internal StringBuilder GetTestCodeCompileValue(string eqml, InCompileElement scope) { return c64(eqml, scope); }
@@ -232,7 +231,7 @@ namespace LordaTor.EQMLCompiler
         /// <summary>
         /// 属性表达式转为c#日期表达式。
         /// </summary>
-        internal string c63(string eqml, InCompileElement scope)
+        internal string ToDateTimeExpression(string eqml, InCompileElement scope)
         {
             return Expand(eqml, scope, _dateTimeHandlers).ToString();
         }

@@ -1471,7 +1471,7 @@ namespace LordaTor.EQMLCompiler
    }
   }
   /// <summary>
-  /// The value is handled as in BoolValue, but each non-number piece goes through c63 and
+  /// The value is handled as in BoolValue, but each non-number piece goes through ToDateTimeExpression and
   /// FieldValue.DateTime at run time.
   /// </summary>
   private static string DateTimeValue(CodeCompiler owner, InCompileElement parent,string input,ref bool isConst)
@@ -1493,7 +1493,7 @@ namespace LordaTor.EQMLCompiler
      }
      else
      {
-      list.Append("\" + LordaTor.DBUtility.FieldValue.DateTime(connection.Type, "+ owner.c63(code, parent) +") + \"");
+      list.Append("\" + LordaTor.DBUtility.FieldValue.DateTime(connection.Type, "+ owner.ToDateTimeExpression(code, parent) +") + \"");
      }
     }
     for (int i = 0; i < count; i++)
@@ -1512,7 +1512,7 @@ namespace LordaTor.EQMLCompiler
        else
        {
         isConst=false;
-        list.Append( "\" + LordaTor.DBUtility.FieldValue.DateTime(connection.Type, "+ owner.c63(code, parent) +")");
+        list.Append( "\" + LordaTor.DBUtility.FieldValue.DateTime(connection.Type, "+ owner.ToDateTimeExpression(code, parent) +")");
        }
       }
       else
@@ -1529,7 +1529,7 @@ namespace LordaTor.EQMLCompiler
       }
       else
       {
-       list.Append( "\" + LordaTor.DBUtility.FieldValue.DateTime(connection.Type, "+ owner.c63(code,parent) +") + \"");
+       list.Append( "\" + LordaTor.DBUtility.FieldValue.DateTime(connection.Type, "+ owner.ToDateTimeExpression(code,parent) +") + \"");
       }
      }
     }
@@ -1538,7 +1538,7 @@ namespace LordaTor.EQMLCompiler
    else
    {
     isConst=false;
-    return "\" + LordaTor.DBUtility.FieldValue.DateTime(connection.Type, " + owner.c63(input,parent) + ")";
+    return "\" + LordaTor.DBUtility.FieldValue.DateTime(connection.Type, " + owner.ToDateTimeExpression(input,parent) + ")";
    }
   }
   /// <summary>

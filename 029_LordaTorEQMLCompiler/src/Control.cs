@@ -100,7 +100,7 @@ namespace LordaTor.EQMLCompiler
                         code = isExpression ? IN.Owner.c64(value, IN.Parent).ToString() : value.ToLower();
                         break;
                     case "LordaTor.DateTime":
-                        code = isExpression ? IN.Owner.c63(value, IN.Parent) : "LordaTor.DateTime.Parse(" + CodeCompiler.ToStringLiteral(value) + ")";
+                        code = isExpression ? IN.Owner.ToDateTimeExpression(value, IN.Parent) : "LordaTor.DateTime.Parse(" + CodeCompiler.ToStringLiteral(value) + ")";
                         break;
                     case "string":
                     case "object":

@@ -48,7 +48,7 @@ namespace LordaTor.EQMLCompiler {
 				// With no date attribute, no assignment is emitted, so the field keeps its default
 				// and the null check below skips the inner content.
 				if (!string.IsNullOrEmpty(strDate)) {
-					strDate = IN.Owner.c63(strDate, IN.Parent);
+					strDate = IN.Owner.ToDateTimeExpression(strDate, IN.Parent);
 					string strInGMT = IN.GetAttribute("ingmt");
 					if (string.IsNullOrEmpty(strInGMT)) {
 						// A missing zone is written as the C# literal "" so it compares equal to

@@ -260,17 +260,17 @@ namespace LordaTor.EQMLCompiler
                 // A null LordaTor.DateTime bound means that bound is not applied. The generated
                 // call always receives all six date arguments.
                 if (string.IsNullOrEmpty(minCreationTime)) OUT.ExtraText.Append("            LordaTor.DateTime minCreationTime = null;\r\n");
-                else OUT.ExtraText.Append("            LordaTor.DateTime minCreationTime = " + IN.Owner.c63(minCreationTime, IN.Parent) + ";\r\n");
+                else OUT.ExtraText.Append("            LordaTor.DateTime minCreationTime = " + IN.Owner.ToDateTimeExpression(minCreationTime, IN.Parent) + ";\r\n");
                 if (string.IsNullOrEmpty(maxCreationTime)) OUT.ExtraText.Append("            LordaTor.DateTime maxCreationTime = null;\r\n");
-                else OUT.ExtraText.Append("            LordaTor.DateTime maxCreationTime = " + IN.Owner.c63(maxCreationTime, IN.Parent) + ";\r\n");
+                else OUT.ExtraText.Append("            LordaTor.DateTime maxCreationTime = " + IN.Owner.ToDateTimeExpression(maxCreationTime, IN.Parent) + ";\r\n");
                 if (string.IsNullOrEmpty(minLastWriteTime)) OUT.ExtraText.Append("            LordaTor.DateTime minLastWriteTime = null;\r\n");
-                else OUT.ExtraText.Append("            LordaTor.DateTime minLastWriteTime = " + IN.Owner.c63(minLastWriteTime, IN.Parent) + ";\r\n");
+                else OUT.ExtraText.Append("            LordaTor.DateTime minLastWriteTime = " + IN.Owner.ToDateTimeExpression(minLastWriteTime, IN.Parent) + ";\r\n");
                 if (string.IsNullOrEmpty(maxLastWriteTime)) OUT.ExtraText.Append("            LordaTor.DateTime maxLastWriteTime = null;\r\n");
-                else OUT.ExtraText.Append("            LordaTor.DateTime maxLastWriteTime = " + IN.Owner.c63(maxLastWriteTime, IN.Parent) + ";\r\n");
+                else OUT.ExtraText.Append("            LordaTor.DateTime maxLastWriteTime = " + IN.Owner.ToDateTimeExpression(maxLastWriteTime, IN.Parent) + ";\r\n");
                 if (string.IsNullOrEmpty(minLastAccessTime)) OUT.ExtraText.Append("            LordaTor.DateTime minLastAccessTime = null;\r\n");
-                else OUT.ExtraText.Append("            LordaTor.DateTime minLastAccessTime = " + IN.Owner.c63(minLastAccessTime, IN.Parent) + ";\r\n");
+                else OUT.ExtraText.Append("            LordaTor.DateTime minLastAccessTime = " + IN.Owner.ToDateTimeExpression(minLastAccessTime, IN.Parent) + ";\r\n");
                 if (string.IsNullOrEmpty(maxLastAccessTime)) OUT.ExtraText.Append("            LordaTor.DateTime maxLastAccessTime = null;\r\n");
-                else OUT.ExtraText.Append("            LordaTor.DateTime maxLastAccessTime = " + IN.Owner.c63(maxLastAccessTime, IN.Parent) + ";\r\n");
+                else OUT.ExtraText.Append("            LordaTor.DateTime maxLastAccessTime = " + IN.Owner.ToDateTimeExpression(maxLastAccessTime, IN.Parent) + ";\r\n");
                 // A length of 0 is the default when the attribute is absent. The same 0 is passed
                 // whether the template omitted the bound or wrote 0.
                 if (string.IsNullOrEmpty(minLength)) OUT.ExtraText.Append("            int minLength = 0;\r\n");
