@@ -80,11 +80,6 @@ namespace LordaTor.EQMLCompiler
         #region 处理器使用的别名
 
 
-        internal StringBuilder ToBoolExpression(string eqml, InCompileElement scope) { return c64(eqml, scope); }
-        internal StringBuilder GetTestCode(string eqml, InCompileElement scope) { return c64(eqml, scope); }
-        internal StringBuilder GetTestCodeCompileValue(string eqml, InCompileElement scope) { return c64(eqml, scope); }
-        internal StringBuilder ReplaceExpression(string eqml, InCompileElement scope) { return c64(eqml, scope); }
-        internal StringBuilder ToOutputExpression(string eqml, InCompileElement scope) { return c64(eqml, scope); }
         internal StringBuilder GetCSharpCode(string eqml, InCompileElement parent) { return c65(eqml, parent); }
         internal StringBuilder GetAllChildNodesCompilerValue(string eqml, InCompileElement parent) { return c65(eqml, parent); }
         internal StringBuilder EQMLBlock(string eqml, InCompileElement parent) { return c65(eqml, parent); }
@@ -239,7 +234,7 @@ namespace LordaTor.EQMLCompiler
         /// <summary>
         /// 属性表达式转为c#逻辑（通用）表达式：依次由逻辑、算术、日期、字符串标签编译器解释。
         /// </summary>
-        internal StringBuilder c64(string eqml, InCompileElement scope)
+        internal StringBuilder ToExpression(string eqml, InCompileElement scope)
         {
             return new StringBuilder(Expand(eqml, scope, _allHandlers).ToString());
         }

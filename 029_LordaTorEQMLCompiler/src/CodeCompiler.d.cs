@@ -28,11 +28,11 @@ namespace LordaTor.EQMLCompiler
    {
     return list;
    }
-   // When the whole condition is code, it is handed to c64 with the grandparent element instead of
+   // When the whole condition is code, it is handed to ToExpression with the grandparent element instead of
    // being parsed into column comparisons.
    if(IsCodeExpression(input))
    {
-    return owner.c64(input, parent.Parent);
+    return owner.ToExpression(input, parent.Parent);
    }
    // The connection attribute defaults to owner.ConnectionNames[0] when it is absent, and the name is
    // lowercased before lookup. The from attribute is passed along with it.
@@ -490,7 +490,7 @@ namespace LordaTor.EQMLCompiler
     if(IsCodeExpression(val))
     {
      str.Append(fieldName + " in(\" + LordaTor.DBUtility.FieldValue.Null(");
-     str.Append(owner.c64(val,parent));
+     str.Append(owner.ToExpression(val,parent));
      str.Append(")");
      str.Append(" + \")");
      isConst=true;
@@ -558,7 +558,7 @@ namespace LordaTor.EQMLCompiler
     if(IsCodeExpression(val))
     {
      str.Append(fieldName + " not in(\" + LordaTor.DBUtility.FieldValue.Null(");
-     str.Append(owner.c64(val,parent));
+     str.Append(owner.ToExpression(val,parent));
      str.Append(")");
      str.Append(" + \")");
      isConst=true;
@@ -758,7 +758,7 @@ namespace LordaTor.EQMLCompiler
     if(IsCodeExpression(val))
     {
      str.Append(fieldName + " in(\" + LordaTor.DBUtility.FieldValue.Null(");
-     str.Append(owner.c64(val,parent));
+     str.Append(owner.ToExpression(val,parent));
      str.Append(")");
      str.Append(" + \")");
      isConst=true;
@@ -830,7 +830,7 @@ namespace LordaTor.EQMLCompiler
     if(IsCodeExpression(val))
     {
      str.Append(fieldName + " not in(\" + LordaTor.DBUtility.FieldValue.Null(");
-     str.Append(owner.c64(val,parent));
+     str.Append(owner.ToExpression(val,parent));
      str.Append(")");
      str.Append(" + \")");
      isConst=true;
@@ -1036,7 +1036,7 @@ namespace LordaTor.EQMLCompiler
     if(IsCodeExpression(val))
     {
      str.Append(fieldName + " in(\" + LordaTor.DBUtility.FieldValue.Null(");
-     str.Append(owner.c64(val,parent));
+     str.Append(owner.ToExpression(val,parent));
      str.Append(")");
      str.Append(" + \")");
      isConst=true;
@@ -1106,7 +1106,7 @@ namespace LordaTor.EQMLCompiler
     if(IsCodeExpression(val))
     {
      str.Append(fieldName + " not in(\" + LordaTor.DBUtility.FieldValue.Null(");
-     str.Append(owner.c64(val,parent));
+     str.Append(owner.ToExpression(val,parent));
      str.Append(")");
      str.Append(" + \")");
      isConst=true;
@@ -1255,7 +1255,7 @@ namespace LordaTor.EQMLCompiler
     if(IsCodeExpression(val))
     {
      str.Append(fieldName + " in(\" + LordaTor.DBUtility.FieldValue.Null(");
-     str.Append(owner.c64(val,parent));
+     str.Append(owner.ToExpression(val,parent));
      str.Append(")");
      str.Append(" + \")");
      isConst=true;
@@ -1319,7 +1319,7 @@ namespace LordaTor.EQMLCompiler
     if(IsCodeExpression(val))
     {
      str.Append(fieldName + " not in(\" + LordaTor.DBUtility.FieldValue.Null(");
-     str.Append(owner.c64(val,parent));
+     str.Append(owner.ToExpression(val,parent));
      str.Append(")");
      str.Append(" + \")");
      isConst=true;
@@ -1421,7 +1421,7 @@ namespace LordaTor.EQMLCompiler
      {
       // A leading piece that is not a number is closed off as a run-time call. The trailing " +
       // \"" reopens the literal before the next identifier is appended.
-      list.Append("\" + LordaTor.DBUtility.FieldValue.Bool(connection.Type, "+ owner.c64(code, parent) +") + \"");
+      list.Append("\" + LordaTor.DBUtility.FieldValue.Bool(connection.Type, "+ owner.ToExpression(code, parent) +") + \"");
      }
     }
     for (int i = 0; i < count; i++)
@@ -1441,7 +1441,7 @@ namespace LordaTor.EQMLCompiler
        {
         isConst=false;
         // This is the last piece, so no literal is reopened, and the caller sees isConst false.
-        list.Append( "\" + LordaTor.DBUtility.FieldValue.Bool(connection.Type, "+ owner.c64(code, parent) +")");
+        list.Append( "\" + LordaTor.DBUtility.FieldValue.Bool(connection.Type, "+ owner.ToExpression(code, parent) +")");
        }
       }
       else
@@ -1458,7 +1458,7 @@ namespace LordaTor.EQMLCompiler
       }
       else
       {
-       list.Append( "\" + LordaTor.DBUtility.FieldValue.Bool(connection.Type, "+ owner.c64(code,parent) +") + \"");
+       list.Append( "\" + LordaTor.DBUtility.FieldValue.Bool(connection.Type, "+ owner.ToExpression(code,parent) +") + \"");
       }
      }
     }
@@ -1467,7 +1467,7 @@ namespace LordaTor.EQMLCompiler
    else
    {
     isConst=false;
-    return "\" + LordaTor.DBUtility.FieldValue.Bool(connection.Type, " + owner.c64(input,parent) + ")";
+    return "\" + LordaTor.DBUtility.FieldValue.Bool(connection.Type, " + owner.ToExpression(input,parent) + ")";
    }
   }
   /// <summary>
@@ -1717,7 +1717,7 @@ namespace LordaTor.EQMLCompiler
      }
      else
      {
-      list.Append("\" + LordaTor.DBUtility.FieldValue.String(connection.Type, "+ owner.c64(code, parent) +") + \"");
+      list.Append("\" + LordaTor.DBUtility.FieldValue.String(connection.Type, "+ owner.ToExpression(code, parent) +") + \"");
      }
     }
     for (int i = 0; i < count; i++)
@@ -1736,7 +1736,7 @@ namespace LordaTor.EQMLCompiler
        else
        {
         isConst=false;
-        list.Append( "\" + LordaTor.DBUtility.FieldValue.String(connection.Type, "+ owner.c64(code, parent) +")");
+        list.Append( "\" + LordaTor.DBUtility.FieldValue.String(connection.Type, "+ owner.ToExpression(code, parent) +")");
        }
       }
       else
@@ -1753,7 +1753,7 @@ namespace LordaTor.EQMLCompiler
       }
       else
       {
-       list.Append( "\" + LordaTor.DBUtility.FieldValue.String(connection.Type, "+ owner.c64(code,parent) +") + \"");
+       list.Append( "\" + LordaTor.DBUtility.FieldValue.String(connection.Type, "+ owner.ToExpression(code,parent) +") + \"");
       }
      }
     }
@@ -1762,7 +1762,7 @@ namespace LordaTor.EQMLCompiler
    else
    {
     isConst=false;
-    return "\" + LordaTor.DBUtility.FieldValue.String(connection.Type, " + owner.c64(input,parent) + ")";
+    return "\" + LordaTor.DBUtility.FieldValue.String(connection.Type, " + owner.ToExpression(input,parent) + ")";
    }
   }
   /// <summary>

@@ -97,7 +97,7 @@ namespace LordaTor.EQMLCompiler
                         code = isExpression ? IN.Owner.ToArithmeticExpression(value, IN.Parent) : value;
                         break;
                     case "bool":
-                        code = isExpression ? IN.Owner.c64(value, IN.Parent).ToString() : value.ToLower();
+                        code = isExpression ? IN.Owner.ToExpression(value, IN.Parent).ToString() : value.ToLower();
                         break;
                     case "LordaTor.DateTime":
                         code = isExpression ? IN.Owner.ToDateTimeExpression(value, IN.Parent) : "LordaTor.DateTime.Parse(" + CodeCompiler.ToStringLiteral(value) + ")";

@@ -86,7 +86,7 @@ namespace LordaTor.EQMLCompiler
                 OUT.ExtraText.Append("        {\r\n");
                 // Without a data attribute the field is null, so the rows check fails and only the
                 // else branch from nodata can run.
-                if (string.IsNullOrEmpty(data) == true) OUT.ExtraText.Append("            this._" + IN.ID + " = null;\r\n"); else OUT.ExtraText.Append("            this._" + IN.ID + " = " + IN.Owner.c64(data, IN.Parent) + ";\r\n");
+                if (string.IsNullOrEmpty(data) == true) OUT.ExtraText.Append("            this._" + IN.ID + " = null;\r\n"); else OUT.ExtraText.Append("            this._" + IN.ID + " = " + IN.Owner.ToExpression(data, IN.Parent) + ";\r\n");
                 // A missing order attribute gives an empty string rather than null.
                 if (string.IsNullOrEmpty(order) == true) OUT.ExtraText.Append("            this._" + IN.ID + "Order = \"\";\r\n"); else OUT.ExtraText.Append("            this._" + IN.ID + "Order = " + IN.Owner.ToStringExpression(order, IN.Parent) + ";\r\n");
                 // The replace markers are placeholders substituted later from IN.Replace.

@@ -70,7 +70,7 @@ namespace LordaTor.EQMLCompiler
                 }
                 else
                 {
-                    OUT.ExtraText.Append("            this._" + IN.ID + " = " + IN.Owner.c64(il_data, IN.Parent) + ";\r\n");
+                    OUT.ExtraText.Append("            this._" + IN.ID + " = " + IN.Owner.ToExpression(il_data, IN.Parent) + ";\r\n");
                 }
                 OUT.ExtraText.Append("            if (this._" + IN.ID + " != null)\r\n");
                 OUT.ExtraText.Append("            {\r\n");

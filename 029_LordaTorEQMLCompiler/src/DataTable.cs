@@ -97,7 +97,7 @@ namespace LordaTor.EQMLCompiler
                 }
                 else
                 {
-                    OUT.ExtraText.Append("            this._" + IN.ID + " = " + IN.Owner.c64(il_data, IN.Parent) + ";\r\n");
+                    OUT.ExtraText.Append("            this._" + IN.ID + " = " + IN.Owner.ToExpression(il_data, IN.Parent) + ";\r\n");
                 }
                 // Inner markup renders only for a non-null table with at least one row, so an
                 // empty result outputs nothing.

@@ -14,7 +14,7 @@ namespace LordaTor.EQMLCompiler
                 string test = IN.GetAttribute("test");
                 if (!string.IsNullOrEmpty(test))
                 {
-                    OUT.BodyText.Append("            if (" + IN.Owner.GetTestCode(test, IN.Parent) + ")\r\n");
+                    OUT.BodyText.Append("            if (" + IN.Owner.ToExpression(test, IN.Parent) + ")\r\n");
                     OUT.BodyText.Append("            {\r\n");
                     OUT.BodyText.Append(IN.Owner.GetCSharpCode(IN.InnerEQML, IN));
                     OUT.BodyText.Append("            }\r\n");

@@ -23,7 +23,7 @@ namespace LordaTor.EQMLCompiler
             {
                 // The inner EQML becomes one output expression appended to the page result, so
                 // nothing inside an out tag is compiled as a nested tag.
-                OUT.BodyText.Append("            result.Append(" + IN.Owner.ToOutputExpression(IN.InnerEQML, IN.Parent) + ");\r\n");
+                OUT.BodyText.Append("            result.Append(" + IN.Owner.ToExpression(IN.InnerEQML, IN.Parent) + ");\r\n");
 
                 OUT.Handled = true;
                 OUT.Finished = true;

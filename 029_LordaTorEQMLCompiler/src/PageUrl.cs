@@ -60,7 +60,7 @@ namespace LordaTor.EQMLCompiler
                 // emitted inside an if.
                 if (!string.IsNullOrEmpty(tIsStatic))
                 {
-                    tStaticCodeString = IN.Owner.ReplaceExpression(tIsStatic, IN.Parent).ToString();
+                    tStaticCodeString = IN.Owner.ToExpression(tIsStatic, IN.Parent).ToString();
                 }
 
                 // The "staticextension" attribute is read here but is not passed on to the URL

@@ -314,7 +314,7 @@ namespace LordaTor.EQMLCompiler
                 }
                 else
                 {
-                    OUT.ExtraText.Append("            bool isReadChild = " + IN.Owner.ToBoolExpression(isReadChild, IN.Parent) + ";\r\n");
+                    OUT.ExtraText.Append("            bool isReadChild = " + IN.Owner.ToExpression(isReadChild, IN.Parent) + ";\r\n");
                 }
 
                 //設定是否讀取目錄資訊
@@ -326,7 +326,7 @@ namespace LordaTor.EQMLCompiler
                 }
                 else
                 {
-                    OUT.ExtraText.Append("            bool isGetDirectoryInfo = " + IN.Owner.ToBoolExpression(isGetDirectoryInfo, IN.Parent) + ";\r\n");
+                    OUT.ExtraText.Append("            bool isGetDirectoryInfo = " + IN.Owner.ToExpression(isGetDirectoryInfo, IN.Parent) + ";\r\n");
                 }
 
                 //設定是否讀取文件資訊
@@ -336,7 +336,7 @@ namespace LordaTor.EQMLCompiler
                 }
                 else
                 {
-                    OUT.ExtraText.Append("            bool isGetFileInfo = " + IN.Owner.ToBoolExpression(isGetFileInfo, IN.Parent) + ";\r\n");
+                    OUT.ExtraText.Append("            bool isGetFileInfo = " + IN.Owner.ToExpression(isGetFileInfo, IN.Parent) + ";\r\n");
                 }
 
                 //設定名稱條件

@@ -246,11 +246,11 @@ namespace LordaTor.EQMLCompiler
                 // Defaults when an attribute is absent: no recursion into children, include
                 // directories and files, and empty text filters.
                 if (string.IsNullOrEmpty(isReadChild)) OUT.ExtraText.Append("            bool isReadChild = false;\r\n");
-                else OUT.ExtraText.Append("            bool isReadChild = " + IN.Owner.c64(isReadChild, IN.Parent) + ";\r\n");
+                else OUT.ExtraText.Append("            bool isReadChild = " + IN.Owner.ToExpression(isReadChild, IN.Parent) + ";\r\n");
                 if (string.IsNullOrEmpty(isGetDirectoryInfo)) OUT.ExtraText.Append("            bool isGetDirectoryInfo = true;\r\n");
-                else OUT.ExtraText.Append("            bool isGetDirectoryInfo = " + IN.Owner.c64(isGetDirectoryInfo, IN.Parent) + ";\r\n");
+                else OUT.ExtraText.Append("            bool isGetDirectoryInfo = " + IN.Owner.ToExpression(isGetDirectoryInfo, IN.Parent) + ";\r\n");
                 if (string.IsNullOrEmpty(isGetFileInfo)) OUT.ExtraText.Append("            bool isGetFileInfo = true;\r\n");
-                else OUT.ExtraText.Append("            bool isGetFileInfo = " + IN.Owner.c64(isGetFileInfo, IN.Parent) + ";\r\n");
+                else OUT.ExtraText.Append("            bool isGetFileInfo = " + IN.Owner.ToExpression(isGetFileInfo, IN.Parent) + ";\r\n");
                 if (string.IsNullOrEmpty(name)) OUT.ExtraText.Append("            string name = \"\";\r\n");
                 else OUT.ExtraText.Append("            string name = " + IN.Owner.ToStringExpression(name, IN.Parent) + ";\r\n");
                 if (string.IsNullOrEmpty(content)) OUT.ExtraText.Append("            string content = \"\";\r\n");

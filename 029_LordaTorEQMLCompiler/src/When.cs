@@ -26,7 +26,7 @@ namespace LordaTor.EQMLCompiler
                             // later when elements of the same choose are skipped.
                             OUT.BodyText.Append("            if (this._" + parent.ID + "IsBreak == false)\r\n");
                             OUT.BodyText.Append("            {\r\n");
-                            OUT.BodyText.Append("            if (" + IN.Owner.GetTestCodeCompileValue(test, IN.Parent) + ")\r\n");
+                            OUT.BodyText.Append("            if (" + IN.Owner.ToExpression(test, IN.Parent) + ")\r\n");
                             OUT.BodyText.Append("            {\r\n");
                             OUT.BodyText.Append("            this._" + parent.ID + "IsBreak = true;\r\n");
 
