@@ -43,7 +43,7 @@ namespace LordaTor.EQMLCompiler
                                     // element.
                                     OUT.BodyText.Append("            if (this._" + e1.ID + "OrderColumnName == \"" + orderByValue.ToLower() + "\" && this._" + e1.ID + "OrderIsAsc)\r\n");
                                     OUT.BodyText.Append("            {\r\n");
-                                    OUT.BodyText.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                                    OUT.BodyText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                                     OUT.BodyText.Append("            }\r\n");
                                 }
 

@@ -25,7 +25,7 @@ namespace LordaTor.EQMLCompiler
                     if (e.Name == "try")
                     {
                         StringBuilder sb = new StringBuilder();
-                        sb.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                        sb.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                         IN.NET.ResolvePlaceholders(sb);
                         IN.Parent.Replace[0] = sb.ToString();
                         break;

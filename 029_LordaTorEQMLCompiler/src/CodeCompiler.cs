@@ -80,15 +80,6 @@ namespace LordaTor.EQMLCompiler
         #region 处理器使用的别名
 
 
-        internal StringBuilder GetCSharpCode(string eqml, InCompileElement parent) { return c65(eqml, parent); }
-        internal StringBuilder GetAllChildNodesCompilerValue(string eqml, InCompileElement parent) { return c65(eqml, parent); }
-        internal StringBuilder EQMLBlock(string eqml, InCompileElement parent) { return c65(eqml, parent); }
-        internal StringBuilder CompileInner(string eqml, InCompileElement parent) { return c65(eqml, parent); }
-        internal StringBuilder CompileInnerContent(string eqml, InCompileElement parent) { return c65(eqml, parent); }
-        internal StringBuilder GenerateCode(string eqml, InCompileElement parent) { return c65(eqml, parent); }
-        internal StringBuilder CompileAllNode(string eqml, InCompileElement parent) { return c65(eqml, parent); }
-        internal StringBuilder GetEndCode(string eqml, InCompileElement parent) { return c65(eqml, parent); }
-        internal StringBuilder CompileClientCode(string eqml, InCompileElement parent) { return c65(eqml, parent); }
         internal StringBuilder GenerateMemberCode(string code, InCompileElement parent) { return c66(code, parent); }
         internal StringBuilder GenerateStringCode(string where, InCompileElement element) { return CompileCondition(where, element); }
         #endregion
@@ -242,7 +233,7 @@ namespace LordaTor.EQMLCompiler
         /// <summary>
         /// 编译内部eqml，返回语句；其字段和方法加入页面类。
         /// </summary>
-        internal StringBuilder c65(string innerEqml, InCompileElement parent)
+        internal StringBuilder CompileInner(string innerEqml, InCompileElement parent)
         {
             TagProcessor processor = NewProcessor(parent, innerEqml);
             processor.CompileMatchedTags();

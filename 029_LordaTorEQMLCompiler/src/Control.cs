@@ -71,7 +71,7 @@ namespace LordaTor.EQMLCompiler
             IN.Owner._UsedControlPaths.Add(path.ToLower());
 
             // 先编译控件内容，controlattribute 这时登记到本元素的 Attributes
-            StringBuilder inner = IN.Owner.c65(content, IN);
+            StringBuilder inner = IN.Owner.CompileInner(content, IN);
 
             string methodName = "Control" + No;
             OUT.BodyText.Append("            this." + methodName + "(result);\r\n");

@@ -11,7 +11,7 @@ namespace LordaTor.EQMLCompiler
 
             if (IN.Name == "controlbody")
             {
-                    OUT.BodyText.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                    OUT.BodyText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                     OUT.Handled = true;
                     OUT.Finished = true;
             }

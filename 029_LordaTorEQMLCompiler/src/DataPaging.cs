@@ -94,7 +94,7 @@ namespace LordaTor.EQMLCompiler
                 // The null check comes first so RowsCount is never read on a null data set.
                 OUT.ExtraText.Append("            if (this._" + IN.ID + " != null && this._" + IN.ID + ".RowsCount > 0)\r\n");
                 OUT.ExtraText.Append("            {\r\n");
-                OUT.ExtraText.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                 OUT.ExtraText.Append("            }\r\n");
                 OUT.ExtraText.Append("{--replace2--}");
                 // When isdispose is true, which is the default, the data is disposed at the end of

@@ -74,7 +74,7 @@ namespace LordaTor.EQMLCompiler
                 }
                 OUT.ExtraText.Append("            if (this._" + IN.ID + " != null)\r\n");
                 OUT.ExtraText.Append("            {\r\n");
-                OUT.ExtraText.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                 // Disposing the row's Table frees the whole table behind the row, not just the
                 // row.
                 if (isdispose)

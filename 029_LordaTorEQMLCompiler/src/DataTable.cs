@@ -103,7 +103,7 @@ namespace LordaTor.EQMLCompiler
                 // empty result outputs nothing.
                 OUT.ExtraText.Append("            if (this._" + IN.ID + " != null && this._" + IN.ID + ".Rows.Count > 0)\r\n");
                 OUT.ExtraText.Append("            {\r\n");
-                OUT.ExtraText.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                 OUT.ExtraText.Append("            }\r\n");
                 // Second placeholder, after the rendered rows and before cleanup.
                 OUT.ExtraText.Append("{--replace2--}");

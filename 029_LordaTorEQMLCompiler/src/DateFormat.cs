@@ -78,7 +78,7 @@ namespace LordaTor.EQMLCompiler {
 				OUT.BodyText.Append("            {\r\n");
 				// The inner content is compiled with this element as its parent, which lets the
 				// placeholder handlers find this field by walking up the Parent chain.
-				OUT.BodyText.Append(IN.Owner.CompileInnerContent(IN.InnerEQML, IN));
+				OUT.BodyText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
 				OUT.BodyText.Append("            }\r\n\r\n");
 
 				

@@ -43,7 +43,7 @@ namespace LordaTor.EQMLCompiler
                                     // OrderColumnName is held in lowercase.
                                     OUT.BodyText.Append("            if (this._" + IL_EX.ID + "OrderColumnName != \"" + il_by.ToLower() + "\")\r\n");
                                     OUT.BodyText.Append("            {\r\n");
-                                    OUT.BodyText.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                                    OUT.BodyText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                                     OUT.BodyText.Append("            }\r\n");
                                 }
 

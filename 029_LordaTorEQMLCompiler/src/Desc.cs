@@ -45,7 +45,7 @@ namespace LordaTor.EQMLCompiler
                                     // column name.
                                     OUT.BodyText.Append("            if (this._" + p2.ID + "OrderColumnName == \"" + by.ToLower() + "\" && this._" + p2.ID + "OrderIsAsc == false)\r\n");
                                     OUT.BodyText.Append("            {\r\n");
-                                    OUT.BodyText.Append(IN.Owner.EQMLBlock(IN.InnerEQML, IN));
+                                    OUT.BodyText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                                     OUT.BodyText.Append("            }\r\n");
                                 }
                                 // A missing by attribute still marks the tag handled, silently

@@ -64,7 +64,7 @@ namespace LordaTor.EQMLCompiler
                     // 3.
                     OUT.BodyText.Append("            for (this._" + IN.ID + " = " + FromValue + "; this._" + IN.ID + " <= " + ToValue + "; ++this._" + IN.ID + ")\r\n");
                     OUT.BodyText.Append("            {\r\n");
-                    OUT.BodyText.Append(IN.Owner.EQMLBlock(IN.InnerEQML, IN));
+                    OUT.BodyText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                     OUT.BodyText.Append("            }\r\n");
                 }
                 OUT.Handled = true;

@@ -57,7 +57,7 @@ namespace LordaTor.EQMLCompiler
                 OUT.ExtraText.Append("        private string " + ID + "()\r\n");
                 OUT.ExtraText.Append("        {\r\n");
                 OUT.ExtraText.Append("            System.Text.StringBuilder result = new System.Text.StringBuilder();\r\n");
-                OUT.ExtraText.Append(IN.Owner.EQMLBlock(IN.InnerEQML, IN));
+                OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                 OUT.ExtraText.Append("            return System.Web.HttpUtility.HtmlEncode(result.ToString());\r\n");
                 OUT.ExtraText.Append("        }\r\n\r\n");
                 OUT.Handled = true;

@@ -47,7 +47,7 @@ namespace LordaTor.EQMLCompiler
                 OUT.ExtraText.Append("        private string " + methodID + "()\r\n");
                 OUT.ExtraText.Append("        {\r\n");
                 OUT.ExtraText.Append("            System.Text.StringBuilder result = new System.Text.StringBuilder();\r\n");
-                OUT.ExtraText.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                 OUT.ExtraText.Append("            return LordaTor.Text.HtmlToText(result.ToString());\r\n");
                 OUT.ExtraText.Append("        }\r\n\r\n");
 

@@ -16,7 +16,7 @@ namespace LordaTor.EQMLCompiler
                 {
                     OUT.BodyText.Append("            if (" + IN.Owner.ToExpression(test, IN.Parent) + ")\r\n");
                     OUT.BodyText.Append("            {\r\n");
-                    OUT.BodyText.Append(IN.Owner.GetCSharpCode(IN.InnerEQML, IN));
+                    OUT.BodyText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                     OUT.BodyText.Append("            }\r\n");
                 }
                 OUT.Handled = true;

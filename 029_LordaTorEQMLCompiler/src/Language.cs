@@ -100,7 +100,7 @@ namespace LordaTor.EQMLCompiler
                 // inner output is passed to GetValue for translation.
                 OUT.ExtraText.Append("            System.Text.StringBuilder result = new System.Text.StringBuilder();\r\n");
 
-                OUT.ExtraText.Append(IN.Owner.GetEndCode(IN.InnerEQML, IN));
+                OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
 
                 // The translated text is returned, and the caller appends it to the outer result.
                 OUT.ExtraText.Append("            return LordaTor.Language.GetValue(" + Source + ", " + Dest + ", result.ToString());\r\n");

@@ -23,7 +23,7 @@ namespace LordaTor.EQMLCompiler
                     if (child.Name == "selectrow" || child.Name == "readfile" || child.Name == "datarow")
                     {
                         StringBuilder noDataEQMLCompile = new StringBuilder();
-                        noDataEQMLCompile.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                        noDataEQMLCompile.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                         // ResolvePlaceholders on NET is applied to the compiled body before it is wrapped.
                         IN.NET.ResolvePlaceholders(noDataEQMLCompile);
 
@@ -35,7 +35,7 @@ namespace LordaTor.EQMLCompiler
                     else if (child.Name == "selecttop" || child.Name == "readtop" || child.Name == "datatable")
                     {
                         StringBuilder noDataEQMLCompile = new StringBuilder();
-                        noDataEQMLCompile.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                        noDataEQMLCompile.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                         IN.NET.ResolvePlaceholders(noDataEQMLCompile);
 
                         child.Replace[2] = "            else\r\n            {\r\n" + noDataEQMLCompile.ToString() + "            }\r\n";
@@ -44,7 +44,7 @@ namespace LordaTor.EQMLCompiler
                     else if (child.Name == "selectpaging" || child.Name == "readpaging" || child.Name == "datapaging")
                     {
                         StringBuilder noDataEQMLCompile = new StringBuilder();
-                        noDataEQMLCompile.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                        noDataEQMLCompile.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                         IN.NET.ResolvePlaceholders(noDataEQMLCompile);
 
                         child.Replace[2] = "            else\r\n            {\r\n" + noDataEQMLCompile.ToString() + "            }\r\n";

@@ -21,7 +21,7 @@ namespace LordaTor.EQMLCompiler
                     {
                         if (child.Sign[1] == "1")
                         {
-                            OUT.BodyText.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                            OUT.BodyText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                             OUT.Handled = true;
                             OUT.Finished = true;
                         }

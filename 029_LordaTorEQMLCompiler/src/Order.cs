@@ -89,7 +89,7 @@ namespace LordaTor.EQMLCompiler
                             }
                             // The inner markup is compiled in place, and the element is finished
                             // whether or not it sat under a data list.
-                            OUT.BodyText.Append(IN.Owner.EQMLBlock(IN.InnerEQML, IN));
+                            OUT.BodyText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                             OUT.Handled = true;
                             OUT.Finished = true;
                             return;

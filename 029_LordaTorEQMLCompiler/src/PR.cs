@@ -39,7 +39,7 @@ namespace LordaTor.EQMLCompiler
                                 //綁定外部引用
                                 OUT.BodyText.Append("            for (this._" + IN.ID + "No = this._" + parent.ID + ".PageNo + 1; this._" + IN.ID + "No <= this._" + child.ID + "EndNo; ++this._" + IN.ID + "No)\r\n");
                                 OUT.BodyText.Append("            {\r\n");
-                                OUT.BodyText.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                                OUT.BodyText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                                 OUT.BodyText.Append("            }\r\n");
 
                                 OUT.Handled = true;

@@ -158,7 +158,7 @@ namespace LordaTor.EQMLCompiler
 
                 //检测是否有子元素
                 //如果有子元素则需要解释
-                OUT.BodyText.Append(IN.Owner.CompileAllNode(IN.InnerEQML, IN));
+                OUT.BodyText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
 
                 // Handled and Finished are both set, so later handlers skip this element and the
                 // child nodes compiled above are not compiled a second time.

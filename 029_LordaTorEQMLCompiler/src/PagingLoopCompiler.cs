@@ -36,7 +36,7 @@ namespace LordaTor.EQMLCompiler
                                 // gives 3, 4, 5.
                                 OUT.BodyText.Append("            for (this._" + IN.ID + "No = this._" + item.ID + "BeginNo; this._" + IN.ID + "No < this._" + itemitem.ID + ".PageNo; ++this._" + IN.ID + "No)\r\n");
                                 OUT.BodyText.Append("            {\r\n");
-                                OUT.BodyText.Append(IN.Owner.GetCSharpCode(IN.InnerEQML, IN));
+                                OUT.BodyText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                                 OUT.BodyText.Append("            }\r\n");
                                 OUT.Handled = true;
                                 OUT.Finished = true;

@@ -201,7 +201,7 @@ namespace LordaTor.EQMLCompiler
                         OUT.ExtraText.Append("            if (this._" + Parent.ID + ".PageCount > 1)\r\n");
                         OUT.ExtraText.Append("            {\r\n");
 
-                        OUT.ExtraText.Append(IN.Owner.GetEndCode(IN.InnerEQML, IN));
+                        OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
 
                         OUT.ExtraText.Append("            }\r\n");
                         OUT.ExtraText.Append("        }\r\n\r\n");

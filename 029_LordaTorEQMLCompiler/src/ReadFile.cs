@@ -89,7 +89,7 @@ namespace LordaTor.EQMLCompiler
                 OUT.ExtraText.Append("            {\r\n");
                 // Inner markup becomes client code that runs only after Begin has found the file
                 // info.
-                OUT.ExtraText.Append(IN.Owner.CompileClientCode(IN.InnerEQML, IN));
+                OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                 // The marker after the closing brace stays in the text for a later replacement
                 // pass.
                 OUT.ExtraText.Append("            }\r\n{--replace1--}");

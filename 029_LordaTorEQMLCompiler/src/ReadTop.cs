@@ -133,7 +133,7 @@ namespace LordaTor.EQMLCompiler
                 OUT.ExtraText.Append("            {\r\n");
                 // The inner template is compiled in place here, inside the if. Placeholders such
                 // as {$path} in it resolve through String/Arithmetic to this tag's fields.
-                OUT.ExtraText.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                 // Disposing and nulling right after the inner template means {$rowscount} is only
                 // valid while the inner template runs.
                 OUT.ExtraText.Append("            this._" + IN.ID + ".Dispose();\r\n");

@@ -103,7 +103,7 @@ namespace LordaTor.EQMLCompiler
                                         // method header, so it forms the body of this row's
                                         // method. Appending it before the header would put
                                         // statements outside any method.
-                                        OUT.ExtraText.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                                        OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
 
                                         // This is the first fixed row in the element; from here on
                                         // the count is non-empty and later rows are guarded.
@@ -118,7 +118,7 @@ namespace LordaTor.EQMLCompiler
                                         OUT.BodyText.Append("            this." + name + "(result);\r\n");
                                         OUT.BodyText.Append("            ++" + rowIndex + ";\r\n");
                                         OUT.BodyText.Append("            }\r\n");
-                                        OUT.ExtraText.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                                        OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
 
                                         // The fixed count grows by 1 for each single row. It is
                                         // parsed back from the string each time, so it must never
@@ -138,7 +138,7 @@ namespace LordaTor.EQMLCompiler
                                         {
                                             OUT.BodyText.Append("            this." + name + "(result);\r\n");
                                             OUT.BodyText.Append("            ++" + rowIndex + ";\r\n");
-                                            OUT.ExtraText.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                                            OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
 
                                             parent.Replace[0] = "1";
                                         }
@@ -149,7 +149,7 @@ namespace LordaTor.EQMLCompiler
                                             OUT.BodyText.Append("            this." + name + "(result);\r\n");
                                             OUT.BodyText.Append("            ++" + rowIndex + ";\r\n");
                                             OUT.BodyText.Append("            }\r\n");
-                                            OUT.ExtraText.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                                            OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
 
                                             parent.Replace[0] = (int.Parse(parent.Replace[0]) + 1).ToString();
                                         }
@@ -183,7 +183,7 @@ namespace LordaTor.EQMLCompiler
                                         OUT.BodyText.Append("            {\r\n");
                                         OUT.BodyText.Append("            this." + name + "(result);\r\n");
                                         OUT.BodyText.Append("            }\r\n");
-                                        OUT.ExtraText.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                                        OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                                     }
                                 }
                                 else
@@ -203,7 +203,7 @@ namespace LordaTor.EQMLCompiler
                                     OUT.BodyText.Append("            {\r\n");
                                     OUT.BodyText.Append("            this." + name + "(result);\r\n");
                                     OUT.BodyText.Append("            }\r\n");
-                                    OUT.ExtraText.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                                    OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
 
                                     // Unlike the single-row case, this branch emits a clamped loop
                                     // whatever the count holds. An empty fixed count only decides
@@ -248,7 +248,7 @@ namespace LordaTor.EQMLCompiler
                                     {
                                         OUT.BodyText.Append("            this." + name + "(result);\r\n");
                                         OUT.BodyText.Append("            ++" + rowIndex + ";\r\n");
-                                        OUT.ExtraText.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                                        OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
 
                                         parent.Replace[0] = "1";
                                     }
@@ -261,7 +261,7 @@ namespace LordaTor.EQMLCompiler
                                         OUT.BodyText.Append("            this." + name + "(result);\r\n");
                                         OUT.BodyText.Append("            ++" + rowIndex + ";\r\n");
                                         OUT.BodyText.Append("            }\r\n");
-                                        OUT.ExtraText.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                                        OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
 
                                         parent.Replace[0] = (int.Parse(parent.Replace[0]) + 1).ToString();
                                     }
@@ -274,7 +274,7 @@ namespace LordaTor.EQMLCompiler
                                         {
                                             OUT.BodyText.Append("            this." + name + "(result);\r\n");
                                             OUT.BodyText.Append("            ++" + rowIndex + ";\r\n");
-                                            OUT.ExtraText.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                                            OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
 
                                             parent.Replace[0] = "1";
                                         }
@@ -285,7 +285,7 @@ namespace LordaTor.EQMLCompiler
                                             OUT.BodyText.Append("            this." + name + "(result);\r\n");
                                             OUT.BodyText.Append("            ++" + rowIndex + ";\r\n");
                                             OUT.BodyText.Append("            }\r\n");
-                                            OUT.ExtraText.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                                            OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
 
                                             parent.Replace[0] = (int.Parse(parent.Replace[0]) + 1).ToString();
                                         }
@@ -306,7 +306,7 @@ namespace LordaTor.EQMLCompiler
                                         OUT.BodyText.Append("            {\r\n");
                                         OUT.BodyText.Append("            this." + name + "(result);\r\n");
                                         OUT.BodyText.Append("            }\r\n");
-                                        OUT.ExtraText.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                                        OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                                     }
                                 }
                                 else
@@ -323,7 +323,7 @@ namespace LordaTor.EQMLCompiler
                                     OUT.BodyText.Append("            {\r\n");
                                     OUT.BodyText.Append("            this." + name + "(result);\r\n");
                                     OUT.BodyText.Append("            }\r\n");
-                                    OUT.ExtraText.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                                    OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
 
                                     if (string.IsNullOrEmpty(parent.Replace[0]))
                                     {

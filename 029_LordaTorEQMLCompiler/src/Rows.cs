@@ -29,7 +29,7 @@ namespace LordaTor.EQMLCompiler
                         OUT.BodyText.Append("            this._" + IN.ID + "RowIndex = 0;\r\n");
                         OUT.BodyText.Append("            while (this._" + item.ID + ".Rows.Count > this._" + IN.ID + "RowIndex)\r\n");
                         OUT.BodyText.Append("            {\r\n");
-                        OUT.BodyText.Append(IN.Owner.GetCSharpCode(IN.InnerEQML, IN));
+                        OUT.BodyText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                         OUT.BodyText.Append("            }\r\n");
                         OUT.Handled = true;
                         OUT.Finished = true;
@@ -45,7 +45,7 @@ namespace LordaTor.EQMLCompiler
                         // datatable tags.
                         OUT.BodyText.Append("            while (this._" + item.ID + ".Value.Rows.Count > this._" + IN.ID + "RowIndex)\r\n");
                         OUT.BodyText.Append("            {\r\n");
-                        OUT.BodyText.Append(IN.Owner.GetCSharpCode(IN.InnerEQML, IN));
+                        OUT.BodyText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                         OUT.BodyText.Append("            }\r\n");
                         OUT.Handled = true;
                         OUT.Finished = true;

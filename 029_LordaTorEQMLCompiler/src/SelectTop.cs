@@ -104,7 +104,7 @@ namespace LordaTor.EQMLCompiler
             OUT.ExtraText.Append("            this._" + IN.ID + " = connection.SelectTop(sql);\r\n");
             OUT.ExtraText.Append("            if (this._" + IN.ID + " != null && this._" + IN.ID + ".Rows.Count > 0)\r\n");
             OUT.ExtraText.Append("            {\r\n");
-            OUT.ExtraText.Append(IN.Owner.c65(IN.InnerEQML, IN));
+            OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
             OUT.ExtraText.Append("            }\r\n{--replace2--}");
             OUT.ExtraText.Append("            if (this._" + IN.ID + " != null)\r\n");
             OUT.ExtraText.Append("            {\r\n");

@@ -56,7 +56,7 @@ namespace LordaTor.EQMLCompiler
                         OUT.ExtraText.Append("                pageNo = int.Parse(this._request" + parent.SID + "pageno.ToString());\r\n");
                         OUT.ExtraText.Append("            }\r\n");
                         OUT.ExtraText.Append("            System.Text.StringBuilder result = new System.Text.StringBuilder();\r\n");
-                        OUT.ExtraText.Append(IN.Owner.EQMLBlock(IN.InnerEQML, IN));
+                        OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                         OUT.ExtraText.Append("            string value = result.ToString();\r\n");
                         // Explicit page-break markers take priority; fixed-length splitting
                         // applies only when none are present.

@@ -129,7 +129,7 @@ namespace LordaTor.EQMLCompiler
 
                 // Inner markup is compiled after ID and SID are set, so the String and Arithmetic
                 // handlers below can find this element as Parent.
-                OUT.ExtraText.Append(IN.Owner.GetEndCode(IN.InnerEQML, IN));
+                OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
 
                 OUT.ExtraText.Append("            }\r\n");
                 OUT.ExtraText.Append("        }\r\n\r\n");

@@ -83,7 +83,7 @@ namespace LordaTor.EQMLCompiler
                 OUT.ExtraText.Append("        {\r\n");
                 OUT.ExtraText.Append("            System.Text.StringBuilder result = new System.Text.StringBuilder();\r\n");
 
-                OUT.ExtraText.Append(IN.Owner.GetAllChildNodesCompilerValue(IN.InnerEQML, IN));
+                OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                 if (string.IsNullOrEmpty(lengthcode) == false)
                 {
                     OUT.ExtraText.Append("            return LordaTor.Text.Subtext(result.ToString(), 0, " + length + ", " + moretext + ");\r\n");

@@ -153,7 +153,7 @@ namespace LordaTor.EQMLCompiler
                 OUT.ExtraText.Append("        {\r\n");
                 OUT.ExtraText.Append("            if (this.Begin" + classId + "())\r\n");
                 OUT.ExtraText.Append("            {\r\n");
-                OUT.ExtraText.Append(IN.Owner.GenerateCode(IN.InnerEQML, IN));
+                OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                 // The paging object is disposed right after the inner content is rendered.
                 // DisposeCode below disposes it again and nulls it, but only while it is non-null.
                 OUT.ExtraText.Append("            this._" + IN.ID + ".Dispose();\r\n");
@@ -894,7 +894,7 @@ namespace LordaTor.EQMLCompiler
 
                 OUT.FieldDeclarations.Append("        private bool _" + IN.ID + "IsBreak = false;\r\n");
                 OUT.BodyText.Append("            this._" + IN.ID + "IsBreak = false;\r\n");
-                OUT.BodyText.Append(IN.Owner.GenerateCode(IN.InnerEQML, IN));
+                OUT.BodyText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
 
                 OUT.Handled = true;
                 OUT.Finished = true;

@@ -22,7 +22,7 @@ namespace LordaTor.EQMLCompiler
 
                 OUT.BodyText.Append("            try\r\n");
                 OUT.BodyText.Append("            {\r\n");
-                OUT.BodyText.Append(IN.Owner.c65(IN.InnerEQML, IN));
+                OUT.BodyText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
                 OUT.BodyText.Append("            }\r\n");
                 OUT.BodyText.Append("            catch (System.Exception e)\r\n");
                 OUT.BodyText.Append("            {\r\n");

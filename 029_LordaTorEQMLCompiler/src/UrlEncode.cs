@@ -54,7 +54,7 @@ namespace LordaTor.EQMLCompiler {
 				OUT.ExtraText.Append("            System.Text.StringBuilder result = new System.Text.StringBuilder();\r\n");
 				// Inner content is compiled in the context of this element, so nested text appends
 				// to the method's own local result rather than the caller's.
-				OUT.ExtraText.Append(IN.Owner.CompileInnerContent(IN.InnerEQML, IN));
+				OUT.ExtraText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
 				OUT.ExtraText.Append("            return System.Web.HttpUtility.UrlEncode(result.ToString());\r\n");
 				OUT.ExtraText.Append("        }\r\n\r\n");
 

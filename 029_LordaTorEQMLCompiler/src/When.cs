@@ -31,7 +31,7 @@ namespace LordaTor.EQMLCompiler
                             OUT.BodyText.Append("            this._" + parent.ID + "IsBreak = true;\r\n");
 
 
-                            OUT.BodyText.Append(IN.Owner.GetAllChildNodesCompilerValue(IN.InnerEQML, IN));
+                            OUT.BodyText.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
 
                             OUT.BodyText.Append("            }\r\n");
                             OUT.BodyText.Append("            }\r\n");
