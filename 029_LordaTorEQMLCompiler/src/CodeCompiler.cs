@@ -80,7 +80,6 @@ namespace LordaTor.EQMLCompiler
         #region 处理器使用的别名
 
 
-        internal StringBuilder GenerateMemberCode(string code, InCompileElement parent) { return c66(code, parent); }
         internal StringBuilder GenerateStringCode(string where, InCompileElement element) { return CompileCondition(where, element); }
         #endregion
 
@@ -245,7 +244,7 @@ namespace LordaTor.EQMLCompiler
         /// <summary>
         /// c#代码中的标签替换为表达式。
         /// </summary>
-        internal StringBuilder c66(string code, InCompileElement parent)
+        internal StringBuilder CompileCSharpCode(string code, InCompileElement parent)
         {
             TagReplacer replacer = new TagReplacer();
             replacer.Compiler = this;

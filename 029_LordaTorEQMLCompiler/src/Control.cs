@@ -166,7 +166,7 @@ namespace LordaTor.EQMLCompiler
             {
                 return;
             }
-            OUT.BodyText.Append(IN.Owner.c66(IN.InnerEQML, IN.Parent));
+            OUT.BodyText.Append(IN.Owner.CompileCSharpCode(IN.InnerEQML, IN.Parent));
             OUT.Handled = true;
             OUT.Finished = true;
         }

@@ -15,7 +15,7 @@ namespace LordaTor.EQMLCompiler
             if (IN.Name == "execute")
             {
                 // The inner text is compiled against the parent element, not the execute element.
-                OUT.BodyText.Append(IN.Owner.c66(IN.InnerEQML, IN.Parent));
+                OUT.BodyText.Append(IN.Owner.CompileCSharpCode(IN.InnerEQML, IN.Parent));
                 OUT.Handled = true;
                 OUT.Finished = true;
             }

@@ -916,7 +916,7 @@ namespace LordaTor.EQMLCompiler
 
             if (IN.Name == "member")
             {
-                OUT.ExtraText.Append(IN.Owner.GenerateMemberCode(IN.InnerEQML, IN.Parent));
+                OUT.ExtraText.Append(IN.Owner.CompileCSharpCode(IN.InnerEQML, IN.Parent));
                 OUT.Handled = true;
                 OUT.Finished = true;
             }
