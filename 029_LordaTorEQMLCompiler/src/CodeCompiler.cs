@@ -80,7 +80,6 @@ namespace LordaTor.EQMLCompiler
         #region 处理器使用的别名
 
 
-        internal StringBuilder GenerateStringCode(string where, InCompileElement element) { return CompileCondition(where, element); }
         #endregion
 
         #region 处理器使用的方法

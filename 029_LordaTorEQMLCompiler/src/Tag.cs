@@ -194,7 +194,7 @@ namespace LordaTor.EQMLCompiler
                 else
                 {
                     OUT.ExtraText.Append("            string where = ");
-                    temp = IN.Owner.GenerateStringCode(where, IN);
+                    temp = IN.Owner.CompileCondition(where, IN);
                     OUT.ExtraText.Append(temp);
                     OUT.ExtraText.Append(";\r\n");
                     // The builder is emptied after it is copied into ExtraText.
@@ -222,7 +222,7 @@ namespace LordaTor.EQMLCompiler
                     else
                     {
                         OUT.ExtraText.Append("            string having = ");
-                        temp = IN.Owner.GenerateStringCode(having, IN);
+                        temp = IN.Owner.CompileCondition(having, IN);
                         OUT.ExtraText.Append(temp);
                         OUT.ExtraText.Append(";\r\n");
                         temp.Remove(0, temp.Length);
