@@ -77,11 +77,6 @@ namespace LordaTor.EQMLCompiler
         private Dictionary<string, Connection> _serverCaches = new Dictionary<string, Connection>();
         #endregion
 
-        #region 处理器使用的别名
-
-
-        #endregion
-
         #region 处理器使用的方法
         /// <summary>
         /// 从页面目录到控件目录的相对路径（两者都相对模板根目录，以/结尾），相同时为空。
