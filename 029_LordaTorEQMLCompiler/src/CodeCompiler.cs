@@ -250,7 +250,7 @@ namespace LordaTor.EQMLCompiler
 
         internal StringBuilder CompileCondition(string where, InCompileElement element)
         {
-            return d.BuildCondition(this, where, element);
+            return ConditionBuilder.BuildCondition(this, where, element);
         }
 
         private StringBuilder Expand(string eqml, InCompileElement scope, CompileTagEventHander handlers)

@@ -6,7 +6,7 @@ namespace LordaTor.EQMLCompiler
  using System.CodeDom.Compiler;
  using Microsoft.CSharp;
  using LordaTor.IOUtility;
- class d
+ class ConditionBuilder
  {
   /// <summary>
   /// Produces C# source text for a string expression that builds a SQL WHERE clause. Constant SQL
