@@ -36,10 +36,10 @@ namespace LordaTor.EQMLCompiler
    }
    // The connection attribute defaults to owner.ConnectionNames[0] when it is absent, and the name is
    // lowercased before lookup. The from attribute is passed along with it.
-   string aa = owner.ConnectionNames[0];
-   parent.GetAttribute(ref aa, "connection");
-   aa = aa.ToLower();
-   string bb = parent.GetAttribute("from");
+   string connectionName = owner.ConnectionNames[0];
+   parent.GetAttribute(ref connectionName, "connection");
+   connectionName = connectionName.ToLower();
+   string tableName = parent.GetAttribute("from");
    Regex reg = null;
    MatchCollection mc;
    int count;
@@ -86,7 +86,7 @@ namespace LordaTor.EQMLCompiler
      // "max(price)" looks up "price". min and max keep the column's own type.
      if(fieldName.StartsWith("min(")||fieldName.StartsWith("max("))
      {
-      column = owner.GetColumn(input, aa, bb, fieldName.Substring(fieldName.LastIndexOf("(")+1).Replace(")","") );
+      column = owner.GetColumn(input, connectionName, tableName, fieldName.Substring(fieldName.LastIndexOf("(")+1).Replace(")","") );
       DBUtility.ColumnType type = column.Type;
       if( type == DBUtility.ColumnType.Bool) 
       {
@@ -112,7 +112,7 @@ namespace LordaTor.EQMLCompiler
      else
       if(fieldName.StartsWith("avg("))
      {
-      column = owner.GetColumn(input, aa, bb, fieldName.Substring(fieldName.LastIndexOf("(")+1).Replace(")","") );
+      column = owner.GetColumn(input, connectionName, tableName, fieldName.Substring(fieldName.LastIndexOf("(")+1).Replace(")","") );
       DBUtility.ColumnType type = column.Type;
       if( type == DBUtility.ColumnType.Bool) 
       {
@@ -138,7 +138,7 @@ namespace LordaTor.EQMLCompiler
      else
       if(fieldName.StartsWith("sum("))
      {
-      column = owner.GetColumn(input, aa, bb, fieldName.Substring(fieldName.LastIndexOf("(")+1).Replace(")","") );
+      column = owner.GetColumn(input, connectionName, tableName, fieldName.Substring(fieldName.LastIndexOf("(")+1).Replace(")","") );
       DBUtility.ColumnType type = column.Type;
       if( type == DBUtility.ColumnType.Bool) 
       {
@@ -164,7 +164,7 @@ namespace LordaTor.EQMLCompiler
      else
       if(fieldName.StartsWith("count("))
      {
-      column = owner.GetColumn(input, aa, bb, fieldName.Substring(fieldName.LastIndexOf("(")+1).Replace(")","") );
+      column = owner.GetColumn(input, connectionName, tableName, fieldName.Substring(fieldName.LastIndexOf("(")+1).Replace(")","") );
       DBUtility.ColumnType type = column.Type;
       if( type == DBUtility.ColumnType.Bool) 
       {
@@ -189,7 +189,7 @@ namespace LordaTor.EQMLCompiler
      }
      else
      {
-      column = owner.GetColumn(input , aa, bb, fieldName);
+      column = owner.GetColumn(input , connectionName, tableName, fieldName);
       DBUtility.ColumnType type = column.Type;
       if( type == DBUtility.ColumnType.Bool) 
       {
