@@ -70,22 +70,22 @@ namespace LordaTor.EQMLCompiler
                 }
                 // The method name keeps the bare id while IN.ID gains the "readFile" prefix; both
                 // name the same generated members, so this order matters.
-                string tempfunname = "ReadFile" + IN.ID;
+                string methodName = "ReadFile" + IN.ID;
                 IN.ID = "readFile" + IN.ID;
                 // Registering the lowercase name makes later readfile tags skip this id.
                 IN.Owner.UsedIds.Add(IN.ID.ToLower());
 
                 // The generated body passes its result builder so the outer method can append to
                 // it.
-                OUT.BodyText.Append("            this." + tempfunname + "(result);\r\n");
+                OUT.BodyText.Append("            this." + methodName + "(result);\r\n");
 
                 OUT.FieldDeclarations.Append("        private LordaTor.IOUtility.FileInfo _" + IN.ID + ";\r\n");
                 OUT.FieldDeclarations.Append("        private string _" + IN.ID + "RootPath;\r\n");
                 OUT.FieldDeclarations.Append("        private string _" + IN.ID + "PhysicalRootPath;\r\n");
 
-                OUT.ExtraText.Append("        private void " + tempfunname + "(System.Text.StringBuilder result)\r\n");
+                OUT.ExtraText.Append("        private void " + methodName + "(System.Text.StringBuilder result)\r\n");
                 OUT.ExtraText.Append("        {\r\n");
-                OUT.ExtraText.Append("            if (this.Begin" + tempfunname + "())\r\n");
+                OUT.ExtraText.Append("            if (this.Begin" + methodName + "())\r\n");
                 OUT.ExtraText.Append("            {\r\n");
                 // Inner markup becomes client code that runs only after Begin has found the file
                 // info.
@@ -95,7 +95,7 @@ namespace LordaTor.EQMLCompiler
                 OUT.ExtraText.Append("            }\r\n{--replace1--}");
                 OUT.ExtraText.Append("        }\r\n\r\n");
 
-                OUT.ExtraText.Append("        private bool Begin" + tempfunname + "()\r\n");
+                OUT.ExtraText.Append("        private bool Begin" + methodName + "()\r\n");
                 OUT.ExtraText.Append("        {\r\n");
                 // offsetPath is the path from the page's own folder to the nearest enclosing
                 // control's folder, added in front of relative roots; it is empty when there is no
