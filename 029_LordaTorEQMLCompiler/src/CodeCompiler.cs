@@ -74,7 +74,7 @@ namespace LordaTor.EQMLCompiler
         private CompileTagEventHander _stringHandlers, _arithmeticHandlers, _dateTimeHandlers, _logicalHandlers, _allHandlers;
         private StringBuilder _fieldDeclarations = new StringBuilder();
         private StringBuilder _extraText = new StringBuilder();
-        private Dictionary<string, Connection> _serverCaches = new Dictionary<string, Connection>();
+        private Dictionary<string, Connection> _connections = new Dictionary<string, Connection>();
         #endregion
 
         #region 处理器使用的方法
@@ -155,10 +155,10 @@ namespace LordaTor.EQMLCompiler
         internal Connection GetConnection(string connectionName)
         {
             Connection connection;
-            if (!_serverCaches.TryGetValue(connectionName, out connection))
+            if (!_connections.TryGetValue(connectionName, out connection))
             {
                 connection = ConnectionPool.GetConnection(connectionName);
-                _serverCaches.Add(connectionName, connection);
+                _connections.Add(connectionName, connection);
             }
             return connection;
         }
