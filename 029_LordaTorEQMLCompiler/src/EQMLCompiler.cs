@@ -155,10 +155,10 @@ namespace LordaTor.EQMLCompiler
 
         public bool GetAttribute(ref string result, string attributeName)
         {
-            string tmp = this.GetAttribute(attributeName);
-            if (tmp != null)
+            string value = this.GetAttribute(attributeName);
+            if (value != null)
             {
-                result = tmp;
+                result = value;
                 return true;
             }
 
@@ -170,10 +170,10 @@ namespace LordaTor.EQMLCompiler
         /// </summary>
         public bool GetNotEmptyAttribute(ref string result, string attributeName)
         {
-            string tmp = this.GetAttribute(attributeName);
-            if (!string.IsNullOrEmpty(tmp))
+            string value = this.GetAttribute(attributeName);
+            if (!string.IsNullOrEmpty(value))
             {
-                result = tmp;
+                result = value;
                 return true;
             }
 
@@ -186,57 +186,57 @@ namespace LordaTor.EQMLCompiler
         /// </summary>
         public bool GetAttribute(ref int result, string attributeName)
         {
-            string tmp = this.GetAttribute(attributeName);
+            string value = this.GetAttribute(attributeName);
 
-            if (string.IsNullOrEmpty(tmp))
+            if (string.IsNullOrEmpty(value))
             {
                 return false;
             }
 
-            return int.TryParse(tmp, out result);
+            return int.TryParse(value, out result);
         }
 
         public bool GetAttribute(ref double result, string attributeName)
         {
-            string tmp = this.GetAttribute(attributeName);
+            string value = this.GetAttribute(attributeName);
 
-            if (string.IsNullOrEmpty(tmp))
+            if (string.IsNullOrEmpty(value))
             {
                 return false;
             }
 
-            return double.TryParse(tmp, out result);
+            return double.TryParse(value, out result);
         }
 
         public bool GetAttribute(ref System.DateTime result, string attributeName)
         {
-            string tmp = this.GetAttribute(attributeName);
+            string value = this.GetAttribute(attributeName);
 
-            if (string.IsNullOrEmpty(tmp))
+            if (string.IsNullOrEmpty(value))
             {
                 return false;
             }
 
-            return System.DateTime.TryParse(tmp, out result);
+            return System.DateTime.TryParse(value, out result);
         }
 
         public bool GetAttribute(ref DateTime result, string attributeName)
         {
-            string tmp = this.GetAttribute(attributeName);
-            if (string.IsNullOrEmpty(tmp))
+            string value = this.GetAttribute(attributeName);
+            if (string.IsNullOrEmpty(value))
             {
                 return false;
             }
 
-            return DateTime.TryParse(tmp, out result);
+            return DateTime.TryParse(value, out result);
         }
 
         public bool GetAttribute(ref bool result, string attributeName)
         {
-            string tmp = this.GetAttribute(attributeName);
-            if (!string.IsNullOrEmpty(tmp))
+            string value = this.GetAttribute(attributeName);
+            if (!string.IsNullOrEmpty(value))
             {
-                result = Convert.ToBool(tmp);
+                result = Convert.ToBool(value);
                 return true;
             }
 
