@@ -26,7 +26,7 @@ namespace LordaTor.EQMLCompiler
                     {
                         StringBuilder sb = new StringBuilder();
                         sb.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
-                        IN.NET.ResolvePlaceholders(sb);
+                        IN.Processor.ResolvePlaceholders(sb);
                         IN.Parent.Replace[0] = sb.ToString();
                         break;
                     }

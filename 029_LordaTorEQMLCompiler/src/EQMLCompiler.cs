@@ -31,7 +31,7 @@ namespace LordaTor.EQMLCompiler
     public class InCompileElement
     {
         internal CodeCompiler Owner;
-        internal TagProcessor NET;
+        internal TagProcessor Processor;
 
         internal InCompileElement Parent;
         internal int ChildCount = 0;

@@ -24,8 +24,8 @@ namespace LordaTor.EQMLCompiler
                     {
                         StringBuilder noDataEQMLCompile = new StringBuilder();
                         noDataEQMLCompile.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
-                        // ResolvePlaceholders on NET is applied to the compiled body before it is wrapped.
-                        IN.NET.ResolvePlaceholders(noDataEQMLCompile);
+                        // ResolvePlaceholders on Processor is applied to the compiled body before it is wrapped.
+                        IN.Processor.ResolvePlaceholders(noDataEQMLCompile);
 
                         // Row-style elements take the else branch in Replace slot 1, while table
                         // and paging elements use slot 2.
@@ -36,7 +36,7 @@ namespace LordaTor.EQMLCompiler
                     {
                         StringBuilder noDataEQMLCompile = new StringBuilder();
                         noDataEQMLCompile.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
-                        IN.NET.ResolvePlaceholders(noDataEQMLCompile);
+                        IN.Processor.ResolvePlaceholders(noDataEQMLCompile);
 
                         child.Replace[2] = "            else\r\n            {\r\n" + noDataEQMLCompile.ToString() + "            }\r\n";
                         break;
@@ -45,7 +45,7 @@ namespace LordaTor.EQMLCompiler
                     {
                         StringBuilder noDataEQMLCompile = new StringBuilder();
                         noDataEQMLCompile.Append(IN.Owner.CompileInner(IN.InnerEQML, IN));
-                        IN.NET.ResolvePlaceholders(noDataEQMLCompile);
+                        IN.Processor.ResolvePlaceholders(noDataEQMLCompile);
 
                         child.Replace[2] = "            else\r\n            {\r\n" + noDataEQMLCompile.ToString() + "            }\r\n";
                         break;

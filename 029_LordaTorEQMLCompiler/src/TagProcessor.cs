@@ -265,7 +265,7 @@ namespace LordaTor.EQMLCompiler {
 				protectedCount = 0;
 				currentElement.Owner = Compiler;
 				// New
-				currentElement.NET = this;
+				currentElement.Processor = this;
 				currentElement.Parent = ParentElement;
 				// Nested pairs are protected before the handlers run, so handlers see only one
 				// level and the placeholders are expanded later with recursive compiling.
