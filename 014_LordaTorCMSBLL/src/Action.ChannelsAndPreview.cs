@@ -290,7 +290,7 @@ namespace LordaTor.CMS.BLL
                             for (int j = servers[i].Rows.Count - 1; j > -1; j--)
                             {
                                 serverType = System.Convert.ToInt32(servers[i].Rows[j]["Type"]);
-                                if (serverType == (byte)LordaTor.CMS.Enum.ServerType.File)
+                                if (serverType == (int)FileServer.DAL.SiteTypes.Url)
                                 {
                                     //判断是否为原服务器上站点目录
                                     if (url.StartsWith(urls[i]) && !(wapUrls[i].Length > urls[i].Length && url.StartsWith(wapUrls[i])))
@@ -301,7 +301,7 @@ namespace LordaTor.CMS.BLL
                                         goto Url;
                                     }
                                 }
-                                else if (serverType == (byte)LordaTor.CMS.Enum.ServerType.Html)
+                                else if (serverType == (int)FileServer.DAL.SiteTypes.WapUrl)
                                 {
                                     //判断是否为原服务器上WAP站点目录
                                     if (url.StartsWith(wapUrls[i]) && !(urls[i].Length > wapUrls[i].Length && url.StartsWith(urls[i])))
@@ -356,7 +356,7 @@ namespace LordaTor.CMS.BLL
                             for (int j = servers[i].Rows.Count - 1; j > -1; j--)
                             {
                                 serverType = System.Convert.ToInt32(servers[i].Rows[j]["Type"]);
-                                if (serverType == (byte)LordaTor.CMS.Enum.ServerType.File)
+                                if (serverType == (int)FileServer.DAL.SiteTypes.Url)
                                 {
                                     //判断是否为原服务器上站点目录
                                     if (wapUrl.StartsWith(urls[i]) && !(wapUrls[i].Length > urls[i].Length && wapUrl.StartsWith(wapUrls[i])))
@@ -367,7 +367,7 @@ namespace LordaTor.CMS.BLL
                                         goto WapUrl;
                                     }
                                 }
-                                else if (serverType == (byte)LordaTor.CMS.Enum.ServerType.Html)
+                                else if (serverType == (int)FileServer.DAL.SiteTypes.WapUrl)
                                 {
                                     //判断是否为原服务器上WAP站点目录
                                     if (wapUrl.StartsWith(wapUrls[i]) && !(urls[i].Length > wapUrls[i].Length && wapUrl.StartsWith(urls[i])))

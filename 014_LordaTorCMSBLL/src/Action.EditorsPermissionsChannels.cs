@@ -324,7 +324,7 @@ namespace LordaTor.CMS.BLL
                     // also skips the 255-character limit.
                     if (url == "{$firstinfourl}")
                     {
-                        if (type == (byte)Types.Channel)
+                        if (type == (byte)LordaTor.CMS.Enum.ChannelType.Channel)
                         {
                             url = null;
                         }
@@ -341,7 +341,7 @@ namespace LordaTor.CMS.BLL
                     // This applies the same placeholder rule to the WAP link.
                     if (wapUrl == "{$firstinfourl}")
                     {
-                        if (type == (byte)Types.Channel)
+                        if (type == (byte)LordaTor.CMS.Enum.ChannelType.Channel)
                         {
                             wapUrl = null;
                         }
@@ -514,7 +514,7 @@ namespace LordaTor.CMS.BLL
                                     // A local file store is served under the site url plus its
                                     // RootPath, so both prefixes are stripped. A remote store is
                                     // matched against its own full Url.
-                                    if (System.Convert.ToInt32(fileSystems[i].Rows[j]["Mode"]) == (int)FileModes.Local)
+                                    if (System.Convert.ToInt32(fileSystems[i].Rows[j]["Mode"]) == (int)FileServer.Enum.ServerMode.RelativeSiteRoot)
                                     {
                                         localUrl = fileSystems[i].Rows[j]["RootPath"].ToString();
                                         if (!url.StartsWith(siteUrls[i] + localUrl))
@@ -578,7 +578,7 @@ namespace LordaTor.CMS.BLL
                                 }
                                 else
                                 {
-                                    if (System.Convert.ToInt32(fileSystems[i].Rows[j]["Mode"]) == (int)FileModes.Local)
+                                    if (System.Convert.ToInt32(fileSystems[i].Rows[j]["Mode"]) == (int)FileServer.Enum.ServerMode.RelativeSiteRoot)
                                     {
                                         localUrl = fileSystems[i].Rows[j]["RootPath"].ToString();
                                         if (!wapUrl.StartsWith(siteUrls[i] + localUrl))
@@ -692,7 +692,7 @@ namespace LordaTor.CMS.BLL
 
                         // Types other than Channel, Quote and Article get search templates only.
                         // Their index and content paths stay as passed.
-                        if (type == (int)Types.Channel)
+                        if (type == (int)LordaTor.CMS.Enum.ChannelType.Channel)
                         {
                             if (String.IsNullOrEmpty(indexTemplatePath))
                             {
@@ -711,7 +711,7 @@ namespace LordaTor.CMS.BLL
                                 wapContentTemplatePath = "waparticle.esp";
                             }
                         }
-                        else if (type == (int)Types.Quote)
+                        else if (type == (int)LordaTor.CMS.Enum.ChannelType.Quote)
                         {
                             if (String.IsNullOrEmpty(indexTemplatePath))
                             {
@@ -730,7 +730,7 @@ namespace LordaTor.CMS.BLL
                                 wapContentTemplatePath = "waparticle.esp";
                             }
                         }
-                        else if (type == (int)Types.Article)
+                        else if (type == (int)LordaTor.CMS.Enum.ChannelType.Article)
                         {
                             if (String.IsNullOrEmpty(indexTemplatePath))
                             {

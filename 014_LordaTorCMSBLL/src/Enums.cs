@@ -22,32 +22,6 @@ namespace LordaTor.CMS.BLL
 		/// <summary>移动信息(后台无单独编号)</summary>
 		Move = 10
 	}
-
-	/// <summary>
-	/// 频道类型(存于 Channel{站点ID}.Type)
-	/// </summary>
-	public enum Types : byte
-	{
-		/// <summary>空频道</summary>
-		Channel = 1,
-		/// <summary>引用频道</summary>
-		Quote = 2,
-		/// <summary>文章频道</summary>
-		Article = 3
-	}
-
-	/// <summary>
-	/// 文件服务器模式(存于 FileServer{站点ID}.Mode)
-	/// </summary>
-	public enum FileModes : byte
-	{
-		/// <summary>FTP服务器</summary>
-		Ftp = 1,
-		/// <summary>本地(相对站点默认服务器)</summary>
-		Local = 2,
-		/// <summary>相对应用程序目录</summary>
-		Application = 3
-	}
 }
 
 namespace LordaTor.CMS.Enum
@@ -65,16 +39,5 @@ namespace LordaTor.CMS.Enum
 		Article = 3,
 		/// <summary>单页频道</summary>
 		Page = 4
-	}
-
-	/// <summary>
-	/// 站点服务器类型(存于 FileServer{站点ID}.Type)
-	/// </summary>
-	public enum ServerType : byte
-	{
-		/// <summary>网页服务器</summary>
-		File = 1,
-		/// <summary>WAP网页服务器</summary>
-		Html = 2
 	}
 }
