@@ -436,21 +436,21 @@ namespace LordaTor.CMS.BLL
                         // Five default file servers are created for every new site: web, WAP,
                         // image, media and other files. Image, media and other files share the
                         // upload folders and have no URL.
-                        dalServer.Add(id, "默认网页服务器", 1, 3, null, null, null, "site/" + id.ToString() + "/", 6, applicationUrl + "site/" + id.ToString() + "/");
-                        dalServer.Add(id, "默认WAP网页服务器", 2, 3, null, null, null, "site/" + id.ToString() + "/wap/", 6, applicationUrl + "site/" + id.ToString() + "/wap/");
-                        dalServer.Add(id, "默认图片服务器", 3, 2, null, null, null, "upload/image/", 5, null);
-                        dalServer.Add(id, "默认音视频服务器", 4, 2, null, null, null, "upload/media/", 5, null);
-                        dalServer.Add(id, "默认其它文件服务器", 5, 2, null, null, null, "upload/other/", 5, null);
+                        dalServer.Add(id, "默认网页服务器", (byte)LordaTor.FileServer.DAL.SiteTypes.Url, (byte)LordaTor.FileServer.Enum.ServerMode.RelativeApplication, null, null, null, "site/" + id.ToString() + "/", 6, applicationUrl + "site/" + id.ToString() + "/");
+                        dalServer.Add(id, "默认WAP网页服务器", (byte)LordaTor.FileServer.DAL.SiteTypes.WapUrl, (byte)LordaTor.FileServer.Enum.ServerMode.RelativeApplication, null, null, null, "site/" + id.ToString() + "/wap/", 6, applicationUrl + "site/" + id.ToString() + "/wap/");
+                        dalServer.Add(id, "默认图片服务器", 3, (byte)LordaTor.FileServer.Enum.ServerMode.RelativeSiteRoot, null, null, null, "upload/image/", 5, null);
+                        dalServer.Add(id, "默认音视频服务器", 4, (byte)LordaTor.FileServer.Enum.ServerMode.RelativeSiteRoot, null, null, null, "upload/media/", 5, null);
+                        dalServer.Add(id, "默认其它文件服务器", 5, (byte)LordaTor.FileServer.Enum.ServerMode.RelativeSiteRoot, null, null, null, "upload/other/", 5, null);
                     }
                     else
                     {
                         fileserverid = dalSite.Add(parentID, fullName, mode, naturalLanguage, copyRight, icp, summary, imageUrl, tags, seoTitle, seoKeywords, seoDescription, trackingCodes, topNumber, connectionName, htmlServerID, wapHtmlServerID, imageServerID, mediaServerID, otherServerID, isOpened, indexTemplatePath, searchTemplatePath, searchQuoteTemplatePath, searchArticleTemplatePath, wapIndexTemplatePath, wapSearchTemplatePath, wapSearchQuoteTemplatePath, wapSearchArticleTemplatePath);
                         //添加网页,WAP服务器
-                        dalServer.Add(fileserverid, "默认网页服务器", 1, 3, null, null, null, "", 6, applicationUrl);
-                        dalServer.Add(fileserverid, "默认WAP网页服务器", 2, 3, null, null, null, "wap/", 6, applicationUrl + "wap/");
-                        dalServer.Add(fileserverid, "默认图片服务器", 3, 2, null, null, null, "upload/image/", 5, null);
-                        dalServer.Add(fileserverid, "默认音视频服务器", 4, 2, null, null, null, "upload/media/", 5, null);
-                        dalServer.Add(fileserverid, "默认其它文件服务器", 5, 2, null, null, null, "upload/other/", 5, null);
+                        dalServer.Add(fileserverid, "默认网页服务器", (byte)LordaTor.FileServer.DAL.SiteTypes.Url, (byte)LordaTor.FileServer.Enum.ServerMode.RelativeApplication, null, null, null, "", 6, applicationUrl);
+                        dalServer.Add(fileserverid, "默认WAP网页服务器", (byte)LordaTor.FileServer.DAL.SiteTypes.WapUrl, (byte)LordaTor.FileServer.Enum.ServerMode.RelativeApplication, null, null, null, "wap/", 6, applicationUrl + "wap/");
+                        dalServer.Add(fileserverid, "默认图片服务器", 3, (byte)LordaTor.FileServer.Enum.ServerMode.RelativeSiteRoot, null, null, null, "upload/image/", 5, null);
+                        dalServer.Add(fileserverid, "默认音视频服务器", 4, (byte)LordaTor.FileServer.Enum.ServerMode.RelativeSiteRoot, null, null, null, "upload/media/", 5, null);
+                        dalServer.Add(fileserverid, "默认其它文件服务器", 5, (byte)LordaTor.FileServer.Enum.ServerMode.RelativeSiteRoot, null, null, null, "upload/other/", 5, null);
                     }
 
                 }
