@@ -193,7 +193,6 @@ namespace LordaTor.CMS.BLL
             int dalParentID;
             int topNumber;
             int id;
-            int fileserverid;
             try
             {
                 // Validation runs before any database access, so a rejected request changes
@@ -444,13 +443,13 @@ namespace LordaTor.CMS.BLL
                     }
                     else
                     {
-                        fileserverid = dalSite.Add(parentID, fullName, mode, naturalLanguage, copyRight, icp, summary, imageUrl, tags, seoTitle, seoKeywords, seoDescription, trackingCodes, topNumber, connectionName, htmlServerID, wapHtmlServerID, imageServerID, mediaServerID, otherServerID, isOpened, indexTemplatePath, searchTemplatePath, searchQuoteTemplatePath, searchArticleTemplatePath, wapIndexTemplatePath, wapSearchTemplatePath, wapSearchQuoteTemplatePath, wapSearchArticleTemplatePath);
+                        id = dalSite.Add(parentID, fullName, mode, naturalLanguage, copyRight, icp, summary, imageUrl, tags, seoTitle, seoKeywords, seoDescription, trackingCodes, topNumber, connectionName, htmlServerID, wapHtmlServerID, imageServerID, mediaServerID, otherServerID, isOpened, indexTemplatePath, searchTemplatePath, searchQuoteTemplatePath, searchArticleTemplatePath, wapIndexTemplatePath, wapSearchTemplatePath, wapSearchQuoteTemplatePath, wapSearchArticleTemplatePath);
                         //添加网页,WAP服务器
-                        dalServer.Add(fileserverid, "默认网页服务器", (byte)LordaTor.FileServer.DAL.SiteTypes.Url, (byte)LordaTor.FileServer.Enum.ServerMode.RelativeApplication, null, null, null, "", 6, applicationUrl);
-                        dalServer.Add(fileserverid, "默认WAP网页服务器", (byte)LordaTor.FileServer.DAL.SiteTypes.WapUrl, (byte)LordaTor.FileServer.Enum.ServerMode.RelativeApplication, null, null, null, "wap/", 6, applicationUrl + "wap/");
-                        dalServer.Add(fileserverid, "默认图片服务器", 3, (byte)LordaTor.FileServer.Enum.ServerMode.RelativeSiteRoot, null, null, null, "upload/image/", 5, null);
-                        dalServer.Add(fileserverid, "默认音视频服务器", 4, (byte)LordaTor.FileServer.Enum.ServerMode.RelativeSiteRoot, null, null, null, "upload/media/", 5, null);
-                        dalServer.Add(fileserverid, "默认其它文件服务器", 5, (byte)LordaTor.FileServer.Enum.ServerMode.RelativeSiteRoot, null, null, null, "upload/other/", 5, null);
+                        dalServer.Add(id, "默认网页服务器", (byte)LordaTor.FileServer.DAL.SiteTypes.Url, (byte)LordaTor.FileServer.Enum.ServerMode.RelativeApplication, null, null, null, "", 6, applicationUrl);
+                        dalServer.Add(id, "默认WAP网页服务器", (byte)LordaTor.FileServer.DAL.SiteTypes.WapUrl, (byte)LordaTor.FileServer.Enum.ServerMode.RelativeApplication, null, null, null, "wap/", 6, applicationUrl + "wap/");
+                        dalServer.Add(id, "默认图片服务器", 3, (byte)LordaTor.FileServer.Enum.ServerMode.RelativeSiteRoot, null, null, null, "upload/image/", 5, null);
+                        dalServer.Add(id, "默认音视频服务器", 4, (byte)LordaTor.FileServer.Enum.ServerMode.RelativeSiteRoot, null, null, null, "upload/media/", 5, null);
+                        dalServer.Add(id, "默认其它文件服务器", 5, (byte)LordaTor.FileServer.Enum.ServerMode.RelativeSiteRoot, null, null, null, "upload/other/", 5, null);
                     }
 
                 }
@@ -977,12 +976,12 @@ namespace LordaTor.CMS.BLL
                 LordaTor.FileServer.DAL.Server dalServer = new LordaTor.FileServer.DAL.Server(connectionID);
                 LordaTor.CMS.DAL.Channel dalChannel = new LordaTor.CMS.DAL.Channel(connectionID);
 
-                LordaTor.CMS.DAL.Site dalSite0 = new LordaTor.CMS.DAL.Site(connectionID2);
+                LordaTor.CMS.DAL.Site dalSite = new LordaTor.CMS.DAL.Site(connectionID2);
                 // Child IDs, parent and position are read before anything is deleted, since the
                 // site rows are gone afterwards.
-                int[] ids = dalSite0.GetChildIDs(id);
-                int parentID = dalSite0.GetParentID(id);
-                int topNumber = dalSite0.GetTopNumber(id);
+                int[] ids = dalSite.GetChildIDs(id);
+                int parentID = dalSite.GetParentID(id);
+                int topNumber = dalSite.GetTopNumber(id);
                 //取消发布(站点和服务器记录删除之前)
                 UnPublish(ref message, physicalApplicationPath, id, true, true, false, false);
 
@@ -1008,12 +1007,12 @@ namespace LordaTor.CMS.BLL
                 LordaTor.CMS.DAL.Utilty.CommitTransaction(id, connectionID);
 
                 LordaTor.CMS.DAL.Utilty.BeginTransaction(connectionID2);
-                dalSite0.Delete(ids);
+                dalSite.Delete(ids);
                 // Remaining siblings after the deleted site move forward by one. Example: siblings
                 // at 1 to 5, deleting 2 turns 3, 4 and 5 into 2, 3 and 4.
-                if (dalSite0.ExistsChild(parentID))
+                if (dalSite.ExistsChild(parentID))
                 {
-                    dalSite0.DecTopNumber(parentID, topNumber + 1, dalSite0.GetMaxTopNumber(parentID));
+                    dalSite.DecTopNumber(parentID, topNumber + 1, dalSite.GetMaxTopNumber(parentID));
                 }
                 LordaTor.CMS.DAL.Utilty.CommitTransaction(connectionID2);
 
