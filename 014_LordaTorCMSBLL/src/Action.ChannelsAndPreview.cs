@@ -24,7 +24,7 @@ namespace LordaTor.CMS.BLL
 
             // Random number that ties the DAL objects below to one transaction, so that begin,
             // commit and rollback act on the same work for this site.
-            int transactionNumber = LordaTor.Random.Next(1, int.MaxValue);
+            int transactionID = LordaTor.Random.Next(1, int.MaxValue);
             try
             {
                 #region 检查
@@ -172,7 +172,7 @@ namespace LordaTor.CMS.BLL
 
                 #endregion
 
-                LordaTor.CMS.DAL.Channel channel = new LordaTor.CMS.DAL.Channel(transactionNumber);
+                LordaTor.CMS.DAL.Channel channel = new LordaTor.CMS.DAL.Channel(transactionID);
                 // The duplicate checks and the save run under the same lock used when adding
                 // channels. Two requests therefore cannot both pass the name or root-path checks
                 // and then save the same value.
@@ -420,7 +420,7 @@ namespace LordaTor.CMS.BLL
                     #region 提交事务
                     // The transaction starts only after every check has passed. Each return above
                     // happens before any write.
-                    LordaTor.CMS.DAL.Utilty.BeginTransaction(siteID, transactionNumber);
+                    LordaTor.CMS.DAL.Utilty.BeginTransaction(siteID, transactionID);
 
                     //如果父栏目和原始置顶排序序号改变则设置置顶排序序号
                     if (oldParentID != parentID)
@@ -464,7 +464,7 @@ namespace LordaTor.CMS.BLL
                     }
                     #endregion
 
-                    LordaTor.CMS.DAL.Utilty.CommitTransaction(siteID, transactionNumber);
+                    LordaTor.CMS.DAL.Utilty.CommitTransaction(siteID, transactionID);
 
                     //关闭频道时取消发布
                     if (!isOpened && oldIsOpened)
@@ -482,7 +482,7 @@ namespace LordaTor.CMS.BLL
             {
                 // Any exception, including a failed commit, rolls back with the same transaction
                 // number, and the exception text becomes the message.
-                LordaTor.CMS.DAL.Utilty.RollbackTransaction(siteID, transactionNumber);
+                LordaTor.CMS.DAL.Utilty.RollbackTransaction(siteID, transactionID);
                 message = ex.Message;
                 return false;
             }
@@ -624,13 +624,13 @@ namespace LordaTor.CMS.BLL
                 return false;
             }
 
-            int transactionNumber = LordaTor.Random.Next(1, int.MaxValue);
+            int transactionID = LordaTor.Random.Next(1, int.MaxValue);
 
             try
             {
-                LordaTor.CMSQuote.DAL.Quote quote = new LordaTor.CMSQuote.DAL.Quote(transactionNumber);
-                LordaTor.CMSArticle.DAL.Article article = new LordaTor.CMSArticle.DAL.Article(transactionNumber);
-                LordaTor.CMS.DAL.Channel channel = new LordaTor.CMS.DAL.Channel(transactionNumber);
+                LordaTor.CMSQuote.DAL.Quote quote = new LordaTor.CMSQuote.DAL.Quote(transactionID);
+                LordaTor.CMSArticle.DAL.Article article = new LordaTor.CMSArticle.DAL.Article(transactionID);
+                LordaTor.CMS.DAL.Channel channel = new LordaTor.CMS.DAL.Channel(transactionID);
 
                 // The ids come from GetChildIDs. Content and channel rows are then deleted for
                 // this whole set, not just for one id.
@@ -640,7 +640,7 @@ namespace LordaTor.CMS.BLL
                 UnPublish(ref message, physicalApplicationPath, siteID, id, true, true, true);
 
                 #region 提交事务
-                LordaTor.CMS.DAL.Utilty.BeginTransaction(siteID, transactionNumber);
+                LordaTor.CMS.DAL.Utilty.BeginTransaction(siteID, transactionID);
                 // Quote and article content is deleted before the channel rows, inside the same
                 // transaction. A failure leaves channels and content together.
                 quote.DeleteByChannelID(siteID, ids);
@@ -660,13 +660,13 @@ namespace LordaTor.CMS.BLL
                 }
                 #endregion
 
-                LordaTor.CMS.DAL.Utilty.CommitTransaction(siteID, transactionNumber);
+                LordaTor.CMS.DAL.Utilty.CommitTransaction(siteID, transactionID);
                 message = "删除成功";
                 return true;
             }
             catch (Exception ex)
             {
-                LordaTor.CMS.DAL.Utilty.RollbackTransaction(siteID, transactionNumber);
+                LordaTor.CMS.DAL.Utilty.RollbackTransaction(siteID, transactionID);
 
                 message = ex.Message;
                 return false;

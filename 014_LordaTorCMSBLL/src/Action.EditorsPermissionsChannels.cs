@@ -26,27 +26,27 @@ namespace LordaTor.CMS.BLL
         /// <returns>是否成功</returns>		
         public static bool DeleteEditor(ref string message, int siteID, int accountID)
         {
-            // A random identify ties the editor and permission DAL objects to one shared
+            // A random transactionID ties the editor and permission DAL objects to one shared
             // transaction. A commit or rollback on this id covers both deletes together.
-            int identify = Random.Next(1, Int32.MaxValue);
+            int transactionID = Random.Next(1, Int32.MaxValue);
 
             Editor editor = null;
             Permissions permissions = null;
             try
             {
-                editor = new Editor(identify);
-                permissions = new Permissions(identify);
+                editor = new Editor(transactionID);
+                permissions = new Permissions(transactionID);
                 //开始
                 lock (_addEditorLock)
                 {
-                    Utilty.BeginTransaction(identify);
+                    Utilty.BeginTransaction(transactionID);
                     //删除编辑人员信息
                     editor.Delete(siteID, accountID);
                     //删除编辑人员权限
                     permissions.DeleteByAccountID(siteID, accountID);
                     // The commit happens inside the lock, so another editor change cannot
                     // interleave between the two deletes and the commit.
-                    Utilty.CommitTransaction(identify);
+                    Utilty.CommitTransaction(transactionID);
                 }
                 message = "删除成功";
                 return true;
@@ -55,7 +55,7 @@ namespace LordaTor.CMS.BLL
             {
                 // The rollback also runs when the failure happened in a constructor. In that case
                 // nothing has been written under this id.
-                Utilty.RollbackTransaction(identify);
+                Utilty.RollbackTransaction(transactionID);
                 message = ex.Message;
                 return false;
             }
@@ -813,13 +813,13 @@ namespace LordaTor.CMS.BLL
 
             // This id scopes the two sort-number updates to one transaction, so a swap is never
             // half applied.
-            int identify = Random.Next(1, Int32.MaxValue);
+            int transactionID = Random.Next(1, Int32.MaxValue);
 
             lock (_setSiteTopNumberLock)
             {
                 try
                 {
-                    Channel channel = new Channel(identify);
+                    Channel channel = new Channel(transactionID);
                     int topNumber = channel.GetTopNumber(siteID, id);
                     int parentID = channel.GetParentID(siteID, id);
                     //已有兄弟频道的最大排序号
@@ -832,13 +832,13 @@ namespace LordaTor.CMS.BLL
                             return false;
                         }
 
-                        Utilty.BeginTransaction(siteID, identify);
+                        Utilty.BeginTransaction(siteID, transactionID);
 
                         //顺序颠倒
                         channel.DecTopNumber(siteID, channel.GetIDByTopNumber(siteID, parentID, topNumber + 1));
                         channel.IncTopNumber(siteID, id);
 
-                        Utilty.CommitTransaction(siteID, identify);
+                        Utilty.CommitTransaction(siteID, transactionID);
                     }
 
                     message = "操作成功";
@@ -846,7 +846,7 @@ namespace LordaTor.CMS.BLL
                 }
                 catch (Exception ex)
                 {
-                    Utilty.RollbackTransaction(siteID, identify);
+                    Utilty.RollbackTransaction(siteID, transactionID);
                     message = ex.Message;
                     return false;
                 }
@@ -868,13 +868,13 @@ namespace LordaTor.CMS.BLL
                 return false;
             }
 
-            int identify = Random.Next(1, Int32.MaxValue);
+            int transactionID = Random.Next(1, Int32.MaxValue);
 
             lock (_setSiteTopNumberLock)
             {
                 try
                 {
-                    Channel channel = new Channel(identify);
+                    Channel channel = new Channel(transactionID);
                     int topNumber = channel.GetTopNumber(siteID, id);
                     // Sort numbers start at 1, so 1 is already first.
                     if (topNumber == 1)
@@ -883,7 +883,7 @@ namespace LordaTor.CMS.BLL
                         return false;
                     }
 
-                    Utilty.BeginTransaction(siteID, identify);
+                    Utilty.BeginTransaction(siteID, transactionID);
 
                     //顺序颠倒
                     int parentID = channel.GetParentID(siteID, id);
@@ -892,7 +892,7 @@ namespace LordaTor.CMS.BLL
                     channel.IncTopNumber(siteID, channel.GetIDByTopNumber(siteID, parentID, topNumber - 1));
                     channel.DecTopNumber(siteID, id);
 
-                    Utilty.CommitTransaction(siteID, identify);
+                    Utilty.CommitTransaction(siteID, transactionID);
 
                     message = "操作成功";
                     return true;
@@ -901,7 +901,7 @@ namespace LordaTor.CMS.BLL
                 {
                     // This rollback also runs when the failure came before BeginTransaction, for
                     // example when reading the sort number fails.
-                    Utilty.RollbackTransaction(siteID, identify);
+                    Utilty.RollbackTransaction(siteID, transactionID);
                     message = ex.Message;
                     return false;
                 }

@@ -488,7 +488,7 @@ namespace LordaTor.CMS.BLL
 
             // The random number identifies the connection that the DAL object and the transaction
             // calls share, so the statements below run inside one transaction.
-            int connectionID = Random.Next(1, Int32.MaxValue);
+            int transactionID = Random.Next(1, Int32.MaxValue);
             //调用DAL
             LordaTor.CMS.DAL.Site dalSite;
             int topNumber;
@@ -500,7 +500,7 @@ namespace LordaTor.CMS.BLL
             {
                 try
                 {
-                    dalSite = new LordaTor.CMS.DAL.Site(connectionID);
+                    dalSite = new LordaTor.CMS.DAL.Site(transactionID);
                     topNumber = dalSite.GetTopNumber(id);
                     // Positions above 2000000000 are left unchanged and the call still reports
                     // success.
@@ -515,7 +515,7 @@ namespace LordaTor.CMS.BLL
                             return false;
                         }
                         //开始事务
-                        LordaTor.CMS.DAL.Utilty.BeginTransaction(connectionID);
+                        LordaTor.CMS.DAL.Utilty.BeginTransaction(transactionID);
 
                         //编号+1
                         dalSite.DecTopNumber(dalSite.GetIDByTopNumber(parentID, topNumber + 1));
@@ -523,7 +523,7 @@ namespace LordaTor.CMS.BLL
                         dalSite.IncTopNumber(id);
 
                         //提交事务
-                        LordaTor.CMS.DAL.Utilty.CommitTransaction(connectionID);
+                        LordaTor.CMS.DAL.Utilty.CommitTransaction(transactionID);
                     }
                     message = "操作成功";
                     return true;
@@ -531,7 +531,7 @@ namespace LordaTor.CMS.BLL
                 catch (Exception ex)
                 {
                     // Also runs when the failure came before the transaction began.
-                    LordaTor.CMS.DAL.Utilty.RollbackTransaction(connectionID);
+                    LordaTor.CMS.DAL.Utilty.RollbackTransaction(transactionID);
                     message = ex.Message;
                     return false;
                 }
@@ -556,7 +556,7 @@ namespace LordaTor.CMS.BLL
                 return false;
             }
 
-            int connectionID = Random.Next(1, Int32.MaxValue);
+            int transactionID = Random.Next(1, Int32.MaxValue);
             //调用DAL
             LordaTor.CMS.DAL.Site dalSite;
             int topNumber;
@@ -564,7 +564,7 @@ namespace LordaTor.CMS.BLL
             {
                 try
                 {
-                    dalSite = new LordaTor.CMS.DAL.Site(connectionID);
+                    dalSite = new LordaTor.CMS.DAL.Site(transactionID);
                     topNumber = dalSite.GetTopNumber(id);
                     // Position 1 is the first sibling and cannot move further forward.
                     if (topNumber == 1)
@@ -573,7 +573,7 @@ namespace LordaTor.CMS.BLL
                         return false;
                     }
                     //开始事务
-                    LordaTor.CMS.DAL.Utilty.BeginTransaction(connectionID);
+                    LordaTor.CMS.DAL.Utilty.BeginTransaction(transactionID);
 
                     //编号+1
                     int parentID = dalSite.GetParentID(id);
@@ -582,13 +582,13 @@ namespace LordaTor.CMS.BLL
                     dalSite.DecTopNumber(id);
 
                     //提交事务
-                    LordaTor.CMS.DAL.Utilty.CommitTransaction(connectionID);
+                    LordaTor.CMS.DAL.Utilty.CommitTransaction(transactionID);
                     message = "操作成功";
                     return true;
                 }
                 catch (Exception ex)
                 {
-                    LordaTor.CMS.DAL.Utilty.RollbackTransaction(connectionID);
+                    LordaTor.CMS.DAL.Utilty.RollbackTransaction(transactionID);
                     message = ex.Message;
                     return false;
                 }
@@ -634,7 +634,7 @@ namespace LordaTor.CMS.BLL
                 return false;
             }
 
-            int connectionID = Random.Next(1, Int32.MaxValue);
+            int transactionID = Random.Next(1, Int32.MaxValue);
             //调用DAL
             LordaTor.CMS.DAL.Site dalSite;
             int oldParentID;
@@ -746,7 +746,7 @@ namespace LordaTor.CMS.BLL
                     }
                 }
 
-                dalSite = new LordaTor.CMS.DAL.Site(connectionID);
+                dalSite = new LordaTor.CMS.DAL.Site(transactionID);
                 lock (_addSiteLock)
                 {
                     // The duplicate check is skipped when the name is unchanged, otherwise the
@@ -763,7 +763,7 @@ namespace LordaTor.CMS.BLL
                     oldParentID = dalSite.GetParentID(id);
                     bool oldIsOpened = dalSite.GetIsOpened(id);
                     //开始事务
-                    LordaTor.CMS.DAL.Utilty.BeginTransaction(connectionID);
+                    LordaTor.CMS.DAL.Utilty.BeginTransaction(transactionID);
                     // Moving a site to another parent needs its position handled in both parents;
                     // without a move the position stays as it is.
                     if (oldParentID != parentID)
@@ -797,7 +797,7 @@ namespace LordaTor.CMS.BLL
                     }
 
                     //提交事务
-                    LordaTor.CMS.DAL.Utilty.CommitTransaction(connectionID);
+                    LordaTor.CMS.DAL.Utilty.CommitTransaction(transactionID);
 
                     if (!isOpened && isOpened != oldIsOpened)
                     {
@@ -812,7 +812,7 @@ namespace LordaTor.CMS.BLL
             }
             catch (Exception ex)
             {
-                LordaTor.CMS.DAL.Utilty.RollbackTransaction(connectionID);
+                LordaTor.CMS.DAL.Utilty.RollbackTransaction(transactionID);
                 message = ex.Message;
                 return false;
             }
@@ -961,22 +961,22 @@ namespace LordaTor.CMS.BLL
 
             // Two connections: one for the related data, one for the site rows, each with its own
             // transaction.
-            int connectionID = Random.Next(1, Int32.MaxValue);
-            int connectionID2 = Random.Next(1, Int32.MaxValue);
+            int transactionID = Random.Next(1, Int32.MaxValue);
+            int siteRowsTransactionID = Random.Next(1, Int32.MaxValue);
             //调用Dal
             try
             {
-                LordaTor.CMSQuote.DAL.Quote dalQuote = new LordaTor.CMSQuote.DAL.Quote(connectionID);
-                LordaTor.CMSArticle.DAL.Article dalArticle = new LordaTor.CMSArticle.DAL.Article(connectionID);
+                LordaTor.CMSQuote.DAL.Quote dalQuote = new LordaTor.CMSQuote.DAL.Quote(transactionID);
+                LordaTor.CMSArticle.DAL.Article dalArticle = new LordaTor.CMSArticle.DAL.Article(transactionID);
 
-                LordaTor.CMS.DAL.Permissions dalPermissions = new LordaTor.CMS.DAL.Permissions(connectionID);
-                LordaTor.CMS.DAL.Editor dalEditor = new LordaTor.CMS.DAL.Editor(connectionID);
-                LordaTor.CMS.DAL.Manager dalManager = new LordaTor.CMS.DAL.Manager(connectionID);
+                LordaTor.CMS.DAL.Permissions dalPermissions = new LordaTor.CMS.DAL.Permissions(transactionID);
+                LordaTor.CMS.DAL.Editor dalEditor = new LordaTor.CMS.DAL.Editor(transactionID);
+                LordaTor.CMS.DAL.Manager dalManager = new LordaTor.CMS.DAL.Manager(transactionID);
 
-                LordaTor.FileServer.DAL.Server dalServer = new LordaTor.FileServer.DAL.Server(connectionID);
-                LordaTor.CMS.DAL.Channel dalChannel = new LordaTor.CMS.DAL.Channel(connectionID);
+                LordaTor.FileServer.DAL.Server dalServer = new LordaTor.FileServer.DAL.Server(transactionID);
+                LordaTor.CMS.DAL.Channel dalChannel = new LordaTor.CMS.DAL.Channel(transactionID);
 
-                LordaTor.CMS.DAL.Site dalSite = new LordaTor.CMS.DAL.Site(connectionID2);
+                LordaTor.CMS.DAL.Site dalSite = new LordaTor.CMS.DAL.Site(siteRowsTransactionID);
                 // Child IDs, parent and position are read before anything is deleted, since the
                 // site rows are gone afterwards.
                 int[] ids = dalSite.GetChildIDs(id);
@@ -987,7 +987,7 @@ namespace LordaTor.CMS.BLL
 
                 // This transaction is keyed by both the site ID and the connection; the commit and
                 // rollback below pass the same pair.
-                LordaTor.CMS.DAL.Utilty.BeginTransaction(id, connectionID);
+                LordaTor.CMS.DAL.Utilty.BeginTransaction(id, transactionID);
                 // Quotes, articles, permissions, editors, managers, file servers and channels are
                 // removed for every site in ids before the site rows themselves are deleted.
                 for (int i = 0; i < ids.Length; i++)
@@ -1004,9 +1004,9 @@ namespace LordaTor.CMS.BLL
                 }
                 // The related data is committed before the site rows are deleted, so a failure in
                 // the second transaction leaves the sites without their related data.
-                LordaTor.CMS.DAL.Utilty.CommitTransaction(id, connectionID);
+                LordaTor.CMS.DAL.Utilty.CommitTransaction(id, transactionID);
 
-                LordaTor.CMS.DAL.Utilty.BeginTransaction(connectionID2);
+                LordaTor.CMS.DAL.Utilty.BeginTransaction(siteRowsTransactionID);
                 dalSite.Delete(ids);
                 // Remaining siblings after the deleted site move forward by one. Example: siblings
                 // at 1 to 5, deleting 2 turns 3, 4 and 5 into 2, 3 and 4.
@@ -1014,7 +1014,7 @@ namespace LordaTor.CMS.BLL
                 {
                     dalSite.DecTopNumber(parentID, topNumber + 1, dalSite.GetMaxTopNumber(parentID));
                 }
-                LordaTor.CMS.DAL.Utilty.CommitTransaction(connectionID2);
+                LordaTor.CMS.DAL.Utilty.CommitTransaction(siteRowsTransactionID);
 
 
                 message = "删除成功";
@@ -1023,8 +1023,8 @@ namespace LordaTor.CMS.BLL
             catch (Exception ex)
             {
                 // Both rollbacks run on any failure, whichever transaction was open.
-                LordaTor.CMS.DAL.Utilty.RollbackTransaction(connectionID2);
-                LordaTor.CMS.DAL.Utilty.RollbackTransaction(id, connectionID);
+                LordaTor.CMS.DAL.Utilty.RollbackTransaction(siteRowsTransactionID);
+                LordaTor.CMS.DAL.Utilty.RollbackTransaction(id, transactionID);
                 message = ex.Message;
                 return false;
             }
@@ -1048,7 +1048,7 @@ namespace LordaTor.CMS.BLL
         /// <returns>是否添加成功</returns>
         public static bool AddManager(ref string message, string physicalApplicationPath, int siteID, string fullName, string email)
         {
-            int connectionID = Random.Next(1, Int32.MaxValue);
+            int transactionID = Random.Next(1, Int32.MaxValue);
             //调用DAL
             LordaTor.AdminServer.DAL.Account dalAccount;
             LordaTor.CMS.DAL.Manager dalManager;
@@ -1058,9 +1058,9 @@ namespace LordaTor.CMS.BLL
             try
             {
                 dalAccount = new LordaTor.AdminServer.DAL.Account();
-                dalManager = new LordaTor.CMS.DAL.Manager(connectionID);
-                dalEditor = new LordaTor.CMS.DAL.Editor(connectionID);
-                dalPermissions = new LordaTor.CMS.DAL.Permissions(connectionID);
+                dalManager = new LordaTor.CMS.DAL.Manager(transactionID);
+                dalEditor = new LordaTor.CMS.DAL.Editor(transactionID);
+                dalPermissions = new LordaTor.CMS.DAL.Permissions(transactionID);
                 // The lock keeps the existence check and the insert one step for calls in this
                 // process, so one account cannot be added twice at the same time.
                 lock (_addManagerLock)
@@ -1075,7 +1075,7 @@ namespace LordaTor.CMS.BLL
                             return false;
                         }
                         accountID = dalAccount.GetID(email);
-                        LordaTor.CMS.DAL.Utilty.BeginTransaction(connectionID);
+                        LordaTor.CMS.DAL.Utilty.BeginTransaction(transactionID);
                         dalManager.Add(siteID, accountID);
                     }
                     else
@@ -1093,7 +1093,7 @@ namespace LordaTor.CMS.BLL
                             message = email + " 对应的账号已经是该站管理员,不能重复添加";
                             return false;
                         }
-                        LordaTor.CMS.DAL.Utilty.BeginTransaction(connectionID);
+                        LordaTor.CMS.DAL.Utilty.BeginTransaction(transactionID);
                         //edior->manager  
                         if (dalEditor.Exists(siteID, accountID))
                         {
@@ -1104,14 +1104,14 @@ namespace LordaTor.CMS.BLL
                         message = "创建成功";
                     }
 
-                    LordaTor.CMS.DAL.Utilty.CommitTransaction(connectionID);
+                    LordaTor.CMS.DAL.Utilty.CommitTransaction(transactionID);
                 }
 
                 return true;
             }
             catch (Exception ex)
             {
-                LordaTor.CMS.DAL.Utilty.RollbackTransaction(connectionID);
+                LordaTor.CMS.DAL.Utilty.RollbackTransaction(transactionID);
                 message = ex.Message;
                 return false;
             }

@@ -82,7 +82,7 @@ namespace LordaTor.CMS.BLL
             int siteID = 0;
             // Tags the database transaction of this run. The same code is used for every site's
             // Begin, Commit and Rollback in this call.
-            int localTransactionCode = Random.Next(1, int.MaxValue);
+            int transactionID = Random.Next(1, int.MaxValue);
 
             try
             {
@@ -219,7 +219,7 @@ namespace LordaTor.CMS.BLL
                                     // updates and later work up to CommitTransaction run inside
                                     // it. Quotes and articles of the whole site are marked, not
                                     // only the channels that have pages.
-                                    Utilty.BeginTransaction(siteID, localTransactionCode);
+                                    Utilty.BeginTransaction(siteID, transactionID);
                                     quote.UpdateIsPublishedBySiteID(siteID, true);
                                     article.UpdateIsPublishedBySiteID(siteID, true);
                                 }
@@ -229,7 +229,7 @@ namespace LordaTor.CMS.BLL
                                     {
                                         dtRetAll[n] = article.GetTop(siteID, System.Convert.ToInt32(dtRetChannel.Rows[n]["ID"]), false, true, true, false);
                                     }
-                                    Utilty.BeginTransaction(siteID, localTransactionCode);
+                                    Utilty.BeginTransaction(siteID, transactionID);
                                     quote.UpdateIsPublishedBySiteID(siteID, true);
                                     article.UpdateIsPublishedBySiteID(siteID, true);
                                 }
@@ -669,7 +669,7 @@ namespace LordaTor.CMS.BLL
                         // written. A failure before this point leaves them to the rollback in
                         // finally. For PublishType other than 1 or 2, no transaction was begun for
                         // this site.
-                        Utilty.CommitTransaction(siteID, localTransactionCode);
+                        Utilty.CommitTransaction(siteID, transactionID);
                     }
                     dtRetSite.Dispose();
                 }
@@ -697,7 +697,7 @@ namespace LordaTor.CMS.BLL
                 // For a stop or an exception this undoes the IsPublished changes of the site in
                 // progress. Earlier sites stay committed.
                 if (siteID != 0)
-                    Utilty.RollbackTransaction(siteID, localTransactionCode);
+                    Utilty.RollbackTransaction(siteID, transactionID);
 
                 // Frees the Sign for a later run. The message entry stays so the last text can be
                 // read.
@@ -720,7 +720,7 @@ namespace LordaTor.CMS.BLL
         {
             IsPublishing = true;
             int siteID = 0;
-            int localTransactionCode = Random.Next(1, int.MaxValue);
+            int transactionID = Random.Next(1, int.MaxValue);
 
             try
             {
@@ -830,7 +830,7 @@ namespace LordaTor.CMS.BLL
                                     }
                                     // The transaction covers only the per-site IsPublished updates
                                     // and lasts until the commit at the end of this site.
-                                    Utilty.BeginTransaction(siteID, localTransactionCode);
+                                    Utilty.BeginTransaction(siteID, transactionID);
                                     quote.UpdateIsPublishedBySiteID(siteID, true);
                                     article.UpdateIsPublishedBySiteID(siteID, true);
                                 }
@@ -840,7 +840,7 @@ namespace LordaTor.CMS.BLL
                                     {
                                         dtRetAll[n] = article.GetTop(siteID, System.Convert.ToInt32(dtRetChannel.Rows[n]["ID"]), false, true, true, false);
                                     }
-                                    Utilty.BeginTransaction(siteID, localTransactionCode);
+                                    Utilty.BeginTransaction(siteID, transactionID);
                                     quote.UpdateIsPublishedBySiteID(siteID, true);
                                     article.UpdateIsPublishedBySiteID(siteID, true);
                                 }
@@ -1210,7 +1210,7 @@ namespace LordaTor.CMS.BLL
                         }
 
                         // Commits the per-site updates once all pages of the site are written.
-                        Utilty.CommitTransaction(siteID, localTransactionCode);
+                        Utilty.CommitTransaction(siteID, transactionID);
                     }
                     dtRetSite.Dispose();
                 }
@@ -1235,7 +1235,7 @@ namespace LordaTor.CMS.BLL
                 // Runs after the commit as well as on stops and exceptions. It undoes only work
                 // that was not yet committed for the current site.
                 if (siteID != 0)
-                    Utilty.RollbackTransaction(siteID, localTransactionCode);
+                    Utilty.RollbackTransaction(siteID, transactionID);
 
                 PublishState.Remove(this.Sign);
 
@@ -1254,7 +1254,7 @@ namespace LordaTor.CMS.BLL
         {
             IsPublishing = true;
             // siteID is not tracked here, because SiteID is fixed for the whole run.
-            int localTransactionCode = Random.Next(1, int.MaxValue);
+            int transactionID = Random.Next(1, int.MaxValue);
 
             try
             {
@@ -1308,8 +1308,8 @@ namespace LordaTor.CMS.BLL
                     {
                         // Article and Quote receive the transaction code here, unlike in the site
                         // methods, so their updates take part in this run's transaction.
-                        Article article = new Article(localTransactionCode);
-                        Quote quote = new Quote(localTransactionCode);
+                        Article article = new Article(transactionID);
+                        Quote quote = new Quote(transactionID);
                         DataTable[] dtRetAll = null;
                         if (IsPublishContent)
                         {
@@ -1322,7 +1322,7 @@ namespace LordaTor.CMS.BLL
                                     // the selection is not affected by it.
                                     dtRetAll[n] = article.GetTop(SiteID, System.Convert.ToInt32(dtRetChannel.Rows[n]["ID"]), false, true, true);
                                 }
-                                Utilty.BeginTransaction(SiteID, localTransactionCode);
+                                Utilty.BeginTransaction(SiteID, transactionID);
                                 // The updates follow the same scope as the rows: the child IDs
                                 // from GetChildIDs with children, otherwise only ChannelID.
                                 if (IsPublishChildChannel)
@@ -1343,7 +1343,7 @@ namespace LordaTor.CMS.BLL
                                 {
                                     dtRetAll[n] = article.GetTop(SiteID, System.Convert.ToInt32(dtRetChannel.Rows[n]["ID"]), false, true, true, false);
                                 }
-                                Utilty.BeginTransaction(SiteID, localTransactionCode);
+                                Utilty.BeginTransaction(SiteID, transactionID);
                                 if (IsPublishChildChannel)
                                 {
                                     int[] channelIDArray = channel.GetChildIDs(SiteID, ChannelID);
@@ -1656,7 +1656,7 @@ namespace LordaTor.CMS.BLL
                     }
                     // One commit for the whole run, after every channel is written. It is reached
                     // even when GetTop returned null.
-                    Utilty.CommitTransaction(SiteID, localTransactionCode);
+                    Utilty.CommitTransaction(SiteID, transactionID);
                 }
                 // There is no index line, because this method never renders site index pages.
                 message = "总发布进度:100%\r\n";
@@ -1675,7 +1675,7 @@ namespace LordaTor.CMS.BLL
             {
                 // Undoes all of this call's IsPublished changes unless the commit above has
                 // already run.
-                Utilty.RollbackTransaction(SiteID, localTransactionCode);
+                Utilty.RollbackTransaction(SiteID, transactionID);
 
                 PublishState.Remove(this.Sign);
 

@@ -496,30 +496,30 @@ namespace LordaTor.CMSArticle.BLL
                 message = "当前服务器正处于发布状态,暂时不允许相关操作,请稍后再试";
                 return false;
             }
-            var dbTransactionLockID = Random.Next(1, int.MaxValue);
+            var transactionID = Random.Next(1, int.MaxValue);
             lock (_setArticleTopNumberLock)
             {
                 try
                 {
-                    var bllArticle = new CMSArticle.DAL.Article(dbTransactionLockID);
+                    var bllArticle = new CMSArticle.DAL.Article(transactionID);
                     var topNumber = bllArticle.GetTopNumber(siteID, id);
                     if (topNumber <= 2000000000)
                     {
                         var channelID = bllArticle.GetChannelID(siteID, id);
-                        CMSArticle.DAL.Utilty.BeginTransaction(siteID, dbTransactionLockID);//事务开始
+                        CMSArticle.DAL.Utilty.BeginTransaction(siteID, transactionID);//事务开始
                         bllArticle.UpdateTopNumber(siteID, id, int.MaxValue);
                         if (bllArticle.ExistsTopNumber(siteID, channelID, 2000000000))
                         {
                             bllArticle.DecTopNumber(siteID, channelID, topNumber + 1, bllArticle.GetMaxTopNumber(siteID, channelID, 2000000000));
                         }
-                        CMSArticle.DAL.Utilty.CommitTransaction(siteID, dbTransactionLockID);//事务提交
+                        CMSArticle.DAL.Utilty.CommitTransaction(siteID, transactionID);//事务提交
                     }
                     message = @"操作成功";
                     return true;
                 }
                 catch (Exception ex)
                 {
-                    CMSArticle.DAL.Utilty.RollbackTransaction(siteID, dbTransactionLockID);//事务回滚
+                    CMSArticle.DAL.Utilty.RollbackTransaction(siteID, transactionID);//事务回滚
                     message = ex.Message;
                     return false;
                 }
@@ -541,13 +541,13 @@ namespace LordaTor.CMSArticle.BLL
                 message = @"请先选择要取消置顶的文章";
                 return false;
             }
-            var dbTransactionLockID = Random.Next(1, int.MaxValue);
+            var transactionID = Random.Next(1, int.MaxValue);
             lock (_setArticleTopNumberLock)
             {
                 try
                 {
-                    var bllArticle = new CMSArticle.DAL.Article(dbTransactionLockID);
-                    CMSArticle.DAL.Utilty.BeginTransaction(siteID, dbTransactionLockID);//事务开始
+                    var bllArticle = new CMSArticle.DAL.Article(transactionID);
+                    CMSArticle.DAL.Utilty.BeginTransaction(siteID, transactionID);//事务开始
                     for (var i = 0; i < ids.Length; i++)
                     {
                         var id = ids[i];
@@ -562,13 +562,13 @@ namespace LordaTor.CMSArticle.BLL
                             }
                         }
                     }
-                    CMSArticle.DAL.Utilty.CommitTransaction(siteID, dbTransactionLockID);//事务提交
+                    CMSArticle.DAL.Utilty.CommitTransaction(siteID, transactionID);//事务提交
                     message = @"操作成功";
                     return true;
                 }
                 catch (Exception ex)
                 {
-                    CMSArticle.DAL.Utilty.RollbackTransaction(siteID, dbTransactionLockID);//事务回滚
+                    CMSArticle.DAL.Utilty.RollbackTransaction(siteID, transactionID);//事务回滚
                     message = ex.Message;
                     return false;
                 }
@@ -585,12 +585,12 @@ namespace LordaTor.CMSArticle.BLL
                 message = "当前服务器正处于发布状态,暂时不允许相关操作,请稍后再试";
                 return false;
             }
-            var dbTransactionLockID = Random.Next(1, int.MaxValue);
+            var transactionID = Random.Next(1, int.MaxValue);
             lock (_setArticleTopNumberLock)
             {
                 try
                 {
-                    var bllArticle = new CMSArticle.DAL.Article(dbTransactionLockID);
+                    var bllArticle = new CMSArticle.DAL.Article(transactionID);
                     var topNumber = bllArticle.GetTopNumber(siteID, id);
                     if (topNumber <= 2000000000)
                     {
@@ -603,10 +603,10 @@ namespace LordaTor.CMSArticle.BLL
                                 message = @"已经到达最后面";
                                 return false;
                             }
-                            CMSArticle.DAL.Utilty.BeginTransaction(siteID, dbTransactionLockID);//事务开始
+                            CMSArticle.DAL.Utilty.BeginTransaction(siteID, transactionID);//事务开始
                             bllArticle.DecTopNumber(siteID, bllArticle.GetID(siteID, channelID, topNumber + 1));
                             bllArticle.IncTopNumber(siteID, id);
-                            CMSArticle.DAL.Utilty.CommitTransaction(siteID, dbTransactionLockID);//事务提交
+                            CMSArticle.DAL.Utilty.CommitTransaction(siteID, transactionID);//事务提交
                         }
                     }
                     message = @"操作成功";
@@ -614,7 +614,7 @@ namespace LordaTor.CMSArticle.BLL
                 }
                 catch (Exception ex)
                 {
-                    CMSArticle.DAL.Utilty.RollbackTransaction(siteID, dbTransactionLockID);//事务回滚
+                    CMSArticle.DAL.Utilty.RollbackTransaction(siteID, transactionID);//事务回滚
                     message = ex.Message;
                     return false;
                 }
@@ -632,12 +632,12 @@ namespace LordaTor.CMSArticle.BLL
                 message = "当前服务器正处于发布状态,暂时不允许相关操作,请稍后再试";
                 return false;
             }
-            var dbTransactionLockID = Random.Next(1, int.MaxValue);
+            var transactionID = Random.Next(1, int.MaxValue);
             lock (_setArticleTopNumberLock)
             {
                 try
                 {
-                    var bllArticle = new CMSArticle.DAL.Article(dbTransactionLockID);
+                    var bllArticle = new CMSArticle.DAL.Article(transactionID);
                     var topNumber = bllArticle.GetTopNumber(siteID, id);
                     if (topNumber == 1)
                     {
@@ -646,18 +646,18 @@ namespace LordaTor.CMSArticle.BLL
                     }
                     if (topNumber <= 2000000000)
                     {
-                        CMSArticle.DAL.Utilty.BeginTransaction(siteID, dbTransactionLockID);//事务开始
+                        CMSArticle.DAL.Utilty.BeginTransaction(siteID, transactionID);//事务开始
                         var channelID = bllArticle.GetChannelID(siteID, id);
                         bllArticle.IncTopNumber(siteID, bllArticle.GetID(siteID, channelID, topNumber - 1));
                         bllArticle.DecTopNumber(siteID, id);
-                        CMSArticle.DAL.Utilty.CommitTransaction(siteID, dbTransactionLockID);//事务提交
+                        CMSArticle.DAL.Utilty.CommitTransaction(siteID, transactionID);//事务提交
                     }
                     message = @"操作成功";
                     return true;
                 }
                 catch (Exception ex)
                 {
-                    CMSArticle.DAL.Utilty.RollbackTransaction(siteID, dbTransactionLockID);//事务回滚
+                    CMSArticle.DAL.Utilty.RollbackTransaction(siteID, transactionID);//事务回滚
                     message = ex.Message;
                     return false;
                 }
@@ -1207,12 +1207,12 @@ namespace LordaTor.CMSArticle.BLL
                 message = "当前服务器正处于发布状态,暂时不允许相关操作,请稍后再试";
                 return false;
             }
-            var dbTransactionLockID = Random.Next(1, int.MaxValue);
+            var transactionID = Random.Next(1, int.MaxValue);
             try
             {
-                var bllArticle = new CMSArticle.DAL.Article(dbTransactionLockID);
+                var bllArticle = new CMSArticle.DAL.Article(transactionID);
                 var oldChannelID = bllArticle.GetChannelID(siteID, id);
-                CMSArticle.DAL.Utilty.BeginTransaction(siteID, dbTransactionLockID);//事务开始
+                CMSArticle.DAL.Utilty.BeginTransaction(siteID, transactionID);//事务开始
                 if (oldChannelID != channelID)
                 {
                     lock (_setArticleTopNumberLock)
@@ -1230,13 +1230,13 @@ namespace LordaTor.CMSArticle.BLL
                     }
                 }
                 bllArticle.Update(siteID, id, channelID);
-                CMSArticle.DAL.Utilty.CommitTransaction(siteID, dbTransactionLockID);//事务提交
+                CMSArticle.DAL.Utilty.CommitTransaction(siteID, transactionID);//事务提交
                 message = @"操作成功";
                 return true;
             }
             catch (Exception ex)
             {
-                CMSArticle.DAL.Utilty.RollbackTransaction(siteID, dbTransactionLockID);//事务回滚
+                CMSArticle.DAL.Utilty.RollbackTransaction(siteID, transactionID);//事务回滚
                 message = ex.Message;
                 return false;
             }
@@ -1249,7 +1249,7 @@ namespace LordaTor.CMSArticle.BLL
                 message = "当前服务器正处于发布状态,暂时不允许相关操作,请稍后再试";
                 return false;
             }
-            var dbTransactionLockID = Random.Next(1, int.MaxValue);
+            var transactionID = Random.Next(1, int.MaxValue);
             try
             {
                 if (ids == null)
@@ -1257,8 +1257,8 @@ namespace LordaTor.CMSArticle.BLL
                     message = @"请先选择要移动的文章";
                     return false;
                 }
-                var bllArticle = new CMSArticle.DAL.Article(dbTransactionLockID);
-                CMSArticle.DAL.Utilty.BeginTransaction(siteID, dbTransactionLockID);//事务开始
+                var bllArticle = new CMSArticle.DAL.Article(transactionID);
+                CMSArticle.DAL.Utilty.BeginTransaction(siteID, transactionID);//事务开始
                 for (var i = 0; i < ids.Length; i++)
                 {
                     int id = ids[i];
@@ -1281,13 +1281,13 @@ namespace LordaTor.CMSArticle.BLL
                     }
                 }
                 bllArticle.Update(siteID, ids, channelID);
-                CMSArticle.DAL.Utilty.CommitTransaction(siteID, dbTransactionLockID);//事务提交
+                CMSArticle.DAL.Utilty.CommitTransaction(siteID, transactionID);//事务提交
                 message = @"操作成功";
                 return true;
             }
             catch (Exception ex)
             {
-                CMSArticle.DAL.Utilty.RollbackTransaction(siteID, dbTransactionLockID);//事务回滚
+                CMSArticle.DAL.Utilty.RollbackTransaction(siteID, transactionID);//事务回滚
                 message = ex.Message;
                 return false;
             }

@@ -366,19 +366,19 @@ namespace LordaTor.CMSQuote.BLL
                 message = "当前服务器正处于发布状态,暂时不允许相关操作,请稍后再试";
                 return false;
             }
-            // The random threadID ties this DAL instance to the transaction opened by Utilty under
+            // The random transactionID ties this DAL instance to the transaction opened by Utilty under
             // the same ID.
-            int threadID = Random.Next(1, int.MaxValue);
+            int transactionID = Random.Next(1, int.MaxValue);
             lock (_setQuoteTopNumberLock)
             {
                 try
                 {
-                    DAL.Quote dalQuote = new DAL.Quote(threadID);
+                    DAL.Quote dalQuote = new DAL.Quote(transactionID);
                     int topNumber = dalQuote.GetTopNumber(siteID, id);
                     if (topNumber <= 2000000000)
                     {
                         int channelID = dalQuote.GetChannelID(siteID, id);
-                        DAL.Utilty.BeginTransaction(siteID, threadID);
+                        DAL.Utilty.BeginTransaction(siteID, transactionID);
 
                         // The entry is unpinned before the remaining pins are shifted. Otherwise
                         // its own number would fall inside the range being decremented.
@@ -389,14 +389,14 @@ namespace LordaTor.CMSQuote.BLL
                             // decremented, each by one.
                             dalQuote.DecTopNumber(siteID, channelID, topNumber + 1, dalQuote.GetMaxTopNumber(siteID, channelID, 2000000000));
                         }
-                        DAL.Utilty.CommitTransaction(siteID, threadID);
+                        DAL.Utilty.CommitTransaction(siteID, transactionID);
                     }
                     message = "操作成功";
                     return true;
                 }
                 catch (Exception ex)
                 {
-                    DAL.Utilty.RollbackTransaction(siteID, threadID);
+                    DAL.Utilty.RollbackTransaction(siteID, transactionID);
                     message = ex.Message;
                     return false;
                 }
@@ -421,13 +421,13 @@ namespace LordaTor.CMSQuote.BLL
                 message = "请先选择要取消置顶的引用";
                 return false;
             }
-            int threadID = Random.Next(1, int.MaxValue);
+            int transactionID = Random.Next(1, int.MaxValue);
             lock (_setQuoteTopNumberLock)
             {
                 try
                 {
-                    DAL.Quote dalQuote = new DAL.Quote(threadID);
-                    DAL.Utilty.BeginTransaction(siteID, threadID);
+                    DAL.Quote dalQuote = new DAL.Quote(transactionID);
+                    DAL.Utilty.BeginTransaction(siteID, transactionID);
                     int id;
                     int topNumber, channelID;
                     for (int n = 0; n < ids.Length; n++)
@@ -444,13 +444,13 @@ namespace LordaTor.CMSQuote.BLL
                             }
                         }
                     }
-                    DAL.Utilty.CommitTransaction(siteID, threadID);
+                    DAL.Utilty.CommitTransaction(siteID, transactionID);
                     message = "操作成功";
                     return true;
                 }
                 catch (Exception ex)
                 {
-                    DAL.Utilty.RollbackTransaction(siteID, threadID);
+                    DAL.Utilty.RollbackTransaction(siteID, transactionID);
                     message = ex.Message;
                     return false;
                 }
@@ -470,12 +470,12 @@ namespace LordaTor.CMSQuote.BLL
                 return false;
             }
 
-            int threadID = Random.Next(1, int.MaxValue);
+            int transactionID = Random.Next(1, int.MaxValue);
             lock (_setQuoteTopNumberLock)
             {
                 try
                 {
-                    DAL.Quote dalQuote = new DAL.Quote(threadID);
+                    DAL.Quote dalQuote = new DAL.Quote(transactionID);
                     int topNumber = dalQuote.GetTopNumber(siteID, id);
                     if (topNumber <= 2000000000)
                     {
@@ -488,13 +488,13 @@ namespace LordaTor.CMSQuote.BLL
                                 message = "已经到达最后面";
                                 return false;
                             }
-                            DAL.Utilty.BeginTransaction(siteID, threadID);
+                            DAL.Utilty.BeginTransaction(siteID, transactionID);
                             // The neighbour's ID is resolved before either number changes. Both
                             // updates then run in one transaction, so the pair of numbers stays
                             // unique.
                             dalQuote.DecTopNumber(siteID, dalQuote.GetID(siteID, channelID, topNumber + 1));
                             dalQuote.IncTopNumber(siteID, id);
-                            DAL.Utilty.CommitTransaction(siteID, threadID);
+                            DAL.Utilty.CommitTransaction(siteID, transactionID);
                         }
                     }
                     message = "操作成功";
@@ -502,7 +502,7 @@ namespace LordaTor.CMSQuote.BLL
                 }
                 catch (Exception ex)
                 {
-                    DAL.Utilty.RollbackTransaction(siteID, threadID);
+                    DAL.Utilty.RollbackTransaction(siteID, transactionID);
                     message = ex.Message;
                     return false;
                 }
@@ -521,12 +521,12 @@ namespace LordaTor.CMSQuote.BLL
                 message = "当前服务器正处于发布状态,暂时不允许相关操作,请稍后再试";
                 return false;
             }
-            int threadID = Random.Next(1, int.MaxValue);
+            int transactionID = Random.Next(1, int.MaxValue);
             lock (_setQuoteTopNumberLock)
             {
                 try
                 {
-                    DAL.Quote dalQuote = new DAL.Quote(threadID);
+                    DAL.Quote dalQuote = new DAL.Quote(transactionID);
                     int topNumber = dalQuote.GetTopNumber(siteID, id);
                     if (topNumber == 1)
                     {
@@ -535,17 +535,17 @@ namespace LordaTor.CMSQuote.BLL
                     }
                     if (topNumber <= 2000000000)
                     {
-                        DAL.Utilty.BeginTransaction(siteID, threadID);
+                        DAL.Utilty.BeginTransaction(siteID, transactionID);
                         dalQuote.IncTopNumber(siteID, dalQuote.GetID(siteID, dalQuote.GetChannelID(siteID, id), topNumber - 1));
                         dalQuote.DecTopNumber(siteID, id);
-                        DAL.Utilty.CommitTransaction(siteID, threadID);
+                        DAL.Utilty.CommitTransaction(siteID, transactionID);
                     }
                     message = "操作成功";
                     return true;
                 }
                 catch (Exception ex)
                 {
-                    DAL.Utilty.RollbackTransaction(siteID, threadID);
+                    DAL.Utilty.RollbackTransaction(siteID, transactionID);
                     message = ex.Message;
                     return false;
                 }
@@ -859,12 +859,12 @@ namespace LordaTor.CMSQuote.BLL
                 message = "当前服务器正处于发布状态,暂时不允许相关操作,请稍后再试";
                 return false;
             }
-            int threadID = Random.Next(1, int.MaxValue);
+            int transactionID = Random.Next(1, int.MaxValue);
             try
             {
-                DAL.Quote dalQuote = new DAL.Quote(threadID);
+                DAL.Quote dalQuote = new DAL.Quote(transactionID);
                 int id_channelID = dalQuote.GetChannelID(siteID, id);
-                DAL.Utilty.BeginTransaction(siteID, threadID);
+                DAL.Utilty.BeginTransaction(siteID, transactionID);
                 // When the target is the entry's current channel, the pin is kept and only the
                 // channel update runs.
                 if (id_channelID != channelID)
@@ -883,13 +883,13 @@ namespace LordaTor.CMSQuote.BLL
                     }
                 }
                 dalQuote.Update(siteID, id, channelID);
-                DAL.Utilty.CommitTransaction(siteID, threadID);
+                DAL.Utilty.CommitTransaction(siteID, transactionID);
                 message = "操作成功";
                 return true;
             }
             catch (Exception ex)
             {
-                DAL.Utilty.RollbackTransaction(siteID, threadID);
+                DAL.Utilty.RollbackTransaction(siteID, transactionID);
                 message = ex.Message;
                 return false;
             }
@@ -906,7 +906,7 @@ namespace LordaTor.CMSQuote.BLL
                 message = "当前服务器正处于发布状态,暂时不允许相关操作,请稍后再试";
                 return false;
             }
-            int threadID = Random.Next(1, int.MaxValue);
+            int transactionID = Random.Next(1, int.MaxValue);
             try
             {
                 if (ids == null)
@@ -914,8 +914,8 @@ namespace LordaTor.CMSQuote.BLL
                     message = "请先选择要移动的引用";
                     return false;
                 }
-                DAL.Quote dalQuote = new DAL.Quote(threadID);
-                DAL.Utilty.BeginTransaction(siteID, threadID);
+                DAL.Quote dalQuote = new DAL.Quote(transactionID);
+                DAL.Utilty.BeginTransaction(siteID, transactionID);
                 int id;
                 int topNumber, id_channelID;
                 for (int n = 0; n < ids.Length; n++)
@@ -939,13 +939,13 @@ namespace LordaTor.CMSQuote.BLL
                     }
                 }
                 dalQuote.Update(siteID, ids, channelID);
-                DAL.Utilty.CommitTransaction(siteID, threadID);
+                DAL.Utilty.CommitTransaction(siteID, transactionID);
                 message = "操作成功";
                 return true;
             }
             catch (Exception ex)
             {
-                DAL.Utilty.RollbackTransaction(siteID, threadID);
+                DAL.Utilty.RollbackTransaction(siteID, transactionID);
                 message = ex.Message;
                 return false;
             }
