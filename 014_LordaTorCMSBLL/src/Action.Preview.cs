@@ -21,8 +21,8 @@ namespace LordaTor.CMS.BLL
         {
             try
             {
-                LordaTor.CMS.DAL.Site siteBLL = new LordaTor.CMS.DAL.Site();
-                if (siteBLL.Exists(siteID))
+                LordaTor.CMS.DAL.Site dalSite = new LordaTor.CMS.DAL.Site();
+                if (dalSite.Exists(siteID))
                 {
                     // The template renderer reads the site, home path and WAP flag from these
                     // per-thread tables, keyed by managed thread id, so they must be filled before
@@ -44,8 +44,8 @@ namespace LordaTor.CMS.BLL
 
                     string htmlName = null;
                     int pageCount = 0;
-                    string outString = LordaTor.CMS.Template.Site.GenerateStaticPage(ref htmlName, ref pageCount, applicationUrl, "index", siteBLL.GetWapIndexTemplatePath(siteID), siteBLL.GetNaturalLanguage(siteID), siteID, 1).ToString();
-                    LordaTor.FileServer.BLL.VirtualIO io = new LordaTor.FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, siteBLL.GetWapHtmlServerID(siteID));
+                    string outString = LordaTor.CMS.Template.Site.GenerateStaticPage(ref htmlName, ref pageCount, applicationUrl, "index", dalSite.GetWapIndexTemplatePath(siteID), dalSite.GetNaturalLanguage(siteID), siteID, 1).ToString();
+                    LordaTor.FileServer.BLL.VirtualIO io = new LordaTor.FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, dalSite.GetWapHtmlServerID(siteID));
                     io.WriteString("previewindex.shtml", false, outString);
 
                     // These entries are removed here and again in finally. The finally block also
@@ -55,7 +55,7 @@ namespace LordaTor.CMS.BLL
                     LordaTor.CMS.DAL.Site.CurrentHomePath.Remove(Thread.CurrentThread.ManagedThreadId);
                     LordaTor.CMS.DAL.Site.CurrentIsWapPage.Remove(Thread.CurrentThread.ManagedThreadId);
 
-                    message = siteBLL.GetWapUrl(siteID) + "previewindex.shtml";
+                    message = dalSite.GetWapUrl(siteID) + "previewindex.shtml";
                     return true;
                 }
                 else
@@ -86,11 +86,11 @@ namespace LordaTor.CMS.BLL
         {
             try
             {
-                LordaTor.CMS.DAL.Channel channelBLL = new LordaTor.CMS.DAL.Channel();
-                if (channelBLL.Exists(siteID, channelID))
+                LordaTor.CMS.DAL.Channel dalChannel = new LordaTor.CMS.DAL.Channel();
+                if (dalChannel.Exists(siteID, channelID))
                 {
                     string homePath = null;
-                    string rootPath = channelBLL.GetRootPath(siteID, channelID);
+                    string rootPath = dalChannel.GetRootPath(siteID, channelID);
                     // Each non-empty path segment adds one "../". For example, a root path of
                     // "/news/sports/" has 2 segments, giving "../../". A path with no segments
                     // leaves homePath null, not "".
@@ -114,17 +114,17 @@ namespace LordaTor.CMS.BLL
 
                     string htmlName = null;
                     int pageCount = 0;
-                    LordaTor.CMS.DAL.Site siteBLL = new LordaTor.CMS.DAL.Site();
+                    LordaTor.CMS.DAL.Site dalSite = new LordaTor.CMS.DAL.Site();
                     // The random suffix (1 to Int32.MaxValue - 1) makes the page key differ
                     // between previews of the same channel. The file name comes back through
                     // htmlName.
-                    string outString = LordaTor.CMS.Template.Channel.GenerateStaticPage(ref htmlName, ref pageCount, applicationUrl, "index" + channelID + "_" + Random.Next(1, Int32.MaxValue), channelBLL.GetWapIndexTemplatePath(siteID, channelID), siteBLL.GetNaturalLanguage(siteID), siteID, channelID, 1).ToString();
-                    string path = channelBLL.GetRootPath(siteID, channelID);
+                    string outString = LordaTor.CMS.Template.Channel.GenerateStaticPage(ref htmlName, ref pageCount, applicationUrl, "index" + channelID + "_" + Random.Next(1, Int32.MaxValue), dalChannel.GetWapIndexTemplatePath(siteID, channelID), dalSite.GetNaturalLanguage(siteID), siteID, channelID, 1).ToString();
+                    string path = dalChannel.GetRootPath(siteID, channelID);
                     // This keeps everything from the first '/'. For example, "/news/sports/"
                     // becomes "preview/news/sports/". If the path has no '/', IndexOf returns -1
                     // and Substring throws, which the catch turns into a false return.
                     path = "preview" + path.Substring(path.IndexOf('/'));
-                    LordaTor.FileServer.BLL.VirtualIO io = new LordaTor.FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, siteBLL.GetWapHtmlServerID(siteID));
+                    LordaTor.FileServer.BLL.VirtualIO io = new LordaTor.FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, dalSite.GetWapHtmlServerID(siteID));
                     if (!io.ExistsDirectory(path))
                     {
                         io.CreateDirectory(path);
@@ -137,7 +137,7 @@ namespace LordaTor.CMS.BLL
                     LordaTor.CMS.DAL.Site.CurrentHomePath.Remove(Thread.CurrentThread.ManagedThreadId);
                     LordaTor.CMS.DAL.Site.CurrentIsWapPage.Remove(Thread.CurrentThread.ManagedThreadId);
 
-                    message = siteBLL.GetWapUrl(siteID) + path + htmlName;
+                    message = dalSite.GetWapUrl(siteID) + path + htmlName;
                     return true;
                 }
                 else
@@ -166,8 +166,8 @@ namespace LordaTor.CMS.BLL
         {
             try
             {
-                LordaTor.CMSArticle.DAL.Article articleBLL = new LordaTor.CMSArticle.DAL.Article();
-                System.Data.DataRow articleData = articleBLL.GetSimpleRow(siteID, id);
+                LordaTor.CMSArticle.DAL.Article dalArticle = new LordaTor.CMSArticle.DAL.Article();
+                System.Data.DataRow articleData = dalArticle.GetSimpleRow(siteID, id);
                 if (articleData!=null)
                 {
                     if (!LordaTor.CMS.DAL.Site.CurrentSiteID.ContainsKey(Thread.CurrentThread.ManagedThreadId))
@@ -195,16 +195,16 @@ namespace LordaTor.CMS.BLL
                     // follows the article's own channel.
                     int channelID = System.Convert.ToInt32(articleData["ChannelID"]);
                     DateTime? createDate = Convert.ToDateTime(articleData["CreateDate"]);
-                    LordaTor.CMS.DAL.Site siteBLL = new LordaTor.CMS.DAL.Site();
-                    LordaTor.CMS.DAL.Channel channelBLL = new LordaTor.CMS.DAL.Channel();
-                    string natural = siteBLL.GetNaturalLanguage(siteID);
-                    string templatePath = channelBLL.GetWapContentTemplatePath(siteID, channelID);
+                    LordaTor.CMS.DAL.Site dalSite = new LordaTor.CMS.DAL.Site();
+                    LordaTor.CMS.DAL.Channel dalChannel = new LordaTor.CMS.DAL.Channel();
+                    string natural = dalSite.GetNaturalLanguage(siteID);
+                    string templatePath = dalChannel.GetWapContentTemplatePath(siteID, channelID);
                     // Hour, minute and second are joined without padding. For example, 9:05:07
                     // gives "957", so "3_957_42_<random>" for article 42. The id and the random
                     // suffix keep the keys apart.
                     string urlKeyPara = "3_" + createDate.Value.Hour + createDate.Value.Minute + createDate.Value.Second + "_" + id + "_" + Random.Next(1, Int32.MaxValue);
                     string outString = LordaTor.CMS.Template.Article.GenerateStaticPage(ref htmlName, ref pageCount, applicationUrl, urlKeyPara, templatePath, natural, siteID, channelID, id, 1).ToString();
-                    LordaTor.FileServer.BLL.VirtualIO io = new LordaTor.FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, siteBLL.GetWapHtmlServerID(siteID));
+                    LordaTor.FileServer.BLL.VirtualIO io = new LordaTor.FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, dalSite.GetWapHtmlServerID(siteID));
                     // The folder is month-day without padding. For example, March 5 gives
                     // "preview/3-5/". The same folder is reused for every preview made on that
                     // date.
@@ -226,7 +226,7 @@ namespace LordaTor.CMS.BLL
                     LordaTor.CMS.DAL.Site.CurrentHomePath.Remove(Thread.CurrentThread.ManagedThreadId);
                     LordaTor.CMS.DAL.Site.CurrentIsWapPage.Remove(Thread.CurrentThread.ManagedThreadId);
 
-                    message = siteBLL.GetWapUrl(siteID) + "preview/" + nowTime.Month + "-" + nowTime.Day + "/" + htmlName;
+                    message = dalSite.GetWapUrl(siteID) + "preview/" + nowTime.Month + "-" + nowTime.Day + "/" + htmlName;
                     return true;
                 }
                 else
@@ -255,8 +255,8 @@ namespace LordaTor.CMS.BLL
         {
             try
             {
-                LordaTor.CMS.DAL.Site siteBLL = new LordaTor.CMS.DAL.Site();
-                if (siteBLL.Exists(siteID))
+                LordaTor.CMS.DAL.Site dalSite = new LordaTor.CMS.DAL.Site();
+                if (dalSite.Exists(siteID))
                 {
                     if (!LordaTor.CMS.DAL.Site.CurrentSiteID.ContainsKey(Thread.CurrentThread.ManagedThreadId))
                     {
@@ -278,14 +278,14 @@ namespace LordaTor.CMS.BLL
                     {
                         // The desktop variants write to the site's HTML server. The WAP variants
                         // write to its WAP HTML server.
-                        LordaTor.FileServer.BLL.VirtualIO io = new LordaTor.FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, siteBLL.GetHtmlServerID(siteID));
+                        LordaTor.FileServer.BLL.VirtualIO io = new LordaTor.FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, dalSite.GetHtmlServerID(siteID));
                         io.WriteString("previewindextemplate.shtml", false, parserResult.ToString());
 
                         LordaTor.CMS.DAL.Site.CurrentSiteID.Remove(Thread.CurrentThread.ManagedThreadId);
                         LordaTor.CMS.DAL.Site.CurrentHomePath.Remove(Thread.CurrentThread.ManagedThreadId);
                         LordaTor.CMS.DAL.Site.CurrentIsWapPage.Remove(Thread.CurrentThread.ManagedThreadId);
 
-                        message = siteBLL.GetUrl(siteID) + "previewindextemplate.shtml";
+                        message = dalSite.GetUrl(siteID) + "previewindextemplate.shtml";
                         return true;
                     }
                     // The parser reported failure. message and allMessage keep whatever
@@ -321,11 +321,11 @@ namespace LordaTor.CMS.BLL
         {
             try
             {
-                LordaTor.CMS.DAL.Channel channelBLL = new LordaTor.CMS.DAL.Channel();
-                if (channelBLL.Exists(siteID, channelID))
+                LordaTor.CMS.DAL.Channel dalChannel = new LordaTor.CMS.DAL.Channel();
+                if (dalChannel.Exists(siteID, channelID))
                 {
                     string homePath = null;
-                    string rootPath = channelBLL.GetRootPath(siteID, channelID);
+                    string rootPath = dalChannel.GetRootPath(siteID, channelID);
                     // Same depth rule as the WAP channel preview. For example, "/a/b/" gives
                     // "../../".
                     int length = rootPath.Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries).Length;
@@ -346,7 +346,7 @@ namespace LordaTor.CMS.BLL
                         LordaTor.CMS.DAL.Site.CurrentIsWapPage[Thread.CurrentThread.ManagedThreadId] = false;
                     }
 
-                    LordaTor.CMS.DAL.Site siteBLL = new LordaTor.CMS.DAL.Site();
+                    LordaTor.CMS.DAL.Site dalSite = new LordaTor.CMS.DAL.Site();
                     StringBuilder parserResult = null;
 
                     // The random suffix keeps repeated previews of one channel from writing to the
@@ -358,11 +358,11 @@ namespace LordaTor.CMS.BLL
                     // link resolve to the site root.
                     if (LordaTor.BSDevelop.BLL.Action.PreviewStaticPage(ref message, ref allMessage, ref parserResult, physicalBinPath, code, homePath, "", homePath, "", applicationUrl, "", "", "", previewTemplateName, ".shtml"))
                     {
-                        string path = channelBLL.GetRootPath(siteID, channelID);
+                        string path = dalChannel.GetRootPath(siteID, channelID);
                         // For example, "/news/sports/" becomes "preview/news/sports/". A root path
                         // without '/' throws here and ends in the catch.
                         path = "preview" + path.Substring(path.IndexOf('/'));
-                        LordaTor.FileServer.BLL.VirtualIO io = new LordaTor.FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, siteBLL.GetHtmlServerID(siteID));
+                        LordaTor.FileServer.BLL.VirtualIO io = new LordaTor.FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, dalSite.GetHtmlServerID(siteID));
                         if (!io.ExistsDirectory(path))
                         {
                             io.CreateDirectory(path);
@@ -373,7 +373,7 @@ namespace LordaTor.CMS.BLL
                         LordaTor.CMS.DAL.Site.CurrentHomePath.Remove(Thread.CurrentThread.ManagedThreadId);
                         LordaTor.CMS.DAL.Site.CurrentIsWapPage.Remove(Thread.CurrentThread.ManagedThreadId);
 
-                        message = siteBLL.GetUrl(siteID) + path + previewTemplateName + ".shtml";
+                        message = dalSite.GetUrl(siteID) + path + previewTemplateName + ".shtml";
                         return true;
                     }
                     return false;
@@ -405,8 +405,8 @@ namespace LordaTor.CMS.BLL
         {
             try
             {
-                LordaTor.CMSArticle.DAL.Article articleBLL = new LordaTor.CMSArticle.DAL.Article();
-                System.Data.DataRow articleData = articleBLL.GetSimpleRow(siteID, id);
+                LordaTor.CMSArticle.DAL.Article dalArticle = new LordaTor.CMSArticle.DAL.Article();
+                System.Data.DataRow articleData = dalArticle.GetSimpleRow(siteID, id);
                 if (articleData!=null)
                 {
                     if (!LordaTor.CMS.DAL.Site.CurrentSiteID.ContainsKey(Thread.CurrentThread.ManagedThreadId))
@@ -430,8 +430,8 @@ namespace LordaTor.CMS.BLL
                     //更新时间没用，因为可能修改以前发布的文章
                     DateTime? createDate = Convert.ToDateTime(articleData["CreateDate"]);
 
-                    LordaTor.CMS.DAL.Site siteBLL = new LordaTor.CMS.DAL.Site();
-                    LordaTor.CMS.DAL.Channel channelBLL = new LordaTor.CMS.DAL.Channel();
+                    LordaTor.CMS.DAL.Site dalSite = new LordaTor.CMS.DAL.Site();
+                    LordaTor.CMS.DAL.Channel dalChannel = new LordaTor.CMS.DAL.Channel();
 
                     // For example, an article with id 42 created at 9:05:07 gives
                     // "3template_957_42_<random>". The time fields are not padded.
@@ -441,7 +441,7 @@ namespace LordaTor.CMS.BLL
                     string homePath = "../../";
                     if (LordaTor.BSDevelop.BLL.Action.PreviewStaticPage(ref message, ref allMessage, ref parserResult, physicalBinPath, code, homePath, "", homePath, "", applicationUrl, "", "", "", previewTemplateName, ".shtml"))
                     {
-                        LordaTor.FileServer.BLL.VirtualIO io = new LordaTor.FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, siteBLL.GetHtmlServerID(siteID));
+                        LordaTor.FileServer.BLL.VirtualIO io = new LordaTor.FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, dalSite.GetHtmlServerID(siteID));
                         //判断是否存在该申请目录
                         if (!io.ExistsDirectory("preview/" + nowTime.Month + "-" + nowTime.Day + "/"))
                         {
@@ -455,7 +455,7 @@ namespace LordaTor.CMS.BLL
                         LordaTor.CMS.DAL.Site.CurrentHomePath.Remove(Thread.CurrentThread.ManagedThreadId);
                         LordaTor.CMS.DAL.Site.CurrentIsWapPage.Remove(Thread.CurrentThread.ManagedThreadId);
 
-                        message = siteBLL.GetUrl(siteID) + "preview/" + nowTime.Month + "-" + nowTime.Day + "/" + previewTemplateName + ".shtml";
+                        message = dalSite.GetUrl(siteID) + "preview/" + nowTime.Month + "-" + nowTime.Day + "/" + previewTemplateName + ".shtml";
                         return true;
                     }
                     return false;
@@ -488,8 +488,8 @@ namespace LordaTor.CMS.BLL
         {
             try
             {
-                LordaTor.CMS.DAL.Site siteBLL = new LordaTor.CMS.DAL.Site();
-                if (siteBLL.Exists(siteID))
+                LordaTor.CMS.DAL.Site dalSite = new LordaTor.CMS.DAL.Site();
+                if (dalSite.Exists(siteID))
                 {
                     if (!LordaTor.CMS.DAL.Site.CurrentSiteID.ContainsKey(Thread.CurrentThread.ManagedThreadId))
                     {
@@ -509,14 +509,14 @@ namespace LordaTor.CMS.BLL
                     {
                         // The WAP HTML server is used here. The desktop PreviewIndex writes a file
                         // of the same name to the normal HTML server, so the two do not collide.
-                        LordaTor.FileServer.BLL.VirtualIO io = new LordaTor.FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, siteBLL.GetWapHtmlServerID(siteID));
+                        LordaTor.FileServer.BLL.VirtualIO io = new LordaTor.FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, dalSite.GetWapHtmlServerID(siteID));
                         io.WriteString("previewindextemplate.shtml", false, parserResult.ToString());
 
                         LordaTor.CMS.DAL.Site.CurrentSiteID.Remove(Thread.CurrentThread.ManagedThreadId);
                         LordaTor.CMS.DAL.Site.CurrentHomePath.Remove(Thread.CurrentThread.ManagedThreadId);
                         LordaTor.CMS.DAL.Site.CurrentIsWapPage.Remove(Thread.CurrentThread.ManagedThreadId);
 
-                        message = siteBLL.GetWapUrl(siteID) + "previewindextemplate.shtml";
+                        message = dalSite.GetWapUrl(siteID) + "previewindextemplate.shtml";
                         return true;
                     }
                     return false;

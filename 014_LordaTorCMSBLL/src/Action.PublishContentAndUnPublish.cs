@@ -22,9 +22,9 @@ namespace LordaTor.CMS.BLL
             string fileContent = null, fileName = null, templatePath = null;
             DateTime? createDate;
             DataRow dr = null;
-            LordaTor.CMS.DAL.Site siteBLL = new LordaTor.CMS.DAL.Site();
-            LordaTor.CMS.DAL.Channel channelBLL = new LordaTor.CMS.DAL.Channel();
-            LordaTor.CMSArticle.DAL.Article articleBLL = new LordaTor.CMSArticle.DAL.Article();
+            LordaTor.CMS.DAL.Site dalSite = new LordaTor.CMS.DAL.Site();
+            LordaTor.CMS.DAL.Channel dalChannel = new LordaTor.CMS.DAL.Channel();
+            LordaTor.CMSArticle.DAL.Article dalArticle = new LordaTor.CMSArticle.DAL.Article();
             if (StaticPage.IsPublishing)
             {
                 message = "当前服务器正处于发布状态,暂时不允许相关操作,请稍后再试";
@@ -55,15 +55,15 @@ namespace LordaTor.CMS.BLL
                 
                 // All requested articles are marked as published before any file is written, so an
                 // exception partway through leaves some marked articles without pages.
-                articleBLL.UpdateIsPublished(siteID, ids, true);
-                int modeValue = siteBLL.GetMode(siteID);
-                string naturalLanguageValue = siteBLL.GetNaturalLanguage(siteID);
-                LordaTor.FileServer.BLL.VirtualIO htmlVirtualIO = new LordaTor.FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, siteBLL.GetHtmlServerID(siteID));
-                LordaTor.FileServer.BLL.VirtualIO wapHtmlVirtualIO = new LordaTor.FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, siteBLL.GetWapHtmlServerID(siteID));
+                dalArticle.UpdateIsPublished(siteID, ids, true);
+                int modeValue = dalSite.GetMode(siteID);
+                string naturalLanguageValue = dalSite.GetNaturalLanguage(siteID);
+                LordaTor.FileServer.BLL.VirtualIO htmlVirtualIO = new LordaTor.FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, dalSite.GetHtmlServerID(siteID));
+                LordaTor.FileServer.BLL.VirtualIO wapHtmlVirtualIO = new LordaTor.FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, dalSite.GetWapHtmlServerID(siteID));
                 for (int i = 0; i < ids.Length; i++)
                 {
                     articleID = ids[i];
-                    dr = articleBLL.GetSimpleRow(siteID, articleID);
+                    dr = dalArticle.GetSimpleRow(siteID, articleID);
                     // Missing rows are skipped, and so are rows with a Url, so those articles get
                     // no static page.
                     if (dr == null || !string.IsNullOrEmpty(dr["Url"].ToString()))
@@ -83,7 +83,7 @@ namespace LordaTor.CMS.BLL
                         // The WAP flag is switched before each generation pass, so template code
                         // reading it on this thread renders the matching variant.
                         LordaTor.CMS.DAL.Site.CurrentIsWapPage[Thread.CurrentThread.ManagedThreadId] = false;
-                        templatePath = channelBLL.GetContentTemplatePath(siteID, channelID);
+                        templatePath = dalChannel.GetContentTemplatePath(siteID, channelID);
                         // The page key joins hour, minute and second without padding, so an
                         // article with ID 42 created at 09:05:07 gets the key "3_957_42";
                         // unpublishing rebuilds the same key to find the files.
@@ -107,7 +107,7 @@ namespace LordaTor.CMS.BLL
                     {
                         articlePageCount = 0;
                         LordaTor.CMS.DAL.Site.CurrentIsWapPage[Thread.CurrentThread.ManagedThreadId] = true;
-                        templatePath = channelBLL.GetWapContentTemplatePath(siteID, channelID);
+                        templatePath = dalChannel.GetWapContentTemplatePath(siteID, channelID);
                         fileContent = LordaTor.CMS.Template.Article.GenerateStaticPage(ref fileName, ref articlePageCount, applicationUrl, "3_" + createDate.Value.Hour + createDate.Value.Minute + createDate.Value.Second + "_" + articleID, templatePath, naturalLanguageValue, siteID, channelID, articleID, 1).ToString();
                         if (!wapHtmlVirtualIO.ExistsDirectory(createDate.Value.Year + "/" + createDate.Value.Month + "-" + createDate.Value.Day + "/"))
                         {
@@ -153,8 +153,8 @@ namespace LordaTor.CMS.BLL
             }
             try
             {
-                LordaTor.CMSQuote.DAL.Quote quoteBLL = new LordaTor.CMSQuote.DAL.Quote();
-                quoteBLL.UpdateIsPublished(siteID, id, true);
+                LordaTor.CMSQuote.DAL.Quote dalQuote = new LordaTor.CMSQuote.DAL.Quote();
+                dalQuote.UpdateIsPublished(siteID, id, true);
                 message = "发布成功";
                 return true;
             }
@@ -182,8 +182,8 @@ namespace LordaTor.CMS.BLL
                 {
                     return true;
                 }
-                LordaTor.CMSQuote.DAL.Quote quoteBLL = new LordaTor.CMSQuote.DAL.Quote();
-                quoteBLL.UpdateIsPublished(siteID, ids, true);
+                LordaTor.CMSQuote.DAL.Quote dalQuote = new LordaTor.CMSQuote.DAL.Quote();
+                dalQuote.UpdateIsPublished(siteID, ids, true);
                 message = "发布成功";
                 return true;
             }
@@ -211,8 +211,8 @@ namespace LordaTor.CMS.BLL
             }
             try
             {
-                LordaTor.CMS.DAL.Site siteBLL = new LordaTor.CMS.DAL.Site();
-                DataTable siteDt = siteBLL.GetTop();
+                LordaTor.CMS.DAL.Site dalSite = new LordaTor.CMS.DAL.Site();
+                DataTable siteDt = dalSite.GetTop();
                 if (siteDt != null)
                 {
                     int siteID = 0, channelID = 0, articleID = 0, articlePageCount = 0;
@@ -221,9 +221,9 @@ namespace LordaTor.CMS.BLL
                     DataTable articleDt = null;
                     LordaTor.FileServer.BLL.VirtualIO htmlVirtualIO = null;
                     LordaTor.FileServer.BLL.VirtualIO wapHtmlVirtualIO = null;
-                    LordaTor.CMS.DAL.Channel channelBLL = new LordaTor.CMS.DAL.Channel();
-                    LordaTor.CMSArticle.DAL.Article articleBLL = new LordaTor.CMSArticle.DAL.Article();
-                    LordaTor.CMSQuote.DAL.Quote quoteBLL = new LordaTor.CMSQuote.DAL.Quote();
+                    LordaTor.CMS.DAL.Channel dalChannel = new LordaTor.CMS.DAL.Channel();
+                    LordaTor.CMSArticle.DAL.Article dalArticle = new LordaTor.CMSArticle.DAL.Article();
+                    LordaTor.CMSQuote.DAL.Quote dalQuote = new LordaTor.CMSQuote.DAL.Quote();
                     for (int i = 0; i < siteDt.Rows.Count; i++)
                     {
                         siteID = System.Convert.ToInt32(siteDt.Rows[i]["ID"]);
@@ -240,13 +240,13 @@ namespace LordaTor.CMS.BLL
                         {
                             // Quote flags are cleared even if the article query below returns
                             // null.
-                            quoteBLL.UpdateIsPublishedBySiteID(siteID, false);
+                            dalQuote.UpdateIsPublishedBySiteID(siteID, false);
                             // Articles are read before their published flag is cleared, so the
                             // list still contains the pages that have to be deleted.
-                            articleDt = articleBLL.GetTop(siteID, false, true, true);
+                            articleDt = dalArticle.GetTop(siteID, false, true, true);
                             if (articleDt != null)
                             {
-                                articleBLL.UpdateIsPublishedBySiteID(siteID, false);
+                                dalArticle.UpdateIsPublishedBySiteID(siteID, false);
                                 for (int j = 0; j < articleDt.Rows.Count; j++)
                                 {
                                     articleID = System.Convert.ToInt32(articleDt.Rows[j]["ID"]);
@@ -279,7 +279,7 @@ namespace LordaTor.CMS.BLL
                         }
                         // Channels are looked up by the site row's ID again, which is the same
                         // value as siteID.
-                        channelDt = channelBLL.GetTop(System.Convert.ToInt32(siteDt.Rows[i]["ID"]));
+                        channelDt = dalChannel.GetTop(System.Convert.ToInt32(siteDt.Rows[i]["ID"]));
                         if (channelDt != null)
                         {
                             for (int j = 0; j < channelDt.Rows.Count; j++)
