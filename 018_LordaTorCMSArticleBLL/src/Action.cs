@@ -165,8 +165,8 @@ namespace LordaTor.CMSArticle.BLL
                     message = @"编辑姓名不能超过50个字符";
                     return false;
                 }
-                CMSArticle.DAL.Article bllArticle = new CMSArticle.DAL.Article();
-                if (bllArticle.Exists(siteID, channelID, title))
+                CMSArticle.DAL.Article dalArticle = new CMSArticle.DAL.Article();
+                if (dalArticle.Exists(siteID, channelID, title))
                 {
                     message = @"标题 " + title + @" 已存在";
                     return false;
@@ -181,19 +181,19 @@ namespace LordaTor.CMSArticle.BLL
                 var mode = 0;
                 string virtualIODir = null;
                 string rootPath = null;
-                var bllSite = new CMS.DAL.Site();
+                var dalSite = new CMS.DAL.Site();
                 if ((ms != null && ms.Count > 0) || (!string.IsNullOrEmpty(url) && !url.StartsWith("{$site") && !url.StartsWith("{$file")) || (!string.IsNullOrEmpty(wapUrl) && !wapUrl.StartsWith("{$site") && !wapUrl.StartsWith("{$file")))
                 {
-                    var bllServer = new FileServer.DAL.Server();
-                    siteIDs = bllSite.GetIDs(siteID);
+                    var dalServer = new FileServer.DAL.Server();
+                    siteIDs = dalSite.GetIDs(siteID);
                     siteUrls = new string[siteIDs.Length];
                     siteWapUrls = new string[siteIDs.Length];
                     dts = new DataTable[siteIDs.Length];
                     for (var i = 0; i < siteIDs.Length; i++)
                     {
-                        siteUrls[i] = bllSite.GetUrl(siteIDs[i]);
-                        siteWapUrls[i] = bllSite.GetWapUrl(siteIDs[i]);
-                        dts[i] = bllServer.GetTop(siteIDs[i], 0);
+                        siteUrls[i] = dalSite.GetUrl(siteIDs[i]);
+                        siteWapUrls[i] = dalSite.GetWapUrl(siteIDs[i]);
+                        dts[i] = dalServer.GetTop(siteIDs[i], 0);
                     }
                 }
                 if (!string.IsNullOrEmpty(url) && !url.StartsWith("{$site") && !url.StartsWith("{$file"))
@@ -302,7 +302,7 @@ namespace LordaTor.CMSArticle.BLL
                     Stream stream = null;
                     string url2 = null;
                     string lowerUrl2 = null;
-                    int imageServerID = bllSite.GetImageServerID(siteID);
+                    int imageServerID = dalSite.GetImageServerID(siteID);
                     var bllIO = new FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, imageServerID);
                     if (ms[0].Index > 0)
                     {
@@ -417,9 +417,9 @@ namespace LordaTor.CMSArticle.BLL
                     }
                     content = sb.ToString();
                 }
-                var bllChannel = new CMS.DAL.Channel();
-                bool channelIsCheck = bllChannel.GetIsCheck(siteID, channelID);
-                bllArticle.Add(siteID, channelID, title, titleStyle, isImage, isMedia, isOther, content, url, wapUrl, createDate, updateDate, source, author, summary, imageUrl, tags, seoTitle, seoKeywords, seoDescription, int.MaxValue, false, !channelIsCheck, !channelIsCheck, false, null, createAccountID, createAccountName, createAccountID, createAccountName);
+                var dalChannel = new CMS.DAL.Channel();
+                bool channelIsCheck = dalChannel.GetIsCheck(siteID, channelID);
+                dalArticle.Add(siteID, channelID, title, titleStyle, isImage, isMedia, isOther, content, url, wapUrl, createDate, updateDate, source, author, summary, imageUrl, tags, seoTitle, seoKeywords, seoDescription, int.MaxValue, false, !channelIsCheck, !channelIsCheck, false, null, createAccountID, createAccountName, createAccountID, createAccountName);
                 if (channelIsCheck)
                 {
                     message = "创建成功,已转到审核站,处于待审核状态";
@@ -454,24 +454,24 @@ namespace LordaTor.CMSArticle.BLL
             {
                 lock (_setArticleTopNumberLock)
                 {
-                    var bllConnotationBase = new CMSArticle.DAL.Article();
-                    var topNumber = bllConnotationBase.GetTopNumber(siteID, id);
+                    var dalArticle = new CMSArticle.DAL.Article();
+                    var topNumber = dalArticle.GetTopNumber(siteID, id);
                     if (topNumber == int.MaxValue)
                     {
-                        var channelID = bllConnotationBase.GetChannelID(siteID, id);
-                        if (bllConnotationBase.ExistsTopNumber(siteID, channelID, 2000000000))
+                        var channelID = dalArticle.GetChannelID(siteID, id);
+                        if (dalArticle.ExistsTopNumber(siteID, channelID, 2000000000))
                         {
-                            var maxTopNumber = bllConnotationBase.GetMaxTopNumber(siteID, channelID, 2000000000);
+                            var maxTopNumber = dalArticle.GetMaxTopNumber(siteID, channelID, 2000000000);
                             if (maxTopNumber == 2000000000)
                             {
                                 message = "站点置顶序号已满,不能再添加置顶";
                                 return false;
                             }
-                            bllConnotationBase.UpdateTopNumber(siteID, id, maxTopNumber + 1);
+                            dalArticle.UpdateTopNumber(siteID, id, maxTopNumber + 1);
                         }
                         else
                         {
-                            bllConnotationBase.UpdateTopNumber(siteID, id, 1);
+                            dalArticle.UpdateTopNumber(siteID, id, 1);
                         }
                     }
                 }
@@ -501,16 +501,16 @@ namespace LordaTor.CMSArticle.BLL
             {
                 try
                 {
-                    var bllArticle = new CMSArticle.DAL.Article(transactionID);
-                    var topNumber = bllArticle.GetTopNumber(siteID, id);
+                    var dalArticle = new CMSArticle.DAL.Article(transactionID);
+                    var topNumber = dalArticle.GetTopNumber(siteID, id);
                     if (topNumber <= 2000000000)
                     {
-                        var channelID = bllArticle.GetChannelID(siteID, id);
+                        var channelID = dalArticle.GetChannelID(siteID, id);
                         CMSArticle.DAL.Utilty.BeginTransaction(siteID, transactionID);//事务开始
-                        bllArticle.UpdateTopNumber(siteID, id, int.MaxValue);
-                        if (bllArticle.ExistsTopNumber(siteID, channelID, 2000000000))
+                        dalArticle.UpdateTopNumber(siteID, id, int.MaxValue);
+                        if (dalArticle.ExistsTopNumber(siteID, channelID, 2000000000))
                         {
-                            bllArticle.DecTopNumber(siteID, channelID, topNumber + 1, bllArticle.GetMaxTopNumber(siteID, channelID, 2000000000));
+                            dalArticle.DecTopNumber(siteID, channelID, topNumber + 1, dalArticle.GetMaxTopNumber(siteID, channelID, 2000000000));
                         }
                         CMSArticle.DAL.Utilty.CommitTransaction(siteID, transactionID);//事务提交
                     }
@@ -546,19 +546,19 @@ namespace LordaTor.CMSArticle.BLL
             {
                 try
                 {
-                    var bllArticle = new CMSArticle.DAL.Article(transactionID);
+                    var dalArticle = new CMSArticle.DAL.Article(transactionID);
                     CMSArticle.DAL.Utilty.BeginTransaction(siteID, transactionID);//事务开始
                     for (var i = 0; i < ids.Length; i++)
                     {
                         var id = ids[i];
-                        var topNumber = bllArticle.GetTopNumber(siteID, id);
+                        var topNumber = dalArticle.GetTopNumber(siteID, id);
                         if (topNumber <= 2000000000)
                         {
-                            var channelID = bllArticle.GetChannelID(siteID, id);
-                            bllArticle.UpdateTopNumber(siteID, id, int.MaxValue);
-                            if (bllArticle.ExistsTopNumber(siteID, channelID, 2000000000))
+                            var channelID = dalArticle.GetChannelID(siteID, id);
+                            dalArticle.UpdateTopNumber(siteID, id, int.MaxValue);
+                            if (dalArticle.ExistsTopNumber(siteID, channelID, 2000000000))
                             {
-                                bllArticle.DecTopNumber(siteID, channelID, topNumber + 1, bllArticle.GetMaxTopNumber(siteID, channelID, 2000000000));
+                                dalArticle.DecTopNumber(siteID, channelID, topNumber + 1, dalArticle.GetMaxTopNumber(siteID, channelID, 2000000000));
                             }
                         }
                     }
@@ -590,22 +590,22 @@ namespace LordaTor.CMSArticle.BLL
             {
                 try
                 {
-                    var bllArticle = new CMSArticle.DAL.Article(transactionID);
-                    var topNumber = bllArticle.GetTopNumber(siteID, id);
+                    var dalArticle = new CMSArticle.DAL.Article(transactionID);
+                    var topNumber = dalArticle.GetTopNumber(siteID, id);
                     if (topNumber <= 2000000000)
                     {
-                        var channelID = bllArticle.GetChannelID(siteID, id);
-                        if (bllArticle.ExistsTopNumber(siteID, channelID, 2000000000))
+                        var channelID = dalArticle.GetChannelID(siteID, id);
+                        if (dalArticle.ExistsTopNumber(siteID, channelID, 2000000000))
                         {
-                            var maxTopNumber = bllArticle.GetMaxTopNumber(siteID, channelID, 2000000000);
+                            var maxTopNumber = dalArticle.GetMaxTopNumber(siteID, channelID, 2000000000);
                             if (topNumber == maxTopNumber)
                             {
                                 message = @"已经到达最后面";
                                 return false;
                             }
                             CMSArticle.DAL.Utilty.BeginTransaction(siteID, transactionID);//事务开始
-                            bllArticle.DecTopNumber(siteID, bllArticle.GetID(siteID, channelID, topNumber + 1));
-                            bllArticle.IncTopNumber(siteID, id);
+                            dalArticle.DecTopNumber(siteID, dalArticle.GetID(siteID, channelID, topNumber + 1));
+                            dalArticle.IncTopNumber(siteID, id);
                             CMSArticle.DAL.Utilty.CommitTransaction(siteID, transactionID);//事务提交
                         }
                     }
@@ -637,8 +637,8 @@ namespace LordaTor.CMSArticle.BLL
             {
                 try
                 {
-                    var bllArticle = new CMSArticle.DAL.Article(transactionID);
-                    var topNumber = bllArticle.GetTopNumber(siteID, id);
+                    var dalArticle = new CMSArticle.DAL.Article(transactionID);
+                    var topNumber = dalArticle.GetTopNumber(siteID, id);
                     if (topNumber == 1)
                     {
                         message = @"已经到达最前面";
@@ -647,9 +647,9 @@ namespace LordaTor.CMSArticle.BLL
                     if (topNumber <= 2000000000)
                     {
                         CMSArticle.DAL.Utilty.BeginTransaction(siteID, transactionID);//事务开始
-                        var channelID = bllArticle.GetChannelID(siteID, id);
-                        bllArticle.IncTopNumber(siteID, bllArticle.GetID(siteID, channelID, topNumber - 1));
-                        bllArticle.DecTopNumber(siteID, id);
+                        var channelID = dalArticle.GetChannelID(siteID, id);
+                        dalArticle.IncTopNumber(siteID, dalArticle.GetID(siteID, channelID, topNumber - 1));
+                        dalArticle.DecTopNumber(siteID, id);
                         CMSArticle.DAL.Utilty.CommitTransaction(siteID, transactionID);//事务提交
                     }
                     message = @"操作成功";
@@ -818,11 +818,11 @@ namespace LordaTor.CMSArticle.BLL
                     message = @"编辑姓名不能超过50个字符";
                     return false;
                 }
-                var bllArticle = new CMSArticle.DAL.Article();
-                var bllQuote = new Quote();
-                var dr = bllArticle.GetSimpleRow(siteID, id);
+                var dalArticle = new CMSArticle.DAL.Article();
+                var dalQuote = new Quote();
+                var dr = dalArticle.GetSimpleRow(siteID, id);
                 var channelID = System.Convert.ToInt32(dr["ChannelID"]);
-                if (title != dr["Title"].ToString() && bllArticle.Exists(siteID, channelID, title))
+                if (title != dr["Title"].ToString() && dalArticle.Exists(siteID, channelID, title))
                 {
                     message = @"标题 " + title + @" 已存在";
                     return false;
@@ -836,19 +836,19 @@ namespace LordaTor.CMSArticle.BLL
                 var mode = 0;
                 string virtualIODir = null;
                 string rootPath = null;
-                var bllSite = new CMS.DAL.Site();
-                var siteIDs = bllSite.GetIDs(siteID);
+                var dalSite = new CMS.DAL.Site();
+                var siteIDs = dalSite.GetIDs(siteID);
                 if ((ms != null && ms.Count > 0) || (!string.IsNullOrEmpty(url) && !url.StartsWith("{$site") && !url.StartsWith("{$file")) || (!string.IsNullOrEmpty(wapUrl) && !wapUrl.StartsWith("{$site") && !wapUrl.StartsWith("{$file")))
                 {
-                    var bllServer = new FileServer.DAL.Server();
+                    var dalServer = new FileServer.DAL.Server();
                     siteUrls = new string[siteIDs.Length];
                     siteWapUrls = new string[siteIDs.Length];
                     dts = new DataTable[siteIDs.Length];
                     for (var i = 0; i < siteIDs.Length; i++)
                     {
-                        siteUrls[i] = bllSite.GetUrl(siteIDs[i]);
-                        siteWapUrls[i] = bllSite.GetWapUrl(siteIDs[i]);
-                        dts[i] = bllServer.GetTop(siteIDs[i], 0);
+                        siteUrls[i] = dalSite.GetUrl(siteIDs[i]);
+                        siteWapUrls[i] = dalSite.GetWapUrl(siteIDs[i]);
+                        dts[i] = dalServer.GetTop(siteIDs[i], 0);
                     }
                 }
                 if (!string.IsNullOrEmpty(url) && !url.StartsWith("{$site") && !url.StartsWith("{$file"))
@@ -957,7 +957,7 @@ namespace LordaTor.CMSArticle.BLL
                     Stream stream = null;
                     string url2 = null;
                     string lowerUrl2 = null;
-                    int imageServerID = bllSite.GetImageServerID(siteID);
+                    int imageServerID = dalSite.GetImageServerID(siteID);
                     var bllIO = new FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, imageServerID);
                     if (ms[0].Index > 0)
                     {
@@ -1072,12 +1072,12 @@ namespace LordaTor.CMSArticle.BLL
                     }
                     content = sb.ToString();
                 }
-                var bllChannel = new CMS.DAL.Channel();
+                var dalChannel = new CMS.DAL.Channel();
                 if (!string.IsNullOrEmpty(url) && string.IsNullOrEmpty(dr["Url"].ToString()))//非外链转外链
                 {
                     CMS.BLL.Action.UnPublishArticle(ref message, physicalApplicationPath, siteID, id);
                 }
-                bool channelIsCheck = bllChannel.GetIsCheck(siteID, channelID);
+                bool channelIsCheck = dalChannel.GetIsCheck(siteID, channelID);
                 bool articleIsPassed = Convert.ToBool(dr["IsPassed"]);
                 bool articleIsDeleted = Convert.ToBool(dr["IsDeleted"]);
                 if (channelIsCheck || !articleIsPassed)
@@ -1086,24 +1086,24 @@ namespace LordaTor.CMSArticle.BLL
                     {
                         if (articleIsDeleted)
                         {
-                            bllArticle.Update(siteID, id, title, titleStyle, isImage, isMedia, isOther, content, url, wapUrl, updateDate, source, author, summary, imageUrl, tags, seoTitle, seoKeywords, seoDescription, false, false, false, updateAccountID, updateAccountName);
+                            dalArticle.Update(siteID, id, title, titleStyle, isImage, isMedia, isOther, content, url, wapUrl, updateDate, source, author, summary, imageUrl, tags, seoTitle, seoKeywords, seoDescription, false, false, false, updateAccountID, updateAccountName);
                             message = "保存成功";
                         }
                         else
                         {
-                            bllArticle.Update(siteID, id, title, titleStyle, isImage, isMedia, isOther, content, url, wapUrl, updateDate, source, author, summary, imageUrl, tags, seoTitle, seoKeywords, seoDescription, false, false, false, updateAccountID, updateAccountName);
+                            dalArticle.Update(siteID, id, title, titleStyle, isImage, isMedia, isOther, content, url, wapUrl, updateDate, source, author, summary, imageUrl, tags, seoTitle, seoKeywords, seoDescription, false, false, false, updateAccountID, updateAccountName);
                             message = "保存成功,已转到审核站,处于待审核状态";
                         }
                     }
                     else
                     {
-                        bllArticle.Update(siteID, id, title, titleStyle, isImage, isMedia, isOther, content, url, wapUrl, updateDate, source, author, summary, imageUrl, tags, seoTitle, seoKeywords, seoDescription, true, false, false, updateAccountID, updateAccountName);
+                        dalArticle.Update(siteID, id, title, titleStyle, isImage, isMedia, isOther, content, url, wapUrl, updateDate, source, author, summary, imageUrl, tags, seoTitle, seoKeywords, seoDescription, true, false, false, updateAccountID, updateAccountName);
                         message = "保存成功";
                     }
                 }
                 else//无需审核
                 {
-                    bllArticle.Update(siteID, id, title, titleStyle, isImage, isMedia, isOther, content, url, wapUrl, updateDate, source, author, summary, imageUrl, tags, seoTitle, seoKeywords, seoDescription, true, true, false, updateAccountID, updateAccountName);
+                    dalArticle.Update(siteID, id, title, titleStyle, isImage, isMedia, isOther, content, url, wapUrl, updateDate, source, author, summary, imageUrl, tags, seoTitle, seoKeywords, seoDescription, true, true, false, updateAccountID, updateAccountName);
                     message = "保存成功";
                 }
 
@@ -1132,7 +1132,7 @@ namespace LordaTor.CMSArticle.BLL
                 bool tisPassed;
                 for (var i = 0; i < siteIDs.Length; i++)
                 {
-                    dtQuote = bllQuote.GetTop(siteIDs[i], @"{$site" + siteID + @"}" + tcreateDate.Value.Year + @"/" + tcreateDate.Value.Month + @"-" + tcreateDate.Value.Day + @"/3_" + tcreateDate.Value.Hour + tcreateDate.Value.Minute + tcreateDate.Value.Second + @"_" + id + @".shtml");
+                    dtQuote = dalQuote.GetTop(siteIDs[i], @"{$site" + siteID + @"}" + tcreateDate.Value.Year + @"/" + tcreateDate.Value.Month + @"-" + tcreateDate.Value.Day + @"/3_" + tcreateDate.Value.Hour + tcreateDate.Value.Minute + tcreateDate.Value.Second + @"_" + id + @".shtml");
                     if (dtQuote != null)
                     {
                         for (var j = 0; j < dtQuote.Rows.Count; j++)
@@ -1168,7 +1168,7 @@ namespace LordaTor.CMSArticle.BLL
                             ttags = tags;
                             tisChecked = Convert.ToBool(dtQuote.Rows[j]["IsChecked"]);
                             tisPassed = Convert.ToBool(dtQuote.Rows[j]["IsPassed"]);
-                            if (bllChannel.GetIsCheck(siteIDs[i], System.Convert.ToInt32(dtQuote.Rows[j]["ChannelID"])))
+                            if (dalChannel.GetIsCheck(siteIDs[i], System.Convert.ToInt32(dtQuote.Rows[j]["ChannelID"])))
                             {
                                 if (tisPassed)
                                 {
@@ -1181,7 +1181,7 @@ namespace LordaTor.CMSArticle.BLL
                                     tisPassed = false;
                                 }
                             }
-                            bllQuote.Update(siteIDs[i], tid, ttitle, ttitleStyle, tisImage, tisMedia, tisOther, turl, twapUrl, tupdateDate, tsource, tauthor, tsummary, timageUrl, ttags, tisChecked, tisPassed, tisDeleted, taccountID, taccountName);
+                            dalQuote.Update(siteIDs[i], tid, ttitle, ttitleStyle, tisImage, tisMedia, tisOther, turl, twapUrl, tupdateDate, tsource, tauthor, tsummary, timageUrl, ttags, tisChecked, tisPassed, tisDeleted, taccountID, taccountName);
                         }
                     }
                 }
@@ -1210,26 +1210,26 @@ namespace LordaTor.CMSArticle.BLL
             var transactionID = Random.Next(1, int.MaxValue);
             try
             {
-                var bllArticle = new CMSArticle.DAL.Article(transactionID);
-                var oldChannelID = bllArticle.GetChannelID(siteID, id);
+                var dalArticle = new CMSArticle.DAL.Article(transactionID);
+                var oldChannelID = dalArticle.GetChannelID(siteID, id);
                 CMSArticle.DAL.Utilty.BeginTransaction(siteID, transactionID);//事务开始
                 if (oldChannelID != channelID)
                 {
                     lock (_setArticleTopNumberLock)
                     {
                         //转移之前清除原有的置顶
-                        var topNumber = bllArticle.GetTopNumber(siteID, id);
+                        var topNumber = dalArticle.GetTopNumber(siteID, id);
                         if (topNumber <= 2000000000)
                         {
-                            bllArticle.UpdateTopNumber(siteID, id, int.MaxValue);
-                            if (bllArticle.ExistsTopNumber(siteID, oldChannelID, 2000000000))
+                            dalArticle.UpdateTopNumber(siteID, id, int.MaxValue);
+                            if (dalArticle.ExistsTopNumber(siteID, oldChannelID, 2000000000))
                             {
-                                bllArticle.DecTopNumber(siteID, oldChannelID, topNumber + 1, bllArticle.GetMaxTopNumber(siteID, oldChannelID, 2000000000));
+                                dalArticle.DecTopNumber(siteID, oldChannelID, topNumber + 1, dalArticle.GetMaxTopNumber(siteID, oldChannelID, 2000000000));
                             }
                         }
                     }
                 }
-                bllArticle.Update(siteID, id, channelID);
+                dalArticle.Update(siteID, id, channelID);
                 CMSArticle.DAL.Utilty.CommitTransaction(siteID, transactionID);//事务提交
                 message = @"操作成功";
                 return true;
@@ -1257,30 +1257,30 @@ namespace LordaTor.CMSArticle.BLL
                     message = @"请先选择要移动的文章";
                     return false;
                 }
-                var bllArticle = new CMSArticle.DAL.Article(transactionID);
+                var dalArticle = new CMSArticle.DAL.Article(transactionID);
                 CMSArticle.DAL.Utilty.BeginTransaction(siteID, transactionID);//事务开始
                 for (var i = 0; i < ids.Length; i++)
                 {
                     int id = ids[i];
-                    int oldChannelID = bllArticle.GetChannelID(siteID, id);
+                    int oldChannelID = dalArticle.GetChannelID(siteID, id);
                     if (oldChannelID != channelID)
                     {
                         lock (_setArticleTopNumberLock)
                         {
                             //转移之前清除原有的置顶
-                            int topNumber = bllArticle.GetTopNumber(siteID, id);
+                            int topNumber = dalArticle.GetTopNumber(siteID, id);
                             if (topNumber <= 2000000000)
                             {
-                                bllArticle.UpdateTopNumber(siteID, id, int.MaxValue);
-                                if (bllArticle.ExistsTopNumber(siteID, oldChannelID, 2000000000))
+                                dalArticle.UpdateTopNumber(siteID, id, int.MaxValue);
+                                if (dalArticle.ExistsTopNumber(siteID, oldChannelID, 2000000000))
                                 {
-                                    bllArticle.DecTopNumber(siteID, oldChannelID, topNumber + 1, bllArticle.GetMaxTopNumber(siteID, oldChannelID, 2000000000));
+                                    dalArticle.DecTopNumber(siteID, oldChannelID, topNumber + 1, dalArticle.GetMaxTopNumber(siteID, oldChannelID, 2000000000));
                                 }
                             }
                         }
                     }
                 }
-                bllArticle.Update(siteID, ids, channelID);
+                dalArticle.Update(siteID, ids, channelID);
                 CMSArticle.DAL.Utilty.CommitTransaction(siteID, transactionID);//事务提交
                 message = @"操作成功";
                 return true;
@@ -1306,11 +1306,11 @@ namespace LordaTor.CMSArticle.BLL
             }
             try
             {
-                var bllChannel = new CMS.DAL.Channel();
-                var bllArticle = new CMSArticle.DAL.Article();
-                var bllQuote = new Quote();
-                var dr = bllArticle.GetSimpleRow(siteID, id);
-                if (bllQuote.Exists(toSiteID, toChannelID, dr["Title"].ToString()))
+                var dalChannel = new CMS.DAL.Channel();
+                var dalArticle = new CMSArticle.DAL.Article();
+                var dalQuote = new Quote();
+                var dr = dalArticle.GetSimpleRow(siteID, id);
+                if (dalQuote.Exists(toSiteID, toChannelID, dr["Title"].ToString()))
                 {
                     message = @"标题 " + dr["Title"] + @" 已存在";
                     return false;
@@ -1323,8 +1323,8 @@ namespace LordaTor.CMSArticle.BLL
                     url = @"{$site" + siteID + @"}" + createDate.Value.Year + @"/" + createDate.Value.Month + @"-" + createDate.Value.Day + @"/3_" + createDate.Value.Hour + createDate.Value.Minute + createDate.Value.Second + @"_" + id + @".shtml";
                     wapUrl = url;
                 }
-                var isCheck = !bllChannel.GetIsCheck(toSiteID, toChannelID);
-                bllQuote.Add(toSiteID, toChannelID, dr["Title"].ToString(), dr["TitleStyle"].ToString(), Convert.ToBool(dr["IsImage"]), Convert.ToBool(dr["IsMedia"]), Convert.ToBool(dr["IsOther"]), url, wapUrl, new DateTime(System.DateTime.Now), new DateTime(System.DateTime.Now), dr["Source"].ToString(), dr["Author"].ToString(), dr["Summary"].ToString(), dr["ImageUrl"].ToString(), dr["Tags"].ToString(), int.MaxValue, false, isCheck, isCheck, false, null, createAccountID, createAccountName, createAccountID, createAccountName);
+                var isCheck = !dalChannel.GetIsCheck(toSiteID, toChannelID);
+                dalQuote.Add(toSiteID, toChannelID, dr["Title"].ToString(), dr["TitleStyle"].ToString(), Convert.ToBool(dr["IsImage"]), Convert.ToBool(dr["IsMedia"]), Convert.ToBool(dr["IsOther"]), url, wapUrl, new DateTime(System.DateTime.Now), new DateTime(System.DateTime.Now), dr["Source"].ToString(), dr["Author"].ToString(), dr["Summary"].ToString(), dr["ImageUrl"].ToString(), dr["Tags"].ToString(), int.MaxValue, false, isCheck, isCheck, false, null, createAccountID, createAccountName, createAccountID, createAccountName);
                 message = @"操作成功";
                 return true;
             }
@@ -1349,9 +1349,9 @@ namespace LordaTor.CMSArticle.BLL
                     message = @"请先选择要引用的对象";
                     return false;
                 }
-                var bllChannel = new CMS.DAL.Channel();
-                var bllArticle = new CMSArticle.DAL.Article();
-                var bllQuote = new Quote();
+                var dalChannel = new CMS.DAL.Channel();
+                var dalArticle = new CMSArticle.DAL.Article();
+                var dalQuote = new Quote();
                 DataRow dr = null;
                 string url = null;
                 string wapUrl = null;
@@ -1359,8 +1359,8 @@ namespace LordaTor.CMSArticle.BLL
                 int i;
                 for (i = 0; i < ids.Length; i++)
                 {
-                    dr = bllArticle.GetSimpleRow(siteID, ids[i]);
-                    if (bllQuote.Exists(toSiteID, toChannelID, dr["Title"].ToString()))
+                    dr = dalArticle.GetSimpleRow(siteID, ids[i]);
+                    if (dalQuote.Exists(toSiteID, toChannelID, dr["Title"].ToString()))
                     {
                         if (string.IsNullOrEmpty(message))
                         {
@@ -1380,8 +1380,8 @@ namespace LordaTor.CMSArticle.BLL
                         url = @"{$site" + siteID + @"}" + createDate.Value.Year + @"/" + createDate.Value.Month + @"-" + createDate.Value.Day + @"/3_" + createDate.Value.Hour + createDate.Value.Minute + createDate.Value.Second + @"_" + ids[i] + @".shtml";
                         wapUrl = url;
                     }
-                    var isCheck = !bllChannel.GetIsCheck(toSiteID, toChannelID);
-                    bllQuote.Add(toSiteID, toChannelID, dr["Title"].ToString(), dr["TitleStyle"].ToString(), Convert.ToBool(dr["IsImage"]), Convert.ToBool(dr["IsMedia"]), Convert.ToBool(dr["IsOther"]), url, wapUrl, new DateTime(System.DateTime.Now), new DateTime(System.DateTime.Now), dr["Source"].ToString(), dr["Author"].ToString(), dr["Summary"].ToString(), dr["ImageUrl"].ToString(), dr["Tags"].ToString(), int.MaxValue, false, isCheck, isCheck, false, null, createAccountID, createAccountName, createAccountID, createAccountName);
+                    var isCheck = !dalChannel.GetIsCheck(toSiteID, toChannelID);
+                    dalQuote.Add(toSiteID, toChannelID, dr["Title"].ToString(), dr["TitleStyle"].ToString(), Convert.ToBool(dr["IsImage"]), Convert.ToBool(dr["IsMedia"]), Convert.ToBool(dr["IsOther"]), url, wapUrl, new DateTime(System.DateTime.Now), new DateTime(System.DateTime.Now), dr["Source"].ToString(), dr["Author"].ToString(), dr["Summary"].ToString(), dr["ImageUrl"].ToString(), dr["Tags"].ToString(), int.MaxValue, false, isCheck, isCheck, false, null, createAccountID, createAccountName, createAccountID, createAccountName);
                 }
                 if (string.IsNullOrEmpty(message))
                 {
@@ -1410,9 +1410,9 @@ namespace LordaTor.CMSArticle.BLL
             }
             try
             {
-                var bllArticle = new CMSArticle.DAL.Article();
-                bllArticle.UpdateIsChecked(siteID, id, true);
-                bllArticle.UpdateIsPassed(siteID, id, true, null);
+                var dalArticle = new CMSArticle.DAL.Article();
+                dalArticle.UpdateIsChecked(siteID, id, true);
+                dalArticle.UpdateIsPassed(siteID, id, true, null);
                 message = @"操作成功";
                 return true;
             }
@@ -1437,9 +1437,9 @@ namespace LordaTor.CMSArticle.BLL
                     message = @"请先选择要审核的文章";
                     return false;
                 }
-                var bllArticle = new CMSArticle.DAL.Article();
-                bllArticle.UpdateIsChecked(siteID, ids, true);
-                bllArticle.UpdateIsPassed(siteID, ids, true, null);
+                var dalArticle = new CMSArticle.DAL.Article();
+                dalArticle.UpdateIsChecked(siteID, ids, true);
+                dalArticle.UpdateIsPassed(siteID, ids, true, null);
                 message = @"操作成功";
                 return true;
             }
@@ -1458,9 +1458,9 @@ namespace LordaTor.CMSArticle.BLL
         {
             try
             {
-                var bllArticle = new CMSArticle.DAL.Article();
-                bllArticle.UpdateIsChecked(siteID, id, true);
-                bllArticle.UpdateIsPassed(siteID, id, false, noPassedReason);
+                var dalArticle = new CMSArticle.DAL.Article();
+                dalArticle.UpdateIsChecked(siteID, id, true);
+                dalArticle.UpdateIsPassed(siteID, id, false, noPassedReason);
                 message = @"操作成功";
                 return true;
             }
@@ -1480,9 +1480,9 @@ namespace LordaTor.CMSArticle.BLL
                     message = @"请先选择要退稿的文章";
                     return false;
                 }
-                var bllArticle = new CMSArticle.DAL.Article();
-                bllArticle.UpdateIsChecked(siteID, ids, true);
-                bllArticle.UpdateIsPassed(siteID, ids, false, noPassedReason);
+                var dalArticle = new CMSArticle.DAL.Article();
+                dalArticle.UpdateIsChecked(siteID, ids, true);
+                dalArticle.UpdateIsPassed(siteID, ids, false, noPassedReason);
                 message = @"操作成功";
                 return true;
             }
@@ -1501,8 +1501,8 @@ namespace LordaTor.CMSArticle.BLL
         {
             try
             {
-                var bllArticle = new CMSArticle.DAL.Article();
-                bllArticle.UpdateIsChecked(siteID, id, false);
+                var dalArticle = new CMSArticle.DAL.Article();
+                dalArticle.UpdateIsChecked(siteID, id, false);
                 message = @"操作成功";
                 return true;
             }
@@ -1522,8 +1522,8 @@ namespace LordaTor.CMSArticle.BLL
                     message = @"请先选择要提交的文章";
                     return false;
                 }
-                var bllArticle = new CMSArticle.DAL.Article();
-                bllArticle.UpdateIsChecked(siteID, ids, false);
+                var dalArticle = new CMSArticle.DAL.Article();
+                dalArticle.UpdateIsChecked(siteID, ids, false);
                 message = @"操作成功";
                 return true;
             }
@@ -1547,10 +1547,10 @@ namespace LordaTor.CMSArticle.BLL
             }
             try
             {
-                var bllArticle = new CMSArticle.DAL.Article();
+                var dalArticle = new CMSArticle.DAL.Article();
                 if (CancelArticleTopNumber(ref message, siteID, id))
                 {
-                    bllArticle.UpdateIsDeleted(siteID, id, true);
+                    dalArticle.UpdateIsDeleted(siteID, id, true);
                     message = @"删除成功";
                     return true;
                 }
@@ -1577,10 +1577,10 @@ namespace LordaTor.CMSArticle.BLL
                     message = @"请先选择要放入回收站的文章";
                     return false;
                 }
-                var bllArticle = new CMSArticle.DAL.Article();
+                var dalArticle = new CMSArticle.DAL.Article();
                 if (CancelArticleTopNumber(ref message, siteID, ids))
                 {
-                    bllArticle.UpdateIsDeleted(siteID, ids, true);
+                    dalArticle.UpdateIsDeleted(siteID, ids, true);
                     message = @"删除成功";
                     return true;
                 }
@@ -1606,8 +1606,8 @@ namespace LordaTor.CMSArticle.BLL
             }
             try
             {
-                var bllArticle = new CMSArticle.DAL.Article();
-                bllArticle.UpdateIsDeleted(siteID, id, false);
+                var dalArticle = new CMSArticle.DAL.Article();
+                dalArticle.UpdateIsDeleted(siteID, id, false);
                 message = @"操作成功";
                 return true;
             }
@@ -1632,8 +1632,8 @@ namespace LordaTor.CMSArticle.BLL
                     message = @"请先选择要还原的文章";
                     return false;
                 }
-                var bllArticle = new CMSArticle.DAL.Article();
-                bllArticle.UpdateIsDeleted(siteID, ids, false);
+                var dalArticle = new CMSArticle.DAL.Article();
+                dalArticle.UpdateIsDeleted(siteID, ids, false);
                 message = @"操作成功";
                 return true;
             }
@@ -1652,10 +1652,10 @@ namespace LordaTor.CMSArticle.BLL
         {
             try
             {
-                var bllArticle = new CMSArticle.DAL.Article();
+                var dalArticle = new CMSArticle.DAL.Article();
                 if (CancelArticleTopNumber(ref message, siteID, id))
                 {
-                    bllArticle.Delete(siteID, id);
+                    dalArticle.Delete(siteID, id);
                     message = @"删除成功";
                     return true;
                 }
@@ -1677,10 +1677,10 @@ namespace LordaTor.CMSArticle.BLL
                     message = @"请先选择要删除的文章";
                     return false;
                 }
-                var bllArticle = new CMSArticle.DAL.Article();
+                var dalArticle = new CMSArticle.DAL.Article();
                 if (CancelArticleTopNumber(ref message, siteID, ids))
                 {
-                    bllArticle.Delete(siteID, ids);
+                    dalArticle.Delete(siteID, ids);
                     message = @"删除成功";
                     return true;
                 }
