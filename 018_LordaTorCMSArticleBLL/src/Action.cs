@@ -178,8 +178,8 @@ namespace LordaTor.CMSArticle.BLL
                 string[] siteUrls = null;
                 string[] siteWapUrls = null;
                 DataTable[] dts = null;
-                var mode = 0;
-                string virtualIODir = null;
+                var serverType = 0;
+                string serverUrl = null;
                 string rootPath = null;
                 var dalSite = new CMS.DAL.Site();
                 if ((ms != null && ms.Count > 0) || (!string.IsNullOrEmpty(url) && !url.StartsWith("{$site") && !url.StartsWith("{$file")) || (!string.IsNullOrEmpty(wapUrl) && !wapUrl.StartsWith("{$site") && !wapUrl.StartsWith("{$file")))
@@ -203,8 +203,8 @@ namespace LordaTor.CMSArticle.BLL
                     {
                         for (var j = dts[i].Rows.Count - 1; j > -1; j--)
                         {
-                            mode = System.Convert.ToInt32(dts[i].Rows[j]["Type"]);
-                            if (mode == 1)
+                            serverType = System.Convert.ToInt32(dts[i].Rows[j]["Type"]);
+                            if (serverType == (int)FileServer.DAL.SiteTypes.Url)
                             {
                                 if (url.StartsWith(siteUrls[i]) && (siteWapUrls[i].Length <= siteUrls[i].Length || !url.StartsWith(siteWapUrls[i])))
                                 {
@@ -213,7 +213,7 @@ namespace LordaTor.CMSArticle.BLL
                                     break;
                                 }
                             }
-                            else if (mode == 2)
+                            else if (serverType == (int)FileServer.DAL.SiteTypes.WapUrl)
                             {
                                 if (url.StartsWith(siteWapUrls[i]) && (siteUrls[i].Length <= siteWapUrls[i].Length || !url.StartsWith(siteUrls[i])))
                                 {
@@ -222,7 +222,7 @@ namespace LordaTor.CMSArticle.BLL
                                     break;
                                 }
                             }
-                            else if (System.Convert.ToInt32(dts[i].Rows[j]["Mode"]) == 2)
+                            else if (System.Convert.ToInt32(dts[i].Rows[j]["Mode"]) == (int)FileServer.Enum.ServerMode.RelativeSiteRoot)
                             {
                                 rootPath = dts[i].Rows[j]["RootPath"].ToString();
                                 if (url.StartsWith(siteUrls[i] + rootPath))
@@ -234,10 +234,10 @@ namespace LordaTor.CMSArticle.BLL
                             }
                             else
                             {
-                                virtualIODir = dts[i].Rows[j]["Url"].ToString();
-                                if (url.StartsWith(virtualIODir))
+                                serverUrl = dts[i].Rows[j]["Url"].ToString();
+                                if (url.StartsWith(serverUrl))
                                 {
-                                    url = @"{$file" + siteIDs[i] + @"-" + dts[i].Rows[j]["ID"] + @"}" + url.Substring(virtualIODir.Length);
+                                    url = @"{$file" + siteIDs[i] + @"-" + dts[i].Rows[j]["ID"] + @"}" + url.Substring(serverUrl.Length);
                                     replaced = true;
                                     break;
                                 }
@@ -252,8 +252,8 @@ namespace LordaTor.CMSArticle.BLL
                     {
                         for (var j = dts[i].Rows.Count - 1; j > -1; j--)
                         {
-                            mode = System.Convert.ToInt32(dts[i].Rows[j]["Type"]);
-                            if (mode == 1)
+                            serverType = System.Convert.ToInt32(dts[i].Rows[j]["Type"]);
+                            if (serverType == (int)FileServer.DAL.SiteTypes.Url)
                             {
                                 if (wapUrl.StartsWith(siteUrls[i]) && (siteWapUrls[i].Length <= siteUrls[i].Length || !wapUrl.StartsWith(siteWapUrls[i])))
                                 {
@@ -262,7 +262,7 @@ namespace LordaTor.CMSArticle.BLL
                                     break;
                                 }
                             }
-                            else if (mode == 2)
+                            else if (serverType == (int)FileServer.DAL.SiteTypes.WapUrl)
                             {
                                 if (wapUrl.StartsWith(siteWapUrls[i]) && (siteUrls[i].Length <= siteWapUrls[i].Length || !wapUrl.StartsWith(siteUrls[i])))
                                 {
@@ -271,7 +271,7 @@ namespace LordaTor.CMSArticle.BLL
                                     break;
                                 }
                             }
-                            else if (System.Convert.ToInt32(dts[i].Rows[j]["Mode"]) == 2)
+                            else if (System.Convert.ToInt32(dts[i].Rows[j]["Mode"]) == (int)FileServer.Enum.ServerMode.RelativeSiteRoot)
                             {
                                 rootPath = dts[i].Rows[j]["RootPath"].ToString();
                                 if (wapUrl.StartsWith(siteUrls[i] + rootPath))
@@ -283,10 +283,10 @@ namespace LordaTor.CMSArticle.BLL
                             }
                             else
                             {
-                                virtualIODir = dts[i].Rows[j]["Url"].ToString();
-                                if (wapUrl.StartsWith(virtualIODir))
+                                serverUrl = dts[i].Rows[j]["Url"].ToString();
+                                if (wapUrl.StartsWith(serverUrl))
                                 {
-                                    wapUrl = @"{$file" + siteIDs[i] + @"-" + dts[i].Rows[j]["ID"] + @"}" + wapUrl.Substring(virtualIODir.Length);
+                                    wapUrl = @"{$file" + siteIDs[i] + @"-" + dts[i].Rows[j]["ID"] + @"}" + wapUrl.Substring(serverUrl.Length);
                                     replaced = true;
                                     break;
                                 }
@@ -348,8 +348,8 @@ namespace LordaTor.CMSArticle.BLL
                             {
                                 for (var k = dts[j].Rows.Count - 1; k > -1; k--)
                                 {
-                                    mode = System.Convert.ToInt32(dts[j].Rows[k]["Type"]);
-                                    if (mode == 1)
+                                    serverType = System.Convert.ToInt32(dts[j].Rows[k]["Type"]);
+                                    if (serverType == (int)FileServer.DAL.SiteTypes.Url)
                                     {
                                         if (url2.StartsWith(siteUrls[j]) && (siteWapUrls[j].Length <= siteUrls[j].Length || !url2.StartsWith(siteWapUrls[j])))
                                         {
@@ -358,7 +358,7 @@ namespace LordaTor.CMSArticle.BLL
                                             break;
                                         }
                                     }
-                                    else if (mode == 2)
+                                    else if (serverType == (int)FileServer.DAL.SiteTypes.WapUrl)
                                     {
                                         if (url2.StartsWith(siteWapUrls[j]) && (siteUrls[j].Length <= siteWapUrls[j].Length || !url2.StartsWith(siteUrls[j])))
                                         {
@@ -367,7 +367,7 @@ namespace LordaTor.CMSArticle.BLL
                                             break;
                                         }
                                     }
-                                    else if (System.Convert.ToInt32(dts[j].Rows[k]["Mode"]) == 2)
+                                    else if (System.Convert.ToInt32(dts[j].Rows[k]["Mode"]) == (int)FileServer.Enum.ServerMode.RelativeSiteRoot)
                                     {
                                         rootPath = dts[j].Rows[k]["RootPath"].ToString();
                                         if (url2.StartsWith(siteUrls[j] + rootPath))
@@ -379,10 +379,10 @@ namespace LordaTor.CMSArticle.BLL
                                     }
                                     else
                                     {
-                                        virtualIODir = dts[j].Rows[k]["Url"].ToString();
-                                        if (url2.StartsWith(virtualIODir))
+                                        serverUrl = dts[j].Rows[k]["Url"].ToString();
+                                        if (url2.StartsWith(serverUrl))
                                         {
-                                            url2 = @"{$file" + siteIDs[j] + @"-" + dts[j].Rows[k]["ID"] + @"}" + url2.Substring(virtualIODir.Length);
+                                            url2 = @"{$file" + siteIDs[j] + @"-" + dts[j].Rows[k]["ID"] + @"}" + url2.Substring(serverUrl.Length);
                                             replaced = true;
                                             break;
                                         }
@@ -833,8 +833,8 @@ namespace LordaTor.CMSArticle.BLL
                 string[] siteUrls = null;
                 string[] siteWapUrls = null;
                 DataTable[] dts = null;
-                var mode = 0;
-                string virtualIODir = null;
+                var serverType = 0;
+                string serverUrl = null;
                 string rootPath = null;
                 var dalSite = new CMS.DAL.Site();
                 var siteIDs = dalSite.GetIDs(siteID);
@@ -858,8 +858,8 @@ namespace LordaTor.CMSArticle.BLL
                     {
                         for (var j = dts[i].Rows.Count - 1; j > -1; j--)
                         {
-                            mode = System.Convert.ToInt32(dts[i].Rows[j]["Type"]);
-                            if (mode == 1)
+                            serverType = System.Convert.ToInt32(dts[i].Rows[j]["Type"]);
+                            if (serverType == (int)FileServer.DAL.SiteTypes.Url)
                             {
                                 if (url.StartsWith(siteUrls[i]) && (siteWapUrls[i].Length <= siteUrls[i].Length || !url.StartsWith(siteWapUrls[i])))
                                 {
@@ -868,7 +868,7 @@ namespace LordaTor.CMSArticle.BLL
                                     break;
                                 }
                             }
-                            else if (mode == 2)
+                            else if (serverType == (int)FileServer.DAL.SiteTypes.WapUrl)
                             {
                                 if (url.StartsWith(siteWapUrls[i]) && (siteUrls[i].Length <= siteWapUrls[i].Length || !url.StartsWith(siteUrls[i])))
                                 {
@@ -877,7 +877,7 @@ namespace LordaTor.CMSArticle.BLL
                                     break;
                                 }
                             }
-                            else if (System.Convert.ToInt32(dts[i].Rows[j]["Mode"]) == 2)
+                            else if (System.Convert.ToInt32(dts[i].Rows[j]["Mode"]) == (int)FileServer.Enum.ServerMode.RelativeSiteRoot)
                             {
                                 rootPath = dts[i].Rows[j]["RootPath"].ToString();
                                 if (url.StartsWith(siteUrls[i] + rootPath))
@@ -889,10 +889,10 @@ namespace LordaTor.CMSArticle.BLL
                             }
                             else
                             {
-                                virtualIODir = dts[i].Rows[j]["Url"].ToString();
-                                if (url.StartsWith(virtualIODir))
+                                serverUrl = dts[i].Rows[j]["Url"].ToString();
+                                if (url.StartsWith(serverUrl))
                                 {
-                                    url = @"{$file" + siteIDs[i] + @"-" + dts[i].Rows[j]["ID"] + @"}" + url.Substring(virtualIODir.Length);
+                                    url = @"{$file" + siteIDs[i] + @"-" + dts[i].Rows[j]["ID"] + @"}" + url.Substring(serverUrl.Length);
                                     replaced = true;
                                     break;
                                 }
@@ -907,8 +907,8 @@ namespace LordaTor.CMSArticle.BLL
                     {
                         for (var j = dts[i].Rows.Count - 1; j > -1; j--)
                         {
-                            mode = System.Convert.ToInt32(dts[i].Rows[j]["Type"]);
-                            if (mode == 1)
+                            serverType = System.Convert.ToInt32(dts[i].Rows[j]["Type"]);
+                            if (serverType == (int)FileServer.DAL.SiteTypes.Url)
                             {
                                 if (wapUrl.StartsWith(siteUrls[i]) && (siteWapUrls[i].Length <= siteUrls[i].Length || !wapUrl.StartsWith(siteWapUrls[i])))
                                 {
@@ -917,7 +917,7 @@ namespace LordaTor.CMSArticle.BLL
                                     break;
                                 }
                             }
-                            else if (mode == 2)
+                            else if (serverType == (int)FileServer.DAL.SiteTypes.WapUrl)
                             {
                                 if (wapUrl.StartsWith(siteWapUrls[i]) && (siteUrls[i].Length <= siteWapUrls[i].Length || !wapUrl.StartsWith(siteUrls[i])))
                                 {
@@ -926,7 +926,7 @@ namespace LordaTor.CMSArticle.BLL
                                     break;
                                 }
                             }
-                            else if (System.Convert.ToInt32(dts[i].Rows[j]["Mode"]) == 2)
+                            else if (System.Convert.ToInt32(dts[i].Rows[j]["Mode"]) == (int)FileServer.Enum.ServerMode.RelativeSiteRoot)
                             {
                                 rootPath = dts[i].Rows[j]["RootPath"].ToString();
                                 if (wapUrl.StartsWith(siteUrls[i] + rootPath))
@@ -938,10 +938,10 @@ namespace LordaTor.CMSArticle.BLL
                             }
                             else
                             {
-                                virtualIODir = dts[i].Rows[j]["Url"].ToString();
-                                if (wapUrl.StartsWith(virtualIODir))
+                                serverUrl = dts[i].Rows[j]["Url"].ToString();
+                                if (wapUrl.StartsWith(serverUrl))
                                 {
-                                    wapUrl = @"{$file" + siteIDs[i] + @"-" + dts[i].Rows[j]["ID"] + @"}" + wapUrl.Substring(virtualIODir.Length);
+                                    wapUrl = @"{$file" + siteIDs[i] + @"-" + dts[i].Rows[j]["ID"] + @"}" + wapUrl.Substring(serverUrl.Length);
                                     replaced = true;
                                     break;
                                 }
@@ -1003,8 +1003,8 @@ namespace LordaTor.CMSArticle.BLL
                             {
                                 for (var k = dts[j].Rows.Count - 1; k > -1; k--)
                                 {
-                                    mode = System.Convert.ToInt32(dts[j].Rows[k]["Type"]);
-                                    if (mode == 1)
+                                    serverType = System.Convert.ToInt32(dts[j].Rows[k]["Type"]);
+                                    if (serverType == (int)FileServer.DAL.SiteTypes.Url)
                                     {
                                         if (url2.StartsWith(siteUrls[j]) && (siteWapUrls[j].Length <= siteUrls[j].Length || !url2.StartsWith(siteWapUrls[j])))
                                         {
@@ -1013,7 +1013,7 @@ namespace LordaTor.CMSArticle.BLL
                                             break;
                                         }
                                     }
-                                    else if (mode == 2)
+                                    else if (serverType == (int)FileServer.DAL.SiteTypes.WapUrl)
                                     {
                                         if (url2.StartsWith(siteWapUrls[j]) && (siteUrls[j].Length <= siteWapUrls[j].Length || !url2.StartsWith(siteUrls[j])))
                                         {
@@ -1022,7 +1022,7 @@ namespace LordaTor.CMSArticle.BLL
                                             break;
                                         }
                                     }
-                                    else if (System.Convert.ToInt32(dts[j].Rows[k]["Mode"]) == 2)
+                                    else if (System.Convert.ToInt32(dts[j].Rows[k]["Mode"]) == (int)FileServer.Enum.ServerMode.RelativeSiteRoot)
                                     {
                                         rootPath = dts[j].Rows[k]["RootPath"].ToString();
                                         if (url2.StartsWith(siteUrls[j] + rootPath))
@@ -1034,10 +1034,10 @@ namespace LordaTor.CMSArticle.BLL
                                     }
                                     else
                                     {
-                                        virtualIODir = dts[j].Rows[k]["Url"].ToString();
-                                        if (url2.StartsWith(virtualIODir))
+                                        serverUrl = dts[j].Rows[k]["Url"].ToString();
+                                        if (url2.StartsWith(serverUrl))
                                         {
-                                            url2 = @"{$file" + siteIDs[j] + @"-" + dts[j].Rows[k]["ID"] + @"}" + url2.Substring(virtualIODir.Length);
+                                            url2 = @"{$file" + siteIDs[j] + @"-" + dts[j].Rows[k]["ID"] + @"}" + url2.Substring(serverUrl.Length);
                                             replaced = true;
                                             break;
                                         }

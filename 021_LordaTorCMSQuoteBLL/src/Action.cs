@@ -153,9 +153,9 @@ namespace LordaTor.CMSQuote.BLL
                 string[] urls = null;
                 string[] wapUrls = null;
                 DataTable[] dtFileServers = null;
-                int mode = 0;
+                int serverType = 0;
                 string rootPath = null;
-                string virPath = null;
+                string serverUrl = null;
                 // Site URLs and file-server tables are loaded only when at least one of url and
                 // wapUrl is still absolute. Because the two rewrite loops below depend on that,
                 // siteIDs is null only in cases where neither loop runs.
@@ -183,8 +183,8 @@ namespace LordaTor.CMSQuote.BLL
                         // GetTop returns changes which placeholder a URL receives.
                         for (int m = (dtFileServers[n].Rows.Count - 1); m > -1; m--)
                         {
-                            mode = System.Convert.ToInt32(dtFileServers[n].Rows[m]["Type"]);
-                            if (mode == 1)
+                            serverType = System.Convert.ToInt32(dtFileServers[n].Rows[m]["Type"]);
+                            if (serverType == (int)FileServer.DAL.SiteTypes.Url)
                             {
                                 if (url.StartsWith(urls[n]) && ((wapUrls[n].Length <= urls[n].Length) || (url.StartsWith(wapUrls[n]) == false)))
                                 {
@@ -192,7 +192,7 @@ namespace LordaTor.CMSQuote.BLL
                                     break;
                                 }
                             }
-                            else if (mode == 2)
+                            else if (serverType == (int)FileServer.DAL.SiteTypes.WapUrl)
                             {
                                 // This mirrors the type 1 rule for the WAP URL. A longer main-site
                                 // prefix that also matches takes precedence over this rule.
@@ -202,7 +202,7 @@ namespace LordaTor.CMSQuote.BLL
                                     break;
                                 }
                             }
-                            else if (System.Convert.ToInt32(dtFileServers[n].Rows[m]["Mode"]) == 2)
+                            else if (System.Convert.ToInt32(dtFileServers[n].Rows[m]["Mode"]) == (int)FileServer.Enum.ServerMode.RelativeSiteRoot)
                             {
                                 rootPath = dtFileServers[n].Rows[m]["RootPath"].ToString();
                                 if (url.StartsWith(urls[n] + rootPath))
@@ -214,9 +214,9 @@ namespace LordaTor.CMSQuote.BLL
                                     break;
                                 }
                             }
-                            else if (url.StartsWith(virPath = dtFileServers[n].Rows[m]["Url"].ToString()))
+                            else if (url.StartsWith(serverUrl = dtFileServers[n].Rows[m]["Url"].ToString()))
                             {
-                                url = "{$file" + siteIDs[n] + "-" + dtFileServers[n].Rows[m]["ID"].ToString() + "}" + url.Substring(virPath.Length);
+                                url = "{$file" + siteIDs[n] + "-" + dtFileServers[n].Rows[m]["ID"].ToString() + "}" + url.Substring(serverUrl.Length);
                                 break;
                             }
                         }
@@ -235,8 +235,8 @@ namespace LordaTor.CMSQuote.BLL
                     {
                         for (int m = (dtFileServers[n].Rows.Count - 1); m > -1; m--)
                         {
-                            mode = System.Convert.ToInt32(dtFileServers[n].Rows[m]["Type"]);
-                            if (mode == 1)
+                            serverType = System.Convert.ToInt32(dtFileServers[n].Rows[m]["Type"]);
+                            if (serverType == (int)FileServer.DAL.SiteTypes.Url)
                             {
                                 if (wapUrl.StartsWith(urls[n]) && ((wapUrls[n].Length <= urls[n].Length) || (wapUrl.StartsWith(wapUrls[n]) == false)))
                                 {
@@ -244,7 +244,7 @@ namespace LordaTor.CMSQuote.BLL
                                     break;
                                 }
                             }
-                            else if (mode == 2)
+                            else if (serverType == (int)FileServer.DAL.SiteTypes.WapUrl)
                             {
                                 if (wapUrl.StartsWith(wapUrls[n]) && ((urls[n].Length <= wapUrls[n].Length) || (wapUrl.StartsWith(urls[n]) == false)))
                                 {
@@ -252,7 +252,7 @@ namespace LordaTor.CMSQuote.BLL
                                     break;
                                 }
                             }
-                            else if (System.Convert.ToInt32(dtFileServers[n].Rows[m]["Mode"]) == 2)
+                            else if (System.Convert.ToInt32(dtFileServers[n].Rows[m]["Mode"]) == (int)FileServer.Enum.ServerMode.RelativeSiteRoot)
                             {
                                 rootPath = dtFileServers[n].Rows[m]["RootPath"].ToString();
                                 if (wapUrl.StartsWith(urls[n] + rootPath))
@@ -261,9 +261,9 @@ namespace LordaTor.CMSQuote.BLL
                                     break;
                                 }
                             }
-                            else if (wapUrl.StartsWith(virPath = dtFileServers[n].Rows[m]["Url"].ToString()))
+                            else if (wapUrl.StartsWith(serverUrl = dtFileServers[n].Rows[m]["Url"].ToString()))
                             {
-                                wapUrl = "{$file" + siteIDs[n] + "-" + dtFileServers[n].Rows[m]["ID"].ToString() + "}" + wapUrl.Substring(virPath.Length);
+                                wapUrl = "{$file" + siteIDs[n] + "-" + dtFileServers[n].Rows[m]["ID"].ToString() + "}" + wapUrl.Substring(serverUrl.Length);
                                 break;
                             }
                         }
@@ -691,9 +691,9 @@ namespace LordaTor.CMSQuote.BLL
                 string[] urls = null;
                 string[] wapUrls = null;
                 DataTable[] dtFileServers = null;
-                int mode = 0;
+                int serverType = 0;
                 string rootPath = null;
-                string virPath = null;
+                string serverUrl = null;
                 if (((url.StartsWith("{$site") == false) && (url.StartsWith("{$file") == false)) || ((wapUrl.StartsWith("{$site") == false) && (wapUrl.StartsWith("{$file") == false)))
                 {
                     CMS.DAL.Site dalSite = new CMS.DAL.Site();
@@ -715,8 +715,8 @@ namespace LordaTor.CMSQuote.BLL
                     {
                         for (int m = (dtFileServers[n].Rows.Count - 1); m > -1; m--)
                         {
-                            mode = System.Convert.ToInt32(dtFileServers[n].Rows[m]["Type"]);
-                            if (mode == 1)
+                            serverType = System.Convert.ToInt32(dtFileServers[n].Rows[m]["Type"]);
+                            if (serverType == (int)FileServer.DAL.SiteTypes.Url)
                             {
                                 if (url.StartsWith(urls[n]) && ((wapUrls[n].Length <= urls[n].Length) || (url.StartsWith(wapUrls[n]) == false)))
                                 {
@@ -724,7 +724,7 @@ namespace LordaTor.CMSQuote.BLL
                                     break;
                                 }
                             }
-                            else if (mode == 2)
+                            else if (serverType == (int)FileServer.DAL.SiteTypes.WapUrl)
                             {
                                 if (url.StartsWith(wapUrls[n]) && ((urls[n].Length <= wapUrls[n].Length) || (url.StartsWith(urls[n]) == false)))
                                 {
@@ -732,7 +732,7 @@ namespace LordaTor.CMSQuote.BLL
                                     break;
                                 }
                             }
-                            else if (System.Convert.ToInt32(dtFileServers[n].Rows[m]["Mode"]) == 2)
+                            else if (System.Convert.ToInt32(dtFileServers[n].Rows[m]["Mode"]) == (int)FileServer.Enum.ServerMode.RelativeSiteRoot)
                             {
                                 rootPath = dtFileServers[n].Rows[m]["RootPath"].ToString();
                                 if (url.StartsWith(urls[n] + rootPath))
@@ -741,9 +741,9 @@ namespace LordaTor.CMSQuote.BLL
                                     break;
                                 }
                             }
-                            else if (url.StartsWith(virPath = dtFileServers[n].Rows[m]["Url"].ToString()))
+                            else if (url.StartsWith(serverUrl = dtFileServers[n].Rows[m]["Url"].ToString()))
                             {
-                                url = "{$file" + siteIDs[n] + "-" + dtFileServers[n].Rows[m]["ID"].ToString() + "}" + url.Substring(virPath.Length);
+                                url = "{$file" + siteIDs[n] + "-" + dtFileServers[n].Rows[m]["ID"].ToString() + "}" + url.Substring(serverUrl.Length);
                                 break;
                             }
                         }
@@ -759,8 +759,8 @@ namespace LordaTor.CMSQuote.BLL
                     {
                         for (int m = (dtFileServers[n].Rows.Count - 1); m > -1; m--)
                         {
-                            mode = System.Convert.ToInt32(dtFileServers[n].Rows[m]["Type"]);
-                            if (mode == 1)
+                            serverType = System.Convert.ToInt32(dtFileServers[n].Rows[m]["Type"]);
+                            if (serverType == (int)FileServer.DAL.SiteTypes.Url)
                             {
                                 if (wapUrl.StartsWith(urls[n]) && ((wapUrls[n].Length <= urls[n].Length) || (wapUrl.StartsWith(wapUrls[n]) == false)))
                                 {
@@ -768,7 +768,7 @@ namespace LordaTor.CMSQuote.BLL
                                     break;
                                 }
                             }
-                            else if (mode == 2)
+                            else if (serverType == (int)FileServer.DAL.SiteTypes.WapUrl)
                             {
                                 if (wapUrl.StartsWith(wapUrls[n]) && ((urls[n].Length <= wapUrls[n].Length) || (wapUrl.StartsWith(urls[n]) == false)))
                                 {
@@ -776,7 +776,7 @@ namespace LordaTor.CMSQuote.BLL
                                     break;
                                 }
                             }
-                            else if (System.Convert.ToInt32(dtFileServers[n].Rows[m]["Mode"]) == 2)
+                            else if (System.Convert.ToInt32(dtFileServers[n].Rows[m]["Mode"]) == (int)FileServer.Enum.ServerMode.RelativeSiteRoot)
                             {
                                 rootPath = dtFileServers[n].Rows[m]["RootPath"].ToString();
                                 if (wapUrl.StartsWith(urls[n] + rootPath))
@@ -785,9 +785,9 @@ namespace LordaTor.CMSQuote.BLL
                                     break;
                                 }
                             }
-                            else if (wapUrl.StartsWith(virPath = dtFileServers[n].Rows[m]["Url"].ToString()))
+                            else if (wapUrl.StartsWith(serverUrl = dtFileServers[n].Rows[m]["Url"].ToString()))
                             {
-                                wapUrl = "{$file" + siteIDs[n] + "-" + dtFileServers[n].Rows[m]["ID"].ToString() + "}" + wapUrl.Substring(virPath.Length);
+                                wapUrl = "{$file" + siteIDs[n] + "-" + dtFileServers[n].Rows[m]["ID"].ToString() + "}" + wapUrl.Substring(serverUrl.Length);
                                 break;
                             }
                         }
