@@ -63,13 +63,11 @@ namespace LordaTor.CMS.BLL
 		{
 			DirectoryInfo di = new DirectoryInfo(physicalPath);
 			FileInfo[] fis = di.GetFiles();
-			DirectoryInfo[] dis = di.GetDirectories();
 
 			String templateClassPath = null;
 			String templateClassName = null;
 			
 			String templateClassNameSpace = null;
-			String templateClassectName = null;
 
 			Assembly assembly = null;
 			Type type = null;
@@ -94,7 +92,7 @@ namespace LordaTor.CMS.BLL
 			bool isSelectPaging = false;
 			bool isStringPaging = false;
 
-			String p = null;
+			String constructorArguments = null;
 			for(int i = 0; i < fis.Length; i++)
 			{
 				if(fis[i].Extension == ".esp")
@@ -107,7 +105,6 @@ namespace LordaTor.CMS.BLL
 					templateClassName = Text.ToLetters(fis[i].Name.Substring(0, fis[i].Name.LastIndexOf('.')));
 
 					templateClassNameSpace = CodeCompiler.TransFormSpace(templateClassPath);
-					templateClassectName = templateClassName;
 
 					// Each .esp must already have its own compiled DLL in the bin folder, named
 					// after the namespace path and class name, for example
@@ -115,7 +112,7 @@ namespace LordaTor.CMS.BLL
 					// throws and the whole generation stops. If the type name inside does not
 					// match, GetType returns null and the next line throws.
 					assembly = Assembly.LoadFrom(physicalBinPath + templateClassPath + "." + templateClassName + ".dll");
-					type = assembly.GetType(templateClassNameSpace + "." + templateClassectName);
+					type = assembly.GetType(templateClassNameSpace + "." + templateClassName);
 
 					// Which private instance fields the template declares decides which path
 					// arguments its constructor receives. Each flag below adds exactly one
@@ -284,7 +281,7 @@ namespace LordaTor.CMS.BLL
 					// keyword. It becomes a site page when it reads no channel id, id or keyword.
 					if(!isQueryStringID || isQueryStringKeyword)
 					{
-						p = null;
+						constructorArguments = null;
 
 						if(isSite)
 						{
@@ -292,7 +289,7 @@ namespace LordaTor.CMS.BLL
 							// isWap is a parameter. With no siteid in the query string the site
 							// root is "/". Otherwise siteid must parse as an int, or int.Parse
 							// throws at request time.
-							p = "System.Web.HttpContext.Current.Request.QueryString[\"siteid\"] == null ? \"/\" : (isWap ? LordaTor.CMS.BLL.Utility.GetSiteWapUrl(int.Parse(System.Web.HttpContext.Current.Request.QueryString[\"siteid\"].ToString())) : LordaTor.CMS.BLL.Utility.GetSiteUrl(int.Parse(System.Web.HttpContext.Current.Request.QueryString[\"siteid\"].ToString())))";
+							constructorArguments = "System.Web.HttpContext.Current.Request.QueryString[\"siteid\"] == null ? \"/\" : (isWap ? LordaTor.CMS.BLL.Utility.GetSiteWapUrl(int.Parse(System.Web.HttpContext.Current.Request.QueryString[\"siteid\"].ToString())) : LordaTor.CMS.BLL.Utility.GetSiteUrl(int.Parse(System.Web.HttpContext.Current.Request.QueryString[\"siteid\"].ToString())))";
 						}
 						// The arguments are always appended in this fixed order: site, physical
 						// site, virtual directory, physical virtual directory, application,
@@ -302,61 +299,61 @@ namespace LordaTor.CMS.BLL
 						// the wrong parameters.
 						if(isPhysicalSite)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "System.Web.HttpContext.Current.Request.QueryString[\"siteid\"] == null ? System.Web.HttpContext.Current.Server.MapPath(\"/\") : \"\"";
+							constructorArguments += "System.Web.HttpContext.Current.Request.QueryString[\"siteid\"] == null ? System.Web.HttpContext.Current.Server.MapPath(\"/\") : \"\"";
 						}
 						if(isVirtualDirectory)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "System.Web.HttpContext.Current.Request.ApplicationPath == \"/\" ? \"/\" : System.Web.HttpContext.Current.Request.ApplicationPath + \"/\"";
+							constructorArguments += "System.Web.HttpContext.Current.Request.ApplicationPath == \"/\" ? \"/\" : System.Web.HttpContext.Current.Request.ApplicationPath + \"/\"";
 						}
 						if(isPhysicalVirtualDirectory)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "System.Web.HttpContext.Current.Request.PhysicalApplicationPath";
+							constructorArguments += "System.Web.HttpContext.Current.Request.PhysicalApplicationPath";
 						}
 						if(isApplication)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "applicationPath";
+							constructorArguments += "applicationPath";
 						}
 						if(isPhysicalApplication)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
 							// An empty applicationPath gets a backslash added after MapPath, so
 							// the physical path ends with a separator in both branches.
-							p += "applicationPath == \"\" ? System.Web.HttpContext.Current.Server.MapPath(applicationPath) + \"\\\\\" : System.Web.HttpContext.Current.Server.MapPath(applicationPath)";
+							constructorArguments += "applicationPath == \"\" ? System.Web.HttpContext.Current.Server.MapPath(applicationPath) + \"\\\\\" : System.Web.HttpContext.Current.Server.MapPath(applicationPath)";
 						}
 						if(isDirectory)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "\"\"";
+							constructorArguments += "\"\"";
 						}
 						if(isPhysicalDirectory)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "System.Web.HttpContext.Current.Server.MapPath(\"\") + \"\\\\\"";
+							constructorArguments += "System.Web.HttpContext.Current.Server.MapPath(\"\") + \"\\\\\"";
 						}
 
 						activePageTemplateCount = activePageTemplateCount + 1;
@@ -365,7 +362,7 @@ namespace LordaTor.CMS.BLL
 						// ref across the whole recursive walk, so every name is unique inside one
 						// generated method. All cases of a C# switch share one scope, so a
 						// repeated local name would make the generated class fail to compile.
-						activePageCodeExecute.Append("        " + templateClassNameSpace + "." + templateClassectName + " esp" + activePageTemplateCount + " = new " + templateClassNameSpace + "." + templateClassectName + "(" + p + ");" + "\r\n");
+						activePageCodeExecute.Append("        " + templateClassNameSpace + "." + templateClassName + " esp" + activePageTemplateCount + " = new " + templateClassNameSpace + "." + templateClassName + "(" + constructorArguments + ");" + "\r\n");
 						if(type.GetMembers() != null)
 						{
 							if(isQueryStringLanguage)
@@ -411,75 +408,75 @@ namespace LordaTor.CMS.BLL
 
 					if(!isQueryStringID && !isQueryStringKeyword)
 					{
-						p = null;
+						constructorArguments = null;
 
 						if(isSite)
 						{
 							// Site and virtual directory paths for static channel pages come from
 							// CurrentHomePath, keyed by the managed thread id. So generation has
 							// to run on the thread that set that entry.
-							p = "LordaTor.CMS.DAL.Site.CurrentHomePath[System.Threading.Thread.CurrentThread.ManagedThreadId]";
+							constructorArguments = "LordaTor.CMS.DAL.Site.CurrentHomePath[System.Threading.Thread.CurrentThread.ManagedThreadId]";
 						}
 						if(isPhysicalSite)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "\"\"";
+							constructorArguments += "\"\"";
 						}
 						if(isVirtualDirectory)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "LordaTor.CMS.DAL.Site.CurrentHomePath[System.Threading.Thread.CurrentThread.ManagedThreadId]";
+							constructorArguments += "LordaTor.CMS.DAL.Site.CurrentHomePath[System.Threading.Thread.CurrentThread.ManagedThreadId]";
 						}
 						if(isPhysicalVirtualDirectory)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "\"\"";
+							constructorArguments += "\"\"";
 						}
 						if(isApplication)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "applicationPath";
+							constructorArguments += "applicationPath";
 						}
 						if(isPhysicalApplication)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "\"\"";
+							constructorArguments += "\"\"";
 						}
 						if(isDirectory)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "\"\"";
+							constructorArguments += "\"\"";
 						}
 						if(isPhysicalDirectory)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "\"\"";
+							constructorArguments += "\"\"";
 						}
 
 						channelPageTemplateCount = channelPageTemplateCount + 1;
 						channelPageCodeExecute.Append("        case \"" + path + fis[i].Name + "\":" + "\r\n");
-						channelPageCodeExecute.Append("        " + templateClassNameSpace + "." + templateClassectName + " esp" + channelPageTemplateCount + " = new " + templateClassNameSpace + "." + templateClassectName + "(" + p + ");" + "\r\n");
+						channelPageCodeExecute.Append("        " + templateClassNameSpace + "." + templateClassName + " esp" + channelPageTemplateCount + " = new " + templateClassNameSpace + "." + templateClassName + "(" + constructorArguments + ");" + "\r\n");
 						if(isQueryStringLanguage)
 						{
 							channelPageCodeExecute.Append("        esp" + channelPageTemplateCount + ".QueryStringlanguage = language;" + "\r\n");
@@ -548,74 +545,74 @@ namespace LordaTor.CMS.BLL
 
 					if(!isQueryStringKeyword)
 					{
-						p = null;
+						constructorArguments = null;
 
 						if(isSite)
 						{
 							// Article pages receive "../../" as their site and virtual-directory
 							// root, a relative prefix rather than an absolute path.
-							p = "\"../../\"";
+							constructorArguments = "\"../../\"";
 						}
 						if(isPhysicalSite)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "\"\"";
+							constructorArguments += "\"\"";
 						}
 						if(isVirtualDirectory)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "\"../../\"";
+							constructorArguments += "\"../../\"";
 						}
 						if(isPhysicalVirtualDirectory)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "\"\"";
+							constructorArguments += "\"\"";
 						}
 						if(isApplication)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "applicationPath";
+							constructorArguments += "applicationPath";
 						}
 						if(isPhysicalApplication)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "\"\"";
+							constructorArguments += "\"\"";
 						}
 						if(isDirectory)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "\"\"";
+							constructorArguments += "\"\"";
 						}
 						if(isPhysicalDirectory)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "\"\"";
+							constructorArguments += "\"\"";
 						}
 
 						articlePageTemplateCount = articlePageTemplateCount + 1;
 						articlePageCodeExecute.Append("        case \"" + path + fis[i].Name + "\":" + "\r\n");
-						articlePageCodeExecute.Append("        " + templateClassNameSpace + "." + templateClassectName + " esp" + articlePageTemplateCount + " = new " + templateClassNameSpace + "." + templateClassectName + "(" + p + ");" + "\r\n");
+						articlePageCodeExecute.Append("        " + templateClassNameSpace + "." + templateClassName + " esp" + articlePageTemplateCount + " = new " + templateClassNameSpace + "." + templateClassName + "(" + constructorArguments + ");" + "\r\n");
 						if(isQueryStringLanguage)
 						{
 							articlePageCodeExecute.Append("        esp" + articlePageTemplateCount + ".QueryStringlanguage = language;" + "\r\n");
@@ -683,74 +680,74 @@ namespace LordaTor.CMS.BLL
 
 					if(!isQueryStringChannelID && !isQueryStringID && !isQueryStringKeyword)
 					{
-						p = null;
+						constructorArguments = null;
 
 						if(isSite)
 						{
 							// Site pages receive empty strings for every path, so their links
 							// resolve relative to the site root.
-							p = "\"\"";
+							constructorArguments = "\"\"";
 						}
 						if(isPhysicalSite)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "\"\"";
+							constructorArguments += "\"\"";
 						}
 						if(isVirtualDirectory)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "\"\"";
+							constructorArguments += "\"\"";
 						}
 						if(isPhysicalVirtualDirectory)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "\"\"";
+							constructorArguments += "\"\"";
 						}
 						if(isApplication)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "applicationPath";
+							constructorArguments += "applicationPath";
 						}
 						if(isPhysicalApplication)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "\"\"";
+							constructorArguments += "\"\"";
 						}
 						if(isDirectory)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "\"\"";
+							constructorArguments += "\"\"";
 						}
 						if(isPhysicalDirectory)
 						{
-							if(p != null)
+							if(constructorArguments != null)
 							{
-								p += ", ";
+								constructorArguments += ", ";
 							}
-							p += "\"\"";
+							constructorArguments += "\"\"";
 						}
 
 						sitePageTemplateCount = sitePageTemplateCount + 1;
 						sitePageCodeExecute.Append("        case \"" + path + fis[i].Name + "\":" + "\r\n");
-						sitePageCodeExecute.Append("        " + templateClassNameSpace + "." + templateClassectName + " esp" + sitePageTemplateCount + " = new " + templateClassNameSpace + "." + templateClassectName + "(" + p + ");" + "\r\n");
+						sitePageCodeExecute.Append("        " + templateClassNameSpace + "." + templateClassName + " esp" + sitePageTemplateCount + " = new " + templateClassNameSpace + "." + templateClassName + "(" + constructorArguments + ");" + "\r\n");
 						if(isQueryStringLanguage)
 						{
 							sitePageCodeExecute.Append("        esp" + sitePageTemplateCount + ".QueryStringlanguage = language;" + "\r\n");
