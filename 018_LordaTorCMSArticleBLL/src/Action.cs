@@ -1109,25 +1109,15 @@ namespace LordaTor.CMSArticle.BLL
 
                 #region 更新引用
 
-                bool tisImage = isImage;
-                bool tisMedia = isMedia;
-                bool tisOther = isOther;
                 string turl = url;
                 string twapUrl = wapUrl;
-                DateTime tupdateDate = updateDate;
-                var tisDeleted = false;
-                int taccountID = updateAccountID;
-                string taccountName = updateAccountName;
                 var tcreateDate = Convert.ToDateTime(dr["CreateDate"]);
                 DataTable dtQuote = null;
                 int tid;
                 string ttitle;
                 string ttitleStyle;
-                string tsource;
-                string tauthor;
                 string tsummary;
                 string timageUrl;
-                string ttags;
                 bool tisChecked;
                 bool tisPassed;
                 for (var i = 0; i < siteIDs.Length; i++)
@@ -1153,8 +1143,6 @@ namespace LordaTor.CMSArticle.BLL
                                 turl = dtQuote.Rows[j]["Url"].ToString();
                                 twapUrl = dtQuote.Rows[j]["WapUrl"].ToString();
                             }
-                            tsource = source;
-                            tauthor = author;
                             tsummary = dtQuote.Rows[j]["Summary"].ToString();
                             if (tsummary == dr["Summary"].ToString())
                             {
@@ -1165,7 +1153,6 @@ namespace LordaTor.CMSArticle.BLL
                             {
                                 timageUrl = imageUrl;
                             }
-                            ttags = tags;
                             tisChecked = Convert.ToBool(dtQuote.Rows[j]["IsChecked"]);
                             tisPassed = Convert.ToBool(dtQuote.Rows[j]["IsPassed"]);
                             if (dalChannel.GetIsCheck(siteIDs[i], System.Convert.ToInt32(dtQuote.Rows[j]["ChannelID"])))
@@ -1181,7 +1168,7 @@ namespace LordaTor.CMSArticle.BLL
                                     tisPassed = false;
                                 }
                             }
-                            dalQuote.Update(siteIDs[i], tid, ttitle, ttitleStyle, tisImage, tisMedia, tisOther, turl, twapUrl, tupdateDate, tsource, tauthor, tsummary, timageUrl, ttags, tisChecked, tisPassed, tisDeleted, taccountID, taccountName);
+                            dalQuote.Update(siteIDs[i], tid, ttitle, ttitleStyle, isImage, isMedia, isOther, turl, twapUrl, updateDate, source, author, tsummary, timageUrl, tags, tisChecked, tisPassed, false, updateAccountID, updateAccountName);
                         }
                     }
                 }
