@@ -863,11 +863,11 @@ namespace LordaTor.CMSQuote.BLL
             try
             {
                 DAL.Quote dalQuote = new DAL.Quote(transactionID);
-                int id_channelID = dalQuote.GetChannelID(siteID, id);
+                int oldChannelID = dalQuote.GetChannelID(siteID, id);
                 DAL.Utilty.BeginTransaction(siteID, transactionID);
                 // When the target is the entry's current channel, the pin is kept and only the
                 // channel update runs.
-                if (id_channelID != channelID)
+                if (oldChannelID != channelID)
                 {
                     lock (_setQuoteTopNumberLock)
                     {
@@ -875,9 +875,9 @@ namespace LordaTor.CMSQuote.BLL
                         if (topNumber <= 2000000000)
                         {
                             dalQuote.UpdateTopNumber(siteID, id, int.MaxValue);
-                            if (dalQuote.ExistsTopNumber(siteID, id_channelID, 2000000000))
+                            if (dalQuote.ExistsTopNumber(siteID, oldChannelID, 2000000000))
                             {
-                                dalQuote.DecTopNumber(siteID, id_channelID, topNumber + 1, dalQuote.GetMaxTopNumber(siteID, id_channelID, 2000000000));
+                                dalQuote.DecTopNumber(siteID, oldChannelID, topNumber + 1, dalQuote.GetMaxTopNumber(siteID, oldChannelID, 2000000000));
                             }
                         }
                     }
@@ -917,12 +917,12 @@ namespace LordaTor.CMSQuote.BLL
                 DAL.Quote dalQuote = new DAL.Quote(transactionID);
                 DAL.Utilty.BeginTransaction(siteID, transactionID);
                 int id;
-                int topNumber, id_channelID;
+                int topNumber, oldChannelID;
                 for (int n = 0; n < ids.Length; n++)
                 {
                     id = ids[n];
-                    id_channelID = dalQuote.GetChannelID(siteID, id);
-                    if (id_channelID != channelID)
+                    oldChannelID = dalQuote.GetChannelID(siteID, id);
+                    if (oldChannelID != channelID)
                     {
                         lock (_setQuoteTopNumberLock)
                         {
@@ -930,9 +930,9 @@ namespace LordaTor.CMSQuote.BLL
                             if (topNumber <= 2000000000)
                             {
                                 dalQuote.UpdateTopNumber(siteID, id, int.MaxValue);
-                                if (dalQuote.ExistsTopNumber(siteID, id_channelID, 2000000000))
+                                if (dalQuote.ExistsTopNumber(siteID, oldChannelID, 2000000000))
                                 {
-                                    dalQuote.DecTopNumber(siteID, id_channelID, topNumber + 1, dalQuote.GetMaxTopNumber(siteID, id_channelID, 2000000000));
+                                    dalQuote.DecTopNumber(siteID, oldChannelID, topNumber + 1, dalQuote.GetMaxTopNumber(siteID, oldChannelID, 2000000000));
                                 }
                             }
                         }
