@@ -231,8 +231,8 @@ namespace LordaTor.CMS.BLL
                         {
                             try
                             {
-                                int temp = Int32.Parse(rootPath.Substring(8).TrimEnd('/'));
-                                if (temp != id)
+                                int rootPathChannelID = Int32.Parse(rootPath.Substring(8).TrimEnd('/'));
+                                if (rootPathChannelID != id)
                                 {
                                     message = "根路径 " + rootPath + " 是其它频道的默认根路径,不允许使用";
                                     return false;

@@ -448,7 +448,7 @@ namespace LordaTor.CMS.BLL
                     string[] siteUrls = null;
                     string[] siteWapUrls = null;
                     DataTable[] fileSystems = null;
-                    int type2 = 0;
+                    int serverType = 0;
                     string fullUrl = null;
                     string localUrl = null;
                     // Site and file-server data is loaded only when at least one link is absolute.
@@ -478,8 +478,8 @@ namespace LordaTor.CMS.BLL
                         {
                             for (int j = fileSystems[i].Rows.Count - 1; j > -1; j--)
                             {
-                                type2 = System.Convert.ToInt32(fileSystems[i].Rows[j]["Type"]);
-                                if (type2 == (int)FileServer.DAL.SiteTypes.Url)
+                                serverType = System.Convert.ToInt32(fileSystems[i].Rows[j]["Type"]);
+                                if (serverType == (int)FileServer.DAL.SiteTypes.Url)
                                 {
                                     if (!url.StartsWith(siteUrls[i]))
                                     {
@@ -493,7 +493,7 @@ namespace LordaTor.CMS.BLL
                                     matched = true;
                                     break;
                                 }
-                                else if (type2 == (int)FileServer.DAL.SiteTypes.WapUrl)
+                                else if (serverType == (int)FileServer.DAL.SiteTypes.WapUrl)
                                 {
                                     if (!url.StartsWith(siteWapUrls[i]))
                                     {
@@ -547,8 +547,8 @@ namespace LordaTor.CMS.BLL
                         {
                             for (int j = fileSystems[i].Rows.Count - 1; j > -1; j--)
                             {
-                                type2 = System.Convert.ToInt32(fileSystems[i].Rows[j]["Type"]);
-                                if (type2 == (int)FileServer.DAL.SiteTypes.Url)
+                                serverType = System.Convert.ToInt32(fileSystems[i].Rows[j]["Type"]);
+                                if (serverType == (int)FileServer.DAL.SiteTypes.Url)
                                 {
                                     if (!wapUrl.StartsWith(siteUrls[i]))
                                     {
@@ -562,7 +562,7 @@ namespace LordaTor.CMS.BLL
                                     matched = true;
                                     break;
                                 }
-                                else if (type2 == (int)FileServer.DAL.SiteTypes.WapUrl)
+                                else if (serverType == (int)FileServer.DAL.SiteTypes.WapUrl)
                                 {
                                     if (!wapUrl.StartsWith(siteWapUrls[i]))
                                     {
@@ -612,55 +612,55 @@ namespace LordaTor.CMS.BLL
                     }
 
                     //是否存在相同类型兄弟频道
-                    int parentID2 = parentID;
+                    int templateChannelID = parentID;
                     if (channel.Exists(siteID, parentID, type))
                     {
-                        parentID2 = channel.GetIDByType(siteID, parentID, type);
+                        templateChannelID = channel.GetIDByType(siteID, parentID, type);
                     }
-                    // When no same-typed sibling exists, parentID2 is the parent itself, so the
+                    // When no same-typed sibling exists, templateChannelID is the parent itself, so the
                     // parent's templates are used only if the parent has this same type. A
                     // parentID of 0 always falls through to the defaults.
-                    if (parentID2 > 0 && type == channel.GetType(siteID, parentID2))
+                    if (templateChannelID > 0 && type == channel.GetType(siteID, templateChannelID))
                     {
                         if (String.IsNullOrEmpty(indexTemplatePath))
                         {
-                            indexTemplatePath = channel.GetIndexTemplatePath(siteID, parentID2);
+                            indexTemplatePath = channel.GetIndexTemplatePath(siteID, templateChannelID);
                         }
                         if (String.IsNullOrEmpty(contentTemplatePath))
                         {
-                            contentTemplatePath = channel.GetContentTemplatePath(siteID, parentID2);
+                            contentTemplatePath = channel.GetContentTemplatePath(siteID, templateChannelID);
                         }
                         if (String.IsNullOrEmpty(searchTemplatePath))
                         {
-                            searchTemplatePath = channel.GetSearchTemplatePath(siteID, parentID2);
+                            searchTemplatePath = channel.GetSearchTemplatePath(siteID, templateChannelID);
                         }
                         if (String.IsNullOrEmpty(searchQuoteTemplatePath))
                         {
-                            searchQuoteTemplatePath = channel.GetSearchQuoteTemplatePath(siteID, parentID2);
+                            searchQuoteTemplatePath = channel.GetSearchQuoteTemplatePath(siteID, templateChannelID);
                         }
                         if (String.IsNullOrEmpty(searchArticleTemplatePath))
                         {
-                            searchArticleTemplatePath = channel.GetSearchArticleTemplatePath(siteID, parentID2);
+                            searchArticleTemplatePath = channel.GetSearchArticleTemplatePath(siteID, templateChannelID);
                         }
                         if (String.IsNullOrEmpty(wapIndexTemplatePath))
                         {
-                            wapIndexTemplatePath = channel.GetWapIndexTemplatePath(siteID, parentID2);
+                            wapIndexTemplatePath = channel.GetWapIndexTemplatePath(siteID, templateChannelID);
                         }
                         if (String.IsNullOrEmpty(wapContentTemplatePath))
                         {
-                            wapContentTemplatePath = channel.GetWapContentTemplatePath(siteID, parentID2);
+                            wapContentTemplatePath = channel.GetWapContentTemplatePath(siteID, templateChannelID);
                         }
                         if (String.IsNullOrEmpty(wapSearchTemplatePath))
                         {
-                            wapSearchTemplatePath = channel.GetWapSearchTemplatePath(siteID, parentID2);
+                            wapSearchTemplatePath = channel.GetWapSearchTemplatePath(siteID, templateChannelID);
                         }
                         if (String.IsNullOrEmpty(wapSearchQuoteTemplatePath))
                         {
-                            wapSearchQuoteTemplatePath = channel.GetWapSearchQuoteTemplatePath(siteID, parentID2);
+                            wapSearchQuoteTemplatePath = channel.GetWapSearchQuoteTemplatePath(siteID, templateChannelID);
                         }
                         if (String.IsNullOrEmpty(wapSearchArticleTemplatePath))
                         {
-                            wapSearchArticleTemplatePath = channel.GetWapSearchArticleTemplatePath(siteID, parentID2);
+                            wapSearchArticleTemplatePath = channel.GetWapSearchArticleTemplatePath(siteID, templateChannelID);
                         }
                     }
                     else

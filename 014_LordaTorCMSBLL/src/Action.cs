@@ -190,7 +190,7 @@ namespace LordaTor.CMS.BLL
             //调用DAL
             LordaTor.CMS.DAL.Site dalSite;
             LordaTor.FileServer.DAL.Server dalServer;
-            int dalParentID;
+            int templateSiteID;
             int topNumber;
             int id;
             try
@@ -336,49 +336,49 @@ namespace LordaTor.CMS.BLL
                         return false;
                     }
                     #region 模板处理
-                    dalParentID = parentID;
+                    templateSiteID = parentID;
                     // When parentID has a record matching a null full name, templates are taken
                     // from that record's ID instead of parentID itself.
                     if (dalSite.Exists(parentID, (string)null))
                     {
-                        dalParentID = dalSite.GetIDByFullName(parentID, (string)null);
+                        templateSiteID = dalSite.GetIDByFullName(parentID, (string)null);
                     }
                     // Empty or null template paths are filled in; any path the caller passed is
                     // kept as is. With a parent they come from that parent's record, otherwise
                     // from the fixed file names below.
-                    if (dalParentID > 0)
+                    if (templateSiteID > 0)
                     {
                         if (string.IsNullOrEmpty(indexTemplatePath))
                         {
-                            indexTemplatePath = dalSite.GetIndexTemplatePath(dalParentID);
+                            indexTemplatePath = dalSite.GetIndexTemplatePath(templateSiteID);
                         }
                         if (string.IsNullOrEmpty(searchTemplatePath))
                         {
-                            searchTemplatePath = dalSite.GetSearchTemplatePath(dalParentID);
+                            searchTemplatePath = dalSite.GetSearchTemplatePath(templateSiteID);
                         }
                         if (string.IsNullOrEmpty(searchQuoteTemplatePath))
                         {
-                            searchQuoteTemplatePath = dalSite.GetSearchQuoteTemplatePath(dalParentID);
+                            searchQuoteTemplatePath = dalSite.GetSearchQuoteTemplatePath(templateSiteID);
                         }
                         if (string.IsNullOrEmpty(searchArticleTemplatePath))
                         {
-                            searchArticleTemplatePath = dalSite.GetSearchArticleTemplatePath(dalParentID);
+                            searchArticleTemplatePath = dalSite.GetSearchArticleTemplatePath(templateSiteID);
                         }
                         if (string.IsNullOrEmpty(wapIndexTemplatePath))
                         {
-                            wapIndexTemplatePath = dalSite.GetWapIndexTemplatePath(dalParentID);
+                            wapIndexTemplatePath = dalSite.GetWapIndexTemplatePath(templateSiteID);
                         }
                         if (string.IsNullOrEmpty(wapSearchTemplatePath))
                         {
-                            wapSearchTemplatePath = dalSite.GetWapSearchTemplatePath(dalParentID);
+                            wapSearchTemplatePath = dalSite.GetWapSearchTemplatePath(templateSiteID);
                         }
                         if (string.IsNullOrEmpty(wapSearchQuoteTemplatePath))
                         {
-                            wapSearchQuoteTemplatePath = dalSite.GetWapSearchQuoteTemplatePath(dalParentID);
+                            wapSearchQuoteTemplatePath = dalSite.GetWapSearchQuoteTemplatePath(templateSiteID);
                         }
                         if (string.IsNullOrEmpty(wapSearchArticleTemplatePath))
                         {
-                            wapSearchArticleTemplatePath = dalSite.GetWapSearchArticleTemplatePath(dalParentID);
+                            wapSearchArticleTemplatePath = dalSite.GetWapSearchArticleTemplatePath(templateSiteID);
                         }
                     }
                     else
