@@ -102,9 +102,9 @@ namespace LordaTor.CMS.BLL
                     PublishState.Add(this.Sign, 1);
                     PublishMessage.Add(this.Sign, "开始发布");
 
-                    // sflag is zero-based and also feeds the progress text. The first site shows
+                    // siteIndex is zero-based and also feeds the progress text. The first site shows
                     // as "0/N".
-                    for (int sflag = 0; sflag < dtRetSite.Rows.Count; sflag++)
+                    for (int siteIndex = 0; siteIndex < dtRetSite.Rows.Count; siteIndex++)
                     {
                         //退出完全线程完全关闭
                         #region
@@ -153,7 +153,7 @@ namespace LordaTor.CMS.BLL
                         }
                         #endregion
 
-                        siteID = System.Convert.ToInt32(dtRetSite.Rows[sflag]["ID"]);
+                        siteID = System.Convert.ToInt32(dtRetSite.Rows[siteIndex]["ID"]);
 
                         // Site.CurrentSiteID, CurrentHomePath and CurrentIsWapPage are per-thread
                         // context keyed by managed thread ID. The template renderers must see the
@@ -174,16 +174,16 @@ namespace LordaTor.CMS.BLL
                             Site.CurrentHomePath[Thread.CurrentThread.ManagedThreadId] = "../../";
                             Site.CurrentIsWapPage[Thread.CurrentThread.ManagedThreadId] = false;
                         }
-                        string fullName = dtRetSite.Rows[sflag]["FullName"].ToString();
+                        string fullName = dtRetSite.Rows[siteIndex]["FullName"].ToString();
                         // Output mode: 1 writes both web and WAP pages, 2 writes web pages only, 3
                         // writes WAP pages only. Any other value writes nothing for this site.
-                        int mode = System.Convert.ToInt32(dtRetSite.Rows[sflag]["Mode"]);
-                        string naturalLanguage = dtRetSite.Rows[sflag]["NaturalLanguage"].ToString();
+                        int mode = System.Convert.ToInt32(dtRetSite.Rows[siteIndex]["Mode"]);
+                        string naturalLanguage = dtRetSite.Rows[siteIndex]["NaturalLanguage"].ToString();
                         // Web and WAP output can go to different file servers, chosen per site by
                         // HtmlServerID and WapHtmlServerID. Paths below are relative to each
                         // server's site root.
-                        VirtualIO htmlVirtualIO = new VirtualIO(this.PhysicalApplicationPath, siteID, System.Convert.ToInt32(dtRetSite.Rows[sflag]["HtmlServerID"]));
-                        VirtualIO wapHtmlVirtualIO = new VirtualIO(this.PhysicalApplicationPath, siteID, System.Convert.ToInt32(dtRetSite.Rows[sflag]["WapHtmlServerID"]));
+                        VirtualIO htmlVirtualIO = new VirtualIO(this.PhysicalApplicationPath, siteID, System.Convert.ToInt32(dtRetSite.Rows[siteIndex]["HtmlServerID"]));
+                        VirtualIO wapHtmlVirtualIO = new VirtualIO(this.PhysicalApplicationPath, siteID, System.Convert.ToInt32(dtRetSite.Rows[siteIndex]["WapHtmlServerID"]));
                         // Makes sure "channel/" exists on both servers even when no channel is
                         // rendered.
                         if (!htmlVirtualIO.ExistsDirectory("channel/"))
@@ -195,25 +195,25 @@ namespace LordaTor.CMS.BLL
                             wapHtmlVirtualIO.CreateDirectory("channel/");
                         }
                         Channel channel = new Channel();
-                        DataTable dtRetChannel = channel.GetTop(System.Convert.ToInt32(dtRetSite.Rows[sflag]["ID"]));
+                        DataTable dtRetChannel = channel.GetTop(System.Convert.ToInt32(dtRetSite.Rows[siteIndex]["ID"]));
                         if (dtRetChannel != null)
                         {
                             Article article = new Article();
                             Quote quote = new Quote();
-                            DataTable[] dtRetAll = null;
+                            DataTable[] channelArticles = null;
                             // The article lists for all channels are read first, before
                             // IsPublished is changed below. Reading them after the update would
                             // select a different set of rows for types 1 and 2.
                             if (IsPublishContent)
                             {
-                                // Indexed by channel row, so dtRetAll[i] always belongs to
+                                // Indexed by channel row, so channelArticles[i] always belongs to
                                 // dtRetChannel.Rows[i].
-                                dtRetAll = new DataTable[dtRetChannel.Rows.Count];
+                                channelArticles = new DataTable[dtRetChannel.Rows.Count];
                                 if (this.PublishType == 1)
                                 {
                                     for (int n = 0; n < dtRetChannel.Rows.Count; n++)
                                     {
-                                        dtRetAll[n] = article.GetTop(siteID, System.Convert.ToInt32(dtRetChannel.Rows[n]["ID"]), false, true, true);
+                                        channelArticles[n] = article.GetTop(siteID, System.Convert.ToInt32(dtRetChannel.Rows[n]["ID"]), false, true, true);
                                     }
                                     // The transaction opens after the reads. Only the IsPublished
                                     // updates and later work up to CommitTransaction run inside
@@ -227,7 +227,7 @@ namespace LordaTor.CMS.BLL
                                 {
                                     for (int n = 0; n < dtRetChannel.Rows.Count; n++)
                                     {
-                                        dtRetAll[n] = article.GetTop(siteID, System.Convert.ToInt32(dtRetChannel.Rows[n]["ID"]), false, true, true, false);
+                                        channelArticles[n] = article.GetTop(siteID, System.Convert.ToInt32(dtRetChannel.Rows[n]["ID"]), false, true, true, false);
                                     }
                                     Utilty.BeginTransaction(siteID, transactionID);
                                     quote.UpdateIsPublishedBySiteID(siteID, true);
@@ -237,14 +237,14 @@ namespace LordaTor.CMS.BLL
                                 {
                                     for (int n = 0; n < dtRetChannel.Rows.Count; n++)
                                     {
-                                        dtRetAll[n] = article.GetTop(siteID, System.Convert.ToInt32(dtRetChannel.Rows[n]["ID"]), false, true, true, true);
+                                        channelArticles[n] = article.GetTop(siteID, System.Convert.ToInt32(dtRetChannel.Rows[n]["ID"]), false, true, true, true);
                                     }
                                 }
                             }
 
                             // The same stop check and pause wait as the site loop, repeated once
                             // per channel.
-                            for (int cflag = 0; cflag < dtRetChannel.Rows.Count; cflag++)
+                            for (int channelIndex = 0; channelIndex < dtRetChannel.Rows.Count; channelIndex++)
                             {
                                 //退出完全线程完全关闭
                                 #region
@@ -286,30 +286,30 @@ namespace LordaTor.CMS.BLL
                                 }
                                 #endregion
 
-                                int channelID = System.Convert.ToInt32(dtRetChannel.Rows[cflag]["ID"]);
-                                string channelName = dtRetChannel.Rows[cflag]["FullName"].ToString();
+                                int channelID = System.Convert.ToInt32(dtRetChannel.Rows[channelIndex]["ID"]);
+                                string channelName = dtRetChannel.Rows[channelIndex]["FullName"].ToString();
                                 // A null table for a channel means it has no article list. Its
                                 // content pages are skipped, but its channel page can still be
                                 // rendered.
-                                if (IsPublishContent && dtRetAll[cflag] != null)//控制发布内容页
+                                if (IsPublishContent && channelArticles[channelIndex] != null)//控制发布内容页
                                 {
                                     #region
                                     // Article pages are written two folders deep,
                                     // "Year/Month-Day/". Two "../" steps therefore reach the site
                                     // root.
                                     Site.CurrentHomePath[Thread.CurrentThread.ManagedThreadId] = "../../";
-                                    for (int n = 0; n < dtRetAll[cflag].Rows.Count; n++)
+                                    for (int n = 0; n < channelArticles[channelIndex].Rows.Count; n++)
                                     {
                                         // Rebuilt for every article, so the text always shows
                                         // site, channel and article position, all zero-based.
-                                        message = "网站群的发布进度:" + sflag + "/" + dtRetSite.Rows.Count + " 当前正在发布的站点:" + fullName + "\r\n";
+                                        message = "网站群的发布进度:" + siteIndex + "/" + dtRetSite.Rows.Count + " 当前正在发布的站点:" + fullName + "\r\n";
                                         if (IsPublishChannel || IsPublishContent)
                                         {
-                                            message += "[" + fullName + " 站点] 的频道发布进度:" + cflag + "/" + dtRetChannel.Rows.Count + " 当前正在发布的频道:" + channelName + "\r\n";
+                                            message += "[" + fullName + " 站点] 的频道发布进度:" + channelIndex + "/" + dtRetChannel.Rows.Count + " 当前正在发布的频道:" + channelName + "\r\n";
                                         }
                                         if (IsPublishContent)
                                         {
-                                            message += "[" + channelName + " 频道] 的内容页发布进度:" + n + "/" + dtRetAll[cflag].Rows.Count + " 当前正在发布的文章:" + dtRetAll[cflag].Rows[n]["Title"].ToString() + "\r\n";
+                                            message += "[" + channelName + " 频道] 的内容页发布进度:" + n + "/" + channelArticles[channelIndex].Rows.Count + " 当前正在发布的文章:" + channelArticles[channelIndex].Rows[n]["Title"].ToString() + "\r\n";
                                         }
                                         PublishMessage[this.Sign] = message;
 
@@ -338,14 +338,14 @@ namespace LordaTor.CMS.BLL
 
                                         // A non-empty Url makes the article a link to elsewhere,
                                         // so no page is generated for it.
-                                        if (String.IsNullOrEmpty(dtRetAll[cflag].Rows[n]["Url"].ToString()))//判断是否需要跳转
+                                        if (String.IsNullOrEmpty(channelArticles[channelIndex].Rows[n]["Url"].ToString()))//判断是否需要跳转
                                         {
-                                            int articleID = System.Convert.ToInt32(dtRetAll[cflag].Rows[n]["ID"]);
+                                            int articleID = System.Convert.ToInt32(channelArticles[channelIndex].Rows[n]["ID"]);
                                             // This Convert is the program's own helper, not
                                             // System.Convert, as the explicit System.Convert used
                                             // elsewhere shows. Calling .Value assumes CreateDate
                                             // is set.
-                                            System.DateTime createDate = Convert.ToDateTime(dtRetAll[cflag].Rows[n]["CreateDate"]).Value;
+                                            System.DateTime createDate = Convert.ToDateTime(channelArticles[channelIndex].Rows[n]["CreateDate"]).Value;
                                             if (mode == 1 || mode == 2)
                                             {
                                                 Site.CurrentIsWapPage[Thread.CurrentThread.ManagedThreadId] = false;
@@ -357,7 +357,7 @@ namespace LordaTor.CMS.BLL
                                                 // Different times can give the same digits (1:23:45
                                                 // and 12:3:45 both give "12345"), so the article ID
                                                 // is what keeps names distinct.
-                                                string content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[cflag]["ContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, 1).ToString();
+                                                string content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[channelIndex]["ContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, 1).ToString();
                                                 // The folder is "Year/Month-Day/", also without
                                                 // padding. For example, month 3 and day 7 end in
                                                 // "/3-7/".
@@ -376,7 +376,7 @@ namespace LordaTor.CMS.BLL
                                                 // only the first page.
                                                 for (int k = 2; k <= numberOfPageCount; k++)
                                                 {
-                                                    content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[cflag]["ContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, k).ToString();
+                                                    content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[channelIndex]["ContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, k).ToString();
                                                     htmlVirtualIO.WriteString(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/" + fileName, false, content);
                                                 }
                                             }
@@ -392,7 +392,7 @@ namespace LordaTor.CMS.BLL
                                                 // The same name seed as the web page. Web and WAP
                                                 // files are told apart by the server they are
                                                 // written to, not by name.
-                                                string content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[cflag]["WapContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, 1).ToString();
+                                                string content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[channelIndex]["WapContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, 1).ToString();
                                                 if (!wapHtmlVirtualIO.ExistsDirectory(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/"))
                                                 {
                                                     wapHtmlVirtualIO.CreateDirectory(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/");
@@ -400,23 +400,23 @@ namespace LordaTor.CMS.BLL
                                                 wapHtmlVirtualIO.WriteString(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/" + fileName, false, content);
                                                 for (int k = 2; k <= numberOfPageCount; k++)
                                                 {
-                                                    content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[cflag]["WapContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, k).ToString();
+                                                    content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[channelIndex]["WapContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, k).ToString();
                                                     wapHtmlVirtualIO.WriteString(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/" + fileName, false, content);
                                                 }
                                             }
                                         }
                                     }
                                     // Disposed as soon as its channel is done, to free rows of
-                                    // large sites. dtRetAll[cflag] is not used again.
-                                    dtRetAll[cflag].Dispose();
+                                    // large sites. channelArticles[channelIndex] is not used again.
+                                    channelArticles[channelIndex].Dispose();
                                     #endregion
                                 }
 
                                 // Channel pages are only rendered for channels whose IsOpened is
                                 // true. Their article pages are still published above.
-                                if (IsPublishChannel && Convert.ToBool(dtRetChannel.Rows[cflag]["IsOpened"]))//控制发布频道页
+                                if (IsPublishChannel && Convert.ToBool(dtRetChannel.Rows[channelIndex]["IsOpened"]))//控制发布频道页
                                 {
-                                    string rootPath = dtRetChannel.Rows[cflag]["RootPath"].ToString();
+                                    string rootPath = dtRetChannel.Rows[channelIndex]["RootPath"].ToString();
                                     string homePath = null;
 
                                     // The depth comes from the stored root path and sets how many
@@ -433,7 +433,7 @@ namespace LordaTor.CMS.BLL
 
                                     if (mode == 1 || mode == 2)
                                     {
-                                        if (String.IsNullOrEmpty(dtRetChannel.Rows[cflag]["Url"].ToString()))//判断是否需要跳转
+                                        if (String.IsNullOrEmpty(dtRetChannel.Rows[channelIndex]["Url"].ToString()))//判断是否需要跳转
                                         {
                                             Site.CurrentIsWapPage[Thread.CurrentThread.ManagedThreadId] = false;
                                             string fileName = null;
@@ -442,7 +442,7 @@ namespace LordaTor.CMS.BLL
                                             // than a name seed built from the article. The
                                             // renderer returns the actual name of each page
                                             // through fileName.
-                                            string content = Template.Channel.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 1), dtRetChannel.Rows[cflag]["IndexTemplatePath"].ToString(), naturalLanguage, siteID, channelID, 1).ToString();
+                                            string content = Template.Channel.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 1), dtRetChannel.Rows[channelIndex]["IndexTemplatePath"].ToString(), naturalLanguage, siteID, channelID, 1).ToString();
                                             if (!htmlVirtualIO.ExistsDirectory(rootPath))
                                             {
                                                 htmlVirtualIO.CreateDirectory(rootPath);
@@ -468,16 +468,16 @@ namespace LordaTor.CMS.BLL
                                                 Thread.Sleep(1000);
                                                 #endregion
 
-                                                content = Template.Channel.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 1), dtRetChannel.Rows[cflag]["IndexTemplatePath"].ToString(), naturalLanguage, siteID, channelID, k).ToString();
+                                                content = Template.Channel.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 1), dtRetChannel.Rows[channelIndex]["IndexTemplatePath"].ToString(), naturalLanguage, siteID, channelID, k).ToString();
                                                 htmlVirtualIO.WriteString(rootPath + fileName, false, content);
 
                                                 // The content line already shows 100% here, because
                                                 // content pages for this channel are written before
                                                 // its channel pages.
-                                                message = "网站群的发布进度:" + sflag + "/" + dtRetSite.Rows.Count + " 当前正在发布的站点:" + fullName + "\r\n";
+                                                message = "网站群的发布进度:" + siteIndex + "/" + dtRetSite.Rows.Count + " 当前正在发布的站点:" + fullName + "\r\n";
                                                 if (IsPublishChannel || IsPublishContent)
                                                 {
-                                                    message += "[" + fullName + " 站点] 的频道发布进度:" + cflag + "/" + dtRetChannel.Rows.Count + " 当前正在发布的频道:" + channelName + "\r\n";
+                                                    message += "[" + fullName + " 站点] 的频道发布进度:" + channelIndex + "/" + dtRetChannel.Rows.Count + " 当前正在发布的频道:" + channelName + "\r\n";
                                                 }
                                                 if (IsPublishContent)
                                                 {
@@ -499,12 +499,12 @@ namespace LordaTor.CMS.BLL
                                     // server.
                                     if (mode == 1 || mode == 3)
                                     {
-                                        if (String.IsNullOrEmpty(dtRetChannel.Rows[cflag]["WapUrl"].ToString()))//判断是否需要跳转
+                                        if (String.IsNullOrEmpty(dtRetChannel.Rows[channelIndex]["WapUrl"].ToString()))//判断是否需要跳转
                                         {
                                             Site.CurrentIsWapPage[Thread.CurrentThread.ManagedThreadId] = true;
                                             string fileName = null;
                                             int numberOfPageCount = 0;
-                                            string content = Template.Channel.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 2), dtRetChannel.Rows[cflag]["WapIndexTemplatePath"].ToString(), naturalLanguage, siteID, channelID, 1).ToString();
+                                            string content = Template.Channel.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 2), dtRetChannel.Rows[channelIndex]["WapIndexTemplatePath"].ToString(), naturalLanguage, siteID, channelID, 1).ToString();
                                             if (!wapHtmlVirtualIO.ExistsDirectory(rootPath))
                                             {
                                                 wapHtmlVirtualIO.CreateDirectory(rootPath);
@@ -526,16 +526,16 @@ namespace LordaTor.CMS.BLL
                                                 Thread.Sleep(1000);
                                                 #endregion
 
-                                                content = Template.Channel.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 2), dtRetChannel.Rows[cflag]["WapIndexTemplatePath"].ToString(), naturalLanguage, siteID, channelID, k).ToString();
+                                                content = Template.Channel.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 2), dtRetChannel.Rows[channelIndex]["WapIndexTemplatePath"].ToString(), naturalLanguage, siteID, channelID, k).ToString();
                                                 wapHtmlVirtualIO.WriteString(rootPath + fileName, false, content);
 
                                                 // In this text the web channel page shows 100%,
                                                 // because for mode 1 it was finished before the WAP
                                                 // pages.
-                                                message = "网站群的发布进度:" + sflag + "/" + dtRetSite.Rows.Count + " 当前正在发布的站点:" + fullName + "\r\n";
+                                                message = "网站群的发布进度:" + siteIndex + "/" + dtRetSite.Rows.Count + " 当前正在发布的站点:" + fullName + "\r\n";
                                                 if (IsPublishChannel || IsPublishContent)
                                                 {
-                                                    message += "[" + fullName + " 站点] 的频道发布进度:" + cflag + "/" + dtRetChannel.Rows.Count + " 当前正在发布的频道:" + channelName + "\r\n";
+                                                    message += "[" + fullName + " 站点] 的频道发布进度:" + channelIndex + "/" + dtRetChannel.Rows.Count + " 当前正在发布的频道:" + channelName + "\r\n";
                                                 }
                                                 if (IsPublishContent)
                                                 {
@@ -575,7 +575,7 @@ namespace LordaTor.CMS.BLL
                                 int numberOfPageCount = 0;
                                 // Written without a directory check, because the target is the
                                 // root of the site on the server.
-                                string content = Template.Site.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 1), dtRetSite.Rows[sflag]["IndexTemplatePath"].ToString(), naturalLanguage, siteID, 1).ToString();
+                                string content = Template.Site.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 1), dtRetSite.Rows[siteIndex]["IndexTemplatePath"].ToString(), naturalLanguage, siteID, 1).ToString();
                                 htmlVirtualIO.WriteString(fileName, false, content);
                                 // Index pages after the first one follow the same rule as channel
                                 // pages: a one-second sleep and a stop check, but no pause check.
@@ -596,10 +596,10 @@ namespace LordaTor.CMS.BLL
                                     Thread.Sleep(1000);
                                     #endregion
 
-                                    content = Template.Site.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 1), dtRetSite.Rows[sflag]["IndexTemplatePath"].ToString(), naturalLanguage, siteID, n).ToString();
+                                    content = Template.Site.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 1), dtRetSite.Rows[siteIndex]["IndexTemplatePath"].ToString(), naturalLanguage, siteID, n).ToString();
                                     htmlVirtualIO.WriteString(fileName, false, content);
 
-                                    message = "网站群的发布进度:" + sflag + "/" + dtRetSite.Rows.Count + " 当前正在发布的站点:" + fullName + "\r\n";
+                                    message = "网站群的发布进度:" + siteIndex + "/" + dtRetSite.Rows.Count + " 当前正在发布的站点:" + fullName + "\r\n";
                                     if (IsPublishChannel || IsPublishContent)
                                     {
                                         message += "[" + fullName + " 站点] 的频道发布进度:100%\r\n";
@@ -622,7 +622,7 @@ namespace LordaTor.CMS.BLL
                                 int numberOfPageCount = 0;
                                 // For mode 1 this runs after the web index, which is why the WAP
                                 // progress text below reports the web index as 100%.
-                                string content = Template.Site.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 2), dtRetSite.Rows[sflag]["WapIndexTemplatePath"].ToString(), naturalLanguage, siteID, 1).ToString();
+                                string content = Template.Site.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 2), dtRetSite.Rows[siteIndex]["WapIndexTemplatePath"].ToString(), naturalLanguage, siteID, 1).ToString();
                                 wapHtmlVirtualIO.WriteString(fileName, false, content);
                                 for (int n = 2; n <= numberOfPageCount; n++)
                                 {
@@ -641,10 +641,10 @@ namespace LordaTor.CMS.BLL
                                     System.Threading.Thread.Sleep(1000);
                                     #endregion
 
-                                    content = Template.Site.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 2), dtRetSite.Rows[sflag]["WapIndexTemplatePath"].ToString(), naturalLanguage, siteID, n).ToString();
+                                    content = Template.Site.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 2), dtRetSite.Rows[siteIndex]["WapIndexTemplatePath"].ToString(), naturalLanguage, siteID, n).ToString();
                                     wapHtmlVirtualIO.WriteString(fileName, false, content);
 
-                                    message = "网站群的发布进度:" + sflag + "/" + dtRetSite.Rows.Count + " 当前正在发布的站点:" + fullName + "\r\n";
+                                    message = "网站群的发布进度:" + siteIndex + "/" + dtRetSite.Rows.Count + " 当前正在发布的站点:" + fullName + "\r\n";
                                     if (IsPublishChannel || IsPublishContent)
                                     {
                                         message += "[" + fullName + " 站点] 的频道发布进度:100%\r\n";
@@ -729,7 +729,7 @@ namespace LordaTor.CMS.BLL
                 string message = null;
 
                 Site site = new Site();
-                // The rows are ordered by the query. Progress counts "sflag/N" follow that order.
+                // The rows are ordered by the query. Progress counts "siteIndex/N" follow that order.
                 DataTable dtRetSite = site.GetTop(this.SiteID, IsPublishChildSite);
 
                 if (dtRetSite != null)
@@ -738,7 +738,7 @@ namespace LordaTor.CMS.BLL
                     PublishState.Add(this.Sign, 1);
                     PublishMessage.Add(this.Sign, "开始发布");
 
-                    for (int sflag = 0; sflag < dtRetSite.Rows.Count; sflag++)
+                    for (int siteIndex = 0; siteIndex < dtRetSite.Rows.Count; siteIndex++)
                     {
                         //退出完全线程完全关闭
                         #region
@@ -781,7 +781,7 @@ namespace LordaTor.CMS.BLL
                         }
                         #endregion
 
-                        siteID = System.Convert.ToInt32(dtRetSite.Rows[sflag]["ID"]);
+                        siteID = System.Convert.ToInt32(dtRetSite.Rows[siteIndex]["ID"]);
 
                         // Per-thread render context must be set before the first
                         // GenerateStaticPage call of each site.
@@ -797,11 +797,11 @@ namespace LordaTor.CMS.BLL
                             Site.CurrentHomePath[Thread.CurrentThread.ManagedThreadId] = "../../";
                             Site.CurrentIsWapPage[Thread.CurrentThread.ManagedThreadId] = false;
                         }
-                        string fullName = dtRetSite.Rows[sflag]["FullName"].ToString();
-                        int mode = System.Convert.ToInt32(dtRetSite.Rows[sflag]["Mode"]);
-                        string naturalLanguage = dtRetSite.Rows[sflag]["NaturalLanguage"].ToString();
-                        VirtualIO htmlVirtualIO = new VirtualIO(this.PhysicalApplicationPath, siteID, System.Convert.ToInt32(dtRetSite.Rows[sflag]["HtmlServerID"]));
-                        VirtualIO wapHtmlVirtualIO = new VirtualIO(this.PhysicalApplicationPath, siteID, System.Convert.ToInt32(dtRetSite.Rows[sflag]["WapHtmlServerID"]));
+                        string fullName = dtRetSite.Rows[siteIndex]["FullName"].ToString();
+                        int mode = System.Convert.ToInt32(dtRetSite.Rows[siteIndex]["Mode"]);
+                        string naturalLanguage = dtRetSite.Rows[siteIndex]["NaturalLanguage"].ToString();
+                        VirtualIO htmlVirtualIO = new VirtualIO(this.PhysicalApplicationPath, siteID, System.Convert.ToInt32(dtRetSite.Rows[siteIndex]["HtmlServerID"]));
+                        VirtualIO wapHtmlVirtualIO = new VirtualIO(this.PhysicalApplicationPath, siteID, System.Convert.ToInt32(dtRetSite.Rows[siteIndex]["WapHtmlServerID"]));
                         if (!htmlVirtualIO.ExistsDirectory("channel/"))
                         {
                             htmlVirtualIO.CreateDirectory("channel/");
@@ -811,22 +811,22 @@ namespace LordaTor.CMS.BLL
                             wapHtmlVirtualIO.CreateDirectory("channel/");
                         }
                         Channel channel = new Channel();
-                        DataTable dtRetChannel = channel.GetTop(System.Convert.ToInt32(dtRetSite.Rows[sflag]["ID"]));
+                        DataTable dtRetChannel = channel.GetTop(System.Convert.ToInt32(dtRetSite.Rows[siteIndex]["ID"]));
                         if (dtRetChannel != null)
                         {
                             Article article = new Article();
                             Quote quote = new Quote();
-                            DataTable[] dtRetAll = null;
+                            DataTable[] channelArticles = null;
                             // The article lists are read before IsPublished is changed. Otherwise
                             // the updated flags would change what types 1 and 2 select.
                             if (IsPublishContent)
                             {
-                                dtRetAll = new DataTable[dtRetChannel.Rows.Count];
+                                channelArticles = new DataTable[dtRetChannel.Rows.Count];
                                 if (this.PublishType == 1)
                                 {
                                     for (int n = 0; n < dtRetChannel.Rows.Count; n++)
                                     {
-                                        dtRetAll[n] = article.GetTop(siteID, System.Convert.ToInt32(dtRetChannel.Rows[n]["ID"]), false, true, true);
+                                        channelArticles[n] = article.GetTop(siteID, System.Convert.ToInt32(dtRetChannel.Rows[n]["ID"]), false, true, true);
                                     }
                                     // The transaction covers only the per-site IsPublished updates
                                     // and lasts until the commit at the end of this site.
@@ -838,7 +838,7 @@ namespace LordaTor.CMS.BLL
                                 {
                                     for (int n = 0; n < dtRetChannel.Rows.Count; n++)
                                     {
-                                        dtRetAll[n] = article.GetTop(siteID, System.Convert.ToInt32(dtRetChannel.Rows[n]["ID"]), false, true, true, false);
+                                        channelArticles[n] = article.GetTop(siteID, System.Convert.ToInt32(dtRetChannel.Rows[n]["ID"]), false, true, true, false);
                                     }
                                     Utilty.BeginTransaction(siteID, transactionID);
                                     quote.UpdateIsPublishedBySiteID(siteID, true);
@@ -848,12 +848,12 @@ namespace LordaTor.CMS.BLL
                                 {
                                     for (int n = 0; n < dtRetChannel.Rows.Count; n++)
                                     {
-                                        dtRetAll[n] = article.GetTop(siteID, System.Convert.ToInt32(dtRetChannel.Rows[n]["ID"]), false, true, true, true);
+                                        channelArticles[n] = article.GetTop(siteID, System.Convert.ToInt32(dtRetChannel.Rows[n]["ID"]), false, true, true, true);
                                     }
                                 }
                             }
 
-                            for (int cflag = 0; cflag < dtRetChannel.Rows.Count; cflag++)
+                            for (int channelIndex = 0; channelIndex < dtRetChannel.Rows.Count; channelIndex++)
                             {
                                 //退出完全线程完全关闭
                                 #region
@@ -895,23 +895,23 @@ namespace LordaTor.CMS.BLL
                                 }
                                 #endregion
 
-                                int channelID = System.Convert.ToInt32(dtRetChannel.Rows[cflag]["ID"]);
-                                string channelName = dtRetChannel.Rows[cflag]["FullName"].ToString();
-                                if (IsPublishContent && dtRetAll[cflag] != null)//控制发布内容页
+                                int channelID = System.Convert.ToInt32(dtRetChannel.Rows[channelIndex]["ID"]);
+                                string channelName = dtRetChannel.Rows[channelIndex]["FullName"].ToString();
+                                if (IsPublishContent && channelArticles[channelIndex] != null)//控制发布内容页
                                 {
                                     #region
                                     // Article pages are two folders below the site root.
                                     Site.CurrentHomePath[Thread.CurrentThread.ManagedThreadId] = "../../";
-                                    for (int n = 0; n < dtRetAll[cflag].Rows.Count; n++)
+                                    for (int n = 0; n < channelArticles[channelIndex].Rows.Count; n++)
                                     {
-                                        message = "网站群的发布进度:" + sflag + "/" + dtRetSite.Rows.Count + " 当前正在发布的站点:" + fullName + "\r\n";
+                                        message = "网站群的发布进度:" + siteIndex + "/" + dtRetSite.Rows.Count + " 当前正在发布的站点:" + fullName + "\r\n";
                                         if (IsPublishChannel || IsPublishContent)
                                         {
-                                            message += "[" + fullName + " 站点] 的频道发布进度:" + cflag + "/" + dtRetChannel.Rows.Count + " 当前正在发布的频道:" + channelName + "\r\n";
+                                            message += "[" + fullName + " 站点] 的频道发布进度:" + channelIndex + "/" + dtRetChannel.Rows.Count + " 当前正在发布的频道:" + channelName + "\r\n";
                                         }
                                         if (IsPublishContent)
                                         {
-                                            message += "[" + channelName + " 频道] 的内容页发布进度:" + n + "/" + dtRetAll[cflag].Rows.Count + " 当前正在发布的文章:" + dtRetAll[cflag].Rows[n]["Title"].ToString() + "\r\n";
+                                            message += "[" + channelName + " 频道] 的内容页发布进度:" + n + "/" + channelArticles[channelIndex].Rows.Count + " 当前正在发布的文章:" + channelArticles[channelIndex].Rows[n]["Title"].ToString() + "\r\n";
                                         }
                                         PublishMessage[this.Sign] = message;
 
@@ -937,10 +937,10 @@ namespace LordaTor.CMS.BLL
 
                                         // Articles with a Url are links to elsewhere and get no
                                         // page.
-                                        if (String.IsNullOrEmpty(dtRetAll[cflag].Rows[n]["Url"].ToString()))//判断是否需要跳转
+                                        if (String.IsNullOrEmpty(channelArticles[channelIndex].Rows[n]["Url"].ToString()))//判断是否需要跳转
                                         {
-                                            int articleID = System.Convert.ToInt32(dtRetAll[cflag].Rows[n]["ID"]);
-                                            System.DateTime createDate = Convert.ToDateTime(dtRetAll[cflag].Rows[n]["CreateDate"]).Value;
+                                            int articleID = System.Convert.ToInt32(channelArticles[channelIndex].Rows[n]["ID"]);
+                                            System.DateTime createDate = Convert.ToDateTime(channelArticles[channelIndex].Rows[n]["CreateDate"]).Value;
                                             if (mode == 1 || mode == 2)
                                             {
                                                 Site.CurrentIsWapPage[Thread.CurrentThread.ManagedThreadId] = false;
@@ -948,7 +948,7 @@ namespace LordaTor.CMS.BLL
                                                 int numberOfPageCount = 0;
                                                 // The name seed is "3_" + unpadded h+m+s + "_" + ID.
                                                 // For example, 14:30:05 with ID 8 gives "3_14305_8".
-                                                string content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[cflag]["ContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, 1).ToString();
+                                                string content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[channelIndex]["ContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, 1).ToString();
                                                 if (!htmlVirtualIO.ExistsDirectory(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/"))
                                                 {
                                                     htmlVirtualIO.CreateDirectory(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/");
@@ -956,7 +956,7 @@ namespace LordaTor.CMS.BLL
                                                 htmlVirtualIO.WriteString(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/" + fileName, false, content);
                                                 for (int k = 2; k <= numberOfPageCount; k++)
                                                 {
-                                                    content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[cflag]["ContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, k).ToString();
+                                                    content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[channelIndex]["ContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, k).ToString();
                                                     htmlVirtualIO.WriteString(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/" + fileName, false, content);
                                                 }
                                             }
@@ -965,7 +965,7 @@ namespace LordaTor.CMS.BLL
                                                 Site.CurrentIsWapPage[Thread.CurrentThread.ManagedThreadId] = true;
                                                 string fileName = null;
                                                 int numberOfPageCount = 0;
-                                                string content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[cflag]["WapContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, 1).ToString();
+                                                string content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[channelIndex]["WapContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, 1).ToString();
                                                 if (!wapHtmlVirtualIO.ExistsDirectory(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/"))
                                                 {
                                                     wapHtmlVirtualIO.CreateDirectory(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/");
@@ -973,20 +973,20 @@ namespace LordaTor.CMS.BLL
                                                 wapHtmlVirtualIO.WriteString(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/" + fileName, false, content);
                                                 for (int k = 2; k <= numberOfPageCount; k++)
                                                 {
-                                                    content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[cflag]["WapContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, k).ToString();
+                                                    content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[channelIndex]["WapContentTemplatePath"].ToString(), naturalLanguage, siteID, channelID, articleID, k).ToString();
                                                     wapHtmlVirtualIO.WriteString(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/" + fileName, false, content);
                                                 }
                                             }
                                         }
                                     }
                                     // Frees this channel's article rows before moving on.
-                                    dtRetAll[cflag].Dispose();
+                                    channelArticles[channelIndex].Dispose();
                                     #endregion
                                 }
 
-                                if (IsPublishChannel && Convert.ToBool(dtRetChannel.Rows[cflag]["IsOpened"]))//控制发布频道页
+                                if (IsPublishChannel && Convert.ToBool(dtRetChannel.Rows[channelIndex]["IsOpened"]))//控制发布频道页
                                 {
-                                    string rootPath = dtRetChannel.Rows[cflag]["RootPath"].ToString();
+                                    string rootPath = dtRetChannel.Rows[channelIndex]["RootPath"].ToString();
                                     string homePath = null;
 
                                     // The home path has one "../" per non-empty segment of the
@@ -1001,12 +1001,12 @@ namespace LordaTor.CMS.BLL
 
                                     if (mode == 1 || mode == 2)
                                     {
-                                        if (String.IsNullOrEmpty(dtRetChannel.Rows[cflag]["Url"].ToString()))//判断是否需要跳转
+                                        if (String.IsNullOrEmpty(dtRetChannel.Rows[channelIndex]["Url"].ToString()))//判断是否需要跳转
                                         {
                                             Site.CurrentIsWapPage[Thread.CurrentThread.ManagedThreadId] = false;
                                             string fileName = null;
                                             int numberOfPageCount = 0;
-                                            string content = Template.Channel.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 1), dtRetChannel.Rows[cflag]["IndexTemplatePath"].ToString(), naturalLanguage, siteID, channelID, 1).ToString();
+                                            string content = Template.Channel.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 1), dtRetChannel.Rows[channelIndex]["IndexTemplatePath"].ToString(), naturalLanguage, siteID, channelID, 1).ToString();
                                             if (!htmlVirtualIO.ExistsDirectory(rootPath))
                                             {
                                                 htmlVirtualIO.CreateDirectory(rootPath);
@@ -1030,13 +1030,13 @@ namespace LordaTor.CMS.BLL
                                                 Thread.Sleep(1000);
                                                 #endregion
 
-                                                content = Template.Channel.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 1), dtRetChannel.Rows[cflag]["IndexTemplatePath"].ToString(), naturalLanguage, siteID, channelID, k).ToString();
+                                                content = Template.Channel.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 1), dtRetChannel.Rows[channelIndex]["IndexTemplatePath"].ToString(), naturalLanguage, siteID, channelID, k).ToString();
                                                 htmlVirtualIO.WriteString(rootPath + fileName, false, content);
 
-                                                message = "网站群的发布进度:" + sflag + "/" + dtRetSite.Rows.Count + " 当前正在发布的站点:" + fullName + "\r\n";
+                                                message = "网站群的发布进度:" + siteIndex + "/" + dtRetSite.Rows.Count + " 当前正在发布的站点:" + fullName + "\r\n";
                                                 if (IsPublishChannel || IsPublishContent)
                                                 {
-                                                    message += "[" + fullName + " 站点] 的频道发布进度:" + cflag + "/" + dtRetChannel.Rows.Count + " 当前正在发布的频道:" + channelName + "\r\n";
+                                                    message += "[" + fullName + " 站点] 的频道发布进度:" + channelIndex + "/" + dtRetChannel.Rows.Count + " 当前正在发布的频道:" + channelName + "\r\n";
                                                 }
                                                 if (IsPublishContent)
                                                 {
@@ -1055,12 +1055,12 @@ namespace LordaTor.CMS.BLL
                                     }
                                     if (mode == 1 || mode == 3)
                                     {
-                                        if (String.IsNullOrEmpty(dtRetChannel.Rows[cflag]["WapUrl"].ToString()))//判断是否需要跳转
+                                        if (String.IsNullOrEmpty(dtRetChannel.Rows[channelIndex]["WapUrl"].ToString()))//判断是否需要跳转
                                         {
                                             Site.CurrentIsWapPage[Thread.CurrentThread.ManagedThreadId] = true;
                                             string fileName = null;
                                             int numberOfPageCount = 0;
-                                            string content = Template.Channel.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 2), dtRetChannel.Rows[cflag]["WapIndexTemplatePath"].ToString(), naturalLanguage, siteID, channelID, 1).ToString();
+                                            string content = Template.Channel.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 2), dtRetChannel.Rows[channelIndex]["WapIndexTemplatePath"].ToString(), naturalLanguage, siteID, channelID, 1).ToString();
                                             if (!wapHtmlVirtualIO.ExistsDirectory(rootPath))
                                             {
                                                 wapHtmlVirtualIO.CreateDirectory(rootPath);
@@ -1082,13 +1082,13 @@ namespace LordaTor.CMS.BLL
                                                 Thread.Sleep(1000);
                                                 #endregion
 
-                                                content = Template.Channel.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 2), dtRetChannel.Rows[cflag]["WapIndexTemplatePath"].ToString(), naturalLanguage, siteID, channelID, k).ToString();
+                                                content = Template.Channel.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 2), dtRetChannel.Rows[channelIndex]["WapIndexTemplatePath"].ToString(), naturalLanguage, siteID, channelID, k).ToString();
                                                 wapHtmlVirtualIO.WriteString(rootPath + fileName, false, content);
 
-                                                message = "网站群的发布进度:" + sflag + "/" + dtRetSite.Rows.Count + " 当前正在发布的站点:" + fullName + "\r\n";
+                                                message = "网站群的发布进度:" + siteIndex + "/" + dtRetSite.Rows.Count + " 当前正在发布的站点:" + fullName + "\r\n";
                                                 if (IsPublishChannel || IsPublishContent)
                                                 {
-                                                    message += "[" + fullName + " 站点] 的频道发布进度:" + cflag + "/" + dtRetChannel.Rows.Count + " 当前正在发布的频道:" + channelName + "\r\n";
+                                                    message += "[" + fullName + " 站点] 的频道发布进度:" + channelIndex + "/" + dtRetChannel.Rows.Count + " 当前正在发布的频道:" + channelName + "\r\n";
                                                 }
                                                 if (IsPublishContent)
                                                 {
@@ -1123,7 +1123,7 @@ namespace LordaTor.CMS.BLL
                                 Site.CurrentIsWapPage[Thread.CurrentThread.ManagedThreadId] = false;
                                 string fileName = null;
                                 int numberOfPageCount = 0;
-                                string content = Template.Site.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 1), dtRetSite.Rows[sflag]["IndexTemplatePath"].ToString(), naturalLanguage, siteID, 1).ToString();
+                                string content = Template.Site.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 1), dtRetSite.Rows[siteIndex]["IndexTemplatePath"].ToString(), naturalLanguage, siteID, 1).ToString();
                                 htmlVirtualIO.WriteString(fileName, false, content);
                                 for (int n = 2; n <= numberOfPageCount; n++)
                                 {
@@ -1142,10 +1142,10 @@ namespace LordaTor.CMS.BLL
                                     Thread.Sleep(1000);
                                     #endregion
 
-                                    content = Template.Site.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 1), dtRetSite.Rows[sflag]["IndexTemplatePath"].ToString(), naturalLanguage, siteID, n).ToString();
+                                    content = Template.Site.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 1), dtRetSite.Rows[siteIndex]["IndexTemplatePath"].ToString(), naturalLanguage, siteID, n).ToString();
                                     htmlVirtualIO.WriteString(fileName, false, content);
 
-                                    message = "网站群的发布进度:" + sflag + "/" + dtRetSite.Rows.Count + " 当前正在发布的站点:" + fullName + "\r\n";
+                                    message = "网站群的发布进度:" + siteIndex + "/" + dtRetSite.Rows.Count + " 当前正在发布的站点:" + fullName + "\r\n";
                                     if (IsPublishChannel || IsPublishContent)
                                     {
                                         message += "[" + fullName + " 站点] 的频道发布进度:100%\r\n";
@@ -1166,7 +1166,7 @@ namespace LordaTor.CMS.BLL
                                 Site.CurrentIsWapPage[Thread.CurrentThread.ManagedThreadId] = true;
                                 string fileName = null;
                                 int numberOfPageCount = 0;
-                                string content = Template.Site.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 2), dtRetSite.Rows[sflag]["WapIndexTemplatePath"].ToString(), naturalLanguage, siteID, 1).ToString();
+                                string content = Template.Site.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 2), dtRetSite.Rows[siteIndex]["WapIndexTemplatePath"].ToString(), naturalLanguage, siteID, 1).ToString();
                                 wapHtmlVirtualIO.WriteString(fileName, false, content);
                                 for (int n = 2; n <= numberOfPageCount; n++)
                                 {
@@ -1185,10 +1185,10 @@ namespace LordaTor.CMS.BLL
                                     System.Threading.Thread.Sleep(1000);
                                     #endregion
 
-                                    content = Template.Site.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 2), dtRetSite.Rows[sflag]["WapIndexTemplatePath"].ToString(), naturalLanguage, siteID, n).ToString();
+                                    content = Template.Site.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(siteID, 2), dtRetSite.Rows[siteIndex]["WapIndexTemplatePath"].ToString(), naturalLanguage, siteID, n).ToString();
                                     wapHtmlVirtualIO.WriteString(fileName, false, content);
 
-                                    message = "网站群的发布进度:" + sflag + "/" + dtRetSite.Rows.Count + " 当前正在发布的站点:" + fullName + "\r\n";
+                                    message = "网站群的发布进度:" + siteIndex + "/" + dtRetSite.Rows.Count + " 当前正在发布的站点:" + fullName + "\r\n";
                                     if (IsPublishChannel || IsPublishContent)
                                     {
                                         message += "[" + fullName + " 站点] 的频道发布进度:100%\r\n";
@@ -1301,7 +1301,7 @@ namespace LordaTor.CMS.BLL
                         wapHtmlVirtualIO.CreateDirectory("channel/");
                     }
                     Channel channel = new Channel();
-                    // With IsPublishChildChannel the child channels are returned as well. dtRetAll
+                    // With IsPublishChildChannel the child channels are returned as well. channelArticles
                     // and the progress counts follow this row order.
                     DataTable dtRetChannel = channel.GetTop(SiteID, ChannelID, IsPublishChildChannel);
                     if (dtRetChannel != null)
@@ -1310,17 +1310,17 @@ namespace LordaTor.CMS.BLL
                         // methods, so their updates take part in this run's transaction.
                         Article article = new Article(transactionID);
                         Quote quote = new Quote(transactionID);
-                        DataTable[] dtRetAll = null;
+                        DataTable[] channelArticles = null;
                         if (IsPublishContent)
                         {
-                            dtRetAll = new DataTable[dtRetChannel.Rows.Count];
+                            channelArticles = new DataTable[dtRetChannel.Rows.Count];
                             if (this.PublishType == 1)
                             {
                                 for (int n = 0; n < dtRetChannel.Rows.Count; n++)
                                 {
                                     // All article lists are read before the IsPublished update, so
                                     // the selection is not affected by it.
-                                    dtRetAll[n] = article.GetTop(SiteID, System.Convert.ToInt32(dtRetChannel.Rows[n]["ID"]), false, true, true);
+                                    channelArticles[n] = article.GetTop(SiteID, System.Convert.ToInt32(dtRetChannel.Rows[n]["ID"]), false, true, true);
                                 }
                                 Utilty.BeginTransaction(SiteID, transactionID);
                                 // The updates follow the same scope as the rows: the child IDs
@@ -1341,7 +1341,7 @@ namespace LordaTor.CMS.BLL
                             {
                                 for (int n = 0; n < dtRetChannel.Rows.Count; n++)
                                 {
-                                    dtRetAll[n] = article.GetTop(SiteID, System.Convert.ToInt32(dtRetChannel.Rows[n]["ID"]), false, true, true, false);
+                                    channelArticles[n] = article.GetTop(SiteID, System.Convert.ToInt32(dtRetChannel.Rows[n]["ID"]), false, true, true, false);
                                 }
                                 Utilty.BeginTransaction(SiteID, transactionID);
                                 if (IsPublishChildChannel)
@@ -1360,14 +1360,14 @@ namespace LordaTor.CMS.BLL
                             {
                                 for (int n = 0; n < dtRetChannel.Rows.Count; n++)
                                 {
-                                    dtRetAll[n] = article.GetTop(SiteID, System.Convert.ToInt32(dtRetChannel.Rows[n]["ID"]), false, true, true, true);
+                                    channelArticles[n] = article.GetTop(SiteID, System.Convert.ToInt32(dtRetChannel.Rows[n]["ID"]), false, true, true, true);
                                 }
                             }
                         }
 
                         // Progress here has no site level, because only one site is involved.
                         // Counts are zero-based.
-                        for (int cflag = 0; cflag < dtRetChannel.Rows.Count; cflag++)
+                        for (int channelIndex = 0; channelIndex < dtRetChannel.Rows.Count; channelIndex++)
                         {
                             #region
                             // A stop that is already set ends the run before the one-second wait.
@@ -1407,24 +1407,24 @@ namespace LordaTor.CMS.BLL
                             }
                             #endregion
 
-                            int channelID = System.Convert.ToInt32(dtRetChannel.Rows[cflag]["ID"]);
-                            string channelName = dtRetChannel.Rows[cflag]["FullName"].ToString();
-                            if (IsPublishContent && dtRetAll[cflag] != null)//控制发布内容页
+                            int channelID = System.Convert.ToInt32(dtRetChannel.Rows[channelIndex]["ID"]);
+                            string channelName = dtRetChannel.Rows[channelIndex]["FullName"].ToString();
+                            if (IsPublishContent && channelArticles[channelIndex] != null)//控制发布内容页
                             {
                                 // Article pages are two folders below the site root.
                                 Site.CurrentHomePath[Thread.CurrentThread.ManagedThreadId] = "../../";
-                                for (int n = 0; n < dtRetAll[cflag].Rows.Count; n++)
+                                for (int n = 0; n < channelArticles[channelIndex].Rows.Count; n++)
                                 {
                                     // Starts empty, because this method has no site-group progress
                                     // line.
                                     message = "";
                                     if (IsPublishChannel || IsPublishContent)
                                     {
-                                        message += "[" + fullName + " 站点] 的频道发布进度:" + cflag + "/" + dtRetChannel.Rows.Count + " 当前正在发布的频道:" + channelName + "\r\n";
+                                        message += "[" + fullName + " 站点] 的频道发布进度:" + channelIndex + "/" + dtRetChannel.Rows.Count + " 当前正在发布的频道:" + channelName + "\r\n";
                                     }
                                     if (IsPublishContent)
                                     {
-                                        message += "[" + channelName + " 频道] 的内容页发布进度:" + n + "/" + dtRetAll[cflag].Rows.Count + " 当前正在发布的文章:" + dtRetAll[cflag].Rows[n]["Title"].ToString() + "\r\n";
+                                        message += "[" + channelName + " 频道] 的内容页发布进度:" + n + "/" + channelArticles[channelIndex].Rows.Count + " 当前正在发布的文章:" + channelArticles[channelIndex].Rows[n]["Title"].ToString() + "\r\n";
                                     }
                                     PublishMessage[this.Sign] = message;
 
@@ -1451,10 +1451,10 @@ namespace LordaTor.CMS.BLL
 
                                     // A non-empty Url makes the article a link, so no page is
                                     // generated.
-                                    if (String.IsNullOrEmpty(dtRetAll[cflag].Rows[n]["Url"].ToString()))//判断是否需要跳转
+                                    if (String.IsNullOrEmpty(channelArticles[channelIndex].Rows[n]["Url"].ToString()))//判断是否需要跳转
                                     {
-                                        int articleID = System.Convert.ToInt32(dtRetAll[cflag].Rows[n]["ID"]);
-                                        System.DateTime createDate = Convert.ToDateTime(dtRetAll[cflag].Rows[n]["CreateDate"]).Value;
+                                        int articleID = System.Convert.ToInt32(channelArticles[channelIndex].Rows[n]["ID"]);
+                                        System.DateTime createDate = Convert.ToDateTime(channelArticles[channelIndex].Rows[n]["CreateDate"]).Value;
                                         if (mode == 1 || mode == 2)
                                         {
                                             Site.CurrentIsWapPage[Thread.CurrentThread.ManagedThreadId] = false;
@@ -1462,7 +1462,7 @@ namespace LordaTor.CMS.BLL
                                             int numberOfPageCount = 0;
                                             // The content template is the one bound to the
                                             // article's channel.
-                                            string content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[cflag]["ContentTemplatePath"].ToString(), naturalLanguage, SiteID, channelID, articleID, 1).ToString();
+                                            string content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[channelIndex]["ContentTemplatePath"].ToString(), naturalLanguage, SiteID, channelID, articleID, 1).ToString();
                                             if (!htmlVirtualIO.ExistsDirectory(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/"))
                                             {
                                                 htmlVirtualIO.CreateDirectory(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/");
@@ -1470,7 +1470,7 @@ namespace LordaTor.CMS.BLL
                                             htmlVirtualIO.WriteString(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/" + fileName, false, content);
                                             for (int k = 2; k <= numberOfPageCount; k++)
                                             {
-                                                content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[cflag]["ContentTemplatePath"].ToString(), naturalLanguage, SiteID, channelID, articleID, k).ToString();
+                                                content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[channelIndex]["ContentTemplatePath"].ToString(), naturalLanguage, SiteID, channelID, articleID, k).ToString();
                                                 htmlVirtualIO.WriteString(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/" + fileName, false, content);
                                             }
                                         }
@@ -1481,7 +1481,7 @@ namespace LordaTor.CMS.BLL
                                             int numberOfPageCount = 0;
                                             // WAP pages likewise take the channel's
                                             // WapContentTemplatePath.
-                                            string content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[cflag]["WapContentTemplatePath"].ToString(), naturalLanguage, SiteID, channelID, articleID, 1).ToString();
+                                            string content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[channelIndex]["WapContentTemplatePath"].ToString(), naturalLanguage, SiteID, channelID, articleID, 1).ToString();
                                             if (!wapHtmlVirtualIO.ExistsDirectory(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/"))
                                             {
                                                 wapHtmlVirtualIO.CreateDirectory(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/");
@@ -1489,18 +1489,18 @@ namespace LordaTor.CMS.BLL
                                             wapHtmlVirtualIO.WriteString(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/" + fileName, false, content);
                                             for (int k = 2; k <= numberOfPageCount; k++)
                                             {
-                                                content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[cflag]["WapContentTemplatePath"].ToString(), naturalLanguage, SiteID, channelID, articleID, k).ToString();
+                                                content = Template.Article.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, "3_" + createDate.Hour.ToString() + createDate.Minute.ToString() + createDate.Second.ToString() + "_" + articleID.ToString(), dtRetChannel.Rows[channelIndex]["WapContentTemplatePath"].ToString(), naturalLanguage, SiteID, channelID, articleID, k).ToString();
                                                 wapHtmlVirtualIO.WriteString(createDate.Year.ToString() + "/" + createDate.Month.ToString() + "-" + createDate.Day.ToString() + "/" + fileName, false, content);
                                             }
                                         }
                                     }
                                 }
                                 // Frees this channel's article rows once its pages are written.
-                                dtRetAll[cflag].Dispose();
+                                channelArticles[channelIndex].Dispose();
                             }
                             // Channel pages require IsOpened. Their articles were handled above
                             // regardless of it.
-                            if (IsPublishChannel && Convert.ToBool(dtRetChannel.Rows[cflag]["IsOpened"]))//控制发布频道页
+                            if (IsPublishChannel && Convert.ToBool(dtRetChannel.Rows[channelIndex]["IsOpened"]))//控制发布频道页
                             {
                                 #region
                                 // An extra pause point before the channel pages. It is reached
@@ -1525,7 +1525,7 @@ namespace LordaTor.CMS.BLL
                                 }
                                 #endregion
 
-                                string rootPath = dtRetChannel.Rows[cflag]["RootPath"].ToString();
+                                string rootPath = dtRetChannel.Rows[channelIndex]["RootPath"].ToString();
                                 string homePath = null;
 
                                 string thisPath = channel.GetRootPath(SiteID, channelID);
@@ -1540,12 +1540,12 @@ namespace LordaTor.CMS.BLL
 
                                 if (mode == 1 || mode == 2)
                                 {
-                                    if (String.IsNullOrEmpty(dtRetChannel.Rows[cflag]["Url"].ToString()))//判断是否需要跳转
+                                    if (String.IsNullOrEmpty(dtRetChannel.Rows[channelIndex]["Url"].ToString()))//判断是否需要跳转
                                     {
                                         Site.CurrentIsWapPage[Thread.CurrentThread.ManagedThreadId] = false;
                                         string fileName = null;
                                         int numberOfPageCount = 0;
-                                        string content = Template.Channel.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(SiteID, 1), dtRetChannel.Rows[cflag]["IndexTemplatePath"].ToString(), naturalLanguage, SiteID, channelID, 1).ToString();
+                                        string content = Template.Channel.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(SiteID, 1), dtRetChannel.Rows[channelIndex]["IndexTemplatePath"].ToString(), naturalLanguage, SiteID, channelID, 1).ToString();
                                         if (!htmlVirtualIO.ExistsDirectory(rootPath))
                                         {
                                             htmlVirtualIO.CreateDirectory(rootPath);
@@ -1569,13 +1569,13 @@ namespace LordaTor.CMS.BLL
                                             Thread.Sleep(1000);
                                             #endregion
 
-                                            content = Template.Channel.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(SiteID, 1), dtRetChannel.Rows[cflag]["IndexTemplatePath"].ToString(), naturalLanguage, SiteID, channelID, k).ToString();
+                                            content = Template.Channel.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(SiteID, 1), dtRetChannel.Rows[channelIndex]["IndexTemplatePath"].ToString(), naturalLanguage, SiteID, channelID, k).ToString();
                                             htmlVirtualIO.WriteString(rootPath + fileName, false, content);
 
                                             message = "";
                                             if (IsPublishChannel || IsPublishContent)
                                             {
-                                                message += "[" + fullName + " 站点] 的频道发布进度:" + cflag + "/" + dtRetChannel.Rows.Count + " 当前正在发布的频道:" + channelName + "\r\n";
+                                                message += "[" + fullName + " 站点] 的频道发布进度:" + channelIndex + "/" + dtRetChannel.Rows.Count + " 当前正在发布的频道:" + channelName + "\r\n";
                                             }
                                             if (IsPublishContent)
                                             {
@@ -1596,12 +1596,12 @@ namespace LordaTor.CMS.BLL
                                 // separately on the WAP server.
                                 if (mode == 1 || mode == 3)
                                 {
-                                    if (String.IsNullOrEmpty(dtRetChannel.Rows[cflag]["WapUrl"].ToString()))//判断是否需要跳转
+                                    if (String.IsNullOrEmpty(dtRetChannel.Rows[channelIndex]["WapUrl"].ToString()))//判断是否需要跳转
                                     {
                                         Site.CurrentIsWapPage[Thread.CurrentThread.ManagedThreadId] = true;
                                         string fileName = null;
                                         int numberOfPageCount = 0;
-                                        string content = Template.Channel.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(SiteID, 2), dtRetChannel.Rows[cflag]["WapIndexTemplatePath"].ToString(), naturalLanguage, SiteID, channelID, 1).ToString();
+                                        string content = Template.Channel.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(SiteID, 2), dtRetChannel.Rows[channelIndex]["WapIndexTemplatePath"].ToString(), naturalLanguage, SiteID, channelID, 1).ToString();
                                         if (!wapHtmlVirtualIO.ExistsDirectory(rootPath))
                                         {
                                             wapHtmlVirtualIO.CreateDirectory(rootPath);
@@ -1623,13 +1623,13 @@ namespace LordaTor.CMS.BLL
                                             Thread.Sleep(1000);
                                             #endregion
 
-                                            content = Template.Channel.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(SiteID, 2), dtRetChannel.Rows[cflag]["WapIndexTemplatePath"].ToString(), naturalLanguage, SiteID, channelID, k).ToString();
+                                            content = Template.Channel.GenerateStaticPage(ref fileName, ref numberOfPageCount, ApplicationUrl, _server.GetBaseFileName(SiteID, 2), dtRetChannel.Rows[channelIndex]["WapIndexTemplatePath"].ToString(), naturalLanguage, SiteID, channelID, k).ToString();
                                             wapHtmlVirtualIO.WriteString(rootPath + fileName, false, content);
 
                                             message = "";
                                             if (IsPublishChannel || IsPublishContent)
                                             {
-                                                message += "[" + fullName + " 站点] 的频道发布进度:" + cflag + "/" + dtRetChannel.Rows.Count + " 当前正在发布的频道:" + channelName + "\r\n";
+                                                message += "[" + fullName + " 站点] 的频道发布进度:" + channelIndex + "/" + dtRetChannel.Rows.Count + " 当前正在发布的频道:" + channelName + "\r\n";
                                             }
                                             if (IsPublishContent)
                                             {
