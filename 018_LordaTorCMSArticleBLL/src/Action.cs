@@ -300,8 +300,8 @@ namespace LordaTor.CMSArticle.BLL
                     string dir = null;
                     string fileName = null;
                     Stream stream = null;
-                    string url2 = null;
-                    string lowerUrl2 = null;
+                    string link = null;
+                    string lowerLink = null;
                     int imageServerID = dalSite.GetImageServerID(siteID);
                     var bllIO = new FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, imageServerID);
                     if (ms[0].Index > 0)
@@ -310,28 +310,28 @@ namespace LordaTor.CMSArticle.BLL
                     }
                     for (var i = 0; i < ms.Count; i++)
                     {
-                        url2 = ms[i].Value;
-                        if (url2 == @"{$lordator_page_break_tag}")//分页
+                        link = ms[i].Value;
+                        if (link == @"{$lordator_page_break_tag}")//分页
                         {
-                            url2 = @"<eqml:pagebreak></eqml:pagebreak>";
+                            link = @"<eqml:pagebreak></eqml:pagebreak>";
                         }
-                        else if (Text.Contains(url2, @"js/ueditor/dialogs/emotion/images/"))//内置表情符号,处理方法不同
+                        else if (Text.Contains(link, @"js/ueditor/dialogs/emotion/images/"))//内置表情符号,处理方法不同
                         {
                             #region 内置表情符号
 
                             try
                             {
-                                dir = url2.Substring(0, url2.LastIndexOf('/'));
+                                dir = link.Substring(0, link.LastIndexOf('/'));
                                 dir = @"emotion/" + dir.Substring(dir.LastIndexOf('/') + 1) + @"/";
-                                fileName = url2.Substring(url2.LastIndexOf('/') + 1);
+                                fileName = link.Substring(link.LastIndexOf('/') + 1);
                                 if (!bllIO.ExistsFile(dir + fileName))
                                 {
-                                    stream = Http.Request(url2, 5000);
-                                    url2 = FileServer.BLL.Utility.UploadFile(physicalApplicationPath, siteID, imageServerID, dir, fileName, true, false, stream, 0, 0, 1);
+                                    stream = Http.Request(link, 5000);
+                                    link = FileServer.BLL.Utility.UploadFile(physicalApplicationPath, siteID, imageServerID, dir, fileName, true, false, stream, 0, 0, 1);
                                 }
                                 else
                                 {
-                                    url2 = @"{$file" + siteID + @"-" + imageServerID + @"}" + dir + fileName;
+                                    link = @"{$file" + siteID + @"-" + imageServerID + @"}" + dir + fileName;
                                 }
                             }
                             catch (Exception ex)
@@ -351,18 +351,18 @@ namespace LordaTor.CMSArticle.BLL
                                     serverType = System.Convert.ToInt32(dts[j].Rows[k]["Type"]);
                                     if (serverType == (int)FileServer.DAL.SiteTypes.Url)
                                     {
-                                        if (url2.StartsWith(siteUrls[j]) && (siteWapUrls[j].Length <= siteUrls[j].Length || !url2.StartsWith(siteWapUrls[j])))
+                                        if (link.StartsWith(siteUrls[j]) && (siteWapUrls[j].Length <= siteUrls[j].Length || !link.StartsWith(siteWapUrls[j])))
                                         {
-                                            url2 = @"{$site" + siteIDs[j] + @"}" + url2.Substring(siteUrls[j].Length);
+                                            link = @"{$site" + siteIDs[j] + @"}" + link.Substring(siteUrls[j].Length);
                                             replaced = true;
                                             break;
                                         }
                                     }
                                     else if (serverType == (int)FileServer.DAL.SiteTypes.WapUrl)
                                     {
-                                        if (url2.StartsWith(siteWapUrls[j]) && (siteUrls[j].Length <= siteWapUrls[j].Length || !url2.StartsWith(siteUrls[j])))
+                                        if (link.StartsWith(siteWapUrls[j]) && (siteUrls[j].Length <= siteWapUrls[j].Length || !link.StartsWith(siteUrls[j])))
                                         {
-                                            url2 = @"{$site" + siteIDs[j] + @"}" + url2.Substring(siteWapUrls[j].Length);
+                                            link = @"{$site" + siteIDs[j] + @"}" + link.Substring(siteWapUrls[j].Length);
                                             replaced = true;
                                             break;
                                         }
@@ -370,9 +370,9 @@ namespace LordaTor.CMSArticle.BLL
                                     else if (System.Convert.ToInt32(dts[j].Rows[k]["Mode"]) == (int)FileServer.Enum.ServerMode.RelativeSiteRoot)
                                     {
                                         rootPath = dts[j].Rows[k]["RootPath"].ToString();
-                                        if (url2.StartsWith(siteUrls[j] + rootPath))
+                                        if (link.StartsWith(siteUrls[j] + rootPath))
                                         {
-                                            url2 = @"{$file" + siteIDs[j] + @"-" + dts[j].Rows[k]["ID"] + @"}" + url2.Substring(siteUrls[j].Length + rootPath.Length);
+                                            link = @"{$file" + siteIDs[j] + @"-" + dts[j].Rows[k]["ID"] + @"}" + link.Substring(siteUrls[j].Length + rootPath.Length);
                                             replaced = true;
                                             break;
                                         }
@@ -380,29 +380,29 @@ namespace LordaTor.CMSArticle.BLL
                                     else
                                     {
                                         serverUrl = dts[j].Rows[k]["Url"].ToString();
-                                        if (url2.StartsWith(serverUrl))
+                                        if (link.StartsWith(serverUrl))
                                         {
-                                            url2 = @"{$file" + siteIDs[j] + @"-" + dts[j].Rows[k]["ID"] + @"}" + url2.Substring(serverUrl.Length);
+                                            link = @"{$file" + siteIDs[j] + @"-" + dts[j].Rows[k]["ID"] + @"}" + link.Substring(serverUrl.Length);
                                             replaced = true;
                                             break;
                                         }
                                     }
                                 }
                             }
-                            lowerUrl2 = url2.ToLower();
-                            if (lowerUrl2.EndsWith(@".gif") || lowerUrl2.EndsWith(@".jpg") || lowerUrl2.EndsWith(@".jpeg") || lowerUrl2.EndsWith(@".bmp") || lowerUrl2.EndsWith(@".png"))
+                            lowerLink = link.ToLower();
+                            if (lowerLink.EndsWith(@".gif") || lowerLink.EndsWith(@".jpg") || lowerLink.EndsWith(@".jpeg") || lowerLink.EndsWith(@".bmp") || lowerLink.EndsWith(@".png"))
                             {
                                 try
                                 {
-                                    stream = Http.Request(url2, 5000);
-                                    url2 = FileServer.BLL.Utility.UploadFile(physicalApplicationPath, siteID, imageServerID, lowerUrl2.Substring(lowerUrl2.LastIndexOf('/') + 1), false, true, stream, 0, 0);
+                                    stream = Http.Request(link, 5000);
+                                    link = FileServer.BLL.Utility.UploadFile(physicalApplicationPath, siteID, imageServerID, lowerLink.Substring(lowerLink.LastIndexOf('/') + 1), false, true, stream, 0, 0);
                                 }
                                 catch (Exception)
                                 {
                                 }
                             }
                         }
-                        sb.Append(url2);
+                        sb.Append(link);
                         if (i == ms.Count - 1)
                         {
                             if (content.Length > ms[i].Index + ms[i].Value.Length)
@@ -955,8 +955,8 @@ namespace LordaTor.CMSArticle.BLL
                     string dir = null;
                     string fileName = null;
                     Stream stream = null;
-                    string url2 = null;
-                    string lowerUrl2 = null;
+                    string link = null;
+                    string lowerLink = null;
                     int imageServerID = dalSite.GetImageServerID(siteID);
                     var bllIO = new FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, imageServerID);
                     if (ms[0].Index > 0)
@@ -965,28 +965,28 @@ namespace LordaTor.CMSArticle.BLL
                     }
                     for (var i = 0; i < ms.Count; i++)
                     {
-                        url2 = ms[i].Value;
-                        if (url2 == @"{$lordator_page_break_tag}")//分页
+                        link = ms[i].Value;
+                        if (link == @"{$lordator_page_break_tag}")//分页
                         {
-                            url2 = @"<eqml:pagebreak></eqml:pagebreak>";
+                            link = @"<eqml:pagebreak></eqml:pagebreak>";
                         }
-                        else if (Text.Contains(url2, @"js/ueditor/dialogs/emotion/images/"))//内置表情符号,处理方法不同
+                        else if (Text.Contains(link, @"js/ueditor/dialogs/emotion/images/"))//内置表情符号,处理方法不同
                         {
                             #region 内置表情符号
 
                             try
                             {
-                                dir = url2.Substring(0, url2.LastIndexOf('/'));
+                                dir = link.Substring(0, link.LastIndexOf('/'));
                                 dir = @"emotion/" + dir.Substring(dir.LastIndexOf('/') + 1) + @"/";
-                                fileName = url2.Substring(url2.LastIndexOf('/') + 1);
+                                fileName = link.Substring(link.LastIndexOf('/') + 1);
                                 if (!bllIO.ExistsFile(dir + fileName))
                                 {
-                                    stream = Http.Request(url2, 5000);
-                                    url2 = FileServer.BLL.Utility.UploadFile(physicalApplicationPath, siteID, imageServerID, dir, fileName, true, false, stream, 0, 0, 1);
+                                    stream = Http.Request(link, 5000);
+                                    link = FileServer.BLL.Utility.UploadFile(physicalApplicationPath, siteID, imageServerID, dir, fileName, true, false, stream, 0, 0, 1);
                                 }
                                 else
                                 {
-                                    url2 = @"{$file" + siteID + @"-" + imageServerID + @"}" + dir + fileName;
+                                    link = @"{$file" + siteID + @"-" + imageServerID + @"}" + dir + fileName;
                                 }
                             }
                             catch (Exception ex)
@@ -1006,18 +1006,18 @@ namespace LordaTor.CMSArticle.BLL
                                     serverType = System.Convert.ToInt32(dts[j].Rows[k]["Type"]);
                                     if (serverType == (int)FileServer.DAL.SiteTypes.Url)
                                     {
-                                        if (url2.StartsWith(siteUrls[j]) && (siteWapUrls[j].Length <= siteUrls[j].Length || !url2.StartsWith(siteWapUrls[j])))
+                                        if (link.StartsWith(siteUrls[j]) && (siteWapUrls[j].Length <= siteUrls[j].Length || !link.StartsWith(siteWapUrls[j])))
                                         {
-                                            url2 = @"{$site" + siteIDs[j] + @"}" + url2.Substring(siteUrls[j].Length);
+                                            link = @"{$site" + siteIDs[j] + @"}" + link.Substring(siteUrls[j].Length);
                                             replaced = true;
                                             break;
                                         }
                                     }
                                     else if (serverType == (int)FileServer.DAL.SiteTypes.WapUrl)
                                     {
-                                        if (url2.StartsWith(siteWapUrls[j]) && (siteUrls[j].Length <= siteWapUrls[j].Length || !url2.StartsWith(siteUrls[j])))
+                                        if (link.StartsWith(siteWapUrls[j]) && (siteUrls[j].Length <= siteWapUrls[j].Length || !link.StartsWith(siteUrls[j])))
                                         {
-                                            url2 = @"{$site" + siteIDs[j] + @"}" + url2.Substring(siteWapUrls[j].Length);
+                                            link = @"{$site" + siteIDs[j] + @"}" + link.Substring(siteWapUrls[j].Length);
                                             replaced = true;
                                             break;
                                         }
@@ -1025,9 +1025,9 @@ namespace LordaTor.CMSArticle.BLL
                                     else if (System.Convert.ToInt32(dts[j].Rows[k]["Mode"]) == (int)FileServer.Enum.ServerMode.RelativeSiteRoot)
                                     {
                                         rootPath = dts[j].Rows[k]["RootPath"].ToString();
-                                        if (url2.StartsWith(siteUrls[j] + rootPath))
+                                        if (link.StartsWith(siteUrls[j] + rootPath))
                                         {
-                                            url2 = @"{$file" + siteIDs[j] + @"-" + dts[j].Rows[k]["ID"] + @"}" + url2.Substring(siteUrls[j].Length + rootPath.Length);
+                                            link = @"{$file" + siteIDs[j] + @"-" + dts[j].Rows[k]["ID"] + @"}" + link.Substring(siteUrls[j].Length + rootPath.Length);
                                             replaced = true;
                                             break;
                                         }
@@ -1035,29 +1035,29 @@ namespace LordaTor.CMSArticle.BLL
                                     else
                                     {
                                         serverUrl = dts[j].Rows[k]["Url"].ToString();
-                                        if (url2.StartsWith(serverUrl))
+                                        if (link.StartsWith(serverUrl))
                                         {
-                                            url2 = @"{$file" + siteIDs[j] + @"-" + dts[j].Rows[k]["ID"] + @"}" + url2.Substring(serverUrl.Length);
+                                            link = @"{$file" + siteIDs[j] + @"-" + dts[j].Rows[k]["ID"] + @"}" + link.Substring(serverUrl.Length);
                                             replaced = true;
                                             break;
                                         }
                                     }
                                 }
                             }
-                            lowerUrl2 = url2.ToLower();
-                            if (lowerUrl2.EndsWith(@".gif") || lowerUrl2.EndsWith(@".jpg") || lowerUrl2.EndsWith(@".jpeg") || lowerUrl2.EndsWith(@".bmp") || lowerUrl2.EndsWith(@".png"))
+                            lowerLink = link.ToLower();
+                            if (lowerLink.EndsWith(@".gif") || lowerLink.EndsWith(@".jpg") || lowerLink.EndsWith(@".jpeg") || lowerLink.EndsWith(@".bmp") || lowerLink.EndsWith(@".png"))
                             {
                                 try
                                 {
-                                    stream = Http.Request(url2, 5000);
-                                    url2 = FileServer.BLL.Utility.UploadFile(physicalApplicationPath, siteID, imageServerID, lowerUrl2.Substring(lowerUrl2.LastIndexOf('/') + 1), false, true, stream, 0, 0);
+                                    stream = Http.Request(link, 5000);
+                                    link = FileServer.BLL.Utility.UploadFile(physicalApplicationPath, siteID, imageServerID, lowerLink.Substring(lowerLink.LastIndexOf('/') + 1), false, true, stream, 0, 0);
                                 }
                                 catch (Exception)
                                 {
                                 }
                             }
                         }
-                        sb.Append(url2);
+                        sb.Append(link);
                         if (i == ms.Count - 1)
                         {
                             if (content.Length > ms[i].Index + ms[i].Value.Length)
