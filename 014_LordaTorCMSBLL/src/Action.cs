@@ -339,9 +339,9 @@ namespace LordaTor.CMS.BLL
                     templateSiteID = parentID;
                     // When parentID has a record matching a null full name, templates are taken
                     // from that record's ID instead of parentID itself.
-                    if (dalSite.Exists(parentID, (string)null))
+                    if (dalSite.Exists(parentID, null))
                     {
-                        templateSiteID = dalSite.GetIDByFullName(parentID, (string)null);
+                        templateSiteID = dalSite.GetIDByFullName(parentID, null);
                     }
                     // Empty or null template paths are filled in; any path the caller passed is
                     // kept as is. With a parent they come from that parent's record, otherwise
