@@ -275,14 +275,14 @@ namespace LordaTor.CMSQuote.BLL
                 }
 
                 CMS.DAL.Channel dalChannel = new CMS.DAL.Channel();
-                bool isChecked = dalChannel.GetIsCheck(siteID, channelID);
+                bool channelIsCheck = dalChannel.GetIsCheck(siteID, channelID);
 
                 // New entries are saved unpinned, with int.MaxValue as the top number. When the
                 // channel requires review, both the checked flag and the passed flag are saved as
                 // false, which leaves the entry pending. Otherwise both are saved as true.
-                dalQuote.Add(siteID, channelID, title,  titleStyle, isImage, isMedia, isOther, url, wapUrl, createDate, updateDate, source, author, summary, imageUrl, tags, int.MaxValue, false, !isChecked, !isChecked, false, null, createAccountID, createAccountName, createAccountID, createAccountName);
+                dalQuote.Add(siteID, channelID, title,  titleStyle, isImage, isMedia, isOther, url, wapUrl, createDate, updateDate, source, author, summary, imageUrl, tags, int.MaxValue, false, !channelIsCheck, !channelIsCheck, false, null, createAccountID, createAccountName, createAccountID, createAccountName);
 
-                if (isChecked)
+                if (channelIsCheck)
                 {
                     message = "创建成功,已转到审核站,处于待审核状态";
                 }
@@ -799,14 +799,14 @@ namespace LordaTor.CMSQuote.BLL
                 }
 
                 CMS.DAL.Channel dalChannel = new CMS.DAL.Channel();
-                bool isChecked = dalChannel.GetIsCheck(siteID, channelID);
+                bool channelIsCheck = dalChannel.GetIsCheck(siteID, channelID);
                 bool isPassed = Convert.ToBool(drQuote["IsPassed"]);
                 bool isDeleted = Convert.ToBool(drQuote["IsDeleted"]);
 
                 // When the channel requires review, or the entry has not passed review, the review
                 // flags are recalculated. Otherwise the entry stays approved, and is saved as
                 // checked and passed.
-                if (isChecked || (isPassed == false))
+                if (channelIsCheck || (isPassed == false))
                 {
                     // An entry that had passed review goes back to pending, with checked and
                     // passed both false. The message says it was sent for review only when the
