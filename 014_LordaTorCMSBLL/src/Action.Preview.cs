@@ -197,13 +197,13 @@ namespace LordaTor.CMS.BLL
                     DateTime? createDate = Convert.ToDateTime(articleData["CreateDate"]);
                     LordaTor.CMS.DAL.Site dalSite = new LordaTor.CMS.DAL.Site();
                     LordaTor.CMS.DAL.Channel dalChannel = new LordaTor.CMS.DAL.Channel();
-                    string natural = dalSite.GetNaturalLanguage(siteID);
+                    string naturalLanguage = dalSite.GetNaturalLanguage(siteID);
                     string templatePath = dalChannel.GetWapContentTemplatePath(siteID, channelID);
                     // Hour, minute and second are joined without padding. For example, 9:05:07
                     // gives "957", so "3_957_42_<random>" for article 42. The id and the random
                     // suffix keep the keys apart.
-                    string urlKeyPara = "3_" + createDate.Value.Hour + createDate.Value.Minute + createDate.Value.Second + "_" + id + "_" + Random.Next(1, Int32.MaxValue);
-                    string outString = LordaTor.CMS.Template.Article.GenerateStaticPage(ref htmlName, ref pageCount, applicationUrl, urlKeyPara, templatePath, natural, siteID, channelID, id, 1).ToString();
+                    string tagPrefix = "3_" + createDate.Value.Hour + createDate.Value.Minute + createDate.Value.Second + "_" + id + "_" + Random.Next(1, Int32.MaxValue);
+                    string outString = LordaTor.CMS.Template.Article.GenerateStaticPage(ref htmlName, ref pageCount, applicationUrl, tagPrefix, templatePath, naturalLanguage, siteID, channelID, id, 1).ToString();
                     LordaTor.FileServer.BLL.VirtualIO io = new LordaTor.FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, dalSite.GetWapHtmlServerID(siteID));
                     // The folder is month-day without padding. For example, March 5 gives
                     // "preview/3-5/". The same folder is reused for every preview made on that
@@ -219,7 +219,7 @@ namespace LordaTor.CMS.BLL
                     {
                         // A separate name variable is used so that htmlName still names page 1 for
                         // the returned URL.
-                        outString = LordaTor.CMS.Template.Article.GenerateStaticPage(ref htmlNameTemplate, ref pageCount, applicationUrl, urlKeyPara, templatePath, natural, siteID, channelID, id, i).ToString();
+                        outString = LordaTor.CMS.Template.Article.GenerateStaticPage(ref htmlNameTemplate, ref pageCount, applicationUrl, tagPrefix, templatePath, naturalLanguage, siteID, channelID, id, i).ToString();
                         io.WriteString("preview/" + nowTime.Month + "-" + nowTime.Day + "/" + htmlNameTemplate, false, outString);
                     }
                     LordaTor.CMS.DAL.Site.CurrentSiteID.Remove(Thread.CurrentThread.ManagedThreadId);

@@ -67,8 +67,8 @@ namespace LordaTor.CMS.BLL
 
                     // The random suffix gives each preview its own file name, so repeated previews
                     // of the same channel do not collide.
-                    string siteNewName = "index" + channelID + "template_" + Random.Next(1, int.MaxValue);
-                    if (LordaTor.BSDevelop.BLL.Action.PreviewStaticPage(ref message, ref allMessage, ref html, physicalBinPath, code, homePath, "", homePath, "", applicationUrl, "", "", "", siteNewName, ".shtml"))
+                    string previewTemplateName = "index" + channelID + "template_" + Random.Next(1, int.MaxValue);
+                    if (LordaTor.BSDevelop.BLL.Action.PreviewStaticPage(ref message, ref allMessage, ref html, physicalBinPath, code, homePath, "", homePath, "", applicationUrl, "", "", "", previewTemplateName, ".shtml"))
                     {
                         //在站点目录下创建预览目录
                         string dirPath = dalChannel.GetRootPath(siteID, channelID);
@@ -84,7 +84,7 @@ namespace LordaTor.CMS.BLL
                             fileMgrSource.CreateDirectory(dirPath);
                         }
 
-                        fileMgrSource.WriteString(dirPath + siteNewName + ".shtml", false, html.ToString());
+                        fileMgrSource.WriteString(dirPath + previewTemplateName + ".shtml", false, html.ToString());
 
                         LordaTor.CMS.DAL.Site.CurrentSiteID.Remove(Thread.CurrentThread.ManagedThreadId);
                         LordaTor.CMS.DAL.Site.CurrentHomePath.Remove(Thread.CurrentThread.ManagedThreadId);
@@ -92,7 +92,7 @@ namespace LordaTor.CMS.BLL
 
                         // On success, message carries the preview URL rather than a status text:
                         // the site URL plus the preview folder and the file name.
-                        message = dalSite.GetWapUrl(siteID) + dirPath + siteNewName + ".shtml";
+                        message = dalSite.GetWapUrl(siteID) + dirPath + previewTemplateName + ".shtml";
                         return true;
                     }
 
@@ -173,7 +173,7 @@ namespace LordaTor.CMS.BLL
                     DateTime? articleDate = Convert.ToDateTime(dataRowArticle["CreateDate"]);
 
                     //新文件名（不包含后缀名）
-                    string siteNewName = "3template_" + articleDate.Value.Hour + articleDate.Value.Minute + articleDate.Value.Second + "_" + id + "_" + Random.Next(1, int.MaxValue);
+                    string previewTemplateName = "3template_" + articleDate.Value.Hour + articleDate.Value.Minute + articleDate.Value.Second + "_" + id + "_" + Random.Next(1, int.MaxValue);
 
                     //检索当前站点
                     LordaTor.CMS.DAL.Site dalSite = new LordaTor.CMS.DAL.Site();
@@ -181,7 +181,7 @@ namespace LordaTor.CMS.BLL
                     //检索当前频道
                     LordaTor.CMS.DAL.Channel dalChannel = new LordaTor.CMS.DAL.Channel();
 
-                    if (LordaTor.BSDevelop.BLL.Action.PreviewStaticPage(ref message, ref allMessage, ref html, physicalBinPath, code, "../../", "", "../../", "", applicationUrl, "", "", "", siteNewName, ".shtml"))
+                    if (LordaTor.BSDevelop.BLL.Action.PreviewStaticPage(ref message, ref allMessage, ref html, physicalBinPath, code, "../../", "", "../../", "", applicationUrl, "", "", "", previewTemplateName, ".shtml"))
                     {
                         //静态化
                         LordaTor.FileServer.BLL.VirtualIO fileMgr = new LordaTor.FileServer.BLL.VirtualIO(physicalApplicationPath, siteID, dalSite.GetWapHtmlServerID(siteID));
@@ -192,14 +192,14 @@ namespace LordaTor.CMS.BLL
                             fileMgr.CreateDirectory("preview/" + publishDatetime.Month + "-" + publishDatetime.Day + "/");
                         }
                         //创建文章预览文件
-                        fileMgr.WriteString("preview/" + publishDatetime.Month + "-" + publishDatetime.Day + "/" + siteNewName + ".shtml", false, html.ToString());
+                        fileMgr.WriteString("preview/" + publishDatetime.Month + "-" + publishDatetime.Day + "/" + previewTemplateName + ".shtml", false, html.ToString());
 
 
                         LordaTor.CMS.DAL.Site.CurrentSiteID.Remove(Thread.CurrentThread.ManagedThreadId);
                         LordaTor.CMS.DAL.Site.CurrentHomePath.Remove(Thread.CurrentThread.ManagedThreadId);
                         LordaTor.CMS.DAL.Site.CurrentIsWapPage.Remove(Thread.CurrentThread.ManagedThreadId);
 
-                        message = dalSite.GetWapUrl(siteID) + "preview/" + publishDatetime.Month + "-" + publishDatetime.Day + "/" + siteNewName + ".shtml";
+                        message = dalSite.GetWapUrl(siteID) + "preview/" + publishDatetime.Month + "-" + publishDatetime.Day + "/" + previewTemplateName + ".shtml";
                         return true;
                     }
                     return false;
