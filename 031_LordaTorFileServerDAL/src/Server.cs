@@ -137,15 +137,15 @@ namespace LordaTor.FileServer.DAL
         {
             if (siteID > 0)
             {
-                return GetConnection1(siteID);
+                return GetCmsSiteConnection(siteID);
             }
             else
             {
-                return GetConnection2(siteID);
+                return GetSpecialSiteConnection(siteID);
             }
         }
 
-        private Connection GetConnection1(int siteID)
+        private Connection GetCmsSiteConnection(int siteID)
         {
             LordaTor.CMS.DAL.Site siteDAL = new LordaTor.CMS.DAL.Site();
             if (_transactionID == 0)
@@ -162,7 +162,7 @@ namespace LordaTor.FileServer.DAL
         /// -1, -2 and -3 select dedicated connections. Zero and any other negative value fall back
         /// to the file-server connection.
         /// </summary>
-        private Connection GetConnection2(int siteID)
+        private Connection GetSpecialSiteConnection(int siteID)
         {
             string connectionString = "hailifileserver";
             if (siteID == -1)
@@ -644,16 +644,16 @@ namespace LordaTor.FileServer.DAL
         {
             if (siteID > 0)
             {
-                return GetUrl1(siteID, id);
+                return GetCmsSiteUrl(siteID, id);
             }
             else
             {
-                return GetUrl2(siteID, id);
+                return GetSpecialSiteUrl(siteID, id);
             }
         }
 
         //根据编号获取URL
-        private string GetUrl1(int siteID, int id)
+        private string GetCmsSiteUrl(int siteID, int id)
         {
             // Mode 2 nodes are addressed as node 1's URL plus their RootPath, so node 1 must exist
             // in the site. When a page render is tracked for this thread, links are made relative
@@ -713,7 +713,7 @@ namespace LordaTor.FileServer.DAL
         }
 
         //根据编号获取URL
-        private string GetUrl2(int siteID, int id)
+        private string GetSpecialSiteUrl(int siteID, int id)
         {
             // Special sites never use page-relative paths. Mode 2 is still built from node 1.
             Load(siteID);
@@ -893,15 +893,15 @@ namespace LordaTor.FileServer.DAL
         {
             if (siteID > 0)
             {
-                return GetEditorTop1(accountID, siteID);
+                return GetCmsSiteEditorTop(accountID, siteID);
             }
             else
             {
-                return GetEditorTop2(accountID, siteID);
+                return GetSpecialSiteEditorTop(accountID, siteID);
             }
         }
 
-        private DataTable GetEditorTop1(int accountID, int siteID)
+        private DataTable GetCmsSiteEditorTop(int accountID, int siteID)
         {
             Load(siteID);
             int count = _data[siteID].Count;
@@ -932,7 +932,7 @@ namespace LordaTor.FileServer.DAL
             return null;
         }
 
-        private DataTable GetEditorTop2(int accountID, int siteID)
+        private DataTable GetSpecialSiteEditorTop(int accountID, int siteID)
         {
             Load(siteID);
             int count = _data[siteID].Count;

@@ -11,24 +11,24 @@ namespace LordaTor.FileServer.DAL
         {
             if (siteID > 0)
             {
-                return GetConnection1(siteID, transactionID);
+                return GetCmsSiteConnection(siteID, transactionID);
             }
             else
             {
-                return GetConnection2(siteID, transactionID);
+                return GetSpecialSiteConnection(siteID, transactionID);
             }
         }
 
         /// <summary>
         /// Always passes the transaction ID, including zero.
         /// </summary>
-        private static Connection GetConnection1(int siteID, int transactionID)
+        private static Connection GetCmsSiteConnection(int siteID, int transactionID)
         {
             LordaTor.CMS.DAL.Site siteDAL = new LordaTor.CMS.DAL.Site();
             return ConnectionPool.GetConnection(siteDAL.GetConnectionName(siteID), transactionID);
         }
 
-        private static Connection GetConnection2(int siteID, int transactionID)
+        private static Connection GetSpecialSiteConnection(int siteID, int transactionID)
         {
             // Same mapping as the Server data class: -1, -2 and -3 get dedicated names, and every
             // other non-positive ID uses the file-server connection.
