@@ -164,26 +164,26 @@ namespace LordaTor.FileServer.DAL
         /// </summary>
         private Connection GetSpecialSiteConnection(int siteID)
         {
-            string connectionString = "hailifileserver";
+            string connectionName = "hailifileserver";
             if (siteID == -1)
             {
-                connectionString = "hailiadminserver";
+                connectionName = "hailiadminserver";
             }
             else if (siteID == -2)
             {
-                connectionString = "hailiuserserver";
+                connectionName = "hailiuserserver";
             }
             else if (siteID == -3)
             {
-                connectionString = "hailitieba";
+                connectionName = "hailitieba";
             }
             if (_transactionID == 0)
             {
-                return ConnectionPool.GetConnection(connectionString);
+                return ConnectionPool.GetConnection(connectionName);
             }
             else
             {
-                return ConnectionPool.GetConnection(connectionString, _transactionID);
+                return ConnectionPool.GetConnection(connectionName, _transactionID);
             }
         }
 

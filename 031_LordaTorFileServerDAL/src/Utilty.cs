@@ -32,20 +32,20 @@ namespace LordaTor.FileServer.DAL
         {
             // Same mapping as the Server data class: -1, -2 and -3 get dedicated names, and every
             // other non-positive ID uses the file-server connection.
-            string connectionString = "hailifileserver";
+            string connectionName = "hailifileserver";
             if (siteID == -1)
             {
-                connectionString = "hailiadminserver";
+                connectionName = "hailiadminserver";
             }
             else if (siteID == -2)
             {
-                connectionString = "hailiuserserver";
+                connectionName = "hailiuserserver";
             }
             else if (siteID == -3)
             {
-                connectionString = "hailitieba";
+                connectionName = "hailitieba";
             }
-            return ConnectionPool.GetConnection(connectionString, transactionID);
+            return ConnectionPool.GetConnection(connectionName, transactionID);
         }
 
         /// <summary>
