@@ -256,7 +256,7 @@ namespace LordaTor.CMS.DAL
 								// Each dialect gets its own DDL with the same columns. Keep the
 								// four blocks in step with each other and with the select column
 								// list above.
-								if (conn.Type == ConnectionType.OleDb || conn.Type == ConnectionType.SqlClient)
+								if (conn.Type == ConnectionType.Access || conn.Type == ConnectionType.SqlServer)
 								{
 									//创建表
 									System.Text.StringBuilder strSql = new System.Text.StringBuilder();
@@ -264,7 +264,7 @@ namespace LordaTor.CMS.DAL
 									strSql.Append("ID integer not null,");
 									strSql.Append("ParentID integer not null,");
 									strSql.Append("FullName nvarchar(50) not null,");
-									strSql.Append(conn.Type == ConnectionType.SqlClient ? "Type tinyint not null," : "Type byte not null,");
+									strSql.Append(conn.Type == ConnectionType.SqlServer ? "Type tinyint not null," : "Type byte not null,");
 									strSql.Append("RootPath nvarchar(50) null,");
 									strSql.Append("Url varchar(255) null,");
 									strSql.Append("WapUrl varchar(255) null,");
@@ -292,7 +292,7 @@ namespace LordaTor.CMS.DAL
 									strSql.Append(")");
 									conn.CreateTable(strSql.ToString());
 								}
-								else if (conn.Type == ConnectionType.MsAccess)
+								else if (conn.Type == ConnectionType.Access)
 								{
 									//创建表
 									System.Text.StringBuilder strSql = new System.Text.StringBuilder();

@@ -114,7 +114,7 @@ namespace LordaTor.CMS.DAL
                             if (flag == true)
                             {
                                 #region sqlcommand="CREATE TABLE Editor({0}) primary key(AccountID))";
-                                if (conn.Type == ConnectionType.SqlServer2000 || conn.Type == ConnectionType.SqlServer2005)
+                                if (conn.Type == ConnectionType.SqlServer)
                                 {
                                     StringBuilder sqlCommand = new StringBuilder();
                                     sqlCommand.Append("CREATE TABLE Editor" + siteID + "(");
@@ -135,7 +135,7 @@ namespace LordaTor.CMS.DAL
                                 }
                                 #endregion
                                 #region sqlcommand="CREATE TABLE Editor({0}) primary key(AccountID))";
-                                else if (conn.Type == ConnectionType.MySQL)
+                                else if (conn.Type == ConnectionType.MySql)
                                 {
                                     StringBuilder sqlCommand = new StringBuilder();
                                     sqlCommand.Append("CREATE TABLE Editor" + siteID + "(");

@@ -131,7 +131,7 @@ namespace LordaTor.CMS.DAL
                                 // three-column primary key, so the database rejects a duplicate
                                 // (channel, account, operation) row. A connection type not listed
                                 // here creates no table, but the site is still cached as empty.
-                                if (conn.Type == ConnectionType.MSAccess || conn.Type == ConnectionType.SQLCE)
+                                if (conn.Type == ConnectionType.Access || conn.Type == ConnectionType.SqlServer)
                                 {
                                     StringBuilder strSqlBuilder = new StringBuilder();
                                     strSqlBuilder.Append("CREATE TABLE Permissions" + siteID + "(");
@@ -142,7 +142,7 @@ namespace LordaTor.CMS.DAL
                                     strSqlBuilder.Append(")");
                                     conn.CreateTable(strSqlBuilder.ToString());
                                 }
-                                else if (conn.Type == ConnectionType.SQLServer)
+                                else if (conn.Type == ConnectionType.SqlServer)
                                 {
                                     StringBuilder strSqlBuilder = new StringBuilder();
                                     strSqlBuilder.Append("CREATE TABLE Permissions" + siteID + "(");
@@ -153,7 +153,7 @@ namespace LordaTor.CMS.DAL
                                     strSqlBuilder.Append(")");
                                     conn.CreateTable(strSqlBuilder.ToString());
                                 }
-                                else if (conn.Type == ConnectionType.MySQL)
+                                else if (conn.Type == ConnectionType.MySql)
                                 {
                                     StringBuilder strSqlBuilder = new StringBuilder();
                                     strSqlBuilder.Append("CREATE TABLE Permissions" + siteID + "(");

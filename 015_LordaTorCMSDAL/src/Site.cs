@@ -270,7 +270,7 @@ namespace LordaTor.CMS.DAL
 							{
 								// One CREATE statement per supported database type. Any other type
 								// creates nothing but still marks the cache loaded.
-								if(connection.Type == ConnectionType.SqlServer2000 || connection.Type == ConnectionType.SqlServer2005)
+								if(connection.Type == ConnectionType.SqlServer)
 								{
 									#region ** create table of sql
 									StringBuilder createTableSQL = new StringBuilder();

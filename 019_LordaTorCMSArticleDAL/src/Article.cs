@@ -129,7 +129,7 @@ namespace LordaTor.CMSArticle.DAL
                                 // Access and OleDb share one schema with an explicit PRIMARY KEY
                                 // clause. An engine type not listed in this chain creates no
                                 // table, yet CreateIndex below still runs against it.
-                                if (conn.Type == ConnectionType.Access || conn.Type == ConnectionType.OleDb)
+                                if (conn.Type == ConnectionType.Access)
                                 {
                                     StringBuilder tableCmd = new StringBuilder();
 

@@ -139,7 +139,7 @@ namespace LordaTor.CMSQuote.DAL
 								// the site is still marked as loaded.
 								if(isCreateTable)
 								{
-									if(conn.Type==ConnectionType.SqlServer2000 || conn.Type==ConnectionType.SqlServer2005)
+									if(conn.Type==ConnectionType.SqlServer)
 									{
 										StringBuilder strSql=new StringBuilder();
 										strSql.Append("CREATE TABLE Quote"+siteID+"(");

@@ -332,7 +332,7 @@ namespace LordaTor.FileServer.DAL
                             // are still registered for the site.
                             if (createTable)
                             {
-                                if (connection.Type == ConnectionType.Access || connection.Type == ConnectionType.OleDB)
+                                if (connection.Type == ConnectionType.Access)
                                 {
                                     StringBuilder sqlCreate = new StringBuilder();
                                     sqlCreate.Append("CREATE TABLE " + (siteID >= 1 ? "FileServer" + siteID : "FileServer") + "(");
@@ -350,7 +350,7 @@ namespace LordaTor.FileServer.DAL
                                     sqlCreate.Append(")");
                                     connection.CreateTable(sqlCreate.ToString());
                                 }
-                                else if (connection.Type == ConnectionType.MSSQL)
+                                else if (connection.Type == ConnectionType.SqlServer)
                                 {
                                     StringBuilder sqlCreate = new StringBuilder();
                                     sqlCreate.Append("CREATE TABLE " + (siteID >= 1 ? "FileServer" + siteID : "FileServer") + "(");
