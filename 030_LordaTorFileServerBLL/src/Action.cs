@@ -2,6 +2,7 @@ using System;
 using System.IO;
 
 using LordaTor.FileServer.DAL;
+using LordaTor.FileServer.Enum;
 
 namespace LordaTor.FileServer.BLL
 {
@@ -86,7 +87,7 @@ namespace LordaTor.FileServer.BLL
                 // Each mode has its own required fields. FTP needs a host, user name, password and
                 // address. Web-address mode checks only the root path. Mode 0 and any other value
                 // need an address but no FTP data.
-                if (mode == 1) //FTP模式
+                if (mode == (Byte)ServerMode.Ftp) //FTP模式
                 {
                     if (ftpHost == null)
                     {
@@ -182,7 +183,7 @@ namespace LordaTor.FileServer.BLL
                         return false;
                     }
                 }
-                else if (mode == 2) //网址模式
+                else if (mode == (Byte)ServerMode.RelativeSiteRoot) //网址模式
                 {
                     if (rootPath != null)
                     {
@@ -310,7 +311,7 @@ namespace LordaTor.FileServer.BLL
                     message = "文件服务器名称不能超过50个字符";
                     return false;
                 }
-                if (mode == 1) //FTP模式
+                if (mode == (Byte)ServerMode.Ftp) //FTP模式
                 {
                     if (ftpHost == null)
                     {
@@ -400,7 +401,7 @@ namespace LordaTor.FileServer.BLL
                     }
 
                 }
-                else if (mode == 2) //网址模式
+                else if (mode == (Byte)ServerMode.RelativeSiteRoot) //网址模式
                 {
                     if (rootPath != null)
                     {

@@ -1,4 +1,5 @@
 using System.Xml;
+using LordaTor.FileServer.Enum;
 
 namespace LordaTor.FileServer.BLL
 {
@@ -77,7 +78,7 @@ namespace LordaTor.FileServer.BLL
             DAL.Server serverDal=new DAL.Server();
             DAL.Model.Server server=serverDal.GetModel(siteID,serverID);
             
-            if(server.Mode==1)
+            if(server.Mode==(byte)ServerMode.Ftp)
             {
                 rootUrl=serverDal.GetUrl(siteID,serverID);
                 ftpHost=server.FtpHost;
@@ -86,13 +87,13 @@ namespace LordaTor.FileServer.BLL
                 ftpRootPath=server.RootPath;
                 rootPath="";
             }
-            else if(server.Mode==2)
+            else if(server.Mode==(byte)ServerMode.RelativeSiteRoot)
             {
                 DAL.Model.Server defaultStorageServer=serverDal.GetModel(siteID,1);
 
                 rootPath=server.RootPath;
                 rootUrl=serverDal.GetUrl(siteID,1)+rootPath;
-                if(defaultStorageServer.Mode==1)
+                if(defaultStorageServer.Mode==(byte)ServerMode.Ftp)
                 {
                     ftpHost=defaultStorageServer.FtpHost;
                     ftpUserName=defaultStorageServer.FtpUserName;
@@ -104,7 +105,7 @@ namespace LordaTor.FileServer.BLL
                     rootPath=":"+defaultStorageServer.RootPath+rootPath;
                 }
             }
-            else if(server.Mode==3)
+            else if(server.Mode==(byte)ServerMode.RelativeApplication)
             {
                 rootUrl=server.Url;
                 rootPath=":"+server.RootPath;
@@ -112,7 +113,7 @@ namespace LordaTor.FileServer.BLL
 
             if(path==null)
             {
-                if(server.Type==1 || server.Type==2)
+                if(server.Type==(byte)DAL.SiteTypes.Url || server.Type==(byte)DAL.SiteTypes.WapUrl)
                 {
                     path="";
                 }

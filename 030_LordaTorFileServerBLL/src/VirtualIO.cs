@@ -1,3 +1,5 @@
+using LordaTor.FileServer.Enum;
+
 namespace LordaTor.FileServer.BLL
 {
     public class VirtualIO
@@ -6,7 +8,7 @@ namespace LordaTor.FileServer.BLL
         {
             DAL.Model.Server server=_server.GetModel(siteID,serverID);
 
-            if(server.Mode==1)
+            if(server.Mode==(byte)ServerMode.Ftp)
             {
                 _ftp=new LordaTor.NetUtility.Ftp(server.FtpHost,server.FtpUserName,server.FtpPassword);
                 _ftpRootPath=server.RootPath;
@@ -16,11 +18,11 @@ namespace LordaTor.FileServer.BLL
                     _ftp.MakeDirectory(_ftpRootPath);
                 }
             }
-            else if(server.Mode==2)
+            else if(server.Mode==(byte)ServerMode.RelativeSiteRoot)
             {
                 DAL.Model.Server defaultStorageServer=_server.GetModel(siteID,1);
 
-                if(defaultStorageServer.Mode==1)
+                if(defaultStorageServer.Mode==(byte)ServerMode.Ftp)
                 {
                     _ftp=new LordaTor.NetUtility.Ftp(defaultStorageServer.FtpHost,defaultStorageServer.FtpUserName,defaultStorageServer.FtpPassword);
                     _ftpRootPath=defaultStorageServer.RootPath+server.RootPath;
@@ -40,7 +42,7 @@ namespace LordaTor.FileServer.BLL
                     }
                 }
             }
-            else if(server.Mode==3)
+            else if(server.Mode==(byte)ServerMode.RelativeApplication)
             {
                 _physicalBasePath=physicalApplicationPath+server.RootPath.Replace("/","\\");
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Data;
 using LordaTor.DBUtility;
+using LordaTor.FileServer.Enum;
 
 namespace LordaTor.FileServer.DAL
 {
@@ -660,7 +661,7 @@ namespace LordaTor.FileServer.DAL
             // to the current site's node 2 URL for WAP pages and node 1 URL for PC pages.
             Load(siteID);
             LordaTor.FileServer.DAL.Model.Server model = _dataIndex[siteID][id];
-            if (model.Mode == 2)
+            if (model.Mode == (byte)ServerMode.RelativeSiteRoot)
             {
                 if (LordaTor.CMS.DAL.Site.CurrentSiteID.ContainsKey(System.Threading.Thread.CurrentThread.ManagedThreadId))
                 {
@@ -718,7 +719,7 @@ namespace LordaTor.FileServer.DAL
             // Special sites never use page-relative paths. Mode 2 is still built from node 1.
             Load(siteID);
             LordaTor.FileServer.DAL.Model.Server model = _dataIndex[siteID][id];
-            if (model.Mode == 2)
+            if (model.Mode == (byte)ServerMode.RelativeSiteRoot)
             {
                 return _dataIndex[siteID][1].Url + model.RootPath;
             }
