@@ -111,10 +111,10 @@ namespace LordaTor.CMSArticle.DAL
                 where+=" and CreateDate<="+FieldValue.DateTime(connection.Type,maxCreateDate);
             }
             //total
-            string sqlValue=SqlString.SelectValue(connection.Type,System.Convert.ToString("Article"+siteID),"count(ID)",where,"","ID");
+            string sqlValue=SqlString.SelectValue(connection.Type,"Article"+siteID,"count(ID)",where,"","ID");
             int total=connection.SelectInt(sqlValue);
             //sql
-            string sql=SqlString.SelectPaging(connection.Type,System.Convert.ToString("Article"+siteID),"ID,ChannelID,Title,TitleStyle,IsOther,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",where,order,false,pageSize,pageNo,total,"ID");
+            string sql=SqlString.SelectPaging(connection.Type,"Article"+siteID,"ID,ChannelID,Title,TitleStyle,IsOther,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",where,order,false,pageSize,pageNo,total,"ID");
             //data paging
             DataPaging value=connection.SelectPaging(sql,total,pageNo,pageSize);
             if(value!=null)
@@ -129,8 +129,8 @@ namespace LordaTor.CMSArticle.DAL
                     if(string.IsNullOrEmpty(value.Value.Rows[i]["Url"].ToString()))
                     {
                         updateDate=Convert.ToDateTime(value.Value.Rows[i]["CreateDate"]);
-                        value.Value.Rows[i]["Url"]=System.Convert.ToString(_site.GetUrl(siteID)+updateDate.Value.Year+"/"+updateDate.Value.Month+"-"+updateDate.Value.Day+"/3_"+updateDate.Value.Hour+updateDate.Value.Minute+updateDate.Value.Second+"_"+value.Value.Rows[i]["ID"].ToString()+".shtml");
-                        value.Value.Rows[i]["WapUrl"]=System.Convert.ToString(_site.GetWapUrl(siteID)+updateDate.Value.Year+"/"+updateDate.Value.Month+"-"+updateDate.Value.Day+"/3_"+updateDate.Value.Hour+updateDate.Value.Minute+updateDate.Value.Second+"_"+value.Value.Rows[i]["ID"].ToString()+".shtml");
+                        value.Value.Rows[i]["Url"]=_site.GetUrl(siteID)+updateDate.Value.Year+"/"+updateDate.Value.Month+"-"+updateDate.Value.Day+"/3_"+updateDate.Value.Hour+updateDate.Value.Minute+updateDate.Value.Second+"_"+value.Value.Rows[i]["ID"].ToString()+".shtml";
+                        value.Value.Rows[i]["WapUrl"]=_site.GetWapUrl(siteID)+updateDate.Value.Year+"/"+updateDate.Value.Month+"-"+updateDate.Value.Day+"/3_"+updateDate.Value.Hour+updateDate.Value.Minute+updateDate.Value.Second+"_"+value.Value.Rows[i]["ID"].ToString()+".shtml";
                     }
                     else
                     {
@@ -201,10 +201,10 @@ namespace LordaTor.CMSArticle.DAL
             where+=" and IsPassed="+FieldValue.Bool(connection.Type,isPassed);
             where+=" and IsPublished="+FieldValue.Bool(connection.Type,isPublished);
             //total
-            string sqlValue=SqlString.SelectValue(connection.Type,System.Convert.ToString("Article"+siteID),"count(ID)",where,"","ID");
+            string sqlValue=SqlString.SelectValue(connection.Type,"Article"+siteID,"count(ID)",where,"","ID");
             int total=connection.SelectInt(sqlValue);
             //sql
-            string sql=SqlString.SelectPaging(connection.Type,System.Convert.ToString("Article"+siteID),"ID,ChannelID,Title,TitleStyle,IsOther,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",where,order,false,pageSize,pageNo,total,"ID");
+            string sql=SqlString.SelectPaging(connection.Type,"Article"+siteID,"ID,ChannelID,Title,TitleStyle,IsOther,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",where,order,false,pageSize,pageNo,total,"ID");
             //data paging
             DataPaging value=connection.SelectPaging(sql,total,pageNo,pageSize);
             if(value!=null)
@@ -219,8 +219,8 @@ namespace LordaTor.CMSArticle.DAL
                     if(string.IsNullOrEmpty(value.Value.Rows[i]["Url"].ToString()))
                     {
                         updateDate=Convert.ToDateTime(value.Value.Rows[i]["CreateDate"]);
-                        value.Value.Rows[i]["Url"]=System.Convert.ToString(_site.GetUrl(siteID)+updateDate.Value.Year+"/"+updateDate.Value.Month+"-"+updateDate.Value.Day+"/3_"+updateDate.Value.Hour+updateDate.Value.Minute+updateDate.Value.Second+"_"+value.Value.Rows[i]["ID"].ToString()+".shtml");
-                        value.Value.Rows[i]["WapUrl"]=System.Convert.ToString(_site.GetWapUrl(siteID)+updateDate.Value.Year+"/"+updateDate.Value.Month+"-"+updateDate.Value.Day+"/3_"+updateDate.Value.Hour+updateDate.Value.Minute+updateDate.Value.Second+"_"+value.Value.Rows[i]["ID"].ToString()+".shtml");
+                        value.Value.Rows[i]["Url"]=_site.GetUrl(siteID)+updateDate.Value.Year+"/"+updateDate.Value.Month+"-"+updateDate.Value.Day+"/3_"+updateDate.Value.Hour+updateDate.Value.Minute+updateDate.Value.Second+"_"+value.Value.Rows[i]["ID"].ToString()+".shtml";
+                        value.Value.Rows[i]["WapUrl"]=_site.GetWapUrl(siteID)+updateDate.Value.Year+"/"+updateDate.Value.Month+"-"+updateDate.Value.Day+"/3_"+updateDate.Value.Hour+updateDate.Value.Minute+updateDate.Value.Second+"_"+value.Value.Rows[i]["ID"].ToString()+".shtml";
                     }
                     else
                     {
@@ -350,10 +350,10 @@ namespace LordaTor.CMSArticle.DAL
                 where+=" and CreateDate<="+FieldValue.DateTime(connection.Type,maxCreateDate);
             }
             //total
-            string sqlValue=SqlString.SelectValue(connection.Type,System.Convert.ToString("Article"+siteID),"count(ID)",where,"","ID");
+            string sqlValue=SqlString.SelectValue(connection.Type,"Article"+siteID,"count(ID)",where,"","ID");
             int total=connection.SelectInt(sqlValue);
             //sql
-            string sql=SqlString.SelectPaging(connection.Type,System.Convert.ToString("Article"+siteID),"ID,ChannelID,Title,TitleStyle,IsOther,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",where,order,false,pageSize,pageNo,total,"ID");
+            string sql=SqlString.SelectPaging(connection.Type,"Article"+siteID,"ID,ChannelID,Title,TitleStyle,IsOther,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",where,order,false,pageSize,pageNo,total,"ID");
             //data paging
             DataPaging value=connection.SelectPaging(sql,total,pageNo,pageSize);
             if(value!=null)
@@ -368,8 +368,8 @@ namespace LordaTor.CMSArticle.DAL
                     if(string.IsNullOrEmpty(value.Value.Rows[i]["Url"].ToString()))
                     {
                         updateDate=Convert.ToDateTime(value.Value.Rows[i]["CreateDate"]);
-                        value.Value.Rows[i]["Url"]=System.Convert.ToString(_site.GetUrl(siteID)+updateDate.Value.Year+"/"+updateDate.Value.Month+"-"+updateDate.Value.Day+"/3_"+updateDate.Value.Hour+updateDate.Value.Minute+updateDate.Value.Second+"_"+value.Value.Rows[i]["ID"].ToString()+".shtml");
-                        value.Value.Rows[i]["WapUrl"]=System.Convert.ToString(_site.GetWapUrl(siteID)+updateDate.Value.Year+"/"+updateDate.Value.Month+"-"+updateDate.Value.Day+"/3_"+updateDate.Value.Hour+updateDate.Value.Minute+updateDate.Value.Second+"_"+value.Value.Rows[i]["ID"].ToString()+".shtml");
+                        value.Value.Rows[i]["Url"]=_site.GetUrl(siteID)+updateDate.Value.Year+"/"+updateDate.Value.Month+"-"+updateDate.Value.Day+"/3_"+updateDate.Value.Hour+updateDate.Value.Minute+updateDate.Value.Second+"_"+value.Value.Rows[i]["ID"].ToString()+".shtml";
+                        value.Value.Rows[i]["WapUrl"]=_site.GetWapUrl(siteID)+updateDate.Value.Year+"/"+updateDate.Value.Month+"-"+updateDate.Value.Day+"/3_"+updateDate.Value.Hour+updateDate.Value.Minute+updateDate.Value.Second+"_"+value.Value.Rows[i]["ID"].ToString()+".shtml";
                     }
                     else
                     {

@@ -99,7 +99,7 @@ namespace LordaTor.CMSArticle.DAL
 			}
 			string cmd=SqlString.SelectValue(connection.Type,"Article"+siteID,
 			"count(ID)",condition,"","ID");
-			int pagingCount=(int)connection.SelectInt(cmd);
+			int pagingCount=connection.SelectInt(cmd);
 			cmd=SqlString.SelectPaging(connection.Type,"Article"+siteID,
 			"ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",
 			condition,order,false,pageSize,pageNo,pagingCount,"ID");
@@ -179,7 +179,7 @@ namespace LordaTor.CMSArticle.DAL
 			+" and IsDeleted="+FieldValue.Bool(connection.Type,isDeleted);
 			string cmd=SqlString.SelectValue(connection.Type,"Article"+siteID,
 			"count(ID)",condition,"","ID");
-			int pagingCount=(int)connection.SelectInt(cmd);
+			int pagingCount=connection.SelectInt(cmd);
 			cmd=SqlString.SelectPaging(connection.Type,"Article"+siteID,
 			"ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",
 			condition,order,false,pageSize,pageNo,pagingCount,"ID");
@@ -311,7 +311,7 @@ namespace LordaTor.CMSArticle.DAL
 			}
 			string cmd=SqlString.SelectValue(connection.Type,"Article"+siteID,
 			"count(ID)",condition,"","ID");
-			int pagingCount=(int)connection.SelectInt(cmd);
+			int pagingCount=connection.SelectInt(cmd);
 			cmd=SqlString.SelectPaging(connection.Type,"Article"+siteID,
 			"ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",
 			condition,order,false,pageSize,pageNo,pagingCount,"ID");
