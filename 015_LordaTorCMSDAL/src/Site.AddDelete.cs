@@ -371,7 +371,7 @@ namespace LordaTor.CMS.DAL
 				_data[model.ParentID].Remove(tempID);
 				// The new key is built from the argument rather than the model, since
 				// model.TopNumber still holds the old value at this point.
-				tempID = (decimal)topNumber + (decimal)id / 10000000000;
+				tempID = topNumber + (decimal)id / 10000000000;
 				_data[model.ParentID].Add(tempID, model);
 				model.TopNumber = topNumber;
 			}

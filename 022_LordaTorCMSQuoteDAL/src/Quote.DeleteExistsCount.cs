@@ -410,16 +410,14 @@ namespace LordaTor.CMSQuote.DAL
         /// </summary>
         public int GetCount(bool isDeleted, bool isChecked, bool isPassed, bool isPublished)
         {
-            int count = 0;
-            return count;
+            return 0;
         }
 
         public int GetCount(bool isDeleted, bool isChecked, bool isPassed, bool isPublished, string keyword, DateTime minCreateDate, DateTime maxCreateDate)
         {
             // This overload never queries. It returns 0 whether it delegates or not.
             if (string.IsNullOrEmpty(keyword) && minCreateDate == null && maxCreateDate == null) return GetCount(isDeleted, isChecked, isPassed, isPublished);
-            int count = 0;
-            return count;
+            return 0;
         }
 
         /// <summary>

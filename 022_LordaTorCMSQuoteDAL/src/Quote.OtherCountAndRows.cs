@@ -396,8 +396,7 @@ namespace LordaTor.CMSQuote.DAL
 			// Returns the stored row with no placeholder resolution, so Url, WapUrl and ImageUrl
 			// keep their "{$site" and "{$file" forms. A null result means no entry has that ID.
 			string SQL = SqlString.SelectRow(conn.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", "ID=" + FieldValue.Int(conn.Type, id), null, "ID");
-			DataRow dr = conn.SelectRow(SQL);
-			return dr;
+			return conn.SelectRow(SQL);
 		}
 
 		/// <summary>
