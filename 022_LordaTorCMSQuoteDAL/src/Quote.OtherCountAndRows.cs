@@ -36,22 +36,22 @@ namespace LordaTor.CMSQuote.DAL
 			this.Load(siteID);
 			Connection conn = this.GetConnection(siteID);
 
-			string s1 = null;
-			string[] s2;
+			string where = null;
+			string[] keywords;
 			if (isReadChildChannel)
 			{
 				// With child channels included, the channel filter becomes an "in" list built from
 				// _channel.GetChildIDs, so its result must not be empty or the list is invalid
 				// SQL.
-				s1 = "ChannelID in(" + FieldValue.Ints(conn.Type, _channel.GetChildIDs(siteID, channelID)) + ")";
+				where = "ChannelID in(" + FieldValue.Ints(conn.Type, _channel.GetChildIDs(siteID, channelID)) + ")";
 			}
 			else
 			{
-				s1 = "ChannelID=" + FieldValue.Int(conn.Type, channelID);
+				where = "ChannelID=" + FieldValue.Int(conn.Type, channelID);
 			}
 			// IsMedia is fixed to true, so this count covers only media entries, and the four
 			// state flags must all match exactly.
-			s1 += " and IsMedia=" + FieldValue.Bool(conn.Type, true) + " and IsDeleted=" + FieldValue.Bool(conn.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(conn.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(conn.Type, isPassed) + " and IsPublished=" + FieldValue.Bool(conn.Type, isPublished);
+			where += " and IsMedia=" + FieldValue.Bool(conn.Type, true) + " and IsDeleted=" + FieldValue.Bool(conn.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(conn.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(conn.Type, isPassed) + " and IsPublished=" + FieldValue.Bool(conn.Type, isPublished);
 
 			if (!string.IsNullOrEmpty(keyword))
 			{
@@ -62,68 +62,68 @@ namespace LordaTor.CMSQuote.DAL
 					// RemoveEmptyEntries drops blanks from inputs like "a,,b" or ",". If only
 					// commas are given, nothing is left and no keyword clause is added at all, so
 					// the keyword places no limit.
-					s2 = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-					if (s2 != null && s2.Length > 0)
+					keywords = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+					if (keywords != null && keywords.Length > 0)
 					{
 						// All Title tests come first, then Author, Tags and Summary. Only the
 						// first test lacks a leading "or", so the opening Title loop must stay
 						// first. For "a,b" this gives: Title a or Title b or Author a or Author b,
 						// and so on, all in one parenthesised group that is joined to the rest
 						// with "and".
-						s1 += " and (";
-						for (int i = 0; i < s2.Length; i++)
+						where += " and (";
+						for (int i = 0; i < keywords.Length; i++)
 						{
 							if (i == 0)
 							{
 								// FieldValue.Format is applied to the keyword before the %
 								// wildcards are added, and FieldValue.String then quotes the whole
 								// pattern for the connection's database type.
-								s1 += "Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, s2[i]) + "%");
+								where += "Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
 							}
 							else
 							{
-								s1 += " or Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, s2[i]) + "%");
+								where += " or Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
 							}
 						}
-						for (int i = 0; i < s2.Length; i++)
+						for (int i = 0; i < keywords.Length; i++)
 						{
-							s1 += " or Author like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, s2[i]) + "%");
+							where += " or Author like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
 						}
-						for (int i = 0; i < s2.Length; i++)
+						for (int i = 0; i < keywords.Length; i++)
 						{
-							s1 += " or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, s2[i]) + "%");
+							where += " or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
 						}
-						for (int i = 0; i < s2.Length; i++)
+						for (int i = 0; i < keywords.Length; i++)
 						{
-							s1 += " or Summary like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, s2[i]) + "%");
+							where += " or Summary like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
 						}
-						s1 += ")";
+						where += ")";
 					}
 				}
 				else
 				{
 					// A single keyword gets the same four-field "or" group as the comma case,
 					// written out inline.
-					s1 += " and (Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Author like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Summary like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + ")";
+					where += " and (Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Author like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Summary like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + ")";
 				}
 			}
 			// Both bounds set gives an inclusive "between". With only one set, an open-ended >= or
 			// <= is used. With neither set, there is no date filter.
 			if (minCreateDate != null && maxCreateDate != null)
 			{
-				s1 += " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
+				where += " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
 			else if (minCreateDate != null)
 			{
-				s1 += " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
+				where += " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
 			}
 			else if (maxCreateDate != null)
 			{
-				s1 += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
+				where += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
 			// Every count uses the per-site table name built from siteID, so each site keeps its
 			// own table.
-			string SQL = SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", s1, "", "ID");
+			string SQL = SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", where, "", "ID");
 			return conn.SelectInt(SQL);
 		}
 
@@ -176,8 +176,8 @@ namespace LordaTor.CMSQuote.DAL
 			Connection conn = this.GetConnection(siteID);
 
 			// Counts only entries flagged IsOther that match all four state flags exactly.
-			string s1 = "IsOther=" + FieldValue.Bool(conn.Type, true) + " and IsDeleted=" + FieldValue.Bool(conn.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(conn.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(conn.Type, isPassed) + " and IsPublished=" + FieldValue.Bool(conn.Type, isPublished);
-			string SQL = SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", s1, "", "ID");
+			string where = "IsOther=" + FieldValue.Bool(conn.Type, true) + " and IsDeleted=" + FieldValue.Bool(conn.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(conn.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(conn.Type, isPassed) + " and IsPublished=" + FieldValue.Bool(conn.Type, isPublished);
+			string SQL = SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", where, "", "ID");
 			return conn.SelectInt(SQL);
 		}
 
@@ -203,60 +203,60 @@ namespace LordaTor.CMSQuote.DAL
 			this.Load(siteID);
 			Connection conn = this.GetConnection(siteID);
 
-			string s1 = "IsOther=" + FieldValue.Bool(conn.Type, true) + " and IsDeleted=" + FieldValue.Bool(conn.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(conn.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(conn.Type, isPassed) + " and IsPublished=" + FieldValue.Bool(conn.Type, isPublished);
-			string[] s2;
+			string where = "IsOther=" + FieldValue.Bool(conn.Type, true) + " and IsDeleted=" + FieldValue.Bool(conn.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(conn.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(conn.Type, isPassed) + " and IsPublished=" + FieldValue.Bool(conn.Type, isPublished);
+			string[] keywords;
 			if (!string.IsNullOrEmpty(keyword))
 			{
 				if (keyword.IndexOf(',') > -1)
 				{
-					s2 = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-					if (s2 != null && s2.Length > 0)
+					keywords = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+					if (keywords != null && keywords.Length > 0)
 					{
-						s1 += " and (";
-						for (int i = 0; i < s2.Length; i++)
+						where += " and (";
+						for (int i = 0; i < keywords.Length; i++)
 						{
 							if (i == 0)
 							{
-								s1 += "Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, s2[i]) + "%");
+								where += "Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
 							}
 							else
 							{
-								s1 += " or Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, s2[i]) + "%");
+								where += " or Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
 							}
 						}
-						for (int i = 0; i < s2.Length; i++)
+						for (int i = 0; i < keywords.Length; i++)
 						{
-							s1 += " or Author like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, s2[i]) + "%");
+							where += " or Author like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
 						}
-						for (int i = 0; i < s2.Length; i++)
+						for (int i = 0; i < keywords.Length; i++)
 						{
-							s1 += " or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, s2[i]) + "%");
+							where += " or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
 						}
-						for (int i = 0; i < s2.Length; i++)
+						for (int i = 0; i < keywords.Length; i++)
 						{
-							s1 += " or Summary like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, s2[i]) + "%");
+							where += " or Summary like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
 						}
-						s1 += ")";
+						where += ")";
 					}
 				}
 				else
 				{
-					s1 += " and (Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Author like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Summary like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + ")";
+					where += " and (Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Author like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Summary like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + ")";
 				}
 			}
 			if (minCreateDate != null && maxCreateDate != null)
 			{
-				s1 += " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
+				where += " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
 			else if (minCreateDate != null)
 			{
-				s1 += " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
+				where += " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
 			}
 			else if (maxCreateDate != null)
 			{
-				s1 += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
+				where += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
-			string SQL = SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", s1, "", "ID");
+			string SQL = SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", where, "", "ID");
 			return conn.SelectInt(SQL);
 		}
 
@@ -276,19 +276,19 @@ namespace LordaTor.CMSQuote.DAL
 			this.Load(siteID);
 			Connection conn = this.GetConnection(siteID);
 
-			string s1 = null;
+			string where = null;
 			if (isReadChildChannel)
 			{
-				s1 = "ChannelID in(" + FieldValue.Ints(conn.Type, _channel.GetChildIDs(siteID, channelID)) + ")";
+				where = "ChannelID in(" + FieldValue.Ints(conn.Type, _channel.GetChildIDs(siteID, channelID)) + ")";
 			}
 			else
 			{
-				s1 = "ChannelID=" + FieldValue.Int(conn.Type, channelID);
+				where = "ChannelID=" + FieldValue.Int(conn.Type, channelID);
 			}
 			// Same as the site-wide count, with the channel filter built first so the flag
 			// conditions can be joined on with "and".
-			s1 += " and IsOther=" + FieldValue.Bool(conn.Type, true) + " and IsDeleted=" + FieldValue.Bool(conn.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(conn.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(conn.Type, isPassed) + " and IsPublished=" + FieldValue.Bool(conn.Type, isPublished);
-			string SQL = SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", s1, "", "ID");
+			where += " and IsOther=" + FieldValue.Bool(conn.Type, true) + " and IsDeleted=" + FieldValue.Bool(conn.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(conn.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(conn.Type, isPassed) + " and IsPublished=" + FieldValue.Bool(conn.Type, isPublished);
+			string SQL = SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", where, "", "ID");
 			return conn.SelectInt(SQL);
 		}
 
@@ -315,70 +315,70 @@ namespace LordaTor.CMSQuote.DAL
 			this.Load(siteID);
 			Connection conn = this.GetConnection(siteID);
 
-			string s1 = null;
-			string[] s2;
+			string where = null;
+			string[] keywords;
 			if (isReadChildChannel)
 			{
-				s1 = "ChannelID in(" + FieldValue.Ints(conn.Type, _channel.GetChildIDs(siteID, channelID)) + ")";
+				where = "ChannelID in(" + FieldValue.Ints(conn.Type, _channel.GetChildIDs(siteID, channelID)) + ")";
 			}
 			else
 			{
-				s1 = "ChannelID=" + FieldValue.Int(conn.Type, channelID);
+				where = "ChannelID=" + FieldValue.Int(conn.Type, channelID);
 			}
-			s1 += " and IsOther=" + FieldValue.Bool(conn.Type, true) + " and IsDeleted=" + FieldValue.Bool(conn.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(conn.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(conn.Type, isPassed) + " and IsPublished=" + FieldValue.Bool(conn.Type, isPublished);
+			where += " and IsOther=" + FieldValue.Bool(conn.Type, true) + " and IsDeleted=" + FieldValue.Bool(conn.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(conn.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(conn.Type, isPassed) + " and IsPublished=" + FieldValue.Bool(conn.Type, isPublished);
 
 			if (!string.IsNullOrEmpty(keyword))
 			{
 				if (keyword.IndexOf(',') > -1)
 				{
-					s2 = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-					if (s2 != null && s2.Length > 0)
+					keywords = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+					if (keywords != null && keywords.Length > 0)
 					{
-						s1 += " and (";
-						for (int i = 0; i < s2.Length; i++)
+						where += " and (";
+						for (int i = 0; i < keywords.Length; i++)
 						{
 							if (i == 0)
 							{
-								s1 += "Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, s2[i]) + "%");
+								where += "Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
 							}
 							else
 							{
-								s1 += " or Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, s2[i]) + "%");
+								where += " or Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
 							}
 						}
-						for (int i = 0; i < s2.Length; i++)
+						for (int i = 0; i < keywords.Length; i++)
 						{
-							s1 += " or Author like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, s2[i]) + "%");
+							where += " or Author like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
 						}
-						for (int i = 0; i < s2.Length; i++)
+						for (int i = 0; i < keywords.Length; i++)
 						{
-							s1 += " or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, s2[i]) + "%");
+							where += " or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
 						}
-						for (int i = 0; i < s2.Length; i++)
+						for (int i = 0; i < keywords.Length; i++)
 						{
-							s1 += " or Summary like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, s2[i]) + "%");
+							where += " or Summary like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
 						}
-						s1 += ")";
+						where += ")";
 					}
 				}
 				else
 				{
-					s1 += " and (Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Author like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Summary like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + ")";
+					where += " and (Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Author like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + " or Summary like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keyword) + "%") + ")";
 				}
 			}
 			if (minCreateDate != null && maxCreateDate != null)
 			{
-				s1 += " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
+				where += " and CreateDate between " + FieldValue.DateTime(conn.Type, minCreateDate) + " and " + FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
 			else if (minCreateDate != null)
 			{
-				s1 += " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
+				where += " and CreateDate>=" + FieldValue.DateTime(conn.Type, minCreateDate);
 			}
 			else if (maxCreateDate != null)
 			{
-				s1 += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
+				where += " and CreateDate<=" + FieldValue.DateTime(conn.Type, maxCreateDate);
 			}
-			string SQL = SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", s1, "", "ID");
+			string SQL = SqlString.SelectValue(conn.Type, "Quote" + siteID, "count(ID)", where, "", "ID");
 			return conn.SelectInt(SQL);
 		}
 
@@ -425,12 +425,12 @@ namespace LordaTor.CMSQuote.DAL
 					// "/pic.jpg", dropping the empty piece before the placeholder. The two numbers
 					// before and after the dash go to _server.GetUrl, and the rest is appended to
 					// the address it returns.
-					string[] s1 = url.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-					string[] s2 = s1[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+					string[] fileParts = url.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+					string[] siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
 					// int.Parse throws when the placeholder part is not two dash-separated
 					// integers, and indexing throws when the value has no text after the
 					// placeholder, so any non-empty ImageUrl must hold that exact shape.
-					dr["RealImageUrl"] = _server.GetUrl(int.Parse(s2[0]), int.Parse(s2[1])) + s1[1];
+					dr["RealImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
 				}
 			}
 			return dr;
@@ -455,29 +455,29 @@ namespace LordaTor.CMSQuote.DAL
 				// A stored link such as "{$site3}/a.html" splits into exactly two pieces, "3" and
 				// "/a.html". Any other piece count leaves Url as stored, so plain absolute links
 				// and empty values pass through unchanged.
-				string[] s = url.Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-				if (s.Length == 2)
+				string[] siteParts = url.Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+				if (siteParts.Length == 2)
 				{
 					// The site number inside the placeholder picks the base address, so a link may
 					// point at a site other than siteID.
-					dr["Url"] = _site.GetUrl(int.Parse(s[0])) + s[1];
+					dr["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
 				}
 				url = dr["WapUrl"].ToString();
-				s = url.Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-				if (s.Length == 2)
+				siteParts = url.Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+				if (siteParts.Length == 2)
 				{
 					// WapUrl uses the same placeholder form but takes its base from the site's wap
 					// address instead of its normal one.
-					dr["WapUrl"] = _site.GetWapUrl(int.Parse(s[0])) + s[1];
+					dr["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
 				}
-				string url1 = dr["ImageUrl"].ToString();
-				if (!string.IsNullOrEmpty(url1))
+				string imageUrl = dr["ImageUrl"].ToString();
+				if (!string.IsNullOrEmpty(imageUrl))
 				{
-					string[] s1 = url1.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-					string[] s2 = s1[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+					string[] fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+					string[] siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
 					// Unlike Url and WapUrl, ImageUrl is rewritten whenever it is non-empty, with
 					// no piece-count check, so a value without the file placeholder fails here.
-					dr["ImageUrl"] = _server.GetUrl(int.Parse(s2[0]), int.Parse(s2[1])) + s1[1];
+					dr["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
 				}
 			}
 			return dr;
@@ -513,23 +513,23 @@ namespace LordaTor.CMSQuote.DAL
 			if (dr != null)
 			{
 				string url = dr["Url"].ToString();
-				string[] s = url.Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-				if (s.Length == 2)
+				string[] siteParts = url.Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+				if (siteParts.Length == 2)
 				{
-					dr["Url"] = _site.GetUrl(int.Parse(s[0])) + s[1];
+					dr["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
 				}
 				url = dr["WapUrl"].ToString();
-				s = url.Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-				if (s.Length == 2)
+				siteParts = url.Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+				if (siteParts.Length == 2)
 				{
-					dr["WapUrl"] = _site.GetWapUrl(int.Parse(s[0])) + s[1];
+					dr["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
 				}
-				string url1 = dr["ImageUrl"].ToString();
-				if (!string.IsNullOrEmpty(url1))
+				string imageUrl = dr["ImageUrl"].ToString();
+				if (!string.IsNullOrEmpty(imageUrl))
 				{
-					string[] s1 = url1.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-					string[] s2 = s1[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-					dr["ImageUrl"] = _server.GetUrl(int.Parse(s2[0]), int.Parse(s2[1])) + s1[1];
+					string[] fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+					string[] siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+					dr["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
 				}
 			}
 			return dr;
@@ -583,31 +583,31 @@ namespace LordaTor.CMSQuote.DAL
 			if (dtblResult != null)
 			{
 				string url = null;
-				string[] dRender = null;
-				string[] s1 = null;
-				string[] s = null;
+				string[] fileParts = null;
+				string[] siteServerIDs = null;
+				string[] siteParts = null;
 				// Each row is resolved in place, following the same rules as GetRow. A malformed
 				// ImageUrl on any row makes the whole call throw.
 				for (int i = 0; i < dtblResult.Rows.Count; i++)
 				{
 					url = dtblResult.Rows[i]["Url"].ToString();
-					s = url.Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-					if (s.Length == 2)
+					siteParts = url.Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+					if (siteParts.Length == 2)
 					{
-						dtblResult.Rows[i]["Url"] = _site.GetUrl(int.Parse(s[0])) + s[1];
+						dtblResult.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
 					}
 					url = dtblResult.Rows[i]["WapUrl"].ToString();
-					s = url.Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-					if (s.Length == 2)
+					siteParts = url.Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+					if (siteParts.Length == 2)
 					{
-						dtblResult.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(s[0])) + s[1];
+						dtblResult.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
 					}
 					url = dtblResult.Rows[i]["ImageUrl"].ToString();
 					if (!string.IsNullOrEmpty(url))
 					{
-						dRender = url.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-						s1 = dRender[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-						dtblResult.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(s1[0]), int.Parse(s1[1])) + dRender[1];
+						fileParts = url.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+						siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+						dtblResult.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
 					}
 				}
 			}
