@@ -39,9 +39,9 @@ namespace LordaTor.CMSQuote.DAL
             if (aDataPaging != null)
             {
                 string serverUrl = null;
-                string[] s1 = null;
-                string[] s2 = null;
-                string[] s3 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 for (int i = 0; i < aDataPaging.Value.Rows.Count; i++)
                 {
                     serverUrl = aDataPaging.Value.Rows[i]["ImageUrl"].ToString();
@@ -49,30 +49,30 @@ namespace LordaTor.CMSQuote.DAL
                     {
                         // The file placeholder has the form "{$file<a>-<b>}<path>". For example,
                         // "{$file3-7}/v/a.mp4" splits into "3-7" and "/v/a.mp4". Text after the
-                        // closing brace is required, because s1[1] is read unconditionally.
-                        s1 = serverUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        // closing brace is required, because fileParts[1] is read unconditionally.
+                        fileParts = serverUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         // "3-7" splits into "3" and "7". Both parts must be integers, or int.Parse
                         // throws and the whole page fails.
-                        s2 = s1[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
                         // With the example above, the stored value becomes _server.GetUrl(3, 7) +
                         // "/v/a.mp4".
-                        aDataPaging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(s2[0]), int.Parse(s2[1])) + s1[1];
+                        aDataPaging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                     // The site placeholder has the form "{$site<id>}<path>". For example,
                     // "{$site12}/news/1.html" splits into "12" and "/news/1.html".
-                    s3 = aDataPaging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    siteParts = aDataPaging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
                     // Only a two-piece split is rewritten. A plain address with no placeholder, or
                     // a placeholder with nothing after it, is left as stored.
-                    if (s3.Length == 2)
+                    if (siteParts.Length == 2)
                     {
-                        aDataPaging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(s3[0])) + s3[1];
+                        aDataPaging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
                     // The WAP address uses the same placeholder, but it is resolved through
                     // GetWapUrl rather than GetUrl.
-                    s3 = aDataPaging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (s3.Length == 2)
+                    siteParts = aDataPaging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        aDataPaging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(s3[0])) + s3[1];
+                        aDataPaging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
                 }
             }
@@ -168,27 +168,27 @@ namespace LordaTor.CMSQuote.DAL
             if (aDataPaging != null)
             {
                 string serverUrl = null;
-                string[] s1 = null;
-                string[] s2 = null;
-                string[] s3 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 for (int i = 0; i < aDataPaging.Value.Rows.Count; i++)
                 {
                     serverUrl = aDataPaging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(serverUrl))
                     {
-                        s1 = serverUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        s2 = s1[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        aDataPaging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(s2[0]), int.Parse(s2[1])) + s1[1];
+                        fileParts = serverUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        aDataPaging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
-                    s3 = aDataPaging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (s3.Length == 2)
+                    siteParts = aDataPaging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        aDataPaging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(s3[0])) + s3[1];
+                        aDataPaging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
-                    s3 = aDataPaging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (s3.Length == 2)
+                    siteParts = aDataPaging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        aDataPaging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(s3[0])) + s3[1];
+                        aDataPaging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
                 }
             }
@@ -227,9 +227,9 @@ namespace LordaTor.CMSQuote.DAL
             if (aDataPaging != null)
             {
                 string serverUrl = null;
-                string[] s1 = null;
-                string[] s2 = null;
-                string[] s3 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 for (int i = 0; i < aDataPaging.Value.Rows.Count; i++)
                 {
                     // For these entries the file placeholder is read from ImageUrl, as in the
@@ -237,19 +237,19 @@ namespace LordaTor.CMSQuote.DAL
                     serverUrl = aDataPaging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(serverUrl))
                     {
-                        s1 = serverUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        s2 = s1[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        aDataPaging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(s2[0]), int.Parse(s2[1])) + s1[1];
+                        fileParts = serverUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        aDataPaging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
-                    s3 = aDataPaging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (s3.Length == 2)
+                    siteParts = aDataPaging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        aDataPaging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(s3[0])) + s3[1];
+                        aDataPaging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
-                    s3 = aDataPaging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (s3.Length == 2)
+                    siteParts = aDataPaging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        aDataPaging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(s3[0])) + s3[1];
+                        aDataPaging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
                 }
             }
@@ -331,27 +331,27 @@ namespace LordaTor.CMSQuote.DAL
             if (aDataPaging != null)
             {
                 string serverUrl = null;
-                string[] s1 = null;
-                string[] s2 = null;
-                string[] s3 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 for (int i = 0; i < aDataPaging.Value.Rows.Count; i++)
                 {
                     serverUrl = aDataPaging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(serverUrl))
                     {
-                        s1 = serverUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        s2 = s1[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        aDataPaging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(s2[0]), int.Parse(s2[1])) + s1[1];
+                        fileParts = serverUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        aDataPaging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
-                    s3 = aDataPaging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (s3.Length == 2)
+                    siteParts = aDataPaging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        aDataPaging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(s3[0])) + s3[1];
+                        aDataPaging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
-                    s3 = aDataPaging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (s3.Length == 2)
+                    siteParts = aDataPaging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        aDataPaging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(s3[0])) + s3[1];
+                        aDataPaging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
                 }
             }
@@ -378,27 +378,27 @@ namespace LordaTor.CMSQuote.DAL
             if (aDataPaging != null && aDataPaging != null)
             {
                 string serverUrl = null;
-                string[] s1 = null;
-                string[] s2 = null;
-                string[] s3 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 for (int i = 0; i < aDataPaging.Value.Rows.Count; i++)
                 {
                     serverUrl = aDataPaging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(serverUrl))
                     {
-                        s1 = serverUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        s2 = s1[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        aDataPaging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(s2[0]), int.Parse(s2[1])) + s1[1];
+                        fileParts = serverUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        aDataPaging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
-                    s3 = aDataPaging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (s3.Length == 2)
+                    siteParts = aDataPaging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        aDataPaging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(s3[0])) + s3[1];
+                        aDataPaging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
-                    s3 = aDataPaging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (s3.Length == 2)
+                    siteParts = aDataPaging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        aDataPaging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(s3[0])) + s3[1];
+                        aDataPaging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
                 }
             }

@@ -49,9 +49,9 @@ namespace LordaTor.CMSQuote.DAL
             if (dt != null)
             {
                 string image = null;
-                string[] s1 = null;
-                string[] s2 = null;
-                string[] s3 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
                     // Splitting on both "{$site" and "}" with empty entries removed turns
@@ -59,20 +59,20 @@ namespace LordaTor.CMSQuote.DAL
                     // "/a/b.html". An address with no placeholder gives one piece and stays as
                     // stored. So does "{$site3}" with nothing after it. The site number must parse
                     // as an int or the read throws.
-                    s3 = dt.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (s3.Length == 2)
+                    siteParts = dt.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
                         // The row is overwritten in place, so callers get real addresses, never
                         // placeholders. Writing the rewritten value back to the database would
                         // lose the site mapping.
-                        dt.Rows[i]["Url"] = _site.GetUrl(int.Parse(s3[0])) + s3[1];
+                        dt.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
                     // WapUrl follows the same placeholder rule as Url, but it uses the site's WAP
                     // address.
-                    s3 = dt.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (s3.Length == 2)
+                    siteParts = dt.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        dt.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(s3[0])) + s3[1];
+                        dt.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
 
                     image = dt.Rows[i]["ImageUrl"].ToString();
@@ -80,14 +80,14 @@ namespace LordaTor.CMSQuote.DAL
                     // no file server.
                     if (!string.IsNullOrEmpty(image))
                     {
-                        s1 = image.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        fileParts = image.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         // The text before "}" must be two integers joined by '-'. For
-                        // "{$file2-5}/img/x.jpg", s1 is ["2-5", "/img/x.jpg"] and s2 is ["2",
+                        // "{$file2-5}/img/x.jpg", fileParts is ["2-5", "/img/x.jpg"] and siteServerIDs is ["2",
                         // "5"], so the result is _server.GetUrl(2, 5) + "/img/x.jpg". A non-empty
                         // ImageUrl without that prefix makes int.Parse throw and stops the whole
-                        // read. A value with nothing after "}" makes s1[1] throw.
-                        s2 = s1[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        dt.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(s2[0]), int.Parse(s2[1])) + s1[1];
+                        // read. A value with nothing after "}" makes fileParts[1] throw.
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        dt.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -135,37 +135,37 @@ namespace LordaTor.CMSQuote.DAL
                     // A keyword with commas, such as "a,b", becomes one parenthesized OR group:
                     // Title like '%a%' or Title like '%b%', then the same for Author, Tags and
                     // Summary. The parentheses keep the ORs from binding with the state conditions
-                    // joined by "and". A keyword of only commas, such as ",,", leaves ks empty and
+                    // joined by "and". A keyword of only commas, such as ",,", leaves keywords empty and
                     // adds no keyword filter.
-                    string[] ks = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                    if (ks != null && ks.Length > 0)
+                    string[] keywords = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                    if (keywords != null && keywords.Length > 0)
                     {
                         where += " and (";
-                        for (int i = 0; i < ks.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
                             // Only the first Title term goes without " or ", because it directly
                             // follows the opening "(". The later Author, Tags and Summary loops
                             // always add " or ", so they must stay after this loop.
                             if (i == 0)
                             {
-                                where += "Title like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, ks[i]) + "%");
+                                where += "Title like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keywords[i]) + "%");
                             }
                             else
                             {
-                                where += " or Title like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, ks[i]) + "%");
+                                where += " or Title like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keywords[i]) + "%");
                             }
                         }
-                        for (int i = 0; i < ks.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where += " or Author like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, ks[i]) + "%");
+                            where += " or Author like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keywords[i]) + "%");
                         }
-                        for (int i = 0; i < ks.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where += " or Tags like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, ks[i]) + "%");
+                            where += " or Tags like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keywords[i]) + "%");
                         }
-                        for (int i = 0; i < ks.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where += " or Summary like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, ks[i]) + "%");
+                            where += " or Summary like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keywords[i]) + "%");
                         }
                         where += ")";
                     }
@@ -199,28 +199,28 @@ namespace LordaTor.CMSQuote.DAL
             if (dt != null)
             {
                 string image = null;
-                string[] s1 = null;
-                string[] s2 = null;
-                string[] s3 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
-                    s3 = dt.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (s3.Length == 2)
+                    siteParts = dt.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        dt.Rows[i]["Url"] = _site.GetUrl(int.Parse(s3[0])) + s3[1];
+                        dt.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
-                    s3 = dt.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (s3.Length == 2)
+                    siteParts = dt.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        dt.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(s3[0])) + s3[1];
+                        dt.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
 
                     image = dt.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(image))
                     {
-                        s1 = image.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        s2 = s1[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        dt.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(s2[0]), int.Parse(s2[1])) + s1[1];
+                        fileParts = image.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        dt.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -269,28 +269,28 @@ namespace LordaTor.CMSQuote.DAL
             if (dt != null)
             {
                 string image = null;
-                string[] s1 = null;
-                string[] s2 = null;
-                string[] s3 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
-                    s3 = dt.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (s3.Length == 2)
+                    siteParts = dt.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        dt.Rows[i]["Url"] = _site.GetUrl(int.Parse(s3[0])) + s3[1];
+                        dt.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
-                    s3 = dt.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (s3.Length == 2)
+                    siteParts = dt.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        dt.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(s3[0])) + s3[1];
+                        dt.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
 
                     image = dt.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(image))
                     {
-                        s1 = image.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        s2 = s1[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        dt.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(s2[0]), int.Parse(s2[1])) + s1[1];
+                        fileParts = image.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        dt.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -347,32 +347,32 @@ namespace LordaTor.CMSQuote.DAL
             {
                 if (keyword.IndexOf(',') > -1)
                 {
-                    string[] ks = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                    if (ks != null && ks.Length > 0)
+                    string[] keywords = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                    if (keywords != null && keywords.Length > 0)
                     {
                         where += " and (";
-                        for (int i = 0; i < ks.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
                             if (i == 0)
                             {
-                                where += "Title like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, ks[i]) + "%");
+                                where += "Title like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keywords[i]) + "%");
                             }
                             else
                             {
-                                where += " or Title like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, ks[i]) + "%");
+                                where += " or Title like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keywords[i]) + "%");
                             }
                         }
-                        for (int i = 0; i < ks.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where += " or Author like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, ks[i]) + "%");
+                            where += " or Author like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keywords[i]) + "%");
                         }
-                        for (int i = 0; i < ks.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where += " or Tags like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, ks[i]) + "%");
+                            where += " or Tags like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keywords[i]) + "%");
                         }
-                        for (int i = 0; i < ks.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where += " or Summary like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, ks[i]) + "%");
+                            where += " or Summary like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keywords[i]) + "%");
                         }
                         where += ")";
                     }
@@ -402,27 +402,27 @@ namespace LordaTor.CMSQuote.DAL
             if (dt != null)
             {
                 string image = null;
-                string[] s1 = null;
-                string[] s2 = null;
-                string[] s3 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
-                    s3 = dt.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (s3.Length == 2)
+                    siteParts = dt.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        dt.Rows[i]["Url"] = _site.GetUrl(int.Parse(s3[0])) + s3[1];
+                        dt.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
-                    s3 = dt.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (s3.Length == 2)
+                    siteParts = dt.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        dt.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(s3[0])) + s3[1];
+                        dt.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
                     image = dt.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(image))
                     {
-                        s1 = image.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        s2 = s1[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        dt.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(s2[0]), int.Parse(s2[1])) + s1[1];
+                        fileParts = image.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        dt.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -503,31 +503,31 @@ namespace LordaTor.CMSQuote.DAL
             if (dt != null)
             {
                 string image = null;
-                string[] s1 = null;
-                string[] s2 = null;
-                string[] s3 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
                     // The addresses are rewritten the same way as in GetTop. The image placeholder
                     // rule applies here too, and it matters most here, since every row is an image
                     // article.
-                    s3 = dt.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (s3.Length == 2)
+                    siteParts = dt.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        dt.Rows[i]["Url"] = _site.GetUrl(int.Parse(s3[0])) + s3[1];
+                        dt.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
-                    s3 = dt.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (s3.Length == 2)
+                    siteParts = dt.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        dt.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(s3[0])) + s3[1];
+                        dt.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
 
                     image = dt.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(image))
                     {
-                        s1 = image.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        s2 = s1[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        dt.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(s2[0]), int.Parse(s2[1])) + s1[1];
+                        fileParts = image.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        dt.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
