@@ -67,15 +67,15 @@ namespace LordaTor.CMSQuote.DAL
                     // RemoveEmptyEntries drops blanks, so "a,,b," gives ["a","b"]. Input made only
                     // of commas, such as ",", gives an empty array. No keyword clause is then
                     // added and the query is filtered by the other conditions only.
-                    string[] strArray = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                    if ((strArray != null) && (strArray.Length > 0))
+                    string[] keywords = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                    if ((keywords != null) && (keywords.Length > 0))
                     {
                         // All terms are OR-ed inside one bracket so they stay ANDed with the base
                         // filter. For "a,b" the result is: and (Title like '%a%' or Title like
                         // '%b%' or Author like '%a%' or Author like '%b%' or Tags like … or
                         // Summary like …).
                         strSqlWhere = strSqlWhere + " and (";
-                        for (int i = 0; i < strArray.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
                             // Only the first term goes without a leading "or", because it directly
                             // follows the opening bracket.
@@ -87,32 +87,32 @@ namespace LordaTor.CMSQuote.DAL
                                 // is formatted.
                                 strSqlWhere = strSqlWhere + "Title like " + 
                                     LordaTor.DBUtility.FieldValue.String(connection.Type, "%" +
-                                    LordaTor.DBUtility.FieldValue.Format(connection.Type, strArray[i]) + "%");
+                                    LordaTor.DBUtility.FieldValue.Format(connection.Type, keywords[i]) + "%");
                             }
                             else
                             {
                                 strSqlWhere = strSqlWhere + " or Title like " + 
                                     LordaTor.DBUtility.FieldValue.String(connection.Type, "%" +
-                                    LordaTor.DBUtility.FieldValue.Format(connection.Type, strArray[i]) + "%");
+                                    LordaTor.DBUtility.FieldValue.Format(connection.Type, keywords[i]) + "%");
                             }
                         }
-                        for (int j = 0; j < strArray.Length; j++)
+                        for (int j = 0; j < keywords.Length; j++)
                         {
                             strSqlWhere = strSqlWhere + " or Author like " + 
                                 LordaTor.DBUtility.FieldValue.String(connection.Type, "%" + 
-                                LordaTor.DBUtility.FieldValue.Format(connection.Type, strArray[j]) + "%");
+                                LordaTor.DBUtility.FieldValue.Format(connection.Type, keywords[j]) + "%");
                         }
-                        for (int k = 0; k < strArray.Length; k++)
+                        for (int k = 0; k < keywords.Length; k++)
                         {
                             strSqlWhere = strSqlWhere + " or Tags like " + 
                                 LordaTor.DBUtility.FieldValue.String(connection.Type, "%" +
-                                LordaTor.DBUtility.FieldValue.Format(connection.Type, strArray[k]) + "%");
+                                LordaTor.DBUtility.FieldValue.Format(connection.Type, keywords[k]) + "%");
                         }
-                        for (int m = 0; m < strArray.Length; m++)
+                        for (int m = 0; m < keywords.Length; m++)
                         {
                             strSqlWhere = strSqlWhere + " or Summary like " + 
                                 LordaTor.DBUtility.FieldValue.String(connection.Type, "%" +
-                                LordaTor.DBUtility.FieldValue.Format(connection.Type, strArray[m]) + "%");
+                                LordaTor.DBUtility.FieldValue.Format(connection.Type, keywords[m]) + "%");
                         }
                         // Closes the bracket opened above. It must stay inside this block, so that
                         // an all-empty split adds neither bracket.
@@ -156,57 +156,57 @@ namespace LordaTor.CMSQuote.DAL
             // Items are stored in one table per site, for example "Quote12" for site 12. The count
             // query uses the same where clause as the page query, so that the total and the page
             // agree.
-            string str2 = LordaTor.DBUtility.SqlString.SelectValue(connection.Type, 
+            string sql = LordaTor.DBUtility.SqlString.SelectValue(connection.Type, 
                 "Quote" + siteID, "count(ID)", strSqlWhere, "", "ID");
 
             // The count must be taken first, because SelectPaging builds and runs the page query
             // from this total.
-            int selectItemCount = connection.SelectInt(str2);
+            int selectItemCount = connection.SelectInt(sql);
             // The order expression decides which rows fall on each page. It ends in ID in the
             // default, which gives a stable order between pages. Without a unique last key, rows
             // sharing TopNumber and CreateDate could move between pages.
-            str2 = LordaTor.DBUtility.SqlString.SelectPaging(connection.Type, "Quote" + 
+            sql = LordaTor.DBUtility.SqlString.SelectPaging(connection.Type, "Quote" + 
                 siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", 
                 strSqlWhere, order, false, pageSize, pageNo, selectItemCount, "ID");
             
-            LordaTor.DataPaging paging = connection.SelectPaging(str2, selectItemCount, pageNo, pageSize);
+            LordaTor.DataPaging paging = connection.SelectPaging(sql, selectItemCount, pageNo, pageSize);
             // A null result is passed back unchanged.
             if (paging != null)
             {
-                string str3 = null;
-                string[] strArray2 = null;
-                string[] strArray3 = null;
-                string[] strArray4 = null;
+                string imageUrl = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 for (int n = 0; n < paging.Value.Rows.Count; n++)
                 {
                     // Stored links hold a site placeholder. For example "{$site3}/news/1.html"
                     // splits into ["3","/news/1.html"] and becomes _site.GetUrl(3) +
                     // "/news/1.html".
-                    strArray4 = paging.Value.Rows[n]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    siteParts = paging.Value.Rows[n]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
                     // Only an exact two-part result is rewritten. A value with no placeholder, an
                     // empty value, or a bare "{$site3}" (a single part) is left as stored.
-                    if (strArray4.Length == 2)
+                    if (siteParts.Length == 2)
                     {
-                        paging.Value.Rows[n]["Url"] = _site.GetUrl(int.Parse(strArray4[0])) + strArray4[1];
+                        paging.Value.Rows[n]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
                     // The mobile link uses the same placeholder form, but resolves through
                     // GetWapUrl.
-                    strArray4 = paging.Value.Rows[n]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (strArray4.Length == 2)
+                    siteParts = paging.Value.Rows[n]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        paging.Value.Rows[n]["WapUrl"] = _site.GetWapUrl(int.Parse(strArray4[0])) + strArray4[1];
+                        paging.Value.Rows[n]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
                     // Image links hold a file-server placeholder with two dash-separated numbers.
                     // For example "{$file2-5}/img/a.jpg" gives ["2-5","/img/a.jpg"], then [2,5],
                     // and becomes _server.GetUrl(2,5) + "/img/a.jpg".
-                    str3 = paging.Value.Rows[n]["ImageUrl"].ToString();
+                    imageUrl = paging.Value.Rows[n]["ImageUrl"].ToString();
                     // Only empty or null images are skipped. Unlike the site links, any other
                     // value is parsed without checking how many parts it has.
-                    if (!string.IsNullOrEmpty(str3))
+                    if (!string.IsNullOrEmpty(imageUrl))
                     {
-                        strArray2 = str3.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        strArray3 = strArray2[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[n]["ImageUrl"] = _server.GetUrl(int.Parse(strArray3[0]), int.Parse(strArray3[1])) + strArray2[1];
+                        fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        paging.Value.Rows[n]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -244,43 +244,43 @@ namespace LordaTor.CMSQuote.DAL
                 " and IsPassed=" + LordaTor.DBUtility.FieldValue.Bool(connection.Type, isPassed) + 
                 " and IsPublished=" + LordaTor.DBUtility.FieldValue.Bool(connection.Type, isPublished);
             // Count first, then the page, for the same reason as in the keyword overload.
-            string str2 = LordaTor.DBUtility.SqlString.SelectValue(connection.Type, 
+            string sql = LordaTor.DBUtility.SqlString.SelectValue(connection.Type, 
                 "Quote" + siteID, "count(ID)", strSqlWhere, "", "ID");
 
-            int selectItemCount = connection.SelectInt(str2);
-            str2 = LordaTor.DBUtility.SqlString.SelectPaging(connection.Type, "Quote" +
+            int selectItemCount = connection.SelectInt(sql);
+            sql = LordaTor.DBUtility.SqlString.SelectPaging(connection.Type, "Quote" +
                 siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName",
                 strSqlWhere, order, false, pageSize, pageNo, selectItemCount, "ID");
 
-            LordaTor.DataPaging paging = connection.SelectPaging(str2, selectItemCount, pageNo, pageSize);
+            LordaTor.DataPaging paging = connection.SelectPaging(sql, selectItemCount, pageNo, pageSize);
             if (paging != null)
             {
-                string str3 = null;
-                string[] strArray2 = null;
-                string[] strArray3 = null;
-                string[] strArray4 = null;
+                string imageUrl = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 for (int n = 0; n < paging.Value.Rows.Count; n++)
                 {
                     // Site-placeholder rewriting, the same as in the keyword overload. Only an
                     // exact two-part split is replaced.
-                    strArray4 = paging.Value.Rows[n]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (strArray4.Length == 2)
+                    siteParts = paging.Value.Rows[n]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        paging.Value.Rows[n]["Url"] = _site.GetUrl(int.Parse(strArray4[0])) + strArray4[1];
+                        paging.Value.Rows[n]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
-                    strArray4 = paging.Value.Rows[n]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (strArray4.Length == 2)
+                    siteParts = paging.Value.Rows[n]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        paging.Value.Rows[n]["WapUrl"] = _site.GetWapUrl(int.Parse(strArray4[0])) + strArray4[1];
+                        paging.Value.Rows[n]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
                     // File-placeholder rewriting for ImageUrl. The value has the form
                     // "{$fileA-B}rest".
-                    str3 = paging.Value.Rows[n]["ImageUrl"].ToString();
-                    if (!string.IsNullOrEmpty(str3))
+                    imageUrl = paging.Value.Rows[n]["ImageUrl"].ToString();
+                    if (!string.IsNullOrEmpty(imageUrl))
                     {
-                        strArray2 = str3.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        strArray3 = strArray2[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[n]["ImageUrl"] = _server.GetUrl(int.Parse(strArray3[0]), int.Parse(strArray3[1])) + strArray2[1];
+                        fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        paging.Value.Rows[n]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -331,42 +331,42 @@ namespace LordaTor.CMSQuote.DAL
                 // and input made only of commas adds no keyword clause.
                 if (keyword.IndexOf(',') > -1)
                 {
-                    string[] strArray = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                    if ((strArray != null) && (strArray.Length > 0))
+                    string[] keywords = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                    if ((keywords != null) && (keywords.Length > 0))
                     {
                         strSqlWhere = strSqlWhere + " and (";
-                        for (int i = 0; i < strArray.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
                             if (i == 0)
                             {
                                 strSqlWhere = strSqlWhere + "Title like " + 
                                     LordaTor.DBUtility.FieldValue.String(connection.Type, "%" +
-                                    LordaTor.DBUtility.FieldValue.Format(connection.Type, strArray[i]) + "%");
+                                    LordaTor.DBUtility.FieldValue.Format(connection.Type, keywords[i]) + "%");
                             }
                             else
                             {
                                 strSqlWhere = strSqlWhere + " or Title like " + 
                                     LordaTor.DBUtility.FieldValue.String(connection.Type, "%" + 
-                                    LordaTor.DBUtility.FieldValue.Format(connection.Type, strArray[i]) + "%");
+                                    LordaTor.DBUtility.FieldValue.Format(connection.Type, keywords[i]) + "%");
                             }
                         }
-                        for (int j = 0; j < strArray.Length; j++)
+                        for (int j = 0; j < keywords.Length; j++)
                         {
                             strSqlWhere = strSqlWhere + " or Author like " + 
                                 LordaTor.DBUtility.FieldValue.String(connection.Type, "%" + 
-                                LordaTor.DBUtility.FieldValue.Format(connection.Type, strArray[j]) + "%");
+                                LordaTor.DBUtility.FieldValue.Format(connection.Type, keywords[j]) + "%");
                         }
-                        for (int k = 0; k < strArray.Length; k++)
+                        for (int k = 0; k < keywords.Length; k++)
                         {
                             strSqlWhere = strSqlWhere + " or Tags like " + 
                                 LordaTor.DBUtility.FieldValue.String(connection.Type, "%" + 
-                                LordaTor.DBUtility.FieldValue.Format(connection.Type, strArray[k]) + "%");
+                                LordaTor.DBUtility.FieldValue.Format(connection.Type, keywords[k]) + "%");
                         }
-                        for (int m = 0; m < strArray.Length; m++)
+                        for (int m = 0; m < keywords.Length; m++)
                         {
                             strSqlWhere = strSqlWhere + " or Summary like " + 
                                 LordaTor.DBUtility.FieldValue.String(connection.Type, "%" + 
-                                LordaTor.DBUtility.FieldValue.Format(connection.Type, strArray[m]) + "%");
+                                LordaTor.DBUtility.FieldValue.Format(connection.Type, keywords[m]) + "%");
                         }
                         // The bracket is only closed when one was opened, inside the non-empty
                         // branch.
@@ -404,45 +404,45 @@ namespace LordaTor.CMSQuote.DAL
                 strSqlWhere = strSqlWhere + " and CreateDate<=" +
                     LordaTor.DBUtility.FieldValue.DateTime(connection.Type, maxCreateDate);
             }
-            string str2 = LordaTor.DBUtility.SqlString.SelectValue(connection.Type, "Quote" +
+            string sql = LordaTor.DBUtility.SqlString.SelectValue(connection.Type, "Quote" +
                 siteID, "count(ID)", strSqlWhere, "", "ID");
 
-            int selectItemCount = connection.SelectInt(str2);
+            int selectItemCount = connection.SelectInt(sql);
             // The column list is split across literals only for layout. It is the same list as in
             // the other overloads.
-            str2 = LordaTor.DBUtility.SqlString.SelectPaging(connection.Type, "Quote" + siteID, 
+            sql = LordaTor.DBUtility.SqlString.SelectPaging(connection.Type, "Quote" + siteID, 
                 "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate," +
                 "Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished," +
                 "NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", 
                 strSqlWhere, order, false, pageSize, pageNo, selectItemCount, "ID");
 
-            LordaTor.DataPaging paging = connection.SelectPaging(str2, selectItemCount, pageNo, pageSize);
+            LordaTor.DataPaging paging = connection.SelectPaging(sql, selectItemCount, pageNo, pageSize);
             if (paging != null)
             {
-                string str3 = null;
-                string[] strArray2 = null;
-                string[] strArray3 = null;
-                string[] strArray4 = null;
+                string imageUrl = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 // Each row's Url, WapUrl and ImageUrl are replaced in place, so callers receive
                 // full addresses, not placeholders.
                 for (int n = 0; n < paging.Value.Rows.Count; n++)
                 {
-                    strArray4 = paging.Value.Rows[n]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (strArray4.Length == 2)
+                    siteParts = paging.Value.Rows[n]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        paging.Value.Rows[n]["Url"] = _site.GetUrl(int.Parse(strArray4[0])) + strArray4[1];
+                        paging.Value.Rows[n]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
-                    strArray4 = paging.Value.Rows[n]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (strArray4.Length == 2)
+                    siteParts = paging.Value.Rows[n]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        paging.Value.Rows[n]["WapUrl"] = _site.GetWapUrl(int.Parse(strArray4[0])) + strArray4[1];
+                        paging.Value.Rows[n]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
-                    str3 = paging.Value.Rows[n]["ImageUrl"].ToString();
-                    if (!string.IsNullOrEmpty(str3))
+                    imageUrl = paging.Value.Rows[n]["ImageUrl"].ToString();
+                    if (!string.IsNullOrEmpty(imageUrl))
                     {
-                        strArray2 = str3.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        strArray3 = strArray2[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[n]["ImageUrl"] = _server.GetUrl(int.Parse(strArray3[0]), int.Parse(strArray3[1])) + strArray2[1];
+                        fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        paging.Value.Rows[n]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -512,38 +512,38 @@ namespace LordaTor.CMSQuote.DAL
             LordaTor.DBUtility.Connection connection = GetConnection(siteID);
             // Media filter: IsMedia true and the given deleted state.
             string strSqlWhere = "IsMedia=" + LordaTor.DBUtility.FieldValue.Bool(connection.Type, true) + " and IsDeleted=" + LordaTor.DBUtility.FieldValue.Bool(connection.Type, isDeleted);
-            string str2 = LordaTor.DBUtility.SqlString.SelectValue(connection.Type, "Quote" + siteID, "count(ID)", strSqlWhere, "", "ID");
+            string sql = LordaTor.DBUtility.SqlString.SelectValue(connection.Type, "Quote" + siteID, "count(ID)", strSqlWhere, "", "ID");
             // Count first, because the page query needs the total.
-            int selectItemCount = connection.SelectInt(str2);
-            str2 = LordaTor.DBUtility.SqlString.SelectPaging(connection.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", strSqlWhere, order, false, pageSize, pageNo, selectItemCount, "ID");
-            LordaTor.DataPaging paging = connection.SelectPaging(str2, selectItemCount, pageNo, pageSize);
+            int selectItemCount = connection.SelectInt(sql);
+            sql = LordaTor.DBUtility.SqlString.SelectPaging(connection.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", strSqlWhere, order, false, pageSize, pageNo, selectItemCount, "ID");
+            LordaTor.DataPaging paging = connection.SelectPaging(sql, selectItemCount, pageNo, pageSize);
             if (paging != null)
             {
-                string str3 = null;
-                string[] strArray = null;
-                string[] strArray2 = null;
-                string[] strArray3 = null;
+                string imageUrl = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
                     // ImageUrl holds the "{$fileA-B}rest" file placeholder. An empty
                     // value is left as is.
-                    str3 = paging.Value.Rows[i]["ImageUrl"].ToString();
-                    if (!string.IsNullOrEmpty(str3))
+                    imageUrl = paging.Value.Rows[i]["ImageUrl"].ToString();
+                    if (!string.IsNullOrEmpty(imageUrl))
                     {
-                        strArray = str3.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        strArray2 = strArray[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(strArray2[0]), int.Parse(strArray2[1])) + strArray[1];
+                        fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                     // Site links use the same two-part rule as the image lists.
-                    strArray3 = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (strArray3.Length == 2)
+                    siteParts = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        paging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(strArray3[0])) + strArray3[1];
+                        paging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
-                    strArray3 = paging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (strArray3.Length == 2)
+                    siteParts = paging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(strArray3[0])) + strArray3[1];
+                        paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
                 }
             }
@@ -581,32 +581,32 @@ namespace LordaTor.CMSQuote.DAL
                 if (keyword.IndexOf(',') > -1)
                 {
                     // Blank terms are dropped. Input made only of commas adds no keyword clause.
-                    string[] strArray = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                    if ((strArray != null) && (strArray.Length > 0))
+                    string[] keywords = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                    if ((keywords != null) && (keywords.Length > 0))
                     {
                         strSqlWhere = strSqlWhere + " and (";
-                        for (int i = 0; i < strArray.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
                             if (i == 0)
                             {
-                                strSqlWhere = strSqlWhere + "Title like " + LordaTor.DBUtility.FieldValue.String(connection.Type, "%" + LordaTor.DBUtility.FieldValue.Format(connection.Type, strArray[i]) + "%");
+                                strSqlWhere = strSqlWhere + "Title like " + LordaTor.DBUtility.FieldValue.String(connection.Type, "%" + LordaTor.DBUtility.FieldValue.Format(connection.Type, keywords[i]) + "%");
                             }
                             else
                             {
-                                strSqlWhere = strSqlWhere + " or Title like " + LordaTor.DBUtility.FieldValue.String(connection.Type, "%" + LordaTor.DBUtility.FieldValue.Format(connection.Type, strArray[i]) + "%");
+                                strSqlWhere = strSqlWhere + " or Title like " + LordaTor.DBUtility.FieldValue.String(connection.Type, "%" + LordaTor.DBUtility.FieldValue.Format(connection.Type, keywords[i]) + "%");
                             }
                         }
-                        for (int j = 0; j < strArray.Length; j++)
+                        for (int j = 0; j < keywords.Length; j++)
                         {
-                            strSqlWhere = strSqlWhere + " or Author like " + LordaTor.DBUtility.FieldValue.String(connection.Type, "%" + LordaTor.DBUtility.FieldValue.Format(connection.Type, strArray[j]) + "%");
+                            strSqlWhere = strSqlWhere + " or Author like " + LordaTor.DBUtility.FieldValue.String(connection.Type, "%" + LordaTor.DBUtility.FieldValue.Format(connection.Type, keywords[j]) + "%");
                         }
-                        for (int k = 0; k < strArray.Length; k++)
+                        for (int k = 0; k < keywords.Length; k++)
                         {
-                            strSqlWhere = strSqlWhere + " or Tags like " + LordaTor.DBUtility.FieldValue.String(connection.Type, "%" + LordaTor.DBUtility.FieldValue.Format(connection.Type, strArray[k]) + "%");
+                            strSqlWhere = strSqlWhere + " or Tags like " + LordaTor.DBUtility.FieldValue.String(connection.Type, "%" + LordaTor.DBUtility.FieldValue.Format(connection.Type, keywords[k]) + "%");
                         }
-                        for (int m = 0; m < strArray.Length; m++)
+                        for (int m = 0; m < keywords.Length; m++)
                         {
-                            strSqlWhere = strSqlWhere + " or Summary like " + LordaTor.DBUtility.FieldValue.String(connection.Type, "%" + LordaTor.DBUtility.FieldValue.Format(connection.Type, strArray[m]) + "%");
+                            strSqlWhere = strSqlWhere + " or Summary like " + LordaTor.DBUtility.FieldValue.String(connection.Type, "%" + LordaTor.DBUtility.FieldValue.Format(connection.Type, keywords[m]) + "%");
                         }
                         strSqlWhere = strSqlWhere + ")";
                     }
@@ -629,37 +629,37 @@ namespace LordaTor.CMSQuote.DAL
             {
                 strSqlWhere = strSqlWhere + " and CreateDate<=" + LordaTor.DBUtility.FieldValue.DateTime(connection.Type, maxCreateDate);
             }
-            string str2 = LordaTor.DBUtility.SqlString.SelectValue(connection.Type, "Quote" + siteID, "count(ID)", strSqlWhere, "", "ID");
+            string sql = LordaTor.DBUtility.SqlString.SelectValue(connection.Type, "Quote" + siteID, "count(ID)", strSqlWhere, "", "ID");
             // The count uses the full where clause, including the keywords and dates.
-            int selectItemCount = connection.SelectInt(str2);
-            str2 = LordaTor.DBUtility.SqlString.SelectPaging(connection.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", strSqlWhere, order, false, pageSize, pageNo, selectItemCount, "ID");
-            LordaTor.DataPaging paging = connection.SelectPaging(str2, selectItemCount, pageNo, pageSize);
+            int selectItemCount = connection.SelectInt(sql);
+            sql = LordaTor.DBUtility.SqlString.SelectPaging(connection.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", strSqlWhere, order, false, pageSize, pageNo, selectItemCount, "ID");
+            LordaTor.DataPaging paging = connection.SelectPaging(sql, selectItemCount, pageNo, pageSize);
             if (paging != null)
             {
-                string str3 = null;
-                string[] strArray2 = null;
-                string[] strArray3 = null;
-                string[] strArray4 = null;
+                string imageUrl = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 for (int n = 0; n < paging.Value.Rows.Count; n++)
                 {
                     // Rewrites the file placeholder in ImageUrl first, then the site placeholders
                     // in Url and WapUrl.
-                    str3 = paging.Value.Rows[n]["ImageUrl"].ToString();
-                    if (!string.IsNullOrEmpty(str3))
+                    imageUrl = paging.Value.Rows[n]["ImageUrl"].ToString();
+                    if (!string.IsNullOrEmpty(imageUrl))
                     {
-                        strArray2 = str3.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        strArray3 = strArray2[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[n]["ImageUrl"] = _server.GetUrl(int.Parse(strArray3[0]), int.Parse(strArray3[1])) + strArray2[1];
+                        fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        paging.Value.Rows[n]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
-                    strArray4 = paging.Value.Rows[n]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (strArray4.Length == 2)
+                    siteParts = paging.Value.Rows[n]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        paging.Value.Rows[n]["Url"] = _site.GetUrl(int.Parse(strArray4[0])) + strArray4[1];
+                        paging.Value.Rows[n]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
-                    strArray4 = paging.Value.Rows[n]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (strArray4.Length == 2)
+                    siteParts = paging.Value.Rows[n]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        paging.Value.Rows[n]["WapUrl"] = _site.GetWapUrl(int.Parse(strArray4[0])) + strArray4[1];
+                        paging.Value.Rows[n]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
                 }
             }
