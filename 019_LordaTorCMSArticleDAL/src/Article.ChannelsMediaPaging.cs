@@ -46,36 +46,36 @@ namespace LordaTor.CMSArticle.DAL
                 {
                     // Empty entries are dropped, so "a,,b" searches two terms. A keyword made only
                     // of commas leaves no terms and adds no keyword clause at all.
-                    string[] slices = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                    if (slices != null && slices.Length > 0)
+                    string[] keywords = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                    if (keywords != null && keywords.Length > 0)
                     {
                         where += " and (";
                         // Every term is tried against Title, Author, Tags and Content inside one
                         // bracketed group of ORs. A row matches if any term appears in any of the
                         // four columns. Only the first Title test omits the leading "or".
-                        for (int i = 0; i < slices.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
                             // The group opens with "(" just above, so the first term must not
                             // start with "or" or the clause would be malformed.
                             if (i == 0)
-                                where += "Title like " + FieldValue.String(helper.Type, "%" + FieldValue.Format(helper.Type, slices[i]) + "%");
+                                where += "Title like " + FieldValue.String(helper.Type, "%" + FieldValue.Format(helper.Type, keywords[i]) + "%");
                             else
-                                where += " or Title like " + FieldValue.String(helper.Type, "%" + FieldValue.Format(helper.Type, slices[i]) + "%");
+                                where += " or Title like " + FieldValue.String(helper.Type, "%" + FieldValue.Format(helper.Type, keywords[i]) + "%");
                         }
-                        for (int i = 0; i < slices.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where += " or Author like " + FieldValue.String(helper.Type, "%" + FieldValue.Format(helper.Type, slices[i]) + "%");
+                            where += " or Author like " + FieldValue.String(helper.Type, "%" + FieldValue.Format(helper.Type, keywords[i]) + "%");
                         }
-                        for (int i = 0; i < slices.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where += " or Tags like " + FieldValue.String(helper.Type, "%" + FieldValue.Format(helper.Type, slices[i]) + "%");
+                            where += " or Tags like " + FieldValue.String(helper.Type, "%" + FieldValue.Format(helper.Type, keywords[i]) + "%");
                         }
                         // Content terms have < and > replaced with &lt; and &gt; before matching.
                         // A term typed with those characters is therefore compared in its encoded
                         // form, while Title, Author and Tags use the raw term.
-                        for (int i = 0; i < slices.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where += " or Content like " + FieldValue.String(helper.Type, "%" + FieldValue.Format(helper.Type, slices[i].Replace("<", "&lt;").Replace(">", "&gt;")) + "%");
+                            where += " or Content like " + FieldValue.String(helper.Type, "%" + FieldValue.Format(helper.Type, keywords[i].Replace("<", "&lt;").Replace(">", "&gt;")) + "%");
                         }
                         where += ")";
                     }
@@ -111,10 +111,10 @@ namespace LordaTor.CMSArticle.DAL
             // A null result is returned as it is, without address resolution.
             if (paging != null)
             {
-                string slices = null;
-                string[] slices2 = null;
-                string[] slices3 = null;
-                string[] slices4 = null;
+                string imageUrl = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 DateTime date;
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
@@ -137,35 +137,35 @@ namespace LordaTor.CMSArticle.DAL
                         // A stored Url of the form "{$site5}/a.shtml" splits into ["5",
                         // "/a.shtml"]. The part before the path is the site ID whose base address
                         // replaces the token. The ID can differ from the siteID being queried.
-                        slices4 = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteParts = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         // A stored Url is rewritten only when the split yields exactly two parts.
                         // Any other stored value, such as a plain absolute address, is returned
                         // unchanged.
-                        if (slices4.Length == 2)
+                        if (siteParts.Length == 2)
                         {
-                            paging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(slices4[0])) + slices4[1];
+                            paging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
                         // WapUrl is resolved on its own, so a row may have a tokenised Url and a
                         // literal WapUrl, or the reverse.
-                        slices4 = paging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (slices4.Length == 2)
+                        siteParts = paging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (siteParts.Length == 2)
                         {
-                            paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(slices4[0])) + slices4[1];
+                            paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
                     }
                     // An empty ImageUrl is left empty, with no file server lookup.
-                    slices = paging.Value.Rows[i]["ImageUrl"].ToString();
-                    if (!string.IsNullOrEmpty(slices))
+                    imageUrl = paging.Value.Rows[i]["ImageUrl"].ToString();
+                    if (!string.IsNullOrEmpty(imageUrl))
                     {
                         // A non-empty ImageUrl must look like "{$file3-7}/x.jpg", which splits
                         // into ["3-7", "/x.jpg"]. A value without a trailing path or without the
                         // dash throws on the indexing below.
-                        slices2 = slices.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         // The two dash-separated numbers are passed in order as the two arguments
                         // of _server.GetUrl, and the path after the closing brace is appended to
                         // its result.
-                        slices3 = slices2[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(slices3[0]), int.Parse(slices3[1])) + slices2[1];
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -204,10 +204,10 @@ namespace LordaTor.CMSArticle.DAL
             DataPaging paging = helper.SelectPaging(sqlString, records, pageNo, pageSize);
             if (paging != null)
             {
-                string slices = null;
-                string[] slices2 = null;
-                string[] slices3 = null;
-                string[] slices4 = null;
+                string imageUrl = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 DateTime date;
                 // Each row goes through the same Url, WapUrl and ImageUrl resolution as the
                 // keyword search, with the same token formats.
@@ -225,25 +225,25 @@ namespace LordaTor.CMSArticle.DAL
                     {
                         // Stored "{$siteN}path" values are resolved against site N. Values that do
                         // not split into exactly two parts stay as stored.
-                        slices4 = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (slices4.Length == 2)
+                        siteParts = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (siteParts.Length == 2)
                         {
-                            paging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(slices4[0])) + slices4[1];
+                            paging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
-                        slices4 = paging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (slices4.Length == 2)
+                        siteParts = paging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (siteParts.Length == 2)
                         {
-                            paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(slices4[0])) + slices4[1];
+                            paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
                     }
-                    slices = paging.Value.Rows[i]["ImageUrl"].ToString();
-                    if (!string.IsNullOrEmpty(slices))
+                    imageUrl = paging.Value.Rows[i]["ImageUrl"].ToString();
+                    if (!string.IsNullOrEmpty(imageUrl))
                     {
                         // A non-empty ImageUrl must carry "{$fileA-B}" followed by a path, or the
                         // indexing below throws.
-                        slices2 = slices.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        slices3 = slices2[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(slices3[0]), int.Parse(slices3[1])) + slices2[1];
+                        fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -281,31 +281,31 @@ namespace LordaTor.CMSArticle.DAL
                 {
                     // Empty entries are dropped. A keyword made only of commas adds no keyword
                     // clause.
-                    string[] slices = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                    if (slices != null && slices.Length > 0)
+                    string[] keywords = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                    if (keywords != null && keywords.Length > 0)
                     {
                         where += " and (";
                         // Any term in any of Title, Author, Tags or Content matches. The first
                         // Title test has no leading "or" because it follows the opening bracket.
-                        for (int i = 0; i < slices.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
                             if (i == 0)
-                                where += "Title like " + FieldValue.String(helper.Type, "%" + FieldValue.Format(helper.Type, slices[i]) + "%");
+                                where += "Title like " + FieldValue.String(helper.Type, "%" + FieldValue.Format(helper.Type, keywords[i]) + "%");
                             else
-                                where += " or Title like " + FieldValue.String(helper.Type, "%" + FieldValue.Format(helper.Type, slices[i]) + "%");
+                                where += " or Title like " + FieldValue.String(helper.Type, "%" + FieldValue.Format(helper.Type, keywords[i]) + "%");
                         }
-                        for (int i = 0; i < slices.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where += " or Author like " + FieldValue.String(helper.Type, "%" + FieldValue.Format(helper.Type, slices[i]) + "%");
+                            where += " or Author like " + FieldValue.String(helper.Type, "%" + FieldValue.Format(helper.Type, keywords[i]) + "%");
                         }
-                        for (int i = 0; i < slices.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where += " or Tags like " + FieldValue.String(helper.Type, "%" + FieldValue.Format(helper.Type, slices[i]) + "%");
+                            where += " or Tags like " + FieldValue.String(helper.Type, "%" + FieldValue.Format(helper.Type, keywords[i]) + "%");
                         }
                         // Only Content terms are encoded with &lt; and &gt;.
-                        for (int i = 0; i < slices.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where += " or Content like " + FieldValue.String(helper.Type, "%" + FieldValue.Format(helper.Type, slices[i].Replace("<", "&lt;").Replace(">", "&gt;")) + "%");
+                            where += " or Content like " + FieldValue.String(helper.Type, "%" + FieldValue.Format(helper.Type, keywords[i].Replace("<", "&lt;").Replace(">", "&gt;")) + "%");
                         }
                         where += ")";
                     }
@@ -335,10 +335,10 @@ namespace LordaTor.CMSArticle.DAL
 
             if (paging != null)
             {
-                string slices = null;
-                string[] slices2 = null;
-                string[] slices3 = null;
-                string[] slices4 = null;
+                string imageUrl = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 DateTime date;
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
@@ -354,25 +354,25 @@ namespace LordaTor.CMSArticle.DAL
                     {
                         // A stored "{$siteN}path" is resolved against site N. Other stored values
                         // are kept.
-                        slices4 = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (slices4.Length == 2)
+                        siteParts = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (siteParts.Length == 2)
                         {
-                            paging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(slices4[0])) + slices4[1];
+                            paging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
-                        slices4 = paging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (slices4.Length == 2)
+                        siteParts = paging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (siteParts.Length == 2)
                         {
-                            paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(slices4[0])) + slices4[1];
+                            paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
                     }
-                    slices = paging.Value.Rows[i]["ImageUrl"].ToString();
-                    if (!string.IsNullOrEmpty(slices))
+                    imageUrl = paging.Value.Rows[i]["ImageUrl"].ToString();
+                    if (!string.IsNullOrEmpty(imageUrl))
                     {
                         // The ImageUrl token must be "{$fileA-B}" followed by a path, and A and B
                         // must parse as integers.
-                        slices2 = slices.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        slices3 = slices2[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(slices3[0]), int.Parse(slices3[1])) + slices2[1];
+                        fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
