@@ -42,8 +42,8 @@ namespace LordaTor.CMSArticle.DAL
             //格式化链接
             if (dp != null)
             {
-                string str = null;
-                string[] strs = null; string[] strs1 = null; string[] strs2 = null;
+                string imageUrl = null;
+                string[] fileParts = null; string[] siteServerIDs = null; string[] siteParts = null;
                 for (int i = 0; i < dp.Value.Rows.Count; i++)
                 {
                     if (string.IsNullOrEmpty(dp.Value.Rows[i]["Url"].ToString()))
@@ -54,24 +54,24 @@ namespace LordaTor.CMSArticle.DAL
                     }
                     else//格式化链接
                     {
-                        strs2 = dp.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (strs2.Length == 2)
+                        siteParts = dp.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (siteParts.Length == 2)
                         {
-                            dp.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(strs2[0])) + strs2[1];
+                            dp.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
-                        strs2 = dp.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (strs2.Length == 2)
+                        siteParts = dp.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (siteParts.Length == 2)
                         {
-                            dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(strs2[0])) + strs2[1];
+                            dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
                     }
                     //格式化资源文件URL
-                    str = dp.Value.Rows[i]["ImageUrl"].ToString();
-                    if (!string.IsNullOrEmpty(str))
+                    imageUrl = dp.Value.Rows[i]["ImageUrl"].ToString();
+                    if (!string.IsNullOrEmpty(imageUrl))
                     {
-                        strs = str.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        strs1 = strs[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        dp.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(strs1[0]), int.Parse(strs1[1])) + strs[1];
+                        fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        dp.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -171,8 +171,8 @@ namespace LordaTor.CMSArticle.DAL
             //格式化链接
             if (dp != null)
             {
-                string str = null;
-                string[] strs = null; string[] strs1 = null; string[] strs2 = null;
+                string imageUrl = null;
+                string[] fileParts = null; string[] siteServerIDs = null; string[] siteParts = null;
                 for (int i = 0; i < dp.Value.Rows.Count; i++)
                 {
                     if (string.IsNullOrEmpty(dp.Value.Rows[i]["Url"].ToString()))
@@ -183,24 +183,24 @@ namespace LordaTor.CMSArticle.DAL
                     }
                     else//格式化链接
                     {
-                        strs2 = dp.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (strs2.Length == 2)
+                        siteParts = dp.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (siteParts.Length == 2)
                         {
-                            dp.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(strs2[0])) + strs2[1];
+                            dp.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
-                        strs2 = dp.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (strs2.Length == 2)
+                        siteParts = dp.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (siteParts.Length == 2)
                         {
-                            dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(strs2[0])) + strs2[1];
+                            dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
                     }
                     //格式化资源文件URL
-                    str = dp.Value.Rows[i]["ImageUrl"].ToString();
-                    if (!string.IsNullOrEmpty(str))
+                    imageUrl = dp.Value.Rows[i]["ImageUrl"].ToString();
+                    if (!string.IsNullOrEmpty(imageUrl))
                     {
-                        strs = str.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        strs1 = strs[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        dp.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(strs1[0]), int.Parse(strs1[1])) + strs[1];
+                        fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        dp.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -241,8 +241,8 @@ namespace LordaTor.CMSArticle.DAL
             //格式化链接
             if (dp != null)
             {
-                string str = null;
-                string[] strs = null; string[] strs1 = null; string[] strs2 = null;
+                string imageUrl = null;
+                string[] fileParts = null; string[] siteServerIDs = null; string[] siteParts = null;
                 for (int i = 0; i < dp.Value.Rows.Count; i++)
                 {
                     if (string.IsNullOrEmpty(dp.Value.Rows[i]["Url"].ToString()))
@@ -253,24 +253,24 @@ namespace LordaTor.CMSArticle.DAL
                     }
                     else//格式化链接
                     {
-                        strs2 = dp.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (strs2.Length == 2)
+                        siteParts = dp.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (siteParts.Length == 2)
                         {
-                            dp.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(strs2[0])) + strs2[1];
+                            dp.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
-                        strs2 = dp.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (strs2.Length == 2)
+                        siteParts = dp.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (siteParts.Length == 2)
                         {
-                            dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(strs2[0])) + strs2[1];
+                            dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
                     }
                     //格式化资源文件URL
-                    str = dp.Value.Rows[i]["ImageUrl"].ToString();
-                    if (!string.IsNullOrEmpty(str))
+                    imageUrl = dp.Value.Rows[i]["ImageUrl"].ToString();
+                    if (!string.IsNullOrEmpty(imageUrl))
                     {
-                        strs = str.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        strs1 = strs[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        dp.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(strs1[0]), int.Parse(strs1[1])) + strs[1];
+                        fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        dp.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }

@@ -53,9 +53,9 @@ namespace LordaTor.CMSArticle.DAL
             if (null != result)
             {
                 string strImageUrl = null;
-                string[] array = null;
-                string[] array2 = null;
-                string[] array3 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 for (int i = 0; i < result.Value.Rows.Count; i++)
                 {
                     // An empty Url means no link was stored, so both links are built from
@@ -106,7 +106,7 @@ namespace LordaTor.CMSArticle.DAL
                         // "{$site12}/a/b.shtml". Splitting on "{$site" and "}" and dropping empty
                         // pieces gives ["12", "/a/b.shtml"]. Site 12's address then replaces the
                         // placeholder.
-                        array3 = result.Value.Rows[i]["Url"].ToString().Split(new string[]
+                        siteParts = result.Value.Rows[i]["Url"].ToString().Split(new string[]
 						{
 							"{$site",
 							"}"
@@ -114,20 +114,20 @@ namespace LordaTor.CMSArticle.DAL
                         // The link is rewritten only when the split gives exactly two pieces. Any
                         // other stored value is returned as it is. int.Parse throws if the first
                         // piece is not a number.
-                        if (array3.Length == 2)
+                        if (siteParts.Length == 2)
                         {
-                            result.Value.Rows[i]["Url"] = Article._site.GetUrl(int.Parse(array3[0])) + array3[1];
+                            result.Value.Rows[i]["Url"] = Article._site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
                         // WapUrl is resolved separately from Url, so it may point to a different
                         // site or be left unchanged.
-                        array3 = result.Value.Rows[i]["WapUrl"].ToString().Split(new string[]
+                        siteParts = result.Value.Rows[i]["WapUrl"].ToString().Split(new string[]
 						{
 							"{$site",
 							"}"
 						}, StringSplitOptions.RemoveEmptyEntries);
-                        if (array3.Length == 2)
+                        if (siteParts.Length == 2)
                         {
-                            result.Value.Rows[i]["WapUrl"] = Article._site.GetWapUrl(int.Parse(array3[0])) + array3[1];
+                            result.Value.Rows[i]["WapUrl"] = Article._site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
                     }
                     strImageUrl = result.Value.Rows[i]["ImageUrl"].ToString();
@@ -137,16 +137,16 @@ namespace LordaTor.CMSArticle.DAL
                         // ["3-7", "/img.jpg"], then ["3", "7"], and the file server's address for
                         // 3 and 7 replaces the placeholder. Every non-empty value is parsed this
                         // way with no length check.
-                        array = strImageUrl.Split(new string[]
+                        fileParts = strImageUrl.Split(new string[]
 						{
 							"{$file",
 							"}"
 						}, StringSplitOptions.RemoveEmptyEntries);
-                        array2 = array[0].Split(new char[]
+                        siteServerIDs = fileParts[0].Split(new char[]
 						{
 							'-'
 						}, StringSplitOptions.RemoveEmptyEntries);
-                        result.Value.Rows[i]["ImageUrl"] = Article._server.GetUrl(int.Parse(array2[0]), int.Parse(array2[1])) + array[1];
+                        result.Value.Rows[i]["ImageUrl"] = Article._server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -197,37 +197,37 @@ namespace LordaTor.CMSArticle.DAL
                 // term appears in Title, Author, Tags or Content.
                 if (keyword.IndexOf(',') > -1)
                 {
-                    string[] array = keyword.Split(new char[]
+                    string[] keywords = keyword.Split(new char[]
 					{
 						','
 					}, StringSplitOptions.RemoveEmptyEntries);
-                    // Splitting a keyword made only of commas, such as ",,", gives an empty array.
+                    // Splitting a keyword made only of commas, such as ",,", gives an empty keywords.
                     // In that case no keyword condition is added.
-                    if (array != null && array.Length > 0)
+                    if (keywords != null && keywords.Length > 0)
                     {
                         where += " and (";
-                        for (int i = 0; i < array.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
                             if (i == 0)
                             {
-                                where = where + "Title like " + FieldValue.String(connection.Type, "%" + FieldValue.Format(connection.Type, array[i]) + "%");
+                                where = where + "Title like " + FieldValue.String(connection.Type, "%" + FieldValue.Format(connection.Type, keywords[i]) + "%");
                             }
                             else
                             {
-                                where = where + " or Title like " + FieldValue.String(connection.Type, "%" + FieldValue.Format(connection.Type, array[i]) + "%");
+                                where = where + " or Title like " + FieldValue.String(connection.Type, "%" + FieldValue.Format(connection.Type, keywords[i]) + "%");
                             }
                         }
-                        for (int i = 0; i < array.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where = where + " or Author like " + FieldValue.String(connection.Type, "%" + FieldValue.Format(connection.Type, array[i]) + "%");
+                            where = where + " or Author like " + FieldValue.String(connection.Type, "%" + FieldValue.Format(connection.Type, keywords[i]) + "%");
                         }
-                        for (int i = 0; i < array.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where = where + " or Tags like " + FieldValue.String(connection.Type, "%" + FieldValue.Format(connection.Type, array[i]) + "%");
+                            where = where + " or Tags like " + FieldValue.String(connection.Type, "%" + FieldValue.Format(connection.Type, keywords[i]) + "%");
                         }
-                        for (int i = 0; i < array.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where = where + " or Content like " + FieldValue.String(connection.Type, "%" + FieldValue.Format(connection.Type, array[i].Replace("<", "&lt;").Replace(">", "&gt;")) + "%");
+                            where = where + " or Content like " + FieldValue.String(connection.Type, "%" + FieldValue.Format(connection.Type, keywords[i].Replace("<", "&lt;").Replace(">", "&gt;")) + "%");
                         }
                         where += ")";
                     }
@@ -283,9 +283,9 @@ namespace LordaTor.CMSArticle.DAL
             if (null != result)
             {
                 string strImageUrl = null;
-                string[] array2 = null;
-                string[] array3 = null;
-                string[] array4 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 for (int j = 0; j < result.Value.Rows.Count; j++)
                 {
                     if (string.IsNullOrEmpty(result.Value.Rows[j]["Url"].ToString()))
@@ -326,38 +326,38 @@ namespace LordaTor.CMSArticle.DAL
                     }
                     else
                     {
-                        array4 = result.Value.Rows[j]["Url"].ToString().Split(new string[]
+                        siteParts = result.Value.Rows[j]["Url"].ToString().Split(new string[]
 						{
 							"{$site",
 							"}"
 						}, StringSplitOptions.RemoveEmptyEntries);
-                        if (array4.Length == 2)
+                        if (siteParts.Length == 2)
                         {
-                            result.Value.Rows[j]["Url"] = Article._site.GetUrl(int.Parse(array4[0])) + array4[1];
+                            result.Value.Rows[j]["Url"] = Article._site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
-                        array4 = result.Value.Rows[j]["WapUrl"].ToString().Split(new string[]
+                        siteParts = result.Value.Rows[j]["WapUrl"].ToString().Split(new string[]
 						{
 							"{$site",
 							"}"
 						}, StringSplitOptions.RemoveEmptyEntries);
-                        if (array4.Length == 2)
+                        if (siteParts.Length == 2)
                         {
-                            result.Value.Rows[j]["WapUrl"] = Article._site.GetWapUrl(int.Parse(array4[0])) + array4[1];
+                            result.Value.Rows[j]["WapUrl"] = Article._site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
                     }
                     strImageUrl = result.Value.Rows[j]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(strImageUrl))
                     {
-                        array2 = strImageUrl.Split(new string[]
+                        fileParts = strImageUrl.Split(new string[]
 						{
 							"{$file",
 							"}"
 						}, StringSplitOptions.RemoveEmptyEntries);
-                        array3 = array2[0].Split(new char[]
+                        siteServerIDs = fileParts[0].Split(new char[]
 						{
 							'-'
 						}, StringSplitOptions.RemoveEmptyEntries);
-                        result.Value.Rows[j]["ImageUrl"] = Article._server.GetUrl(int.Parse(array3[0]), int.Parse(array3[1])) + array2[1];
+                        result.Value.Rows[j]["ImageUrl"] = Article._server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -384,9 +384,9 @@ namespace LordaTor.CMSArticle.DAL
             if (null != result)
             {
                 string strImageUrl = null;
-                string[] array = null;
-                string[] array2 = null;
-                string[] array3 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 for (int i = 0; i < result.Value.Rows.Count; i++)
                 {
                     if (string.IsNullOrEmpty(result.Value.Rows[i]["Url"].ToString()))
@@ -427,38 +427,38 @@ namespace LordaTor.CMSArticle.DAL
                     }
                     else
                     {
-                        array3 = result.Value.Rows[i]["Url"].ToString().Split(new string[]
+                        siteParts = result.Value.Rows[i]["Url"].ToString().Split(new string[]
 						{
 							"{$site",
 							"}"
 						}, StringSplitOptions.RemoveEmptyEntries);
-                        if (array3.Length == 2)
+                        if (siteParts.Length == 2)
                         {
-                            result.Value.Rows[i]["Url"] = Article._site.GetUrl(int.Parse(array3[0])) + array3[1];
+                            result.Value.Rows[i]["Url"] = Article._site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
-                        array3 = result.Value.Rows[i]["WapUrl"].ToString().Split(new string[]
+                        siteParts = result.Value.Rows[i]["WapUrl"].ToString().Split(new string[]
 						{
 							"{$site",
 							"}"
 						}, StringSplitOptions.RemoveEmptyEntries);
-                        if (array3.Length == 2)
+                        if (siteParts.Length == 2)
                         {
-                            result.Value.Rows[i]["WapUrl"] = Article._site.GetWapUrl(int.Parse(array3[0])) + array3[1];
+                            result.Value.Rows[i]["WapUrl"] = Article._site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
                     }
                     strImageUrl = result.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(strImageUrl))
                     {
-                        array = strImageUrl.Split(new string[]
+                        fileParts = strImageUrl.Split(new string[]
 						{
 							"{$file",
 							"}"
 						}, StringSplitOptions.RemoveEmptyEntries);
-                        array2 = array[0].Split(new char[]
+                        siteServerIDs = fileParts[0].Split(new char[]
 						{
 							'-'
 						}, StringSplitOptions.RemoveEmptyEntries);
-                        result.Value.Rows[i]["ImageUrl"] = Article._server.GetUrl(int.Parse(array2[0]), int.Parse(array2[1])) + array[1];
+                        result.Value.Rows[i]["ImageUrl"] = Article._server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }

@@ -54,9 +54,9 @@ namespace LordaTor.CMSArticle.DAL
             if (dp != null)
             {
                 string imageUrl = null;
-                string[] temps2 = null;
-                string[] temps = null;
-                string[] temps3 = null;
+                string[] siteServerIDs = null;
+                string[] fileParts = null;
+                string[] siteParts = null;
                 for (int i = 0; i < dp.Value.Rows.Count; i++)
                 {
                     // An empty Url means no address was stored. Both page addresses are then built
@@ -76,18 +76,18 @@ namespace LordaTor.CMSArticle.DAL
                         // A stored value like "{$site7}/a/b.shtml" splits into "7" and
                         // "/a/b.shtml" and becomes GetUrl(7) + "/a/b.shtml". Any other number of
                         // pieces leaves the stored value unchanged.
-                        temps3 = dp.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (temps3.Length == 2)
+                        siteParts = dp.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (siteParts.Length == 2)
                         {
-                            dp.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(temps3[0])) + temps3[1];
+                            dp.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
 
                         // WapUrl is checked on its own, so one placeholder can resolve while the
                         // other stays as stored.
-                        temps3 = dp.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (temps3.Length == 2)
+                        siteParts = dp.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (siteParts.Length == 2)
                         {
-                            dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(temps3[0])) + temps3[1];
+                            dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
                     }
 
@@ -99,9 +99,9 @@ namespace LordaTor.CMSArticle.DAL
                         // splits into "3-15" and "/img/x.jpg", and then into 3 and 15, giving
                         // _server.GetUrl(3, 15) + "/img/x.jpg". There is no length check here, so
                         // any other form throws.
-                        temps = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        temps2 = temps[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        dp.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(temps2[0]), int.Parse(temps2[1])) + temps[1];
+                        fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        dp.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -214,9 +214,9 @@ namespace LordaTor.CMSArticle.DAL
             if (dp != null)
             {
                 string imageUrl = null;
-                string[] temps2 = null;
-                string[] temps = null;
-                string[] temps3 = null;
+                string[] siteServerIDs = null;
+                string[] fileParts = null;
+                string[] siteParts = null;
                 for (int i = 0; i < dp.Value.Rows.Count; i++)
                 {
                     // Links are filled in the same way as in the overload without search: from
@@ -234,16 +234,16 @@ namespace LordaTor.CMSArticle.DAL
                     {
                         // Only a value that splits into exactly two pieces, site ID and path, is
                         // resolved.
-                        temps3 = dp.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (temps3.Length == 2)
+                        siteParts = dp.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (siteParts.Length == 2)
                         {
-                            dp.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(temps3[0])) + temps3[1];
+                            dp.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
 
-                        temps3 = dp.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (temps3.Length == 2)
+                        siteParts = dp.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (siteParts.Length == 2)
                         {
-                            dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(temps3[0])) + temps3[1];
+                            dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
                     }
 
@@ -252,9 +252,9 @@ namespace LordaTor.CMSArticle.DAL
                     {
                         // This has the same "{$fileA-B}path" precondition. A value without it
                         // throws.
-                        temps = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        temps2 = temps[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        dp.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(temps2[0]), int.Parse(temps2[1])) + temps[1];
+                        fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        dp.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -299,9 +299,9 @@ namespace LordaTor.CMSArticle.DAL
             if (dp != null)
             {
                 string imageUrl = null;
-                string[] temps2 = null;
-                string[] temps = null;
-                string[] temps3 = null;
+                string[] siteServerIDs = null;
+                string[] fileParts = null;
+                string[] siteParts = null;
                 for (int i = 0; i < dp.Value.Rows.Count; i++)
                 {
                     // An empty Url gets both addresses rebuilt, in the same format as the other
@@ -320,16 +320,16 @@ namespace LordaTor.CMSArticle.DAL
                     {
                         // Stored "{$siteN}path" values are resolved against site N, which may
                         // differ from siteID.
-                        temps3 = dp.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (temps3.Length == 2)
+                        siteParts = dp.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (siteParts.Length == 2)
                         {
-                            dp.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(temps3[0])) + temps3[1];
+                            dp.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
 
-                        temps3 = dp.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (temps3.Length == 2)
+                        siteParts = dp.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (siteParts.Length == 2)
                         {
-                            dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(temps3[0])) + temps3[1];
+                            dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
                     }
 
@@ -338,9 +338,9 @@ namespace LordaTor.CMSArticle.DAL
                     {
                         // This requires "{$fileA-B}path". A and B are parsed as integers for
                         // _server.GetUrl.
-                        temps = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        temps2 = temps[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        dp.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(temps2[0]), int.Parse(temps2[1])) + temps[1];
+                        fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        dp.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -452,9 +452,9 @@ namespace LordaTor.CMSArticle.DAL
             if (dp != null)
             {
                 string imageUrl = null;
-                string[] temps2 = null;
-                string[] temps = null;
-                string[] temps3 = null;
+                string[] siteServerIDs = null;
+                string[] fileParts = null;
+                string[] siteParts = null;
                 for (int i = 0; i < dp.Value.Rows.Count; i++)
                 {
                     // When Url is empty, WapUrl is rebuilt as well, whatever it holds.
@@ -469,16 +469,16 @@ namespace LordaTor.CMSArticle.DAL
                     {
                         // Placeholder values that do not split into two pieces are returned as
                         // stored.
-                        temps3 = dp.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (temps3.Length == 2)
+                        siteParts = dp.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (siteParts.Length == 2)
                         {
-                            dp.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(temps3[0])) + temps3[1];
+                            dp.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
 
-                        temps3 = dp.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (temps3.Length == 2)
+                        siteParts = dp.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (siteParts.Length == 2)
                         {
-                            dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(temps3[0])) + temps3[1];
+                            dp.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
                     }
 
@@ -487,9 +487,9 @@ namespace LordaTor.CMSArticle.DAL
                     {
                         // The image placeholder must be present and hold two integers joined by
                         // '-'. Otherwise the parse or index fails.
-                        temps = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        temps2 = temps[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        dp.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(temps2[0]), int.Parse(temps2[1])) + temps[1];
+                        fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        dp.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }

@@ -91,9 +91,9 @@ namespace LordaTor.CMSArticle.DAL
             if (dataTable != null)
             {
                 string imageUrlOld = null;
-                string[] temp1 = null;
-                string[] temp2 = null;
-                string[] temp3 = null;
+                string[] urlParts = null;
+                string[] wapUrlParts = null;
+                string[] fileParts = null;
                 for (int i = 0; i < dataTable.Rows.Count; i++)
                 {
                     if (string.IsNullOrEmpty(dataTable.Rows[i]["Url"].ToString()))
@@ -106,23 +106,23 @@ namespace LordaTor.CMSArticle.DAL
                     }
                     else
                     {
-                        temp1 = dataTable.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (temp1.Length == 2)
+                        urlParts = dataTable.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (urlParts.Length == 2)
                         {
-                            dataTable.Rows[i]["Url"] = _site.GetUrl(int.Parse(temp1[0])) + temp1[1];
+                            dataTable.Rows[i]["Url"] = _site.GetUrl(int.Parse(urlParts[0])) + urlParts[1];
                         }
-                        temp2 = dataTable.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (temp2.Length == 2)
+                        wapUrlParts = dataTable.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (wapUrlParts.Length == 2)
                         {
-                            dataTable.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(temp2[0])) + temp2[1];
+                            dataTable.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(wapUrlParts[0])) + wapUrlParts[1];
                         }
                     }
                     imageUrlOld = dataTable.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(imageUrlOld))
                     {
-                        temp3 = imageUrlOld.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        string[] sipFileID = temp3[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        dataTable.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(sipFileID[0]), int.Parse(sipFileID[1])) + temp3[1];
+                        fileParts = imageUrlOld.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        dataTable.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -164,9 +164,9 @@ namespace LordaTor.CMSArticle.DAL
             if (dataTable != null)
             {
                 string imageUrlOld = null;
-                string[] temp1 = null;
-                string[] temp2 = null;
-                string[] temp3 = null;
+                string[] urlParts = null;
+                string[] wapUrlParts = null;
+                string[] fileParts = null;
                 for (int i = 0; i < dataTable.Rows.Count; i++)
                 {
                     if (string.IsNullOrEmpty(dataTable.Rows[i]["Url"].ToString()))
@@ -179,23 +179,23 @@ namespace LordaTor.CMSArticle.DAL
                     }
                     else
                     {
-                        temp1 = dataTable.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (temp1.Length == 2)
+                        urlParts = dataTable.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (urlParts.Length == 2)
                         {
-                            dataTable.Rows[i]["Url"] = _site.GetUrl(int.Parse(temp1[0])) + temp1[1];
+                            dataTable.Rows[i]["Url"] = _site.GetUrl(int.Parse(urlParts[0])) + urlParts[1];
                         }
-                        temp2 = dataTable.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (temp2.Length == 2)
+                        wapUrlParts = dataTable.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (wapUrlParts.Length == 2)
                         {
-                            dataTable.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(temp2[0])) + temp2[1];
+                            dataTable.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(wapUrlParts[0])) + wapUrlParts[1];
                         }
                     }
                     imageUrlOld = dataTable.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(imageUrlOld))
                     {
-                        temp3 = imageUrlOld.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        string[] sipFileID = temp3[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        dataTable.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(sipFileID[0]), int.Parse(sipFileID[1])) + temp3[1];
+                        fileParts = imageUrlOld.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        dataTable.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -281,9 +281,9 @@ namespace LordaTor.CMSArticle.DAL
             if (dataTable != null)
             {
                 string imageUrlOld = null;
-                string[] temp1 = null;
-                string[] temp2 = null;
-                string[] temp3 = null;
+                string[] urlParts = null;
+                string[] wapUrlParts = null;
+                string[] fileParts = null;
                 for (int i = 0; i < dataTable.Rows.Count; i++)
                 {
                     if (string.IsNullOrEmpty(dataTable.Rows[i]["Url"].ToString()))
@@ -296,23 +296,23 @@ namespace LordaTor.CMSArticle.DAL
                     }
                     else
                     {
-                        temp1 = dataTable.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (temp1.Length == 2)
+                        urlParts = dataTable.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (urlParts.Length == 2)
                         {
-                            dataTable.Rows[i]["Url"] = _site.GetUrl(int.Parse(temp1[0])) + temp1[1];
+                            dataTable.Rows[i]["Url"] = _site.GetUrl(int.Parse(urlParts[0])) + urlParts[1];
                         }
-                        temp2 = dataTable.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (temp2.Length == 2)
+                        wapUrlParts = dataTable.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (wapUrlParts.Length == 2)
                         {
-                            dataTable.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(temp2[0])) + temp2[1];
+                            dataTable.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(wapUrlParts[0])) + wapUrlParts[1];
                         }
                     }
                     imageUrlOld = dataTable.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(imageUrlOld))
                     {
-                        temp3 = imageUrlOld.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        string[] sipFileID = temp3[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        dataTable.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(sipFileID[0]), int.Parse(sipFileID[1])) + temp3[1];
+                        fileParts = imageUrlOld.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        dataTable.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
