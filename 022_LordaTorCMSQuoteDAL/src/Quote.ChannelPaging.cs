@@ -117,29 +117,29 @@ namespace LordaTor.CMSQuote.DAL
             if (paging != null)
             {
                 string imageUrl = null;
-                string[] s = null;
-                string[] ss = null;
-                string[] ss2 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
                     // A stored Url such as "{$site3}/a.html" splits into ["3", "/a.html"]. The
                     // site's base web address then replaces the placeholder.
-                    ss2 = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    siteParts = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
                     // A Url without the placeholder splits into one piece, or into some other
                     // count, and is left unchanged.
-                    if (ss2.Length == 2)
+                    if (siteParts.Length == 2)
                     {
-                        paging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(ss2[0])) + ss2[1];
+                        paging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
                 }
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
                     // This is the same rewrite as Url, but it uses the site's mobile base address
                     // from GetWapUrl.
-                    ss2 = paging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (ss2.Length == 2)
+                    siteParts = paging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(ss2[0])) + ss2[1];
+                        paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
                 }
 
@@ -152,12 +152,12 @@ namespace LordaTor.CMSQuote.DAL
                         // A stored image address such as "{$file2-5}/x.jpg" splits into ["2-5",
                         // "/x.jpg"]. Then "2-5" splits on '-' into ["2", "5"], and both numbers go
                         // to _server.GetUrl.
-                        s = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        ss = s[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
                         // Unlike Url and WapUrl, there is no length check here. A non-empty value
                         // that does not follow the "{$file<n>-<m>}" form will throw from indexing
                         // or int.Parse.
-                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(ss[0]), int.Parse(ss[1])) + s[1];
+                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -206,27 +206,27 @@ namespace LordaTor.CMSQuote.DAL
             if (paging != null)
             {
                 string imageUrl = null;
-                string[] s = null;
-                string[] ss = null;
-                string[] ss2 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
                     // The Url placeholder "{$site<n>}" is replaced by the web base address of site
                     // n. Values without it are left unchanged.
-                    ss2 = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (ss2.Length == 2)
+                    siteParts = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        paging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(ss2[0])) + ss2[1];
+                        paging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
                 }
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
                     // The WapUrl placeholder is replaced by the mobile base address of the site
                     // named in it.
-                    ss2 = paging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (ss2.Length == 2)
+                    siteParts = paging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(ss2[0])) + ss2[1];
+                        paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
                 }
                 
@@ -237,9 +237,9 @@ namespace LordaTor.CMSQuote.DAL
                     {
                         // An image address "{$file<a>-<b>}<path>" becomes the server URL for a and
                         // b, followed by the path. A malformed non-empty value throws.
-                        s = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        ss = s[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(ss[0]), int.Parse(ss[1])) + s[1];
+                        fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -349,25 +349,25 @@ namespace LordaTor.CMSQuote.DAL
             if (paging != null)
             {
                 string imageUrl = null;
-                string[] s = null;
-                string[] ss = null;
-                string[] ss2 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
                     // "{$site3}/a.html" gives ["3", "/a.html"], which becomes the site 3 web base
                     // plus "/a.html". Other shapes stay as stored.
-                    ss2 = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (ss2.Length == 2)
+                    siteParts = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        paging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(ss2[0])) + ss2[1];
+                        paging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
                 }
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
-                    ss2 = paging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (ss2.Length == 2)
+                    siteParts = paging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(ss2[0])) + ss2[1];
+                        paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
                 }
 
@@ -377,9 +377,9 @@ namespace LordaTor.CMSQuote.DAL
                     if (!string.IsNullOrEmpty(imageUrl))
                     {
                         // "{$file2-5}/x.jpg" gives server IDs 2 and 5 plus "/x.jpg".
-                        s = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        ss = s[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(ss[0]), int.Parse(ss[1])) + s[1];
+                        fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -424,27 +424,27 @@ namespace LordaTor.CMSQuote.DAL
             if (paging != null)
             {
                 string imageUrl = null;
-                string[] s = null;
-                string[] ss = null;
-                string[] ss2 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
                     // Only values that split into exactly two pieces around "{$site<n>}" are
                     // rewritten to the full web address.
-                    ss2 = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (ss2.Length == 2)
+                    siteParts = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        paging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(ss2[0])) + ss2[1];
+                        paging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
                 }
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
                     // WapUrl placeholders resolve through GetWapUrl, which gives the mobile base
                     // address for the site ID.
-                    ss2 = paging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (ss2.Length == 2)
+                    siteParts = paging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(ss2[0])) + ss2[1];
+                        paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
                 }
 
@@ -455,9 +455,9 @@ namespace LordaTor.CMSQuote.DAL
                     {
                         // The image placeholder carries two numbers joined by '-'. Both go to
                         // _server.GetUrl, and the text after "}" is appended.
-                        s = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        ss = s[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(ss[0]), int.Parse(ss[1])) + s[1];
+                        fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -566,25 +566,25 @@ namespace LordaTor.CMSQuote.DAL
             if (paging != null)
             {
                 string imageUrl = null;
-                string[] s = null;
-                string[] ss = null;
-                string[] ss2 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
                     // The "{$site<n>}" prefix in Url is swapped for site n's web address. Values
                     // that split differently stay as they are.
-                    ss2 = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (ss2.Length == 2)
+                    siteParts = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        paging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(ss2[0])) + ss2[1];
+                        paging.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
                 }
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
-                    ss2 = paging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (ss2.Length == 2)
+                    siteParts = paging.Value.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(ss2[0])) + ss2[1];
+                        paging.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
                 }
 
@@ -595,9 +595,9 @@ namespace LordaTor.CMSQuote.DAL
                     {
                         // A non-empty ImageUrl must follow "{$file<a>-<b>}<path>", or the indexing
                         // or int.Parse below throws.
-                        s = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        ss = s[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(ss[0]), int.Parse(ss[1])) + s[1];
+                        fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }

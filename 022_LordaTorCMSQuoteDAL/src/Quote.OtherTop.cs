@@ -38,26 +38,26 @@ namespace LordaTor.CMSQuote.DAL
 			if(table!=null)
 			{
 				string imageUrl=null;
-				string[]temps=null,temps1=null,temps2=null;
+				string[]fileParts=null,siteServerIDs=null,siteParts=null;
 				int i;
 				for(i=0;i<table.Rows.Count;i++)
 				{
-					temps2=table.Rows[i]["Url"].ToString().Split(new string[]{"{$site","}"},StringSplitOptions.RemoveEmptyEntries);
-					if(temps2.Length==2)
+					siteParts=table.Rows[i]["Url"].ToString().Split(new string[]{"{$site","}"},StringSplitOptions.RemoveEmptyEntries);
+					if(siteParts.Length==2)
 					{
-                        table.Rows[i]["Url"] = _site.GetUrl(int.Parse(temps2[0])) + temps2[1];
+                        table.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
 					}
-					temps2=table.Rows[i]["WapUrl"].ToString().Split(new string[]{"{$site","}"},StringSplitOptions.RemoveEmptyEntries);
-					if(temps2.Length==2)
+					siteParts=table.Rows[i]["WapUrl"].ToString().Split(new string[]{"{$site","}"},StringSplitOptions.RemoveEmptyEntries);
+					if(siteParts.Length==2)
 					{
-                        table.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(temps2[0])) + temps2[1];
+                        table.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
 					}
 					imageUrl=table.Rows[i]["ImageUrl"].ToString();
 					if(!string.IsNullOrEmpty(imageUrl))
 					{
-						temps=imageUrl.Split(new string[]{"{$file","}"},StringSplitOptions.RemoveEmptyEntries);
-						temps1=temps[0].Split(new char[]{'-'},StringSplitOptions.RemoveEmptyEntries);
-                        table.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(temps1[0]), int.Parse(temps1[1])) + temps[1];
+						fileParts=imageUrl.Split(new string[]{"{$file","}"},StringSplitOptions.RemoveEmptyEntries);
+						siteServerIDs=fileParts[0].Split(new char[]{'-'},StringSplitOptions.RemoveEmptyEntries);
+                        table.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
 					}
 				}
 			}
@@ -95,32 +95,32 @@ namespace LordaTor.CMSQuote.DAL
 			{
 					if(keyword.IndexOf(',')>-1)
 					{
-						string[] temps=keyword.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries);
-					if(temps!=null&&temps.Length>0)
+						string[] keywords=keyword.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries);
+					if(keywords!=null&&keywords.Length>0)
 					{
 						where+=" and (";
-						for(int i=0;i<temps.Length;i++)
+						for(int i=0;i<keywords.Length;i++)
 						{
 							if(i==0)
 							{
-								where+="Title like "+FieldValue.String(conn.Type,"%"+FieldValue.Format(conn.Type,temps[i])+"%");
+								where+="Title like "+FieldValue.String(conn.Type,"%"+FieldValue.Format(conn.Type,keywords[i])+"%");
 							}
 							else
 							{
-								where+=" or Title like "+FieldValue.String(conn.Type,"%"+FieldValue.Format(conn.Type,temps[i])+"%");
+								where+=" or Title like "+FieldValue.String(conn.Type,"%"+FieldValue.Format(conn.Type,keywords[i])+"%");
 							}
 						}
-						for(int i=0;i<temps.Length;i++)
+						for(int i=0;i<keywords.Length;i++)
 						{
-							where+=" or Author like "+FieldValue.String(conn.Type,"%"+FieldValue.Format(conn.Type,temps[i])+"%");
+							where+=" or Author like "+FieldValue.String(conn.Type,"%"+FieldValue.Format(conn.Type,keywords[i])+"%");
 						}
-						for(int i=0;i<temps.Length;i++)
+						for(int i=0;i<keywords.Length;i++)
 						{
-							where+=" or Tags like "+FieldValue.String(conn.Type,"%"+FieldValue.Format(conn.Type,temps[i])+"%");
+							where+=" or Tags like "+FieldValue.String(conn.Type,"%"+FieldValue.Format(conn.Type,keywords[i])+"%");
 						}
-						for(int i=0;i<temps.Length;i++)
+						for(int i=0;i<keywords.Length;i++)
 						{
-							where+=" or Summary like "+FieldValue.String(conn.Type,"%"+FieldValue.Format(conn.Type,temps[i])+"%");
+							where+=" or Summary like "+FieldValue.String(conn.Type,"%"+FieldValue.Format(conn.Type,keywords[i])+"%");
 						}
 						where+=")";
 					}
@@ -148,26 +148,26 @@ namespace LordaTor.CMSQuote.DAL
 			if(table!=null)
 			{
 				string imageUrl=null;
-				string[]temps=null,temps1=null,temps2=null;
+				string[]fileParts=null,siteServerIDs=null,siteParts=null;
 				int i;
 				for(i=0;i<table.Rows.Count;i++)
 				{
-					temps2=table.Rows[i]["Url"].ToString().Split(new string[]{"{$site","}"},StringSplitOptions.RemoveEmptyEntries);
-					if(temps2.Length==2)
+					siteParts=table.Rows[i]["Url"].ToString().Split(new string[]{"{$site","}"},StringSplitOptions.RemoveEmptyEntries);
+					if(siteParts.Length==2)
 					{
-                        table.Rows[i]["Url"] = _site.GetUrl(int.Parse(temps2[0])) + temps2[1];
+                        table.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
 					}
-					temps2=table.Rows[i]["WapUrl"].ToString().Split(new string[]{"{$site","}"},StringSplitOptions.RemoveEmptyEntries);
-					if(temps2.Length==2)
+					siteParts=table.Rows[i]["WapUrl"].ToString().Split(new string[]{"{$site","}"},StringSplitOptions.RemoveEmptyEntries);
+					if(siteParts.Length==2)
 					{
-                        table.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(temps2[0])) + temps2[1];
+                        table.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
 					}
 					imageUrl=table.Rows[i]["ImageUrl"].ToString();
 					if(!string.IsNullOrEmpty(imageUrl))
 					{
-						temps=imageUrl.Split(new string[]{"{$file","}"},StringSplitOptions.RemoveEmptyEntries);
-						temps1=temps[0].Split(new char[]{'-'},StringSplitOptions.RemoveEmptyEntries);
-                        table.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(temps1[0]), int.Parse(temps1[1])) + temps[1];
+						fileParts=imageUrl.Split(new string[]{"{$file","}"},StringSplitOptions.RemoveEmptyEntries);
+						siteServerIDs=fileParts[0].Split(new char[]{'-'},StringSplitOptions.RemoveEmptyEntries);
+                        table.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
 					}
 				}
 			}
@@ -210,26 +210,26 @@ namespace LordaTor.CMSQuote.DAL
 			if(dt!=null)
 			{
 				string imageUrl=null;
-				string[]temps=null,temps1=null,temps2=null;
+				string[]fileParts=null,siteServerIDs=null,siteParts=null;
 				int i;
 				for(i=0;i<dt.Rows.Count;i++)
 				{
-					temps2=dt.Rows[i]["Url"].ToString().Split(new string[]{"{$site","}"},StringSplitOptions.RemoveEmptyEntries);
-					if(temps2.Length==2)
+					siteParts=dt.Rows[i]["Url"].ToString().Split(new string[]{"{$site","}"},StringSplitOptions.RemoveEmptyEntries);
+					if(siteParts.Length==2)
 					{
-                        dt.Rows[i]["Url"] = _site.GetUrl(int.Parse(temps2[0])) + temps2[1];
+                        dt.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
 					}
-					temps2=dt.Rows[i]["WapUrl"].ToString().Split(new string[]{"{$site","}"},StringSplitOptions.RemoveEmptyEntries);
-					if(temps2.Length==2)
+					siteParts=dt.Rows[i]["WapUrl"].ToString().Split(new string[]{"{$site","}"},StringSplitOptions.RemoveEmptyEntries);
+					if(siteParts.Length==2)
 					{
-                        dt.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(temps2[0])) + temps2[1];
+                        dt.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
 					}
 					imageUrl=dt.Rows[i]["ImageUrl"].ToString();
 					if(!string.IsNullOrEmpty(imageUrl))
 					{
-						temps=imageUrl.Split(new string[]{"{$file","}"},StringSplitOptions.RemoveEmptyEntries);
-						temps1=temps[0].Split(new char[]{'-'},StringSplitOptions.RemoveEmptyEntries);
-                        dt.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(temps1[0]), int.Parse(temps1[1])) + temps[1];
+						fileParts=imageUrl.Split(new string[]{"{$file","}"},StringSplitOptions.RemoveEmptyEntries);
+						siteServerIDs=fileParts[0].Split(new char[]{'-'},StringSplitOptions.RemoveEmptyEntries);
+                        dt.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
 					}
 				}
 			}
@@ -260,32 +260,32 @@ namespace LordaTor.CMSQuote.DAL
             {
                 if (keyword.IndexOf(',') > -1)
                 {
-                    string[] temps = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                    if (temps != null && temps.Length > 0)
+                    string[] keywords = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                    if (keywords != null && keywords.Length > 0)
                     {
                         where += " and (";
-                        for (int i = 0; i < temps.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
                             if (i == 0)
                             {
-                                where += "Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, temps[i]) + "%");
+                                where += "Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
                             }
                             else
                             {
-                                where += " or Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, temps[i]) + "%");
+                                where += " or Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
                             }
                         }
-                        for (int i = 0; i < temps.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where += " or Author like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, temps[i]) + "%");
+                            where += " or Author like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
                         }
-                        for (int i = 0; i < temps.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where += " or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, temps[i]) + "%");
+                            where += " or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
                         }
-                        for (int i = 0; i < temps.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where += " or Summary like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, temps[i]) + "%");
+                            where += " or Summary like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
                         }
                         where += ")";
                     }
@@ -313,26 +313,26 @@ namespace LordaTor.CMSQuote.DAL
             if (dt != null)
             {
                 string imageUrl = null;
-                string[] temps = null, temps1 = null, temps2 = null;
+                string[] fileParts = null, siteServerIDs = null, siteParts = null;
                 int i;
                 for (i = 0; i < dt.Rows.Count; i++)
                 {
-                    temps2 = dt.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (temps2.Length == 2)
+                    siteParts = dt.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        dt.Rows[i]["Url"] = _site.GetUrl(int.Parse(temps2[0])) + temps2[1];
+                        dt.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
-                    temps2 = dt.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (temps2.Length == 2)
+                    siteParts = dt.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        dt.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(temps2[0])) + temps2[1];
+                        dt.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
                     imageUrl = dt.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(imageUrl))
                     {
-                        temps = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        temps1 = temps[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        dt.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(temps1[0]), int.Parse(temps1[1])) + temps[1];
+                        fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        dt.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -368,26 +368,26 @@ namespace LordaTor.CMSQuote.DAL
             if (dt != null)
             {
                 string imageUrl = null;
-                string[] temps = null, temps1 = null, temps2 = null;
+                string[] fileParts = null, siteServerIDs = null, siteParts = null;
                 int i;
                 for (i = 0; i < dt.Rows.Count; i++)
                 {
-                    temps2 = dt.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (temps2.Length == 2)
+                    siteParts = dt.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        dt.Rows[i]["Url"] = _site.GetUrl(int.Parse(temps2[0])) + temps2[1];
+                        dt.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
-                    temps2 = dt.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (temps2.Length == 2)
+                    siteParts = dt.Rows[i]["WapUrl"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (siteParts.Length == 2)
                     {
-                        dt.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(temps2[0])) + temps2[1];
+                        dt.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                     }
                     imageUrl = dt.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(imageUrl))
                     {
-                        temps = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        temps1 = temps[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        dt.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(temps1[0]), int.Parse(temps1[1])) + temps[1];
+                        fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        dt.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }

@@ -41,8 +41,8 @@ namespace LordaTor.CMSQuote.DAL
             if (paging != null && paging != null)
             {
                 string mediaUrl = null;
-                string[] MediaUrlArray = null;
-                string[] MediaUrlArray2 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
                 string[] urlArray = null;
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
@@ -50,9 +50,9 @@ namespace LordaTor.CMSQuote.DAL
                     mediaUrl = paging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(mediaUrl))
                     {
-                        MediaUrlArray = mediaUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        MediaUrlArray2 = MediaUrlArray[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(MediaUrlArray2[0]), int.Parse(MediaUrlArray2[1])) + MediaUrlArray[1];
+                        fileParts = mediaUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                     //主站地址
                     urlArray = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
@@ -164,8 +164,8 @@ namespace LordaTor.CMSQuote.DAL
             if (paging != null)
             {
                 string mediaUrl = null;
-                string[] MediaUrlArray = null;
-                string[] MediaUrlArray2 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
                 string[] urlArray = null;
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
@@ -173,9 +173,9 @@ namespace LordaTor.CMSQuote.DAL
                     mediaUrl = paging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(mediaUrl))
                     {
-                        MediaUrlArray = mediaUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        MediaUrlArray2 = MediaUrlArray[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(MediaUrlArray2[0]), int.Parse(MediaUrlArray2[1])) + MediaUrlArray[1];
+                        fileParts = mediaUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                     //主站地址
                     urlArray = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
@@ -231,8 +231,8 @@ namespace LordaTor.CMSQuote.DAL
             if (paging != null)
             {
                 string mediaUrl = null;
-                string[] MediaUrlArray = null;
-                string[] MediaUrlArray2 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
                 string[] urlArray = null;
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
@@ -240,9 +240,9 @@ namespace LordaTor.CMSQuote.DAL
                     mediaUrl = paging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(mediaUrl))
                     {
-                        MediaUrlArray = mediaUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        MediaUrlArray2 = MediaUrlArray[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(MediaUrlArray2[0]), int.Parse(MediaUrlArray2[1])) + MediaUrlArray[1];
+                        fileParts = mediaUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                     //主站地址
                     urlArray = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
@@ -357,8 +357,8 @@ namespace LordaTor.CMSQuote.DAL
             if (paging != null)
             {
                 string mediaUrl = null;
-                string[] MediaUrlArray = null;
-                string[] MediaUrlArray2 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
                 string[] urlArray = null;
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
@@ -366,9 +366,9 @@ namespace LordaTor.CMSQuote.DAL
                     mediaUrl = paging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(mediaUrl))
                     {
-                        MediaUrlArray = mediaUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        MediaUrlArray2 = MediaUrlArray[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(MediaUrlArray2[0]), int.Parse(MediaUrlArray2[1])) + MediaUrlArray[1];
+                        fileParts = mediaUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                     //主站地址
                     urlArray = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
@@ -424,8 +424,8 @@ namespace LordaTor.CMSQuote.DAL
             if (paging != null)
             {
                 string mediaUrl = null;
-                string[] MediaUrlArray = null;
-                string[] MediaUrlArray2 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
                 string[] urlArray = null;
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
@@ -433,9 +433,9 @@ namespace LordaTor.CMSQuote.DAL
                     mediaUrl = paging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(mediaUrl))
                     {
-                        MediaUrlArray = mediaUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        MediaUrlArray2 = MediaUrlArray[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(MediaUrlArray2[0]), int.Parse(MediaUrlArray2[1])) + MediaUrlArray[1];
+                        fileParts = mediaUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                     //主站地址
                     urlArray = paging.Value.Rows[i]["Url"].ToString().Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
