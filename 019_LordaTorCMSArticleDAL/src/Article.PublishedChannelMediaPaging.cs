@@ -64,8 +64,8 @@ namespace LordaTor.CMSArticle.DAL
 			if (result != null)
 			{
 				string imageField = null;
-				string[] ss = null;
-				string[] values = null;
+				string[] parts = null;
+				string[] siteServerIDs = null;
 				for (int i=0;i<result.Value.Rows.Count;i++)
 				{
 					#region "Url" 字段
@@ -77,15 +77,15 @@ namespace LordaTor.CMSArticle.DAL
 					}
 					else
 					{
-						ss = result.Value.Rows[i]["Url"].ToString().Split(new string[]{"{$site","}"},StringSplitOptions.RemoveEmptyEntries);
-						if (ss.Length == 2)
+						parts = result.Value.Rows[i]["Url"].ToString().Split(new string[]{"{$site","}"},StringSplitOptions.RemoveEmptyEntries);
+						if (parts.Length == 2)
 						{
-							result.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(ss[0]))+ss[1];
+							result.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(parts[0]))+parts[1];
 						}
-						ss = result.Value.Rows[i]["WapUrl"].ToString().Split(new string[]{"{$site","}"},StringSplitOptions.RemoveEmptyEntries);
-						if (ss.Length == 2)
+						parts = result.Value.Rows[i]["WapUrl"].ToString().Split(new string[]{"{$site","}"},StringSplitOptions.RemoveEmptyEntries);
+						if (parts.Length == 2)
 						{
-							result.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(ss[0]))+ss[1];
+							result.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(parts[0]))+parts[1];
 						}
 					}
 					#endregion
@@ -93,9 +93,9 @@ namespace LordaTor.CMSArticle.DAL
 					imageField = result.Value.Rows[i]["ImageUrl"].ToString();
 					if (!string.IsNullOrEmpty(imageField))
 					{
-						ss = imageField.Split(new string[]{"{$file","}"},StringSplitOptions.RemoveEmptyEntries);
-						values = ss[0].Split(new char[]{'-'},StringSplitOptions.RemoveEmptyEntries);
-						result.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(values[0]),int.Parse(values[1]))+ss[1];
+						parts = imageField.Split(new string[]{"{$file","}"},StringSplitOptions.RemoveEmptyEntries);
+						siteServerIDs = parts[0].Split(new char[]{'-'},StringSplitOptions.RemoveEmptyEntries);
+						result.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]),int.Parse(siteServerIDs[1]))+parts[1];
 					}
 					#endregion
 				}
@@ -173,32 +173,32 @@ namespace LordaTor.CMSArticle.DAL
 			{
 				if (keyword.IndexOf(',')>-1)
 				{
-					string[] ss = keyword.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries);
-					if (ss != null && ss.Length > 0)
+					string[] keywords = keyword.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries);
+					if (keywords != null && keywords.Length > 0)
 					{
 						condition += " and (";
-						for (int i=0;i<ss.Length;i++)
+						for (int i=0;i<keywords.Length;i++)
 						{
 							if (i == 0)
 							{
-								condition += "Title like "+FieldValue.String(conn.Type,"%"+FieldValue.Format(conn.Type,ss[i])+"%");
+								condition += "Title like "+FieldValue.String(conn.Type,"%"+FieldValue.Format(conn.Type,keywords[i])+"%");
 							}
 							else
 							{
-								condition += " or Title like "+FieldValue.String(conn.Type,"%"+FieldValue.Format(conn.Type,ss[i])+"%");
+								condition += " or Title like "+FieldValue.String(conn.Type,"%"+FieldValue.Format(conn.Type,keywords[i])+"%");
 							}
 						}
-						for (int i=0;i<ss.Length;i++)
+						for (int i=0;i<keywords.Length;i++)
 						{
-							condition += " or Author like "+FieldValue.String(conn.Type,"%"+FieldValue.Format(conn.Type,ss[i])+"%");
+							condition += " or Author like "+FieldValue.String(conn.Type,"%"+FieldValue.Format(conn.Type,keywords[i])+"%");
 						}
-						for (int i=0;i<ss.Length;i++)
+						for (int i=0;i<keywords.Length;i++)
 						{
-							condition += " or Tags like "+FieldValue.String(conn.Type,"%"+FieldValue.Format(conn.Type,ss[i])+"%");
+							condition += " or Tags like "+FieldValue.String(conn.Type,"%"+FieldValue.Format(conn.Type,keywords[i])+"%");
 						}
-						for (int i=0;i<ss.Length;i++)
+						for (int i=0;i<keywords.Length;i++)
 						{
-							condition += " or Content like "+FieldValue.String(conn.Type,"%"+FieldValue.Format(conn.Type,ss[i].Replace("<","&lt;").Replace(">","&gt;"))+"%");
+							condition += " or Content like "+FieldValue.String(conn.Type,"%"+FieldValue.Format(conn.Type,keywords[i].Replace("<","&lt;").Replace(">","&gt;"))+"%");
 						}
 						condition += ")";
 					}
@@ -231,8 +231,8 @@ namespace LordaTor.CMSArticle.DAL
 			if (result != null)
 			{
 				string imageField = null;
-				string[] ss = null;
-				string[] values = null;
+				string[] parts = null;
+				string[] siteServerIDs = null;
 				for (int i=0;i<result.Value.Rows.Count;i++)
 				{
 					#region "Url" 字段
@@ -244,15 +244,15 @@ namespace LordaTor.CMSArticle.DAL
 					}
 					else
 					{
-						ss = result.Value.Rows[i]["Url"].ToString().Split(new string[]{"{$site","}"},StringSplitOptions.RemoveEmptyEntries);
-						if (ss.Length == 2)
+						parts = result.Value.Rows[i]["Url"].ToString().Split(new string[]{"{$site","}"},StringSplitOptions.RemoveEmptyEntries);
+						if (parts.Length == 2)
 						{
-							result.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(ss[0]))+ss[1];
+							result.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(parts[0]))+parts[1];
 						}
-						ss = result.Value.Rows[i]["WapUrl"].ToString().Split(new string[]{"{$site","}"},StringSplitOptions.RemoveEmptyEntries);
-						if (ss.Length == 2)
+						parts = result.Value.Rows[i]["WapUrl"].ToString().Split(new string[]{"{$site","}"},StringSplitOptions.RemoveEmptyEntries);
+						if (parts.Length == 2)
 						{
-							result.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(ss[0]))+ss[1];
+							result.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(parts[0]))+parts[1];
 						}
 					}
 					#endregion
@@ -260,9 +260,9 @@ namespace LordaTor.CMSArticle.DAL
 					imageField = result.Value.Rows[i]["ImageUrl"].ToString();
 					if (!string.IsNullOrEmpty(imageField))
 					{
-						ss = imageField.Split(new string[]{"{$file","}"},StringSplitOptions.RemoveEmptyEntries);
-						values = ss[0].Split(new char[]{'-'},StringSplitOptions.RemoveEmptyEntries);
-						result.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(values[0]),int.Parse(values[1]))+ss[1];
+						parts = imageField.Split(new string[]{"{$file","}"},StringSplitOptions.RemoveEmptyEntries);
+						siteServerIDs = parts[0].Split(new char[]{'-'},StringSplitOptions.RemoveEmptyEntries);
+						result.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]),int.Parse(siteServerIDs[1]))+parts[1];
 					}
 					#endregion
 				}
@@ -316,8 +316,8 @@ namespace LordaTor.CMSArticle.DAL
 			if (result != null)
 			{
 				string imageField = null;
-				string[] ss = null;
-				string[] values = null;
+				string[] parts = null;
+				string[] siteServerIDs = null;
 				for (int i=0;i<result.Value.Rows.Count;i++)
 				{
 					#region "Url" 字段
@@ -329,15 +329,15 @@ namespace LordaTor.CMSArticle.DAL
 					}
 					else
 					{
-						ss = result.Value.Rows[i]["Url"].ToString().Split(new string[]{"{$site","}"},StringSplitOptions.RemoveEmptyEntries);
-						if (ss.Length == 2)
+						parts = result.Value.Rows[i]["Url"].ToString().Split(new string[]{"{$site","}"},StringSplitOptions.RemoveEmptyEntries);
+						if (parts.Length == 2)
 						{
-							result.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(ss[0]))+ss[1];
+							result.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(parts[0]))+parts[1];
 						}
-						ss = result.Value.Rows[i]["WapUrl"].ToString().Split(new string[]{"{$site","}"},StringSplitOptions.RemoveEmptyEntries);
-						if (ss.Length == 2)
+						parts = result.Value.Rows[i]["WapUrl"].ToString().Split(new string[]{"{$site","}"},StringSplitOptions.RemoveEmptyEntries);
+						if (parts.Length == 2)
 						{
-							result.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(ss[0]))+ss[1];
+							result.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(parts[0]))+parts[1];
 						}
 					}
 					#endregion
@@ -345,9 +345,9 @@ namespace LordaTor.CMSArticle.DAL
 					imageField = result.Value.Rows[i]["ImageUrl"].ToString();
 					if (!string.IsNullOrEmpty(imageField))
 					{
-						ss = imageField.Split(new string[]{"{$file","}"},StringSplitOptions.RemoveEmptyEntries);
-						values = ss[0].Split(new char[]{'-'},StringSplitOptions.RemoveEmptyEntries);
-						result.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(values[0]),int.Parse(values[1]))+ss[1];
+						parts = imageField.Split(new string[]{"{$file","}"},StringSplitOptions.RemoveEmptyEntries);
+						siteServerIDs = parts[0].Split(new char[]{'-'},StringSplitOptions.RemoveEmptyEntries);
+						result.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]),int.Parse(siteServerIDs[1]))+parts[1];
 					}
 					#endregion
 				}

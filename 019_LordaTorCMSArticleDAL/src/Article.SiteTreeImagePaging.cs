@@ -25,9 +25,9 @@ namespace LordaTor.CMSArticle.DAL
             if (list != null)
             {
                 string value = null;
-                string[] values = null;
-                string[] urls = null;
-                string[] values2 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 DateTime createDate;
                 for (int i = 0; i < list.Value.Rows.Count; i++)
                 {
@@ -40,24 +40,24 @@ namespace LordaTor.CMSArticle.DAL
                     else
                     {
                         value = list.Value.Rows[i]["Url"].ToString();
-                        values2 = value.Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (values2.Length == 2)
+                        siteParts = value.Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (siteParts.Length == 2)
                         {
-                            list.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(values2[0])) + values2[1];
+                            list.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
                         value = list.Value.Rows[i]["WapUrl"].ToString();
-                        values2 = value.Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (values2.Length == 2)
+                        siteParts = value.Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (siteParts.Length == 2)
                         {
-                            list.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(values2[0])) + values2[1];
+                            list.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
                     }
                     value = list.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(value))
                     {
-                        values = value.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        urls = values[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        list.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(urls[0]), int.Parse(urls[1])) + values[1];
+                        fileParts = value.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        list.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -87,9 +87,9 @@ namespace LordaTor.CMSArticle.DAL
             if (list != null)
             {
                 string value = null;
-                string[] values = null;
-                string[] urls = null;
-                string[] values2 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 DateTime createDate;
                 for (int i = 0; i < list.Value.Rows.Count; i++)
                 {
@@ -102,24 +102,24 @@ namespace LordaTor.CMSArticle.DAL
                     else
                     {
                         value = list.Value.Rows[i]["Url"].ToString();
-                        values2 = value.Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (values2.Length == 2)
+                        siteParts = value.Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (siteParts.Length == 2)
                         {
-                            list.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(values2[0])) + values2[1];
+                            list.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
                         value = list.Value.Rows[i]["WapUrl"].ToString();
-                        values2 = value.Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (values2.Length == 2)
+                        siteParts = value.Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (siteParts.Length == 2)
                         {
-                            list.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(values2[0])) + values2[1];
+                            list.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
                     }
                     value = list.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(value))
                     {
-                        values = value.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        urls = values[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        list.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(urls[0]), int.Parse(urls[1])) + values[1];
+                        fileParts = value.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        list.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -184,9 +184,9 @@ namespace LordaTor.CMSArticle.DAL
             if (list != null)
             {
                 string value = null;
-                string[] values = null;
-                string[] urls = null;
-                string[] values2 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
+                string[] siteParts = null;
                 DateTime createDate;
                 for (int i = 0; i < list.Value.Rows.Count; i++)
                 {
@@ -199,24 +199,24 @@ namespace LordaTor.CMSArticle.DAL
                     else
                     {
                         value = list.Value.Rows[i]["Url"].ToString();
-                        values2 = value.Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (values2.Length == 2)
+                        siteParts = value.Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (siteParts.Length == 2)
                         {
-                            list.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(values2[0])) + values2[1];
+                            list.Value.Rows[i]["Url"] = _site.GetUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
                         value = list.Value.Rows[i]["WapUrl"].ToString();
-                        values2 = value.Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (values2.Length == 2)
+                        siteParts = value.Split(new string[] { "{$site", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        if (siteParts.Length == 2)
                         {
-                            list.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(values2[0])) + values2[1];
+                            list.Value.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(siteParts[0])) + siteParts[1];
                         }
                     }
                     value = list.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(value))
                     {
-                        values = value.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        urls = values[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        list.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(urls[0]), int.Parse(urls[1])) + values[1];
+                        fileParts = value.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        list.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
