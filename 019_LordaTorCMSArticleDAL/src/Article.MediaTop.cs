@@ -52,7 +52,7 @@ namespace LordaTor.CMSArticle.DAL
                 string file = null;
                 string[] files = null;
                 string[] urls = null;
-                string[] urls2 = null;
+                string[] siteServerIDs = null;
                 for (int i = 0; i < table1.Rows.Count; i++)
                 {
                     if (string.IsNullOrEmpty(table1.Rows[i]["Url"].ToString()))
@@ -94,11 +94,11 @@ namespace LordaTor.CMSArticle.DAL
                         // part makes the indexing or int.Parse below throw, and that aborts the
                         // whole query.
                         files = file.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        urls2 = files[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = files[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
                         // The first integer and then the second go to _server.GetUrl, in that
                         // order, and the result is prefixed to the remaining path.
                         table1.Rows[i]["ImageUrl"] =
-                            _server.GetUrl(int.Parse(urls2[0]), int.Parse(urls2[1]))
+                            _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1]))
                             + files[1];
                     }
                 }
@@ -208,7 +208,7 @@ namespace LordaTor.CMSArticle.DAL
                 string file = null;
                 string[] files = null;
                 string[] urls = null;
-                string[] urls2 = null;
+                string[] siteServerIDs = null;
                 for (int i = 0; i < table1.Rows.Count; i++)
                 {
                     if (string.IsNullOrEmpty(table1.Rows[i]["Url"].ToString()))
@@ -236,9 +236,9 @@ namespace LordaTor.CMSArticle.DAL
                     if (!string.IsNullOrEmpty(file))
                     {
                         files = file.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        urls2 = files[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = files[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
                         table1.Rows[i]["ImageUrl"] =
-                            _server.GetUrl(int.Parse(urls2[0]), int.Parse(urls2[1]))
+                            _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1]))
                             + files[1];
                     }
                 }
@@ -286,7 +286,7 @@ namespace LordaTor.CMSArticle.DAL
                 string file = null;
                 string[] files = null;
                 string[] urls = null;
-                string[] urls2 = null;
+                string[] siteServerIDs = null;
                 for (int i = 0; i < table1.Rows.Count; i++)
                 {
                     if (string.IsNullOrEmpty(table1.Rows[i]["Url"].ToString()))
@@ -314,9 +314,9 @@ namespace LordaTor.CMSArticle.DAL
                     if (!string.IsNullOrEmpty(file))
                     {
                         files = file.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        urls2 = files[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = files[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
                         table1.Rows[i]["ImageUrl"] =
-                            _server.GetUrl(int.Parse(urls2[0]), int.Parse(urls2[1]))
+                            _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1]))
                             + files[1];
                     }
                 }

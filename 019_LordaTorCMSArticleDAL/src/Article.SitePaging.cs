@@ -30,32 +30,32 @@ namespace LordaTor.CMSArticle.DAL
             {
                 if (keyword.IndexOf(',') > -1)
                 {
-                    string[] ks = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                    if (ks != null && ks.Length > 0)
+                    string[] keywords = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                    if (keywords != null && keywords.Length > 0)
                     {
                         strWhere += " and (";
-                        for (int i = 0; i < ks.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
                             if (i == 0)
                             {
-                                strWhere += "Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, ks[i]) + "%");
+                                strWhere += "Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
                             }
                             else
                             {
-                                strWhere += " or Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, ks[i]) + "%");
+                                strWhere += " or Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
                             }
                         }
-                        for (int i = 0; i < ks.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            strWhere += " or Author like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, ks[i]) + "%");
+                            strWhere += " or Author like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
                         }
-                        for (int i = 0; i < ks.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            strWhere += " or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, ks[i]) + "%"); 
+                            strWhere += " or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%"); 
                         }
-                        for (int i = 0; i < ks.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            strWhere += " or Content like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, ks[i].Replace("<", "&lt;").Replace(">", "&gt;")) + "%");
+                            strWhere += " or Content like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i].Replace("<", "&lt;").Replace(">", "&gt;")) + "%");
                         }
                         strWhere += ")";
                     }
@@ -91,8 +91,8 @@ namespace LordaTor.CMSArticle.DAL
             if (paging != null)
             {
                 string imageUrl = null;
-                string[] url1 = null;
-                string[] url2 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
                 string[] sites = null;
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
@@ -118,9 +118,9 @@ namespace LordaTor.CMSArticle.DAL
                     imageUrl = paging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(imageUrl))
                     {
-                        url1 = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        url2 = url1[0].Split(new char[]{'-'}, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(url2[0]), int.Parse(url2[1])) + url1[1];
+                        fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[]{'-'}, StringSplitOptions.RemoveEmptyEntries);
+                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -150,8 +150,8 @@ namespace LordaTor.CMSArticle.DAL
             if (paging != null)
             {
                 string imageUrl = null;
-                string[] url1 = null;
-                string[] url2 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
                 string[] sites = null;
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
@@ -177,9 +177,9 @@ namespace LordaTor.CMSArticle.DAL
                     imageUrl = paging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(imageUrl))
                     {
-                        url1 = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        url2 = url1[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(url2[0]), int.Parse(url2[1])) + url1[1];
+                        fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -208,32 +208,32 @@ namespace LordaTor.CMSArticle.DAL
             {
                 if (keyword.IndexOf(',') > -1)
                 {
-                    string[] ks = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                    if (ks != null && ks.Length > 0)
+                    string[] keywords = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                    if (keywords != null && keywords.Length > 0)
                     {
                         strWhere += " and (";
-                        for (int i = 0; i < ks.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
                             if (i == 0)
                             {
-                                strWhere += "Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, ks[i]) + "%");
+                                strWhere += "Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
                             }
                             else
                             {
-                                strWhere += " or Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, ks[i]) + "%");
+                                strWhere += " or Title like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
                             }
                         }
-                        for (int i = 0; i < ks.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            strWhere += " or Author like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, ks[i]) + "%");
+                            strWhere += " or Author like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
                         }
-                        for (int i = 0; i < ks.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            strWhere += " or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, ks[i]) + "%");
+                            strWhere += " or Tags like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i]) + "%");
                         }
-                        for (int i = 0; i < ks.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            strWhere += " or Content like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, ks[i].Replace("<", "&lt;").Replace(">", "&gt;")) + "%");
+                            strWhere += " or Content like " + FieldValue.String(conn.Type, "%" + FieldValue.Format(conn.Type, keywords[i].Replace("<", "&lt;").Replace(">", "&gt;")) + "%");
                         }
                         strWhere += ")";
                     }
@@ -269,8 +269,8 @@ namespace LordaTor.CMSArticle.DAL
             if (paging != null)
             {
                 string imageUrl = null;
-                string[] url1 = null;
-                string[] url2 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
                 string[] sites = null;
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
@@ -296,9 +296,9 @@ namespace LordaTor.CMSArticle.DAL
                     imageUrl = paging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(imageUrl))
                     {
-                        url1 = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        url2 = url1[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(url2[0]), int.Parse(url2[1])) + url1[1];
+                        fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }
@@ -328,8 +328,8 @@ namespace LordaTor.CMSArticle.DAL
             if (paging != null)
             {
                 string imageUrl = null;
-                string[] url1 = null;
-                string[] url2 = null;
+                string[] fileParts = null;
+                string[] siteServerIDs = null;
                 string[] sites = null;
                 for (int i = 0; i < paging.Value.Rows.Count; i++)
                 {
@@ -355,9 +355,9 @@ namespace LordaTor.CMSArticle.DAL
                     imageUrl = paging.Value.Rows[i]["ImageUrl"].ToString();
                     if (!string.IsNullOrEmpty(imageUrl))
                     {
-                        url1 = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
-                        url2 = url1[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(url2[0]), int.Parse(url2[1])) + url1[1];
+                        fileParts = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        siteServerIDs = fileParts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                        paging.Value.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(siteServerIDs[0]), int.Parse(siteServerIDs[1])) + fileParts[1];
                     }
                 }
             }

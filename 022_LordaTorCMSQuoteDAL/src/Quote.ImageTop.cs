@@ -46,37 +46,37 @@ namespace LordaTor.CMSQuote.DAL
                     // RemoveEmptyEntries drops empty pieces, so "a,,b" gives ["a","b"]. A keyword
                     // of only commas gives an empty array, and then no keyword clause is added at
                     // all.
-                    string[] temp = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);//搜索条件
-                    if (temp != null && temp.Length > 0)
+                    string[] keywords = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);//搜索条件
+                    if (keywords != null && keywords.Length > 0)
                     {
                         where += " and (";
 
-                        for (int i = 0; i < temp.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
                             // Only the first Title test has no leading "or". That is why the Title
                             // loop has to run before the Author, Tags and Summary loops, which all
                             // start with "or".
                             if (i == 0)
                             {
-                                where += "Title like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, temp[i]) + "%");
+                                where += "Title like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keywords[i]) + "%");
                             }
                             else
                             {
-                                where += " or Title like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, temp[i]) + "%");
+                                where += " or Title like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keywords[i]) + "%");
                             }
                         }
 
-                        for (int i = 0; i < temp.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where += " or Author like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, temp[i]) + "%");
+                            where += " or Author like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keywords[i]) + "%");
                         }
-                        for (int i = 0; i < temp.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where += " or Tags like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, temp[i]) + "%");
+                            where += " or Tags like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keywords[i]) + "%");
                         }
-                        for (int i = 0; i < temp.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where += " or Summary like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, temp[i]) + "%");
+                            where += " or Summary like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keywords[i]) + "%");
                         }
 
                         where += ")";
@@ -115,7 +115,7 @@ namespace LordaTor.CMSQuote.DAL
             // turned into real addresses in place.
             if (list != null)
             {
-                string temp = null;
+                string imageUrl = null;
                 string[] file = null;
                 string[] fileIDs = null;
                 string[] urlFlag = null;
@@ -139,13 +139,13 @@ namespace LordaTor.CMSQuote.DAL
                     }
                     // ImageUrl is expected to look like "{$file2-15}/p.jpg". That splits into
                     // ["2-15", "/p.jpg"], and the IDs become 2 and 15.
-                    temp = list.Rows[i]["ImageUrl"].ToString();
+                    imageUrl = list.Rows[i]["ImageUrl"].ToString();
 
-                    if (!string.IsNullOrEmpty(temp))
+                    if (!string.IsNullOrEmpty(imageUrl))
                     {
                         // The split must give a non-empty part after "}". A bare "{$file2-15}"
                         // gives only one element, and reading file[1] then throws.
-                        file = temp.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        file = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         // The two numbers are joined by '-' and go to _server.GetUrl in the order
                         // written. If fewer than two numbers are present, reading fileIDs[1]
                         // throws.
@@ -200,7 +200,7 @@ namespace LordaTor.CMSQuote.DAL
             #region 完善数据
             if (list != null)
             {
-                string temp = null;
+                string imageUrl = null;
                 string[] file = null;
                 string[] fileIDs = null;
                 string[] urlFlag = null;
@@ -218,13 +218,13 @@ namespace LordaTor.CMSQuote.DAL
                     {
                         list.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(urlFlag[0])) + urlFlag[1];
                     }
-                    temp = list.Rows[i]["ImageUrl"].ToString();
+                    imageUrl = list.Rows[i]["ImageUrl"].ToString();
 
-                    if (!string.IsNullOrEmpty(temp))
+                    if (!string.IsNullOrEmpty(imageUrl))
                     {
                         // A non-empty ImageUrl must hold "{$fileA-B}" followed by a path, or
                         // indexing the split parts throws.
-                        file = temp.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        file = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         fileIDs = file[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
                         list.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(fileIDs[0]), int.Parse(fileIDs[1])) + file[1];
                     }
@@ -276,36 +276,36 @@ namespace LordaTor.CMSQuote.DAL
                 if (keyword.IndexOf(',') > -1)//按","分组搜索
                 {
                     // Empty pieces are dropped, so a keyword of only commas adds no clause.
-                    string[] temp = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);//搜索条件
-                    if (temp != null && temp.Length > 0)
+                    string[] keywords = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);//搜索条件
+                    if (keywords != null && keywords.Length > 0)
                     {
                         where += " and (";
 
                         // The Title loop runs first because only its first test has no leading
                         // "or".
-                        for (int i = 0; i < temp.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
                             if (i == 0)
                             {
-                                where += "Title like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, temp[i]) + "%");
+                                where += "Title like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keywords[i]) + "%");
                             }
                             else
                             {
-                                where += " or Title like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, temp[i]) + "%");
+                                where += " or Title like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keywords[i]) + "%");
                             }
                         }
 
-                        for (int i = 0; i < temp.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where += " or Author like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, temp[i]) + "%");
+                            where += " or Author like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keywords[i]) + "%");
                         }
-                        for (int i = 0; i < temp.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where += " or Tags like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, temp[i]) + "%");
+                            where += " or Tags like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keywords[i]) + "%");
                         }
-                        for (int i = 0; i < temp.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where += " or Summary like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, temp[i]) + "%");
+                            where += " or Summary like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keywords[i]) + "%");
                         }
 
                         where += ")";
@@ -340,7 +340,7 @@ namespace LordaTor.CMSQuote.DAL
             #region 完善数据
             if (list != null)
             {
-                string temp = null;
+                string imageUrl = null;
                 string[] file = null;
                 string[] fileIDs = null;
                 string[] urlFlag = null;
@@ -358,13 +358,13 @@ namespace LordaTor.CMSQuote.DAL
                     {
                         list.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(urlFlag[0])) + urlFlag[1];
                     }
-                    temp = list.Rows[i]["ImageUrl"].ToString();
+                    imageUrl = list.Rows[i]["ImageUrl"].ToString();
 
-                    if (!string.IsNullOrEmpty(temp))
+                    if (!string.IsNullOrEmpty(imageUrl))
                     {
                         // The same "{$fileA-B}path" format is needed here. A missing path or a
                         // missing second ID makes indexing throw.
-                        file = temp.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        file = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         fileIDs = file[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
                         list.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(fileIDs[0]), int.Parse(fileIDs[1])) + file[1];
                     }
@@ -418,7 +418,7 @@ namespace LordaTor.CMSQuote.DAL
             #region 完善数据
             if (list != null)
             {
-                string temp = null;
+                string imageUrl = null;
                 string[] file = null;
                 string[] fileIDs = null;
                 string[] urlFlag = null;
@@ -436,13 +436,13 @@ namespace LordaTor.CMSQuote.DAL
                     {
                         list.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(urlFlag[0])) + urlFlag[1];
                     }
-                    temp = list.Rows[i]["ImageUrl"].ToString();
+                    imageUrl = list.Rows[i]["ImageUrl"].ToString();
 
-                    if (!string.IsNullOrEmpty(temp))
+                    if (!string.IsNullOrEmpty(imageUrl))
                     {
                         // A non-empty ImageUrl must be "{$fileA-B}" followed by a path, or
                         // indexing the split parts throws.
-                        file = temp.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        file = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         fileIDs = file[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
                         list.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(fileIDs[0]), int.Parse(fileIDs[1])) + file[1];
                     }
@@ -483,36 +483,36 @@ namespace LordaTor.CMSQuote.DAL
                 {
                     // Empty pieces are dropped, so a keyword of only commas adds no keyword
                     // clause.
-                    string[] temp = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);//搜索条件
-                    if (temp != null && temp.Length > 0)
+                    string[] keywords = keyword.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);//搜索条件
+                    if (keywords != null && keywords.Length > 0)
                     {
                         where += " and (";
 
                         // The Title loop must stay first, since only its first test is written
                         // without "or".
-                        for (int i = 0; i < temp.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
                             if (i == 0)
                             {
-                                where += "Title like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, temp[i]) + "%");
+                                where += "Title like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keywords[i]) + "%");
                             }
                             else
                             {
-                                where += " or Title like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, temp[i]) + "%");
+                                where += " or Title like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keywords[i]) + "%");
                             }
                         }
 
-                        for (int i = 0; i < temp.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where += " or Author like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, temp[i]) + "%");
+                            where += " or Author like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keywords[i]) + "%");
                         }
-                        for (int i = 0; i < temp.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where += " or Tags like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, temp[i]) + "%");
+                            where += " or Tags like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keywords[i]) + "%");
                         }
-                        for (int i = 0; i < temp.Length; i++)
+                        for (int i = 0; i < keywords.Length; i++)
                         {
-                            where += " or Summary like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, temp[i]) + "%");
+                            where += " or Summary like " + FieldValue.String(con.Type, "%" + FieldValue.Format(con.Type, keywords[i]) + "%");
                         }
 
                         where += ")";
@@ -546,7 +546,7 @@ namespace LordaTor.CMSQuote.DAL
             #region 完善数据
             if (list != null)
             {
-                string temp = null;
+                string imageUrl = null;
                 string[] file = null;
                 string[] fileIDs = null;
                 string[] urlFlag = null;
@@ -564,13 +564,13 @@ namespace LordaTor.CMSQuote.DAL
                     {
                         list.Rows[i]["WapUrl"] = _site.GetWapUrl(int.Parse(urlFlag[0])) + urlFlag[1];
                     }
-                    temp = list.Rows[i]["ImageUrl"].ToString();
+                    imageUrl = list.Rows[i]["ImageUrl"].ToString();
 
-                    if (!string.IsNullOrEmpty(temp))
+                    if (!string.IsNullOrEmpty(imageUrl))
                     {
                         // A non-empty ImageUrl must hold the "{$fileA-B}path" format, or indexing
                         // throws.
-                        file = temp.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
+                        file = imageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
                         fileIDs = file[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
                         list.Rows[i]["ImageUrl"] = _server.GetUrl(int.Parse(fileIDs[0]), int.Parse(fileIDs[1])) + file[1];
                     }
