@@ -226,11 +226,11 @@ namespace LordaTor.CMS.DAL
 						{
 							// The select may fail simply because the table does not exist yet. The
 							// table list is checked to tell that case apart from a real error.
-							bool IsTableNotExists = false;
+							bool isTableNotExists = false;
 							string[] objects = conn.ShowTablesAndViews();
 							if (objects == null)
 							{
-								IsTableNotExists = true;
+								isTableNotExists = true;
 							}
 							else
 							{
@@ -247,11 +247,11 @@ namespace LordaTor.CMS.DAL
 									}
 									else if (index == objects.Length - 1)
 									{
-										IsTableNotExists = true;
+										isTableNotExists = true;
 									}
 								}
 							}
-							if (IsTableNotExists)
+							if (isTableNotExists)
 							{
 								// Each dialect gets its own DDL with the same columns. Keep the
 								// four blocks in step with each other and with the select column
@@ -981,9 +981,9 @@ namespace LordaTor.CMS.DAL
 		/// 是否存在相对于根目录的URL目录
 		/// </summary>
 		/// <param name="siteID">站点id</param>
-		/// <param name="RootPath">相对于根目录的URL目录</param>
+		/// <param name="rootPath">相对于根目录的URL目录</param>
 		/// <returns>是否存在</returns>
-		public bool ExistsRootPath(int siteID, string RootPath)
+		public bool ExistsRootPath(int siteID, string rootPath)
 		{
 			Load(siteID);
 
@@ -998,7 +998,7 @@ namespace LordaTor.CMS.DAL
 					count = list.Count;
 					for (int index = 0; index < count; index++)
 					{
-						if (list.Values[index].RootPath == RootPath)
+						if (list.Values[index].RootPath == rootPath)
 						{
 							return true;
 						}

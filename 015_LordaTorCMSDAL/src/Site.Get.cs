@@ -196,11 +196,11 @@ namespace LordaTor.CMS.DAL
 					// _server.GetUrl(3, 7) + "/a.jpg".
 					string[] parts = model.ImageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
 					string[] ids = parts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-					int id1 = int.Parse(ids[0]);
-					int id2 = int.Parse(ids[1]);
+					int serverSiteID = int.Parse(ids[0]);
+					int serverID = int.Parse(ids[1]);
 					// RealImageUrl keeps the resolved address, while ImageUrl keeps the raw stored
 					// form for editing.
-					row["RealImageUrl"] = _server.GetUrl(id1, id2) + parts[1];
+					row["RealImageUrl"] = _server.GetUrl(serverSiteID, serverID) + parts[1];
 				}
 				if(_data.ContainsKey(id))
 				{
@@ -245,9 +245,9 @@ namespace LordaTor.CMS.DAL
 				{
 					string[] parts = model.ImageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
 					string[] ids = parts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-					int id1 = int.Parse(ids[0]);
-					int id2 = int.Parse(ids[1]);
-					row["ImageUrl"] = _server.GetUrl(id1, id2) + parts[1];
+					int serverSiteID = int.Parse(ids[0]);
+					int serverID = int.Parse(ids[1]);
+					row["ImageUrl"] = _server.GetUrl(serverSiteID, serverID) + parts[1];
 				}
 				// Closed sites get "#" for both links, so callers render them without a real
 				// address.
@@ -333,9 +333,9 @@ namespace LordaTor.CMS.DAL
 					{
 						string[] parts = model.ImageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
 						string[] ids = parts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-						int id1 = int.Parse(ids[0]);
-						int id2 = int.Parse(ids[1]);
-						row["ImageUrl"] = _server.GetUrl(id1, id2) + parts[1];
+						int serverSiteID = int.Parse(ids[0]);
+						int serverID = int.Parse(ids[1]);
+						row["ImageUrl"] = _server.GetUrl(serverSiteID, serverID) + parts[1];
 					}
 					if(model.IsOpened)
 					{
@@ -427,9 +427,9 @@ namespace LordaTor.CMS.DAL
 						{
 							parts = model.ImageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
 							ids = parts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-							int id1 = int.Parse(ids[0]);
-							int id2 = int.Parse(ids[1]);
-							row["ImageUrl"] = _server.GetUrl(id1, id2) + parts[1];
+							int serverSiteID = int.Parse(ids[0]);
+							int serverID = int.Parse(ids[1]);
+							row["ImageUrl"] = _server.GetUrl(serverSiteID, serverID) + parts[1];
 						}
 						row["Url"] = GetUrl(model.ID) + _server.GetFileName(model.ID, 1);
 						row["WapUrl"] = GetWapUrl(model.ID) + _server.GetFileName(model.ID, 2);
@@ -491,9 +491,9 @@ namespace LordaTor.CMS.DAL
 					{
 						string[] parts = model.ImageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
 						string[] ids = parts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-						int id1 = int.Parse(ids[0]);
-						int id2 = int.Parse(ids[1]);
-						row["ImageUrl"] = _server.GetUrl(id1, id2) + parts[1];
+						int serverSiteID = int.Parse(ids[0]);
+						int serverID = int.Parse(ids[1]);
+						row["ImageUrl"] = _server.GetUrl(serverSiteID, serverID) + parts[1];
 					}
 					if(model.IsOpened)
 					{
@@ -588,9 +588,9 @@ namespace LordaTor.CMS.DAL
 						{
 							parts = model.ImageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
 							ids = parts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-							int id1 = int.Parse(ids[0]);
-							int id2 = int.Parse(ids[1]);
-							row["ImageUrl"] = _server.GetUrl(id1, id2) + parts[1];
+							int serverSiteID = int.Parse(ids[0]);
+							int serverID = int.Parse(ids[1]);
+							row["ImageUrl"] = _server.GetUrl(serverSiteID, serverID) + parts[1];
 						}
 						if(model.IsOpened)
 						{
@@ -684,9 +684,9 @@ namespace LordaTor.CMS.DAL
 					{
 						parts = model.ImageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
 						ids = parts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-						int id1 = int.Parse(ids[0]);
-						int id2 = int.Parse(ids[1]);
-						row["ImageUrl"] = _server.GetUrl(id1, id2) + parts[1];
+						int serverSiteID = int.Parse(ids[0]);
+						int serverID = int.Parse(ids[1]);
+						row["ImageUrl"] = _server.GetUrl(serverSiteID, serverID) + parts[1];
 					}
 					if(model.IsOpened)
 					{
@@ -750,9 +750,9 @@ namespace LordaTor.CMS.DAL
 						{
 							parts = model.ImageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
 							ids = parts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-							int id1 = int.Parse(ids[0]);
-							int id2 = int.Parse(ids[1]);
-							row["ImageUrl"] = _server.GetUrl(id1, id2) + parts[1];
+							int serverSiteID = int.Parse(ids[0]);
+							int serverID = int.Parse(ids[1]);
+							row["ImageUrl"] = _server.GetUrl(serverSiteID, serverID) + parts[1];
 						}
 						if(model.IsOpened)
 						{
@@ -820,9 +820,9 @@ namespace LordaTor.CMS.DAL
 					{
 						string[] parts = model.ImageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
 						string[] ids = parts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-						int id1 = int.Parse(ids[0]);
-						int id2 = int.Parse(ids[1]);
-						row["ImageUrl"] = _server.GetUrl(id1, id2) + parts[1];
+						int serverSiteID = int.Parse(ids[0]);
+						int serverID = int.Parse(ids[1]);
+						row["ImageUrl"] = _server.GetUrl(serverSiteID, serverID) + parts[1];
 					}
 					if(model.IsOpened)
 					{
@@ -914,9 +914,9 @@ namespace LordaTor.CMS.DAL
 						{
 							parts = model.ImageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
 							ids = parts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-							int id1 = int.Parse(ids[0]);
-							int id2 = int.Parse(ids[1]);
-							row["ImageUrl"] = _server.GetUrl(id1, id2) + parts[1];
+							int serverSiteID = int.Parse(ids[0]);
+							int serverID = int.Parse(ids[1]);
+							row["ImageUrl"] = _server.GetUrl(serverSiteID, serverID) + parts[1];
 						}
 						if(model.IsOpened)
 						{
@@ -1025,9 +1025,9 @@ namespace LordaTor.CMS.DAL
 						{
 							parts = model.ImageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
 							ids = parts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-							int id1 = int.Parse(ids[0]);
-							int id2 = int.Parse(ids[1]);
-							row["ImageUrl"] = _server.GetUrl(id1, id2) + parts[1];
+							int serverSiteID = int.Parse(ids[0]);
+							int serverID = int.Parse(ids[1]);
+							row["ImageUrl"] = _server.GetUrl(serverSiteID, serverID) + parts[1];
 						}
 						if(model.IsOpened)
 						{
@@ -1104,9 +1104,9 @@ namespace LordaTor.CMS.DAL
 						{
 							parts = model.ImageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
 							ids = parts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-							int id1 = int.Parse(ids[0]);
-							int id2 = int.Parse(ids[1]);
-							row["ImageUrl"] = _server.GetUrl(id1, id2) + parts[1];
+							int serverSiteID = int.Parse(ids[0]);
+							int serverID = int.Parse(ids[1]);
+							row["ImageUrl"] = _server.GetUrl(serverSiteID, serverID) + parts[1];
 						}
 						if(model.IsOpened)
 						{
@@ -1349,9 +1349,9 @@ namespace LordaTor.CMS.DAL
 					{
 						parts = model.ImageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
 						ids = parts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-						int id1 = int.Parse(ids[0]);
-						int id2 = int.Parse(ids[1]);
-						row["ImageUrl"] = _server.GetUrl(id1, id2) + parts[1];
+						int serverSiteID = int.Parse(ids[0]);
+						int serverID = int.Parse(ids[1]);
+						row["ImageUrl"] = _server.GetUrl(serverSiteID, serverID) + parts[1];
 					}
 					if(model.IsOpened)
 					{
@@ -1426,9 +1426,9 @@ namespace LordaTor.CMS.DAL
 						{
 							parts = model.ImageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
 							ids = parts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-							int id1 = int.Parse(ids[0]);
-							int id2 = int.Parse(ids[1]);
-							row["ImageUrl"] = _server.GetUrl(id1, id2) + parts[1];
+							int serverSiteID = int.Parse(ids[0]);
+							int serverID = int.Parse(ids[1]);
+							row["ImageUrl"] = _server.GetUrl(serverSiteID, serverID) + parts[1];
 						}
 						if(model.IsOpened)
 						{
@@ -1662,9 +1662,9 @@ namespace LordaTor.CMS.DAL
 							{
 								parts = model.ImageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
 								ids = parts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-								int id1 = int.Parse(ids[0]);
-								int id2 = int.Parse(ids[1]);
-								row["ImageUrl"] = _server.GetUrl(id1, id2) + parts[1];
+								int serverSiteID = int.Parse(ids[0]);
+								int serverID = int.Parse(ids[1]);
+								row["ImageUrl"] = _server.GetUrl(serverSiteID, serverID) + parts[1];
 							}
 							if(model.IsOpened)
 							{
@@ -1788,9 +1788,9 @@ namespace LordaTor.CMS.DAL
 								{
 									parts = model.ImageUrl.Split(new string[] { "{$file", "}" }, StringSplitOptions.RemoveEmptyEntries);
 									ids = parts[0].Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-									int id1 = int.Parse(ids[0]);
-									int id2 = int.Parse(ids[1]);
-									row["ImageUrl"] = _server.GetUrl(id1, id2) + parts[1];
+									int serverSiteID = int.Parse(ids[0]);
+									int serverID = int.Parse(ids[1]);
+									row["ImageUrl"] = _server.GetUrl(serverSiteID, serverID) + parts[1];
 								}
 								if(model.IsOpened)
 								{
