@@ -16,7 +16,7 @@ namespace LordaTor.BSDevelop.DAL
 				ConnectionType 	type = Connection.ParseConnectionType(connectionType);
 				// Only Access connection strings get the application path substituted; other types
 				// are used as given.
-				if(type == ConnectionType.AccessOleDb || type == ConnectionType.AccessOdbc) // 替换 '{$physicalapplicationpath}' 字符
+				if(type == ConnectionType.Access) // 替换 '{$physicalapplicationpath}' 字符
 				{
 					connectionString = connectionString.Replace("{$physicalapplicationpath}",physicalApplicationPath);
 				}
@@ -90,7 +90,7 @@ namespace LordaTor.BSDevelop.DAL
 						string [] names = conn.ShowTablesAndViews();
 						if(names != null)
 						{
-							if(conn.Type == ConnectionType.AccessOleDb)
+							if(conn.Type == ConnectionType.Access)
 							{
 								// 过滤掉 access 数据库的内置对象
 								ArrayList al = new ArrayList();
@@ -117,7 +117,7 @@ namespace LordaTor.BSDevelop.DAL
 									names = null;
 								}
 							}
-							else if(conn.Type == ConnectionType.OracleOleDb)
+							else if(conn.Type == ConnectionType.Oracle)
 							{
 								// 过滤掉 oracle 数据库的系统表
 								ArrayList al = new ArrayList();
