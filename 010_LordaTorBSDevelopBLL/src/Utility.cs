@@ -21,11 +21,11 @@ namespace LordaTor.BSDevelop.BLL
             if (!IOUtility.File.Exists(physicalApplicationPath + "application.config"))
             {
                 string[] names = null;
-                int[] numbers = null;
+                int[] maxPoolSizes = null;
                 string[] types = null;
                 string[] connectionStrings = null;
-                ConnectionPool.ReadConnectionConfigFile(physicalBSDevelopPath + "develop.config", ref names, ref numbers, ref types, ref connectionStrings);
-                ConnectionPool.WriteConnectionConfigFile(physicalApplicationPath + "application.config", names, numbers, types, connectionStrings);
+                ConnectionPool.ReadConnectionConfigFile(physicalBSDevelopPath + "develop.config", ref names, ref maxPoolSizes, ref types, ref connectionStrings);
+                ConnectionPool.WriteConnectionConfigFile(physicalApplicationPath + "application.config", names, maxPoolSizes, types, connectionStrings);
             }
         }
 
@@ -220,24 +220,24 @@ namespace LordaTor.BSDevelop.BLL
             // Paths are compared in lower case, so the exclusions ignore case. Source files, .esp,
             // .esc and .ldb files, setup.zip and the tool's own assemblies in bin are kept out of
             // the plain archive.
-            string floerName = path.ToLower();
-            if (floerName.EndsWith(".esp"))
+            string lowerPath = path.ToLower();
+            if (lowerPath.EndsWith(".esp"))
             {
                 return;
             }
-            if (floerName.EndsWith(".esc"))
+            if (lowerPath.EndsWith(".esc"))
             {
                 return;
             }
-            if (floerName.EndsWith(".cs"))
+            if (lowerPath.EndsWith(".cs"))
             {
                 return;
             }
-            if (floerName.EndsWith(".ldb"))
+            if (lowerPath.EndsWith(".ldb"))
             {
                 return;
             }
-            if (floerName == "setup.zip" || floerName == "bin\\lordator.eqmlcompiler.dll" || floerName == "bin\\lordator.bsdevelop.web.dll" || floerName == "bin\\lordator.bsdevelop.bll.dll" || floerName == "bin\\lordator.bsdevelop.dal.dll")
+            if (lowerPath == "setup.zip" || lowerPath == "bin\\lordator.eqmlcompiler.dll" || lowerPath == "bin\\lordator.bsdevelop.web.dll" || lowerPath == "bin\\lordator.bsdevelop.bll.dll" || lowerPath == "bin\\lordator.bsdevelop.dal.dll")
             {
                 return;
             }
@@ -298,8 +298,8 @@ namespace LordaTor.BSDevelop.BLL
             // library and is skipped.
             if (path.EndsWith(".dll"))
             {
-                string floerName = path.ToLower();
-                if (floerName == "bin\\release\\lordator.eqmlcompiler.dll" || floerName == "bin\\release\\lordator.bsdevelop.web.dll" || floerName == "bin\\release\\lordator.bsdevelop.bll.dll" || floerName == "bin\\release\\lordator.bsdevelop.dal.dll")
+                string lowerPath = path.ToLower();
+                if (lowerPath == "bin\\release\\lordator.eqmlcompiler.dll" || lowerPath == "bin\\release\\lordator.bsdevelop.web.dll" || lowerPath == "bin\\release\\lordator.bsdevelop.bll.dll" || lowerPath == "bin\\release\\lordator.bsdevelop.dal.dll")
                 {
                     return;
                 }
@@ -309,7 +309,7 @@ namespace LordaTor.BSDevelop.BLL
                 // above. The same rule is repeated in CreateCsproj, so the two lists must be
                 // changed together or the project will reference files that are not in the
                 // archive.
-                if (!(floerName == "bin\\release\\lordator.dll" || floerName == "bin\\release\\lordator.dbutility.dll" || floerName == "bin\\release\\mysql.data.dll" || floerName == "bin\\release\\lordator.ioutility.dll" || floerName == "bin\\release\\lordator.netutility.dll" || floerName == "bin\\release\\lordator.webutility.dll" || floerName == "bin\\release\\lordator.easydemo.bll.dll" || floerName == "bin\\release\\lordator.easydemo.dal.dll" || !floerName.StartsWith("bin\\release\\" + dllName.ToLower())))
+                if (!(lowerPath == "bin\\release\\lordator.dll" || lowerPath == "bin\\release\\lordator.dbutility.dll" || lowerPath == "bin\\release\\mysql.data.dll" || lowerPath == "bin\\release\\lordator.ioutility.dll" || lowerPath == "bin\\release\\lordator.netutility.dll" || lowerPath == "bin\\release\\lordator.webutility.dll" || lowerPath == "bin\\release\\lordator.easydemo.bll.dll" || lowerPath == "bin\\release\\lordator.easydemo.dal.dll" || !lowerPath.StartsWith("bin\\release\\" + dllName.ToLower())))
                 {
                     return;
                 }
@@ -385,13 +385,13 @@ namespace LordaTor.BSDevelop.BLL
                 {
                     if (fileInfos[ii].Name.EndsWith(".dll"))
                     {
-                        string floerName = "bin\\release\\" + fileInfos[ii].Name.ToLower();
-                        if (!(floerName == "bin\\release\\lordator.eqmlcompiler.dll" || floerName == "bin\\release\\lordator.bsdevelop.web.dll" || floerName == "bin\\release\\lordator.bsdevelop.bll.dll" || floerName == "bin\\release\\lordator.bsdevelop.dal.dll"))
+                        string lowerPath = "bin\\release\\" + fileInfos[ii].Name.ToLower();
+                        if (!(lowerPath == "bin\\release\\lordator.eqmlcompiler.dll" || lowerPath == "bin\\release\\lordator.bsdevelop.web.dll" || lowerPath == "bin\\release\\lordator.bsdevelop.bll.dll" || lowerPath == "bin\\release\\lordator.bsdevelop.dal.dll"))
                         {
                             // This must match the filter in the DLL overload of ZipFile. It gives
                             // one HintPath reference per DLL that is actually packed into
                             // bin\Release.
-                            if (floerName == "bin\\release\\lordator.dll" || floerName == "bin\\release\\lordator.dbutility.dll" || floerName == "bin\\release\\mysql.data.dll" || floerName == "bin\\release\\lordator.ioutility.dll" || floerName == "bin\\release\\lordator.netutility.dll" || floerName == "bin\\release\\lordator.webutility.dll" || floerName == "bin\\release\\lordator.easydemo.bll.dll" || floerName == "bin\\release\\lordator.easydemo.dal.dll" || !floerName.StartsWith(dllPath))
+                            if (lowerPath == "bin\\release\\lordator.dll" || lowerPath == "bin\\release\\lordator.dbutility.dll" || lowerPath == "bin\\release\\mysql.data.dll" || lowerPath == "bin\\release\\lordator.ioutility.dll" || lowerPath == "bin\\release\\lordator.netutility.dll" || lowerPath == "bin\\release\\lordator.webutility.dll" || lowerPath == "bin\\release\\lordator.easydemo.bll.dll" || lowerPath == "bin\\release\\lordator.easydemo.dal.dll" || !lowerPath.StartsWith(dllPath))
                             {
                                 stringBuilder.Append("    <Reference Include=\"" + fileInfos[ii].Name.Substring(0, fileInfos[ii].Name.LastIndexOf('.')) + ", Version=0.0.0.0, Culture=neutral, processorArchitecture=MSIL\">\r\n");
                                 stringBuilder.Append("      <SpecificVersion>False</SpecificVersion>\r\n");
