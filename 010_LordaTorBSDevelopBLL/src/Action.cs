@@ -37,13 +37,11 @@ namespace LordaTor.BSDevelop.BLL
             {
                 if (string.IsNullOrEmpty(connectionType))
                 {
-                    Exception exception = new Exception("请先选择数据库连接配置的数据库类型");
-                    throw exception;
+                    throw new Exception("请先选择数据库连接配置的数据库类型");
                 }
                 if (string.IsNullOrEmpty(connectionString))
                 {
-                    Exception exception = new Exception("数据库连接配置的连接字符串不能为空");
-                    throw exception;
+                    throw new Exception("数据库连接配置的连接字符串不能为空");
                 }
 
                 LordaTor.BSDevelop.DAL.Utility.TryConnection(ref message, physicalApplicationPath, connectionType, connectionString);

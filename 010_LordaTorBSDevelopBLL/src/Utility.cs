@@ -193,8 +193,7 @@ namespace LordaTor.BSDevelop.BLL
                     ArrayList paths = new ArrayList();
                     ZipBinDirectory(dllName, space + "." + className, physicalBinPath, "bin\\Release\\", zipOutputStream);
                     ZipFile(space + "." + className, fileInfos[ii].FullName, fileInfos[ii].Name, zipOutputStream, paths);
-                    byte[] buffer = CreateCsproj(physicalBSDevelopPath, physicalBinPath, space + "." + className, paths);
-                    ZipFile(buffer, space + "." + className + "\\" + space + "." + className + ".csproj", zipOutputStream);
+                    ZipFile(CreateCsproj(physicalBSDevelopPath, physicalBinPath, space + "." + className, paths), space + "." + className + "\\" + space + "." + className + ".csproj", zipOutputStream);
                 }
             }
         }
