@@ -465,7 +465,7 @@ namespace LordaTor.BSDevelop.BLL
                 }
 
                 DateTime now = new DateTime(System.DateTime.Now);
-                string tempDay = "copy_" + now.GetYear(4) + now.GetMonth(2) + now.GetDay(2) + now.GetHour(2) + now.GetMinute(2) + now.GetSecond(2) + now.GetMillisecond(3) + "_";
+                string copyPrefix = "copy_" + now.GetYear(4) + now.GetMonth(2) + now.GetDay(2) + now.GetHour(2) + now.GetMinute(2) + now.GetSecond(2) + now.GetMillisecond(3) + "_";
                 for (int index = 0; index < physicalPaths.Length; index++)
                 {
                     string physicalPath = physicalPaths[index];
@@ -476,7 +476,7 @@ namespace LordaTor.BSDevelop.BLL
                             string newPhysicalPath = physicalBasePath + physicalPath.Substring(physicalPath.TrimEnd('\\').LastIndexOfAny(new char[] { '\\', '/' }) + 1) + "\\";
                             if (LordaTor.IOUtility.Directory.Exists(newPhysicalPath))
                             {
-                                newPhysicalPath = physicalBasePath + tempDay + physicalPath.Substring(physicalPath.TrimEnd('\\').LastIndexOfAny(new char[] { '\\', '/' }) + 1) + "\\";
+                                newPhysicalPath = physicalBasePath + copyPrefix + physicalPath.Substring(physicalPath.TrimEnd('\\').LastIndexOfAny(new char[] { '\\', '/' }) + 1) + "\\";
                             }
                             if (isMove)
                             {
@@ -505,7 +505,7 @@ namespace LordaTor.BSDevelop.BLL
                                     {
                                         if (LordaTor.IOUtility.File.Exists(newPhysicalPath))
                                         {
-                                            newPhysicalPath = physicalBasePath + tempDay + physicalPath.Substring(physicalPath.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
+                                            newPhysicalPath = physicalBasePath + copyPrefix + physicalPath.Substring(physicalPath.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
                                         }
                                         LordaTor.IOUtility.File.Move(physicalPath, newPhysicalPath, true);
                                     }
@@ -517,7 +517,7 @@ namespace LordaTor.BSDevelop.BLL
                                 {
                                     if (LordaTor.IOUtility.File.Exists(newPhysicalPath))
                                     {
-                                        newPhysicalPath = physicalBasePath + tempDay + physicalPath.Substring(physicalPath.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
+                                        newPhysicalPath = physicalBasePath + copyPrefix + physicalPath.Substring(physicalPath.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
                                     }
                                     LordaTor.IOUtility.File.Copy(physicalPath, newPhysicalPath, true);
                                 }
