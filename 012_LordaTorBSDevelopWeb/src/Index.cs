@@ -329,16 +329,16 @@ namespace LordaTor.BSDevelop.Web
                         {
                             name = HttpContext.Current.Server.UrlDecode(name);
                         }
-                        string type = "";
-                        if (BLL.Action.Rename(ref _message,ref type, _physicalPath, oldName, name))
+                        string newNameLetters = "";
+                        if (BLL.Action.Rename(ref _message,ref newNameLetters, _physicalPath, oldName, name))
                         {
-                            if (string.IsNullOrEmpty(type))
+                            if (string.IsNullOrEmpty(newNameLetters))
                             {
                                 CurrentContext.WriteResponse(" " + _message);
                             }
                             else
                             {
-                                CurrentContext.WriteResponse("['" + _message + "','" + type + "']");
+                                CurrentContext.WriteResponse("['" + _message + "','" + newNameLetters + "']");
                             }
                         }
                         else
@@ -427,10 +427,10 @@ namespace LordaTor.BSDevelop.Web
                         break;
                     case "compileall":
                         HttpContext.Current.Server.ScriptTimeout = 3600;
-                        string messageDetail = null;
-                        if (BLL.Action.CompileAll(ref _message,ref messageDetail, _physicalBSDevelopPath, _physicalTemplatePath, _physicalBinPath, _applicationPath == "../"))
+                        string compileResultFileName = null;
+                        if (BLL.Action.CompileAll(ref _message,ref compileResultFileName, _physicalBSDevelopPath, _physicalTemplatePath, _physicalBinPath, _applicationPath == "../"))
                         {
-                            CurrentContext.WriteResponse(" " + GetData() + "|-|" + messageDetail);
+                            CurrentContext.WriteResponse(" " + GetData() + "|-|" + compileResultFileName);
                             CurrentContext.RestartApplication();
                         }
                         else
@@ -440,12 +440,12 @@ namespace LordaTor.BSDevelop.Web
                         break;
                     case "compiledirectory":
                         HttpContext.Current.Server.ScriptTimeout = 3600;
-                        string messageDetail2 = null;
+                        string directoryCompileResultFileName = null;
                         bool isInc = false;
                         CurrentContext.GetRequest(ref isInc ,"isInc");
-                        if (BLL.Action.CompileDirectory(ref _message,ref messageDetail2, _physicalBSDevelopPath, _physicalTemplatePath, _physicalBinPath, _applicationPath == "../", _path, isInc))
+                        if (BLL.Action.CompileDirectory(ref _message,ref directoryCompileResultFileName, _physicalBSDevelopPath, _physicalTemplatePath, _physicalBinPath, _applicationPath == "../", _path, isInc))
                         {
-                            CurrentContext.WriteResponse(" " + GetData() + "|-|" + messageDetail2);
+                            CurrentContext.WriteResponse(" " + GetData() + "|-|" + directoryCompileResultFileName);
                             CurrentContext.RestartApplication();
                         }
                         else
@@ -472,8 +472,8 @@ namespace LordaTor.BSDevelop.Web
 
         private StringBuilder Load()
         {
-            XmlDocument implementationConfigDom = IOUtility.ConfigFile.Read(_physicalBSDevelopPath + "develop.config");
-            string compileMode = implementationConfigDom.GetElementsByTagName("compile").Item(0).Attributes["mode"].Value;
+            XmlDocument config = IOUtility.ConfigFile.Read(_physicalBSDevelopPath + "develop.config");
+            string compileMode = config.GetElementsByTagName("compile").Item(0).Attributes["mode"].Value;
             StringBuilder html = new StringBuilder();
             html.Append("<!DOCTYPE html PUBLIC \"-//W3C//DTD XHTML 1.0 Transitional//EN\" \"http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd\">");
             html.Append("<html>");

@@ -38,8 +38,8 @@ namespace LordaTor.BSDevelop.Web
                 string error = "";
                 string detailError = "";
                 StringBuilder executeOut = null;
-                string tPlatformPath = "";
-                CurrentContext.GetForm(ref tPlatformPath, "BSDevelopPath2");
+                string currentPath = "";
+                CurrentContext.GetForm(ref currentPath, "BSDevelopPath2");
 
                 if (CurrentContext.GetForm(ref code, "BSDevelopContent"))
                 {
@@ -62,7 +62,7 @@ namespace LordaTor.BSDevelop.Web
                     CurrentContext.GetForm(ref BSDevelopAttributeDefaultValue, "BSDevelopAttributeDefaultValue");
                     CurrentContext.GetForm(ref BSDevelopAttributeIsRequired, "BSDevelopAttributeIsRequired");
 
-                    if (BLL.Action.GetCode(ref error, ref detailError, ref previewCode, true, _physicalTemplatePath, tPlatformPath, "previewpage", "LordaTor.BSDevelop.Web", "PreviewPage1", extension, BSDevelopAttributeName, BSDevelopAttributeType, BSDevelopAttributeTitle, BSDevelopAttributeIsRequired, BSDevelopAttributeDefaultValue, code, BSDevelopAttributes))
+                    if (BLL.Action.GetCode(ref error, ref detailError, ref previewCode, true, _physicalTemplatePath, currentPath, "previewpage", "LordaTor.BSDevelop.Web", "PreviewPage1", extension, BSDevelopAttributeName, BSDevelopAttributeType, BSDevelopAttributeTitle, BSDevelopAttributeIsRequired, BSDevelopAttributeDefaultValue, code, BSDevelopAttributes))
                     {
                         CurrentContext.WriteSession("PreviewCode", previewCode);
 
