@@ -59,12 +59,12 @@ namespace LordaTor.CMSBSDevelop.Web
 
             #region 取得需要预览的页面
 
-            string activePageMark = "";
+            string currentPath = "";
             string activePage = "";
             string code = "";
-            string currentPath = "";
-            string pageID = "";
-            string relativePath = "";
+            string previewCode = "";
+            string message = "";
+            string allMessage = "";
             StringBuilder output = null;
             int bsdevelopType = 0;
             bool bsdevelopIsWap = false;
@@ -72,7 +72,7 @@ namespace LordaTor.CMSBSDevelop.Web
             int channelID = 0;
             int id = 0;
 
-            CurrentContext.GetForm(ref activePageMark, "BSDevelopPath2");
+            CurrentContext.GetForm(ref currentPath, "BSDevelopPath2");
             CurrentContext.GetQueryString(ref bsdevelopType, "BSDevelopType");
             CurrentContext.GetQueryString(ref bsdevelopIsWap, "BSDevelopIsWap");
             CurrentContext.GetQueryString(ref siteID, "siteid");
@@ -101,36 +101,36 @@ namespace LordaTor.CMSBSDevelop.Web
                 CurrentContext.GetForm(ref attributeDefaultValue, "BSDevelopAttributeDefaultValue");
                 CurrentContext.GetForm(ref attributeIsRequired, "BSDevelopAttributeIsRequired");
 
-                if (LordaTor.BSDevelop.BLL.Action.GetCode(ref pageID, ref relativePath, ref currentPath, true, HttpContext.Current.Request.PhysicalApplicationPath, activePageMark, "preview", "LordaTor.BSDevelop.Web", "PreviewPage1", extension, attributeName, attributeType, attributeTitle, attributeIsRequired, attributeDefaultValue, code, attributes))
+                if (LordaTor.BSDevelop.BLL.Action.GetCode(ref message, ref allMessage, ref previewCode, true, HttpContext.Current.Request.PhysicalApplicationPath, currentPath, "preview", "LordaTor.BSDevelop.Web", "PreviewPage1", extension, attributeName, attributeType, attributeTitle, attributeIsRequired, attributeDefaultValue, code, attributes))
                 {
                     //存储预览中的代码到session中，以便重新打开代码编辑对话框时使用
-                    CurrentContext.WriteSession("PreviewCode", currentPath);
+                    CurrentContext.WriteSession("PreviewCode", previewCode);
                     //页面预览
                     if (bsdevelopType == 1)
                     {
                         if(bsdevelopIsWap)
                         {
-                            if (LordaTor.CMS.BLL.Action.PreviewWapIndex(ref pageID, ref relativePath, _physicalApplicationPath, _physicalBinPath, _applicationUrl, currentPath, siteID))
+                            if (LordaTor.CMS.BLL.Action.PreviewWapIndex(ref message, ref allMessage, _physicalApplicationPath, _physicalBinPath, _applicationUrl, previewCode, siteID))
                             {
                                 //输出页面
-                                HttpContext.Current.Response.Redirect(pageID);
+                                HttpContext.Current.Response.Redirect(message);
                             }
                             else
                             {
-                                HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + pageID + "<br/><br/><b>详细：</b><br/>" + relativePath);
+                                HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + message + "<br/><br/><b>详细：</b><br/>" + allMessage);
                                 HttpContext.Current.Response.End();
                             }
                         }
                         else
                         {
-                            if (LordaTor.CMS.BLL.Action.PreviewIndex(ref pageID, ref relativePath, _physicalApplicationPath, _physicalBinPath, _applicationUrl, currentPath, siteID))
+                            if (LordaTor.CMS.BLL.Action.PreviewIndex(ref message, ref allMessage, _physicalApplicationPath, _physicalBinPath, _applicationUrl, previewCode, siteID))
                             {
                                 //输出页面
-                                HttpContext.Current.Response.Redirect(pageID);
+                                HttpContext.Current.Response.Redirect(message);
                             }
                             else
                             {
-                                HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + pageID + "<br/><br/><b>详细：</b><br/>" + relativePath);
+                                HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + message + "<br/><br/><b>详细：</b><br/>" + allMessage);
                                 HttpContext.Current.Response.End();
                             }
                         }
@@ -140,27 +140,27 @@ namespace LordaTor.CMSBSDevelop.Web
                     {
                         if (bsdevelopIsWap)
                         {
-                            if (LordaTor.CMS.BLL.Action.PreviewWapChannel(ref pageID, ref relativePath, _physicalApplicationPath, _physicalBinPath, _applicationUrl, currentPath, siteID, channelID))
+                            if (LordaTor.CMS.BLL.Action.PreviewWapChannel(ref message, ref allMessage, _physicalApplicationPath, _physicalBinPath, _applicationUrl, previewCode, siteID, channelID))
                             {
                                 //输出页面
-                                HttpContext.Current.Response.Redirect(pageID);
+                                HttpContext.Current.Response.Redirect(message);
                             }
                             else
                             {
-                                HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + pageID + "<br/><br/><b>详细：</b><br/>" + relativePath);
+                                HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + message + "<br/><br/><b>详细：</b><br/>" + allMessage);
                                 HttpContext.Current.Response.End();
                             }
                         }
                         else
                         {
-                            if (LordaTor.CMS.BLL.Action.PreviewChannel(ref pageID, ref relativePath, _physicalApplicationPath, _physicalBinPath, _applicationUrl, currentPath, siteID, channelID))
+                            if (LordaTor.CMS.BLL.Action.PreviewChannel(ref message, ref allMessage, _physicalApplicationPath, _physicalBinPath, _applicationUrl, previewCode, siteID, channelID))
                             {
                                 //输出页面
-                                HttpContext.Current.Response.Redirect(pageID);
+                                HttpContext.Current.Response.Redirect(message);
                             }
                             else
                             {
-                                HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + pageID + "<br/><br/><b>详细：</b><br/>" + relativePath);
+                                HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + message + "<br/><br/><b>详细：</b><br/>" + allMessage);
                                 HttpContext.Current.Response.End();
                             }
                         }
@@ -170,27 +170,27 @@ namespace LordaTor.CMSBSDevelop.Web
                     {
                         if (bsdevelopIsWap)
                         {
-                            if (LordaTor.CMS.BLL.Action.PreviewWapArticle(ref pageID, ref relativePath, _physicalApplicationPath, _physicalBinPath, _applicationUrl, currentPath, siteID, id))
+                            if (LordaTor.CMS.BLL.Action.PreviewWapArticle(ref message, ref allMessage, _physicalApplicationPath, _physicalBinPath, _applicationUrl, previewCode, siteID, id))
                             {
                                 //输出页面
-                                HttpContext.Current.Response.Redirect(pageID);
+                                HttpContext.Current.Response.Redirect(message);
                             }
                             else
                             {
-                                HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + pageID + "<br/><br/><b>详细：</b><br/>" + relativePath);
+                                HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + message + "<br/><br/><b>详细：</b><br/>" + allMessage);
                                 HttpContext.Current.Response.End();
                             }
                         }
                         else
                         {
-                            if (LordaTor.CMS.BLL.Action.PreviewArticle(ref pageID, ref relativePath, _physicalApplicationPath, _physicalBinPath, _applicationUrl, currentPath, siteID, id))
+                            if (LordaTor.CMS.BLL.Action.PreviewArticle(ref message, ref allMessage, _physicalApplicationPath, _physicalBinPath, _applicationUrl, previewCode, siteID, id))
                             {
                                 //输出页面
-                                HttpContext.Current.Response.Redirect(pageID);
+                                HttpContext.Current.Response.Redirect(message);
                             }
                             else
                             {
-                                HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + pageID + "<br/><br/><b>详细：</b><br/>" + relativePath);
+                                HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + message + "<br/><br/><b>详细：</b><br/>" + allMessage);
                                 HttpContext.Current.Response.End();
                             }
                         }
@@ -201,26 +201,26 @@ namespace LordaTor.CMSBSDevelop.Web
                         if (siteID > 0)
                         {
                             //预览
-                            if (LordaTor.BSDevelop.BLL.Action.PreviewActivePage(ref pageID, ref relativePath, ref output, _physicalBinPath, currentPath, bsdevelopIsWap ? LordaTor.CMS.BLL.Utility.GetSiteWapUrl(siteID) : LordaTor.CMS.BLL.Utility.GetSiteUrl(siteID), "", HttpContext.Current.Request.ApplicationPath == "/" ? "/" : HttpContext.Current.Request.ApplicationPath + "/", HttpContext.Current.Request.PhysicalApplicationPath, applicationPath, _physicalApplicationPath, "", HttpContext.Current.Server.MapPath("") + "\\\\"))
+                            if (LordaTor.BSDevelop.BLL.Action.PreviewActivePage(ref message, ref allMessage, ref output, _physicalBinPath, previewCode, bsdevelopIsWap ? LordaTor.CMS.BLL.Utility.GetSiteWapUrl(siteID) : LordaTor.CMS.BLL.Utility.GetSiteUrl(siteID), "", HttpContext.Current.Request.ApplicationPath == "/" ? "/" : HttpContext.Current.Request.ApplicationPath + "/", HttpContext.Current.Request.PhysicalApplicationPath, applicationPath, _physicalApplicationPath, "", HttpContext.Current.Server.MapPath("") + "\\\\"))
                             {
                                 HttpContext.Current.Response.Write(output);
                             }
                             else
                             {
-                                HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + pageID + "<br/><br/><b>详细：</b><br/>" + relativePath);
+                                HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + message + "<br/><br/><b>详细：</b><br/>" + allMessage);
                                 HttpContext.Current.Response.End();
                             }
                         }
                         else
                         {
                             //预览
-                            if (LordaTor.BSDevelop.BLL.Action.PreviewActivePage(ref pageID, ref relativePath, ref output, _physicalBinPath, currentPath, "/", HttpContext.Current.Server.MapPath("/"), HttpContext.Current.Request.ApplicationPath == "/" ? "/" : HttpContext.Current.Request.ApplicationPath + "/", HttpContext.Current.Request.PhysicalApplicationPath, applicationPath, _physicalApplicationPath, "", HttpContext.Current.Server.MapPath("") + "\\\\"))
+                            if (LordaTor.BSDevelop.BLL.Action.PreviewActivePage(ref message, ref allMessage, ref output, _physicalBinPath, previewCode, "/", HttpContext.Current.Server.MapPath("/"), HttpContext.Current.Request.ApplicationPath == "/" ? "/" : HttpContext.Current.Request.ApplicationPath + "/", HttpContext.Current.Request.PhysicalApplicationPath, applicationPath, _physicalApplicationPath, "", HttpContext.Current.Server.MapPath("") + "\\\\"))
                             {
                                 HttpContext.Current.Response.Write(output);
                             }
                             else
                             {
-                                HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + pageID + "<br/><br/><b>详细：</b><br/>" + relativePath);
+                                HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + message + "<br/><br/><b>详细：</b><br/>" + allMessage);
                                 HttpContext.Current.Response.End();
                             }
                         }
@@ -228,7 +228,7 @@ namespace LordaTor.CMSBSDevelop.Web
                 }
                 else
                 {                    
-                    HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + pageID + "<br/><br/><b>详细：</b><br/>" + relativePath);
+                    HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + message + "<br/><br/><b>详细：</b><br/>" + allMessage);
                     HttpContext.Current.Response.End();
                 }
             }
@@ -237,33 +237,33 @@ namespace LordaTor.CMSBSDevelop.Web
 
             #region 读取session，如果上面的都没有，就读取session中保存的代码
 
-            else if (CurrentContext.GetSession(ref currentPath, "PreviewCode"))
+            else if (CurrentContext.GetSession(ref previewCode, "PreviewCode"))
             {
                 if (bsdevelopType == 1)
                 {
                     if (bsdevelopIsWap)
                     {
-                        if (LordaTor.CMS.BLL.Action.PreviewWapIndex(ref pageID, ref relativePath, _physicalApplicationPath, _physicalBinPath, _applicationUrl, currentPath, siteID))
+                        if (LordaTor.CMS.BLL.Action.PreviewWapIndex(ref message, ref allMessage, _physicalApplicationPath, _physicalBinPath, _applicationUrl, previewCode, siteID))
                         {
                             //输出页面
-                            HttpContext.Current.Response.Redirect(pageID);
+                            HttpContext.Current.Response.Redirect(message);
                         }
                         else
                         {
-                            HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + pageID + "<br/><br/><b>详细：</b><br/>" + relativePath);
+                            HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + message + "<br/><br/><b>详细：</b><br/>" + allMessage);
                             HttpContext.Current.Response.End();
                         }
                     }
                     else
                     {
-                        if (LordaTor.CMS.BLL.Action.PreviewIndex(ref pageID, ref relativePath, _physicalApplicationPath, _physicalBinPath, _applicationUrl, currentPath, siteID))
+                        if (LordaTor.CMS.BLL.Action.PreviewIndex(ref message, ref allMessage, _physicalApplicationPath, _physicalBinPath, _applicationUrl, previewCode, siteID))
                         {
                             //输出页面
-                            HttpContext.Current.Response.Redirect(pageID);
+                            HttpContext.Current.Response.Redirect(message);
                         }
                         else
                         {
-                            HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + pageID + "<br/><br/><b>详细：</b><br/>" + relativePath);
+                            HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + message + "<br/><br/><b>详细：</b><br/>" + allMessage);
                             HttpContext.Current.Response.End();
                         }
                     }
@@ -272,27 +272,27 @@ namespace LordaTor.CMSBSDevelop.Web
                 {
                     if (bsdevelopIsWap)
                     {
-                        if (LordaTor.CMS.BLL.Action.PreviewWapChannel(ref pageID, ref relativePath, _physicalApplicationPath, _physicalBinPath, _applicationUrl, currentPath, siteID, channelID))
+                        if (LordaTor.CMS.BLL.Action.PreviewWapChannel(ref message, ref allMessage, _physicalApplicationPath, _physicalBinPath, _applicationUrl, previewCode, siteID, channelID))
                         {
                             //输出页面
-                            HttpContext.Current.Response.Redirect(pageID);
+                            HttpContext.Current.Response.Redirect(message);
                         }
                         else
                         {
-                            HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + pageID + "<br/><br/><b>详细：</b><br/>" + relativePath);
+                            HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + message + "<br/><br/><b>详细：</b><br/>" + allMessage);
                             HttpContext.Current.Response.End();
                         }
                     }
                     else
                     {
-                        if (LordaTor.CMS.BLL.Action.PreviewChannel(ref pageID, ref relativePath, _physicalApplicationPath, _physicalBinPath, _applicationUrl, currentPath, siteID, channelID))
+                        if (LordaTor.CMS.BLL.Action.PreviewChannel(ref message, ref allMessage, _physicalApplicationPath, _physicalBinPath, _applicationUrl, previewCode, siteID, channelID))
                         {
                             //输出页面
-                            HttpContext.Current.Response.Redirect(pageID);
+                            HttpContext.Current.Response.Redirect(message);
                         }
                         else
                         {
-                            HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + pageID + "<br/><br/><b>详细：</b><br/>" + relativePath);
+                            HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + message + "<br/><br/><b>详细：</b><br/>" + allMessage);
                             HttpContext.Current.Response.End();
                         }
                     }
@@ -301,27 +301,27 @@ namespace LordaTor.CMSBSDevelop.Web
                 {
                     if (bsdevelopIsWap)
                     {
-                        if (LordaTor.CMS.BLL.Action.PreviewWapArticle(ref pageID, ref relativePath, _physicalApplicationPath, _physicalBinPath, _applicationUrl, currentPath, siteID, id))
+                        if (LordaTor.CMS.BLL.Action.PreviewWapArticle(ref message, ref allMessage, _physicalApplicationPath, _physicalBinPath, _applicationUrl, previewCode, siteID, id))
                         {
                             //输出页面
-                            HttpContext.Current.Response.Redirect(pageID);
+                            HttpContext.Current.Response.Redirect(message);
                         }
                         else
                         {
-                            HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + pageID + "<br/><br/><b>详细：</b><br/>" + relativePath);
+                            HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + message + "<br/><br/><b>详细：</b><br/>" + allMessage);
                             HttpContext.Current.Response.End();
                         }
                     }
                     else
                     {
-                        if (LordaTor.CMS.BLL.Action.PreviewArticle(ref pageID, ref relativePath, _physicalApplicationPath, _physicalBinPath, _applicationUrl, currentPath, siteID, id))
+                        if (LordaTor.CMS.BLL.Action.PreviewArticle(ref message, ref allMessage, _physicalApplicationPath, _physicalBinPath, _applicationUrl, previewCode, siteID, id))
                         {
                             //输出页面
-                            HttpContext.Current.Response.Redirect(pageID);
+                            HttpContext.Current.Response.Redirect(message);
                         }
                         else
                         {
-                            HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + pageID + "<br/><br/><b>详细：</b><br/>" + relativePath);
+                            HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + message + "<br/><br/><b>详细：</b><br/>" + allMessage);
                             HttpContext.Current.Response.End();
                         }
                     }
@@ -332,26 +332,26 @@ namespace LordaTor.CMSBSDevelop.Web
                     if (siteID > 0)
                     {
                         //预览
-                        if (LordaTor.BSDevelop.BLL.Action.PreviewActivePage(ref pageID, ref relativePath, ref output, _physicalBinPath, currentPath, bsdevelopIsWap ? LordaTor.CMS.BLL.Utility.GetSiteWapUrl(siteID) : LordaTor.CMS.BLL.Utility.GetSiteUrl(siteID), "", HttpContext.Current.Request.ApplicationPath == "/" ? "/" : HttpContext.Current.Request.ApplicationPath + "/", HttpContext.Current.Request.PhysicalApplicationPath, applicationPath, _physicalApplicationPath, "", HttpContext.Current.Server.MapPath("") + "\\\\"))
+                        if (LordaTor.BSDevelop.BLL.Action.PreviewActivePage(ref message, ref allMessage, ref output, _physicalBinPath, previewCode, bsdevelopIsWap ? LordaTor.CMS.BLL.Utility.GetSiteWapUrl(siteID) : LordaTor.CMS.BLL.Utility.GetSiteUrl(siteID), "", HttpContext.Current.Request.ApplicationPath == "/" ? "/" : HttpContext.Current.Request.ApplicationPath + "/", HttpContext.Current.Request.PhysicalApplicationPath, applicationPath, _physicalApplicationPath, "", HttpContext.Current.Server.MapPath("") + "\\\\"))
                         {
                             HttpContext.Current.Response.Write(output);
                         }
                         else
                         {
-                            HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + pageID + "<br/><br/><b>详细：</b><br/>" + relativePath);
+                            HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + message + "<br/><br/><b>详细：</b><br/>" + allMessage);
                             HttpContext.Current.Response.End();
                         }
                     }
                     else
                     {
                         //预览
-                        if (LordaTor.BSDevelop.BLL.Action.PreviewActivePage(ref pageID, ref relativePath, ref output, _physicalBinPath, currentPath, "/", HttpContext.Current.Server.MapPath("/"), HttpContext.Current.Request.ApplicationPath == "/" ? "/" : HttpContext.Current.Request.ApplicationPath + "/", HttpContext.Current.Request.PhysicalApplicationPath, applicationPath, _physicalApplicationPath, "", HttpContext.Current.Server.MapPath("") + "\\\\"))
+                        if (LordaTor.BSDevelop.BLL.Action.PreviewActivePage(ref message, ref allMessage, ref output, _physicalBinPath, previewCode, "/", HttpContext.Current.Server.MapPath("/"), HttpContext.Current.Request.ApplicationPath == "/" ? "/" : HttpContext.Current.Request.ApplicationPath + "/", HttpContext.Current.Request.PhysicalApplicationPath, applicationPath, _physicalApplicationPath, "", HttpContext.Current.Server.MapPath("") + "\\\\"))
                         {
                             HttpContext.Current.Response.Write(output);
                         }
                         else
                         {
-                            HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + pageID + "<br/><br/><b>详细：</b><br/>" + relativePath);
+                            HttpContext.Current.Response.Write("<b>错误源：</b><br/>" + message + "<br/><br/><b>详细：</b><br/>" + allMessage);
                             HttpContext.Current.Response.End();
                         }
                     }
