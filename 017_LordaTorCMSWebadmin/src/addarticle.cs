@@ -538,19 +538,19 @@ namespace LordaTor.CMS.Web.admin
 			{
 				if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
 				{
-					string cookieString = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-					string cookieString2 = LordaTor.Security.AESEncrypt(cookieString + ',' + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
-					string result2;
+					string accountData = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+					string reloginData = LordaTor.Security.AESEncrypt(accountData + ',' + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+					string reloginResult;
 					try
 					{
-						result2 = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + cookieString2, 10000, Encoding.UTF8);
-						if (result2 != "")
+						reloginResult = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + reloginData, 10000, Encoding.UTF8);
+						if (reloginResult != "")
 						{
-							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(result2.Split(new char[]
+							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(reloginResult.Split(new char[]
 							{
 								','
 							}, StringSplitOptions.RemoveEmptyEntries)[0]);
-							HttpContext.Current.Session["adminserveraccountfullname"] = result2.Split(new char[]
+							HttpContext.Current.Session["adminserveraccountfullname"] = reloginResult.Split(new char[]
 							{
 								','
 							}, StringSplitOptions.RemoveEmptyEntries)[1];
@@ -558,12 +558,12 @@ namespace LordaTor.CMS.Web.admin
 						else
 						{
 							HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-							string[] tempHost = HttpContext.Current.Request.Url.Host.Split(new string[]
+							string[] hostLabels = HttpContext.Current.Request.Url.Host.Split(new string[]
 							{
 								"."
 							}, StringSplitOptions.RemoveEmptyEntries);
 							HttpCookie cookieAdminServer = new HttpCookie("adminserveraccount");
-							cookieAdminServer.Domain = ((HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && tempHost.Length > 1) ? ("." + tempHost[tempHost.Length - 2] + "." + tempHost[tempHost.Length - 1]) : "");
+							cookieAdminServer.Domain = ((HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hostLabels.Length > 1) ? ("." + hostLabels[hostLabels.Length - 2] + "." + hostLabels[hostLabels.Length - 1]) : "");
 							cookieAdminServer.Path = "/";
 							cookieAdminServer.Expires = System.DateTime.Now.AddDays(1.0);
 							cookieAdminServer.HttpOnly = true;
@@ -582,16 +582,16 @@ namespace LordaTor.CMS.Web.admin
 					catch
 					{
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-						string[] tempHost2 = HttpContext.Current.Request.Url.Host.Split(new string[]
+						string[] hostLabels = HttpContext.Current.Request.Url.Host.Split(new string[]
 						{
 							"."
 						}, StringSplitOptions.RemoveEmptyEntries);
-						HttpCookie cookieAdminServer2 = new HttpCookie("adminserveraccount");
-						cookieAdminServer2.Domain = ((HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && tempHost2.Length > 1) ? ("." + tempHost2[tempHost2.Length - 2] + "." + tempHost2[tempHost2.Length - 1]) : "");
-						cookieAdminServer2.Path = "/";
-						cookieAdminServer2.Expires = System.DateTime.Now.AddDays(1.0);
-						cookieAdminServer2.HttpOnly = true;
-						HttpContext.Current.Response.Cookies.Add(cookieAdminServer2);
+						HttpCookie cookieAdminServer = new HttpCookie("adminserveraccount");
+						cookieAdminServer.Domain = ((HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hostLabels.Length > 1) ? ("." + hostLabels[hostLabels.Length - 2] + "." + hostLabels[hostLabels.Length - 1]) : "");
+						cookieAdminServer.Path = "/";
+						cookieAdminServer.Expires = System.DateTime.Now.AddDays(1.0);
+						cookieAdminServer.HttpOnly = true;
+						HttpContext.Current.Response.Cookies.Add(cookieAdminServer);
 						HttpContext.Current.Response.Write(string.Concat(new string[]
 						{
 							"<script>top.location='",

@@ -458,8 +458,8 @@ if(CurrentContext.GetApplication("adminservernextclienturl")==null)
       }
       else if(serverUrl[0]=='/')
       {
-      string temp=url.Substring(url.IndexOf("://")+3);
-        serverUrl=url.Substring(0,url.IndexOf("://")+3)+temp.Substring(0,temp.IndexOf('/'))+serverUrl;
+      string hostPart=url.Substring(url.IndexOf("://")+3);
+        serverUrl=url.Substring(0,url.IndexOf("://")+3)+hostPart.Substring(0,hostPart.IndexOf('/'))+serverUrl;
       }
       else if(serverUrl.IndexOf(":")<0)
       {
@@ -484,8 +484,8 @@ if(CurrentContext.GetApplication("userservernextclienturl")==null)
       }
       else if(serverUrl[0]=='/')
       {
-      string temp=url.Substring(url.IndexOf("://")+3);
-        serverUrl=url.Substring(0,url.IndexOf("://")+3)+temp.Substring(0,temp.IndexOf('/'))+serverUrl;
+      string hostPart=url.Substring(url.IndexOf("://")+3);
+        serverUrl=url.Substring(0,url.IndexOf("://")+3)+hostPart.Substring(0,hostPart.IndexOf('/'))+serverUrl;
       }
       else if(serverUrl.IndexOf(":")<0)
       {
@@ -563,11 +563,11 @@ if(CurrentContext.GetSession("adminserveraccountid")==null)
         HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
         
         //删除cookie
-        string[] strs=HttpContext.Current.Request.Url.Host.Split(new string[]{"."},StringSplitOptions.RemoveEmptyEntries);
+        string[] hostLabels=HttpContext.Current.Request.Url.Host.Split(new string[]{"."},StringSplitOptions.RemoveEmptyEntries);
         HttpCookie cookie=new HttpCookie("adminserveraccount");
         // The domain is the last two host labels, so "cms.example.com" gives ".example.com". It is
         // left empty when the host is an IP address or has a single label.
-        cookie.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&strs.Length>1)?("."+strs[strs.Length-2]+"."+strs[strs.Length-1]):"";
+        cookie.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&hostLabels.Length>1)?("."+hostLabels[hostLabels.Length-2]+"."+hostLabels[hostLabels.Length-1]):"";
         cookie.Path="/";
         cookie.Expires=DateTime.Now.AddDays(1);
         cookie.HttpOnly=true;
@@ -585,9 +585,9 @@ if(CurrentContext.GetSession("adminserveraccountid")==null)
       HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
         
         //删除cookie
-        string[] strs=HttpContext.Current.Request.Url.Host.Split(new string[]{"."},StringSplitOptions.RemoveEmptyEntries);
+        string[] hostLabels=HttpContext.Current.Request.Url.Host.Split(new string[]{"."},StringSplitOptions.RemoveEmptyEntries);
         HttpCookie cookie=new HttpCookie("adminserveraccount");
-        cookie.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&strs.Length>1)?("."+strs[strs.Length-2]+"."+strs[strs.Length-1]):"";
+        cookie.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&hostLabels.Length>1)?("."+hostLabels[hostLabels.Length-2]+"."+hostLabels[hostLabels.Length-1]):"";
         cookie.Path="/";
         cookie.Expires=DateTime.Now.AddDays(1);
         cookie.HttpOnly=true;

@@ -202,17 +202,17 @@ namespace LordaTor.CMS.Web.admin
         private string GetBaseUrl(string key)
         {
             string baseUrl = _directoryPath + "addquote.ashx?";
-            bool flag = true;
+            bool isFirst = true;
             if (key != "siteid" && QueryStringsiteid != null)
             {
-                flag = false;
+                isFirst = false;
                 baseUrl = baseUrl + "siteid=" + QueryStringsiteid;
             }
             if (key != "channelid" && QueryStringchannelid != null)
             {
-                if (flag)
+                if (isFirst)
                 {
-                    flag = false;
+                    isFirst = false;
                     baseUrl = baseUrl + "channelid=" + QueryStringchannelid;
                 }
                 else
@@ -222,9 +222,9 @@ namespace LordaTor.CMS.Web.admin
             }
             if (key != "backurl" && QueryStringbackurl != null)
             {
-                if (flag)
+                if (isFirst)
                 {
-                    flag = false;
+                    isFirst = false;
                     baseUrl = baseUrl + "backurl=" + System.Web.HttpUtility.UrlEncode(QueryStringbackurl);
                 }
                 else
@@ -234,9 +234,9 @@ namespace LordaTor.CMS.Web.admin
             }
             if (key != "id" && QueryStringid != null)
             {
-                if (flag)
+                if (isFirst)
                 {
-                    flag = false;
+                    isFirst = false;
                     baseUrl = baseUrl + "id=" + QueryStringid;
                 }
                 else
@@ -244,7 +244,7 @@ namespace LordaTor.CMS.Web.admin
                     baseUrl = baseUrl + "&id=" + QueryStringid;
                 }
             }
-            if (!flag)
+            if (!isFirst)
             {
                 baseUrl += "&";
             }
@@ -338,27 +338,27 @@ namespace LordaTor.CMS.Web.admin
             else
             {
                 string url = "?";
-                bool flag = true;
+                bool isFirst = true;
                 if (key == "siteid")
                 {
                     if (value != null)
                     {
-                        flag = false;
+                        isFirst = false;
                         url = url + "siteid=" + value;
                     }
                 }
                 else if (QueryStringsiteid != null)
                 {
-                    flag = false;
+                    isFirst = false;
                     url = url + "siteid=" + QueryStringsiteid;
                 }
                 if (key == "channelid")
                 {
                     if (value != null)
                     {
-                        if (flag)
+                        if (isFirst)
                         {
-                            flag = false;
+                            isFirst = false;
                             url = url + "channelid=" + value;
                         }
                         else
@@ -369,9 +369,9 @@ namespace LordaTor.CMS.Web.admin
                 }
                 else if (QueryStringchannelid != null)
                 {
-                    if (flag)
+                    if (isFirst)
                     {
-                        flag = false;
+                        isFirst = false;
                         url = url + "channelid=" + QueryStringchannelid;
                     }
                     else
@@ -383,9 +383,9 @@ namespace LordaTor.CMS.Web.admin
                 {
                     if (value != null)
                     {
-                        if (flag)
+                        if (isFirst)
                         {
-                            flag = false;
+                            isFirst = false;
                             url = url + "backurl=" + System.Web.HttpUtility.UrlEncode(value);
                         }
                         else
@@ -396,9 +396,9 @@ namespace LordaTor.CMS.Web.admin
                 }
                 else if (QueryStringbackurl != null)
                 {
-                    if (flag)
+                    if (isFirst)
                     {
-                        flag = false;
+                        isFirst = false;
                         url = url + "backurl=" + System.Web.HttpUtility.UrlEncode(QueryStringbackurl);
                     }
                     else
@@ -410,9 +410,9 @@ namespace LordaTor.CMS.Web.admin
                 {
                     if (value != null)
                     {
-                        if (flag)
+                        if (isFirst)
                         {
-                            flag = false;
+                            isFirst = false;
                             url = url + "id=" + value;
                         }
                         else
@@ -423,9 +423,9 @@ namespace LordaTor.CMS.Web.admin
                 }
                 else if (QueryStringid != null)
                 {
-                    if (flag)
+                    if (isFirst)
                     {
-                        flag = false;
+                        isFirst = false;
                         url = url + "id=" + QueryStringid;
                     }
                     else
@@ -453,21 +453,21 @@ namespace LordaTor.CMS.Web.admin
                 {
                     if (CurrentContext.GetApplication("adminserverurl") == null)
                     {
-                        string s = xmlDoc.GetElementsByTagName("adminserver")[0].Attributes["serverurl"].Value;
-                        if (s == "")
+                        string serverUrl = xmlDoc.GetElementsByTagName("adminserver")[0].Attributes["serverurl"].Value;
+                        if (serverUrl == "")
                         {
-                            s = sUrl + _applicationPath;
+                            serverUrl = sUrl + _applicationPath;
                         }
-                        else if (s[0] == '/')
+                        else if (serverUrl[0] == '/')
                         {
                             string host = sUrl.Substring(sUrl.IndexOf("://") + 3);
-                            s = sUrl.Substring(0, sUrl.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + s;
+                            serverUrl = sUrl.Substring(0, sUrl.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + serverUrl;
                         }
-                        else if (s.IndexOf(":") < 0)
+                        else if (serverUrl.IndexOf(":") < 0)
                         {
-                            s = sUrl + _applicationPath + s;
+                            serverUrl = sUrl + _applicationPath + serverUrl;
                         }
-                        HttpContext.Current.Application["adminserverurl"] = s;
+                        HttpContext.Current.Application["adminserverurl"] = serverUrl;
                         HttpContext.Current.Application["adminserverkey"] = xmlDoc.GetElementsByTagName("adminserver")[0].Attributes["key"].Value;
                         HttpContext.Current.Application["adminservervector"] = xmlDoc.GetElementsByTagName("adminserver")[0].Attributes["vector"].Value;
                     }
@@ -478,21 +478,21 @@ namespace LordaTor.CMS.Web.admin
                 {
                     if (CurrentContext.GetApplication("userserverurl") == null)
                     {
-                        string s = xmlDoc.GetElementsByTagName("userserver")[0].Attributes["serverurl"].Value;
-                        if (s == "")
+                        string serverUrl = xmlDoc.GetElementsByTagName("userserver")[0].Attributes["serverurl"].Value;
+                        if (serverUrl == "")
                         {
-                            s = sUrl + _applicationPath;
+                            serverUrl = sUrl + _applicationPath;
                         }
-                        else if (s[0] == '/')
+                        else if (serverUrl[0] == '/')
                         {
                             string host = sUrl.Substring(sUrl.IndexOf("://") + 3);
-                            s = sUrl.Substring(0, sUrl.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + s;
+                            serverUrl = sUrl.Substring(0, sUrl.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + serverUrl;
                         }
-                        else if (s.IndexOf(":") < 0)
+                        else if (serverUrl.IndexOf(":") < 0)
                         {
-                            s = sUrl + _applicationPath + s;
+                            serverUrl = sUrl + _applicationPath + serverUrl;
                         }
-                        HttpContext.Current.Application["userserverurl"] = s;
+                        HttpContext.Current.Application["userserverurl"] = serverUrl;
                         HttpContext.Current.Application["userserverkey"] = xmlDoc.GetElementsByTagName("userserver")[0].Attributes["key"].Value;
                         HttpContext.Current.Application["userservervector"] = xmlDoc.GetElementsByTagName("userserver")[0].Attributes["vector"].Value;
                     }
@@ -540,16 +540,16 @@ namespace LordaTor.CMS.Web.admin
             {
                 if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
                 {
-                    string sText = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-                    string data = LordaTor.Security.AESEncrypt(sText + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
-                    string s;
+                    string accountData = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+                    string data = LordaTor.Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+                    string reloginResult;
                     try
                     {
-                        s = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, System.Text.Encoding.UTF8);
-                        if (s != "")
+                        reloginResult = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, System.Text.Encoding.UTF8);
+                        if (reloginResult != "")
                         {
-                            HttpContext.Current.Session["adminserveraccountid"] = Int32.Parse(s.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0]);
-                            HttpContext.Current.Session["adminserveraccountfullname"] = s.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[1];
+                            HttpContext.Current.Session["adminserveraccountid"] = Int32.Parse(reloginResult.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0]);
+                            HttpContext.Current.Session["adminserveraccountfullname"] = reloginResult.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[1];
                         }
                         else
                         {

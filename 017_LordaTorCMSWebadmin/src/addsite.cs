@@ -477,8 +477,8 @@ namespace LordaTor.CMS.Web.admin
 						}
 						else if(url[0] == '/')
 						{
-							string str=currentURI.Substring(currentURI.IndexOf("://")+3);
-							url=currentURI.Substring(0,currentURI.IndexOf("://")+3)+str.Substring(0,str.IndexOf('/'))+url;
+							string hostPart=currentURI.Substring(currentURI.IndexOf("://")+3);
+							url=currentURI.Substring(0,currentURI.IndexOf("://")+3)+hostPart.Substring(0,hostPart.IndexOf('/'))+url;
 						}
 						else if(url.IndexOf(":")<0)
 						{
@@ -502,8 +502,8 @@ namespace LordaTor.CMS.Web.admin
 						}
 						else if(url[0] == '/')
 						{
-							string str=currentURI.Substring(currentURI.IndexOf("://")+3);
-							url=currentURI.Substring(0,currentURI.IndexOf("://")+3)+str.Substring(0,str.IndexOf('/'))+url;
+							string hostPart=currentURI.Substring(currentURI.IndexOf("://")+3);
+							url=currentURI.Substring(0,currentURI.IndexOf("://")+3)+hostPart.Substring(0,hostPart.IndexOf('/'))+url;
 						}
 						else if(url.IndexOf(":")<0)
 						{
@@ -560,15 +560,15 @@ namespace LordaTor.CMS.Web.admin
 				if(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data")!=null)
 				{
 					string data=LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data"),(string)LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),(string)LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
-					string s=LordaTor.Security.AESEncrypt(data+","+DateTime.Now.ToString(),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
-					string str;
+					string reloginData=LordaTor.Security.AESEncrypt(data+","+DateTime.Now.ToString(),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
+					string reloginResult;
 					try
 					{
-						str=LordaTor.NetUtility.Http.Request((string)LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx"+"?_action=relogin&data="+s,10000,System.Text.Encoding.UTF8);
-						if(str!="")
+						reloginResult=LordaTor.NetUtility.Http.Request((string)LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx"+"?_action=relogin&data="+reloginData,10000,System.Text.Encoding.UTF8);
+						if(reloginResult!="")
 						{
-							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(str.Split(new Char []{','},StringSplitOptions.RemoveEmptyEntries)[0]);
-							HttpContext.Current.Session["adminserveraccountfullname"]=str.Split(new Char []{','},StringSplitOptions.RemoveEmptyEntries)[1];
+							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(reloginResult.Split(new Char []{','},StringSplitOptions.RemoveEmptyEntries)[0]);
+							HttpContext.Current.Session["adminserveraccountfullname"]=reloginResult.Split(new Char []{','},StringSplitOptions.RemoveEmptyEntries)[1];
 						}
 						else
 						{

@@ -787,18 +787,18 @@ namespace LordaTor.CMS.Web.admin
 				{
 					// This runs outside the try below, so an exception here does not lead to the
 					// login redirect.
-					string message = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), 
+					string accountData = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), 
 				                                         CurrentContext.GetApplicationString("adminserverkey"),
 				                                         CurrentContext.GetApplicationString("adminservervector"));
 					// Appends the current time to the decrypted data before re-encrypting it, so
 					// each relogin request carries a fresh token.
-					string resultData = LordaTor.Security.AESEncrypt(message + "," + System.DateTime.Now.ToString(), 
+					string reloginData = LordaTor.Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(), 
 				                                 CurrentContext.GetApplicationString("adminserverkey"),
 				                                 CurrentContext.GetApplicationString("adminservervector"), true);
 				
 					try
 					{
-						string postResult = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + resultData, 10000, System.Text.Encoding.UTF8);
+						string postResult = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + reloginData, 10000, System.Text.Encoding.UTF8);
 						// A non-empty reply is read as "accountid,fullname". A reply that does not
 						// parse throws and is handled by the catch, the same way as a failed
 						// login.

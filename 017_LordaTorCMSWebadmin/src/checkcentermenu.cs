@@ -167,17 +167,17 @@ menu.getChildren(0);
 		// was added so a caller can append more. For example, siteid 5 and channelid 7 give
 		// "checkcentermenu.ashx?siteid=5&channelid=7&"; with neither, the URL ends at "?".
 		string result = _directoryPath + "checkcentermenu.ashx?";
-		bool flag = true;
+		bool isFirst = true;
 		if(key != "siteid" && QueryStringsiteid != null)
 		{
-			flag = false;
+			isFirst = false;
 			result += "siteid=" + HttpUtility.UrlEncode(QueryStringsiteid);
 		}
 		if(key != "channelid" && QueryStringchannelid != null)
 		{
-			if(flag)
+			if(isFirst)
 			{
-				flag = false;
+				isFirst = false;
 				result += "channelid=" + HttpUtility.UrlEncode(QueryStringchannelid);
 			}
 			else
@@ -185,7 +185,7 @@ menu.getChildren(0);
 				result += "&channelid=" + HttpUtility.UrlEncode(QueryStringchannelid);
 			}
 		}
-		if(!flag)
+		if(!isFirst)
 		{
 			result += "&";
 		}
@@ -276,14 +276,14 @@ menu.getChildren(0);
 		else
 		{
 			string result = "?";
-			bool flag = true;
+			bool isFirst = true;
 			// Passing a key with a null value drops that parameter. Otherwise the current query
 			// values are kept.
 			if(key == "siteid")
 			{
 				if(value != null)
 				{
-					flag = false;
+					isFirst = false;
 					result += "siteid=" + HttpUtility.UrlEncode(value);
 				}
 			}
@@ -291,7 +291,7 @@ menu.getChildren(0);
 			{
 				if(QueryStringsiteid != null)
 				{
-					flag = false;
+					isFirst = false;
 					result += "siteid=" + HttpUtility.UrlEncode(QueryStringsiteid);
 				}
 			}
@@ -299,9 +299,9 @@ menu.getChildren(0);
 			{
 				if(value != null)
 				{
-					if(flag)
+					if(isFirst)
 					{
-						flag = false;
+						isFirst = false;
 						result += "channelid=" + HttpUtility.UrlEncode(value);
 					}
 					else
@@ -314,9 +314,9 @@ menu.getChildren(0);
 			{
 				if(QueryStringchannelid != null)
 				{
-					if(flag)
+					if(isFirst)
 					{
-						flag = false;
+						isFirst = false;
 						result += "channelid=" + HttpUtility.UrlEncode(QueryStringchannelid);
 					}
 					else
@@ -343,10 +343,10 @@ menu.getChildren(0);
 			{
 				if(CurrentContext.GetApplication("adminserverurl") == null)
 				{
-					string tmpServerUrl = xml.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
-					if(tmpServerUrl == "")
+					string serverUrl = xml.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
+					if(serverUrl == "")
 					{
-						tmpServerUrl = clientUrl + _applicationPath;
+						serverUrl = clientUrl + _applicationPath;
 					}
 					else
 					{
@@ -354,20 +354,20 @@ menu.getChildren(0);
 						// A leading slash means scheme plus host plus that path. No colon means
 						// relative to the application root. Anything with a colon is used as it
 						// stands.
-						if(tmpServerUrl[0] == '/')
+						if(serverUrl[0] == '/')
 						{
-							string tmp = clientUrl.Substring(clientUrl.IndexOf("://") + 3);
-							tmpServerUrl = clientUrl.Substring(0, clientUrl.IndexOf("://") + 3) + tmp.Substring(0, tmp.IndexOf('/')) + tmpServerUrl;
+							string hostPart = clientUrl.Substring(clientUrl.IndexOf("://") + 3);
+							serverUrl = clientUrl.Substring(0, clientUrl.IndexOf("://") + 3) + hostPart.Substring(0, hostPart.IndexOf('/')) + serverUrl;
 						}
 						else
 						{
-							if(tmpServerUrl.IndexOf(":") < 0)
+							if(serverUrl.IndexOf(":") < 0)
 							{
-								tmpServerUrl = clientUrl + _applicationPath + tmpServerUrl;
+								serverUrl = clientUrl + _applicationPath + serverUrl;
 							}
 						}
 					}
-					HttpContext.Current.Application["adminserverurl"] = tmpServerUrl;
+					HttpContext.Current.Application["adminserverurl"] = serverUrl;
 					HttpContext.Current.Application["adminserverkey"] = xml.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
 					HttpContext.Current.Application["adminservervector"] = xml.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
 				}
@@ -379,27 +379,27 @@ menu.getChildren(0);
 			{
 				if(CurrentContext.GetApplication("userserverurl") == null)
 				{
-					string tmpServerUrl = xml.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
-					if(tmpServerUrl == "")
+					string serverUrl = xml.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
+					if(serverUrl == "")
 					{
-						tmpServerUrl = clientUrl + _applicationPath;
+						serverUrl = clientUrl + _applicationPath;
 					}
 					else
 					{
-						if(tmpServerUrl[0] == '/')
+						if(serverUrl[0] == '/')
 						{
-							string tmp = clientUrl.Substring(clientUrl.IndexOf("://") + 3);
-							tmpServerUrl = clientUrl.Substring(0, clientUrl.IndexOf("://") + 3) + tmp.Substring(0, tmp.IndexOf('/')) + tmpServerUrl;
+							string hostPart = clientUrl.Substring(clientUrl.IndexOf("://") + 3);
+							serverUrl = clientUrl.Substring(0, clientUrl.IndexOf("://") + 3) + hostPart.Substring(0, hostPart.IndexOf('/')) + serverUrl;
 						}
 						else
 						{
-							if(tmpServerUrl.IndexOf(":") < 0)
+							if(serverUrl.IndexOf(":") < 0)
 							{
-								tmpServerUrl = clientUrl + _applicationPath + tmpServerUrl;
+								serverUrl = clientUrl + _applicationPath + serverUrl;
 							}
 						}
 					}
-					HttpContext.Current.Application["userserverurl"] = tmpServerUrl;
+					HttpContext.Current.Application["userserverurl"] = serverUrl;
 					HttpContext.Current.Application["userserverkey"] = xml.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
 					HttpContext.Current.Application["userservervector"] = xml.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
 				}
@@ -451,21 +451,21 @@ menu.getChildren(0);
 		{
 			if(CurrentContext.GetCookie("adminserveraccount", "data") != null)
 			{
-				string tmpAccountDataText = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+				string accountData = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
 				// The decrypted cookie data is re-encrypted with the current time appended before
 				// being sent on the relogin request.
-				string tmpAccountData = Security.AESEncrypt(tmpAccountDataText + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
-				string tmpText;
+				string reloginData = Security.AESEncrypt(accountData + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+				string reloginResult;
 				try
 				{
-					tmpText = NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + tmpAccountData, 10000, Encoding.UTF8);
-					if(tmpText != "")
+					reloginResult = NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + reloginData, 10000, Encoding.UTF8);
+					if(reloginResult != "")
 					{
 						// The reply is expected as "id,fullname". A non-numeric id or a missing
 						// second field throws, and the catch below then clears the cookie and
 						// redirects.
-						HttpContext.Current.Session["adminserveraccountid"] = int.Parse(tmpText.Split(new char[]{Convert.ToChar(",")},StringSplitOptions.RemoveEmptyEntries)[0]);
-						HttpContext.Current.Session["adminserveraccountfullname"] = tmpText.Split(new char[]{Convert.ToChar(",")},StringSplitOptions.RemoveEmptyEntries)[1];
+						HttpContext.Current.Session["adminserveraccountid"] = int.Parse(reloginResult.Split(new char[]{Convert.ToChar(",")},StringSplitOptions.RemoveEmptyEntries)[0]);
+						HttpContext.Current.Session["adminserveraccountfullname"] = reloginResult.Split(new char[]{Convert.ToChar(",")},StringSplitOptions.RemoveEmptyEntries)[1];
 					}
 					else
 					{

@@ -593,18 +593,18 @@ namespace LordaTor.CMS.Web.admin
 			{
 				if(QueryStringsiteid!=CurrentContext.GetCookie("site","id")||(QueryStringchannelid!=null&&QueryStringchannelid!=CurrentContext.GetCookie("site",QueryStringsiteid))||(QueryString_channelid!=null&&QueryString_channelid!=CurrentContext.GetCookie("site",QueryStringsiteid)))
 				{
-					HttpCookie hc=HttpContext.Current.Request.Cookies["site"];
-					if(hc==null)
-						hc=new HttpCookie("site");
-					hc.Path=HttpContext.Current.Request.ApplicationPath;
-					hc.Expires=System.DateTime.Now.AddDays(100);
+					HttpCookie cookie=HttpContext.Current.Request.Cookies["site"];
+					if(cookie==null)
+						cookie=new HttpCookie("site");
+					cookie.Path=HttpContext.Current.Request.ApplicationPath;
+					cookie.Expires=System.DateTime.Now.AddDays(100);
 					if(CurrentContext.GetCookie("site","id")!=QueryStringsiteid)
-						hc["id"]=QueryStringsiteid;
+						cookie["id"]=QueryStringsiteid;
 					if(QueryStringchannelid!=null)
-						hc[QueryStringsiteid]=QueryStringchannelid;
+						cookie[QueryStringsiteid]=QueryStringchannelid;
 					if(QueryString_channelid!=null)
-						hc[QueryStringsiteid]=QueryString_channelid;
-					HttpContext.Current.Response.Cookies.Add(hc);
+						cookie[QueryStringsiteid]=QueryString_channelid;
+					HttpContext.Current.Response.Cookies.Add(cookie);
 				}
 			}
 		}
@@ -616,25 +616,25 @@ namespace LordaTor.CMS.Web.admin
 				{
 					string data=LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
 					string relogindata=LordaTor.Security.AESEncrypt(data+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
-					string result0=null;
+					string reloginResult=null;
 					try
 					{
-						result0=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+relogindata,10000,Encoding.UTF8);
-						if(result0!="")
+						reloginResult=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+relogindata,10000,Encoding.UTF8);
+						if(reloginResult!="")
 						{
-							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(result0.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[0]);
-							HttpContext.Current.Session["adminserveraccountfullname"]=result0.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[1];
+							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(reloginResult.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[0]);
+							HttpContext.Current.Session["adminserveraccountfullname"]=reloginResult.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[1];
 						}
 						else
 						{
 							HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-							string[] tg=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
-							HttpCookie hc=new HttpCookie("adminserveraccount");
-							hc.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&tg.Length>1)?"."+tg[tg.Length-2]+"."+tg[tg.Length-1]:"";
-							hc.Path="/";
-							hc.Expires=System.DateTime.Now.AddDays(1);
-							hc.HttpOnly=true;
-							HttpContext.Current.Response.Cookies.Add(hc);
+							string[] hostLabels=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
+							HttpCookie cookie=new HttpCookie("adminserveraccount");
+							cookie.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&hostLabels.Length>1)?"."+hostLabels[hostLabels.Length-2]+"."+hostLabels[hostLabels.Length-1]:"";
+							cookie.Path="/";
+							cookie.Expires=System.DateTime.Now.AddDays(1);
+							cookie.HttpOnly=true;
+							HttpContext.Current.Response.Cookies.Add(cookie);
 							HttpContext.Current.Response.Write("<script>top.location='"+CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?backurl="+HttpUtility.UrlEncode(CurrentContext.GetApplicationString("cmsadminurl")+"index.html")+"';</script>");
 							HttpContext.Current.Response.End();
 						}
@@ -642,13 +642,13 @@ namespace LordaTor.CMS.Web.admin
 					catch
 					{
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-						string[] tg=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
-						HttpCookie hc=new HttpCookie("adminserveraccount");
-						hc.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&tg.Length>1)?"."+tg[tg.Length-2]+"."+tg[tg.Length-1]:"";
-						hc.Path="/";
-						hc.Expires=System.DateTime.Now.AddDays(1);
-						hc.HttpOnly=true;
-						HttpContext.Current.Response.Cookies.Add(hc);
+						string[] hostLabels=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
+						HttpCookie cookie=new HttpCookie("adminserveraccount");
+						cookie.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&hostLabels.Length>1)?"."+hostLabels[hostLabels.Length-2]+"."+hostLabels[hostLabels.Length-1]:"";
+						cookie.Path="/";
+						cookie.Expires=System.DateTime.Now.AddDays(1);
+						cookie.HttpOnly=true;
+						HttpContext.Current.Response.Cookies.Add(cookie);
 						HttpContext.Current.Response.Write("<script>top.location='"+CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?backurl="+HttpUtility.UrlEncode(CurrentContext.GetApplicationString("cmsadminurl")+"index.html")+"';</script>");
 						HttpContext.Current.Response.End();
 					}

@@ -336,15 +336,15 @@ namespace LordaTor.CMS.Web.admin
 			{
 				if(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data")!=null)
 				{
-					string dataString=LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
-					string data=LordaTor.Security.AESEncrypt(dataString+","+DateTime.Now.ToString(),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
+					string accountData=LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
+					string data=LordaTor.Security.AESEncrypt(accountData+","+DateTime.Now.ToString(),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
 					try
 					{
-						string result1=Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+data,10000,System.Text.Encoding.UTF8);
-						if(result1!="")
+						string reloginResult=Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+data,10000,System.Text.Encoding.UTF8);
+						if(reloginResult!="")
 						{
-							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(result1.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[0]);
-							HttpContext.Current.Session["adminserveraccountfullname"]=result1.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[1];
+							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(reloginResult.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[0]);
+							HttpContext.Current.Session["adminserveraccountfullname"]=reloginResult.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[1];
 						}
 						else
 						{
@@ -364,13 +364,13 @@ namespace LordaTor.CMS.Web.admin
 					catch
 					{
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-						string[] hosts1=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
-						HttpCookie cookie1=new HttpCookie("adminserveraccount");
-						cookie1.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&hosts1.Length>1)?"."+hosts1[hosts1.Length-2]+"."+hosts1[hosts1.Length-1]:"";
-						cookie1.Path="/";
-						cookie1.Expires=DateTime.Now.AddDays(1);
-						cookie1.HttpOnly=true;
-						HttpContext.Current.Response.Cookies.Add(cookie1);
+						string[] hosts=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
+						HttpCookie cookie=new HttpCookie("adminserveraccount");
+						cookie.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&hosts.Length>1)?"."+hosts[hosts.Length-2]+"."+hosts[hosts.Length-1]:"";
+						cookie.Path="/";
+						cookie.Expires=DateTime.Now.AddDays(1);
+						cookie.HttpOnly=true;
+						HttpContext.Current.Response.Cookies.Add(cookie);
 						//Response1
 						HttpContext.Current.Response.Write("<script>top.location='"+LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?backurl="+HttpUtility.UrlEncode(LordaTor.WebUtility.CurrentContext.GetApplicationString("cmsadminurl")+"index.html")+"';</script>");
 						HttpContext.Current.Response.End();

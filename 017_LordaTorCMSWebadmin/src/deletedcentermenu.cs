@@ -408,38 +408,38 @@ namespace LordaTor.CMS.Web.admin
 				// site's subkey.
 				if (QueryStringsiteid != CurrentContext.GetCookie("site", "id") || (QueryStringchannelid != null && QueryStringchannelid != CurrentContext.GetCookie("site", QueryStringsiteid) || QueryString_channelid != null && QueryString_channelid != CurrentContext.GetCookie("site", QueryStringsiteid)))
 				{
-					HttpCookie c = HttpContext.Current.Request.Cookies["site"];
-					if (c == null)
+					HttpCookie cookie = HttpContext.Current.Request.Cookies["site"];
+					if (cookie == null)
 					{
-						c = new HttpCookie("site");
+						cookie = new HttpCookie("site");
 					}
 
 					// Set the application path.
-					c.Path = HttpContext.Current.Request.ApplicationPath;
+					cookie.Path = HttpContext.Current.Request.ApplicationPath;
 
 					// Calculate the expiration date.
-					c.Expires = DateTime.Now.AddDays(100.0);
+					cookie.Expires = DateTime.Now.AddDays(100.0);
 
 					// Set the properties.
 					if (CurrentContext.GetCookie("site", "id") != QueryStringsiteid)
 					{
-						c["id"] = QueryStringsiteid;
+						cookie["id"] = QueryStringsiteid;
 					}
 					if (QueryStringchannelid != null)
 					{
 						// The subkey is the site id itself, so each site remembers its own
 						// channel.
-						c[QueryStringsiteid] = QueryStringchannelid;
+						cookie[QueryStringsiteid] = QueryStringchannelid;
 					}
 					if (QueryString_channelid != null)
 					{
 						// When both channel parameters are given, _channelid wins because it is
 						// written last.
-						c[QueryStringsiteid] = QueryString_channelid;
+						cookie[QueryStringsiteid] = QueryString_channelid;
 					}
 
 					//Add the cookie.
-					HttpContext.Current.Response.Cookies.Add(c);
+					HttpContext.Current.Response.Cookies.Add(cookie);
 				}
 			}
 		}
@@ -451,22 +451,22 @@ namespace LordaTor.CMS.Web.admin
 			{
 				if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
 				{
-					string manageraccountDataString = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+					string accountData = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
 					// The current time is appended before re-encrypting, so each relogin request
 					// carries different data.
-					string manageraccountDataQueryString = LordaTor.Security.AESEncrypt(manageraccountDataString + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
-					string manageraccountstring = string.Empty;
+					string reloginData = LordaTor.Security.AESEncrypt(accountData + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+					string reloginResult = string.Empty;
 					try
 					{
 						// 10000 is the timeout in milliseconds. A reply is expected as
 						// "id,fullname".
-						manageraccountstring = LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + manageraccountDataQueryString, 10000, System.Text.Encoding.UTF8);
-						if (manageraccountstring != string.Empty)
+						reloginResult = LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + reloginData, 10000, System.Text.Encoding.UTF8);
+						if (reloginResult != string.Empty)
 						{
 							// A reply without a numeric first field or without a second field
 							// throws here. The catch below then treats it like a failed login.
-							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(manageraccountstring.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0]);
-							HttpContext.Current.Session["adminserveraccountfullname"] = manageraccountstring.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[1];
+							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(reloginResult.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0]);
+							HttpContext.Current.Session["adminserveraccountfullname"] = reloginResult.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[1];
 						}
 						else
 						{
@@ -474,17 +474,17 @@ namespace LordaTor.CMS.Web.admin
 							// window is sent to the login page. backurl points back to the admin
 							// index.
 							HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-							string[] hostName = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
-							HttpCookie c = new HttpCookie("adminserveraccount");
+							string[] hostLabels = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
+							HttpCookie cookie = new HttpCookie("adminserveraccount");
 							// When the host is not an IP address and has at least two
 							// labels, the domain is the last two labels. For example,
 							// "cms.example.com" gives ".example.com". Otherwise the domain is
 							// empty.
-							c.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hostName.Length > 1 ? "." + hostName[hostName.Length - 2] + "." + hostName[hostName.Length - 1] : "";
-							c.Path = "/";
-							c.Expires = DateTime.Now.AddDays(1.0);
-							c.HttpOnly = true;
-							HttpContext.Current.Response.Cookies.Add(c);
+							cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hostLabels.Length > 1 ? "." + hostLabels[hostLabels.Length - 2] + "." + hostLabels[hostLabels.Length - 1] : "";
+							cookie.Path = "/";
+							cookie.Expires = DateTime.Now.AddDays(1.0);
+							cookie.HttpOnly = true;
+							HttpContext.Current.Response.Cookies.Add(cookie);
 							HttpContext.Current.Response.Write("<script>top.location='" + CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?backurl=" + System.Web.HttpUtility.UrlEncode(CurrentContext.GetApplicationString("cmsadminurl") + "index.html") + "';</script>");
 							HttpContext.Current.Response.End();
 						}
@@ -492,13 +492,13 @@ namespace LordaTor.CMS.Web.admin
 					catch
 					{
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-						string[] hostName = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
-						HttpCookie c = new HttpCookie("adminserveraccount");
-						c.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hostName.Length > 1 ? "." + hostName[hostName.Length - 2] + "." + hostName[hostName.Length - 1] : "";
-						c.Path = "/";
-						c.Expires = DateTime.Now.AddDays(1.0);
-						c.HttpOnly = true;
-						HttpContext.Current.Response.Cookies.Add(c);
+						string[] hostLabels = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
+						HttpCookie cookie = new HttpCookie("adminserveraccount");
+						cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hostLabels.Length > 1 ? "." + hostLabels[hostLabels.Length - 2] + "." + hostLabels[hostLabels.Length - 1] : "";
+						cookie.Path = "/";
+						cookie.Expires = DateTime.Now.AddDays(1.0);
+						cookie.HttpOnly = true;
+						HttpContext.Current.Response.Cookies.Add(cookie);
 						HttpContext.Current.Response.Write("<script>top.location='" + CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?backurl=" + System.Web.HttpUtility.UrlEncode(CurrentContext.GetApplicationString("cmsadminurl") + "index.html") + "';</script>");
 						HttpContext.Current.Response.End();
 					}

@@ -135,64 +135,64 @@ namespace LordaTor.CMS.Web.admin
 
     private string GetBaseUrl(string key)
     {
-      string str = this._directoryPath + "deploychannelmenu2.ashx?";
-      bool flag = true;
+      string url = this._directoryPath + "deploychannelmenu2.ashx?";
+      bool isFirst = true;
       if (key != "siteid" && this.QueryStringsiteid != null)
       {
-        flag = false;
-        str = str + "siteid=" + this.QueryStringsiteid;
+        isFirst = false;
+        url = url + "siteid=" + this.QueryStringsiteid;
       }
       if (key != "channelid" && this.QueryStringchannelid != null)
       {
-        if (flag)
+        if (isFirst)
         {
-          flag = false;
-          str = str + "channelid=" + HttpUtility.UrlEncode(this.QueryStringchannelid);
+          isFirst = false;
+          url = url + "channelid=" + HttpUtility.UrlEncode(this.QueryStringchannelid);
         }
         else
-          str = str + "&channelid=" + HttpUtility.UrlEncode(this.QueryStringchannelid);
+          url = url + "&channelid=" + HttpUtility.UrlEncode(this.QueryStringchannelid);
       }
       if (key != "selectedid" && this.QueryStringselectedid != null)
       {
-        if (flag)
+        if (isFirst)
         {
-          flag = false;
-          str = str + "selectedid=" + HttpUtility.UrlEncode(this.QueryStringselectedid);
+          isFirst = false;
+          url = url + "selectedid=" + HttpUtility.UrlEncode(this.QueryStringselectedid);
         }
         else
-          str = str + "&selectedid=" + HttpUtility.UrlEncode(this.QueryStringselectedid);
+          url = url + "&selectedid=" + HttpUtility.UrlEncode(this.QueryStringselectedid);
       }
-      if (!flag)
-        str += "&";
-      return str;
+      if (!isFirst)
+        url += "&";
+      return url;
     }
 
     private string GetUrl(string key, string value)
     {
       if (this._isStaticMode)
       {
-        string str = this._generateBaseFileName;
+        string fileName = this._generateBaseFileName;
         if (this._hasBaseFileName)
         {
           if (key == null)
           {
-            if (str == "" || str[str.Length - 1] == '/')
-              str += "index";
-            str += this._generateFileExtension;
+            if (fileName == "" || fileName[fileName.Length - 1] == '/')
+              fileName += "index";
+            fileName += this._generateFileExtension;
           }
           else if (value == null)
           {
-            if (str == "" || str[str.Length - 1] == '/')
-              str += "index";
+            if (fileName == "" || fileName[fileName.Length - 1] == '/')
+              fileName += "index";
           }
-          else if (str == "")
+          else if (fileName == "")
           {
-            str = ".";
+            fileName = ".";
           }
           else
           {
-            if (str[str.Length - 1] != '/')
-              str += this._generateFileExtension;
+            if (fileName[fileName.Length - 1] != '/')
+              fileName += this._generateFileExtension;
           }
         }
         else
@@ -200,91 +200,91 @@ namespace LordaTor.CMS.Web.admin
           if (key == "siteid")
           {
             if (value != null)
-              str = str + "siteid" + value;
+              fileName = fileName + "siteid" + value;
           }
           else if (!string.IsNullOrEmpty(this.QueryStringsiteid))
-            str = str + "siteid" + this.QueryStringsiteid;
+            fileName = fileName + "siteid" + this.QueryStringsiteid;
           if (key == "channelid")
           {
             if (value != null)
-              str = str + "channelid" + HttpUtility.UrlEncode(value);
+              fileName = fileName + "channelid" + HttpUtility.UrlEncode(value);
           }
           else if (!string.IsNullOrEmpty(this.QueryStringchannelid))
-            str = str + "channelid" + HttpUtility.UrlEncode(this.QueryStringchannelid);
+            fileName = fileName + "channelid" + HttpUtility.UrlEncode(this.QueryStringchannelid);
           if (key == "selectedid")
           {
             if (value != null)
-              str = str + "selectedid" + HttpUtility.UrlEncode(value);
+              fileName = fileName + "selectedid" + HttpUtility.UrlEncode(value);
           }
           else if (!string.IsNullOrEmpty(this.QueryStringselectedid))
-            str = str + "selectedid" + HttpUtility.UrlEncode(this.QueryStringselectedid);
+            fileName = fileName + "selectedid" + HttpUtility.UrlEncode(this.QueryStringselectedid);
           if (key == null || value != null)
-            str += this._generateFileExtension;
+            fileName += this._generateFileExtension;
         }
-        return str;
+        return fileName;
       }
-      string str1 = "?";
-      bool flag = true;
+      string url = "?";
+      bool isFirst = true;
       if (key == "siteid")
       {
         if (value != null)
         {
-          flag = false;
-          str1 = str1 + "siteid=" + value;
+          isFirst = false;
+          url = url + "siteid=" + value;
         }
       }
       else if (this.QueryStringsiteid != null)
       {
-        flag = false;
-        str1 = str1 + "siteid=" + this.QueryStringsiteid;
+        isFirst = false;
+        url = url + "siteid=" + this.QueryStringsiteid;
       }
       if (key == "channelid")
       {
         if (value != null)
         {
-          if (flag)
+          if (isFirst)
           {
-            flag = false;
-            str1 = str1 + "channelid=" + HttpUtility.UrlEncode(value);
+            isFirst = false;
+            url = url + "channelid=" + HttpUtility.UrlEncode(value);
           }
           else
-            str1 = str1 + "&channelid=" + HttpUtility.UrlEncode(value);
+            url = url + "&channelid=" + HttpUtility.UrlEncode(value);
         }
       }
       else if (this.QueryStringchannelid != null)
       {
-        if (flag)
+        if (isFirst)
         {
-          flag = false;
-          str1 = str1 + "channelid=" + HttpUtility.UrlEncode(this.QueryStringchannelid);
+          isFirst = false;
+          url = url + "channelid=" + HttpUtility.UrlEncode(this.QueryStringchannelid);
         }
         else
-          str1 = str1 + "&channelid=" + HttpUtility.UrlEncode(this.QueryStringchannelid);
+          url = url + "&channelid=" + HttpUtility.UrlEncode(this.QueryStringchannelid);
       }
       if (key == "selectedid")
       {
         if (value != null)
         {
-          if (flag)
+          if (isFirst)
           {
-            flag = false;
-            str1 = str1 + "selectedid=" + HttpUtility.UrlEncode(value);
+            isFirst = false;
+            url = url + "selectedid=" + HttpUtility.UrlEncode(value);
           }
           else
-            str1 = str1 + "&selectedid=" + HttpUtility.UrlEncode(value);
+            url = url + "&selectedid=" + HttpUtility.UrlEncode(value);
         }
       }
       else if (this.QueryStringselectedid != null)
       {
-        if (flag)
+        if (isFirst)
         {
-          flag = false;
-          str1 = str1 + "selectedid=" + HttpUtility.UrlEncode(this.QueryStringselectedid);
+          isFirst = false;
+          url = url + "selectedid=" + HttpUtility.UrlEncode(this.QueryStringselectedid);
         }
         else
-          str1 = str1 + "&selectedid=" + HttpUtility.UrlEncode(this.QueryStringselectedid);
+          url = url + "&selectedid=" + HttpUtility.UrlEncode(this.QueryStringselectedid);
       }
-      return str1;
+      return url;
     }
 
     private void Control1(StringBuilder result)
@@ -345,18 +345,18 @@ namespace LordaTor.CMS.Web.admin
         return;
       if (!(this.QueryStringsiteid != CurrentContext.GetCookie("site", "id")) && (this.QueryStringchannelid == null || !(this.QueryStringchannelid != CurrentContext.GetCookie("site", this.QueryStringsiteid))) && (this.QueryString_channelid == null || !(this.QueryString_channelid != CurrentContext.GetCookie("site", this.QueryStringsiteid))))
         return;
-      HttpCookie cookie1 = HttpContext.Current.Request.Cookies["site"];
-      if (cookie1 == null)
-        cookie1 = new HttpCookie("site");
-      cookie1.Path = HttpContext.Current.Request.ApplicationPath;
-      cookie1.Expires = DateTime.Now.AddDays(100.0);
+      HttpCookie cookie = HttpContext.Current.Request.Cookies["site"];
+      if (cookie == null)
+        cookie = new HttpCookie("site");
+      cookie.Path = HttpContext.Current.Request.ApplicationPath;
+      cookie.Expires = DateTime.Now.AddDays(100.0);
       if (CurrentContext.GetCookie("site", "id") != this.QueryStringsiteid)
-        cookie1["id"] = this.QueryStringsiteid;
+        cookie["id"] = this.QueryStringsiteid;
       if (this.QueryStringchannelid != null)
-        cookie1[this.QueryStringsiteid] = this.QueryStringchannelid;
+        cookie[this.QueryStringsiteid] = this.QueryStringchannelid;
       if (this.QueryString_channelid != null)
-        cookie1[this.QueryStringsiteid] = this.QueryString_channelid;
-      HttpContext.Current.Response.Cookies.Add(cookie1);
+        cookie[this.QueryStringsiteid] = this.QueryString_channelid;
+      HttpContext.Current.Response.Cookies.Add(cookie);
     }
 
     private void Control2(StringBuilder result)
@@ -374,18 +374,18 @@ namespace LordaTor.CMS.Web.admin
       {
         string data = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
         string encryptedData = LordaTor.Security.AESEncrypt(data + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
-        string str1;
+        string reloginResult;
         try
         {
-          str1 = LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + encryptedData, 10000, Encoding.UTF8);
-          if (str1 != "")
+          reloginResult = LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + encryptedData, 10000, Encoding.UTF8);
+          if (reloginResult != "")
           {
             HttpSessionState session = HttpContext.Current.Session;
-            session["adminserveraccountid"] = (object) int.Parse(str1.Split(new char[1]
+            session["adminserveraccountid"] = (object) int.Parse(reloginResult.Split(new char[1]
             {
               ','
             }, StringSplitOptions.RemoveEmptyEntries)[0]);
-            session["adminserveraccountfullname"] = (object) str1.Split(new char[1]
+            session["adminserveraccountfullname"] = (object) reloginResult.Split(new char[1]
             {
               ','
             }, StringSplitOptions.RemoveEmptyEntries)[1];
@@ -393,12 +393,12 @@ namespace LordaTor.CMS.Web.admin
           else
           {
             HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-            string[] strArray = HttpContext.Current.Request.Url.Host.Split(new string[1]
+            string[] hostLabels = HttpContext.Current.Request.Url.Host.Split(new string[1]
             {
               "."
             }, StringSplitOptions.RemoveEmptyEntries);
             HttpCookie httpCookie = new HttpCookie("adminserveraccount");
-            httpCookie.Domain = !(HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) || strArray.Length <= 1 ? "" : "." + strArray[strArray.Length - 2] + "." + strArray[strArray.Length - 1];
+            httpCookie.Domain = !(HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) || hostLabels.Length <= 1 ? "" : "." + hostLabels[hostLabels.Length - 2] + "." + hostLabels[hostLabels.Length - 1];
             httpCookie.Path = "/";
             httpCookie.Expires = DateTime.Now.AddDays(1.0);
             httpCookie.HttpOnly = true;
@@ -412,12 +412,12 @@ namespace LordaTor.CMS.Web.admin
         catch
         {
           HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-          string[] strArray = HttpContext.Current.Request.Url.Host.Split(new string[1]
+          string[] hostLabels = HttpContext.Current.Request.Url.Host.Split(new string[1]
           {
             "."
           }, StringSplitOptions.RemoveEmptyEntries);
           HttpCookie httpCookie = new HttpCookie("adminserveraccount");
-          httpCookie.Domain = !(HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) || strArray.Length <= 1 ? "" : "." + strArray[strArray.Length - 2] + "." + strArray[strArray.Length - 1];
+          httpCookie.Domain = !(HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) || hostLabels.Length <= 1 ? "" : "." + hostLabels[hostLabels.Length - 2] + "." + hostLabels[hostLabels.Length - 1];
           httpCookie.Path = "/";
           httpCookie.Expires = DateTime.Now.AddDays(1.0);
           httpCookie.HttpOnly = true;

@@ -413,27 +413,27 @@ namespace LordaTor.CMS.Web.admin
                         // Text without ':' is relative to the application root. Anything else is
                         // used as is. The adminserver element and its attributes must exist in
                         // application.config.
-                        string attr = configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
-                        if (attr == "")
+                        string serverUrl = configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
+                        if (serverUrl == "")
                         {
-                            attr = (url + this._applicationPath);
+                            serverUrl = (url + this._applicationPath);
                         }
                         else
                         {
-                            if ((attr[0] == '/'))
+                            if ((serverUrl[0] == '/'))
                             {
                                 string host = url.Substring((url.IndexOf("://") + 3));
-                                attr = (url.Substring(0, (url.IndexOf("://") + 3)) + (host.Substring(0, host.IndexOf('/')) + attr));
+                                serverUrl = (url.Substring(0, (url.IndexOf("://") + 3)) + (host.Substring(0, host.IndexOf('/')) + serverUrl));
                             }
                             else
                             {
-                                if ((attr.IndexOf(":") < 0))
+                                if ((serverUrl.IndexOf(":") < 0))
                                 {
-                                    attr = (url + (this._applicationPath + attr));
+                                    serverUrl = (url + (this._applicationPath + serverUrl));
                                 }
                             }
                         }
-                        HttpContext.Current.Application["adminserverurl"] = attr;
+                        HttpContext.Current.Application["adminserverurl"] = serverUrl;
                         HttpContext.Current.Application["adminserverkey"] = configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
                         HttpContext.Current.Application["adminservervector"] = configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
                     }
@@ -444,27 +444,27 @@ namespace LordaTor.CMS.Web.admin
                     if ((WebUtility.CurrentContext.GetApplication("userserverurl") == null))
                     {
                         // Resolved by the same rules as the adminserver URL above.
-                        string attr = configDocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
-                        if (attr == "")
+                        string serverUrl = configDocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
+                        if (serverUrl == "")
                         {
-                            attr = (url + this._applicationPath);
+                            serverUrl = (url + this._applicationPath);
                         }
                         else
                         {
-                            if ((attr[0] == '/'))
+                            if ((serverUrl[0] == '/'))
                             {
                                 string host = url.Substring((url.IndexOf("://") + 3));
-                                attr = (url.Substring(0, (url.IndexOf("://") + 3)) + (host.Substring(0, host.IndexOf('/')) + attr));
+                                serverUrl = (url.Substring(0, (url.IndexOf("://") + 3)) + (host.Substring(0, host.IndexOf('/')) + serverUrl));
                             }
                             else
                             {
-                                if ((attr.IndexOf(":") < 0))
+                                if ((serverUrl.IndexOf(":") < 0))
                                 {
-                                    attr = (url + (this._applicationPath + attr));
+                                    serverUrl = (url + (this._applicationPath + serverUrl));
                                 }
                             }
                         }
-                        HttpContext.Current.Application["userserverurl"] = attr;
+                        HttpContext.Current.Application["userserverurl"] = serverUrl;
                         HttpContext.Current.Application["userserverkey"] = configDocument.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
                         HttpContext.Current.Application["userservervector"] = configDocument.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
                     }
@@ -520,7 +520,7 @@ namespace LordaTor.CMS.Web.admin
             {
                 if ((WebUtility.CurrentContext.GetCookie("adminserveraccount", "data") != null))
                 {
-                    string[] attr = null;
+                    string[] hostLabels = null;
                     string plainText = LordaTor.Security.AESDecrypt(WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"), WebUtility.CurrentContext.GetApplicationString("adminserverkey"), WebUtility.CurrentContext.GetApplicationString("adminservervector"));
                     // The decrypted login data gets the current time appended and is encrypted
                     // again with the same key and vector before being sent to the relogin call. A
@@ -545,14 +545,14 @@ namespace LordaTor.CMS.Web.admin
                             // response. The empty cookie added below is what replaces the stored
                             // login data in the browser.
                             HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-                            attr = (HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries));
+                            hostLabels = (HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries));
                             HttpCookie cookie = new HttpCookie("adminserveraccount");
                             // For a host named by at least two labels, the cookie domain is the
                             // last two labels: host "a.b.c" gives ".b.c", so the cookie covers
                             // sibling subdomains. Otherwise the domain is empty and the cookie is
                             // host-only.
                             cookie.Domain = ((HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) 
-                                        && (attr.Length > 1)) ? (("." + attr[(attr.Length - 2)]) + ("." + attr[(attr.Length - 1)])) : "";
+                                        && (hostLabels.Length > 1)) ? (("." + hostLabels[(hostLabels.Length - 2)]) + ("." + hostLabels[(hostLabels.Length - 1)])) : "";
                             cookie.Path = "/";
                             cookie.Expires = (DateTime.Now.AddDays(1));
                             cookie.HttpOnly = true;
@@ -567,10 +567,10 @@ namespace LordaTor.CMS.Web.admin
                     catch
                     {
                         HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-                        attr = (HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries));
+                        hostLabels = (HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries));
                         HttpCookie cookie = new HttpCookie("adminserveraccount");
                         cookie.Domain = ((HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) 
-                                    && (attr.Length > 1)) ? (("." + attr[(attr.Length - 2)]) + ("." + attr[(attr.Length - 1)])) : "";
+                                    && (hostLabels.Length > 1)) ? (("." + hostLabels[(hostLabels.Length - 2)]) + ("." + hostLabels[(hostLabels.Length - 1)])) : "";
                         cookie.Path = "/";
                         cookie.Expires = (DateTime.Now.AddDays(1));
                         cookie.HttpOnly = true;

@@ -409,15 +409,15 @@ namespace LordaTor.CMS.Web.admin
 				// It is rewritten only when the query string differs from it.
 				if (QueryStringsiteid != CurrentContext.GetCookie("site", "id") || (QueryStringchannelid != null && QueryStringchannelid != CurrentContext.GetCookie("site", QueryStringsiteid)) || (QueryString_channelid != null && QueryString_channelid != CurrentContext.GetCookie("site", QueryStringsiteid)))
 				{
-					HttpCookie siteck = System.Web.HttpContext.Current.Request.Cookies["site"];
-					if (siteck == null) siteck = new HttpCookie("site");
-					siteck.Path = System.Web.HttpContext.Current.Request.ApplicationPath;
-					siteck.Expires = DateTime.Now.AddDays(100);
-					if (CurrentContext.GetCookie("site", "id") != QueryStringsiteid) siteck["id"] = QueryStringsiteid;
-					if (QueryStringchannelid != null) siteck[QueryStringsiteid] = QueryStringchannelid;
+					HttpCookie cookie = System.Web.HttpContext.Current.Request.Cookies["site"];
+					if (cookie == null) cookie = new HttpCookie("site");
+					cookie.Path = System.Web.HttpContext.Current.Request.ApplicationPath;
+					cookie.Expires = DateTime.Now.AddDays(100);
+					if (CurrentContext.GetCookie("site", "id") != QueryStringsiteid) cookie["id"] = QueryStringsiteid;
+					if (QueryStringchannelid != null) cookie[QueryStringsiteid] = QueryStringchannelid;
 					// Assigned after channelid, so _channelid wins when both are given.
-					if (QueryString_channelid != null) siteck[QueryStringsiteid] = QueryString_channelid;
-					System.Web.HttpContext.Current.Response.Cookies.Add(siteck);
+					if (QueryString_channelid != null) cookie[QueryStringsiteid] = QueryString_channelid;
+					System.Web.HttpContext.Current.Response.Cookies.Add(cookie);
 				}
 			}
 		}
@@ -434,28 +434,28 @@ namespace LordaTor.CMS.Web.admin
 					string account = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
 					string data = Security.AESEncrypt(account + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
 
-					string login;
+					string reloginResult;
 					try
 					{
-						login = NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, Encoding.UTF8);
-						if (login != "")
+						reloginResult = NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, Encoding.UTF8);
+						if (reloginResult != "")
 						{
-							System.Web.HttpContext.Current.Session["adminserveraccountid"] = int.Parse(login.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries)[0]);
-							System.Web.HttpContext.Current.Session["adminserveraccountfullname"] = login.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries)[1];
+							System.Web.HttpContext.Current.Session["adminserveraccountid"] = int.Parse(reloginResult.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries)[0]);
+							System.Web.HttpContext.Current.Session["adminserveraccountfullname"] = reloginResult.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries)[1];
 						}
 						else
 						{
 							System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 							string[] hosts = System.Web.HttpContext.Current.Request.Url.Host.Split(new string[]{"."}, StringSplitOptions.RemoveEmptyEntries);
-							HttpCookie ck = new HttpCookie("adminserveraccount");
+							HttpCookie cookie = new HttpCookie("adminserveraccount");
 							// Sets the cookie on the last two host labels, e.g. "a.b.example.com"
 							// gives ".example.com". The domain is left empty when the host has a
 							// single label or is an IP address.
-							ck.Domain = (System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hosts.Length > 1) ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
-							ck.Path = "/";
-							ck.Expires = DateTime.Now.AddDays(1);
-							ck.HttpOnly = true;
-							System.Web.HttpContext.Current.Response.Cookies.Add(ck);
+							cookie.Domain = (System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hosts.Length > 1) ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
+							cookie.Path = "/";
+							cookie.Expires = DateTime.Now.AddDays(1);
+							cookie.HttpOnly = true;
+							System.Web.HttpContext.Current.Response.Cookies.Add(cookie);
 							System.Web.HttpContext.Current.Response.Write("<script>top.location='" + CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?backurl=" + System.Web.HttpUtility.UrlEncode(CurrentContext.GetApplicationString("cmsadminurl") + "index.html") + "';</script>");
 							System.Web.HttpContext.Current.Response.End();
 						}
@@ -464,12 +464,12 @@ namespace LordaTor.CMS.Web.admin
 					{
 						System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 						string[] hosts = System.Web.HttpContext.Current.Request.Url.Host.Split(new string[]{"."}, StringSplitOptions.RemoveEmptyEntries);
-						HttpCookie ck = new HttpCookie("adminserveraccount");
-						ck.Domain = (System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hosts.Length > 1) ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
-						ck.Path = "/";
-						ck.Expires = DateTime.Now.AddDays(1);
-						ck.HttpOnly = true;
-						System.Web.HttpContext.Current.Response.Cookies.Add(ck);
+						HttpCookie cookie = new HttpCookie("adminserveraccount");
+						cookie.Domain = (System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hosts.Length > 1) ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
+						cookie.Path = "/";
+						cookie.Expires = DateTime.Now.AddDays(1);
+						cookie.HttpOnly = true;
+						System.Web.HttpContext.Current.Response.Cookies.Add(cookie);
 						System.Web.HttpContext.Current.Response.Write("<script>top.location='" + CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?backurl=" + System.Web.HttpUtility.UrlEncode(CurrentContext.GetApplicationString("cmsadminurl") + "index.html") + "';</script>");
 						System.Web.HttpContext.Current.Response.End();
 					}

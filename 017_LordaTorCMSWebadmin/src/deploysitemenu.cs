@@ -415,21 +415,21 @@ if (WebUtility.CurrentContext.GetApplication("adminservernextclienturl") == null
 	// missing.
 	if (WebUtility.CurrentContext.GetApplication("adminserverurl") == null)
 	{
-		string GetParenstUrl = configFile.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
-		if(  GetParenstUrl == "")
+		string serverUrl = configFile.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
+		if(  serverUrl == "")
 		{
-			GetParenstUrl = url + _applicationPath;
+			serverUrl = url + _applicationPath;
 		}
-		else if(GetParenstUrl[0] == '/')
+		else if(serverUrl[0] == '/')
 		{
 			string host = url.Substring(url.IndexOf("://") + 3);
-			GetParenstUrl = url.Substring(0, url.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + GetParenstUrl;
+			serverUrl = url.Substring(0, url.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + serverUrl;
 		}
-		else if(GetParenstUrl.IndexOf(":") < 0)
+		else if(serverUrl.IndexOf(":") < 0)
 		{
-			GetParenstUrl = url + _applicationPath + GetParenstUrl;
+			serverUrl = url + _applicationPath + serverUrl;
 		}
-		HttpContext.Current.Application["adminserverurl"] = GetParenstUrl;
+		HttpContext.Current.Application["adminserverurl"] = serverUrl;
 		HttpContext.Current.Application["adminserverkey"] = configFile.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
 		HttpContext.Current.Application["adminservervector"] = configFile.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
 	}
@@ -439,21 +439,21 @@ if (WebUtility.CurrentContext.GetApplication("userservernextclienturl") == null)
 {
 	if (WebUtility.CurrentContext.GetApplication("userserverurl") == null)
 	{
-		string GetParenstUrl = configFile.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
-		if(  GetParenstUrl == "")
+		string serverUrl = configFile.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
+		if(  serverUrl == "")
 		{
-			GetParenstUrl = url + _applicationPath;
+			serverUrl = url + _applicationPath;
 		}
-		else if(GetParenstUrl[0] == '/')
+		else if(serverUrl[0] == '/')
 		{
 			string host = url.Substring(url.IndexOf("://") + 3);
-			GetParenstUrl = url.Substring(0, url.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + GetParenstUrl;
+			serverUrl = url.Substring(0, url.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + serverUrl;
 		}
-		else if(GetParenstUrl.IndexOf(":") < 0)
+		else if(serverUrl.IndexOf(":") < 0)
 		{
-			GetParenstUrl = url + _applicationPath + GetParenstUrl;
+			serverUrl = url + _applicationPath + serverUrl;
 		}
-		HttpContext.Current.Application["userserverurl"] = GetParenstUrl;
+		HttpContext.Current.Application["userserverurl"] = serverUrl;
 		HttpContext.Current.Application["userserverkey"] = configFile.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
 		HttpContext.Current.Application["userservervector"] = configFile.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
 	}
@@ -517,11 +517,11 @@ if (WebUtility.CurrentContext.GetCookie("adminserveraccount", "data") != null)
 	{
 	// The relogin call waits up to 10000 ms. A reply is "id,fullname"; an empty reply, a failed
 	// call or a bad reply all lead to clearing the cookie and going to login.
-	string reslut = NetUtility.Http.Request(WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, Encoding.UTF8);
-	if (reslut != "")
+	string reloginResult = NetUtility.Http.Request(WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, Encoding.UTF8);
+	if (reloginResult != "")
 	{
-		HttpContext.Current.Session["adminserveraccountid"] = int.Parse(reslut.Split(new char[] {','}, StringSplitOptions.RemoveEmptyEntries)[0]);
-		HttpContext.Current.Session["adminserveraccountfullname"] = reslut.Split(new char[] {','}, StringSplitOptions.RemoveEmptyEntries)[1];
+		HttpContext.Current.Session["adminserveraccountid"] = int.Parse(reloginResult.Split(new char[] {','}, StringSplitOptions.RemoveEmptyEntries)[0]);
+		HttpContext.Current.Session["adminserveraccountfullname"] = reloginResult.Split(new char[] {','}, StringSplitOptions.RemoveEmptyEntries)[1];
 	}
 	else
 	{

@@ -477,14 +477,14 @@ _requestwatermarkmode = String.Join(",", Formwatermarkmode);
 				if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
 				{
 					string data = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-					string data2 = LordaTor.Security.AESEncrypt(data + "," + DateTime.Now, CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+					string reloginData = LordaTor.Security.AESEncrypt(data + "," + DateTime.Now, CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
 					try
 					{
-						string inParams = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?" + "_action=relogin&data=" + data2, 10000, Encoding.UTF8);
-						if (inParams != "")
+						string reloginResult = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?" + "_action=relogin&data=" + reloginData, 10000, Encoding.UTF8);
+						if (reloginResult != "")
 						{
-							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(inParams.Split(new Char[]{','}, StringSplitOptions.RemoveEmptyEntries)[0]);
-							HttpContext.Current.Session["adminserveraccountfullname"] = inParams.Split(new Char[]{','}, StringSplitOptions.RemoveEmptyEntries)[1];
+							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(reloginResult.Split(new Char[]{','}, StringSplitOptions.RemoveEmptyEntries)[0]);
+							HttpContext.Current.Session["adminserveraccountfullname"] = reloginResult.Split(new Char[]{','}, StringSplitOptions.RemoveEmptyEntries)[1];
 						}
 						else
 						{

@@ -1016,12 +1016,12 @@ else
 //客户端非法
 HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 string[] hosts=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
-HttpCookie cmd_cookie=new HttpCookie("adminserveraccount");
-cmd_cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && hosts.Length>1?(("." + hosts[hosts.Length-2])+ ('.' + hosts[hosts.Length-1])):("");
-cmd_cookie.Path="/";
-cmd_cookie.Expires=System.DateTime.Now.AddDays(1);
-cmd_cookie.HttpOnly=true;
-HttpContext.Current.Response.Cookies.Add(cmd_cookie);
+HttpCookie cookie=new HttpCookie("adminserveraccount");
+cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && hosts.Length>1?(("." + hosts[hosts.Length-2])+ ('.' + hosts[hosts.Length-1])):("");
+cookie.Path="/";
+cookie.Expires=System.DateTime.Now.AddDays(1);
+cookie.HttpOnly=true;
+HttpContext.Current.Response.Cookies.Add(cookie);
 HttpContext.Current.Response.Write(("<script>top.location='" + CurrentContext.GetApplicationString("adminserverurl"))+ "login.ashx?backurl=" + HttpUtility.UrlEncode(CurrentContext.GetApplicationString("cmsadminurl") + "index.html") + "';</script>");
 HttpContext.Current.Response.End();
 }
@@ -1031,12 +1031,12 @@ catch
 //客户端非法
 HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 string[] hosts=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
-HttpCookie cmd_cookie=new HttpCookie("adminserveraccount");
-cmd_cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && hosts.Length>1?(("." + hosts[hosts.Length-2])+ ('.' + hosts[hosts.Length-1])):("");
-cmd_cookie.Path="/";
-cmd_cookie.Expires=System.DateTime.Now.AddDays(1);
-cmd_cookie.HttpOnly=true;
-HttpContext.Current.Response.Cookies.Add(cmd_cookie);
+HttpCookie cookie=new HttpCookie("adminserveraccount");
+cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && hosts.Length>1?(("." + hosts[hosts.Length-2])+ ('.' + hosts[hosts.Length-1])):("");
+cookie.Path="/";
+cookie.Expires=System.DateTime.Now.AddDays(1);
+cookie.HttpOnly=true;
+HttpContext.Current.Response.Cookies.Add(cookie);
 HttpContext.Current.Response.Write(("<script>top.location='" + CurrentContext.GetApplicationString("adminserverurl"))+ "login.ashx?backurl=" + HttpUtility.UrlEncode(CurrentContext.GetApplicationString("cmsadminurl") + "index.html") + "';</script>");
 HttpContext.Current.Response.End();
 }

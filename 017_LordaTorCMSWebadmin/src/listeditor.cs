@@ -520,8 +520,8 @@ namespace LordaTor.CMS.Web.admin {
               url = applicationUrl + _applicationPath;
             }
             else if (url[0] == '/') {
-              string temp = applicationUrl.Substring(applicationUrl.IndexOf("://") + 3);
-              url = applicationUrl.Substring(0, applicationUrl.IndexOf("://") + 3) + temp.Substring(0, temp.IndexOf('/')) + url;
+              string hostPart = applicationUrl.Substring(applicationUrl.IndexOf("://") + 3);
+              url = applicationUrl.Substring(0, applicationUrl.IndexOf("://") + 3) + hostPart.Substring(0, hostPart.IndexOf('/')) + url;
             }
             else if (url.IndexOf(":") < 0) {
               url = applicationUrl + _applicationPath + url;
@@ -539,8 +539,8 @@ namespace LordaTor.CMS.Web.admin {
               url = applicationUrl + _applicationPath;
             }
             else if (url[0] == '/') {
-              string temp = applicationUrl.Substring(applicationUrl.IndexOf("://") + 3);
-              url = applicationUrl.Substring(0, applicationUrl.IndexOf("://") + 3) + temp.Substring(0, temp.IndexOf('/')) + url;
+              string hostPart = applicationUrl.Substring(applicationUrl.IndexOf("://") + 3);
+              url = applicationUrl.Substring(0, applicationUrl.IndexOf("://") + 3) + hostPart.Substring(0, hostPart.IndexOf('/')) + url;
             }
             else if (url.IndexOf(":") < 0) {
               url = applicationUrl + _applicationPath + url;

@@ -625,13 +625,13 @@ private void Control2(StringBuilder result)
 if(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == null) {
 if(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount", "data") != null) {
 string data = LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
-string _data_ = LordaTor.Security.AESEncrypt(data + "," + System.DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
-string _response_;
+string reloginData = LordaTor.Security.AESEncrypt(data + "," + System.DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
+string reloginResult;
 try {
-_response_ = LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + _data_, 10000, Encoding.UTF8);
-if(_response_ != "") {
-HttpContext.Current.Session["adminserveraccountid"] = int.Parse(_response_.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries)[0]);
-HttpContext.Current.Session["adminserveraccountfullname"] = _response_.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries)[1];
+reloginResult = LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + reloginData, 10000, Encoding.UTF8);
+if(reloginResult != "") {
+HttpContext.Current.Session["adminserveraccountid"] = int.Parse(reloginResult.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries)[0]);
+HttpContext.Current.Session["adminserveraccountfullname"] = reloginResult.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries)[1];
 } else {
 HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 string hostName = HttpContext.Current.Request.Url.Host;

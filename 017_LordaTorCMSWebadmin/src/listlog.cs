@@ -693,21 +693,21 @@ public class listlog:IDisposable
                 if(WebUtility.CurrentContext.GetCookie("adminserveraccount","data")!=null)
                 {
                     string accountString=LordaTor.Security.AESDecrypt(WebUtility.CurrentContext.GetCookie("adminserveraccount","data"),WebUtility.CurrentContext.GetApplicationString("adminserverkey"),WebUtility.CurrentContext.GetApplicationString("adminservervector"));
-                    string ndata=LordaTor.Security.AESEncrypt(accountString+","+System.DateTime.Now.ToString(),WebUtility.CurrentContext.GetApplicationString("adminserverkey"),WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
+                    string reloginData=LordaTor.Security.AESEncrypt(accountString+","+System.DateTime.Now.ToString(),WebUtility.CurrentContext.GetApplicationString("adminserverkey"),WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
                     try
                     {
-                        string validate=Http.Request(WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+ndata,10000,Encoding.UTF8);
-                        if(validate!="")
+                        string reloginResult=Http.Request(WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+reloginData,10000,Encoding.UTF8);
+                        if(reloginResult!="")
                         {
-                            HttpContext.Current.Session["adminserveraccountid"]=int.Parse(validate.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[0]);
-                            HttpContext.Current.Session["adminserveraccountfullname"]=validate.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[1];
+                            HttpContext.Current.Session["adminserveraccountid"]=int.Parse(reloginResult.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[0]);
+                            HttpContext.Current.Session["adminserveraccountfullname"]=reloginResult.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[1];
                         }
                         else
                         {
                             HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-                            string[] d=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
+                            string[] hostLabels=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
                             HttpCookie cookie=new HttpCookie("adminserveraccount");
-                            cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && d.Length>1?"."+d[d.Length-2]+"."+d[d.Length-1]:"";
+                            cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && hostLabels.Length>1?"."+hostLabels[hostLabels.Length-2]+"."+hostLabels[hostLabels.Length-1]:"";
                             cookie.Path="/";
                             cookie.Expires=System.DateTime.Now.AddDays(1);
                             cookie.HttpOnly=true;
@@ -719,9 +719,9 @@ public class listlog:IDisposable
                     catch
                     {
                         HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-                        string[] d=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
+                        string[] hostLabels=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
                         HttpCookie cookie=new HttpCookie("adminserveraccount");
-                        cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && d.Length>1?"."+d[d.Length-2]+"."+d[d.Length-1]:"";
+                        cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && hostLabels.Length>1?"."+hostLabels[hostLabels.Length-2]+"."+hostLabels[hostLabels.Length-1]:"";
                         cookie.Path="/";
                         cookie.Expires=System.DateTime.Now.AddDays(1);
                         cookie.HttpOnly=true;

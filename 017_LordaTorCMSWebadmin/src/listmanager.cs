@@ -522,18 +522,18 @@ namespace LordaTor.CMS.Web.admin{
 				System.Xml.XmlDocument xmlDocument=LordaTor.IOUtility.ConfigFile.Read(_physicalApplicationPath+"application.config");
 				if(LordaTor.WebUtility.CurrentContext.GetApplication("adminservernextclienturl")==null){
 					if(LordaTor.WebUtility.CurrentContext.GetApplication("adminserverurl")==null){
-						string url2=xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
-						if(url2==""){
-							url2=url+_applicationPath;
+						string serverUrl=xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
+						if(serverUrl==""){
+							serverUrl=url+_applicationPath;
 						}
-						else if(url2[0]=='/'){
+						else if(serverUrl[0]=='/'){
 							string host=url.Substring(url.IndexOf("://")+3);
-							url2=url.Substring(0,url.IndexOf("://")+3)+host.Substring(0,host.IndexOf('/'))+url2;
+							serverUrl=url.Substring(0,url.IndexOf("://")+3)+host.Substring(0,host.IndexOf('/'))+serverUrl;
 						}
-						else if(url2.IndexOf(":")<0){
-							url2=url+_applicationPath+url2;
+						else if(serverUrl.IndexOf(":")<0){
+							serverUrl=url+_applicationPath+serverUrl;
 						}
-						System.Web.HttpContext.Current.Application["adminserverurl"]=url2;
+						System.Web.HttpContext.Current.Application["adminserverurl"]=serverUrl;
 						System.Web.HttpContext.Current.Application["adminserverkey"]=xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
 						System.Web.HttpContext.Current.Application["adminservervector"]=xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
 					}
@@ -541,18 +541,18 @@ namespace LordaTor.CMS.Web.admin{
 				}
 				if(LordaTor.WebUtility.CurrentContext.GetApplication("userservernextclienturl")==null){
 					if(LordaTor.WebUtility.CurrentContext.GetApplication("userserverurl")==null){
-						string url2=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
-						if(url2==""){
-							url2=url+_applicationPath;
+						string serverUrl=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
+						if(serverUrl==""){
+							serverUrl=url+_applicationPath;
 						}
-						else if(url2[0]=='/'){
+						else if(serverUrl[0]=='/'){
 							string host=url.Substring(url.IndexOf("://")+3);
-							url2=url.Substring(0,url.IndexOf("://")+3)+host.Substring(0,host.IndexOf('/'))+url2;
+							serverUrl=url.Substring(0,url.IndexOf("://")+3)+host.Substring(0,host.IndexOf('/'))+serverUrl;
 						}
-						else if(url2.IndexOf(":")<0){
-							url2=url+_applicationPath+url2;
+						else if(serverUrl.IndexOf(":")<0){
+							serverUrl=url+_applicationPath+serverUrl;
 						}
-						System.Web.HttpContext.Current.Application["userserverurl"]=url2;
+						System.Web.HttpContext.Current.Application["userserverurl"]=serverUrl;
 						System.Web.HttpContext.Current.Application["userserverkey"]=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
 						System.Web.HttpContext.Current.Application["userservervector"]=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
 					}

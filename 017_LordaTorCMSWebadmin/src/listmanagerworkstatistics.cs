@@ -659,26 +659,26 @@ namespace LordaTor.CMS.Web.admin
 				if(CurrentContext.GetCookie("adminserveraccount", "data") != null)
 				{
 					string data = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-					string data1 = LordaTor.Security.AESEncrypt(data + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
-					string result1;
+					string reloginData = LordaTor.Security.AESEncrypt(data + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+					string reloginResult;
 					try
 					{
-						result1 = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + data1, 10000, Encoding.UTF8);
-						if(result1 != "")
+						reloginResult = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + reloginData, 10000, Encoding.UTF8);
+						if(reloginResult != "")
 						{
-							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(result1.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries)[0]);
-							HttpContext.Current.Session["adminserveraccountfullname"] = result1.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries)[1];
+							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(reloginResult.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries)[0]);
+							HttpContext.Current.Session["adminserveraccountfullname"] = reloginResult.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries)[1];
 						}
 						else
 						{
 							HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 							string[] subDomains = HttpContext.Current.Request.Url.Host.Split(new char[]{'.'}, StringSplitOptions.RemoveEmptyEntries);
-							HttpCookie adminServerAccountCookieObject1 = new HttpCookie("adminserveraccount");
-							adminServerAccountCookieObject1.Domain = (((HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) && (subDomains.Length > 1))? "." + subDomains[subDomains.Length - 2] + "." + subDomains[subDomains.Length - 1] : "");
-							adminServerAccountCookieObject1.Path = "/";
-							adminServerAccountCookieObject1.Expires = System.DateTime.Now.AddDays(1);
-							adminServerAccountCookieObject1.HttpOnly = true;
-							HttpContext.Current.Response.Cookies.Add(adminServerAccountCookieObject1);
+							HttpCookie adminServerAccountCookie = new HttpCookie("adminserveraccount");
+							adminServerAccountCookie.Domain = (((HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) && (subDomains.Length > 1))? "." + subDomains[subDomains.Length - 2] + "." + subDomains[subDomains.Length - 1] : "");
+							adminServerAccountCookie.Path = "/";
+							adminServerAccountCookie.Expires = System.DateTime.Now.AddDays(1);
+							adminServerAccountCookie.HttpOnly = true;
+							HttpContext.Current.Response.Cookies.Add(adminServerAccountCookie);
 							HttpContext.Current.Response.Write("<script>top.location='" + CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?backurl=" + HttpUtility.UrlEncode(CurrentContext.GetApplicationString("cmsadminurl") + "index.html") + "';</script>");
 							HttpContext.Current.Response.End();
 						}
@@ -686,13 +686,13 @@ namespace LordaTor.CMS.Web.admin
 					catch
 					{
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-						string[] subDomains1 = HttpContext.Current.Request.Url.Host.Split(new char[]{'.'}, StringSplitOptions.RemoveEmptyEntries);
-						HttpCookie adminServerAccountCookieObject2 = new HttpCookie("adminserveraccount");
-						adminServerAccountCookieObject2.Domain = (((HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) && (subDomains1.Length > 1))? "." + subDomains1[subDomains1.Length - 2] + "." + subDomains1[subDomains1.Length - 1] : "");
-						adminServerAccountCookieObject2.Path = "/";
-						adminServerAccountCookieObject2.Expires = System.DateTime.Now.AddDays(1);
-						adminServerAccountCookieObject2.HttpOnly = true;
-						HttpContext.Current.Response.Cookies.Add(adminServerAccountCookieObject2);
+						string[] subDomains = HttpContext.Current.Request.Url.Host.Split(new char[]{'.'}, StringSplitOptions.RemoveEmptyEntries);
+						HttpCookie adminServerAccountCookie = new HttpCookie("adminserveraccount");
+						adminServerAccountCookie.Domain = (((HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) && (subDomains.Length > 1))? "." + subDomains[subDomains.Length - 2] + "." + subDomains[subDomains.Length - 1] : "");
+						adminServerAccountCookie.Path = "/";
+						adminServerAccountCookie.Expires = System.DateTime.Now.AddDays(1);
+						adminServerAccountCookie.HttpOnly = true;
+						HttpContext.Current.Response.Cookies.Add(adminServerAccountCookie);
 						HttpContext.Current.Response.Write("<script>top.location='" + CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?backurl=" + HttpUtility.UrlEncode(CurrentContext.GetApplicationString("cmsadminurl") + "index.html") + "';</script>");
 						HttpContext.Current.Response.End();
 					}

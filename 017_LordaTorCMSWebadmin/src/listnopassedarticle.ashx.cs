@@ -308,8 +308,8 @@ namespace LordaTor.CMS.Web.admin
                         {
                             // A serverurl starting with '/' is a host-relative path: it keeps only
                             // the scheme and host of the current URL and appends the path.
-                            string schema = currentUrl.Substring(currentUrl.IndexOf("://") + 3);
-                            url = currentUrl.Substring(0, currentUrl.IndexOf("://") + 3) + schema.Substring(0, schema.IndexOf('/')) + url;
+                            string hostPart = currentUrl.Substring(currentUrl.IndexOf("://") + 3);
+                            url = currentUrl.Substring(0, currentUrl.IndexOf("://") + 3) + hostPart.Substring(0, hostPart.IndexOf('/')) + url;
                         }
                         else if (url.IndexOf(":") < 0)
                         {
@@ -338,8 +338,8 @@ namespace LordaTor.CMS.Web.admin
                         }
                         else if (url[0] == '/')
                         {
-                            string schema = currentUrl.Substring(currentUrl.IndexOf("://") + 3);
-                            url = currentUrl.Substring(0, currentUrl.IndexOf("://") + 3) + schema.Substring(0, schema.IndexOf('/')) + url;
+                            string hostPart = currentUrl.Substring(currentUrl.IndexOf("://") + 3);
+                            url = currentUrl.Substring(0, currentUrl.IndexOf("://") + 3) + hostPart.Substring(0, hostPart.IndexOf('/')) + url;
                         }
                         else if (url.IndexOf(":") < 0)
                         {

@@ -442,13 +442,13 @@ namespace LordaTor.CMS.Web.admin{
 			// fails partway, the next request tries again. Each server block is also skipped on
 			// its own once its nextclienturl is cached.
 			if(CurrentContext.GetApplication("cmsadminurl")==null){
-				string requestrl=HttpContext.Current.Request.Url.AbsoluteUri;
-				if(requestrl.IndexOf('?')>-1){
-					requestrl=requestrl.Substring(0,requestrl.IndexOf('?'));
+				string requestUrl=HttpContext.Current.Request.Url.AbsoluteUri;
+				if(requestUrl.IndexOf('?')>-1){
+					requestUrl=requestUrl.Substring(0,requestUrl.IndexOf('?'));
 				}
 				// Cuts the request URL after its last "/", so a request for
 				// .../cms/admin/list.ashx?x=1 keeps .../cms/admin/.
-				requestrl=requestrl.Substring(0,requestrl.LastIndexOf('/')+1);
+				requestUrl=requestUrl.Substring(0,requestUrl.LastIndexOf('/')+1);
 				XmlDocument xmldocument=ConfigFile.Read(_physicalApplicationPath+"application.config");
 				if(CurrentContext.GetApplication("adminservernextclienturl")==null){
 					if(CurrentContext.GetApplication("adminserverurl")==null){
@@ -459,12 +459,12 @@ namespace LordaTor.CMS.Web.admin{
 						// used as written. A missing adminserver element or attribute throws here.
 						string adminserverurl=xmldocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
 						if(adminserverurl==""){
-							adminserverurl=requestrl+_applicationPath;
+							adminserverurl=requestUrl+_applicationPath;
 						}else if(adminserverurl[0]=='/'){
-							string requesthost=requestrl.Substring(requestrl.IndexOf("://")+3);
-							adminserverurl=requestrl.Substring(0,requestrl.IndexOf("://")+3)+requesthost.Substring(0,requesthost.IndexOf('/'))+adminserverurl;
+							string requesthost=requestUrl.Substring(requestUrl.IndexOf("://")+3);
+							adminserverurl=requestUrl.Substring(0,requestUrl.IndexOf("://")+3)+requesthost.Substring(0,requesthost.IndexOf('/'))+adminserverurl;
 						}else if(adminserverurl.IndexOf(":")<0){
-							adminserverurl=requestrl+_applicationPath+adminserverurl;
+							adminserverurl=requestUrl+_applicationPath+adminserverurl;
 						}
 						HttpContext.Current.Application["adminserverurl"]=adminserverurl;
 						HttpContext.Current.Application["adminserverkey"]=xmldocument.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
@@ -476,12 +476,12 @@ namespace LordaTor.CMS.Web.admin{
 					if(CurrentContext.GetApplication("userserverurl")==null){
 						string userserverurl=xmldocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
 						if(userserverurl==""){
-							userserverurl=requestrl+_applicationPath;
+							userserverurl=requestUrl+_applicationPath;
 						}else if(userserverurl[0]=='/'){
-							string requesthost=requestrl.Substring(requestrl.IndexOf("://")+3);
-							userserverurl=requestrl.Substring(0,requestrl.IndexOf("://")+3)+requesthost.Substring(0,requesthost.IndexOf('/'))+userserverurl;
+							string requesthost=requestUrl.Substring(requestUrl.IndexOf("://")+3);
+							userserverurl=requestUrl.Substring(0,requestUrl.IndexOf("://")+3)+requesthost.Substring(0,requesthost.IndexOf('/'))+userserverurl;
 						}else if(userserverurl.IndexOf(":")<0){
-							userserverurl=requestrl+_applicationPath+userserverurl;
+							userserverurl=requestUrl+_applicationPath+userserverurl;
 						}
 						HttpContext.Current.Application["userserverurl"]=userserverurl;
 						HttpContext.Current.Application["userserverkey"]=xmldocument.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
@@ -490,9 +490,9 @@ namespace LordaTor.CMS.Web.admin{
 					HttpContext.Current.Application["userservernextclienturl"]=xmldocument.GetElementsByTagName("userserver").Item(0).Attributes["nextclienturl"].Value;
 				}
 				if(CurrentContext.GetApplication("cmsurl")==null){
-					HttpContext.Current.Application["cmsurl"]=requestrl+_applicationPath;
+					HttpContext.Current.Application["cmsurl"]=requestUrl+_applicationPath;
 				}
-				HttpContext.Current.Application["cmsadminurl"]=requestrl;
+				HttpContext.Current.Application["cmsadminurl"]=requestUrl;
 			}
 			result.Append("\r\n");
 

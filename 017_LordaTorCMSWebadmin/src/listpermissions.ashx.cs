@@ -822,12 +822,12 @@ namespace LordaTor.CMS.Web.admin
 			{
 				if(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data")!=null)
 				{
-					string s1,s2;
+					string s1,reloginData;
 					s1=LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
-					s2=LordaTor.Security.AESEncrypt(s1+","+DateTime.Now.ToString(),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
+					reloginData=LordaTor.Security.AESEncrypt(s1+","+DateTime.Now.ToString(),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
 					try
 					{
-						s1=LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+s2,10000,System.Text.Encoding.UTF8);
+						s1=LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+reloginData,10000,System.Text.Encoding.UTF8);
 						if(s1!="")
 						{
 							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(s1.Split(new char [1]{','},StringSplitOptions.RemoveEmptyEntries)[0]);
@@ -836,9 +836,9 @@ namespace LordaTor.CMS.Web.admin
 						else
 						{
 							HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-							string []a=HttpContext.Current.Request.Url.Host.Split(new char [1]{'.'},StringSplitOptions.RemoveEmptyEntries);
+							string []hostLabels=HttpContext.Current.Request.Url.Host.Split(new char [1]{'.'},StringSplitOptions.RemoveEmptyEntries);
 							HttpCookie cookie=new HttpCookie("adminserveraccount");
-							cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&a.Length>1?"."+a[a.Length-2]+"."+a[a.Length-1]:"";
+							cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&hostLabels.Length>1?"."+hostLabels[hostLabels.Length-2]+"."+hostLabels[hostLabels.Length-1]:"";
 							cookie.Path="/";
 							cookie.Expires=DateTime.Now.AddDays(1);
 							cookie.HttpOnly=true;
@@ -850,9 +850,9 @@ namespace LordaTor.CMS.Web.admin
 					catch
 					{
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-						string []a=HttpContext.Current.Request.Url.Host.Split(new char [1]{'.'},StringSplitOptions.RemoveEmptyEntries);
+						string []hostLabels=HttpContext.Current.Request.Url.Host.Split(new char [1]{'.'},StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie cookie=new HttpCookie("adminserveraccount");
-						cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&a.Length>1?"."+a[a.Length-2]+"."+a[a.Length-1]:"";
+						cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&hostLabels.Length>1?"."+hostLabels[hostLabels.Length-2]+"."+hostLabels[hostLabels.Length-1]:"";
 						cookie.Path="/";
 						cookie.Expires=DateTime.Now.AddDays(1);
 						cookie.HttpOnly=true;

@@ -1025,13 +1025,13 @@ result.Append(@"
                 catch 
                 {
                     System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-                    String[] hostSplitArray1 = System.Web.HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
-                    System.Web.HttpCookie cookie1 = new System.Web.HttpCookie("adminserveraccount");
-                    cookie1.Domain = System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hostSplitArray1.Length > 1 ? "." + hostSplitArray1[hostSplitArray1.Length - 2] + "." + hostSplitArray1[hostSplitArray1.Length - 1] : "";
-                    cookie1.Path = "/";
-                    cookie1.Expires = System.DateTime.Now.AddDays(1);
-                    cookie1.HttpOnly = true;
-                    System.Web.HttpContext.Current.Response.Cookies.Add(cookie1);
+                    String[] hostSplitArray = System.Web.HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
+                    System.Web.HttpCookie cookie = new System.Web.HttpCookie("adminserveraccount");
+                    cookie.Domain = System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hostSplitArray.Length > 1 ? "." + hostSplitArray[hostSplitArray.Length - 2] + "." + hostSplitArray[hostSplitArray.Length - 1] : "";
+                    cookie.Path = "/";
+                    cookie.Expires = System.DateTime.Now.AddDays(1);
+                    cookie.HttpOnly = true;
+                    System.Web.HttpContext.Current.Response.Cookies.Add(cookie);
                     System.Web.HttpContext.Current.Response.Write("<script>top.location='" + LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?backurl=" + System.Web.HttpUtility.UrlEncode(LordaTor.WebUtility.CurrentContext.GetApplicationString("cmsadminurl") + "index.html") + "';</script>");
                     System.Web.HttpContext.Current.Response.End();
                 }

@@ -335,16 +335,16 @@ namespace LordaTor.CMS.Web.admin
                     // The cookie data is re-encrypted with the current time appended before it is
                     // sent to the admin server.
                     string parameter = LordaTor.Security.AESEncrypt(data + "," + System.DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
-                    string result_ = "";
+                    string reloginResult = "";
                     try
                     {
-                        result_ = LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + parameter, 10000, System.Text.Encoding.UTF8);
+                        reloginResult = LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + parameter, 10000, System.Text.Encoding.UTF8);
                         // A non-empty reply is read as "accountid,fullname". If the first field is
                         // not an integer, the catch below handles it like a failed login.
-                        if (result_ != "")
+                        if (reloginResult != "")
                         {
-                            System.Web.HttpContext.Current.Session["adminserveraccountid"] = int.Parse(result_.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries)[0]);
-                            System.Web.HttpContext.Current.Session["adminserveraccountfullname"] = result_.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries)[1];
+                            System.Web.HttpContext.Current.Session["adminserveraccountid"] = int.Parse(reloginResult.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries)[0]);
+                            System.Web.HttpContext.Current.Session["adminserveraccountfullname"] = reloginResult.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries)[1];
                         }
                         else
                         {

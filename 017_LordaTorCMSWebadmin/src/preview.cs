@@ -460,18 +460,18 @@ else
 			{
 			// The adminserver element and its serverurl, key, vector and nextclienturl attributes
 			// must exist. Item(0) is null when the element is absent, and this line then throws.
-			string _cs_uc_url=doc.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
-			if(_cs_uc_url == "") {
-			_cs_uc_url = url + _applicationPath;
+			string serverUrl=doc.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
+			if(serverUrl == "") {
+			serverUrl = url + _applicationPath;
 			}
-			else if(_cs_uc_url[0] == '/') {
+			else if(serverUrl[0] == '/') {
 			string host = url.Substring(url.IndexOf("://") + 3);
-			_cs_uc_url = url.Substring(0, url.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + _cs_uc_url;	// 将 /test/ 相对域名转换成绝对域名。
+			serverUrl = url.Substring(0, url.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + serverUrl;	// 将 /test/ 相对域名转换成绝对域名。
 			}
-			else if(_cs_uc_url.IndexOf(":") < 0) {
-			_cs_uc_url = url + _applicationPath + _cs_uc_url;	// 将不带域名的相对应用程序的路径转换成绝对路径。
+			else if(serverUrl.IndexOf(":") < 0) {
+			serverUrl = url + _applicationPath + serverUrl;	// 将不带域名的相对应用程序的路径转换成绝对路径。
 			}
-			HttpContext.Current.Application["adminserverurl"]=_cs_uc_url;
+			HttpContext.Current.Application["adminserverurl"]=serverUrl;
 			HttpContext.Current.Application["adminserverkey"]=doc.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
 			HttpContext.Current.Application["adminservervector"]=doc.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
 			}HttpContext.Current.Application["adminservernextclienturl"]=doc.GetElementsByTagName("adminserver").Item(0).Attributes["nextclienturl"].Value;
@@ -480,18 +480,18 @@ else
 			{
 			if(WebUtility.CurrentContext.GetApplication("userserverurl") == null)
 			{
-			string _cs_uc_url=doc.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
-			if(_cs_uc_url == "") {
-			_cs_uc_url = url + _applicationPath;
+			string serverUrl=doc.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
+			if(serverUrl == "") {
+			serverUrl = url + _applicationPath;
 			}
-			else if(_cs_uc_url[0] == '/') {
+			else if(serverUrl[0] == '/') {
 			string host = url.Substring(url.IndexOf("://") + 3);
-			_cs_uc_url = url.Substring(0, url.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + _cs_uc_url;	// 将 /test/ 相对域名转换成绝对域名。
+			serverUrl = url.Substring(0, url.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + serverUrl;	// 将 /test/ 相对域名转换成绝对域名。
 			}
-			else if(_cs_uc_url.IndexOf(":") < 0) {
-			_cs_uc_url = url + _applicationPath + _cs_uc_url;	// 将不带域名的相对应用程序的路径转换成绝对路径。
+			else if(serverUrl.IndexOf(":") < 0) {
+			serverUrl = url + _applicationPath + serverUrl;	// 将不带域名的相对应用程序的路径转换成绝对路径。
 			}
-			HttpContext.Current.Application["userserverurl"]=_cs_uc_url;
+			HttpContext.Current.Application["userserverurl"]=serverUrl;
 			HttpContext.Current.Application["userserverkey"]=doc.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
 			HttpContext.Current.Application["userservervector"]=doc.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
 			}HttpContext.Current.Application["userservernextclienturl"]=doc.GetElementsByTagName("userserver").Item(0).Attributes["nextclienturl"].Value;
@@ -545,10 +545,10 @@ else
 			string adminserveraccountdata=Security.AESDecrypt(WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"),WebUtility.CurrentContext.GetApplicationString("adminserverkey"),WebUtility.CurrentContext.GetApplicationString("adminservervector"));
 			// The decrypted cookie data is re-encrypted with the current local time appended and
 			// sent to the admin server, with a 10-second timeout.
-			string ukdata=Security.AESEncrypt(adminserveraccountdata+","+DateTime.Now,WebUtility.CurrentContext.GetApplicationString("adminserverkey"),WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
+			string reloginData=Security.AESEncrypt(adminserveraccountdata+","+DateTime.Now,WebUtility.CurrentContext.GetApplicationString("adminserverkey"),WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
 			string response;
 			try {
-			response=LordaTor.NetUtility.Http.Request(WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+ukdata, 10 * 1000, Encoding.UTF8);
+			response=LordaTor.NetUtility.Http.Request(WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+reloginData, 10 * 1000, Encoding.UTF8);
 			if(response!="")
 			{
 			// The reply must be "id,fullname". A missing second field or a non-numeric id throws,
@@ -561,24 +561,24 @@ else
 			// The outgoing cookie is replaced by an empty one with the same name. Its domain is
 			// the last two host labels, so "cms.site.org" gives ".site.org". The domain is left
 			// empty when the host is an IP address or has a single label.
-			HttpContext.Current.Response.Cookies.Remove("adminserveraccount");string[] cs_tmp_domain=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
-            HttpCookie cs_tmp_cookie = new HttpCookie("adminserveraccount");
-			cs_tmp_cookie.Domain = HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && cs_tmp_domain.Length>1?"."+cs_tmp_domain[cs_tmp_domain.Length-2]+"."+cs_tmp_domain[cs_tmp_domain.Length-1]:"";
-            cs_tmp_cookie.Path = "/";
-            cs_tmp_cookie.Expires = DateTime.Now.AddDays(1d);
-            cs_tmp_cookie.HttpOnly = true;
-            HttpContext.Current.Response.Cookies.Add(cs_tmp_cookie);
+			HttpContext.Current.Response.Cookies.Remove("adminserveraccount");string[] hostLabels=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
+            HttpCookie cookie = new HttpCookie("adminserveraccount");
+			cookie.Domain = HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && hostLabels.Length>1?"."+hostLabels[hostLabels.Length-2]+"."+hostLabels[hostLabels.Length-1]:"";
+            cookie.Path = "/";
+            cookie.Expires = DateTime.Now.AddDays(1d);
+            cookie.HttpOnly = true;
+            HttpContext.Current.Response.Cookies.Add(cookie);
 			HttpContext.Current.Response.Write("<script>top.location='"+WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?backurl="+HttpUtility.UrlEncode(WebUtility.CurrentContext.GetApplicationString("cmsadminurl")+"index.html")+"';</script>");//未登录或本地时间与管理中心不一致，请登录。
 			HttpContext.Current.Response.End();
 			}
 			} catch {
-			HttpContext.Current.Response.Cookies.Remove("adminserveraccount");string[] cs_tmp_domain=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
-            HttpCookie cs_tmp_cookie = new HttpCookie("adminserveraccount");
-			cs_tmp_cookie.Domain = HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && cs_tmp_domain.Length>1?"."+cs_tmp_domain[cs_tmp_domain.Length-2]+"."+cs_tmp_domain[cs_tmp_domain.Length-1]:"";
-            cs_tmp_cookie.Path = "/";
-            cs_tmp_cookie.Expires = DateTime.Now.AddDays(1d);
-            cs_tmp_cookie.HttpOnly = true;
-            HttpContext.Current.Response.Cookies.Add(cs_tmp_cookie);
+			HttpContext.Current.Response.Cookies.Remove("adminserveraccount");string[] hostLabels=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
+            HttpCookie cookie = new HttpCookie("adminserveraccount");
+			cookie.Domain = HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && hostLabels.Length>1?"."+hostLabels[hostLabels.Length-2]+"."+hostLabels[hostLabels.Length-1]:"";
+            cookie.Path = "/";
+            cookie.Expires = DateTime.Now.AddDays(1d);
+            cookie.HttpOnly = true;
+            HttpContext.Current.Response.Cookies.Add(cookie);
 			HttpContext.Current.Response.Write("<script>top.location='"+WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?backurl="+HttpUtility.UrlEncode(WebUtility.CurrentContext.GetApplicationString("cmsadminurl")+"index.html")+"';</script>");//未登录或本地时间与管理中心不一致，请登录。
 			HttpContext.Current.Response.End();
 			}

@@ -186,20 +186,20 @@ namespace LordaTor.CMS.Web.admin
         {
             // _directoryPath is joined as is, so it must end with its own separator.
             string result = _directoryPath + "publish.ashx?";
-            bool flag = true;
+            bool isFirst = true;
 
 
             if (key != "sign" && QueryStringsign != null)
             {
-                flag = false;
+                isFirst = false;
                 result = result + "sign=" + HttpUtility.UrlEncode(QueryStringsign);
             }
 
             if (key != "channelid" && QueryStringchannelid != null)
             {
-                if (flag)
+                if (isFirst)
                 {
-                    flag = false;
+                    isFirst = false;
                     result = result + "channelid=" + QueryStringchannelid;
                 }
                 else
@@ -210,9 +210,9 @@ namespace LordaTor.CMS.Web.admin
 
             if (key != "siteid" && QueryStringsiteid != null)
             {
-                if (flag)
+                if (isFirst)
                 {
-                    flag = false;
+                    isFirst = false;
                     result = result + "siteid=" + QueryStringsiteid;
                 }
                 else
@@ -223,9 +223,9 @@ namespace LordaTor.CMS.Web.admin
 
             if (key != "publishtype" && QueryStringpublishtype != null)
             {
-                if (flag)
+                if (isFirst)
                 {
-                    flag = false;
+                    isFirst = false;
                     result = result + "publishtype=" + QueryStringpublishtype;
                 }
                 else
@@ -236,9 +236,9 @@ namespace LordaTor.CMS.Web.admin
 
             if (key != "ispublishchildsite" && QueryStringispublishchildsite != null)
             {
-                if (flag)
+                if (isFirst)
                 {
-                    flag = false;
+                    isFirst = false;
                     result = result + "ispublishchildsite=" + QueryStringispublishchildsite;
                 }
                 else
@@ -249,9 +249,9 @@ namespace LordaTor.CMS.Web.admin
 
             if (key != "ispublishindex" && QueryStringispublishindex != null)
             {
-                if (flag)
+                if (isFirst)
                 {
-                    flag = false;
+                    isFirst = false;
                     result = result + "ispublishindex=" + QueryStringispublishindex;
                 }
                 else
@@ -262,9 +262,9 @@ namespace LordaTor.CMS.Web.admin
 
             if (key != "ispublishchannel" && QueryStringispublishchannel != null)
             {
-                if (flag)
+                if (isFirst)
                 {
-                    flag = false;
+                    isFirst = false;
                     result = result + "ispublishchannel=" + QueryStringispublishchannel;
                 }
                 else
@@ -275,9 +275,9 @@ namespace LordaTor.CMS.Web.admin
 
             if (key != "ispublishcontent" && QueryStringispublishcontent != null)
             {
-                if (flag)
+                if (isFirst)
                 {
-                    flag = false;
+                    isFirst = false;
                     result = result + "ispublishcontent=" + QueryStringispublishcontent;
                 }
                 else
@@ -288,9 +288,9 @@ namespace LordaTor.CMS.Web.admin
 
             if (key != "ispublishchildchannel" && QueryStringispublishchildchannel != null)
             {
-                if (flag)
+                if (isFirst)
                 {
-                    flag = false;
+                    isFirst = false;
                     result = result + "ispublishchildchannel=" + QueryStringispublishchildchannel;
                 }
                 else
@@ -299,7 +299,7 @@ namespace LordaTor.CMS.Web.admin
                 }
             }
 
-            if (!flag) result = result + "&";
+            if (!isFirst) result = result + "&";
             return result;
         }
         /// <summary>
@@ -449,13 +449,13 @@ namespace LordaTor.CMS.Web.admin
                 // "?siteid=3&channelid=7". Unlike GetBaseUrl it has no trailing "&", and only sign
                 // is URL-encoded.
                 result = "?";
-                bool flag = true;
+                bool isFirst = true;
 
                 if (key == "sign")
                 {
                     if (value != null)
                     {
-                        flag = false;
+                        isFirst = false;
                         result = result + "sign=" + HttpUtility.UrlEncode(value);
                     }
                 }
@@ -463,7 +463,7 @@ namespace LordaTor.CMS.Web.admin
                 {
                     if (QueryStringsign != null)
                     {
-                        flag = false;
+                        isFirst = false;
                         result = result + "sign=" + HttpUtility.UrlEncode(QueryStringsign);
                     }
                 }
@@ -473,9 +473,9 @@ namespace LordaTor.CMS.Web.admin
                 {
                     if (value != null)
                     {
-                        if (flag)
+                        if (isFirst)
                         {
-                            flag = false;
+                            isFirst = false;
                             result = result + "channelid=" + value;
                         }
                         else
@@ -488,9 +488,9 @@ namespace LordaTor.CMS.Web.admin
                 {
                     if (QueryStringchannelid != null)
                     {
-                        if (flag)
+                        if (isFirst)
                         {
-                            flag = false;
+                            isFirst = false;
                             result = result + "channelid=" + QueryStringchannelid;
                         }
                         else
@@ -504,9 +504,9 @@ namespace LordaTor.CMS.Web.admin
                 {
                     if (value != null)
                     {
-                        if (flag)
+                        if (isFirst)
                         {
-                            flag = false;
+                            isFirst = false;
                             result = result + "siteid=" + value;
                         }
                         else
@@ -519,9 +519,9 @@ namespace LordaTor.CMS.Web.admin
                 {
                     if (QueryStringsiteid != null)
                     {
-                        if (flag)
+                        if (isFirst)
                         {
-                            flag = false;
+                            isFirst = false;
                             result = result + "siteid=" + QueryStringsiteid;
                         }
                         else
@@ -535,9 +535,9 @@ namespace LordaTor.CMS.Web.admin
                 {
                     if (value != null)
                     {
-                        if (flag)
+                        if (isFirst)
                         {
-                            flag = false;
+                            isFirst = false;
                             result = result + "publishtype=" + value;
                         }
                         else
@@ -550,9 +550,9 @@ namespace LordaTor.CMS.Web.admin
                 {
                     if (QueryStringpublishtype != null)
                     {
-                        if (flag)
+                        if (isFirst)
                         {
-                            flag = false;
+                            isFirst = false;
                             result = result + "publishtype=" + QueryStringpublishtype;
                         }
                         else
@@ -566,9 +566,9 @@ namespace LordaTor.CMS.Web.admin
                 {
                     if (value != null)
                     {
-                        if (flag)
+                        if (isFirst)
                         {
-                            flag = false;
+                            isFirst = false;
                             result = result + "ispublishchildsite=" + value;
                         }
                         else
@@ -581,9 +581,9 @@ namespace LordaTor.CMS.Web.admin
                 {
                     if (QueryStringispublishchildsite != null)
                     {
-                        if (flag)
+                        if (isFirst)
                         {
-                            flag = false;
+                            isFirst = false;
                             result = result + "ispublishchildsite=" + QueryStringispublishchildsite;
                         }
                         else
@@ -597,9 +597,9 @@ namespace LordaTor.CMS.Web.admin
                 {
                     if (value != null)
                     {
-                        if (flag)
+                        if (isFirst)
                         {
-                            flag = false;
+                            isFirst = false;
                             result = result + "ispublishindex=" + value;
                         }
                         else
@@ -612,9 +612,9 @@ namespace LordaTor.CMS.Web.admin
                 {
                     if (QueryStringispublishindex != null)
                     {
-                        if (flag)
+                        if (isFirst)
                         {
-                            flag = false;
+                            isFirst = false;
                             result = result + "ispublishindex=" + QueryStringispublishindex;
                         }
                         else
@@ -628,9 +628,9 @@ namespace LordaTor.CMS.Web.admin
                 {
                     if (value != null)
                     {
-                        if (flag)
+                        if (isFirst)
                         {
-                            flag = false;
+                            isFirst = false;
                             result = result + "ispublishchannel=" + value;
                         }
                         else
@@ -643,9 +643,9 @@ namespace LordaTor.CMS.Web.admin
                 {
                     if (QueryStringispublishchannel != null)
                     {
-                        if (flag)
+                        if (isFirst)
                         {
-                            flag = false;
+                            isFirst = false;
                             result = result + "ispublishchannel=" + QueryStringispublishchannel;
                         }
                         else
@@ -659,9 +659,9 @@ namespace LordaTor.CMS.Web.admin
                 {
                     if (value != null)
                     {
-                        if (flag)
+                        if (isFirst)
                         {
-                            flag = false;
+                            isFirst = false;
                             result = result + "ispublishcontent=" + value;
                         }
                         else
@@ -674,9 +674,9 @@ namespace LordaTor.CMS.Web.admin
                 {
                     if (QueryStringispublishcontent != null)
                     {
-                        if (flag)
+                        if (isFirst)
                         {
-                            flag = false;
+                            isFirst = false;
                             result = result + "ispublishcontent=" + QueryStringispublishcontent;
                         }
                         else
@@ -690,9 +690,9 @@ namespace LordaTor.CMS.Web.admin
                 {
                     if (value != null)
                     {
-                        if (flag)
+                        if (isFirst)
                         {
-                            flag = false;
+                            isFirst = false;
                             result = result + "ispublishchildchannel=" + value;
                         }
                         else
@@ -705,9 +705,9 @@ namespace LordaTor.CMS.Web.admin
                 {
                     if (QueryStringispublishchildchannel != null)
                     {
-                        if (flag)
+                        if (isFirst)
                         {
-                            flag = false;
+                            isFirst = false;
                             result = result + "ispublishchildchannel=" + QueryStringispublishchildchannel;
                         }
                         else
@@ -733,10 +733,10 @@ namespace LordaTor.CMS.Web.admin
             {
                 // The cookie decrypts to the user name. The application-level key and vector must
                 // match those used when the cookie was written.
-                string userName = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+                string accountData = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
                 // Re-encrypts the user name with the current local time, formatted in the server's
                 // culture, for the relogin call.
-                string newdata = Security.AESEncrypt(userName + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+                string newdata = Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
 
                 string responseResult;
                 try

@@ -436,15 +436,15 @@ if(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")==null){
 
 		string adminserveraccountstring=LordaTor.Security.AESDecrypt( LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector") );
 		string data=LordaTor.Security.AESEncrypt( adminserveraccountstring + "," + System.DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"), true );
-		string adminserveraccount;
+		string reloginResult;
 		string[] domain;
 		try{
-			adminserveraccount=LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, System.Text.Encoding.UTF8);
+			reloginResult=LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, System.Text.Encoding.UTF8);
 			
 			// 帐户资质正确，已经登录
-			if(adminserveraccount!=""){
-				HttpContext.Current.Session["adminserveraccountid"]=int.Parse(adminserveraccount.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries)[0]);
-				HttpContext.Current.Session["adminserveraccountfullname"]=adminserveraccount.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries)[1];
+			if(reloginResult!=""){
+				HttpContext.Current.Session["adminserveraccountid"]=int.Parse(reloginResult.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries)[0]);
+				HttpContext.Current.Session["adminserveraccountfullname"]=reloginResult.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries)[1];
 			// 帐户资质不正确，帐户未登录
 			}else{
 				HttpContext.Current.Response.Cookies.Remove("adminserveraccount");

@@ -263,12 +263,12 @@ if(currentPath.IndexOf('?')>-1)
 currentPath=currentPath.Substring(0,currentPath.IndexOf('?'));
 }
 currentPath=currentPath.Substring(0,currentPath.LastIndexOf('/')+1);
-XmlDocument xmlDocument1=IOUtility.ConfigFile.Read(_physicalApplicationPath+"application.config");
+XmlDocument xmlDocument=IOUtility.ConfigFile.Read(_physicalApplicationPath+"application.config");
 if(CurrentContext.GetApplication("adminservernextclienturl")==null)
 {
 if(CurrentContext.GetApplication("adminserverurl")==null)
 {
-string serverurl=xmlDocument1.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
+string serverurl=xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
 if(serverurl=="")
 {
 serverurl=currentPath+_applicationPath;
@@ -283,16 +283,16 @@ else if(serverurl.IndexOf(":")<0)
 serverurl=currentPath+_applicationPath+serverurl;
 }
 HttpContext.Current.Application["adminserverurl"]=serverurl;
-HttpContext.Current.Application["adminserverkey"]=xmlDocument1.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
-HttpContext.Current.Application["adminservervector"]=xmlDocument1.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
+HttpContext.Current.Application["adminserverkey"]=xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
+HttpContext.Current.Application["adminservervector"]=xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
 }
-HttpContext.Current.Application["adminservernextclienturl"]=xmlDocument1.GetElementsByTagName("adminserver").Item(0).Attributes["nextclienturl"].Value;
+HttpContext.Current.Application["adminservernextclienturl"]=xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["nextclienturl"].Value;
 }
 if(CurrentContext.GetApplication("userservernextclienturl")==null)
 {
 if(CurrentContext.GetApplication("userserverurl")==null)
 {
-string serverurl=xmlDocument1.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
+string serverurl=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
 if(serverurl=="")
 {
 serverurl=currentPath+_applicationPath;
@@ -307,10 +307,10 @@ else if(serverurl.IndexOf(":")<0)
 serverurl=currentPath+_applicationPath+serverurl;
 }
 HttpContext.Current.Application["userserverurl"]=serverurl;
-HttpContext.Current.Application["userserverkey"]=xmlDocument1.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
-HttpContext.Current.Application["userservervector"]=xmlDocument1.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
+HttpContext.Current.Application["userserverkey"]=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
+HttpContext.Current.Application["userservervector"]=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
 }
-HttpContext.Current.Application["userservernextclienturl"]=xmlDocument1.GetElementsByTagName("userserver").Item(0).Attributes["nextclienturl"].Value;
+HttpContext.Current.Application["userservernextclienturl"]=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["nextclienturl"].Value;
 }
 if(CurrentContext.GetApplication("cmsurl")==null)
 {

@@ -625,12 +625,12 @@ namespace LordaTor.CMS.Web.admin
                 if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
                 {
                     string data = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-                    string data1 = LordaTor.Security.AESEncrypt(data + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+                    string reloginData = LordaTor.Security.AESEncrypt(data + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
 
                     string value;
                     try
                     {
-                        value = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + data1, 10000, System.Text.Encoding.UTF8);
+                        value = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + reloginData, 10000, System.Text.Encoding.UTF8);
                         if (value != "")
                         {
                             System.Web.HttpContext.Current.Session["adminserveraccountid"] = int.Parse(value.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0]);
@@ -639,9 +639,9 @@ namespace LordaTor.CMS.Web.admin
                         else
                         {
                             System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-                            string[] d = System.Web.HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
+                            string[] hostLabels = System.Web.HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
                             HttpCookie Cookie = new HttpCookie("adminserveraccount");
-                            Cookie.Domain = System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && d.Length > 1 ? "." + d[d.Length - 2] + "." + d[d.Length - 1] : "";
+                            Cookie.Domain = System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hostLabels.Length > 1 ? "." + hostLabels[hostLabels.Length - 2] + "." + hostLabels[hostLabels.Length - 1] : "";
                             Cookie.Path = "/";
                             Cookie.Expires = System.DateTime.Now.AddDays(1);
                             Cookie.HttpOnly = true;
@@ -654,9 +654,9 @@ namespace LordaTor.CMS.Web.admin
                     catch
                     {
                         System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-                        string[] d = System.Web.HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] hostLabels = System.Web.HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
                         HttpCookie Cookie = new HttpCookie("adminserveraccount");
-                        Cookie.Domain = System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && d.Length > 1 ? "." + d[d.Length - 2] + "." + d[d.Length - 1] : "";
+                        Cookie.Domain = System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hostLabels.Length > 1 ? "." + hostLabels[hostLabels.Length - 2] + "." + hostLabels[hostLabels.Length - 1] : "";
                         Cookie.Path = "/";
                         Cookie.Expires = System.DateTime.Now.AddDays(1);
                         Cookie.HttpOnly = true;

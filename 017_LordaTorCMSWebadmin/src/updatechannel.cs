@@ -319,18 +319,18 @@ namespace LordaTor.CMS.Web.admin
 			{
 				if(LordaTor.WebUtility.CurrentContext.GetApplication("adminserverurl")==null)
 				{
-					string temp=config.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
-					if(temp=="")
+					string serverUrl=config.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
+					if(serverUrl=="")
 					{
-						temp=administratorUrl+_applicationPath;
+						serverUrl=administratorUrl+_applicationPath;
 					}
-					else if(temp[0]=='/')
+					else if(serverUrl[0]=='/')
 					{
 						string hostAndPath=administratorUrl.Substring(administratorUrl.IndexOf("://")+3);
-						temp=administratorUrl.Substring(0,administratorUrl.IndexOf("://")+3)+hostAndPath.Substring(0,hostAndPath.IndexOf('/'))+temp;
+						serverUrl=administratorUrl.Substring(0,administratorUrl.IndexOf("://")+3)+hostAndPath.Substring(0,hostAndPath.IndexOf('/'))+serverUrl;
 					}
-					else if(temp.IndexOf(":")<0)temp=administratorUrl+_applicationPath+temp;
-					HttpContext.Current.Application["adminserverurl"]=temp;
+					else if(serverUrl.IndexOf(":")<0)serverUrl=administratorUrl+_applicationPath+serverUrl;
+					HttpContext.Current.Application["adminserverurl"]=serverUrl;
 					HttpContext.Current.Application["adminserverkey"]=config.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
 					HttpContext.Current.Application["adminservervector"]=config.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
 				}
@@ -342,18 +342,18 @@ namespace LordaTor.CMS.Web.admin
 			{
 				if(LordaTor.WebUtility.CurrentContext.GetApplication("userserverurl")==null)
 				{
-					string temp=config.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
-					if(temp=="")
+					string serverUrl=config.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
+					if(serverUrl=="")
 					{
-						temp=administratorUrl+_applicationPath;
+						serverUrl=administratorUrl+_applicationPath;
 					}
-					else if(temp[0]=='/')
+					else if(serverUrl[0]=='/')
 					{
 						string hostAndPath=administratorUrl.Substring(administratorUrl.IndexOf("://")+3);
-						temp=administratorUrl.Substring(0,administratorUrl.IndexOf("://")+3)+hostAndPath.Substring(0,hostAndPath.IndexOf('/'))+temp;
+						serverUrl=administratorUrl.Substring(0,administratorUrl.IndexOf("://")+3)+hostAndPath.Substring(0,hostAndPath.IndexOf('/'))+serverUrl;
 					}
-					else if(temp.IndexOf(":")<0)temp=administratorUrl+_applicationPath+temp;
-					HttpContext.Current.Application["userserverurl"]=temp;
+					else if(serverUrl.IndexOf(":")<0)serverUrl=administratorUrl+_applicationPath+serverUrl;
+					HttpContext.Current.Application["userserverurl"]=serverUrl;
 					HttpContext.Current.Application["userserverkey"]=config.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
 					HttpContext.Current.Application["userservervector"]=config.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
 				}

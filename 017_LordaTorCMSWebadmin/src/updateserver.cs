@@ -433,8 +433,8 @@ namespace LordaTor.CMS.Web.admin
 			{
 				if(CurrentContext.GetCookie("adminserveraccount", "data")!=null)
 				{
-					string randomString=LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-					string data=LordaTor.Security.AESEncrypt(randomString+","+DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+					string accountData=LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+					string data=LordaTor.Security.AESEncrypt(accountData+","+DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
 					try
 					{
 						string relogin=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+data, 10000, Encoding.UTF8);

@@ -454,12 +454,12 @@ private void Control1(System.Text.StringBuilder result)
 {
 if(CurrentContext.GetApplication("cmsadminurl")==null)
 {
-string urlAbsolutePath1=HttpContext.Current.Request.Url.AbsoluteUri;
-if(urlAbsolutePath1.IndexOf('?')>-1)
+string currentUrl=HttpContext.Current.Request.Url.AbsoluteUri;
+if(currentUrl.IndexOf('?')>-1)
 {
-urlAbsolutePath1=urlAbsolutePath1.Substring(0,urlAbsolutePath1.IndexOf('?'));
+currentUrl=currentUrl.Substring(0,currentUrl.IndexOf('?'));
 }
-urlAbsolutePath1=urlAbsolutePath1.Substring(0,urlAbsolutePath1.LastIndexOf('/')+1);
+currentUrl=currentUrl.Substring(0,currentUrl.LastIndexOf('/')+1);
 XmlDocument document=ConfigFile.Read(_physicalApplicationPath+"application.config");
 if(CurrentContext.GetApplication("adminservernextclienturl")==null)
 {
@@ -468,16 +468,16 @@ if(CurrentContext.GetApplication("adminserverurl")==null)
 string url=document.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
 if(url=="")
 {
-url=urlAbsolutePath1+_applicationPath;
+url=currentUrl+_applicationPath;
 }
 else if(url[0]=='/')
 {
-string hostPart=urlAbsolutePath1.Substring(urlAbsolutePath1.IndexOf("://")+3);
-url=urlAbsolutePath1.Substring(0,urlAbsolutePath1.IndexOf("://")+3)+hostPart.Substring(0,hostPart.IndexOf('/'))+url;
+string hostPart=currentUrl.Substring(currentUrl.IndexOf("://")+3);
+url=currentUrl.Substring(0,currentUrl.IndexOf("://")+3)+hostPart.Substring(0,hostPart.IndexOf('/'))+url;
 }
 else if(url.IndexOf(":")<0)
 {
-url=urlAbsolutePath1+_applicationPath+url;
+url=currentUrl+_applicationPath+url;
 }
 HttpContext.Current.Application["adminserverurl"]=url;
 HttpContext.Current.Application["adminserverkey"]=document.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
@@ -493,16 +493,16 @@ if(CurrentContext.GetApplication("userserverurl")==null)
 string url=document.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
 if(url=="")
 {
-url=urlAbsolutePath1+_applicationPath;
+url=currentUrl+_applicationPath;
 }
 else if(url[0]=='/')
 {
-string hostPart=urlAbsolutePath1.Substring(urlAbsolutePath1.IndexOf("://")+3);
-url=urlAbsolutePath1.Substring(0,urlAbsolutePath1.IndexOf("://")+3)+hostPart.Substring(0,hostPart.IndexOf('/'))+url;
+string hostPart=currentUrl.Substring(currentUrl.IndexOf("://")+3);
+url=currentUrl.Substring(0,currentUrl.IndexOf("://")+3)+hostPart.Substring(0,hostPart.IndexOf('/'))+url;
 }
 else if(url.IndexOf(":")<0)
 {
-url=urlAbsolutePath1+_applicationPath+url;
+url=currentUrl+_applicationPath+url;
 }
 HttpContext.Current.Application["userserverurl"]=url;
 HttpContext.Current.Application["userserverkey"]=document.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
@@ -512,11 +512,11 @@ HttpContext.Current.Application["userservernextclienturl"]=document.GetElementsB
 }
 if(CurrentContext.GetApplication("cmsurl")==null)
 {
-HttpContext.Current.Application["cmsurl"]=urlAbsolutePath1+_applicationPath;
+HttpContext.Current.Application["cmsurl"]=currentUrl+_applicationPath;
 }
 // cmsadminurl is set last and is the only value tested above, so the Application cache counts as
 // filled only after every server URL has been resolved.
-HttpContext.Current.Application["cmsadminurl"]=urlAbsolutePath1;
+HttpContext.Current.Application["cmsadminurl"]=currentUrl;
 }
 result.Append("\r\n");
 // The chosen site is kept in cookie key "id". Each site's channel is kept under a key equal to
@@ -558,34 +558,34 @@ if(CurrentContext.GetSession("adminserveraccountid")==null)
 {
 if(CurrentContext.GetCookie("adminserveraccount","data")!=null)
 {
-string reLoginDataOld=LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
+string accountData=LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
 // The current time is appended to the decrypted cookie data before it is encrypted again, so each
 // re-login request carries a different value.
-string reLoginDataNew=LordaTor.Security.AESEncrypt(reLoginDataOld+","+DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
-string result1;
-string[] urlAbsolutePathSlice;
+string reloginData=LordaTor.Security.AESEncrypt(accountData+","+DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
+string reloginResult;
+string[] hostLabels;
 HttpCookie adminserveraccountcookie;
-string[] urlAbsolutePathSlice1;
+string[] hostLabels1;
 HttpCookie adminserveraccountcookie1;
 try
 {
 // The reply is expected as "accountid,fullname". An empty reply, or any exception including a
 // failed parse, clears the sign-in cookie and sends the top window to the login page.
-result1=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+reLoginDataNew,10000,Encoding.UTF8);
-if(result1!="")
+reloginResult=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+reloginData,10000,Encoding.UTF8);
+if(reloginResult!="")
 {
-HttpContext.Current.Session["adminserveraccountid"]=int.Parse(result1.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[0]);
-HttpContext.Current.Session["adminserveraccountfullname"]=result1.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[1];
+HttpContext.Current.Session["adminserveraccountid"]=int.Parse(reloginResult.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[0]);
+HttpContext.Current.Session["adminserveraccountfullname"]=reloginResult.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[1];
 }
 else
 {
 HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-urlAbsolutePathSlice=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
+hostLabels=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
 // An empty cookie with the same name, domain and path overwrites the stored sign-in data.
 adminserveraccountcookie=new HttpCookie("adminserveraccount");
 // When the host is not an IP address and has at least two labels, the cookie domain is
 // the last two labels, e.g. "a.b.c" gives ".b.c". Otherwise the domain is empty.
-adminserveraccountcookie.Domain=((HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns)&&((urlAbsolutePathSlice.Length)>1))?("."+urlAbsolutePathSlice[urlAbsolutePathSlice.Length-2]+"."+urlAbsolutePathSlice[urlAbsolutePathSlice.Length-1]):("");
+adminserveraccountcookie.Domain=((HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns)&&((hostLabels.Length)>1))?("."+hostLabels[hostLabels.Length-2]+"."+hostLabels[hostLabels.Length-1]):("");
 adminserveraccountcookie.Path="/";
 adminserveraccountcookie.Expires=DateTime.Now.AddDays(1.0);
 adminserveraccountcookie.HttpOnly=true;
@@ -597,9 +597,9 @@ HttpContext.Current.Response.End();
 catch
 {
 HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-urlAbsolutePathSlice1=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
+hostLabels1=HttpContext.Current.Request.Url.Host.Split(new char[]{'.'},StringSplitOptions.RemoveEmptyEntries);
 adminserveraccountcookie1=new HttpCookie("adminserveraccount");
-adminserveraccountcookie1.Domain=((HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns)&&((urlAbsolutePathSlice1.Length)>1))?("."+urlAbsolutePathSlice1[urlAbsolutePathSlice1.Length-2]+"."+urlAbsolutePathSlice1[urlAbsolutePathSlice1.Length-1]):("");
+adminserveraccountcookie1.Domain=((HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns)&&((hostLabels1.Length)>1))?("."+hostLabels1[hostLabels1.Length-2]+"."+hostLabels1[hostLabels1.Length-1]):("");
 adminserveraccountcookie1.Path="/";
 adminserveraccountcookie1.Expires=DateTime.Now.AddDays(1.0);
 adminserveraccountcookie1.HttpOnly=true;

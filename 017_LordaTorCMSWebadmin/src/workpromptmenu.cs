@@ -160,17 +160,17 @@ if (LordaTor.WebUtility.CurrentContext.GetCookie("site","id") != null){
 	private string GetBaseUrl(string key)
 	{
 		String url = _directoryPath + "workpromptmenu.ashx?";
-		bool flag = true;
+		bool isFirst = true;
 		if ((key != "siteid") && (QueryStringsiteid != null))
 		{
-			flag = false;
+			isFirst = false;
 			url += "siteid=" + HttpUtility.UrlEncode(QueryStringsiteid);
 		}
 		if ((key != "channelid") && (QueryStringchannelid != null))
 		{
-			if (flag)
+			if (isFirst)
 			{
-				flag = false;
+				isFirst = false;
 				url += "channelid=" + HttpUtility.UrlEncode(QueryStringchannelid);
 			}
 			else
@@ -178,7 +178,7 @@ if (LordaTor.WebUtility.CurrentContext.GetCookie("site","id") != null){
 				url += "&channelid=" + HttpUtility.UrlEncode(QueryStringchannelid);
 			}
 		}
-		if (!flag)
+		if (!isFirst)
 		{
 			url += "&";
 		}
@@ -255,27 +255,27 @@ if (LordaTor.WebUtility.CurrentContext.GetCookie("site","id") != null){
 			// A key with a null value drops that parameter, e.g. GetUrl("siteid", null) keeps only
 			// channelid.
 			url = "?";
-			bool flag = true;
+			bool isFirst = true;
 			if (key == "siteid")
 			{
 				if (value != null)
 				{
-					flag = false;
+					isFirst = false;
 					url += "siteid=" + HttpUtility.UrlEncode(value);
 				}
 			}
 			else if (QueryStringsiteid != null)
 			{
-				flag = false;
+				isFirst = false;
 				url += "siteid=" + HttpUtility.UrlEncode(QueryStringsiteid);
 			}
 			if (key == "channelid")
 			{
 				if (value != null)
 				{
-					if (flag)
+					if (isFirst)
 					{
-						flag = false;
+						isFirst = false;
 						url += "channelid=" + HttpUtility.UrlEncode(value);
 					}
 					else
@@ -286,9 +286,9 @@ if (LordaTor.WebUtility.CurrentContext.GetCookie("site","id") != null){
 			}
 			else if (QueryStringchannelid != null)
 			{
-				if (flag)
+				if (isFirst)
 				{
-					flag = false;
+					isFirst = false;
 					url += "channelid=" + HttpUtility.UrlEncode(QueryStringchannelid);
 				}
 				else

@@ -467,17 +467,17 @@ menu.getChildren(0);
 				if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
 				{
 					string data = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-					string data2 = LordaTor.Security.AESEncrypt(data + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+					string reloginData = LordaTor.Security.AESEncrypt(data + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
 					try
 					{
-						string result2 = NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + @"login.ashx?_action=relogin&data=" + data2, 10000, Encoding.UTF8);
-						if (result2 != "")
+						string reloginResult = NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + @"login.ashx?_action=relogin&data=" + reloginData, 10000, Encoding.UTF8);
+						if (reloginResult != "")
 						{
 							// The reply is expected as "id,fullname", and the first field must
 							// parse as an int. A parse failure lands in the catch below, and so
 							// does a network error; both count as a failed login.
-							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(result2.Split(new char[] {','}, StringSplitOptions.RemoveEmptyEntries)[0]);
-							HttpContext.Current.Session["adminserveraccountfullname"] = result2.Split(new char[] {','}, StringSplitOptions.RemoveEmptyEntries)[1];
+							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(reloginResult.Split(new char[] {','}, StringSplitOptions.RemoveEmptyEntries)[0]);
+							HttpContext.Current.Session["adminserveraccountfullname"] = reloginResult.Split(new char[] {','}, StringSplitOptions.RemoveEmptyEntries)[1];
 						}
 						else
 						{

@@ -532,16 +532,16 @@ namespace LordaTor.CMS.Web.admin.BSDevelop
 				// relogin. A reply of "id,fullname" fills the session.
 				if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
 				{
-					string data2 = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-					string data3 = Security.AESEncrypt(data2 + "," + DateTime.Now, CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
-					string temp123;
+					string accountData = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+					string reloginData = Security.AESEncrypt(accountData + "," + DateTime.Now, CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+					string reloginResult;
 					try
 					{
-						temp123 = LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + data3, 10000, Encoding.UTF8);
-						if (temp123 != "")
+						reloginResult = LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + reloginData, 10000, Encoding.UTF8);
+						if (reloginResult != "")
 						{
-							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(temp123.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0]);
-							HttpContext.Current.Session["adminserveraccountfullname"] = temp123.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[1];
+							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(reloginResult.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0]);
+							HttpContext.Current.Session["adminserveraccountfullname"] = reloginResult.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[1];
 						}
 						else
 						{

@@ -81,8 +81,8 @@ var xmlDoc = LordaTor.IOUtility.ConfigFile.Read(_physicalApplicationPath + "appl
 			}
 			else if(url[0] == '/')
 			{
-			var tmp1 = appurl.Substring(appurl.IndexOf("://") + 3);
-			url = appurl.Substring(0, appurl.IndexOf("://") + 3) + tmp1.Substring(0, tmp1.IndexOf('/')) + url;
+			var hostPart = appurl.Substring(appurl.IndexOf("://") + 3);
+			url = appurl.Substring(0, appurl.IndexOf("://") + 3) + hostPart.Substring(0, hostPart.IndexOf('/')) + url;
 			}
 			else if(url.IndexOf(":") < 0)
 			{
@@ -107,8 +107,8 @@ var xmlDoc = LordaTor.IOUtility.ConfigFile.Read(_physicalApplicationPath + "appl
 			}
 			else if(url[0] == '/')
 			{
-			var tmp1 = appurl.Substring(appurl.IndexOf("://") + 3);
-			url = appurl.Substring(0, appurl.IndexOf("://") + 3) + tmp1.Substring(0, tmp1.IndexOf('/')) + url;
+			var hostPart = appurl.Substring(appurl.IndexOf("://") + 3);
+			url = appurl.Substring(0, appurl.IndexOf("://") + 3) + hostPart.Substring(0, hostPart.IndexOf('/')) + url;
 			}
 			else if(url.IndexOf(":") < 0)
 			{
@@ -137,32 +137,32 @@ if(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == null
 {
 	if(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount", "data") != null)
 	{
-	string tmp1_1 = LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
-	string tmpdata = LordaTor.Security.AESEncrypt(tmp1_1 + "," + System.DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
+	string accountData = LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
+	string reloginData = LordaTor.Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
 		//自动登录
-		string tmp1_2;
+		string reloginResult;
 		try
 		{
-		tmp1_2 = LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + tmpdata, 10000, System.Text.Encoding.UTF8);
-			if(tmp1_2 != "")
+		reloginResult = LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + reloginData, 10000, System.Text.Encoding.UTF8);
+			if(reloginResult != "")
 			{
-			System.Web.HttpContext.Current.Session["adminserveraccountid"] = int.Parse(tmp1_2.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries)[0]);
-			System.Web.HttpContext.Current.Session["adminserveraccountfullname"] = tmp1_2.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries)[1];
+			System.Web.HttpContext.Current.Session["adminserveraccountid"] = int.Parse(reloginResult.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries)[0]);
+			System.Web.HttpContext.Current.Session["adminserveraccountfullname"] = reloginResult.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries)[1];
 			//cookie存了用户账号密码，所以能重新获取登录帐号的ID、FullName，将数据再存到session
 			}
 			else
 			{
 			System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-			var tmp1_3 = System.Web.HttpContext.Current.Request.Url.Host;
-			var tmp1_4 = new System.Web.HttpCookie("adminserveraccount");
-			tmp1_4.Domain = System.Web.HttpContext.Current.Request.Url.HostNameType == System.UriHostNameType.Dns
-				&& tmp1_3.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries).Length > 1
-				? "." + tmp1_3.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries)[tmp1_3.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries).Length-2] + "." + tmp1_3.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries)[tmp1_3.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries).Length-1]
+			var host = System.Web.HttpContext.Current.Request.Url.Host;
+			var cookie = new System.Web.HttpCookie("adminserveraccount");
+			cookie.Domain = System.Web.HttpContext.Current.Request.Url.HostNameType == System.UriHostNameType.Dns
+				&& host.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries).Length > 1
+				? "." + host.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries)[host.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries).Length-2] + "." + host.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries)[host.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries).Length-1]
 				: "";
-			tmp1_4.Path = "/";
-			tmp1_4.Expires = System.DateTime.Now.AddDays(1.0);
-			tmp1_4.HttpOnly = true;
-			System.Web.HttpContext.Current.Response.Cookies.Add(tmp1_4);
+			cookie.Path = "/";
+			cookie.Expires = System.DateTime.Now.AddDays(1.0);
+			cookie.HttpOnly = true;
+			System.Web.HttpContext.Current.Response.Cookies.Add(cookie);
 	System.Web.HttpContext.Current.Response.Write("<script>top.location='" + LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?" + "backurl=" + System.Web.HttpUtility.UrlEncode(LordaTor.WebUtility.CurrentContext.GetApplicationString("cmsadminurl") + "index.html") + "';</script>");
 	System.Web.HttpContext.Current.Response.End();
 			}
@@ -170,16 +170,16 @@ if(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == null
 		catch
 		{
 		System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-		var tmp2_3 = System.Web.HttpContext.Current.Request.Url.Host;
-		var tmp2_4 = new System.Web.HttpCookie("adminserveraccount");
-		tmp2_4.Domain = System.Web.HttpContext.Current.Request.Url.HostNameType == System.UriHostNameType.Dns
-			&& tmp2_3.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries).Length > 1
-			? "." + tmp2_3.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries)[tmp2_3.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries).Length-2] + "." + tmp2_3.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries)[tmp2_3.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries).Length-1]
+		var host = System.Web.HttpContext.Current.Request.Url.Host;
+		var cookie = new System.Web.HttpCookie("adminserveraccount");
+		cookie.Domain = System.Web.HttpContext.Current.Request.Url.HostNameType == System.UriHostNameType.Dns
+			&& host.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries).Length > 1
+			? "." + host.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries)[host.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries).Length-2] + "." + host.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries)[host.Split(new char[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries).Length-1]
 			: "";
-		tmp2_4.Path = "/";
-		tmp2_4.Expires = System.DateTime.Now.AddDays(1.0);
-		tmp2_4.HttpOnly = true;
-		System.Web.HttpContext.Current.Response.Cookies.Add(tmp2_4);
+		cookie.Path = "/";
+		cookie.Expires = System.DateTime.Now.AddDays(1.0);
+		cookie.HttpOnly = true;
+		System.Web.HttpContext.Current.Response.Cookies.Add(cookie);
 System.Web.HttpContext.Current.Response.Write("<script>top.location='" + LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?" + "backurl=" + System.Web.HttpUtility.UrlEncode(LordaTor.WebUtility.CurrentContext.GetApplicationString("cmsadminurl") + "index.html") + "';</script>");
 System.Web.HttpContext.Current.Response.End();
 		}
