@@ -441,7 +441,7 @@ namespace LordaTor.CMS.Web.admin
 		}
 		void Control1(StringBuilder result)
 		{
-			if ((object)CurrentContext.GetApplication("cmsadminurl") == null)
+			if (CurrentContext.GetApplication("cmsadminurl") == null)
 			{
 				string serverUrl = HttpContext.Current.Request.Url.AbsoluteUri;
 				if (serverUrl.IndexOf('?') > -1)
@@ -450,9 +450,9 @@ namespace LordaTor.CMS.Web.admin
 				}
 				serverUrl = serverUrl.Substring(0, serverUrl.LastIndexOf('/') + 1);
 				XmlDocument config = ConfigFile.Read(_physicalApplicationPath + "application.config");
-				if ((object)CurrentContext.GetApplication("adminservernextclienturl") == null)
+				if (CurrentContext.GetApplication("adminservernextclienturl") == null)
 				{
-					if ((object)CurrentContext.GetApplication("adminserverurl") == null)
+					if (CurrentContext.GetApplication("adminserverurl") == null)
 					{
 						string temp = config.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
 						if (temp == "")
@@ -474,9 +474,9 @@ namespace LordaTor.CMS.Web.admin
 					}
 					HttpContext.Current.Application["adminservernextclienturl"] = config.GetElementsByTagName("adminserver").Item(0).Attributes["nextclienturl"].Value;
 				}
-				if ((object)CurrentContext.GetApplication("userservernextclienturl") == null)
+				if (CurrentContext.GetApplication("userservernextclienturl") == null)
 				{
-					if ((object)CurrentContext.GetApplication("userserverurl") == null)
+					if (CurrentContext.GetApplication("userserverurl") == null)
 					{
 						string temp = config.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
 						if (temp == "")
@@ -498,7 +498,7 @@ namespace LordaTor.CMS.Web.admin
 					}
 					HttpContext.Current.Application["userservernextclienturl"] = config.GetElementsByTagName("userserver").Item(0).Attributes["nextclienturl"].Value;
 				}
-				if ((object)CurrentContext.GetApplication("cmsurl") == null)
+				if (CurrentContext.GetApplication("cmsurl") == null)
 				{
 					HttpContext.Current.Application["cmsurl"] = serverUrl + _applicationPath;
 				}
@@ -534,7 +534,7 @@ namespace LordaTor.CMS.Web.admin
 		}
 		void Control2(StringBuilder result)
 		{
-			if ((object)CurrentContext.GetSession("adminserveraccountid") == null)
+			if (CurrentContext.GetSession("adminserveraccountid") == null)
 			{
 				if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
 				{

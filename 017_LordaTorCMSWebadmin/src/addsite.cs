@@ -456,7 +456,7 @@ namespace LordaTor.CMS.Web.admin
 		
 		private void Control1(StringBuilder result)
 		{
-			if((object)LordaTor.WebUtility.CurrentContext.GetApplication("cmsadminurl")==null)
+			if(LordaTor.WebUtility.CurrentContext.GetApplication("cmsadminurl")==null)
 			{
 				string currentURI=HttpContext.Current.Request.Url.AbsoluteUri;
 				if(currentURI.IndexOf('?')>  -1)
@@ -465,9 +465,9 @@ namespace LordaTor.CMS.Web.admin
 				}
 				currentURI=currentURI.Substring(0,currentURI.LastIndexOf('/')+1);
 				XmlDocument doc=LordaTor.IOUtility.ConfigFile.Read(_physicalApplicationPath+"application.config");
-				if((object)LordaTor.WebUtility.CurrentContext.GetApplication("adminservernextclienturl")==null)
+				if(LordaTor.WebUtility.CurrentContext.GetApplication("adminservernextclienturl")==null)
 				{
-					if((object)LordaTor.WebUtility.CurrentContext.GetApplication("adminserverurl")==null)
+					if(LordaTor.WebUtility.CurrentContext.GetApplication("adminserverurl")==null)
 					{
 						string url;
 						url=doc.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
@@ -490,9 +490,9 @@ namespace LordaTor.CMS.Web.admin
 					}
 					HttpContext.Current.Application["adminservernextclienturl"]=doc.GetElementsByTagName("adminserver").Item(0).Attributes["nextclienturl"].Value;
 				}
-				if((object)LordaTor.WebUtility.CurrentContext.GetApplication("userservernextclienturl")==null)
+				if(LordaTor.WebUtility.CurrentContext.GetApplication("userservernextclienturl")==null)
 				{
-					if((object)LordaTor.WebUtility.CurrentContext.GetApplication("userserverurl")==null)
+					if(LordaTor.WebUtility.CurrentContext.GetApplication("userserverurl")==null)
 					{
 						string url;
 						url=doc.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
@@ -515,7 +515,7 @@ namespace LordaTor.CMS.Web.admin
 					}
 					HttpContext.Current.Application["userservernextclienturl"]=doc.GetElementsByTagName("userserver").Item(0).Attributes["nextclienturl"].Value;
 				}
-				if((object)LordaTor.WebUtility.CurrentContext.GetApplication("cmsurl")==null)
+				if(LordaTor.WebUtility.CurrentContext.GetApplication("cmsurl")==null)
 				{
 					HttpContext.Current.Application["cmsurl"]=currentURI+_applicationPath;
 				}
@@ -555,16 +555,16 @@ namespace LordaTor.CMS.Web.admin
 		
 		private void Control2(StringBuilder result)
 		{
-			if((object)(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"))==null)
+			if(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")==null)
 			{
 				if(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data")!=null)
 				{
-					string data=LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data"),(string)LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),(string)LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
+					string data=LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
 					string reloginData=LordaTor.Security.AESEncrypt(data+","+DateTime.Now.ToString(),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
 					string reloginResult;
 					try
 					{
-						reloginResult=LordaTor.NetUtility.Http.Request((string)LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx"+"?_action=relogin&data="+reloginData,10000,System.Text.Encoding.UTF8);
+						reloginResult=LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx"+"?_action=relogin&data="+reloginData,10000,System.Text.Encoding.UTF8);
 						if(reloginResult!="")
 						{
 							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(reloginResult.Split(new Char []{','},StringSplitOptions.RemoveEmptyEntries)[0]);
@@ -580,7 +580,7 @@ namespace LordaTor.CMS.Web.admin
 							cookie.Expires=DateTime.Now.AddDays(1);
 							cookie.HttpOnly=true;
 							HttpContext.Current.Response.Cookies.Add(cookie);
-							HttpContext.Current.Response.Write("<script>top.location='"+(string)LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx"+"?backurl="+HttpUtility.UrlEncode((string)LordaTor.WebUtility.CurrentContext.GetApplicationString("cmsadminurl")+"index.html")+"';</script>");
+							HttpContext.Current.Response.Write("<script>top.location='"+LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx"+"?backurl="+HttpUtility.UrlEncode(LordaTor.WebUtility.CurrentContext.GetApplicationString("cmsadminurl")+"index.html")+"';</script>");
 							HttpContext.Current.Response.End();
 						}
 					}
@@ -594,13 +594,13 @@ namespace LordaTor.CMS.Web.admin
 						cookie.Expires=DateTime.Now.AddDays(1);
 						cookie.HttpOnly=true;
 						HttpContext.Current.Response.Cookies.Add(cookie);
-						HttpContext.Current.Response.Write("<script>top.location='"+(string)LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx"+"?backurl="+HttpUtility.UrlEncode((string)LordaTor.WebUtility.CurrentContext.GetApplicationString("cmsadminurl")+"index.html")+"';</script>");
+						HttpContext.Current.Response.Write("<script>top.location='"+LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx"+"?backurl="+HttpUtility.UrlEncode(LordaTor.WebUtility.CurrentContext.GetApplicationString("cmsadminurl")+"index.html")+"';</script>");
 						HttpContext.Current.Response.End();
 					}
 				}
 				else
 				{
-					HttpContext.Current.Response.Write("<script>top.location='"+(string)LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx"+"?backurl="+HttpUtility.UrlEncode((string)LordaTor.WebUtility.CurrentContext.GetApplicationString("cmsadminurl")+"index.html")+"';</script>");
+					HttpContext.Current.Response.Write("<script>top.location='"+LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx"+"?backurl="+HttpUtility.UrlEncode(LordaTor.WebUtility.CurrentContext.GetApplicationString("cmsadminurl")+"index.html")+"';</script>");
 					HttpContext.Current.Response.End();
 				}
 			}

@@ -62,28 +62,28 @@ namespace LordaTor.CMS.Web.admin
       if (this._dataRow1 != null)
       {
         this._dataRow1.Table.Dispose();
-        this._dataRow1 = (DataRow) null;
+        this._dataRow1 = null;
       }
       if (this._dataTable1 != null)
       {
         this._dataTable1.Dispose();
-        this._dataTable1 = (DataTable) null;
+        this._dataTable1 = null;
       }
       if (this._dataTable2 != null)
       {
         this._dataTable2.Dispose();
-        this._dataTable2 = (DataTable) null;
+        this._dataTable2 = null;
       }
       if (this._dataTable3 == null)
         return;
       this._dataTable3.Dispose();
-      this._dataTable3 = (DataTable) null;
+      this._dataTable3 = null;
     }
 
     public void Dispose()
     {
       this.Dispose(true);
-      GC.SuppressFinalize((object) this);
+      GC.SuppressFinalize(this);
     }
 
     public StringBuilder GenerateActivePage()
@@ -108,13 +108,13 @@ namespace LordaTor.CMS.Web.admin
       }
       this._generateFileExtension = extension;
       this.Load();
-      fileName = this.GetUrl((string) null, (string) null);
+      fileName = this.GetUrl(null, null);
       return this.Result;
     }
 
     private void Load()
     {
-      this._Url = this.GetBaseUrl((string) null);
+      this._Url = this.GetBaseUrl(null);
       StringBuilder stringBuilder = this.Result;
       if (stringBuilder.Length > 0)
         stringBuilder.Remove(0, stringBuilder.Length);
@@ -310,11 +310,11 @@ namespace LordaTor.CMS.Web.admin
             }
             else if (serverurl.IndexOf(":") < 0)
               serverurl = url + this._applicationPath + serverurl;
-            HttpContext.Current.Application["adminserverurl"] = (object) serverurl;
-            HttpContext.Current.Application["adminserverkey"] = (object) document.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
-            HttpContext.Current.Application["adminservervector"] = (object) document.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
+            HttpContext.Current.Application["adminserverurl"] = serverurl;
+            HttpContext.Current.Application["adminserverkey"] = document.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
+            HttpContext.Current.Application["adminservervector"] = document.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
           }
-          HttpContext.Current.Application["adminservernextclienturl"] = (object) document.GetElementsByTagName("adminserver").Item(0).Attributes["nextclienturl"].Value;
+          HttpContext.Current.Application["adminservernextclienturl"] = document.GetElementsByTagName("adminserver").Item(0).Attributes["nextclienturl"].Value;
         }
         if (CurrentContext.GetApplication("userservernextclienturl") == null)
         {
@@ -330,15 +330,15 @@ namespace LordaTor.CMS.Web.admin
             }
             else if (serverurl.IndexOf(":") < 0)
               serverurl = url + this._applicationPath + serverurl;
-            HttpContext.Current.Application["userserverurl"] = (object) serverurl;
-            HttpContext.Current.Application["userserverkey"] = (object) document.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
-            HttpContext.Current.Application["userservervector"] = (object) document.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
+            HttpContext.Current.Application["userserverurl"] = serverurl;
+            HttpContext.Current.Application["userserverkey"] = document.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
+            HttpContext.Current.Application["userservervector"] = document.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
           }
-          HttpContext.Current.Application["userservernextclienturl"] = (object) document.GetElementsByTagName("userserver").Item(0).Attributes["nextclienturl"].Value;
+          HttpContext.Current.Application["userservernextclienturl"] = document.GetElementsByTagName("userserver").Item(0).Attributes["nextclienturl"].Value;
         }
         if (CurrentContext.GetApplication("cmsurl") == null)
-          HttpContext.Current.Application["cmsurl"] = (object) (url + this._applicationPath);
-        HttpContext.Current.Application["cmsadminurl"] = (object) url;
+          HttpContext.Current.Application["cmsurl"] = url + this._applicationPath;
+        HttpContext.Current.Application["cmsadminurl"] = url;
       }
       result.Append("\r\n");
       if (this.QueryStringsiteid == null)
@@ -365,9 +365,7 @@ namespace LordaTor.CMS.Web.admin
         return;
       if (CurrentContext.GetCookie("adminserveraccount", "data") == null)
       {
-        HttpResponse response = HttpContext.Current.Response;
-        string[] strArray = new string[5]{ "<script>top.location='", CurrentContext.GetApplicationString("adminserverurl"), "login.ashx?backurl=", HttpUtility.UrlEncode(CurrentContext.GetApplicationString("cmsadminurl") + "index.html"), "';</script>" };
-        response.Write(string.Concat(strArray));
+        HttpContext.Current.Response.Write(string.Concat(new string[5]{ "<script>top.location='", CurrentContext.GetApplicationString("adminserverurl"), "login.ashx?backurl=", HttpUtility.UrlEncode(CurrentContext.GetApplicationString("cmsadminurl") + "index.html"), "';</script>" }));
         HttpContext.Current.Response.End();
       }
       else
@@ -380,12 +378,11 @@ namespace LordaTor.CMS.Web.admin
           reloginResult = LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + encryptedData, 10000, Encoding.UTF8);
           if (reloginResult != "")
           {
-            HttpSessionState session = HttpContext.Current.Session;
-            session["adminserveraccountid"] = (object) int.Parse(reloginResult.Split(new char[1]
+            HttpContext.Current.Session["adminserveraccountid"] = int.Parse(reloginResult.Split(new char[1]
             {
               ','
             }, StringSplitOptions.RemoveEmptyEntries)[0]);
-            session["adminserveraccountfullname"] = (object) reloginResult.Split(new char[1]
+            HttpContext.Current.Session["adminserveraccountfullname"] = reloginResult.Split(new char[1]
             {
               ','
             }, StringSplitOptions.RemoveEmptyEntries)[1];
@@ -403,9 +400,7 @@ namespace LordaTor.CMS.Web.admin
             httpCookie.Expires = DateTime.Now.AddDays(1.0);
             httpCookie.HttpOnly = true;
             HttpContext.Current.Response.Cookies.Add(httpCookie);
-            HttpResponse response = HttpContext.Current.Response;
-            string[] strArray1 = new string[5]{ "<script>top.location='", CurrentContext.GetApplicationString("adminserverurl"), "login.ashx?backurl=", HttpUtility.UrlEncode(CurrentContext.GetApplicationString("cmsadminurl") + "index.html"), "';</script>" };
-            response.Write(string.Concat(strArray1));
+            HttpContext.Current.Response.Write(string.Concat(new string[5]{ "<script>top.location='", CurrentContext.GetApplicationString("adminserverurl"), "login.ashx?backurl=", HttpUtility.UrlEncode(CurrentContext.GetApplicationString("cmsadminurl") + "index.html"), "';</script>" }));
             HttpContext.Current.Response.End();
           }
         }
@@ -422,9 +417,7 @@ namespace LordaTor.CMS.Web.admin
           httpCookie.Expires = DateTime.Now.AddDays(1.0);
           httpCookie.HttpOnly = true;
           HttpContext.Current.Response.Cookies.Add(httpCookie);
-          HttpResponse response = HttpContext.Current.Response;
-          string[] strArray1 = new string[5]{ "<script>top.location='", CurrentContext.GetApplicationString("adminserverurl"), "login.ashx?backurl=", HttpUtility.UrlEncode(CurrentContext.GetApplicationString("cmsadminurl") + "index.html"), "';</script>" };
-          response.Write(string.Concat(strArray1));
+          HttpContext.Current.Response.Write(string.Concat(new string[5]{ "<script>top.location='", CurrentContext.GetApplicationString("adminserverurl"), "login.ashx?backurl=", HttpUtility.UrlEncode(CurrentContext.GetApplicationString("cmsadminurl") + "index.html"), "';</script>" }));
           HttpContext.Current.Response.End();
         }
       }
@@ -479,7 +472,7 @@ namespace LordaTor.CMS.Web.admin
       result.Append(this.QueryStringsiteid);
       result.Append("&parentid=0&_id=0\");\r\nmenu.show();\r\nmenu.getChildren(0);\r\n</script>\r\n</div>\r\n</body>\r\n</html>\r\n");
       this._dataRow1.Table.Dispose();
-      this._dataRow1 = (DataRow) null;
+      this._dataRow1 = null;
     }
 
     private void DataTable1(StringBuilder result)
@@ -511,7 +504,7 @@ namespace LordaTor.CMS.Web.admin
       if (this._dataTable1 == null)
         return;
       this._dataTable1.Dispose();
-      this._dataTable1 = (DataTable) null;
+      this._dataTable1 = null;
     }
 
     private void DataTable1Rows1Row1(StringBuilder result)
@@ -601,7 +594,7 @@ namespace LordaTor.CMS.Web.admin
       if (this._dataTable2 == null)
         return;
       this._dataTable2.Dispose();
-      this._dataTable2 = (DataTable) null;
+      this._dataTable2 = null;
     }
 
     private void DataTable2Rows1Row1(StringBuilder result)
@@ -641,7 +634,7 @@ namespace LordaTor.CMS.Web.admin
       if (this._dataTable3 == null)
         return;
       this._dataTable3.Dispose();
-      this._dataTable3 = (DataTable) null;
+      this._dataTable3 = null;
     }
 
     private void DataTable3Rows1Row1(StringBuilder result)

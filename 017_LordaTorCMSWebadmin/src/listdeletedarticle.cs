@@ -172,7 +172,7 @@ namespace LordaTor.CMS.Web.admin
 							cookie["listtab"]=this.QueryString_tab;
 							HttpContext.Current.Response.Cookies.Add(cookie);
 						}else {
-							if(this.QueryStringchannelid==null&&(string)CurrentContext.GetCookie("site","listtab")=="2"){
+							if(this.QueryStringchannelid==null&&CurrentContext.GetCookie("site","listtab")=="2"){
 								HttpContext.Current.Response.Redirect("listdeletedquote.ashx?siteid="+this.QueryStringsiteid);
 							}
 						}
@@ -545,11 +545,11 @@ namespace LordaTor.CMS.Web.admin
 "	);
 				if(this.QueryStringsiteid!=null){
 					//判断访问的站点id设置
-					if(this.QueryStringsiteid!=(string)CurrentContext.GetCookie("site","id")||(this.QueryStringchannelid !=null&&this.QueryStringchannelid!=(string)CurrentContext.GetCookie("site",this.QueryStringsiteid))||(this.QueryString_channelid !=null&&this.QueryString_channelid!=(string)CurrentContext.GetCookie("site",this.QueryStringsiteid))){
+					if(this.QueryStringsiteid!=CurrentContext.GetCookie("site","id")||(this.QueryStringchannelid !=null&&this.QueryStringchannelid!=CurrentContext.GetCookie("site",this.QueryStringsiteid))||(this.QueryString_channelid !=null&&this.QueryString_channelid!=CurrentContext.GetCookie("site",this.QueryStringsiteid))){
 						HttpCookie cookie=HttpContext.Current.Request.Cookies["site"];
 						if(cookie==null){cookie=new HttpCookie("site");}
 						cookie.Path=HttpContext.Current.Request.ApplicationPath;cookie.Expires=System.DateTime.Now.AddDays(100);
-						if((string)CurrentContext.GetCookie("site","id")!=this.QueryStringsiteid){
+						if(CurrentContext.GetCookie("site","id")!=this.QueryStringsiteid){
 							cookie["id"]=this.QueryStringsiteid;
 						}
 						if(this.QueryStringchannelid!=null){cookie[this.QueryStringsiteid]=this.QueryStringchannelid;
@@ -564,7 +564,7 @@ namespace LordaTor.CMS.Web.admin
 				#region 身份认证
 						if(CurrentContext.GetSession("adminserveraccountid")==null){
 							if(CurrentContext.GetCookie("adminserveraccount","data")!=null){
-								string decrypt=LordaTor.Security.AESDecrypt((string)CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
+								string decrypt=LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
 								string encrypt=LordaTor.Security.AESEncrypt(decrypt+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 								string reply;
 								try{

@@ -905,15 +905,15 @@ result.Append("\r\n");
 if(!LordaTor.Convert.ToBool(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["IsOpened"]))
 {result.Append("<td class=\"no\">冻结</td>");}
 result.Append("\r\n<td>");
-result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(int.Parse(QueryStringsiteid), System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"]), false, true, true, LordaTor.DateTime.GetToday(), LordaTor.DateTime.GetToday().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(int.Parse(QueryStringsiteid), System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"]), false, true, true, LordaTor.DateTime.GetToday(), LordaTor.DateTime.GetToday().AddHours(23).AddMinutes(59).AddSeconds(59)));
 result.Append("</td>\r\n<td>");
 result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(int.Parse(QueryStringsiteid), System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"]), false, true, true, LordaTor.DateTime.GetToday() - 1, LordaTor.DateTime.GetToday().AddSeconds(-1)));
 result.Append("</td>\r\n<td>");
-result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(int.Parse(QueryStringsiteid), System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"]), false, true, true, LordaTor.DateTime.GetWeekStartDate(), LordaTor.DateTime.GetWeekEndDate().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(int.Parse(QueryStringsiteid), System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"]), false, true, true, LordaTor.DateTime.GetWeekStartDate(), LordaTor.DateTime.GetWeekEndDate().AddHours(23).AddMinutes(59).AddSeconds(59)));
 result.Append("</td>\r\n<td>");
-result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(int.Parse(QueryStringsiteid), System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"]), false, true, true, LordaTor.DateTime.GetMonthStartDate(), LordaTor.DateTime.GetMonthEndDate().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(int.Parse(QueryStringsiteid), System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"]), false, true, true, LordaTor.DateTime.GetMonthStartDate(), LordaTor.DateTime.GetMonthEndDate().AddHours(23).AddMinutes(59).AddSeconds(59)));
 result.Append("</td>\r\n<td>");
-result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(int.Parse(QueryStringsiteid), System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"]), false, true, true, LordaTor.DateTime.GetYearStartDate(), LordaTor.DateTime.GetYearEndDate().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(int.Parse(QueryStringsiteid), System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"]), false, true, true, LordaTor.DateTime.GetYearStartDate(), LordaTor.DateTime.GetYearEndDate().AddHours(23).AddMinutes(59).AddSeconds(59)));
 result.Append("</td>\r\n<td>");
 result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(int.Parse(QueryStringsiteid), System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"]), false, true, true, null, null));
 result.Append("</td>\r\n</tr>\r\n");
@@ -963,15 +963,15 @@ result.Append("\r\n");
 if(!LordaTor.Convert.ToBool(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["IsOpened"]))
 {result.Append("<td class=\"no\">冻结</td>");}
 result.Append("\r\n<td>");
-result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(int.Parse(QueryStringsiteid), System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"]), false, true, true, LordaTor.DateTime.GetToday(), LordaTor.DateTime.GetToday().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(int.Parse(QueryStringsiteid), System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"]), false, true, true, LordaTor.DateTime.GetToday(), LordaTor.DateTime.GetToday().AddHours(23).AddMinutes(59).AddSeconds(59)));
 result.Append("</td>\r\n<td>");
 result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(int.Parse(QueryStringsiteid), System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"]), false, true, true, LordaTor.DateTime.GetToday() - 1, LordaTor.DateTime.GetToday().AddSeconds(-1)));
 result.Append("</td>\r\n<td>");
-result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(int.Parse(QueryStringsiteid), System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"]), false, true, true, LordaTor.DateTime.GetWeekStartDate(), LordaTor.DateTime.GetWeekEndDate().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(int.Parse(QueryStringsiteid), System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"]), false, true, true, LordaTor.DateTime.GetWeekStartDate(), LordaTor.DateTime.GetWeekEndDate().AddHours(23).AddMinutes(59).AddSeconds(59)));
 result.Append("</td>\r\n<td>");
-result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(int.Parse(QueryStringsiteid), System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"]), false, true, true, LordaTor.DateTime.GetMonthStartDate(), LordaTor.DateTime.GetMonthEndDate().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(int.Parse(QueryStringsiteid), System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"]), false, true, true, LordaTor.DateTime.GetMonthStartDate(), LordaTor.DateTime.GetMonthEndDate().AddHours(23).AddMinutes(59).AddSeconds(59)));
 result.Append("</td>\r\n<td>");
-result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(int.Parse(QueryStringsiteid), System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"]), false, true, true, LordaTor.DateTime.GetYearStartDate(), LordaTor.DateTime.GetYearEndDate().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(int.Parse(QueryStringsiteid), System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"]), false, true, true, LordaTor.DateTime.GetYearStartDate(), LordaTor.DateTime.GetYearEndDate().AddHours(23).AddMinutes(59).AddSeconds(59)));
 result.Append("</td>\r\n<td>");
 result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(int.Parse(QueryStringsiteid), System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"]), false, true, true, null, null));
 result.Append("</td>\r\n</tr>\r\n");

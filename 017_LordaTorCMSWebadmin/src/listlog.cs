@@ -770,7 +770,7 @@ public class listlog:IDisposable
         private string HtmlEncode1()
         {
             StringBuilder result=new StringBuilder();
-            result.Append(((string)(_dataRow1["FullName"].ToString())));
+            result.Append(_dataRow1["FullName"].ToString());
             return HttpUtility.HtmlEncode(result.ToString());
         }//HtmlEncode1
 
@@ -778,7 +778,7 @@ public class listlog:IDisposable
         private string HtmlEncode2()
         {
             StringBuilder result=new StringBuilder();
-            result.Append(((string)(_dataRow1["FullName"].ToString())));
+            result.Append(_dataRow1["FullName"].ToString());
             return HttpUtility.HtmlEncode(result.ToString());
         }//HtmlEncode2
 

@@ -141,7 +141,7 @@ namespace LordaTor.CMS.Web.admin
             else
             {
                 HttpCookie httpcookie = HttpContext.Current.Request.Cookies["site"];
-                if ((object)(httpcookie) == ((object)(null)))
+                if (httpcookie == null)
                 {
                     httpcookie = new HttpCookie("site");
                 }
@@ -368,7 +368,7 @@ namespace LordaTor.CMS.Web.admin
                 if (QueryStringsiteid != LordaTor.WebUtility.CurrentContext.GetCookie("site", "id") || (!(QueryStringchannelid == null) && QueryStringchannelid != LordaTor.WebUtility.CurrentContext.GetCookie("site", QueryStringsiteid)) || (!(QueryString_channelid == null) && QueryString_channelid != LordaTor.WebUtility.CurrentContext.GetCookie("site", QueryStringsiteid)))
                 {
                     HttpCookie httpcookie = HttpContext.Current.Request.Cookies["site"];
-                    if ((object)(httpcookie) == ((object)(null)))
+                    if (httpcookie == null)
                     {
                         httpcookie = new HttpCookie("site");
                     }
@@ -504,7 +504,7 @@ namespace LordaTor.CMS.Web.admin
             // siteid is required. A missing or non-numeric value throws here. An unknown site
             // renders an empty page.
             _dataRow1 = LordaTor.CMS.BLL.Utility.GetSite(int.Parse(QueryStringsiteid));
-            if (!((object)(_dataRow1) == ((object)(null))))
+            if (!(_dataRow1 == null))
             {
                 result.Append("\r\n"); result.Append("\r\n");
                 // Site Mode picks the preview column: 1 shows WEB and WAP links, 2 shows WEB only,
@@ -705,7 +705,7 @@ namespace LordaTor.CMS.Web.admin
         {
             _dataPaging = GetData();
             _dataPagingOrder = "";
-            if (!((object)(_dataPaging)==((object)(null))) && _dataPaging.RowsCount > 0)
+            if (!(_dataPaging == null) && _dataPaging.RowsCount > 0)
             {
                 result.Append("\r\n<form name=\"list\" method=\"post\" action=\"");
                 result.Append(__actionUrl);
@@ -755,7 +755,7 @@ namespace LordaTor.CMS.Web.admin
             }
             // The paging data is disposed once the list is written. Everything that reads
             // _dataPaging must run before this point.
-            if (!((object)(_dataPaging) == ((object)(null))))
+            if (!(_dataPaging == null))
             {
                 _dataPaging.Dispose();
             }

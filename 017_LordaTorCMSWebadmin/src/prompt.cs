@@ -155,7 +155,7 @@ namespace LordaTor.CMS.Web.admin
 		// site, or an account holding permission 1 on it. The session value is unboxed straight to
 		// int, so Control2 must have run first and either stored an id or ended the response. A
 		// missing or non-numeric siteid makes Int32.Parse throw here, before any HTML is built.
-		if ((int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") != (int)10001 && !LordaTor.CMS.BLL.Utility.ExistsManager(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")) && !LordaTor.CMS.BLL.Utility.ExistsPermissions(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), (byte)(1)))
+		if ((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") != 10001 && !LordaTor.CMS.BLL.Utility.ExistsManager(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")) && !LordaTor.CMS.BLL.Utility.ExistsPermissions(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), (byte)(1)))
 		{
 			result.Append("\r\n没有权限\r\n");
 			System.Web.HttpContext.Current.Response.End();
@@ -350,7 +350,7 @@ namespace LordaTor.CMS.Web.admin
 			// in practice once per application. application.config must contain adminserver and
 			// userserver elements with serverurl, key, vector and nextclienturl attributes. If an
 			// element is missing, Item(0) returns null and the next access throws.
-			if ((object)LordaTor.WebUtility.CurrentContext.GetApplication("cmsadminurl") == null)
+			if (LordaTor.WebUtility.CurrentContext.GetApplication("cmsadminurl") == null)
 			{
 				string url = System.Web.HttpContext.Current.Request.Url.AbsoluteUri;
 				
@@ -362,9 +362,9 @@ namespace LordaTor.CMS.Web.admin
 				url = url.Substring(0, url.LastIndexOf((char)('/')) + 1);
 				System.Xml.XmlDocument config = LordaTor.IOUtility.ConfigFile.Read(this._physicalApplicationPath + "application.config");
 				
-				if ((object)LordaTor.WebUtility.CurrentContext.GetApplication("adminservernextclienturl") == null)
+				if (LordaTor.WebUtility.CurrentContext.GetApplication("adminservernextclienturl") == null)
 				{
-					if ((object)LordaTor.WebUtility.CurrentContext.GetApplication("adminserverurl") == null)
+					if (LordaTor.WebUtility.CurrentContext.GetApplication("adminserverurl") == null)
 					{
 						string serverUrl = config.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
 						
@@ -385,19 +385,19 @@ namespace LordaTor.CMS.Web.admin
 						
 						// The URL, key and vector are read only together, when adminserverurl is
 						// unset. nextclienturl has its own guard one level up.
-						System.Web.HttpContext.Current.Application[("adminserverurl")] = (object)serverUrl;
+						System.Web.HttpContext.Current.Application[("adminserverurl")] = serverUrl;
 						
-						System.Web.HttpContext.Current.Application[("adminserverkey")] = (object)config.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
+						System.Web.HttpContext.Current.Application[("adminserverkey")] = config.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
 						
-						System.Web.HttpContext.Current.Application[("adminservervector")] = (object)config.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
+						System.Web.HttpContext.Current.Application[("adminservervector")] = config.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
 					}
 					
-					System.Web.HttpContext.Current.Application[("adminservernextclienturl")] = (object)config.GetElementsByTagName("adminserver").Item(0).Attributes["nextclienturl"].Value;
+					System.Web.HttpContext.Current.Application[("adminservernextclienturl")] = config.GetElementsByTagName("adminserver").Item(0).Attributes["nextclienturl"].Value;
 				}
 				
-				if ((object)LordaTor.WebUtility.CurrentContext.GetApplication("userservernextclienturl") == null)
+				if (LordaTor.WebUtility.CurrentContext.GetApplication("userservernextclienturl") == null)
 				{
-					if ((object)LordaTor.WebUtility.CurrentContext.GetApplication("userserverurl") == null)
+					if (LordaTor.WebUtility.CurrentContext.GetApplication("userserverurl") == null)
 					{
 						string serverUrl = config.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
 						
@@ -415,25 +415,25 @@ namespace LordaTor.CMS.Web.admin
 							serverUrl = url + _applicationPath + serverUrl;
 						}
 						
-						System.Web.HttpContext.Current.Application[("userserverurl")] = (object)serverUrl;
+						System.Web.HttpContext.Current.Application[("userserverurl")] = serverUrl;
 						
-						System.Web.HttpContext.Current.Application[("userserverkey")] = (object)config.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
+						System.Web.HttpContext.Current.Application[("userserverkey")] = config.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
 						
-						System.Web.HttpContext.Current.Application[("userservervector")] = (object)config.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
+						System.Web.HttpContext.Current.Application[("userservervector")] = config.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
 					}
 					
-					System.Web.HttpContext.Current.Application[("userservernextclienturl")] = (object)config.GetElementsByTagName("userserver").Item(0).Attributes["nextclienturl"].Value;
+					System.Web.HttpContext.Current.Application[("userservernextclienturl")] = config.GetElementsByTagName("userserver").Item(0).Attributes["nextclienturl"].Value;
 				}
 				
-				if ((object)LordaTor.WebUtility.CurrentContext.GetApplication("cmsurl") == null)
+				if (LordaTor.WebUtility.CurrentContext.GetApplication("cmsurl") == null)
 				{
 					// cmsurl is the application root under the derived admin URL and is set only
 					// once.
-					System.Web.HttpContext.Current.Application[("cmsurl")] = (object)(url + _applicationPath);
+					System.Web.HttpContext.Current.Application[("cmsurl")] = url + _applicationPath;
 				}
 				// cmsadminurl is written last because it is the guard for the whole block. If
 				// anything above throws, the setup runs again on the next request.
-				System.Web.HttpContext.Current.Application[("cmsadminurl")] = (object)url;
+				System.Web.HttpContext.Current.Application[("cmsadminurl")] = url;
 			}
 			result.Append("\r\n");
 			
@@ -455,7 +455,7 @@ namespace LordaTor.CMS.Web.admin
 					// The cookie path is the application path, and the cookie lives for 100 days
 					// from now.
 					cookie.Path = System.Web.HttpContext.Current.Request.ApplicationPath;
-					cookie.Expires = System.DateTime.Now.AddDays((double)100);
+					cookie.Expires = System.DateTime.Now.AddDays(100);
 					
 					if (LordaTor.WebUtility.CurrentContext.GetCookie("site", "id") != this.QueryStringsiteid)
 					{
@@ -485,7 +485,7 @@ namespace LordaTor.CMS.Web.admin
 		{
 			// Relogin is attempted only when the session has no account id. A live session skips
 			// the round trip to the admin server.
-			if ((object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == null)
+			if (LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == null)
 			{
 				if (LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount", "data") != null)
 				{
@@ -507,8 +507,8 @@ namespace LordaTor.CMS.Web.admin
 							// dropped before indexing. A reply with fewer than two parts, or a
 							// non-numeric id, throws; the catch below handles that the same way as
 							// a failed request.
-							System.Web.HttpContext.Current.Session[("adminserveraccountid")] = (int)System.Int32.Parse(reply.Split(new char[]{','}, System.StringSplitOptions.RemoveEmptyEntries)[(int)(0)]);
-							System.Web.HttpContext.Current.Session[("adminserveraccountfullname")] = (object)reply.Split(new char[]{','}, System.StringSplitOptions.RemoveEmptyEntries)[(int)(1)];
+							System.Web.HttpContext.Current.Session[("adminserveraccountid")] = System.Int32.Parse(reply.Split(new char[]{','}, System.StringSplitOptions.RemoveEmptyEntries)[0]);
+							System.Web.HttpContext.Current.Session[("adminserveraccountfullname")] = reply.Split(new char[]{','}, System.StringSplitOptions.RemoveEmptyEntries)[1];
 						}
 						else
 						{
@@ -528,7 +528,7 @@ namespace LordaTor.CMS.Web.admin
 							
 							cookie.Path = "/";
 							
-							cookie.Expires = System.DateTime.Now.AddDays((double)1);
+							cookie.Expires = System.DateTime.Now.AddDays(1);
 							
 							cookie.HttpOnly = true;
 							System.Web.HttpContext.Current.Response.Cookies.Add(cookie);
@@ -550,7 +550,7 @@ namespace LordaTor.CMS.Web.admin
 						
 						cookie.Path = "/";
 						
-						cookie.Expires = System.DateTime.Now.AddDays((double)1);
+						cookie.Expires = System.DateTime.Now.AddDays(1);
 						
 						cookie.HttpOnly = true;
 						System.Web.HttpContext.Current.Response.Cookies.Add(cookie);
@@ -588,7 +588,7 @@ namespace LordaTor.CMS.Web.admin
 				// through to the second.
 				if (!this._choose1IsBreak)
 				{
-					if ((int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == (int)10001 || LordaTor.CMS.BLL.Utility.ExistsManager(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")))
+					if ((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == 10001 || LordaTor.CMS.BLL.Utility.ExistsManager(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")))
 					{
 						this._choose1IsBreak = true;
 						result.Append("\r\n\r\n<table>\r\n<tr>\r\n<td valign=\"top\">\r\n<div class=\"datagrid\">\r\n<table width=\"380\" cellspacing=\"0\">\r\n<thead><th>最近处理的文章</th></thead>\r\n<tbody>\r\n");
@@ -597,40 +597,40 @@ namespace LordaTor.CMS.Web.admin
 						// Today's range runs from GetToday() to the same day at 23:59:59. The
 						// personal counts pass the session account id, and the all-staff overload
 						// below omits it.
-						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetToday(), LordaTor.DateTime.GetToday().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetToday(), LordaTor.DateTime.GetToday().AddHours(23).AddMinutes(59).AddSeconds(59)));
 						result.Append("</td></tr>\r\n<tr><td>昨日发稿量:</td><td>");
 						// Yesterday ends one second before today starts, so no instant is counted
 						// on both days.
-						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetToday() - 1, LordaTor.DateTime.GetToday().AddSeconds((double) - 1)));
+						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetToday() - 1, LordaTor.DateTime.GetToday().AddSeconds((double) - 1)));
 						result.Append("</td></tr>\r\n<tr><td>本周发稿量:</td><td>");
 						// The week, month and year end dates are moved forward by 23:59:59 so that
 						// the whole of the last day is inside the range: d 00:00:00 becomes d
 						// 23:59:59.
-						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetWeekStartDate(), LordaTor.DateTime.GetWeekEndDate().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetWeekStartDate(), LordaTor.DateTime.GetWeekEndDate().AddHours(23).AddMinutes(59).AddSeconds(59)));
 						result.Append("</td></tr>\r\n<tr><td>本月发稿量:</td><td>");
-						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetMonthStartDate(), LordaTor.DateTime.GetMonthEndDate().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetMonthStartDate(), LordaTor.DateTime.GetMonthEndDate().AddHours(23).AddMinutes(59).AddSeconds(59)));
 						result.Append("</td></tr>\r\n<tr><td>本年发稿量:</td><td>");
-						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetYearStartDate(), LordaTor.DateTime.GetYearEndDate().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetYearStartDate(), LordaTor.DateTime.GetYearEndDate().AddHours(23).AddMinutes(59).AddSeconds(59)));
 						result.Append("</td></tr>\r\n<tr><td>总发稿量:</td><td>");
 						// Null bounds mean no date limit, which gives the all-time total.
-						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, null, null));
+						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, null, null));
 						result.Append("</td></tr>\r\n<tr><td>待审核文章:</td><td>");
 						// As the row labels show, the last three flags choose the state counted:
 						// true,true for published, false,false for pending, and true,false for
 						// rejected. The first flag is false in every call.
-						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, false, false, null, null));
+						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, false, false, null, null));
 						result.Append("</td></tr>\r\n<tr><td>被退稿文章:</td><td>");
-						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, false, null, null));
+						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, false, null, null));
 						result.Append("</td></tr>\r\n</table>\r\n</div>\r\n</td>\r\n<td valign=\"top\">\r\n<div class=\"datagrid\">\r\n<table width=\"200\" cellspacing=\"0\">\r\n<thead><th colspan=\"2\">全体人员的文章工作量</th></thead>\r\n<tr><td width=\"170\">今天发稿量:</td><td>");
-						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), false, true, true, LordaTor.DateTime.GetToday(), LordaTor.DateTime.GetToday().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), false, true, true, LordaTor.DateTime.GetToday(), LordaTor.DateTime.GetToday().AddHours(23).AddMinutes(59).AddSeconds(59)));
 						result.Append("</td></tr>\r\n<tr><td>昨日发稿量:</td><td>");
 						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), false, true, true, LordaTor.DateTime.GetToday() - 1, LordaTor.DateTime.GetToday().AddSeconds((double) - 1)));
 						result.Append("</td></tr>\r\n<tr><td>本周发稿量:</td><td>");
-						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), false, true, true, LordaTor.DateTime.GetWeekStartDate(), LordaTor.DateTime.GetWeekEndDate().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), false, true, true, LordaTor.DateTime.GetWeekStartDate(), LordaTor.DateTime.GetWeekEndDate().AddHours(23).AddMinutes(59).AddSeconds(59)));
 						result.Append("</td></tr>\r\n<tr><td>本月发稿量:</td><td>");
-						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), false, true, true, LordaTor.DateTime.GetMonthStartDate(), LordaTor.DateTime.GetMonthEndDate().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), false, true, true, LordaTor.DateTime.GetMonthStartDate(), LordaTor.DateTime.GetMonthEndDate().AddHours(23).AddMinutes(59).AddSeconds(59)));
 						result.Append("</td></tr>\r\n<tr><td>本年发稿量:</td><td>");
-						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), false, true, true, LordaTor.DateTime.GetYearStartDate(), LordaTor.DateTime.GetYearEndDate().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), false, true, true, LordaTor.DateTime.GetYearStartDate(), LordaTor.DateTime.GetYearEndDate().AddHours(23).AddMinutes(59).AddSeconds(59)));
 						result.Append("</td></tr>\r\n<tr><td>总发稿量:</td><td>");
 						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), false, true, true, null, null));
 						result.Append("</td></tr>\r\n<tr><td>待审核文章:</td><td>");
@@ -640,31 +640,31 @@ namespace LordaTor.CMS.Web.admin
 						result.Append("</td></tr>\r\n</table>\r\n</div>\r\n</td>\r\n</tr>\r\n</table>\r\n<br/>\r\n<table>\r\n<tr>\r\n<td valign=\"top\">\r\n<div class=\"datagrid\">\r\n<table width=\"380\" cellspacing=\"0\">\r\n<thead><th>最近处理的引用</th></thead>\r\n<tbody>\r\n");
 						this.DataTable2(result);
 						result.Append("\r\n</tbody>\r\n</table>\r\n</div>\r\n</td>\r\n<td valign=\"top\">\r\n<div class=\"datagrid\">\r\n<table width=\"200\" cellspacing=\"0\">\r\n<thead><th colspan=\"2\">我的引用工作量</th></thead>\r\n<tr><td width=\"170\">今天发稿量:</td><td>");
-						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetToday(), LordaTor.DateTime.GetToday().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetToday(), LordaTor.DateTime.GetToday().AddHours(23).AddMinutes(59).AddSeconds(59)));
 						result.Append("</td></tr>\r\n<tr><td>昨日发稿量:</td><td>");
-						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetToday() - 1, LordaTor.DateTime.GetToday().AddSeconds((double) - 1)));
+						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetToday() - 1, LordaTor.DateTime.GetToday().AddSeconds((double) - 1)));
 						result.Append("</td></tr>\r\n<tr><td>本周发稿量:</td><td>");
-						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetWeekStartDate(), LordaTor.DateTime.GetWeekEndDate().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetWeekStartDate(), LordaTor.DateTime.GetWeekEndDate().AddHours(23).AddMinutes(59).AddSeconds(59)));
 						result.Append("</td></tr>\r\n<tr><td>本月发稿量:</td><td>");
-						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetMonthStartDate(), LordaTor.DateTime.GetMonthEndDate().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetMonthStartDate(), LordaTor.DateTime.GetMonthEndDate().AddHours(23).AddMinutes(59).AddSeconds(59)));
 						result.Append("</td></tr>\r\n<tr><td>本年发稿量:</td><td>");
-						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetYearStartDate(), LordaTor.DateTime.GetYearEndDate().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetYearStartDate(), LordaTor.DateTime.GetYearEndDate().AddHours(23).AddMinutes(59).AddSeconds(59)));
 						result.Append("</td></tr>\r\n<tr><td>总发稿量:</td><td>");
-						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, null, null));
+						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, null, null));
 						result.Append("</td></tr>\r\n<tr><td>待审核引用:</td><td>");
-						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, false, false, null, null));
+						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, false, false, null, null));
 						result.Append("</td></tr>\r\n<tr><td>被退稿引用:</td><td>");
-						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, false, null, null));
+						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, false, null, null));
 						result.Append("</td></tr>\r\n</table>\r\n</div>\r\n</td>\r\n<td valign=\"top\">\r\n<div class=\"datagrid\">\r\n<table width=\"200\" cellspacing=\"0\">\r\n<thead><th colspan=\"2\">全体人员的引用工作量</th></thead>\r\n<tr><td width=\"170\">今天发稿量:</td><td>");
-						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), false, true, true, LordaTor.DateTime.GetToday(), LordaTor.DateTime.GetToday().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), false, true, true, LordaTor.DateTime.GetToday(), LordaTor.DateTime.GetToday().AddHours(23).AddMinutes(59).AddSeconds(59)));
 						result.Append("</td></tr>\r\n<tr><td>昨日发稿量:</td><td>");
 						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), false, true, true, LordaTor.DateTime.GetToday() - 1, LordaTor.DateTime.GetToday().AddSeconds((double) - 1)));
 						result.Append("</td></tr>\r\n<tr><td>本周发稿量:</td><td>");
-						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), false, true, true, LordaTor.DateTime.GetWeekStartDate(), LordaTor.DateTime.GetWeekEndDate().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), false, true, true, LordaTor.DateTime.GetWeekStartDate(), LordaTor.DateTime.GetWeekEndDate().AddHours(23).AddMinutes(59).AddSeconds(59)));
 						result.Append("</td></tr>\r\n<tr><td>本月发稿量:</td><td>");
-						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), false, true, true, LordaTor.DateTime.GetMonthStartDate(), LordaTor.DateTime.GetMonthEndDate().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), false, true, true, LordaTor.DateTime.GetMonthStartDate(), LordaTor.DateTime.GetMonthEndDate().AddHours(23).AddMinutes(59).AddSeconds(59)));
 						result.Append("</td></tr>\r\n<tr><td>本年发稿量:</td><td>");
-						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), false, true, true, LordaTor.DateTime.GetYearStartDate(), LordaTor.DateTime.GetYearEndDate().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), false, true, true, LordaTor.DateTime.GetYearStartDate(), LordaTor.DateTime.GetYearEndDate().AddHours(23).AddMinutes(59).AddSeconds(59)));
 						result.Append("</td></tr>\r\n<tr><td>总发稿量:</td><td>");
 						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), false, true, true, null, null));
 						result.Append("</td></tr>\r\n<tr><td>待审核引用:</td><td>");
@@ -681,56 +681,56 @@ namespace LordaTor.CMS.Web.admin
 					result.Append("\r\n\r\n<table>\r\n<tr>\r\n<td valign=\"top\">\r\n<div class=\"datagrid\">\r\n<table width=\"380\" cellspacing=\"0\">\r\n<thead><th>最近处理的文章</th></thead>\r\n<tbody>\r\n");
 					this.DataTable3(result);
 					result.Append("\r\n</tbody>\r\n</table>\r\n</div>\r\n</td>\r\n<td valign=\"top\">\r\n<div class=\"datagrid\">\r\n<table width=\"200\" cellspacing=\"0\">\r\n<thead><th colspan=\"2\">我的文章工作量</th></thead>\r\n<tr><td width=\"170\">今天发稿量:</td><td>");
-					result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetToday(), LordaTor.DateTime.GetToday().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+					result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetToday(), LordaTor.DateTime.GetToday().AddHours(23).AddMinutes(59).AddSeconds(59)));
 					result.Append("</td></tr>\r\n<tr><td>昨日发稿量:</td><td>");
-					result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetToday() - 1, LordaTor.DateTime.GetToday().AddSeconds((double) - 1)));
+					result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetToday() - 1, LordaTor.DateTime.GetToday().AddSeconds((double) - 1)));
 					result.Append("</td></tr>\r\n<tr><td>本周发稿量:</td><td>");
-					result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetWeekStartDate(), LordaTor.DateTime.GetWeekEndDate().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+					result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetWeekStartDate(), LordaTor.DateTime.GetWeekEndDate().AddHours(23).AddMinutes(59).AddSeconds(59)));
 					result.Append("</td></tr>\r\n<tr><td>本月发稿量:</td><td>");
-					result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetMonthStartDate(), LordaTor.DateTime.GetMonthEndDate().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+					result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetMonthStartDate(), LordaTor.DateTime.GetMonthEndDate().AddHours(23).AddMinutes(59).AddSeconds(59)));
 					result.Append("</td></tr>\r\n<tr><td>本年发稿量:</td><td>");
-					result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetYearStartDate(), LordaTor.DateTime.GetYearEndDate().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+					result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetYearStartDate(), LordaTor.DateTime.GetYearEndDate().AddHours(23).AddMinutes(59).AddSeconds(59)));
 					result.Append("</td></tr>\r\n<tr><td>总发稿量:</td><td>");
-					result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, null, null));
+					result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, null, null));
 					result.Append("</td></tr>\r\n<tr><td>待审核文章:</td><td>");
-					result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, false, false, null, null));
+					result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, false, false, null, null));
 					result.Append("</td></tr>\r\n<tr><td>被退稿文章:</td><td>");
-					result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, false, null, null));
+					result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, false, null, null));
 					result.Append("</td></tr>\r\n");
 					
 					// The "needs my review" row appears only with permission 3. It counts pending
 					// items across the channels where the account holds that permission, not items
 					// by the account.
-					if (LordaTor.CMS.BLL.Utility.ExistsPermissions(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), (byte)(3)))
+					if (LordaTor.CMS.BLL.Utility.ExistsPermissions(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), (byte)(3)))
 					{
 						result.Append("\r\n<tr>\r\n<td>需要我审核的:</td>\r\n<td>\r\n");
-						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), System.Int32.Parse(this.QueryStringsiteid), (byte)(3)), false, false, false, null, null));
+						result.Append(LordaTor.CMSArticle.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), System.Int32.Parse(this.QueryStringsiteid), (byte)(3)), false, false, false, null, null));
 						result.Append("\r\n</td>\r\n</tr>\r\n");
 					}
 					result.Append("\r\n</table>\r\n</div>\r\n</td>\r\n</tr>\r\n</table>\r\n<br/>\r\n<table>\r\n<tr>\r\n<td valign=\"top\">\r\n<div class=\"datagrid\">\r\n<table width=\"380\" cellspacing=\"0\">\r\n<thead><th>最近处理的引用</th></thead>\r\n<tbody>\r\n");
 					this.DataTable4(result);
 					result.Append("\r\n</tbody>\r\n</table>\r\n</div>\r\n</td>\r\n<td valign=\"top\">\r\n<div class=\"datagrid\">\r\n<table width=\"200\" cellspacing=\"0\">\r\n<thead><th colspan=\"2\">我的引用工作量</th></thead>\r\n<tr><td width=\"170\">今天发稿量:</td><td>");
-					result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetToday(), LordaTor.DateTime.GetToday().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+					result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetToday(), LordaTor.DateTime.GetToday().AddHours(23).AddMinutes(59).AddSeconds(59)));
 					result.Append("</td></tr>\r\n<tr><td>昨日发稿量:</td><td>");
-					result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetToday() - 1, LordaTor.DateTime.GetToday().AddSeconds((double) - 1)));
+					result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetToday() - 1, LordaTor.DateTime.GetToday().AddSeconds((double) - 1)));
 					result.Append("</td></tr>\r\n<tr><td>本周发稿量:</td><td>");
-					result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetWeekStartDate(), LordaTor.DateTime.GetWeekEndDate().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+					result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetWeekStartDate(), LordaTor.DateTime.GetWeekEndDate().AddHours(23).AddMinutes(59).AddSeconds(59)));
 					result.Append("</td></tr>\r\n<tr><td>本月发稿量:</td><td>");
-					result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetMonthStartDate(), LordaTor.DateTime.GetMonthEndDate().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+					result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetMonthStartDate(), LordaTor.DateTime.GetMonthEndDate().AddHours(23).AddMinutes(59).AddSeconds(59)));
 					result.Append("</td></tr>\r\n<tr><td>本年发稿量:</td><td>");
-					result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetYearStartDate(), LordaTor.DateTime.GetYearEndDate().AddHours((double)23).AddMinutes((double)59).AddSeconds((double)59)));
+					result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, LordaTor.DateTime.GetYearStartDate(), LordaTor.DateTime.GetYearEndDate().AddHours(23).AddMinutes(59).AddSeconds(59)));
 					result.Append("</td></tr>\r\n<tr><td>总发稿量:</td><td>");
-					result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, null, null));
+					result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, null, null));
 					result.Append("</td></tr>\r\n<tr><td>待审核引用:</td><td>");
-					result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, false, false, null, null));
+					result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, false, false, null, null));
 					result.Append("</td></tr>\r\n<tr><td>被退稿引用:</td><td>");
-					result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, false, null, null));
+					result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, false, null, null));
 					result.Append("</td></tr>\r\n");
 					
-					if (LordaTor.CMS.BLL.Utility.ExistsPermissions(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), (byte)(3)))
+					if (LordaTor.CMS.BLL.Utility.ExistsPermissions(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), (byte)(3)))
 					{
 						result.Append("\r\n<tr>\r\n<td>需要我审核的:</td>\r\n<td>\r\n");
-						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), System.Int32.Parse(this.QueryStringsiteid), (byte)(3)), false, false, false, null, null));
+						result.Append(LordaTor.CMSQuote.BLL.Utility.GetCount(System.Int32.Parse(this.QueryStringsiteid), LordaTor.CMS.BLL.Utility.GetPermissionsChannelIDs((int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), System.Int32.Parse(this.QueryStringsiteid), (byte)(3)), false, false, false, null, null));
 						result.Append("\r\n</td>\r\n</tr>\r\n");
 					}
 					result.Append("\r\n</table>\r\n</div>\r\n</td>\r\n</tr>\r\n</table>\r\n");
@@ -761,7 +761,7 @@ namespace LordaTor.CMS.Web.admin
 			this._dataTable1Order = "";
 		// Takes at most 8 recent articles of the current account, using the same state flags as
 		// the published counts.
-		this._dataTable1 = LordaTor.CMSArticle.BLL.Utility.GetArticleTop(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, null, (int)(8));
+		this._dataTable1 = LordaTor.CMSArticle.BLL.Utility.GetArticleTop(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, null, (int)(8));
 			
 			if (this._dataTable1 != null && this._dataTable1.Rows.Count > 0)
 			{
@@ -872,7 +872,7 @@ namespace LordaTor.CMS.Web.admin
 	{
 		{
 			this._dataTable2Order = "";
-		this._dataTable2 = LordaTor.CMSQuote.BLL.Utility.GetQuoteTop(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, null, (int)(8));
+		this._dataTable2 = LordaTor.CMSQuote.BLL.Utility.GetQuoteTop(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, null, (int)(8));
 			
 			if (this._dataTable2 != null && this._dataTable2.Rows.Count > 0)
 			{
@@ -974,7 +974,7 @@ namespace LordaTor.CMS.Web.admin
 	{
 		{
 			this._dataTable3Order = "";
-		this._dataTable3 = LordaTor.CMSArticle.BLL.Utility.GetArticleTop(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, null, (int)(8));
+		this._dataTable3 = LordaTor.CMSArticle.BLL.Utility.GetArticleTop(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, null, (int)(8));
 			
 			if (this._dataTable3 != null && this._dataTable3.Rows.Count > 0)
 			{
@@ -1076,7 +1076,7 @@ namespace LordaTor.CMS.Web.admin
 	{
 		{
 			this._dataTable4Order = "";
-		this._dataTable4 = LordaTor.CMSQuote.BLL.Utility.GetQuoteTop(System.Int32.Parse(this.QueryStringsiteid), (int)(object)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, null, (int)(8));
+		this._dataTable4 = LordaTor.CMSQuote.BLL.Utility.GetQuoteTop(System.Int32.Parse(this.QueryStringsiteid), (int)LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid"), false, true, true, null, (int)(8));
 			
 			if (this._dataTable4 != null && this._dataTable4.Rows.Count > 0)
 			{

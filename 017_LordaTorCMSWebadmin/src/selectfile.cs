@@ -674,7 +674,7 @@ if(IsInsideFolder(_readTop1PhysicalRootPath,_readTop1PhysicalPath)) {
 			return full.StartsWith(baseFull, StringComparison.OrdinalIgnoreCase);
 		}
 		private string GetLength(int length) {
-			if(length>1024)return Math.Round((double)(length / 1024d),3) + "KB";
+			if(length>1024)return Math.Round(length / 1024d,3) + "KB";
 			return length + "字节";
 		}
 	}

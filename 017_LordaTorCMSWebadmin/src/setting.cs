@@ -174,7 +174,7 @@ namespace LordaTor.CMS.Web.admin
             // action runs for anyone else. Control2 either stores an int in the session or ends
             // the response, so the unboxing cast expects an int here and throws on any other
             // value. Response.End stops the request, so nothing built in Result is sent.
-            if ((int)(object)CurrentContext.GetSession("adminserveraccountid") != 10001)
+            if ((int)CurrentContext.GetSession("adminserveraccountid") != 10001)
             {
                 result.Append(@"
 没有权限
@@ -715,7 +715,7 @@ namespace LordaTor.CMS.Web.admin
         /// </summary>
         private void Control1(System.Text.StringBuilder result)
         {
-            if ((object)CurrentContext.GetApplication("cmsadminurl") == null)
+            if (CurrentContext.GetApplication("cmsadminurl") == null)
             {
                 string localUrl = System.Web.HttpContext.Current.Request.Url.AbsoluteUri;
 
@@ -727,9 +727,9 @@ namespace LordaTor.CMS.Web.admin
 
                 XmlDocument doc = ConfigFile.Read(_physicalApplicationPath + "application.config");
 
-                if ((object)CurrentContext.GetApplication("adminservernextclienturl") == null)
+                if (CurrentContext.GetApplication("adminservernextclienturl") == null)
                 {
-                    if ((object)CurrentContext.GetApplication("adminserverurl") == null)
+                    if (CurrentContext.GetApplication("adminserverurl") == null)
                     {
                         string serverUrl = doc.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
                         if (serverUrl == "")
@@ -752,9 +752,9 @@ namespace LordaTor.CMS.Web.admin
                     }
                     System.Web.HttpContext.Current.Application["adminservernextclienturl"] = doc.GetElementsByTagName("adminserver").Item(0).Attributes["nextclienturl"].Value;
                 }
-                if ((object)CurrentContext.GetApplication("userservernextclienturl") == null)
+                if (CurrentContext.GetApplication("userservernextclienturl") == null)
                 {
-                    if ((object)CurrentContext.GetApplication("userserverurl") == null)
+                    if (CurrentContext.GetApplication("userserverurl") == null)
                     {
                         string serverUrl = doc.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
                         if (serverUrl == "")
@@ -777,7 +777,7 @@ namespace LordaTor.CMS.Web.admin
                     }
                     System.Web.HttpContext.Current.Application["userservernextclienturl"] = doc.GetElementsByTagName("userserver").Item(0).Attributes["nextclienturl"].Value;
                 }
-                if ((object)CurrentContext.GetApplication("cmsurl") == null)
+                if (CurrentContext.GetApplication("cmsurl") == null)
                 {
                     System.Web.HttpContext.Current.Application["cmsurl"] = localUrl + _applicationPath;
                 }
@@ -832,18 +832,18 @@ namespace LordaTor.CMS.Web.admin
         /// </summary>
         private void Control2(System.Text.StringBuilder result)
         {
-            if ((object)CurrentContext.GetSession("adminserveraccountid") == null)
+            if (CurrentContext.GetSession("adminserveraccountid") == null)
             {
                 if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
                 {
-                    string accountData = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), (string)CurrentContext.GetApplicationString("adminserverkey"), (string)CurrentContext.GetApplicationString("adminservervector"));
+                    string accountData = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
                     // The current time is appended before encrypting, so each relogin request
                     // carries different data.
-                    string data = LordaTor.Security.AESEncrypt(accountData + "," + DateTime.Now.ToString(), (string)CurrentContext.GetApplicationString("adminserverkey"), (string)CurrentContext.GetApplicationString("adminservervector"), true);
+                    string data = LordaTor.Security.AESEncrypt(accountData + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
                     string loginResult;
                     try
                     {
-                        loginResult = Http.Request((string)CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, Encoding.UTF8);
+                        loginResult = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, Encoding.UTF8);
                         // An empty answer counts as a failed login. An exception from the request
                         // or from parsing the answer leads to the same logout path in the catch
                         // block.

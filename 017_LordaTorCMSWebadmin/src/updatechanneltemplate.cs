@@ -479,7 +479,7 @@ namespace LordaTor.CMS.Web.admin
 
         private void Control1(StringBuilder result)
         {
-            if ((object)CurrentContext.GetApplication("cmsadminurl") == null)
+            if (CurrentContext.GetApplication("cmsadminurl") == null)
             {
                 string url = HttpContext.Current.Request.Url.AbsoluteUri;
                 if (url.IndexOf('?') > -1)
@@ -490,9 +490,9 @@ namespace LordaTor.CMS.Web.admin
 
                 System.Xml.XmlDocument xmlDocumentApplicationConfig = ConfigFile.Read(_physicalApplicationPath + "application.config");
 
-                if ((object)CurrentContext.GetApplication("adminservernextclienturl") == null)
+                if (CurrentContext.GetApplication("adminservernextclienturl") == null)
                 {
-                    if ((object)CurrentContext.GetApplication("adminserverurl") == null)
+                    if (CurrentContext.GetApplication("adminserverurl") == null)
                     {
                         string serverUrl = xmlDocumentApplicationConfig.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
                         if (serverUrl == "")
@@ -515,9 +515,9 @@ namespace LordaTor.CMS.Web.admin
                     HttpContext.Current.Application["adminservernextclienturl"] = xmlDocumentApplicationConfig.GetElementsByTagName("adminserver").Item(0).Attributes["nextclienturl"].Value;
                 }
 
-                if ((object)CurrentContext.GetApplication("userservernextclienturl") == null)
+                if (CurrentContext.GetApplication("userservernextclienturl") == null)
                 {
-                    if ((object)CurrentContext.GetApplication("userserverurl") == null)
+                    if (CurrentContext.GetApplication("userserverurl") == null)
                     {
                         string serverUrl = xmlDocumentApplicationConfig.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
                         if (serverUrl == "")
@@ -541,7 +541,7 @@ namespace LordaTor.CMS.Web.admin
                     HttpContext.Current.Application["userservernextclienturl"] = xmlDocumentApplicationConfig.GetElementsByTagName("userserver").Item(0).Attributes["nextclienturl"].Value;
                 }
 
-                if ((object)CurrentContext.GetApplication("cmsurl") == null)
+                if (CurrentContext.GetApplication("cmsurl") == null)
                 {
                     HttpContext.Current.Application["cmsurl"] = url + _applicationPath;
                 }
@@ -583,11 +583,11 @@ namespace LordaTor.CMS.Web.admin
 
         private void Control2(StringBuilder result)
         {
-            if ((object)CurrentContext.GetSession("adminserveraccountid") == null)
+            if (CurrentContext.GetSession("adminserveraccountid") == null)
             {
                 if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
                 {
-                    string decryptData = LordaTor.Security.AESDecrypt((string)CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+                    string decryptData = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
                     string encryptData = LordaTor.Security.AESEncrypt(decryptData + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
 
                     #region 更新管理服务器账户Session
