@@ -1024,11 +1024,11 @@ maximageheight=int.Parse(Formmaximageheight[0]);
 }
 if(!string.IsNullOrEmpty(System.Web.HttpContext.Current.Request.Files[0].FileName))
 {
-string p=QueryStringfilepath;
+string replacedFilePath=QueryStringfilepath;
 string filepath=System.Web.HttpUtility.UrlDecode(System.Web.HttpContext.Current.Request.Files[0].FileName);
-if(p!=null && filepath.Substring(filepath.LastIndexOf(".")).ToLower()==p.Substring(p.LastIndexOf(".")).ToLower())
+if(replacedFilePath!=null && filepath.Substring(filepath.LastIndexOf(".")).ToLower()==replacedFilePath.Substring(replacedFilePath.LastIndexOf(".")).ToLower())
 {
-string filename=p.Substring(p.LastIndexOf("/") + 1);
+string filename=replacedFilePath.Substring(replacedFilePath.LastIndexOf("/") + 1);
 _actionResult=LordaTor.FileServer.BLL.Action.UploadFile(ref _message,_physicalApplicationPath,int.Parse(QueryStringsiteid),int.Parse(QueryStringserverid),_path,filename
 ,true
 ,true

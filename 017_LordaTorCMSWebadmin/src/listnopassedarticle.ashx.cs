@@ -693,9 +693,9 @@ namespace LordaTor.CMS.Web.admin
 
         private string HtmlEncode1()
         {
-            StringBuilder t = new StringBuilder();
-        t.Append(_dataRow1["FullName"].ToString());
-        return HttpUtility.HtmlEncode(t.ToString());
+            StringBuilder text = new StringBuilder();
+        text.Append(_dataRow1["FullName"].ToString());
+        return HttpUtility.HtmlEncode(text.ToString());
         }
         #endregion
 
@@ -876,28 +876,28 @@ result.Append("\r\n</tr>\r\n");
         /// </summary>
         private string UrlEncode1()
         {
-            StringBuilder t = new StringBuilder();
-        t.Append(_idUrl);
-        t.Append("=");
-        t.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString());
-        return HttpUtility.UrlEncode(t.ToString());
+            StringBuilder text = new StringBuilder();
+        text.Append(_idUrl);
+        text.Append("=");
+        text.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString());
+        return HttpUtility.UrlEncode(text.ToString());
         }
         #endregion
         #region DataPagingRows1Row1_HtmlEncode2
         private string HtmlEncode2()
         {
-            StringBuilder t = new StringBuilder();
-        t.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["Title"].ToString());
-        return HttpUtility.HtmlEncode(t.ToString());
+            StringBuilder text = new StringBuilder();
+        text.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["Title"].ToString());
+        return HttpUtility.HtmlEncode(text.ToString());
         }
         #endregion
         #region DataPagingRows1Row1_HtmlEncode3
         private string HtmlEncode3()
         {
-            StringBuilder t = new StringBuilder();
+            StringBuilder text = new StringBuilder();
         // Looks up the channel's full name once for each row shown.
-        t.Append(LordaTor.CMS.BLL.Utility.GetChannelFullName(int.Parse(QueryStringsiteid),System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ChannelID"])));
-        return HttpUtility.HtmlEncode(t.ToString());
+        text.Append(LordaTor.CMS.BLL.Utility.GetChannelFullName(int.Parse(QueryStringsiteid),System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ChannelID"])));
+        return HttpUtility.HtmlEncode(text.ToString());
         }
         #endregion
         #region DataPagingRows1Row2
@@ -1004,27 +1004,27 @@ result.Append("\r\n</tr>\r\n");
         #region DataPagingRows1Row2_UrlEncode2
         private string UrlEncode2()
         {
-            StringBuilder t = new StringBuilder();
-        t.Append(_idUrl);
-        t.Append("=");
-        t.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString());
-        return HttpUtility.UrlEncode(t.ToString());
+            StringBuilder text = new StringBuilder();
+        text.Append(_idUrl);
+        text.Append("=");
+        text.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString());
+        return HttpUtility.UrlEncode(text.ToString());
         }
         #endregion
         #region DataPagingRows1Row2_HtmlEncode4
         private string HtmlEncode4()
         {
-            StringBuilder t = new StringBuilder();
-        t.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["Title"].ToString());
-        return HttpUtility.HtmlEncode(t.ToString());
+            StringBuilder text = new StringBuilder();
+        text.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["Title"].ToString());
+        return HttpUtility.HtmlEncode(text.ToString());
         }
         #endregion
         #region DataPagingRows1Row2_HtmlEncode5
         private string HtmlEncode5()
         {
-            StringBuilder t = new StringBuilder();
-        t.Append(LordaTor.CMS.BLL.Utility.GetChannelFullName(int.Parse(QueryStringsiteid),System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ChannelID"])));
-        return HttpUtility.HtmlEncode(t.ToString());
+            StringBuilder text = new StringBuilder();
+        text.Append(LordaTor.CMS.BLL.Utility.GetChannelFullName(int.Parse(QueryStringsiteid),System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ChannelID"])));
+        return HttpUtility.HtmlEncode(text.ToString());
         }
         #endregion
         #region DataPagingPagingNo1

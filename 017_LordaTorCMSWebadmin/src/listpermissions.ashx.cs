@@ -970,9 +970,9 @@ namespace LordaTor.CMS.Web.admin
 			}
 			if(!string.IsNullOrEmpty(_dataPagingOrder))
 			{
-				string[] a0=_dataPagingOrder.Split(new char [1]{ ',' })[0].Split(new char [1]{ ' ' });
-				_dataPagingOrderColumnName=a0[0].ToLower();
-				_dataPagingOrderIsAsc=a0.Length==1||a0[1]=="asc";
+				string[] orderParts=_dataPagingOrder.Split(new char [1]{ ',' })[0].Split(new char [1]{ ' ' });
+				_dataPagingOrderColumnName=orderParts[0].ToLower();
+				_dataPagingOrderIsAsc=orderParts.Length==1||orderParts[1]=="asc";
 			}
 			if(_dataPaging!=null&&_dataPaging.RowsCount>0)
 			{
