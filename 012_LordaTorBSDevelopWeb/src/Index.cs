@@ -379,12 +379,12 @@ namespace LordaTor.BSDevelop.Web
                         break;
                     case "unzip":
                         HttpContext.Current.Server.ScriptTimeout = 3600;
-                        string file2 = null;
-                        if (CurrentContext.GetRequest(ref file2, "Name"))
+                        string zipFileName = null;
+                        if (CurrentContext.GetRequest(ref zipFileName, "Name"))
                         {
-                            file2 = HttpContext.Current.Server.UrlDecode(file2);
+                            zipFileName = HttpContext.Current.Server.UrlDecode(zipFileName);
                         }
-                        if (BLL.Action.UnZip(ref _message, _physicalPath, file2))
+                        if (BLL.Action.UnZip(ref _message, _physicalPath, zipFileName))
                         {
                             CurrentContext.WriteResponse("['" + _message + "'," + GetData() + "]");
                         }
@@ -395,16 +395,16 @@ namespace LordaTor.BSDevelop.Web
                         break;
                     case "upload":
                         HttpContext.Current.Server.ScriptTimeout = 3600;
-                        string name2 = null;
+                        string uploadFileName = null;
                         if (!string.IsNullOrEmpty(HttpContext.Current.Request.Files[0].FileName))
                         {
                             string filePath = HttpUtility.UrlDecode(HttpContext.Current.Request.Files[0].FileName);
-                            name2 = filePath.Substring(filePath.LastIndexOf("\\") + 1);
+                            uploadFileName = filePath.Substring(filePath.LastIndexOf("\\") + 1);
                         }
-                        if (BLL.Action.Upload(ref _message, _physicalPath, name2, HttpContext.Current.Request.Files[0].InputStream))
+                        if (BLL.Action.Upload(ref _message, _physicalPath, uploadFileName, HttpContext.Current.Request.Files[0].InputStream))
                         {
                             string data = "";
-                            FileInfo fileInfo = new FileInfo(_physicalPath + name2);
+                            FileInfo fileInfo = new FileInfo(_physicalPath + uploadFileName);
                             string lastWriteTime = fileInfo.CreationTime.Year.ToString() + "-" + fileInfo.CreationTime.Month.ToString() + "-" + fileInfo.CreationTime.Day.ToString();
                             string time = fileInfo.CreationTime.Hour.ToString() + ":" + fileInfo.CreationTime.Minute.ToString();
                             data = "['" + HttpUtility.JavaScriptStringEncode(fileInfo.Name) + "','" + lastWriteTime + "','" + time + "'," + fileInfo.Length + "]";
