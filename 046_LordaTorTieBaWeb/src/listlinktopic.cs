@@ -195,34 +195,34 @@ namespace LordaTor.TieBa.Web
         /// </summary>
         private string GetBaseUrl(string key)
         {
-            string p2 = "";
-            bool p3 = true;
-            p2 = p2 + _directoryPath + "listlinktopic.ashx?";
+            string url = "";
+            bool isFirst = true;
+            url = url + _directoryPath + "listlinktopic.ashx?";
             // Empty query values are treated like missing ones and omitted.
             if (key != "boardid" && QueryStringboardid != null && QueryStringboardid != "")
             {
-                p3 = false;
-                p2 = p2 + "boardid=" + QueryStringboardid;
+                isFirst = false;
+                url = url + "boardid=" + QueryStringboardid;
             }
             if (key != "pageno" && QueryStringpageno != null && QueryStringpageno != "")
             {
-                if (p3)
+                if (isFirst)
                 {
-                    p3 = false;
-                    p2 = p2 + "pageno=" + QueryStringpageno;
+                    isFirst = false;
+                    url = url + "pageno=" + QueryStringpageno;
                 }
                 else
                 {
-                    p2 = p2 + "&pageno=" + QueryStringpageno;
+                    url = url + "&pageno=" + QueryStringpageno;
                 }
             }
             // When at least one parameter was written, a trailing "&" is added. With none, the
             // string ends at "?". Callers trim both characters when they need a clean URL.
-            if (!p3)
+            if (!isFirst)
             {
-                p2 = p2 + "&";
+                url = url + "&";
             }
-            return p2;
+            return url;
         }
         /// <summary>
         /// Returns the link for this page with one parameter replaced by value. In static mode this
@@ -234,71 +234,71 @@ namespace LordaTor.TieBa.Web
         {
             if (_isStaticMode)
             {
-                string p4 = "";
-                p4 = p4 + "listlinktopic";
+                string url = "";
+                url = url + "listlinktopic";
                 if (key == "boardid")
                 {
-                    p4 = p4 + "boardid" + value + "";
+                    url = url + "boardid" + value + "";
                 }
                 else if (QueryStringboardid != null && QueryStringboardid != "")
                 {
-                    p4 = p4 + "boardid" + QueryStringboardid + "";
+                    url = url + "boardid" + QueryStringboardid + "";
                 }
                 if (key == "pageno")
                 {
-                    p4 = p4 + "pageno" + value + "";
+                    url = url + "pageno" + value + "";
                 }
                 else if (QueryStringpageno != null && QueryStringpageno != "")
                 {
-                    p4 = p4 + "pageno" + QueryStringpageno + "";
+                    url = url + "pageno" + QueryStringpageno + "";
                 }
-                p4 = p4 + "" + _generateFileExtension + "";
-                return p4;
+                url = url + "" + _generateFileExtension + "";
+                return url;
             }
             else
             {
-                string p5 = "";
-                bool p6 = true;
-                p5 = p5 + "listlinktopic.ashx?";
+                string url = "";
+                bool isFirst = true;
+                url = url + "listlinktopic.ashx?";
                 // A boardid passed as key always wins, even when value is empty. Otherwise the
                 // current query value is reused if it is present.
                 if (key == "boardid")
                 {
-                    p6 = false;
-                    p5 = p5 + "boardid=" + value + "";
+                    isFirst = false;
+                    url = url + "boardid=" + value + "";
                 }
                 else if (QueryStringboardid != null && QueryStringboardid != "")
                 {
-                    p6 = false;
-                    p5 = p5 + "boardid=" + QueryStringboardid + "";
+                    isFirst = false;
+                    url = url + "boardid=" + QueryStringboardid + "";
                 }
                 if (key == "pageno")
                 {
-                    // p6 records whether any parameter has been written yet, so the first one is
+                    // isFirst records whether any parameter has been written yet, so the first one is
                     // not prefixed with "&".
-                    if (p6)
+                    if (isFirst)
                     {
-                        p6 = false;
-                        p5 = p5 + "pageno=" + value + "";
+                        isFirst = false;
+                        url = url + "pageno=" + value + "";
                     }
                     else
                     {
-                        p5 = p5 + "&pageno=" + value + "";
+                        url = url + "&pageno=" + value + "";
                     }
                 }
                 else if (QueryStringpageno != null && QueryStringpageno != "")
                 {
-                    if (p6)
+                    if (isFirst)
                     {
-                        p6 = false;
-                        p5 = p5 + "pageno=" + QueryStringpageno + "";
+                        isFirst = false;
+                        url = url + "pageno=" + QueryStringpageno + "";
                     }
                     else
                     {
-                        p5 = p5 + "&pageno=" + QueryStringpageno + "";
+                        url = url + "&pageno=" + QueryStringpageno + "";
                     }
                 }
-                return p5;
+                return url;
             }
         }
         /// <summary>
@@ -339,86 +339,86 @@ namespace LordaTor.TieBa.Web
             result.Append("\r\n");
             if (CurrentContext.GetApplication("htiebaurl") == null)
             {
-                string p7 = HttpContext.Current.Request.Url.AbsoluteUri;
-                if (p7.IndexOf('?') > -1)
+                string url = HttpContext.Current.Request.Url.AbsoluteUri;
+                if (url.IndexOf('?') > -1)
                 {
-                    p7 = p7.Substring(0, p7.IndexOf('?'));
+                    url = url.Substring(0, url.IndexOf('?'));
                 }
-                p7 = p7.Substring(0, p7.LastIndexOf('/') + 1);
-                XmlDocument p8 = ConfigFile.Read(_physicalApplicationPath + "application.config");
+                url = url.Substring(0, url.LastIndexOf('/') + 1);
+                XmlDocument configDocument = ConfigFile.Read(_physicalApplicationPath + "application.config");
                 // The nextclienturl check wraps the serverurl check, so the serverurl, key and
                 // vector are read only when both are missing from the application cache.
                 if (CurrentContext.GetApplication("adminservernextclienturl") == null)
                 {
                     if (CurrentContext.GetApplication("adminserverurl") == null)
                     {
-                        string p9 = p8.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
-                        if (p9 == "")
+                        string serverURL = configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
+                        if (serverURL == "")
                         {
-                            p9 = p7;
+                            serverURL = url;
                         }
-                        else if (p9[0] == '/')
+                        else if (serverURL[0] == '/')
                         {
-                            string p12 = p7.Substring(p7.IndexOf("://") + 3);
-                            p9 = p7.Substring(0, p7.IndexOf("://") + 3) + p12.Substring(0, p12.IndexOf('/')) + p9;
+                            string host = url.Substring(url.IndexOf("://") + 3);
+                            serverURL = url.Substring(0, url.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + serverURL;
                         }
-                        else if (p9.IndexOf("://") < 0)
+                        else if (serverURL.IndexOf("://") < 0)
                         {
-                            p9 = p7 + p9;
+                            serverURL = url + serverURL;
                         }
                         // The key and vector stored here are the ones Control3 uses to decrypt and
                         // re-encrypt the user server cookie.
-                        HttpContext.Current.Application["adminserverurl"] = p9;
-                        HttpContext.Current.Application["adminserverkey"] = p8.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
-                        HttpContext.Current.Application["adminservervector"] = p8.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
+                        HttpContext.Current.Application["adminserverurl"] = serverURL;
+                        HttpContext.Current.Application["adminserverkey"] = configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
+                        HttpContext.Current.Application["adminservervector"] = configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
                     }
-                    HttpContext.Current.Application["adminservernextclienturl"] = p8.GetElementsByTagName("adminserver").Item(0).Attributes["nextclienturl"].Value;
+                    HttpContext.Current.Application["adminservernextclienturl"] = configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["nextclienturl"].Value;
                 }
                 if (CurrentContext.GetApplication("userservernextclienturl") == null)
                 {
                     if (CurrentContext.GetApplication("userserverurl") == null)
                     {
-                        string p10 = p8.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
-                        if (p10 == "")
+                        string serverURL = configDocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
+                        if (serverURL == "")
                         {
-                            p10 = p7;
+                            serverURL = url;
                         }
-                        else if (p10[0] == '/')
+                        else if (serverURL[0] == '/')
                         {
-                            string p13 = p7.Substring(p7.IndexOf("://") + 3);
-                            p10 = p7.Substring(0, p7.IndexOf("://") + 3) + p13.Substring(0, p13.IndexOf('/')) + p10;
+                            string host = url.Substring(url.IndexOf("://") + 3);
+                            serverURL = url.Substring(0, url.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + serverURL;
                         }
-                        else if (p10.IndexOf("://") < 0)
+                        else if (serverURL.IndexOf("://") < 0)
                         {
-                            p10 = p7 + p10;
+                            serverURL = url + serverURL;
                         }
-                        HttpContext.Current.Application["userserverurl"] = p10;
-                        HttpContext.Current.Application["userserverkey"] = p8.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
-                        HttpContext.Current.Application["userservervector"] = p8.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
+                        HttpContext.Current.Application["userserverurl"] = serverURL;
+                        HttpContext.Current.Application["userserverkey"] = configDocument.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
+                        HttpContext.Current.Application["userservervector"] = configDocument.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
                     }
-                    HttpContext.Current.Application["userservernextclienturl"] = p8.GetElementsByTagName("userserver").Item(0).Attributes["nextclienturl"].Value;
+                    HttpContext.Current.Application["userservernextclienturl"] = configDocument.GetElementsByTagName("userserver").Item(0).Attributes["nextclienturl"].Value;
                 }
                 // The advertisement server needs only a URL and is resolved by the same rules.
                 // Control6 reads it.
                 if (CurrentContext.GetApplication("advertisementserverurl") == null)
                 {
-                    string p11 = p8.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
-                    if (p11 == "")
+                    string serverURL = configDocument.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
+                    if (serverURL == "")
                     {
-                        p11 = p7;
+                        serverURL = url;
                     }
-                    else if (p11[0] == '/')
+                    else if (serverURL[0] == '/')
                     {
-                        string p14 = p7.Substring(p7.IndexOf("://") + 3);
-                        p11 = p7.Substring(0, p7.IndexOf("://") + 3) + p14.Substring(0, p14.IndexOf('/')) + p11;
+                        string host = url.Substring(url.IndexOf("://") + 3);
+                        serverURL = url.Substring(0, url.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + serverURL;
                     }
-                    else if (p11.IndexOf("://") < 0)
+                    else if (serverURL.IndexOf("://") < 0)
                     {
-                        p11 = p7 + p11;
+                        serverURL = url + serverURL;
                     }
-                    HttpContext.Current.Application["advertisementserverurl"] = p11;
+                    HttpContext.Current.Application["advertisementserverurl"] = serverURL;
                 }
-                HttpContext.Current.Application["htiebaurl"] = p7;
+                HttpContext.Current.Application["htiebaurl"] = url;
             }
         }
         /// <summary>
@@ -451,39 +451,39 @@ namespace LordaTor.TieBa.Web
         {
             if (CurrentContext.GetSession("userserveraccountid") == null && CurrentContext.GetCookie("userserveraccount", "data") != null)
             {
-                string p70 = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data"), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"));
-                string p71 = Security.AESEncrypt(p70 + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
+                string accountData = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data"), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"));
+                string reloginData = Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
                 try
                 {
-                    string p72 = Http.Request(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + p71 + "", 10000, Encoding.UTF8);
+                    string reloginResult = Http.Request(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + reloginData + "", 10000, Encoding.UTF8);
                     // A non-empty reply is parsed as the account ID. The account name is the first
                     // comma-separated field of the decrypted cookie text. int.Parse throws on a
                     // non-numeric reply, and the catch below handles it the same way as a failed
                     // request.
-                    if (p72 != "")
+                    if (reloginResult != "")
                     {
-                        HttpContext.Current.Session["userserveraccountid"] = int.Parse(p72);
-                        HttpContext.Current.Session["userserveraccountname"] = p70.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0];
+                        HttpContext.Current.Session["userserveraccountid"] = int.Parse(reloginResult);
+                        HttpContext.Current.Session["userserveraccountname"] = accountData.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0];
                     }
                     else
                     {
                         // An empty reply or any failure replaces the cookie with an empty one
                         // under the application path. This stops later requests from retrying the
                         // relogin with the same data.
-                        HttpCookie p73 = new HttpCookie("userserveraccount");
-                        p73.Path = HttpContext.Current.Request.ApplicationPath;
-                        p73.Expires = System.DateTime.Now.AddDays(1.0);
-                        p73.HttpOnly = true;
-                        HttpContext.Current.Response.Cookies.Add(p73);
+                        HttpCookie expiredCookie = new HttpCookie("userserveraccount");
+                        expiredCookie.Path = HttpContext.Current.Request.ApplicationPath;
+                        expiredCookie.Expires = System.DateTime.Now.AddDays(1.0);
+                        expiredCookie.HttpOnly = true;
+                        HttpContext.Current.Response.Cookies.Add(expiredCookie);
                     }
                 }
                 catch
                 {
-                    HttpCookie p74 = new HttpCookie("userserveraccount");
-                    p74.Path = HttpContext.Current.Request.ApplicationPath;
-                    p74.Expires = System.DateTime.Now.AddDays(1.0);
-                    p74.HttpOnly = true;
-                    HttpContext.Current.Response.Cookies.Add(p74);
+                    HttpCookie expiredCookie = new HttpCookie("userserveraccount");
+                    expiredCookie.Path = HttpContext.Current.Request.ApplicationPath;
+                    expiredCookie.Expires = System.DateTime.Now.AddDays(1.0);
+                    expiredCookie.HttpOnly = true;
+                    HttpContext.Current.Response.Cookies.Add(expiredCookie);
                 }
             }
             result.Append("\r\n");
@@ -491,8 +491,8 @@ namespace LordaTor.TieBa.Web
             // cleared for guests so that the "manage boards" link in the user bar disappears.
             if (CurrentContext.GetSession("userserveraccountid") != null)
             {
-                int[] p75 = Utility.GetEnableManageBoardIDs((int)CurrentContext.GetSession("userserveraccountid"));
-                HttpContext.Current.Session["enablemanageboardids"] = p75;
+                int[] enableManageBoardIDs = Utility.GetEnableManageBoardIDs((int)CurrentContext.GetSession("userserveraccountid"));
+                HttpContext.Current.Session["enablemanageboardids"] = enableManageBoardIDs;
             }
             else
             {
@@ -747,9 +747,9 @@ namespace LordaTor.TieBa.Web
         }
         private string HtmlEncode1()
         {
-            StringBuilder p27 = new StringBuilder();
-            p27.Append(_dataRow5["BoardName"].ToString());
-            return HttpUtility.HtmlEncode(p27.ToString());
+            StringBuilder sb = new StringBuilder();
+            sb.Append(_dataRow5["BoardName"].ToString());
+            return HttpUtility.HtmlEncode(sb.ToString());
         }
         private void DataRow6(StringBuilder result)
         {
@@ -763,15 +763,15 @@ namespace LordaTor.TieBa.Web
         }
         private string HtmlEncode2()
         {
-            StringBuilder p28 = new StringBuilder();
-            p28.Append(_dataRow6["SiteName"].ToString());
-            return HttpUtility.HtmlEncode(p28.ToString());
+            StringBuilder sb = new StringBuilder();
+            sb.Append(_dataRow6["SiteName"].ToString());
+            return HttpUtility.HtmlEncode(sb.ToString());
         }
         private string HtmlEncode3()
         {
-            StringBuilder p29 = new StringBuilder();
-            p29.Append(_dataRow5["BoardName"].ToString());
-            return HttpUtility.HtmlEncode(p29.ToString());
+            StringBuilder sb = new StringBuilder();
+            sb.Append(_dataRow5["BoardName"].ToString());
+            return HttpUtility.HtmlEncode(sb.ToString());
         }
         private void DataRow7(StringBuilder result)
         {
@@ -785,15 +785,15 @@ namespace LordaTor.TieBa.Web
         }
         private string HtmlEncode4()
         {
-            StringBuilder p30 = new StringBuilder();
-            p30.Append(_dataRow7["SiteName"].ToString());
-            return HttpUtility.HtmlEncode(p30.ToString());
+            StringBuilder sb = new StringBuilder();
+            sb.Append(_dataRow7["SiteName"].ToString());
+            return HttpUtility.HtmlEncode(sb.ToString());
         }
         private string HtmlEncode5()
         {
-            StringBuilder p31 = new StringBuilder();
-            p31.Append(_dataRow5["BoardName"].ToString());
-            return HttpUtility.HtmlEncode(p31.ToString());
+            StringBuilder sb = new StringBuilder();
+            sb.Append(_dataRow5["BoardName"].ToString());
+            return HttpUtility.HtmlEncode(sb.ToString());
         }
         private void DataRow8(StringBuilder result)
         {
@@ -807,9 +807,9 @@ namespace LordaTor.TieBa.Web
         }
         private string HtmlEncode6()
         {
-            StringBuilder p32 = new StringBuilder();
-            p32.Append(_dataRow8["SiteName"].ToString());
-            return HttpUtility.HtmlEncode(p32.ToString());
+            StringBuilder sb = new StringBuilder();
+            sb.Append(_dataRow8["SiteName"].ToString());
+            return HttpUtility.HtmlEncode(sb.ToString());
         }
         private void Control4(StringBuilder result)
         {
@@ -955,15 +955,15 @@ namespace LordaTor.TieBa.Web
         }
         private string HtmlEncode7()
         {
-            StringBuilder p33 = new StringBuilder();
-            p33.Append(_dataRow9["SiteName"].ToString());
-            return HttpUtility.HtmlEncode(p33.ToString());
+            StringBuilder sb = new StringBuilder();
+            sb.Append(_dataRow9["SiteName"].ToString());
+            return HttpUtility.HtmlEncode(sb.ToString());
         }
         private string HtmlEncode8()
         {
-            StringBuilder p34 = new StringBuilder();
-            p34.Append(_control5Keyword);
-            return HttpUtility.HtmlEncode(p34.ToString());
+            StringBuilder sb = new StringBuilder();
+            sb.Append(_control5Keyword);
+            return HttpUtility.HtmlEncode(sb.ToString());
         }
         /// <summary>
         /// Fetches up to _control6Count adverts as ready-made HTML with a 1-second timeout. Replies
@@ -975,10 +975,10 @@ namespace LordaTor.TieBa.Web
             try
             {
                 result.Append("\r\n");
-                string p36 = Http.Request(CurrentContext.GetApplicationString("advertisementserverurl") + "listadvertisement.ashx?type=media&count=" + _control6Count + "", 1000, Encoding.UTF8);
-                if (p36.Length > 30)
+                string advertisement = Http.Request(CurrentContext.GetApplicationString("advertisementserverurl") + "listadvertisement.ashx?type=media&count=" + _control6Count + "", 1000, Encoding.UTF8);
+                if (advertisement.Length > 30)
                 {
-                    result.Append(p36);
+                    result.Append(advertisement);
                 }
                 result.Append("\r\n");
             }
@@ -988,9 +988,9 @@ namespace LordaTor.TieBa.Web
         }
         private string HtmlEncode9()
         {
-            StringBuilder p38 = new StringBuilder();
-            p38.Append(Subtext1());
-            return HttpUtility.HtmlEncode(p38.ToString());
+            StringBuilder sb = new StringBuilder();
+            sb.Append(Subtext1());
+            return HttpUtility.HtmlEncode(sb.ToString());
         }
         /// <summary>
         /// The board name is cut to 30 characters, with "..." marking the cut, before it is
@@ -998,9 +998,9 @@ namespace LordaTor.TieBa.Web
         /// </summary>
         private string Subtext1()
         {
-            StringBuilder p39 = new StringBuilder();
-            p39.Append(_dataRow5["BoardName"].ToString());
-            return LordaTor.Text.Subtext(p39.ToString(), 0, 30, "...");
+            StringBuilder sb = new StringBuilder();
+            sb.Append(_dataRow5["BoardName"].ToString());
+            return LordaTor.Text.Subtext(sb.ToString(), 0, 30, "...");
         }
 
         private void Control7(StringBuilder result)
@@ -1148,9 +1148,9 @@ namespace LordaTor.TieBa.Web
         }
         private string HtmlEncode10()
         {
-            StringBuilder p40 = new StringBuilder();
-            p40.Append(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["Title"].ToString());
-            return HttpUtility.HtmlEncode(p40.ToString());
+            StringBuilder sb = new StringBuilder();
+            sb.Append(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["Title"].ToString());
+            return HttpUtility.HtmlEncode(sb.ToString());
         }
         private void DataPaging1Rows1Row2(StringBuilder result)
         {
@@ -1241,9 +1241,9 @@ namespace LordaTor.TieBa.Web
         }
         private string HtmlEncode11()
         {
-            StringBuilder p41 = new StringBuilder();
-            p41.Append(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["Title"].ToString());
-            return HttpUtility.HtmlEncode(p41.ToString());
+            StringBuilder sb = new StringBuilder();
+            sb.Append(_dataPaging1.Value.Rows[_dataPaging1Rows1RowIndex]["Title"].ToString());
+            return HttpUtility.HtmlEncode(sb.ToString());
         }
         /// <summary>
         /// Builds a window of at most ten page numbers around the current page. Example: with
@@ -1597,12 +1597,12 @@ namespace LordaTor.TieBa.Web
                 {
                     DataTable2Rows1Row1(result);
                     _dataTable2Rows1RowIndex++;
-                    int p42 = _dataTable2Rows1RowIndex + (_dataTable2.Rows.Count - 1);
-                    if (p42 > _dataTable2.Rows.Count)
+                    int endIndex = _dataTable2Rows1RowIndex + (_dataTable2.Rows.Count - 1);
+                    if (endIndex > _dataTable2.Rows.Count)
                     {
-                        p42 = _dataTable2.Rows.Count;
+                        endIndex = _dataTable2.Rows.Count;
                     }
-                    while (_dataTable2Rows1RowIndex < p42)
+                    while (_dataTable2Rows1RowIndex < endIndex)
                     {
                         DataTable2Rows1Row2(result);
                         _dataTable2Rows1RowIndex++;
@@ -1630,9 +1630,9 @@ namespace LordaTor.TieBa.Web
         }
         private string HtmlEncode12()
         {
-            StringBuilder p43 = new StringBuilder();
-            p43.Append(_dataTable2.Rows[_dataTable2Rows1RowIndex]["Title"].ToString());
-            return HttpUtility.HtmlEncode(p43.ToString());
+            StringBuilder sb = new StringBuilder();
+            sb.Append(_dataTable2.Rows[_dataTable2Rows1RowIndex]["Title"].ToString());
+            return HttpUtility.HtmlEncode(sb.ToString());
         }
         private void DataTable2Rows1Row2(StringBuilder result)
         {
@@ -1646,9 +1646,9 @@ namespace LordaTor.TieBa.Web
         }
         private string HtmlEncode13()
         {
-            StringBuilder p44 = new StringBuilder();
-            p44.Append(_dataTable2.Rows[_dataTable2Rows1RowIndex]["Title"].ToString());
-            return HttpUtility.HtmlEncode(p44.ToString());
+            StringBuilder sb = new StringBuilder();
+            sb.Append(_dataTable2.Rows[_dataTable2Rows1RowIndex]["Title"].ToString());
+            return HttpUtility.HtmlEncode(sb.ToString());
         }
         private void DataTable3(StringBuilder result)
         {
@@ -1667,12 +1667,12 @@ namespace LordaTor.TieBa.Web
                     result.Append("\r\n");
                     // The group size of 20 matches the count threshold below. The cap keeps the
                     // inner loop from reading past the last row.
-                    int p45 = _dataTable3Rows1RowIndex + 20;
-                    if (p45 > _dataTable3.Rows.Count)
+                    int endIndex = _dataTable3Rows1RowIndex + 20;
+                    if (endIndex > _dataTable3.Rows.Count)
                     {
-                        p45 = _dataTable3.Rows.Count;
+                        endIndex = _dataTable3.Rows.Count;
                     }
-                    while (_dataTable3Rows1RowIndex < p45)
+                    while (_dataTable3Rows1RowIndex < endIndex)
                     {
                         DataTable3Rows1Row1(result);
                         _dataTable3Rows1RowIndex++;
@@ -1710,18 +1710,18 @@ namespace LordaTor.TieBa.Web
         }
         private string HtmlEncode14()
         {
-            StringBuilder p46 = new StringBuilder();
-            p46.Append(Subtext2());
-            return HttpUtility.HtmlEncode(p46.ToString());
+            StringBuilder sb = new StringBuilder();
+            sb.Append(Subtext2());
+            return HttpUtility.HtmlEncode(sb.ToString());
         }
         /// <summary>
         /// Directory board names are cut to 20 characters with ".." before they are HTML-encoded.
         /// </summary>
         private string Subtext2()
         {
-            StringBuilder p47 = new StringBuilder();
-            p47.Append(_dataTable3.Rows[_dataTable3Rows1RowIndex]["BoardName"].ToString());
-            return LordaTor.Text.Subtext(p47.ToString(), 0, 20, "..");
+            StringBuilder sb = new StringBuilder();
+            sb.Append(_dataTable3.Rows[_dataTable3Rows1RowIndex]["BoardName"].ToString());
+            return LordaTor.Text.Subtext(sb.ToString(), 0, 20, "..");
         }
         private void DataTable3Rows1Row2(StringBuilder result)
         {
@@ -1752,9 +1752,9 @@ namespace LordaTor.TieBa.Web
         }
         private string HtmlEncode15()
         {
-            StringBuilder p48 = new StringBuilder();
-            p48.Append(_dataRow11["ICP"].ToString());
-            return HttpUtility.HtmlEncode(p48.ToString());
+            StringBuilder sb = new StringBuilder();
+            sb.Append(_dataRow11["ICP"].ToString());
+            return HttpUtility.HtmlEncode(sb.ToString());
         }
     }
 }
