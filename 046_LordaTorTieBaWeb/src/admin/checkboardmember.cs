@@ -586,18 +586,18 @@ namespace LordaTor.TieBa.Web.admin
 		
 		private string UrlEncode1()
 		{
-			StringBuilder tempStringBuilder1 = new StringBuilder();
-			tempStringBuilder1.Append(LordaTor.WebUtility.CurrentContext.GetApplicationString("htiebaadminurl"));
-			tempStringBuilder1.Append(_Url.TrimEnd(new char[]{'?'}).TrimEnd(new char[]{'&'}));
-			return HttpUtility.UrlEncode(tempStringBuilder1.ToString());
+			StringBuilder sb = new StringBuilder();
+			sb.Append(LordaTor.WebUtility.CurrentContext.GetApplicationString("htiebaadminurl"));
+			sb.Append(_Url.TrimEnd(new char[]{'?'}).TrimEnd(new char[]{'&'}));
+			return HttpUtility.UrlEncode(sb.ToString());
 		}
 		
 		private string UrlEncode2()
 		{
-			StringBuilder tempStringBuilder1 = new StringBuilder();
-			tempStringBuilder1.Append(LordaTor.WebUtility.CurrentContext.GetApplicationString("htiebaadminurl"));
-			tempStringBuilder1.Append(_Url.TrimEnd(new char[]{'?'}).TrimEnd(new char[]{'&'}));
-			return HttpUtility.UrlEncode(tempStringBuilder1.ToString());
+			StringBuilder sb = new StringBuilder();
+			sb.Append(LordaTor.WebUtility.CurrentContext.GetApplicationString("htiebaadminurl"));
+			sb.Append(_Url.TrimEnd(new char[]{'?'}).TrimEnd(new char[]{'&'}));
+			return HttpUtility.UrlEncode(sb.ToString());
 		}
 		
 		private void SelectPaging1(StringBuilder result)
@@ -717,10 +717,10 @@ namespace LordaTor.TieBa.Web.admin
 		
 		private bool BeginSelectPaging1()
 		{
-			LordaTor.DBUtility.Connection tempConnection1 = _connectionhailitieba;
-			string tempSql1 = "BoardMember";
-			string tempSql2 = "BoardID,UserID,ID,username,createdate";
-			string tempSql3 = "IsPassed=" + LordaTor.DBUtility.FieldValue.Bool(tempConnection1.Type, false);
+			LordaTor.DBUtility.Connection connection = _connectionhailitieba;
+			string tableName = "BoardMember";
+			string fieldList = "BoardID,UserID,ID,username,createdate";
+			string where = "IsPassed=" + LordaTor.DBUtility.FieldValue.Bool(connection.Type, false);
 			_selectPaging1Order = "ID asc";
 			if (QueryStringselectpaging1order != null)
 			{
@@ -733,39 +733,39 @@ namespace LordaTor.TieBa.Web.admin
 			}
 			if (!string.IsNullOrEmpty(_selectPaging1Order))
 			{
-				string[] tempArray1 = _selectPaging1Order.Split(new char[]{','}, StringSplitOptions.None)[0].Split(new char[]{' '}, StringSplitOptions.None);
-				_selectPaging1OrderColumnName = tempArray1[0].ToLower();
-				_selectPaging1OrderIsAsc = tempArray1.Length == 1 || tempArray1[1] == "asc";
+				string[] orders = _selectPaging1Order.Split(new char[]{','}, StringSplitOptions.None)[0].Split(new char[]{' '}, StringSplitOptions.None);
+				_selectPaging1OrderColumnName = orders[0].ToLower();
+				_selectPaging1OrderIsAsc = orders.Length == 1 || orders[1] == "asc";
 			}
-			_selectPaging1Order = LordaTor.DBUtility.SqlString.FormatOrder(tempConnection1.Type, _selectPaging1Order);
-			bool tempBool1 = false;
-			int tempInt1 = 10;
-			int tempInt2 = 1;
+			_selectPaging1Order = LordaTor.DBUtility.SqlString.FormatOrder(connection.Type, _selectPaging1Order);
+			bool distinct = false;
+			int pageSize = 10;
+			int pageNo = 1;
 			if (QueryStringselectpaging1pageno != null)
 			{
-				tempInt2 = int.Parse(QueryStringselectpaging1pageno.ToString());
+				pageNo = int.Parse(QueryStringselectpaging1pageno.ToString());
 			}
-			string tempString1 = LordaTor.DBUtility.SqlString.SelectValue(tempConnection1.Type, tempSql1, "count(ID)", tempSql3, "", "");
-			int tempInt3 = tempConnection1.SelectInt(tempString1);
-			if (tempInt2 < 0)
+			string countSql = LordaTor.DBUtility.SqlString.SelectValue(connection.Type, tableName, "count(ID)", where, "", "");
+			int rowsCount = connection.SelectInt(countSql);
+			if (pageNo < 0)
 			{
-				int tempInt4 = tempInt3 / tempInt1;
-				if (tempInt3 % tempInt1 > 0)
+				int pageCount = rowsCount / pageSize;
+				if (rowsCount % pageSize > 0)
 				{
-					tempInt4++;
+					pageCount++;
 				}
-				if (tempInt4 > 1)
+				if (pageCount > 1)
 				{
-					tempInt2 = LordaTor.Random.Next(1, tempInt4 + 1);
+					pageNo = LordaTor.Random.Next(1, pageCount + 1);
 				}
 				else
 				{
-					tempInt2 = 1;
+					pageNo = 1;
 				}
 			}
-			string tempString2 = "ID";
-			string tempString3 = LordaTor.DBUtility.SqlString.SelectPaging(tempConnection1.Type, tempSql1, tempSql2, tempSql3, _selectPaging1Order, tempBool1, tempInt1, tempInt2, tempInt3, tempString2);
-			_selectPaging1 = tempConnection1.SelectPaging(tempString3, tempInt3, tempInt2, tempInt1);
+			string keyColumnName = "ID";
+			string pagingSql = LordaTor.DBUtility.SqlString.SelectPaging(connection.Type, tableName, fieldList, where, _selectPaging1Order, distinct, pageSize, pageNo, rowsCount, keyColumnName);
+			_selectPaging1 = connection.SelectPaging(pagingSql, rowsCount, pageNo, pageSize);
 			return _selectPaging1 != null;
 		}
 		
@@ -856,9 +856,9 @@ namespace LordaTor.TieBa.Web.admin
 		
 		private string HtmlEncode1()
 		{
-			StringBuilder tempStringBuilder1 = new StringBuilder();
-			tempStringBuilder1.Append(_dataRow1["BoardName"].ToString());
-			return HttpUtility.HtmlEncode(tempStringBuilder1.ToString());
+			StringBuilder sb = new StringBuilder();
+			sb.Append(_dataRow1["BoardName"].ToString());
+			return HttpUtility.HtmlEncode(sb.ToString());
 		}
 		
 		private void SelectPaging1Rows1Row2(StringBuilder result)
@@ -948,9 +948,9 @@ namespace LordaTor.TieBa.Web.admin
 		
 		private string HtmlEncode2()
 		{
-			StringBuilder tempStringBuilder1 = new StringBuilder();
-			tempStringBuilder1.Append(_dataRow2["BoardName"].ToString());
-			return HttpUtility.HtmlEncode(tempStringBuilder1.ToString());
+			StringBuilder sb = new StringBuilder();
+			sb.Append(_dataRow2["BoardName"].ToString());
+			return HttpUtility.HtmlEncode(sb.ToString());
 		}
 		
 		private void SelectPaging1PagingNo1(StringBuilder result)
@@ -1043,22 +1043,22 @@ namespace LordaTor.TieBa.Web.admin
 		
 		private bool BeginSelectRow1()
 		{
-			LordaTor.DBUtility.Connection tempConnection1 = _connectionhailitieba;
-			string tempSql1 = "BoardMember";
-			string tempSql2 = "content";
-			string tempSql3 = "ID=" + LordaTor.DBUtility.FieldValue.Int(tempConnection1.Type, int.Parse(QueryStringid)) + " and IsPassed=" + LordaTor.DBUtility.FieldValue.Bool(tempConnection1.Type, false);
-			string tempSql4 = "";
-			string tempSql5 = "ID";
-			string tempString1 = LordaTor.DBUtility.SqlString.SelectRow(tempConnection1.Type, tempSql1, tempSql2, tempSql3, tempSql4, tempSql5);
-			_selectRow1 = tempConnection1.SelectRow(tempString1);
+			LordaTor.DBUtility.Connection connection = _connectionhailitieba;
+			string tableName = "BoardMember";
+			string fieldList = "content";
+			string where = "ID=" + LordaTor.DBUtility.FieldValue.Int(connection.Type, int.Parse(QueryStringid)) + " and IsPassed=" + LordaTor.DBUtility.FieldValue.Bool(connection.Type, false);
+			string order = "";
+			string keyColumnName = "ID";
+			string rowSql = LordaTor.DBUtility.SqlString.SelectRow(connection.Type, tableName, fieldList, where, order, keyColumnName);
+			_selectRow1 = connection.SelectRow(rowSql);
 			return _selectRow1 != null;
 		}
 		
 		private string HtmlEncode3()
 		{
-			StringBuilder tempStringBuilder1 = new StringBuilder();
-			tempStringBuilder1.Append(_selectRow1["Content"].ToString());
-			return HttpUtility.HtmlEncode(tempStringBuilder1.ToString());
+			StringBuilder sb = new StringBuilder();
+			sb.Append(_selectRow1["Content"].ToString());
+			return HttpUtility.HtmlEncode(sb.ToString());
 		}
 	}
 }
