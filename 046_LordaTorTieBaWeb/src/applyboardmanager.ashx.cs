@@ -190,12 +190,12 @@ namespace LordaTor.TieBa.Web
             // through, the whole block runs again on the next request.
             if (CurrentContext.GetApplication("htiebaurl") == null)
             {
-                string text = HttpContext.Current.Request.Url.AbsoluteUri;
-                if (text.IndexOf('?') > -1)
+                string url = HttpContext.Current.Request.Url.AbsoluteUri;
+                if (url.IndexOf('?') > -1)
                 {
-                    text = text.Substring(0, text.IndexOf('?'));
+                    url = url.Substring(0, url.IndexOf('?'));
                 }
-                text = text.Substring(0, text.LastIndexOf('/') + 1);
+                url = url.Substring(0, url.LastIndexOf('/') + 1);
                 XmlDocument xmlDocument = ConfigFile.Read(this._physicalApplicationPath + "application.config");
                 // The key and vector are loaded only together with serverurl. nextclienturl is
                 // refreshed whenever it is missing, even if serverurl is already cached.
@@ -203,21 +203,21 @@ namespace LordaTor.TieBa.Web
                 {
                     if (CurrentContext.GetApplication("adminserverurl") == null)
                     {
-                        string text2 = xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
-                        if (text2 == "")
+                        string serverURL = xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
+                        if (serverURL == "")
                         {
-                            text2 = text;
+                            serverURL = url;
                         }
-                        else if (text2[0] == '/')
+                        else if (serverURL[0] == '/')
                         {
-                            string host = text.Substring(text.IndexOf("://") + 3);
-                            text2 = text.Substring(0, text.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + text2;
+                            string host = url.Substring(url.IndexOf("://") + 3);
+                            serverURL = url.Substring(0, url.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + serverURL;
                         }
-                        else if (text2.IndexOf("://") < 0)
+                        else if (serverURL.IndexOf("://") < 0)
                         {
-                            text2 = text + text2;
+                            serverURL = url + serverURL;
                         }
-                        HttpContext.Current.Application["adminserverurl"] = text2;
+                        HttpContext.Current.Application["adminserverurl"] = serverURL;
                         HttpContext.Current.Application["adminserverkey"] = xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
                         HttpContext.Current.Application["adminservervector"] = xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
                     }
@@ -227,21 +227,21 @@ namespace LordaTor.TieBa.Web
                 {
                     if (CurrentContext.GetApplication("userserverurl") == null)
                     {
-                        string text3 = xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
-                        if (text3 == "")
+                        string serverURL = xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
+                        if (serverURL == "")
                         {
-                            text3 = text;
+                            serverURL = url;
                         }
-                        else if (text3[0] == '/')
+                        else if (serverURL[0] == '/')
                         {
-                            string host = text.Substring(text.IndexOf("://") + 3);
-                            text3 = text.Substring(0, text.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + text3;
+                            string host = url.Substring(url.IndexOf("://") + 3);
+                            serverURL = url.Substring(0, url.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + serverURL;
                         }
-                        else if (text3.IndexOf("://") < 0)
+                        else if (serverURL.IndexOf("://") < 0)
                         {
-                            text3 = text + text3;
+                            serverURL = url + serverURL;
                         }
-                        HttpContext.Current.Application["userserverurl"] = text3;
+                        HttpContext.Current.Application["userserverurl"] = serverURL;
                         HttpContext.Current.Application["userserverkey"] = xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
                         HttpContext.Current.Application["userservervector"] = xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
                     }
@@ -249,23 +249,23 @@ namespace LordaTor.TieBa.Web
                 }
                 if (CurrentContext.GetApplication("advertisementserverurl") == null)
                 {
-                    string text4 = xmlDocument.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
-                    if (text4 == "")
+                    string serverURL = xmlDocument.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
+                    if (serverURL == "")
                     {
-                        text4 = text;
+                        serverURL = url;
                     }
-                    else if (text4[0] == '/')
+                    else if (serverURL[0] == '/')
                     {
-                        string host = text.Substring(text.IndexOf("://") + 3);
-                        text4 = text.Substring(0, text.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + text4;
+                        string host = url.Substring(url.IndexOf("://") + 3);
+                        serverURL = url.Substring(0, url.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + serverURL;
                     }
-                    else if (text4.IndexOf("://") < 0)
+                    else if (serverURL.IndexOf("://") < 0)
                     {
-                        text4 = text + text4;
+                        serverURL = url + serverURL;
                     }
-                    HttpContext.Current.Application["advertisementserverurl"] = text4;
+                    HttpContext.Current.Application["advertisementserverurl"] = serverURL;
                 }
-                HttpContext.Current.Application["htiebaurl"] = text;
+                HttpContext.Current.Application["htiebaurl"] = url;
             }
         }
         private void DataRow1(StringBuilder result)
@@ -294,20 +294,20 @@ namespace LordaTor.TieBa.Web
             // entry is kept as the account name.
             if (CurrentContext.GetSession("userserveraccountid") == null && CurrentContext.GetCookie("userserveraccount", "data") != null)
             {
-                string text = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data"), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"));
+                string accountData = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data"), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"));
                 // A timestamp is appended before the cookie data is re-encrypted and sent to the
                 // user server.
-                string text2 = Security.AESEncrypt(text + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
+                string reloginData = Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
                 try
                 {
                     // The user server is given 10000 ms. An empty reply means the relogin was
                     // refused. A non-numeric reply makes int.Parse throw, and that case lands in
                     // the catch below like a timeout.
-                    string text3 = Http.Request(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + text2, 10000, Encoding.UTF8);
-                    if (text3 != "")
+                    string reloginResult = Http.Request(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + reloginData, 10000, Encoding.UTF8);
+                    if (reloginResult != "")
                     {
-                        HttpContext.Current.Session["userserveraccountid"] = int.Parse(text3);
-                        HttpContext.Current.Session["userserveraccountname"] = text.Split(new char[]
+                        HttpContext.Current.Session["userserveraccountid"] = int.Parse(reloginResult);
+                        HttpContext.Current.Session["userserveraccountname"] = accountData.Split(new char[]
                         {
                             ','
                         }, StringSplitOptions.RemoveEmptyEntries)[0];
@@ -317,20 +317,20 @@ namespace LordaTor.TieBa.Web
                         // This replaces the cookie with one that has no "data" value. Later
                         // requests then skip the relogin attempt instead of retrying it on every
                         // page.
-                        HttpCookie httpCookie = new HttpCookie("userserveraccount");
-                        httpCookie.Path = HttpContext.Current.Request.ApplicationPath;
-                        httpCookie.Expires = System.DateTime.Now.AddDays(1.0);
-                        httpCookie.HttpOnly = true;
-                        HttpContext.Current.Response.Cookies.Add(httpCookie);
+                        HttpCookie expiredCookie = new HttpCookie("userserveraccount");
+                        expiredCookie.Path = HttpContext.Current.Request.ApplicationPath;
+                        expiredCookie.Expires = System.DateTime.Now.AddDays(1.0);
+                        expiredCookie.HttpOnly = true;
+                        HttpContext.Current.Response.Cookies.Add(expiredCookie);
                     }
                 }
                 catch
                 {
-                    HttpCookie httpCookie2 = new HttpCookie("userserveraccount");
-                    httpCookie2.Path = HttpContext.Current.Request.ApplicationPath;
-                    httpCookie2.Expires = System.DateTime.Now.AddDays(1.0);
-                    httpCookie2.HttpOnly = true;
-                    HttpContext.Current.Response.Cookies.Add(httpCookie2);
+                    HttpCookie expiredCookie = new HttpCookie("userserveraccount");
+                    expiredCookie.Path = HttpContext.Current.Request.ApplicationPath;
+                    expiredCookie.Expires = System.DateTime.Now.AddDays(1.0);
+                    expiredCookie.HttpOnly = true;
+                    HttpContext.Current.Response.Cookies.Add(expiredCookie);
                 }
             }
             result.Append("\r\n");
