@@ -205,12 +205,12 @@ namespace LordaTor.TieBa.Web
 				String htiebaurl = HttpContext.Current.Request.Url.AbsoluteUri;
 				if(htiebaurl.IndexOf('?') > -1)htiebaurl = htiebaurl.Substring(0,htiebaurl.IndexOf('?'));
 				htiebaurl = htiebaurl.Substring(0,htiebaurl.LastIndexOf('/')+1);
-				XmlDocument settingDocument = ConfigFile.Read(_physicalApplicationPath+"application.config");
+				XmlDocument configDocument = ConfigFile.Read(_physicalApplicationPath+"application.config");
 				if(CurrentContext.GetApplication("adminservernextclienturl") == null)
 				{
 					if(CurrentContext.GetApplication("adminserverurl") == null)
 					{
-						String applicationServerUrl = settingDocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
+						String applicationServerUrl = configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
 						// An empty serverurl means this site's own folder. A leading "/" is joined
 						// to this request's scheme and host. A value with no scheme is treated as
 						// relative to htiebaurl.
@@ -219,52 +219,52 @@ namespace LordaTor.TieBa.Web
 							applicationServerUrl = htiebaurl;
 						}else if(applicationServerUrl[0] == '/')
 						{
-							String autoUrl = htiebaurl.Substring(htiebaurl.IndexOf("://")+3);
-							applicationServerUrl = htiebaurl.Substring(0,htiebaurl.IndexOf("://")+3)+autoUrl.Substring(0,autoUrl.IndexOf('/'))+applicationServerUrl;
+							String host = htiebaurl.Substring(htiebaurl.IndexOf("://")+3);
+							applicationServerUrl = htiebaurl.Substring(0,htiebaurl.IndexOf("://")+3)+host.Substring(0,host.IndexOf('/'))+applicationServerUrl;
 						}else if(applicationServerUrl.IndexOf("://")<0)
 						{
 							applicationServerUrl = htiebaurl+applicationServerUrl;
 						}
 						HttpContext.Current.Application["adminserverurl"] = applicationServerUrl;
-						HttpContext.Current.Application["adminserverkey"] = settingDocument.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
-						HttpContext.Current.Application["adminservervector"] = settingDocument.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
+						HttpContext.Current.Application["adminserverkey"] = configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
+						HttpContext.Current.Application["adminservervector"] = configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
 					}
 					// nextclienturl is cached apart from serverurl. A reset of only this key
 					// re-reads it without recomputing the server URL, key and vector.
-					HttpContext.Current.Application["adminservernextclienturl"] = settingDocument.GetElementsByTagName("adminserver").Item(0).Attributes["nextclienturl"].Value;				}
+					HttpContext.Current.Application["adminservernextclienturl"] = configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["nextclienturl"].Value;				}
 
 
 				if(CurrentContext.GetApplication("userservernextclienturl") == null)
 				{
 					if(CurrentContext.GetApplication("userserverurl") == null)
 					{
-						String applicationServerUrl = settingDocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
+						String applicationServerUrl = configDocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
 						if(applicationServerUrl == "")
 						{
 							applicationServerUrl = htiebaurl;
 						}else if(applicationServerUrl[0] == '/')
 						{
-							String autoUrl = htiebaurl.Substring(htiebaurl.IndexOf("://")+3);
-							applicationServerUrl = htiebaurl.Substring(0,htiebaurl.IndexOf("://")+3)+autoUrl.Substring(0,autoUrl.IndexOf('/'))+applicationServerUrl;
+							String host = htiebaurl.Substring(htiebaurl.IndexOf("://")+3);
+							applicationServerUrl = htiebaurl.Substring(0,htiebaurl.IndexOf("://")+3)+host.Substring(0,host.IndexOf('/'))+applicationServerUrl;
 						}else if(applicationServerUrl.IndexOf("://")<0)
 						{
 							applicationServerUrl = htiebaurl+applicationServerUrl;
 						}
 						HttpContext.Current.Application["userserverurl"] = applicationServerUrl;
-						HttpContext.Current.Application["userserverkey"] = settingDocument.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
-						HttpContext.Current.Application["userservervector"] = settingDocument.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
+						HttpContext.Current.Application["userserverkey"] = configDocument.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
+						HttpContext.Current.Application["userservervector"] = configDocument.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
 					}
-					HttpContext.Current.Application["userservernextclienturl"] = settingDocument.GetElementsByTagName("userserver").Item(0).Attributes["nextclienturl"].Value;				}
+					HttpContext.Current.Application["userservernextclienturl"] = configDocument.GetElementsByTagName("userserver").Item(0).Attributes["nextclienturl"].Value;				}
 				if(CurrentContext.GetApplication("advertisementserverurl") == null)
 				{
-					String applicationServerUrl = settingDocument.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
+					String applicationServerUrl = configDocument.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
 					if(applicationServerUrl == "")
 					{
 						applicationServerUrl = htiebaurl;
 					}else if(applicationServerUrl[0] == '/')
 					{
-						String autoUrl = htiebaurl.Substring(htiebaurl.IndexOf("://")+3);
-						applicationServerUrl = htiebaurl.Substring(0,htiebaurl.IndexOf("://")+3)+autoUrl.Substring(0,autoUrl.IndexOf('/'))+applicationServerUrl;
+						String host = htiebaurl.Substring(htiebaurl.IndexOf("://")+3);
+						applicationServerUrl = htiebaurl.Substring(0,htiebaurl.IndexOf("://")+3)+host.Substring(0,host.IndexOf('/'))+applicationServerUrl;
 					}else if(applicationServerUrl.IndexOf("://")<0)
 					{
 						applicationServerUrl = htiebaurl+applicationServerUrl;
