@@ -226,21 +226,21 @@ namespace LordaTor.TieBa.Web
                 }
                 if (CurrentContext.GetApplication("advertisementserverurl") == null)
                 {
-                    string userserverurl = xmlDoc.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
-                    if (userserverurl == "")
+                    string advertisementserverurl = xmlDoc.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
+                    if (advertisementserverurl == "")
                     {
-                        userserverurl = url;
+                        advertisementserverurl = url;
                     }
-                    else if (userserverurl[0] == '/')
+                    else if (advertisementserverurl[0] == '/')
                     {
                         string domainurl = url.Substring(url.IndexOf("://") + 3);
-                        userserverurl = url.Substring(0, url.IndexOf("://") + 3) + domainurl.Substring(0, domainurl.IndexOf("/")) + userserverurl;
+                        advertisementserverurl = url.Substring(0, url.IndexOf("://") + 3) + domainurl.Substring(0, domainurl.IndexOf("/")) + advertisementserverurl;
                     }
-                    else if (userserverurl.IndexOf("://") < 0)
+                    else if (advertisementserverurl.IndexOf("://") < 0)
                     {
-                        userserverurl = url + userserverurl;
+                        advertisementserverurl = url + advertisementserverurl;
                     }
-                    HttpContext.Current.Application["advertisementserverurl"] = userserverurl;
+                    HttpContext.Current.Application["advertisementserverurl"] = advertisementserverurl;
                 }
                 HttpContext.Current.Application["htiebaurl"] = url;
             }
@@ -644,7 +644,7 @@ namespace LordaTor.TieBa.Web
                         DataTable3Rows1Row2(result); 
                     }
                     result.Append("\r\n</ul>\r\n<ul class=\"list\" style=\"height:130px;overflow:hidden;\">\r\n");
-                    for (int k = _dataTable3Rows1RowIndex + 5; _dataTable3Rows1RowIndex < (k <= _dataTable3.Rows.Count ? k : _dataTable3.Rows.Count); _dataTable3Rows1RowIndex++)
+                    for (int endIndex = _dataTable3Rows1RowIndex + 5; _dataTable3Rows1RowIndex < (endIndex <= _dataTable3.Rows.Count ? endIndex : _dataTable3.Rows.Count); _dataTable3Rows1RowIndex++)
                     {
                         DataTable3Rows1Row3(result); 
                     }
@@ -1050,7 +1050,7 @@ namespace LordaTor.TieBa.Web
                         DataTable5Rows1Row2(result); 
                     }
                     result.Append("\r\n</ul>\r\n<ul class=\"list\">\r\n");
-                    for (int k = _dataTable5Rows1RowIndex + 5; _dataTable5Rows1RowIndex < (k <= _dataTable5.Rows.Count ? k : _dataTable5.Rows.Count); _dataTable5Rows1RowIndex++)
+                    for (int endIndex = _dataTable5Rows1RowIndex + 5; _dataTable5Rows1RowIndex < (endIndex <= _dataTable5.Rows.Count ? endIndex : _dataTable5.Rows.Count); _dataTable5Rows1RowIndex++)
                     {
                         DataTable5Rows1Row3(result); 
                     }
