@@ -173,24 +173,24 @@ namespace LordaTor.TieBa.Web
                 url= "listboardmember.ashx?";
                 // Stays true until the first parameter is written, so that parameter gets no
                 // leading '&'. If no parameter is written, the URL ends in "?".
-                bool isLink = true;
+                bool isFirst = true;
 
                 if (key == "boardid")
                 {
-                    isLink = false;
+                    isFirst = false;
                     url += "boardid=" + value;
                 }
                 else if (!string.IsNullOrEmpty(QueryStringboardid))
                 {
-                    isLink = false;
+                    isFirst = false;
                     url += "boardid=" + QueryStringboardid;
                 }
 
                 if (key == "pageno")
                 {
-                    if (isLink)
+                    if (isFirst)
                     {
-                        isLink = false;
+                        isFirst = false;
                         url += "pageno=" + value;
                     }
                     else
@@ -200,9 +200,9 @@ namespace LordaTor.TieBa.Web
                 }
                 else if (!string.IsNullOrEmpty(QueryStringpageno))
                 {
-                    if (isLink)
+                    if (isFirst)
                     {
-                        isLink = false;
+                        isFirst = false;
                         url += "pageno=" + QueryStringpageno;
                     }
                     else
@@ -213,9 +213,9 @@ namespace LordaTor.TieBa.Web
 
                 if (key == "order")
                 {
-                    if (isLink)
+                    if (isFirst)
                     {
-                        isLink = false;
+                        isFirst = false;
                         url += "order=" + HttpUtility.UrlEncode(value);
                     }
                     else
@@ -225,9 +225,9 @@ namespace LordaTor.TieBa.Web
                 }
                 else if (!string.IsNullOrEmpty(QueryStringorder))
                 {
-                    if (isLink)
+                    if (isFirst)
                     {
-                        isLink = false;
+                        isFirst = false;
                         url += "order=" + HttpUtility.UrlEncode(QueryStringorder);
                     }
                     else
@@ -377,18 +377,18 @@ namespace LordaTor.TieBa.Web
             // server's relogin handler, which replies with the account id.
             if (LordaTor.WebUtility.CurrentContext.GetSession("userserveraccountid") == null && LordaTor.WebUtility.CurrentContext.GetCookie("userserveraccount", "data") != null)
             {
-                string decypt = LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("userserveraccount", "data"), LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("userservervector"));
-                string data = LordaTor.Security.AESEncrypt(decypt + "," + System.DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("userservervector"), true);
+                string accountData = LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("userserveraccount", "data"), LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("userservervector"));
+                string data = LordaTor.Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("userservervector"), true);
                 try
                 {
-                    string s = LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, System.Text.Encoding.UTF8);
-                    if (s != "")
+                    string reloginResult = LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, System.Text.Encoding.UTF8);
+                    if (reloginResult != "")
                     {
                         // int.Parse throws on a reply that is not a number, and that case falls to
                         // the catch below. The account name is taken as the first comma-separated
                         // field of the decrypted cookie data.
-                        HttpContext.Current.Session["userserveraccountid"] = int.Parse(s);
-                        HttpContext.Current.Session["userserveraccountname"] = decypt.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0];
+                        HttpContext.Current.Session["userserveraccountid"] = int.Parse(reloginResult);
+                        HttpContext.Current.Session["userserveraccountname"] = accountData.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0];
                     }
                     else
                     {
