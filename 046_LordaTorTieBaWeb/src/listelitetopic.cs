@@ -298,12 +298,12 @@ namespace LordaTor.TieBa.Web
 			result.Append("\r\n");
 			if(CurrentContext.GetApplication("htiebaurl") == null)
 			{
-				string cUrl = System.Web.HttpContext.Current.Request.Url.AbsoluteUri;
-				if(cUrl.IndexOf('?')>-1)
+				string url = System.Web.HttpContext.Current.Request.Url.AbsoluteUri;
+				if(url.IndexOf('?')>-1)
 				{
-					cUrl = cUrl.Substring(0,cUrl.IndexOf('?'));
+					url = url.Substring(0,url.IndexOf('?'));
 				}  //去掉查询字符串
-				cUrl = cUrl.Substring(0,cUrl.LastIndexOf('/') + 1);
+				url = url.Substring(0,url.LastIndexOf('/') + 1);
 				XmlDocument xmlDocument = IOUtility.ConfigFile.Read(this._physicalApplicationPath + "application.config");
 				if(CurrentContext.GetApplication("adminservernextclienturl") == null)
 				{
@@ -312,16 +312,16 @@ namespace LordaTor.TieBa.Web
 						string value = xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
 						if(value == "")
 						{
-							value = cUrl;
+							value = url;
 						}
 						else if(value[0] == '/')
 						{
-							string secondVirtualDirectory = cUrl.Substring(cUrl.IndexOf("://")+3);
-							value = cUrl.Substring(0,cUrl.IndexOf("://")+3) + secondVirtualDirectory.Substring(0,secondVirtualDirectory.IndexOf('/')) + value;
+							string host = url.Substring(url.IndexOf("://")+3);
+							value = url.Substring(0,url.IndexOf("://")+3) + host.Substring(0,host.IndexOf('/')) + value;
 						}
 						else if(value.IndexOf("://") < 0)
 						{
-							value = cUrl + value;
+							value = url + value;
 						}
 						System.Web.HttpContext.Current.Application["adminserverurl"] = value;
 						System.Web.HttpContext.Current.Application["adminserverkey"] = xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
@@ -336,16 +336,16 @@ namespace LordaTor.TieBa.Web
 						string value = xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
 						if(value == "")
 						{
-							value = cUrl;
+							value = url;
 						}
 						else if(value[0] == '/')
 						{
-							string secondVirtualDirectory = cUrl.Substring(cUrl.IndexOf("://")+3);
-							value = cUrl.Substring(0,cUrl.IndexOf("://")+3) + secondVirtualDirectory.Substring(0,secondVirtualDirectory.IndexOf('/')) + value;
+							string host = url.Substring(url.IndexOf("://")+3);
+							value = url.Substring(0,url.IndexOf("://")+3) + host.Substring(0,host.IndexOf('/')) + value;
 						}
 						else if(value.IndexOf("://") < 0)
 						{
-							value = cUrl + value;
+							value = url + value;
 						}
 						System.Web.HttpContext.Current.Application["userserverurl"] = value;
 						System.Web.HttpContext.Current.Application["userserverkey"] = xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
@@ -358,20 +358,20 @@ namespace LordaTor.TieBa.Web
 					string value = xmlDocument.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
 					if(value == "")
 					{
-						value = cUrl;
+						value = url;
 					}
 					else if(value[0] == '/')
 					{
-						string secondVirtualDirectory = cUrl.Substring(cUrl.IndexOf("://")+3);
-						value = cUrl.Substring(0,cUrl.IndexOf("://")+3) + secondVirtualDirectory.Substring(0,secondVirtualDirectory.IndexOf('/')) + value;
+						string host = url.Substring(url.IndexOf("://")+3);
+						value = url.Substring(0,url.IndexOf("://")+3) + host.Substring(0,host.IndexOf('/')) + value;
 					}
 					else if(value.IndexOf("://") < 0)
 					{
-						value = cUrl + value;
+						value = url + value;
 					}
 					System.Web.HttpContext.Current.Application["advertisementserverurl"] = value;
 				}
-				System.Web.HttpContext.Current.Application["htiebaurl"] = cUrl;
+				System.Web.HttpContext.Current.Application["htiebaurl"] = url;
 			}
 		}
 		private void DataRow1(System.Text.StringBuilder result)
@@ -396,15 +396,15 @@ namespace LordaTor.TieBa.Web
 		{
 			if(CurrentContext.GetSession("userserveraccountid") == null && CurrentContext.GetCookie("userserveraccount","data") != null)
 			{
-				string gOriginalString = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount","data"),CurrentContext.GetApplicationString("userserverkey"),CurrentContext.GetApplicationString("userservervector"));
-				string tReturnContent = Security.AESEncrypt(gOriginalString + "," + System.DateTime.Now.ToString() ,CurrentContext.GetApplicationString("userserverkey"),CurrentContext.GetApplicationString("userservervector"),true);
+				string accountData = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount","data"),CurrentContext.GetApplicationString("userserverkey"),CurrentContext.GetApplicationString("userservervector"));
+				string reloginData = Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString() ,CurrentContext.GetApplicationString("userserverkey"),CurrentContext.GetApplicationString("userservervector"),true);
 				try
 				{
-					string returnContent = NetUtility.Http.Request(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + tReturnContent,10000,Encoding.UTF8);
-					if(returnContent != "")
+					string reloginResult = NetUtility.Http.Request(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + reloginData,10000,Encoding.UTF8);
+					if(reloginResult != "")
 					{
-						System.Web.HttpContext.Current.Session["userserveraccountid"] = int.Parse(returnContent);
-						System.Web.HttpContext.Current.Session["userserveraccountname"] =  gOriginalString.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[0];
+						System.Web.HttpContext.Current.Session["userserveraccountid"] = int.Parse(reloginResult);
+						System.Web.HttpContext.Current.Session["userserveraccountname"] =  accountData.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[0];
 					}
 					else
 					{
@@ -427,8 +427,8 @@ namespace LordaTor.TieBa.Web
 			result.Append("\r\n");
 			if(CurrentContext.GetSession("userserveraccountid") != null)
 			{
-				int[] obj = Utility.GetEnableManageBoardIDs((int)CurrentContext.GetSession("userserveraccountid"));
-				System.Web.HttpContext.Current.Session["enablemanageboardids"] = obj;
+				int[] enableManageBoardIDs = Utility.GetEnableManageBoardIDs((int)CurrentContext.GetSession("userserveraccountid"));
+				System.Web.HttpContext.Current.Session["enablemanageboardids"] = enableManageBoardIDs;
 			}
 			else
 			{
