@@ -374,15 +374,15 @@ namespace LordaTor.TieBa.Web{
 			//存在重新登录信息
 			if(CurrentContext.GetSession("userserveraccountid")==null && CurrentContext.GetCookie("userserveraccount","data")!=null){
 				//从客户端获取并解密
-				string accountId=Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount","data"),CurrentContext.GetApplicationString("userserverkey"),CurrentContext.GetApplicationString("userservervector"));
+				string accountData=Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount","data"),CurrentContext.GetApplicationString("userserverkey"),CurrentContext.GetApplicationString("userservervector"));
 				//加密并附加当前时间
-				string reLogin=Security.AESEncrypt(accountId+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("userserverkey"),CurrentContext.GetApplicationString("userservervector"),true);
+				string reloginData=Security.AESEncrypt(accountData+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("userserverkey"),CurrentContext.GetApplicationString("userservervector"),true);
 				try{
 					//远程应用程序: 账户身份验证 action=relogin 重登录
-					string content=Http.Request(CurrentContext.GetApplicationString("userserverurl")+"login.ashx?_action=relogin&data="+reLogin,10000,Encoding.UTF8);
-					if(content!=""){
-						HttpContext.Current.Session["userserveraccountid"]=int.Parse(content.ToString());
-						HttpContext.Current.Session["userserveraccountname"]=accountId.Split(",".ToCharArray(),StringSplitOptions.RemoveEmptyEntries)[0];
+					string reloginResult=Http.Request(CurrentContext.GetApplicationString("userserverurl")+"login.ashx?_action=relogin&data="+reloginData,10000,Encoding.UTF8);
+					if(reloginResult!=""){
+						HttpContext.Current.Session["userserveraccountid"]=int.Parse(reloginResult);
+						HttpContext.Current.Session["userserveraccountname"]=accountData.Split(",".ToCharArray(),StringSplitOptions.RemoveEmptyEntries)[0];
 					}
 					else{
 						HttpCookie clientCookie=new HttpCookie("userserveraccount");
