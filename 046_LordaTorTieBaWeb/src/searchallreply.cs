@@ -194,17 +194,17 @@ result.Append("\r\n</body>\r\n</html>");
 		private string GetBaseUrl(string key)
 		{
 			string Url = _directoryPath + "searchallreply.ashx?";
-			bool flag0 = true;
+			bool isFirst = true;
 			if (key != "pageno" && !String.IsNullOrEmpty(QueryStringpageno))
 			{
-				flag0 = false;
+				isFirst = false;
 				Url += "pageno=" + QueryStringpageno;
 			}
 			if (key != "keyword" && !String.IsNullOrEmpty(_requestkeyword))
 			{
-				if (flag0)
+				if (isFirst)
 				{
-					flag0 = false;
+					isFirst = false;
 					Url += "keyword=" + HttpUtility.UrlEncode(_requestkeyword);
 				}
 				else
@@ -212,7 +212,7 @@ result.Append("\r\n</body>\r\n</html>");
 					Url += "&keyword=" + HttpUtility.UrlEncode(_requestkeyword);
 				}
 			}
-			if (!flag0)
+			if (!isFirst)
 			{
 				Url += "&";
 			}
@@ -246,22 +246,22 @@ result.Append("\r\n</body>\r\n</html>");
 			else
 			{
 				string Url = "searchallreply.ashx?";
-				bool flag0 = true;
+				bool isFirst = true;
 				if (key == "pageno")
 				{
-					flag0 = false;
+					isFirst = false;
 					Url += "pageno=" + value;
 				}
 				else if (!String.IsNullOrEmpty(QueryStringpageno))
 				{
-					flag0 = false;
+					isFirst = false;
 					Url += "pageno=" + QueryStringpageno;
 				}
 				if (key == "keyword")
 				{
-					if (flag0)
+					if (isFirst)
 					{
-						flag0 = false;
+						isFirst = false;
 						Url += "keyword=" + HttpUtility.UrlEncode(value);
 					}
 					else
@@ -271,9 +271,9 @@ result.Append("\r\n</body>\r\n</html>");
 				}
 				else if (!String.IsNullOrEmpty(_requestkeyword))
 				{
-					if (flag0)
+					if (isFirst)
 					{
-						flag0 = false;
+						isFirst = false;
 						Url += "keyword=" + HttpUtility.UrlEncode(_requestkeyword);
 					}
 					else
@@ -292,80 +292,80 @@ DataRow1(result);
 result.Append("\r\n");
 if (CurrentContext.GetApplication("htiebaurl") == null)
 {
-string ApplicationUrl = HttpContext.Current.Request.Url.AbsoluteUri;
-if (ApplicationUrl.IndexOf('?') > -1)
+string url = HttpContext.Current.Request.Url.AbsoluteUri;
+if (url.IndexOf('?') > -1)
 {
-ApplicationUrl = ApplicationUrl.Substring(0, ApplicationUrl.IndexOf('?'));
+url = url.Substring(0, url.IndexOf('?'));
 }
-ApplicationUrl = ApplicationUrl.Substring(0, ApplicationUrl.LastIndexOf('/') + 1);
-XmlDocument xmlSource = ConfigFile.Read(_physicalApplicationPath + "application.config");
+url = url.Substring(0, url.LastIndexOf('/') + 1);
+XmlDocument configDocument = ConfigFile.Read(_physicalApplicationPath + "application.config");
 if (CurrentContext.GetApplication("adminservernextclienturl") == null)
 {
 if (CurrentContext.GetApplication("adminserverurl") == null)
 {
-string JsonString = xmlSource.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
-if (JsonString == "")
+string serverURL = configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
+if (serverURL == "")
 {
-JsonString = ApplicationUrl;
+serverURL = url;
 }
-else if (JsonString[0] == '/')
+else if (serverURL[0] == '/')
 {
-string HostString = ApplicationUrl.Substring(ApplicationUrl.IndexOf("://") + 3);
-JsonString = ApplicationUrl.Substring(0, ApplicationUrl.IndexOf("://") + 3) + HostString.Substring(0, HostString.IndexOf('/')) + JsonString;
+string host = url.Substring(url.IndexOf("://") + 3);
+serverURL = url.Substring(0, url.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + serverURL;
 }
-else if (JsonString.IndexOf("://") < 0)
+else if (serverURL.IndexOf("://") < 0)
 {
-JsonString = ApplicationUrl + JsonString;
+serverURL = url + serverURL;
 }
-HttpContext.Current.Application["adminserverurl"] = JsonString;
-HttpContext.Current.Application["adminserverkey"] = xmlSource.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
-HttpContext.Current.Application["adminservervector"] = xmlSource.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
+HttpContext.Current.Application["adminserverurl"] = serverURL;
+HttpContext.Current.Application["adminserverkey"] = configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
+HttpContext.Current.Application["adminservervector"] = configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
 }
-HttpContext.Current.Application["adminservernextclienturl"] = xmlSource.GetElementsByTagName("adminserver").Item(0).Attributes["nextclienturl"].Value;
+HttpContext.Current.Application["adminservernextclienturl"] = configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["nextclienturl"].Value;
 }
 if (CurrentContext.GetApplication("userservernextclienturl") == null)
 {
 if (CurrentContext.GetApplication("userserverurl") == null)
 {
-string JsonString = xmlSource.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
-if (JsonString == "")
+string serverURL = configDocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
+if (serverURL == "")
 {
-JsonString = ApplicationUrl;
+serverURL = url;
 }
-else if (JsonString[0] == '/')
+else if (serverURL[0] == '/')
 {
-string HostString = ApplicationUrl.Substring(ApplicationUrl.IndexOf("://") + 3);
-JsonString = ApplicationUrl.Substring(0, ApplicationUrl.IndexOf("://") + 3) + HostString.Substring(0, HostString.IndexOf('/')) + JsonString;
+string host = url.Substring(url.IndexOf("://") + 3);
+serverURL = url.Substring(0, url.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + serverURL;
 }
-else if (JsonString.IndexOf("://") < 0)
+else if (serverURL.IndexOf("://") < 0)
 {
-JsonString = ApplicationUrl + JsonString;
+serverURL = url + serverURL;
 }
-HttpContext.Current.Application["userserverurl"] = JsonString;
-HttpContext.Current.Application["userserverkey"] = xmlSource.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
-HttpContext.Current.Application["userservervector"] = xmlSource.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
+HttpContext.Current.Application["userserverurl"] = serverURL;
+HttpContext.Current.Application["userserverkey"] = configDocument.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
+HttpContext.Current.Application["userservervector"] = configDocument.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
 }
-HttpContext.Current.Application["userservernextclienturl"] = xmlSource.GetElementsByTagName("userserver").Item(0).Attributes["nextclienturl"].Value;
+HttpContext.Current.Application["userservernextclienturl"] = configDocument.GetElementsByTagName("userserver").Item(0).Attributes["nextclienturl"].Value;
 }
 if (CurrentContext.GetApplication("advertisementserverurl") == null)
 {
-string JsonString = xmlSource.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
-if (JsonString == "")
+string serverURL = configDocument.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
+if (serverURL == "")
 {
-JsonString = ApplicationUrl;
+serverURL = url;
 }
-else if (JsonString[0] == '/')
+else if (serverURL[0] == '/')
 {
-string HostString = ApplicationUrl.Substring(ApplicationUrl.IndexOf("://") + 3);
-JsonString = ApplicationUrl.Substring(0, ApplicationUrl.IndexOf("://") + 3) + HostString.Substring(0, HostString.IndexOf('/')) + JsonString;
+string host = url.Substring(url.IndexOf("://") + 3);
+serverURL = url.Substring(0, url.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + serverURL;
 }
-else if (JsonString.IndexOf("://") < 0)
+else if (serverURL.IndexOf("://") < 0)
 {
-JsonString = ApplicationUrl + JsonString;
+serverURL = url + serverURL;
 }
-HttpContext.Current.Application["advertisementserverurl"] = JsonString;
+HttpContext.Current.Application["advertisementserverurl"] = serverURL;
 }
-HttpContext.Current.Application["htiebaurl"] = ApplicationUrl;
+HttpContext.Current.Application["htiebaurl"] = url;
 }
 		}
 
@@ -391,15 +391,15 @@ result.Append("\r\n");
 		{
 if (CurrentContext.GetSession("userserveraccountid") == null && CurrentContext.GetCookie("userserveraccount", "data") != null)
 {
-string JsonString = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data"), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"));
-string Data = Security.AESEncrypt(JsonString + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
+string accountData = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data"), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"));
+string reloginData = Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
 try
 {
-string json = Http.Request(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + Data, 10000, Encoding.UTF8);
-if (json != "")
+string reloginResult = Http.Request(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + reloginData, 10000, Encoding.UTF8);
+if (reloginResult != "")
 {
-HttpContext.Current.Session["userserveraccountid"] = Int32.Parse(json);
-HttpContext.Current.Session["userserveraccountname"] = JsonString.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries)[0];
+HttpContext.Current.Session["userserveraccountid"] = Int32.Parse(reloginResult);
+HttpContext.Current.Session["userserveraccountname"] = accountData.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries)[0];
 }
 else
 {
@@ -717,12 +717,12 @@ result.Append("');return false;\" href=\"#\" style=\"color:rgb(0,0,0);\">加入�
 			try
 			{
 result.Append("\r\n");
-string AdvertisementJsonString1 = Http.Request(CurrentContext.GetApplicationString("advertisementserverurl") + "listadvertisement.ashx?count=" + _control6Count + "&keyword=" + HttpUtility.UrlEncode(_control6Keyword), 1000, Encoding.UTF8);
-if (AdvertisementJsonString1.Length > 30)
+string advertisement = Http.Request(CurrentContext.GetApplicationString("advertisementserverurl") + "listadvertisement.ashx?count=" + _control6Count + "&keyword=" + HttpUtility.UrlEncode(_control6Keyword), 1000, Encoding.UTF8);
+if (advertisement.Length > 30)
 {
 result.Append("<div id=\"advertisementlist\">");
 result.Append("<span style=\"line-height:24px;margin:0px 0px 4px;\"><a href=\"about.ashx\" target=\"_blank\"><font color=\"#666666\">推广链接</font></a></span>");
-result.Append(AdvertisementJsonString1);
+result.Append(advertisement);
 result.Append("</div>");
 }
 result.Append("\r\n");
