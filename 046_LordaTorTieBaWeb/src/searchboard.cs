@@ -226,18 +226,18 @@ public class searchboard:IDisposable{
                     // An empty serverurl means this same directory. One that starts with '/' is
                     // rooted at the current scheme and host. One without "://" is relative to this
                     // directory. Anything else is used as given.
-                    string tmp=xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
-                    if(tmp==""){
-                        tmp=htiebaurl;
+                    string serverURL=xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
+                    if(serverURL==""){
+                        serverURL=htiebaurl;
                     }
-                    else if(tmp[0]=='/'){
+                    else if(serverURL[0]=='/'){
                         string host=htiebaurl.Substring(htiebaurl.IndexOf("://")+3);
-                        tmp=htiebaurl.Substring(0,htiebaurl.IndexOf("://")+3)+host.Substring(0,host.IndexOf('/'))+tmp;
+                        serverURL=htiebaurl.Substring(0,htiebaurl.IndexOf("://")+3)+host.Substring(0,host.IndexOf('/'))+serverURL;
                     }
-                    else if(tmp.IndexOf("://")<0){
-                        tmp=htiebaurl+tmp;
+                    else if(serverURL.IndexOf("://")<0){
+                        serverURL=htiebaurl+serverURL;
                     }
-                    HttpContext.Current.Application["adminserverurl"]=tmp;
+                    HttpContext.Current.Application["adminserverurl"]=serverURL;
                     HttpContext.Current.Application["adminserverkey"]=xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
                     HttpContext.Current.Application["adminservervector"]=xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
                 }
@@ -247,36 +247,36 @@ public class searchboard:IDisposable{
             }
             if(CurrentContext.GetApplication("userservernextclienturl")==null){
                 if(CurrentContext.GetApplication("userserverurl")==null){
-                    string tmp=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
-                    if(tmp==""){
-                        tmp=htiebaurl;
+                    string serverURL=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
+                    if(serverURL==""){
+                        serverURL=htiebaurl;
                     }
-                    else if(tmp[0]=='/'){
+                    else if(serverURL[0]=='/'){
                         string host=htiebaurl.Substring(htiebaurl.IndexOf("://")+3);
-                        tmp=htiebaurl.Substring(0,htiebaurl.IndexOf("://")+3)+host.Substring(0,host.IndexOf('/'))+tmp;
+                        serverURL=htiebaurl.Substring(0,htiebaurl.IndexOf("://")+3)+host.Substring(0,host.IndexOf('/'))+serverURL;
                     }
-                    else if(tmp.IndexOf("://")<0){
-                        tmp=htiebaurl+tmp;
+                    else if(serverURL.IndexOf("://")<0){
+                        serverURL=htiebaurl+serverURL;
                     }
-                    HttpContext.Current.Application["userserverurl"]=tmp;
+                    HttpContext.Current.Application["userserverurl"]=serverURL;
                     HttpContext.Current.Application["userserverkey"]=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
                     HttpContext.Current.Application["userservervector"]=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
                 }
                 HttpContext.Current.Application["userservernextclienturl"]=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["nextclienturl"].Value;
             }
             if(CurrentContext.GetApplication("advertisementserverurl")==null){
-                string tmp=xmlDocument.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
-                if(tmp==""){
-                    tmp=htiebaurl;
+                string serverURL=xmlDocument.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
+                if(serverURL==""){
+                    serverURL=htiebaurl;
                 }
-                else if(tmp[0]=='/'){
+                else if(serverURL[0]=='/'){
                     string host=htiebaurl.Substring(htiebaurl.IndexOf("://")+3);
-                    tmp=htiebaurl.Substring(0,htiebaurl.IndexOf("://")+3)+host.Substring(0,host.IndexOf('/'))+tmp;
+                    serverURL=htiebaurl.Substring(0,htiebaurl.IndexOf("://")+3)+host.Substring(0,host.IndexOf('/'))+serverURL;
                 }
-                else if(tmp.IndexOf("://")<0){
-                    tmp=htiebaurl+tmp;
+                else if(serverURL.IndexOf("://")<0){
+                    serverURL=htiebaurl+serverURL;
                 }
-                HttpContext.Current.Application["advertisementserverurl"]=tmp;
+                HttpContext.Current.Application["advertisementserverurl"]=serverURL;
             }
             HttpContext.Current.Application["htiebaurl"]=htiebaurl;
         }
@@ -308,15 +308,15 @@ public class searchboard:IDisposable{
         // cookie is decrypted, re-encrypted with the current time appended, and sent to the user
         // server's relogin action with a 10 second timeout.
         if(CurrentContext.GetSession("userserveraccountid")==null&&CurrentContext.GetCookie("userserveraccount","data")!=null){
-            string str=Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount","data"),CurrentContext.GetApplicationString("userserverkey"),CurrentContext.GetApplicationString("userservervector"));
-            string data=Security.AESEncrypt(str+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("userserverkey"),CurrentContext.GetApplicationString("userservervector"),true);
+            string accountData=Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount","data"),CurrentContext.GetApplicationString("userserverkey"),CurrentContext.GetApplicationString("userservervector"));
+            string data=Security.AESEncrypt(accountData+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("userserverkey"),CurrentContext.GetApplicationString("userservervector"),true);
             try{
-                string str2=LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("userserverurl")+"login.ashx?_action=relogin&data="+data,10000,Encoding.UTF8);
-                if(str2!=""){
+                string reloginResult=LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("userserverurl")+"login.ashx?_action=relogin&data="+data,10000,Encoding.UTF8);
+                if(reloginResult!=""){
                     // A non-empty reply is taken as the account id. The name is the first
                     // comma-separated field of the decrypted cookie.
-                    HttpContext.Current.Session["userserveraccountid"]=int.Parse(str2);
-                    HttpContext.Current.Session["userserveraccountname"]=str.Split(new char[]{
+                    HttpContext.Current.Session["userserveraccountid"]=int.Parse(reloginResult);
+                    HttpContext.Current.Session["userserveraccountname"]=accountData.Split(new char[]{
                         ','
                     },StringSplitOptions.RemoveEmptyEntries)[0];
                 }
@@ -331,11 +331,11 @@ public class searchboard:IDisposable{
                 }
             }
             catch{
-                HttpCookie cookie2=new HttpCookie("userserveraccount");
-                cookie2.Path=HttpContext.Current.Request.ApplicationPath;
-                cookie2.Expires=System.DateTime.Now.AddDays(1d);
-                cookie2.HttpOnly=true;
-                HttpContext.Current.Response.Cookies.Add(cookie2);
+                HttpCookie cookie=new HttpCookie("userserveraccount");
+                cookie.Path=HttpContext.Current.Request.ApplicationPath;
+                cookie.Expires=System.DateTime.Now.AddDays(1d);
+                cookie.HttpOnly=true;
+                HttpContext.Current.Response.Cookies.Add(cookie);
             }
         }
         result.Append(@"
