@@ -314,14 +314,14 @@ this._dataRow1 = null;
 if (CurrentContext.GetSession("userserveraccountid") == null && CurrentContext.GetCookie("userserveraccount", "data") != null)
 {
 				string userName = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data"), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"));
-				string verifyCode = Security.AESEncrypt(userName + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
+				string reloginData = Security.AESEncrypt(userName + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
 	string id;
 	try
 	{
 				// The user server replies with the account id, or an empty string if it refuses.
 				// The call times out after 10000 ms, and a timeout or error goes to the catch
 				// below.
-				id = Http.Request(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + verifyCode, 10000, Encoding.UTF8);
+				id = Http.Request(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + reloginData, 10000, Encoding.UTF8);
 		if (id != "")
 		{
 			// int.Parse throws on a non-numeric reply. That also falls into the catch, which
