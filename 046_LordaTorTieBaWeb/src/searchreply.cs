@@ -199,23 +199,23 @@ namespace LordaTor.TieBa.Web
 
         /// <summary>
         /// Rebuilds this page's query string leaving out the given key, and ends with "&amp;"
-        /// whenever at least one parameter was added. The flag named "and" stays true until the
+        /// whenever at least one parameter was added. The flag isFirst stays true until the
         /// first parameter, which decides whether to write an "&amp;" before the next one.
         /// </summary>
         private string GetBaseUrl(string key)
         {
             string url = _directoryPath + "searchreply.ashx?";
-            bool and = true;
+            bool isFirst = true;
             if (key != "boardid" && !string.IsNullOrEmpty(QueryStringboardid))
             {
-                and = false;
+                isFirst = false;
                 url += "boardid=" + QueryStringboardid;
             }
             if (key != "pageno" && !string.IsNullOrEmpty(QueryStringpageno))
             {
-                if (and)
+                if (isFirst)
                 {
-                    and = false;
+                    isFirst = false;
                     url += "pageno=" + QueryStringpageno;
                 }
                 else
@@ -225,9 +225,9 @@ namespace LordaTor.TieBa.Web
             }
             if (key != "keyword" && !string.IsNullOrEmpty(_requestkeyword))
             {
-                if (and)
+                if (isFirst)
                 {
-                    and = false;
+                    isFirst = false;
                     url += "keyword=" + HttpUtility.UrlEncode(_requestkeyword);
                 }
                 else
@@ -235,7 +235,7 @@ namespace LordaTor.TieBa.Web
                     url += "&" + "keyword=" + HttpUtility.UrlEncode(_requestkeyword);
                 }
             }
-            if (!and)
+            if (!isFirst)
             {
                 url += "&";
             }
@@ -283,22 +283,22 @@ namespace LordaTor.TieBa.Web
             else
             {
                 string url = "searchreply.ashx?";
-                bool and = true;
+                bool isFirst = true;
                 if (key == "boardid")
                 {
-                    and = false;
+                    isFirst = false;
                     url += "boardid=" + value;
                 }
                 else if (!string.IsNullOrEmpty(QueryStringboardid))
                 {
-                    and = false;
+                    isFirst = false;
                     url += "boardid=" + QueryStringboardid;
                 }
                 if (key == "pageno")
                 {
-                    if (and)
+                    if (isFirst)
                     {
-                        and = false;
+                        isFirst = false;
                         url += "pageno=" + value;
                     }
                     else
@@ -308,9 +308,9 @@ namespace LordaTor.TieBa.Web
                 }
                 else if (!string.IsNullOrEmpty(QueryStringpageno))
                 {
-                    if (and)
+                    if (isFirst)
                     {
-                        and = false;
+                        isFirst = false;
                         url += "pageno=" + QueryStringpageno;
                     }
                     else
@@ -320,9 +320,9 @@ namespace LordaTor.TieBa.Web
                 }
                 if (key == "keyword")
                 {
-                    if (and)
+                    if (isFirst)
                     {
-                        and = false;
+                        isFirst = false;
                         url += "keyword=" + HttpUtility.UrlEncode(value);
                     }
                     else
@@ -332,9 +332,9 @@ namespace LordaTor.TieBa.Web
                 }
                 else if (!string.IsNullOrEmpty(_requestkeyword))
                 {
-                    if (and)
+                    if (isFirst)
                     {
-                        and = false;
+                        isFirst = false;
                         url += "keyword=" + HttpUtility.UrlEncode(_requestkeyword);
                     }
                     else
@@ -1048,16 +1048,16 @@ namespace LordaTor.TieBa.Web
             try
             {
                 result.Append("\r\n");
-                string alstr;
+                string advertisement;
                 // The ad server gets a one-second timeout. Any failure is swallowed so the rest of
                 // the results page still renders.
-                alstr = Http.Request(CurrentContext.GetApplicationString("advertisementserverurl") + "listadvertisement.ashx?count=" + _control8Count + "&keyword=" + HttpUtility.UrlEncode(_control8Keyword), 1000, Encoding.UTF8);
+                advertisement = Http.Request(CurrentContext.GetApplicationString("advertisementserverurl") + "listadvertisement.ashx?count=" + _control8Count + "&keyword=" + HttpUtility.UrlEncode(_control8Keyword), 1000, Encoding.UTF8);
                 // A reply of 30 characters or fewer is treated as empty and produces no ad block.
-                if (alstr.Length > 30)
+                if (advertisement.Length > 30)
                 {
                     result.Append("<div id=\"advertisementlist\">");
                     result.Append("<span style=\"line-height:24px;margin:0px 0px 4px;\"><a href=\"about.ashx\" target=\"_blank\"><font color=\"#666666\">推广链接</font></a></span>");
-                    result.Append(alstr);
+                    result.Append(advertisement);
                     result.Append("</div>");
                 }
                 result.Append("\r\n");
