@@ -411,36 +411,36 @@ if (CurrentContext.GetSession("userserveraccountid") == null && CurrentContext.G
 	    string encryptData = Security.AESEncrypt(data + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"),true);
 	    try
 	        {
-            string result2 = Http.Request(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + encryptData,10000,Encoding.UTF8);
-            if (result2 != "")
+            string reloginResult = Http.Request(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + encryptData,10000,Encoding.UTF8);
+            if (reloginResult != "")
                 {
-                HttpContext.Current.Session["userserveraccountid"] = int.Parse(result2);
+                HttpContext.Current.Session["userserveraccountid"] = int.Parse(reloginResult);
                 HttpContext.Current.Session["userserveraccountname"] = data.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0];
                 }
 		    else
 		        {
-                HttpCookie c = new HttpCookie("userserveraccount");
-                c.Path = HttpContext.Current.Request.ApplicationPath;
-                c.Expires = System.DateTime.Now.AddDays(1);
-                c.HttpOnly = true;
-                HttpContext.Current.Response.Cookies.Add(c);                
+                HttpCookie cookie = new HttpCookie("userserveraccount");
+                cookie.Path = HttpContext.Current.Request.ApplicationPath;
+                cookie.Expires = System.DateTime.Now.AddDays(1);
+                cookie.HttpOnly = true;
+                HttpContext.Current.Response.Cookies.Add(cookie);                
                 }
             }
         catch
             {
-            HttpCookie c = new HttpCookie("userserveraccount");
-            c.Path = HttpContext.Current.Request.ApplicationPath;
-            c.Expires = System.DateTime.Now.AddDays(1);
-            c.HttpOnly = true;
-            HttpContext.Current.Response.Cookies.Add(c);            
+            HttpCookie cookie = new HttpCookie("userserveraccount");
+            cookie.Path = HttpContext.Current.Request.ApplicationPath;
+            cookie.Expires = System.DateTime.Now.AddDays(1);
+            cookie.HttpOnly = true;
+            HttpContext.Current.Response.Cookies.Add(cookie);            
             }
 	}
 
 result.Append("\r\n");
 if (CurrentContext.GetSession("userserveraccountid") != null)
 	{
-	int[] value = Utility.GetEnableManageBoardIDs((int)CurrentContext.GetSession("userserveraccountid"));
-	HttpContext.Current.Session["enablemanageboardids"] = value;
+	int[] enableManageBoardIDs = Utility.GetEnableManageBoardIDs((int)CurrentContext.GetSession("userserveraccountid"));
+	HttpContext.Current.Session["enablemanageboardids"] = enableManageBoardIDs;
 	}
 	else
 	{
