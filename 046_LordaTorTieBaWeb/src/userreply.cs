@@ -178,17 +178,17 @@ namespace LordaTor.TieBa.Web
 			// "2", key null gives directoryPath + "userreply.ashx?id=5&pageno=2&"; key "pageno"
 			// gives directoryPath + "userreply.ashx?id=5&".
 			string baseUrl = _directoryPath + "userreply.ashx?";
-			bool prepare = true;
+			bool isFirst = true;
 			if (key != "id" && !string.IsNullOrEmpty(QueryStringid))
 			{
-				prepare = false;
+				isFirst = false;
 				baseUrl += "id=" + QueryStringid;
 			}
 			if (key != "pageno" && !string.IsNullOrEmpty(QueryStringpageno))
 			{
-				if (prepare)
+				if (isFirst)
 				{
-					prepare = false;
+					isFirst = false;
 					baseUrl += "pageno=" + QueryStringpageno;
 				}
 				else
@@ -196,7 +196,7 @@ namespace LordaTor.TieBa.Web
 					baseUrl += "&pageno=" + QueryStringpageno;
 				}
 			}
-			if (!prepare)
+			if (!isFirst)
 			{
 				baseUrl += "&";
 			}
@@ -236,22 +236,22 @@ namespace LordaTor.TieBa.Web
 			else
 			{
 				string url = "userreply.ashx?";
-				bool prepare = true;
+				bool isFirst = true;
 				if (key == "id")
 				{
-					prepare = false;
+					isFirst = false;
 					url += "id=" + value;
 				}
 				else if (!string.IsNullOrEmpty(QueryStringid))
 				{
-					prepare = false;
+					isFirst = false;
 					url += "id=" + QueryStringid;
 				}
 				if (key == "pageno")
 				{
-					if (prepare)
+					if (isFirst)
 					{
-						prepare = false;
+						isFirst = false;
 						url += "pageno=" + value;
 					}
 					else
@@ -261,9 +261,9 @@ namespace LordaTor.TieBa.Web
 				}
 				else if (!string.IsNullOrEmpty(QueryStringpageno))
 				{
-					if (prepare)
+					if (isFirst)
 					{
-						prepare = false;
+						isFirst = false;
 						url += "pageno=" + QueryStringpageno;
 					}
 					else
@@ -321,7 +321,7 @@ namespace LordaTor.TieBa.Web
 				applicationRootPath = applicationRootPath.Substring(0, applicationRootPath.LastIndexOf('/') + 1);
 				
 				//整网配置文件
-				XmlDocument file = IOUtility.ConfigFile.Read(_physicalApplicationPath + "application.config");
+				XmlDocument configDocument = IOUtility.ConfigFile.Read(_physicalApplicationPath + "application.config");
 				
 				
 				if (CurrentContext.GetApplication("adminservernextclienturl") == null)
@@ -329,7 +329,7 @@ namespace LordaTor.TieBa.Web
 					if (CurrentContext.GetApplication("adminserverurl") == null)
 					{
 						//管理服务器根目录url
-						string adminServerRootUrl = file.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
+						string adminServerRootUrl = configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
 						if (adminServerRootUrl == "")
 						{
 							adminServerRootUrl = applicationRootPath;
@@ -349,12 +349,12 @@ namespace LordaTor.TieBa.Web
 							}
 						}
 						HttpContext.Current.Application["adminserverurl"] = adminServerRootUrl;
-						HttpContext.Current.Application["adminserverkey"] = file.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
-						HttpContext.Current.Application["adminservervector"] = file.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
+						HttpContext.Current.Application["adminserverkey"] = configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
+						HttpContext.Current.Application["adminservervector"] = configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
 					}
 					
 					//管理服务器客户端根目录url
-					HttpContext.Current.Application["adminservernextclienturl"] = file.GetElementsByTagName("adminserver").Item(0).Attributes["nextclienturl"].Value;
+					HttpContext.Current.Application["adminservernextclienturl"] = configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["nextclienturl"].Value;
 				}
 				
 				if (CurrentContext.GetApplication("userservernextclienturl") == null)
@@ -362,7 +362,7 @@ namespace LordaTor.TieBa.Web
 					if (CurrentContext.GetApplication("userserverurl") == null)
 					{
 						//用户服务器根目录url
-						string userServerRootUrl = file.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
+						string userServerRootUrl = configDocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
 						// Same resolving rules as for the admin server address.
 						if (userServerRootUrl == "")
 						{
@@ -381,18 +381,18 @@ namespace LordaTor.TieBa.Web
 							}
 						}
 						HttpContext.Current.Application["userserverurl"] = userServerRootUrl;
-						HttpContext.Current.Application["userserverkey"] = file.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
-						HttpContext.Current.Application["userservervector"] = file.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
+						HttpContext.Current.Application["userserverkey"] = configDocument.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
+						HttpContext.Current.Application["userservervector"] = configDocument.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
 					}
 					
 					//用户服务器客户端根目录url
-					HttpContext.Current.Application["userservernextclienturl"] = file.GetElementsByTagName("userserver").Item(0).Attributes["nextclienturl"].Value;
+					HttpContext.Current.Application["userservernextclienturl"] = configDocument.GetElementsByTagName("userserver").Item(0).Attributes["nextclienturl"].Value;
 				}
 				
 				if (CurrentContext.GetApplication("advertisementserverurl") == null)
 				{
 					//广告服务器根目录url
-					string advertisementServerRootUrl = file.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
+					string advertisementServerRootUrl = configDocument.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
 					// Same resolving rules as for the admin server address.
 					if (advertisementServerRootUrl == "")
 					{
