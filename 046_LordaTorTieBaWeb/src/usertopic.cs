@@ -602,9 +602,9 @@ namespace LordaTor.TieBa.Web
             string from = "Account";
             string selectList = "accountname,id,qq,sex,ispassed,isopened,isupdatepassed,introduction";
             string where = "ID=" + FieldValue.Int(connection.Type, int.Parse(QueryStringid));
-            string groupBy = "";
-            string orderBy = "ID";
-            string sql = SqlString.SelectRow(connection.Type, from, selectList, where, groupBy, orderBy);
+            string order = "";
+            string keyColumnName = "ID";
+            string sql = SqlString.SelectRow(connection.Type, from, selectList, where, order, keyColumnName);
             _selectRow1 = connection.SelectRow(sql);
 
             return (_selectRow1 != null);
