@@ -878,7 +878,7 @@ SelectPaging1PagingNo1(result);
 				}
 			}
 			_selectPaging1Order=LordaTor.DBUtility.SqlString.FormatOrder(con.Type,_selectPaging1Order);
-			bool isOutputRecordCount=false;
+			bool distinct=false;
 			int pageSize=5;
 			int pageNo=1;
 			if(QueryStringselectpaging1pageno!=null)
@@ -906,8 +906,8 @@ SelectPaging1PagingNo1(result);
 				}
 			}
 			// ID is passed as the paging key column regardless of the display order chosen.
-			string pagingOrder="ID";
-			string getPagingFromAndWhere=LordaTor.DBUtility.SqlString.SelectPaging(con.Type,from,columns,where,_selectPaging1Order,isOutputRecordCount,pageSize,pageNo,recordCount,pagingOrder);
+			string keyColumnName="ID";
+			string getPagingFromAndWhere=LordaTor.DBUtility.SqlString.SelectPaging(con.Type,from,columns,where,_selectPaging1Order,distinct,pageSize,pageNo,recordCount,keyColumnName);
 			_selectPaging1=con.SelectPaging(getPagingFromAndWhere,recordCount,pageNo,pageSize);
 			return _selectPaging1!=null;
 		}
@@ -1393,8 +1393,8 @@ DataRow2(result);
 			string from="Reply";
 			string columns="imageurl,mediaurl,linkurl,content";
 			string where="topicid="+LordaTor.DBUtility.FieldValue.Int(con.Type,int.Parse(QueryStringid))+" and IsPassed="+LordaTor.DBUtility.FieldValue.Bool(con.Type,false);
-			string orderFirst="",orderLast="ID";
-			string getRowFromAndWhere=LordaTor.DBUtility.SqlString.SelectRow(con.Type,from,columns,where,orderFirst,orderLast);
+			string order="",keyColumnName="ID";
+			string getRowFromAndWhere=LordaTor.DBUtility.SqlString.SelectRow(con.Type,from,columns,where,order,keyColumnName);
 			_selectRow1=con.SelectRow(getRowFromAndWhere);
 			return _selectRow1!=null;
 		}

@@ -776,26 +776,26 @@ namespace LordaTor.TieBa.Web.admin
                 _selectPaging1OrderIsAsc = (orders.Length == 1 || orders[1] == "asc");
             }
             _selectPaging1Order = LordaTor.DBUtility.SqlString.FormatOrder(connection.Type,_selectPaging1Order);
-            bool allowCache = false;
-            int pagingRow = 10;
-            int pagingNo = 1;
+            bool distinct = false;
+            int pageSize = 10;
+            int pageNo = 1;
             if (QueryStringselectpaging1pageno!=null)
-                pagingNo = int.Parse(QueryStringselectpaging1pageno);
+                pageNo = int.Parse(QueryStringselectpaging1pageno);
             string countCommand = LordaTor.DBUtility.SqlString.SelectValue(connection.Type,table,"count(ID)",where,"","");
             int rowsCount = connection.SelectInt(countCommand);
-            if (pagingNo < 0)
+            if (pageNo < 0)
             {
-                int pageCount = rowsCount / pagingRow;
-                if (rowsCount % pagingRow > 0)
+                int pageCount = rowsCount / pageSize;
+                if (rowsCount % pageSize > 0)
                     pageCount++;
                 if (pageCount > 1)
-                    pagingNo = Random.Next(1, pageCount + 1);
+                    pageNo = Random.Next(1, pageCount + 1);
                 else
-                    pagingNo = 1;
+                    pageNo = 1;
             }
-            string identityField = "ID";
-            string sqlStr = LordaTor.DBUtility.SqlString.SelectPaging(connection.Type,table,fields,where,_selectPaging1Order,allowCache,pagingRow,pagingNo,rowsCount,identityField);
-            _selectPaging1 = connection.SelectPaging(sqlStr,rowsCount,pagingNo,pagingRow);
+            string keyColumnName = "ID";
+            string sqlStr = LordaTor.DBUtility.SqlString.SelectPaging(connection.Type,table,fields,where,_selectPaging1Order,distinct,pageSize,pageNo,rowsCount,keyColumnName);
+            _selectPaging1 = connection.SelectPaging(sqlStr,rowsCount,pageNo,pageSize);
             return _selectPaging1!=null;
         }
         private void SelectPaging1Rows1Row1(StringBuilder result)

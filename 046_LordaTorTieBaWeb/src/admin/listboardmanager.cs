@@ -808,8 +808,8 @@ namespace LordaTor.TieBa.Web.admin
 					pageNo=1;
 				}
 			}
-			string selectPage="ID";
-			string selectSql=SqlString.SelectPaging(connection.Type,table,columns,where,_selectPaging1Order,isDistinct,pageSize,pageNo,rowCount,selectPage);
+			string keyColumnName="ID";
+			string selectSql=SqlString.SelectPaging(connection.Type,table,columns,where,_selectPaging1Order,isDistinct,pageSize,pageNo,rowCount,keyColumnName);
 			_selectPaging1=connection.SelectPaging(selectSql,rowCount,pageNo,pageSize);
 			return (_selectPaging1!=null);
 		}

@@ -514,11 +514,11 @@ namespace LordaTor.TieBa.Web.admin
 			string tableName = "Setting";
 			// Only "description" is passed through FormatKeyName for the connection type; the
 			// other names are used as they are.
-			string fieldNames = "boarduploadsize,maxuploadimagefilesize,maxuploadmediafilesize,maxuploadotherfilesize,sitename,title,keywords," + SqlString.FormatKeyName(connection.Type, "description") + ",icp,copyright,trackingcodes,enablecreateboard,enableapplyboardmanager,isopened,closereason,about";
-			string fieldName = "";
-			string fieldValue = "";
-			string sortFieldNames = "ID";
-			string sqlText = SqlString.SelectRow(connection.Type, tableName, fieldNames, fieldName, fieldValue, sortFieldNames);
+			string fieldList = "boarduploadsize,maxuploadimagefilesize,maxuploadmediafilesize,maxuploadotherfilesize,sitename,title,keywords," + SqlString.FormatKeyName(connection.Type, "description") + ",icp,copyright,trackingcodes,enablecreateboard,enableapplyboardmanager,isopened,closereason,about";
+			string where = "";
+			string order = "";
+			string keyColumnName = "ID";
+			string sqlText = SqlString.SelectRow(connection.Type, tableName, fieldList, where, order, keyColumnName);
 			_selectRow1 = connection.SelectRow(sqlText);
 			return _selectRow1 != null;
 		}

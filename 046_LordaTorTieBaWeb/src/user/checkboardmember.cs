@@ -818,7 +818,7 @@ namespace LordaTor.TieBa.Web.user
                 _selectPaging1OrderIsAsc = tempstrings.Length == 1 || tempstrings[1] == "asc";
             }
             _selectPaging1Order = SqlString.FormatOrder(connection.Type, _selectPaging1Order);
-            bool isReturnRecordCount = false;
+            bool distinct = false;
             int pageSize = 10;
             int pageNo = 1;
             if (QueryStringselectpaging1pageno != null)
@@ -844,7 +844,7 @@ namespace LordaTor.TieBa.Web.user
                 }
             }
             string keyColumnName = "ID";
-            string sql = SqlString.SelectPaging(connection.Type, tableName, columnNames, filterExpression, _selectPaging1Order, isReturnRecordCount, pageSize, pageNo, recordCount, keyColumnName);
+            string sql = SqlString.SelectPaging(connection.Type, tableName, columnNames, filterExpression, _selectPaging1Order, distinct, pageSize, pageNo, recordCount, keyColumnName);
             _selectPaging1 = connection.SelectPaging(sql, recordCount, pageNo, pageSize);
             return _selectPaging1 != null;
         }

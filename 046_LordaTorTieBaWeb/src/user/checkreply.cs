@@ -611,21 +611,21 @@ namespace LordaTor.TieBa.Web.user {
 			_selectPaging1Order	= SqlString.FormatOrder( connection.Type, _selectPaging1Order );
 
 			bool	selectDistinct	= false;
-			int		selectNo		= 5;
+			int		selectPageSize		= 5;
 			int		selectPageNo	= 1;
 
 			if( QueryStringselectpaging1pageno != null ) {
 				selectPageNo	= int.Parse(QueryStringselectpaging1pageno.ToString());
 			}
 			string	selectCount		= SqlString.SelectValue( connection.Type, tableName, "count(ID)", selectWhere, "", "" );
-			int	_rowsCount		= connection.SelectInt( selectCount );
+			int	rowsCount		= connection.SelectInt( selectCount );
 			if ( selectPageNo < 0 ) {
-				int	_pageCount	= _rowsCount / selectNo;
-				if (_rowsCount % selectNo > 0) {
-					_pageCount++;
+				int	pageCount	= rowsCount / selectPageSize;
+				if (rowsCount % selectPageSize > 0) {
+					pageCount++;
 				}
-				if ( _pageCount > 1 ) {
-					selectPageNo	= Random.Next( 1, _pageCount + 1);
+				if ( pageCount > 1 ) {
+					selectPageNo	= Random.Next( 1, pageCount + 1);
 				}
 				else {
 					selectPageNo	= 1;
@@ -633,8 +633,8 @@ namespace LordaTor.TieBa.Web.user {
 			}
 			string primaryKey	= "ID";
 
-			string	selectString	= SqlString.SelectPaging( connection.Type, tableName, columnName, selectWhere, _selectPaging1Order, selectDistinct, selectNo, selectPageNo, _rowsCount, primaryKey );
-			_selectPaging1			= connection.SelectPaging( selectString, _rowsCount, selectPageNo, selectNo );
+			string	selectString	= SqlString.SelectPaging( connection.Type, tableName, columnName, selectWhere, _selectPaging1Order, selectDistinct, selectPageSize, selectPageNo, rowsCount, primaryKey );
+			_selectPaging1			= connection.SelectPaging( selectString, rowsCount, selectPageNo, selectPageSize );
 
 			return ( _selectPaging1 != null );
 		}

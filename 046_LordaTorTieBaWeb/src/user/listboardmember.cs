@@ -792,8 +792,8 @@ namespace LordaTor.TieBa.Web.user
 		private bool BeginSelectPaging1()
 		{
 			Connection connection = _connectionhailiuserserver;
-			string table1 = "Account";
-			string fields1 = "AccountName,Sex,ID,LastLoginDate,LoginCount,createdate";
+			string table = "Account";
+			string fields = "AccountName,Sex,ID,LastLoginDate,LoginCount,createdate";
 			string where = GetWhere();
 			_selectPaging1Order = "ID asc";
 			if (QueryStringselectpaging1order != null)
@@ -803,26 +803,26 @@ namespace LordaTor.TieBa.Web.user
 			}
 			if (!String.IsNullOrEmpty(_selectPaging1Order))
 			{
-				string[] orderArray1 = _selectPaging1Order.Split(new char[]{','},StringSplitOptions.None)[0].Split(new char[]{' '},StringSplitOptions.None);
-				_selectPaging1OrderColumnName = orderArray1[0].ToLower();
-				_selectPaging1OrderIsAsc = orderArray1.Length == 1 || orderArray1[1] == "asc";
+				string[] orders = _selectPaging1Order.Split(new char[]{','},StringSplitOptions.None)[0].Split(new char[]{' '},StringSplitOptions.None);
+				_selectPaging1OrderColumnName = orders[0].ToLower();
+				_selectPaging1OrderIsAsc = orders.Length == 1 || orders[1] == "asc";
 				if (Array.IndexOf(new string[]{"accountname","sex","id","lastlogindate","logincount"},_selectPaging1OrderColumnName) < 0)
 				{
-					orderArray1 = new string[]{"ID"};
+					orders = new string[]{"ID"};
 					_selectPaging1OrderColumnName = "id";
 					_selectPaging1OrderIsAsc = true;
 				}
-				_selectPaging1Order = orderArray1[0] + (_selectPaging1OrderIsAsc ? " asc" : " desc");
+				_selectPaging1Order = orders[0] + (_selectPaging1OrderIsAsc ? " asc" : " desc");
 			}
 			_selectPaging1Order = SqlString.FormatOrder(connection.Type,_selectPaging1Order);
-			bool isComputeCount = false;
+			bool distinct = false;
 			int pageSize = 10;
 			int pageNo = 1;
 			if (QueryStringselectpaging1pageno != null)
 			{
 				pageNo = Int32.Parse(QueryStringselectpaging1pageno.ToString());
 			}
-			string sql = SqlString.SelectValue(connection.Type,table1,"count(ID)",where,"","");
+			string sql = SqlString.SelectValue(connection.Type,table,"count(ID)",where,"","");
 			int recordCount = connection.SelectInt(sql);
 			if (pageNo < 0)
 			{
@@ -840,8 +840,8 @@ namespace LordaTor.TieBa.Web.user
 					pageNo = 1;
 				}
 			}
-			string nextMark1 = "ID";
-			sql = SqlString.SelectPaging(connection.Type,table1,fields1,where,_selectPaging1Order,isComputeCount,pageSize,pageNo,recordCount,nextMark1);
+			string keyColumnName = "ID";
+			sql = SqlString.SelectPaging(connection.Type,table,fields,where,_selectPaging1Order,distinct,pageSize,pageNo,recordCount,keyColumnName);
 			_selectPaging1 = connection.SelectPaging(sql,recordCount,pageNo,pageSize);
 			return _selectPaging1 != null;
 		}
