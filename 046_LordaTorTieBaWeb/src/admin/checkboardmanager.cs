@@ -821,19 +821,19 @@ namespace LordaTor.TieBa.Web.admin
 				_selectPaging1OrderIsAsc = (orders.Length == 1 || orders[1] == "asc");
 			}
 			_selectPaging1Order = SqlString.FormatOrder(connection.Type, _selectPaging1Order);
-			bool selectPaging1CountAll = false;
+			bool selectPaging1Distinct = false;
 			int selectPaging1PageSize = 10;
 			int selectPaging1PageNo = 1;
 			if (QueryStringselectpaging1pageno != null)
 			{
 				selectPaging1PageNo = int.Parse(QueryStringselectpaging1pageno);
 			}
-			string selectSqlText1 = SqlString.SelectValue(connection.Type, selectTable, "count(ID)", selectWhere, "", "");
-			int selectDataTableRows1 = connection.SelectInt(selectSqlText1);
+			string selectCountSqlText = SqlString.SelectValue(connection.Type, selectTable, "count(ID)", selectWhere, "", "");
+			int selectRowsCount = connection.SelectInt(selectCountSqlText);
 			if (selectPaging1PageNo < 0)
 			{
-				int pageCount = selectDataTableRows1 / selectPaging1PageSize;
-				if (selectDataTableRows1 % selectPaging1PageSize > 0)
+				int pageCount = selectRowsCount / selectPaging1PageSize;
+				if (selectRowsCount % selectPaging1PageSize > 0)
 				{
 					pageCount = pageCount + 1;
 				}
@@ -846,23 +846,23 @@ namespace LordaTor.TieBa.Web.admin
 					selectPaging1PageNo = 1;
 				}
 			}
-			string selecteDataField1;
-			selecteDataField1 = "ID";
+			string selectDataField;
+			selectDataField = "ID";
 			string selectSqlText = SqlString.SelectPaging(
 				connection.Type,
 				selectTable,
 				selectColumn,
 				selectWhere,
 				_selectPaging1Order,
-				selectPaging1CountAll,
+				selectPaging1Distinct,
 				selectPaging1PageSize,
 				selectPaging1PageNo,
-				selectDataTableRows1,
-				selecteDataField1
+				selectRowsCount,
+				selectDataField
 			);
 			_selectPaging1 = connection.SelectPaging(
 				selectSqlText,
-				selectDataTableRows1,
+				selectRowsCount,
 				selectPaging1PageNo,
 				selectPaging1PageSize
 			);

@@ -260,23 +260,23 @@ SelectRow1(result);
 		/// </summary>
 		private string GetBaseUrl(string key)
 		{
-			string left=_directoryPath+"checktopic.ashx?";
+			string url=_directoryPath+"checktopic.ashx?";
 			bool isFirstParameter=true;
 			if(key!="selectpaging1order"&&!string.IsNullOrEmpty(QueryStringselectpaging1order))
 			{
 				isFirstParameter=false;
-				left+="selectpaging1order="+HttpUtility.UrlEncode(QueryStringselectpaging1order);
+				url+="selectpaging1order="+HttpUtility.UrlEncode(QueryStringselectpaging1order);
 			}
 			if(key!="selectpaging1pageno"&&!string.IsNullOrEmpty(QueryStringselectpaging1pageno))
 			{
 				if(isFirstParameter)
 				{
 					isFirstParameter=false;
-					left+="selectpaging1pageno="+QueryStringselectpaging1pageno;
+					url+="selectpaging1pageno="+QueryStringselectpaging1pageno;
 				}
 				else
 				{
-					left+="&selectpaging1pageno="+QueryStringselectpaging1pageno;
+					url+="&selectpaging1pageno="+QueryStringselectpaging1pageno;
 				}
 			}
 			if(key!="id"&&!string.IsNullOrEmpty(QueryStringid))
@@ -284,20 +284,20 @@ SelectRow1(result);
 				if(isFirstParameter)
 				{
 					isFirstParameter=false;
-					left+="id="+QueryStringid;
+					url+="id="+QueryStringid;
 				}
 				else
 				{
-					left+="&id="+QueryStringid;
+					url+="&id="+QueryStringid;
 				}
 			}
 			// The trailing "&" is present only when at least one parameter was written. Otherwise
 			// the result ends with "?".
 			if(!isFirstParameter)
 			{
-				left+="&";
+				url+="&";
 			}
-			return left;
+			return url;
 		}
 		/// <summary>
 		/// Returns a link to this page with key set to value and the other current parameters kept.
@@ -305,62 +305,62 @@ SelectRow1(result);
 		/// </summary>
 		private string GetUrl(string key,string value)
 		{
-			string left;
+			string url;
 			if(_isStaticMode)
 			{
 				// In static mode the parameter names and values are joined straight into a file
 				// name. Example: page 2 with the ".html" extension gives
 				// "checktopicselectpaging1pageno2.html".
-				left="checktopic";
+				url="checktopic";
 				if(key=="selectpaging1order")
 				{
-					left+="selectpaging1order"+HttpUtility.UrlEncode(value);
+					url+="selectpaging1order"+HttpUtility.UrlEncode(value);
 				}
 				else if(!string.IsNullOrEmpty(QueryStringselectpaging1order))
 				{
-					left+="selectpaging1order"+HttpUtility.UrlEncode(QueryStringselectpaging1order);
+					url+="selectpaging1order"+HttpUtility.UrlEncode(QueryStringselectpaging1order);
 				}
 				if(key=="selectpaging1pageno")
 				{
-					left+="selectpaging1pageno"+value;
+					url+="selectpaging1pageno"+value;
 				}
 				else if(!string.IsNullOrEmpty(QueryStringselectpaging1pageno))
 				{
-					left+="selectpaging1pageno"+QueryStringselectpaging1pageno;
+					url+="selectpaging1pageno"+QueryStringselectpaging1pageno;
 				}
 				if(key=="id")
 				{
-					left+="id"+value;
+					url+="id"+value;
 				}
 				else if(!string.IsNullOrEmpty(QueryStringid))
 				{
-					left+="id"+QueryStringid;
+					url+="id"+QueryStringid;
 				}
-				left+=_generateFileExtension;
-				return left;
+				url+=_generateFileExtension;
+				return url;
 			}
-			left="checktopic.ashx?";
+			url="checktopic.ashx?";
 			bool isFirstParameter=true;
 			if(key=="selectpaging1order")
 			{
 				isFirstParameter=false;
-				left+="selectpaging1order="+HttpUtility.UrlEncode(value);
+				url+="selectpaging1order="+HttpUtility.UrlEncode(value);
 			}
 			else if(!string.IsNullOrEmpty(QueryStringselectpaging1order))
 			{
 				isFirstParameter=false;
-				left+="selectpaging1order="+HttpUtility.UrlEncode(QueryStringselectpaging1order);
+				url+="selectpaging1order="+HttpUtility.UrlEncode(QueryStringselectpaging1order);
 			}
 			if(key=="selectpaging1pageno")
 			{
 				if(isFirstParameter)
 				{
 					isFirstParameter=false;
-					left+="selectpaging1pageno="+value;
+					url+="selectpaging1pageno="+value;
 				}
 				else
 				{
-					left+="&selectpaging1pageno="+value;
+					url+="&selectpaging1pageno="+value;
 				}
 			}
 			else if(!string.IsNullOrEmpty(QueryStringselectpaging1pageno))
@@ -368,11 +368,11 @@ SelectRow1(result);
 				if(isFirstParameter)
 				{
 					isFirstParameter=false;
-					left+="selectpaging1pageno="+QueryStringselectpaging1pageno;
+					url+="selectpaging1pageno="+QueryStringselectpaging1pageno;
 				}
 				else
 				{
-					left+="&selectpaging1pageno="+QueryStringselectpaging1pageno;
+					url+="&selectpaging1pageno="+QueryStringselectpaging1pageno;
 				}
 			}
 			if(key=="id")
@@ -380,11 +380,11 @@ SelectRow1(result);
 				if(isFirstParameter)
 				{
 					isFirstParameter=false;
-					left+="id="+value;
+					url+="id="+value;
 				}
 				else
 				{
-					left+="&id="+value;
+					url+="&id="+value;
 				}
 			}
 			else if(!string.IsNullOrEmpty(QueryStringid))
@@ -392,14 +392,14 @@ SelectRow1(result);
 				if(isFirstParameter)
 				{
 					isFirstParameter=false;
-					left+="id="+QueryStringid;
+					url+="id="+QueryStringid;
 				}
 				else
 				{
-					left+="&id="+QueryStringid;
+					url+="&id="+QueryStringid;
 				}
 			}
-			return left;
+			return url;
 		}
 		/// <summary>
 		/// Runs once per application. htiebaadminurl is written last, so if a config read throws

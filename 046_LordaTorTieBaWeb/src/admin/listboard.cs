@@ -382,12 +382,12 @@ namespace LordaTor.TieBa.Web.admin
 				}
 				url = url.Substring(0,url.LastIndexOf('/') + 1);
 				
-				System.Xml.XmlDocument packageConfigXmlDocument = ConfigFile.Read(_physicalApplicationPath + "application.config");
+				System.Xml.XmlDocument configDocument = ConfigFile.Read(_physicalApplicationPath + "application.config");
 				if(CurrentContext.GetApplication("adminservernextclienturl") == null)
 				{
 					if(CurrentContext.GetApplication("adminserverurl") == null)
 					{
-						string value = packageConfigXmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
+						string value = configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
 						if(value == "")
 						{
 							value = url + "../";
@@ -402,16 +402,16 @@ namespace LordaTor.TieBa.Web.admin
 							value = url + "../" + value;
 						}
 						System.Web.HttpContext.Current.Application["adminserverurl"] = value;
-						System.Web.HttpContext.Current.Application["adminserverkey"] = packageConfigXmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
-						System.Web.HttpContext.Current.Application["adminservervector"] = packageConfigXmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
+						System.Web.HttpContext.Current.Application["adminserverkey"] = configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
+						System.Web.HttpContext.Current.Application["adminservervector"] = configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
 					}
-					System.Web.HttpContext.Current.Application["adminservernextclienturl"] = packageConfigXmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["nextclienturl"].Value;
+					System.Web.HttpContext.Current.Application["adminservernextclienturl"] = configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["nextclienturl"].Value;
 				}
 				if(CurrentContext.GetApplication("userservernextclienturl") == null)
 				{
 					if(CurrentContext.GetApplication("userserverurl") == null)
 					{
-						string value = packageConfigXmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
+						string value = configDocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
 						if(value == "")
 						{
 							value = url + "../";
@@ -426,15 +426,15 @@ namespace LordaTor.TieBa.Web.admin
 							value = url + "../" + value;
 						}
 						System.Web.HttpContext.Current.Application["userserverurl"] = value;
-						System.Web.HttpContext.Current.Application["userserverkey"] = packageConfigXmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
-						System.Web.HttpContext.Current.Application["userservervector"] = packageConfigXmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
+						System.Web.HttpContext.Current.Application["userserverkey"] = configDocument.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
+						System.Web.HttpContext.Current.Application["userservervector"] = configDocument.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
 					}
-					System.Web.HttpContext.Current.Application["userservernextclienturl"] = packageConfigXmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["nextclienturl"].Value;
+					System.Web.HttpContext.Current.Application["userservernextclienturl"] = configDocument.GetElementsByTagName("userserver").Item(0).Attributes["nextclienturl"].Value;
 				}
 
 				if(CurrentContext.GetApplication("advertisementserverurl") == null)
 				{
-					string value = packageConfigXmlDocument.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
+					string value = configDocument.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
 					if(value == "")
 					{
 						value = url + "../";
@@ -465,15 +465,15 @@ namespace LordaTor.TieBa.Web.admin
 			{
 				if(CurrentContext.GetCookie("adminserveraccount","data") != null)
 				{
-					string accountValue = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
-					string strDataCheckUser = Security.AESEncrypt(accountValue + "," + System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
+					string accountData = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
+					string reloginData = Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 					try
 					{
-						string result1 =LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data="+strDataCheckUser,10000,Encoding.UTF8);
-						if(result1 != "")
+						string reloginResult =LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data="+reloginData,10000,Encoding.UTF8);
+						if(reloginResult != "")
 						{
-							System.Web.HttpContext.Current.Session["adminserveraccountid"] = int.Parse(result1.Split(',')[0]);
-							System.Web.HttpContext.Current.Session["adminserveraccountname"] =  accountValue.Split(new char[] {','},StringSplitOptions.RemoveEmptyEntries)[0];
+							System.Web.HttpContext.Current.Session["adminserveraccountid"] = int.Parse(reloginResult.Split(',')[0]);
+							System.Web.HttpContext.Current.Session["adminserveraccountname"] =  accountData.Split(new char[] {','},StringSplitOptions.RemoveEmptyEntries)[0];
 						}
 						else
 						{

@@ -456,21 +456,21 @@ result.Append(@""");</script>
                 {
                     if(CurrentContext.GetApplication("adminserverurl")==null)
                     {
-                        string curtainUrl=configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
-                        if(curtainUrl=="")
+                        string serverURL=configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
+                        if(serverURL=="")
                         {
-                            curtainUrl=url+"../";
+                            serverURL=url+"../";
                         }
-                        else if(curtainUrl.Substring(0,1)=="/")
+                        else if(serverURL.Substring(0,1)=="/")
                         {
                             string host=url.Substring(url.IndexOf("://")+3);
-                            curtainUrl=url.Substring(0,url.IndexOf("://")+3)+host.Substring(0,host.IndexOf('/'))+curtainUrl;
+                            serverURL=url.Substring(0,url.IndexOf("://")+3)+host.Substring(0,host.IndexOf('/'))+serverURL;
                         }
-                        else if(curtainUrl.IndexOf("://")<0)
+                        else if(serverURL.IndexOf("://")<0)
                         {
-                            curtainUrl=url+"../"+curtainUrl;
+                            serverURL=url+"../"+serverURL;
                         }
-                        HttpContext.Current.Application["adminserverurl"]=curtainUrl;
+                        HttpContext.Current.Application["adminserverurl"]=serverURL;
                         HttpContext.Current.Application["adminserverkey"]=configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
                         HttpContext.Current.Application["adminservervector"]=configDocument.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
                     }
@@ -480,21 +480,21 @@ result.Append(@""");</script>
                 {
                     if(CurrentContext.GetApplication("userserverurl")==null)
                     {
-                        string curtainUrl=configDocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
-                        if(curtainUrl=="")
+                        string serverURL=configDocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
+                        if(serverURL=="")
                         {
-                            curtainUrl=url+"../";
+                            serverURL=url+"../";
                         }
-                        else if(curtainUrl.Substring(0,1)=="/")
+                        else if(serverURL.Substring(0,1)=="/")
                         {
                             string host=url.Substring(url.IndexOf("://")+3);
-                            curtainUrl=url.Substring(0,url.IndexOf("://")+3)+host.Substring(0,host.IndexOf('/'))+curtainUrl;
+                            serverURL=url.Substring(0,url.IndexOf("://")+3)+host.Substring(0,host.IndexOf('/'))+serverURL;
                         }
-                        else if(curtainUrl.IndexOf("://")<0)
+                        else if(serverURL.IndexOf("://")<0)
                         {
-                            curtainUrl=url+"../"+curtainUrl;
+                            serverURL=url+"../"+serverURL;
                         }
-                        HttpContext.Current.Application["userserverurl"]=curtainUrl;
+                        HttpContext.Current.Application["userserverurl"]=serverURL;
                         HttpContext.Current.Application["userserverkey"]=configDocument.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
                         HttpContext.Current.Application["userservervector"]=configDocument.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
                     }
@@ -502,21 +502,21 @@ result.Append(@""");</script>
                 }
                 if(CurrentContext.GetApplication("advertisementserverurl")==null)
                 {
-                    string curtainUrl=configDocument.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
-                    if(curtainUrl=="")
+                    string serverURL=configDocument.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
+                    if(serverURL=="")
                     {
-                        curtainUrl=url+"../";
+                        serverURL=url+"../";
                     }
-                    else if(curtainUrl.Substring(0,1)=="/")
+                    else if(serverURL.Substring(0,1)=="/")
                     {
                         string host=url.Substring(url.IndexOf("://")+3);
-                        curtainUrl=url.Substring(0,url.IndexOf("://")+3)+host.Substring(0,host.IndexOf('/'))+curtainUrl;
+                        serverURL=url.Substring(0,url.IndexOf("://")+3)+host.Substring(0,host.IndexOf('/'))+serverURL;
                     }
-                    else if(curtainUrl.IndexOf("://")<0)
+                    else if(serverURL.IndexOf("://")<0)
                     {
-                        curtainUrl=url+"../"+curtainUrl;
+                        serverURL=url+"../"+serverURL;
                     }
-                    HttpContext.Current.Application["advertisementserverurl"]=curtainUrl;
+                    HttpContext.Current.Application["advertisementserverurl"]=serverURL;
                 }
                 if(CurrentContext.GetApplication("htiebaurl")==null)
                 {

@@ -521,10 +521,10 @@ namespace LordaTor.TieBa.Web.user
                     string userserverdata = Security.AESEncrypt(userserveraccount + "," + System.DateTime.Now.ToString(), userserverkey, userservervector, true);
                     try
                     {
-                        string s = LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + userserverdata, 10000, Encoding.UTF8);
-                        if (s != "")
+                        string reloginResult = LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + userserverdata, 10000, Encoding.UTF8);
+                        if (reloginResult != "")
                         {
-                            HttpContext.Current.Session["userserveraccountid"] = int.Parse(s);
+                            HttpContext.Current.Session["userserveraccountid"] = int.Parse(reloginResult);
                             HttpContext.Current.Session["userserveraccountname"] = userserveraccount.Split(new Char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0];
                         }
                         else
@@ -534,8 +534,8 @@ namespace LordaTor.TieBa.Web.user
                             cookie.Expires = System.DateTime.Now.AddDays(1.0);
                             cookie.HttpOnly = true;
                             HttpContext.Current.Response.Cookies.Add(cookie);
-                            string s1 = _Url.TrimEnd(new Char[] { '?' }).TrimEnd(new Char[] { '&' });
-                            HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?backurl=" + HttpUtility.UrlEncode(CurrentContext.GetApplicationString("htiebaurl") + "user/" + s1));
+                            string pageUrl = _Url.TrimEnd(new Char[] { '?' }).TrimEnd(new Char[] { '&' });
+                            HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?backurl=" + HttpUtility.UrlEncode(CurrentContext.GetApplicationString("htiebaurl") + "user/" + pageUrl));
                         }
                     }
                     catch
@@ -545,14 +545,14 @@ namespace LordaTor.TieBa.Web.user
                         cookie.Expires = System.DateTime.Now.AddDays(1.0);
                         cookie.HttpOnly = true;
                         HttpContext.Current.Response.Cookies.Add(cookie);
-                        string s1 = _Url.TrimEnd(new Char[] { '?' }).TrimEnd(new Char[] { '&' });
-                        HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?backurl=" + HttpUtility.UrlEncode(CurrentContext.GetApplicationString("htiebaurl") + "user/" + s1));
+                        string pageUrl = _Url.TrimEnd(new Char[] { '?' }).TrimEnd(new Char[] { '&' });
+                        HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?backurl=" + HttpUtility.UrlEncode(CurrentContext.GetApplicationString("htiebaurl") + "user/" + pageUrl));
                     }
                 }
                 else
                 {
-                    string s = _Url.TrimEnd(new Char[] { '?' }).TrimEnd(new Char[] { '&' });
-                    HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?backurl=" + HttpUtility.UrlEncode(CurrentContext.GetApplicationString("htiebaurl") + "user/" + s));
+                    string pageUrl = _Url.TrimEnd(new Char[] { '?' }).TrimEnd(new Char[] { '&' });
+                    HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?backurl=" + HttpUtility.UrlEncode(CurrentContext.GetApplicationString("htiebaurl") + "user/" + pageUrl));
                 }
             }
             result.Append(@"
@@ -801,7 +801,7 @@ namespace LordaTor.TieBa.Web.user
             string columnNames = "BoardID,UserID,ID,username,createdate";
             string filterExpression = "IsPassed=" + FieldValue.Bool(connection.Type, false) + " and  BoardID in(" + FieldValue.Ints(connection.Type, (int[])CurrentContext.GetSession("enablemanageboardids")) + ")";
             _selectPaging1Order = "ID asc";
-            string[] tempstrings;
+            string[] orders;
             if (QueryStringselectpaging1order != null)
             {
                 _selectPaging1Order = QueryStringselectpaging1order.ToString();
@@ -813,9 +813,9 @@ namespace LordaTor.TieBa.Web.user
             }
             if (!String.IsNullOrEmpty(_selectPaging1Order))
             {
-                tempstrings = _selectPaging1Order.Split(new Char[] { ',' })[0].Split(new Char[] { ' ' });
-                _selectPaging1OrderColumnName = tempstrings[0].ToLower();
-                _selectPaging1OrderIsAsc = tempstrings.Length == 1 || tempstrings[1] == "asc";
+                orders = _selectPaging1Order.Split(new Char[] { ',' })[0].Split(new Char[] { ' ' });
+                _selectPaging1OrderColumnName = orders[0].ToLower();
+                _selectPaging1OrderIsAsc = orders.Length == 1 || orders[1] == "asc";
             }
             _selectPaging1Order = SqlString.FormatOrder(connection.Type, _selectPaging1Order);
             bool distinct = false;
