@@ -135,16 +135,16 @@ namespace LordaTor.TieBa.Web.user {
 
 		private string GetBaseUrl( string key ) {
 			string	url		= _directoryPath + "checkreply.ashx?";
-			bool	dirty	= true;
+			bool	isFirst	= true;
 
 			if( key != "selectpaging1order" && !string.IsNullOrEmpty( QueryStringselectpaging1order ) ) {
-				dirty	= false;
+				isFirst	= false;
 				url		+= "selectpaging1order=" + HttpUtility.UrlEncode( QueryStringselectpaging1order );
 			}
 
 			if( key != "selectpaging1pageno" && !string.IsNullOrEmpty( QueryStringselectpaging1pageno ) ) {
-				if( dirty ) {
-					dirty	= false;
+				if( isFirst ) {
+					isFirst	= false;
 					url		+= "selectpaging1pageno=" + QueryStringselectpaging1pageno;
 				}
 				else {
@@ -152,7 +152,7 @@ namespace LordaTor.TieBa.Web.user {
 				}
 			}
 
-			if( ! dirty )
+			if( ! isFirst )
 				url	+= "&";
 
 			return url;
@@ -182,21 +182,21 @@ namespace LordaTor.TieBa.Web.user {
 
 			url	= "checkreply.ashx?";
 
-			bool	dirty	= true;
+			bool	isFirst	= true;
 
 			if( key == "selectpaging1order" ) {
-				dirty	= false;
+				isFirst	= false;
 				url		+= "selectpaging1order=" + HttpUtility.UrlEncode( value );
 			}
 			else
 				if( ! string.IsNullOrEmpty( QueryStringselectpaging1order ) ) {
-					dirty	= false;
+					isFirst	= false;
 					url		+= "selectpaging1order=" + HttpUtility.UrlEncode( QueryStringselectpaging1order );
 				}
 
 			if( key == "selectpaging1pageno" ) {
-				if( dirty ) {
-					dirty	= false;
+				if( isFirst ) {
+					isFirst	= false;
 					url		+= "selectpaging1pageno=" + value;
 				}
 				else {
@@ -205,8 +205,8 @@ namespace LordaTor.TieBa.Web.user {
 			}
 			else
 				if( ! string.IsNullOrEmpty( QueryStringselectpaging1pageno ) ) {
-					if( dirty ) {
-						dirty	= false;
+					if( isFirst ) {
+						isFirst	= false;
 						url		+= "selectpaging1pageno=" + QueryStringselectpaging1pageno;
 					}
 					else {
@@ -304,10 +304,10 @@ namespace LordaTor.TieBa.Web.user {
 					string userservervector	= xmlConfig.GetElementsByTagName( "userserver" ).Item(0).Attributes["vector"].Value;
 
 					string data		= Security.AESDecrypt( CurrentContext.GetCookie( "userserveraccount", "data" ), userserverkey, userservervector );
-					string tdata	= Security.AESEncrypt( data + "," + System.DateTime.Now.ToString(), userserverkey, userservervector, true );
+					string reloginData	= Security.AESEncrypt( data + "," + System.DateTime.Now.ToString(), userserverkey, userservervector, true );
 
 					try {
-						string	userid	= LordaTor.NetUtility.Http.Request( CurrentContext.GetApplicationString( "userserverurl" ) + "login.ashx?_action=relogin&data=" + tdata, 10000, Encoding.UTF8 );
+						string	userid	= LordaTor.NetUtility.Http.Request( CurrentContext.GetApplicationString( "userserverurl" ) + "login.ashx?_action=relogin&data=" + reloginData, 10000, Encoding.UTF8 );
 
 						if( userid != "" ) {
 							HttpContext.Current.Session["userserveraccountid"]	= Int32.Parse( userid );

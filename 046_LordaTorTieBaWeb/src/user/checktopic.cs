@@ -156,14 +156,14 @@ result.Append ("\");</script>\r\n");
 		private string GetBaseUrl (string key)
 		{
 			string result = _directoryPath + "checktopic.ashx?";
-			bool flag = true;
+			bool isFirst = true;
 			if (key != "selectpaging1order" && !string.IsNullOrEmpty (QueryStringselectpaging1order)) {
-				flag = false;
+				isFirst = false;
 				result += "selectpaging1order=" + HttpUtility.UrlEncode (QueryStringselectpaging1order);
 			}
 			if (key != "selectpaging1pageno" && !string.IsNullOrEmpty (QueryStringselectpaging1pageno)) {
-				if (flag) {
-					flag = false;
+				if (isFirst) {
+					isFirst = false;
 					result += "selectpaging1pageno=" + QueryStringselectpaging1pageno;
 				}
 				else {
@@ -171,15 +171,15 @@ result.Append ("\");</script>\r\n");
 				}
 			}
 			if (key != "id" && !string.IsNullOrEmpty (QueryStringid)) {
-				if (flag) {
-					flag = false;
+				if (isFirst) {
+					isFirst = false;
 					result += "id=" + QueryStringid;
 				}
 				else {
 					result += "&id=" + QueryStringid;
 				}
 			}
-			if (!flag) {
+			if (!isFirst) {
 				result += "&";
 			}
 			return result;
@@ -218,20 +218,20 @@ result.Append ("\");</script>\r\n");
 			}
 			else {
 				string result = "checktopic.ashx?";
-				bool flag = true;
+				bool isFirst = true;
 				if (key == "selectpaging1order") {
-					flag = false;
+					isFirst = false;
 					result += "selectpaging1order=" + HttpUtility.UrlEncode (value);
 				}
 				else {
 					if (!string.IsNullOrEmpty (QueryStringselectpaging1order)) {
-						flag = false;
+						isFirst = false;
 						result += "selectpaging1order=" + HttpUtility.UrlEncode (QueryStringselectpaging1order);
 					}
 				}
 				if (key == "selectpaging1pageno") {
-					if (flag) {
-						flag = false;
+					if (isFirst) {
+						isFirst = false;
 						result += "selectpaging1pageno=" + value;
 					}
 					else {
@@ -240,8 +240,8 @@ result.Append ("\");</script>\r\n");
 				}
 				else {
 					if (!string.IsNullOrEmpty (QueryStringselectpaging1pageno)) {
-						if (flag) {
-							flag = false;
+						if (isFirst) {
+							isFirst = false;
 							result += "selectpaging1pageno=" + QueryStringselectpaging1pageno;
 						}
 						else {
@@ -250,8 +250,8 @@ result.Append ("\");</script>\r\n");
 					}
 				}
 				if (key == "id") {
-					if (flag) {
-						flag = false;
+					if (isFirst) {
+						isFirst = false;
 						result += "id=" + value;
 					}
 					else {
@@ -260,8 +260,8 @@ result.Append ("\");</script>\r\n");
 				}
 				else {
 					if (!string.IsNullOrEmpty (QueryStringid)) {
-						if (flag) {
-							flag = false;
+						if (isFirst) {
+							isFirst = false;
 							result += "id=" + QueryStringid;
 						}
 						else {
