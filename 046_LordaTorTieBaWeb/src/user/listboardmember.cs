@@ -453,21 +453,21 @@ namespace LordaTor.TieBa.Web.user
 				{
 					if (CurrentContext.GetApplication("userserverurl") == null)
 					{
-						string url2 = configFile.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
-						if (url2 == "")
+						string url = configFile.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
+						if (url == "")
 						{
-							url2 = webUrlPath + "../";
+							url = webUrlPath + "../";
 						}
-						else if (url2[0] == '/')
+						else if (url[0] == '/')
 						{
 							string hostPart = webUrlPath.Substring(webUrlPath.IndexOf("://") + 3);
-							url2 = webUrlPath.Substring(0,webUrlPath.IndexOf("://") + 3) + hostPart.Substring(0,hostPart.IndexOf('/')) + url2;
+							url = webUrlPath.Substring(0,webUrlPath.IndexOf("://") + 3) + hostPart.Substring(0,hostPart.IndexOf('/')) + url;
 						}
-						else if (url2.IndexOf("://") < 0)
+						else if (url.IndexOf("://") < 0)
 						{
-							url2 = webUrlPath + "../" + url2;
+							url = webUrlPath + "../" + url;
 						}
-						HttpContext.Current.Application["userserverurl"] = url2;
+						HttpContext.Current.Application["userserverurl"] = url;
 						HttpContext.Current.Application["userserverkey"] = configFile.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
 						HttpContext.Current.Application["userservervector"] = configFile.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
 					}
@@ -475,21 +475,21 @@ namespace LordaTor.TieBa.Web.user
 				}
 				if (CurrentContext.GetApplication("advertisementserverurl") == null)
 				{
-					string url3 = configFile.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
-					if (url3 == "")
+					string url = configFile.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
+					if (url == "")
 					{
-						url3 = webUrlPath + "../";
+						url = webUrlPath + "../";
 					}
-					else if (url3[0] == '/')
+					else if (url[0] == '/')
 					{
 						string hostPart = webUrlPath.Substring(webUrlPath.IndexOf("://") + 3);
-						url3 = webUrlPath.Substring(0,webUrlPath.IndexOf("://") + 3) + hostPart.Substring(0,hostPart.IndexOf('/')) + url3;
+						url = webUrlPath.Substring(0,webUrlPath.IndexOf("://") + 3) + hostPart.Substring(0,hostPart.IndexOf('/')) + url;
 					}
-					else if (url3.IndexOf("://") < 0)
+					else if (url.IndexOf("://") < 0)
 					{
-						url3 = webUrlPath + "../" + url3;
+						url = webUrlPath + "../" + url;
 					}
-					HttpContext.Current.Application["advertisementserverurl"] = url3;
+					HttpContext.Current.Application["advertisementserverurl"] = url;
 				}
 				HttpContext.Current.Application["htiebaurl"] = webUrlPath + "../";
 			}
@@ -504,15 +504,15 @@ namespace LordaTor.TieBa.Web.user
 					XmlDocument configFile = ConfigFile.Read(_physicalApplicationPath + "application.config");
 					string key = configFile.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
 					string vector = configFile.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
-					string accoundInfo = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount","data"),key,vector);
-					string requestString = Security.AESEncrypt(accoundInfo + "," + System.DateTime.Now.ToString(),key,vector,true);
+					string accountData = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount","data"),key,vector);
+					string requestString = Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(),key,vector,true);
 					try
 					{
 						string response = Http.Request(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + requestString,10000,System.Text.Encoding.UTF8);
 						if (response != "")
 						{
 							HttpContext.Current.Session["userserveraccountid"] = Int32.Parse(response);
-							HttpContext.Current.Session["userserveraccountname"] = accoundInfo.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[0];
+							HttpContext.Current.Session["userserveraccountname"] = accountData.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[0];
 						}
 						else
 						{
