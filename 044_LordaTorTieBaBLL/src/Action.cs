@@ -201,23 +201,23 @@ namespace LordaTor.TieBa.BLL
 		/// <summary>
 		/// 创建贴吧
 		/// </summary>
-		public static bool AddBoard(ref string message, string author, string boradName)
+		public static bool AddBoard(ref string message, string author, string boardName)
 		{
 			try
 			{
-				if (boradName == null)
+				if (boardName == null)
 				{
 					message = "贴吧名称不能为空";
 					return false;
 				}
 
-				boradName = boradName.Trim();
-				if (boradName == "")
+				boardName = boardName.Trim();
+				if (boardName == "")
 				{
 					message = "贴吧名称不能为空";
 					return false;
 				}
-				if (boradName.Length > 30)
+				if (boardName.Length > 30)
 				{
 					message = "贴吧名称不能超过30个字符";
 					return false;
@@ -226,13 +226,13 @@ namespace LordaTor.TieBa.BLL
 				Board board = new Board();
 				lock (_addBoardLock)
 				{
-					if (board.Exists(boradName))
+					if (board.Exists(boardName))
 					{
-						message = "贴吧 " + boradName + " 已存在";
+						message = "贴吧 " + boardName + " 已存在";
 						return false;
 					}
 
-					board.Add(author, boradName, DateTime.GetNow(), true, true, true, false, true, true, true, true, true, true, true, true, true, true, true, false, true, true, true, false, false, true, true, false, 0, 0, 0);
+					board.Add(author, boardName, DateTime.GetNow(), true, true, true, false, true, true, true, true, true, true, true, true, true, true, true, false, true, true, true, false, false, true, true, false, 0, 0, 0);
 				}
 
 				message = "创建成功";
@@ -248,23 +248,23 @@ namespace LordaTor.TieBa.BLL
 		/// <summary>
 		/// 申请创建贴吧
 		/// </summary>
-		public static bool AddBoard(ref string message, string author, string boradName, int userID)
+		public static bool AddBoard(ref string message, string author, string boardName, int userID)
 		{
 			try
 			{
-				if (boradName == null)
+				if (boardName == null)
 				{
 					message = "贴吧名称不能为空";
 					return false;
 				}
 
-				boradName = boradName.Trim();
-				if (boradName == "")
+				boardName = boardName.Trim();
+				if (boardName == "")
 				{
 					message = "贴吧名称不能为空";
 					return false;
 				}
-				if (boradName.Length > 30)
+				if (boardName.Length > 30)
 				{
 					message = "贴吧名称不能超过30个字符";
 					return false;
@@ -273,13 +273,13 @@ namespace LordaTor.TieBa.BLL
 				Board board = new Board();
 				lock (_addBoardLock)
 				{
-					if (board.Exists(boradName))
+					if (board.Exists(boardName))
 					{
-						message = "贴吧 " + boradName + " 已存在";
+						message = "贴吧 " + boardName + " 已存在";
 						return false;
 					}
 
-					board.Add(author, boradName, DateTime.GetNow(), true, true, true, false, true, true, true, true, true, true, true, true, true, true, true, false, true, true, true, false, false, true, false, false, 0, 0, userID);
+					board.Add(author, boardName, DateTime.GetNow(), true, true, true, false, true, true, true, true, true, true, true, true, true, true, true, false, true, true, true, false, false, true, false, false, 0, 0, userID);
 				}
 
 				message = "已经提交系统审核,审核通过后即可创建成功";
@@ -2887,7 +2887,7 @@ namespace LordaTor.TieBa.BLL
 				//首先删除未通过审核的贴子
 				reply.DeleteByTopicIDs(ids, false);
 				//再删除主题连同主题下的所有已通过审核的贴子
-				int count = reply.DeleteByTopicIDs(ids, true);
+				int replyCount = reply.DeleteByTopicIDs(ids, true);
 				int topNumber;
 				int boardTopNumber;
 				for (int i = 0; i < ids.Length; i++)
@@ -2905,10 +2905,10 @@ namespace LordaTor.TieBa.BLL
 					}
 				}
 
-				int count2 = topic.Delete(ids);
+				int topicCount = topic.Delete(ids);
 
-				board.UpdateReplyCount(boardID, -count);
-				board.UpdateTopicCount(boardID, -count2);
+				board.UpdateReplyCount(boardID, -replyCount);
+				board.UpdateTopicCount(boardID, -topicCount);
 
 				Utilty.CommitTransaction(transactionID);
 
