@@ -159,7 +159,7 @@ namespace LordaTor.TieBa.BLL
 						Directory.Create(folderPath);
 					}
 
-					Image.Save(folderPath + "logo.gif", (System.Drawing.Image)Image.DownSize(logoStream, 200, 60));
+					Image.Save(folderPath + "logo.gif", Image.DownSize(logoStream, 200, 60));
 				}
 
 				message = "修改成功";
@@ -1917,8 +1917,7 @@ namespace LordaTor.TieBa.BLL
 
 				if (isKeepOriginalName)
 				{
-					bool isExists = LordaTor.IOUtility.File.Exists(uploadFolderPath + fileName);
-					if (isExists)
+					if (LordaTor.IOUtility.File.Exists(uploadFolderPath + fileName))
 					{
 						message = "文件 " + fileName + " 已存在";
 						return false;
@@ -1943,7 +1942,7 @@ namespace LordaTor.TieBa.BLL
 						Directory.Create(uploadFolderPath + @"icon\");
 					}
 
-					Image.Save(uploadFolderPath + @"icon\" + fileName, (System.Drawing.Image)Image.DownSize(stream, 100, 100));
+					Image.Save(uploadFolderPath + @"icon\" + fileName, Image.DownSize(stream, 100, 100));
 				}
 
 				LordaTor.IOUtility.File.Write(uploadFolderPath + fileName, false, stream);
