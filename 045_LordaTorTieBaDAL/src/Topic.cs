@@ -313,18 +313,16 @@ namespace LordaTor.TieBa.DAL
             // The new ID is read back by matching Title, Author and CreateDate and taking the
             // highest ID. Two inserts with the same three values would both get the later ID, and
             // _dataIndex.Add would then throw on the duplicate.
-            ConnectionType type2 = connection.Type;
-            string table2 = "Topic";
-            string name2 = "ID";
-            string condition2 = "Title=" + FieldValue.String(connection.Type, title) +
+            string idField = "ID";
+            string condition = "Title=" + FieldValue.String(connection.Type, title) +
                 " and Author=" + FieldValue.String(connection.Type, author) + 
                 " and CreateDate=" + FieldValue.DateTime(connection.Type, createDate);
-            string sql2 = SqlString.SelectValue(type2, table2, name2, condition2, "ID desc", "ID");
+            string idSql = SqlString.SelectValue(type, table, idField, condition, "ID desc", "ID");
             Model.Topic item = new Model.Topic();
             item.BoardID = boardID;
             // SelectInt's result is used as the ID as it is. If no row matched, whatever it
             // returns becomes the key in every index.
-            item.ID = connection.SelectInt(sql2);
+            item.ID = connection.SelectInt(idSql);
             item.IsOpened = isOpened;
             item.IsPassed = isPassed;
             item.Title = title;
@@ -364,8 +362,8 @@ namespace LordaTor.TieBa.DAL
                         _boardTopDataIndex.Add(boardID, new SortedList<double, Model.Topic>());
                     }
                     // The key is BoardTopNumber plus the ID fraction, as in Load.
-                    double jkey = boardTopNumber + item.ID / Math.Pow(10, 10);
-                    _boardTopDataIndex[boardID].Add(jkey, item);
+                    double key = boardTopNumber + item.ID / Math.Pow(10, 10);
+                    _boardTopDataIndex[boardID].Add(key, item);
                 }
 
                 if (isRecommended)
