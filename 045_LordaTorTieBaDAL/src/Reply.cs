@@ -1011,10 +1011,10 @@ namespace LordaTor.TieBa.DAL
                 paging.PageSize = pageSize;
                 paging.PageNo = pageNo;
 
-                Board bllBoard = new Board();
+                Board board = new Board();
                 LordaTor.TieBa.DAL.Model.Board modelBoard = null;
-                BoardMember bllBoardMember = new BoardMember();
-                BoardManager bllBoardManager = new BoardManager();
+                BoardMember boardMember = new BoardMember();
+                BoardManager boardManager = new BoardManager();
 
                 string ids = null;
                 int beginIndex = pageSize * (pageNo - 1) + 1;
@@ -1026,7 +1026,7 @@ namespace LordaTor.TieBa.DAL
                     {
                         // Looks up the board of every reply that matches the state, before the
                         // keyword test, so the cost grows with the size of the cache.
-                        modelBoard = bllBoard.GetModel(_data.Values[i].BoardID);
+                        modelBoard = board.GetModel(_data.Values[i].BoardID);
                         // Guests see only boards that allow guests. A signed-in user also sees
                         // boards that allow users, boards that allow members when the user is a
                         // member, and other boards only when the user is a manager of the board.
@@ -1040,14 +1040,14 @@ namespace LordaTor.TieBa.DAL
                             {
                                 if (modelBoard.EnableMemberViewTopic)
                                 {
-                                    if (!bllBoardMember.Exists(modelBoard.ID, true, userID))
+                                    if (!boardMember.Exists(modelBoard.ID, true, userID))
                                     {
                                         continue;
                                     }
                                 }
                                 else
                                 {
-                                    if (!bllBoardManager.Exists(modelBoard.ID, true, userID))
+                                    if (!boardManager.Exists(modelBoard.ID, true, userID))
                                     {
                                         continue;
                                     }
