@@ -867,13 +867,13 @@ namespace LordaTor.TieBa.DAL
             Load();
             lock (_dataLock)
             {
-            SortedList<int, DataRow> dics = null;
+            SortedList<int, DataRow> boardRows = null;
             if (isPassed)
             {
                 if (_passedBoardDataIndex.ContainsKey(boardID))
                 {
-                    dics = _passedBoardDataIndex[boardID];
-                    if (dics.Count == 0)
+                    boardRows = _passedBoardDataIndex[boardID];
+                    if (boardRows.Count == 0)
                         return null;
                 }
                 else
@@ -883,8 +883,8 @@ namespace LordaTor.TieBa.DAL
             {
                 if (_noPassedBoardDataIndex.ContainsKey(boardID))
                 {
-                    dics = _noPassedBoardDataIndex[boardID];
-                    if (dics.Count == 0)
+                    boardRows = _noPassedBoardDataIndex[boardID];
+                    if (boardRows.Count == 0)
                         return null;
                 }
                 else
@@ -899,7 +899,7 @@ namespace LordaTor.TieBa.DAL
                 if (pageSize == 0)
                     pageSize = 10;
                 result.PageSize = pageSize;
-                result.RowsCount = dics.Count;
+                result.RowsCount = boardRows.Count;
                 // Ceiling division: 25 rows at a size of 10 gives 2 full pages plus 1 more, so 3
                 // pages.
                 result.PageCount = result.RowsCount / pageSize;
@@ -929,7 +929,7 @@ namespace LordaTor.TieBa.DAL
                 if (endIndex > result.RowsCount) endIndex = result.RowsCount;
                 for (int i = startIndex; i < endIndex; i++)
                 {
-                    result.Value.Rows.Add(dics.Values[i].ItemArray);
+                    result.Value.Rows.Add(boardRows.Values[i].ItemArray);
                 }
 
                 // A value of 0 means there is no previous page and no next page, respectively.
@@ -950,7 +950,7 @@ namespace LordaTor.TieBa.DAL
                 if (pageSize == 0)
                     pageSize = 10;
                 result.PageSize = pageSize;
-                result.RowsCount = dics.Count;
+                result.RowsCount = boardRows.Count;
                 result.PageCount = result.RowsCount / pageSize;
                 if (result.RowsCount % pageSize > 0) result.PageCount++;
 
@@ -976,7 +976,7 @@ namespace LordaTor.TieBa.DAL
                 if (endIndex < -1) endIndex = -1;
                 for (int i = startIndex; i > endIndex; i--)
                 {
-                    result.Value.Rows.Add(dics.Values[i].ItemArray);
+                    result.Value.Rows.Add(boardRows.Values[i].ItemArray);
                 }
 
                 if (pageNo == 1)//没有上一页
