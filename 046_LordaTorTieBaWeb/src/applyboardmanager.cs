@@ -146,16 +146,16 @@ namespace LordaTor.TieBa.Web
                 result += this._generateFileExtension;
                 return result;
             }
-            string result2 = "applyboardmanager.ashx?";
+            string url = "applyboardmanager.ashx?";
             if (key == "boardid")
             {
-                result2 = result2 + "boardid=" + value;
+                url = url + "boardid=" + value;
             }
             else if (!string.IsNullOrEmpty(this.QueryStringboardid))
             {
-                result2 = result2 + "boardid=" + this.QueryStringboardid;
+                url = url + "boardid=" + this.QueryStringboardid;
             }
-            return result2;
+            return url;
         }
         private void Control1(StringBuilder result)
         {

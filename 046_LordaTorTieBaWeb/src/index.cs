@@ -270,10 +270,10 @@ namespace LordaTor.TieBa.Web
                 string data = Security.AESEncrypt(account + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
                 try
                 {
-                    string result1 = Http.Request(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, System.Text.Encoding.UTF8);
-                    if (result1 != "")
+                    string reloginResult = Http.Request(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, System.Text.Encoding.UTF8);
+                    if (reloginResult != "")
                     {
-                        HttpContext.Current.Session["userserveraccountid"] = int.Parse(result1);
+                        HttpContext.Current.Session["userserveraccountid"] = int.Parse(reloginResult);
                         HttpContext.Current.Session["userserveraccountname"] = account.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries)[0];
                     }
                     else

@@ -462,10 +462,10 @@ LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverkey"),
 LordaTor.WebUtility.CurrentContext.GetApplicationString("userservervector"),true);
 try
 {
-string result1=NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverurl")+"login.ashx?_action=relogin&data="+senddata,10000,Encoding.UTF8);
-if(result1!="")
+string reloginResult=NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverurl")+"login.ashx?_action=relogin&data="+senddata,10000,Encoding.UTF8);
+if(reloginResult!="")
 {
-HttpContext.Current.Session["userserveraccountid"]=int.Parse(result1);
+HttpContext.Current.Session["userserveraccountid"]=int.Parse(reloginResult);
 HttpContext.Current.Session["userserveraccountname"]=data.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[0];
 }
 else

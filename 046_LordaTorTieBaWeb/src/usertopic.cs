@@ -422,14 +422,14 @@ namespace LordaTor.TieBa.Web
 
                 try
                 {
-                    string result1 = LordaTor.NetUtility.Http.Request(
+                    string reloginResult = LordaTor.NetUtility.Http.Request(
                         LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + data,
                         10000,
                         Encoding.UTF8
                         );
-                    if (result1 != "")
+                    if (reloginResult != "")
                     {
-                        HttpContext.Current.Session["userserveraccountid"] = int.Parse(result1);
+                        HttpContext.Current.Session["userserveraccountid"] = int.Parse(reloginResult);
                         HttpContext.Current.Session["userserveraccountname"] = accountName.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0];
                     }
                     else

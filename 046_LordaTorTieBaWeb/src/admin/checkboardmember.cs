@@ -461,10 +461,10 @@ namespace LordaTor.TieBa.Web.admin
 					string encryptedData = Security.AESEncrypt(data + "," + System.DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
 					try
 					{
-						string result2 = LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + encryptedData, 10000, System.Text.Encoding.UTF8);
-						if (result2 != "")
+						string reloginResult = LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + encryptedData, 10000, System.Text.Encoding.UTF8);
+						if (reloginResult != "")
 						{
-							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(result2.Split(',')[0]);
+							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(reloginResult.Split(',')[0]);
 							HttpContext.Current.Session["adminserveraccountname"] = data.Split(new char[]
 							{
 								','

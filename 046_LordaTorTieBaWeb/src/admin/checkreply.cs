@@ -391,10 +391,10 @@ namespace LordaTor.TieBa.Web.admin
                     string data = Security.AESEncrypt(accountInfo + "," + System.DateTime.Now, CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
                     try
                     {
-                        string result2 = LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, Encoding.UTF8);
-                        if (result2 != "")
+                        string reloginResult = LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, Encoding.UTF8);
+                        if (reloginResult != "")
                         {
-                            HttpContext.Current.Session["adminserveraccountid"] = int.Parse(result2.Split(',')[0]);
+                            HttpContext.Current.Session["adminserveraccountid"] = int.Parse(reloginResult.Split(',')[0]);
                             HttpContext.Current.Session["adminserveraccountname"] = accountInfo.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0];
                         }
                         else

@@ -500,30 +500,30 @@ namespace LordaTor.TieBa.Web.admin
 					string data=Security.AESEncrypt(adminserveraccount+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 					try
 					{
-						string result1=LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl")+@"login.ashx?_action=relogin&data="+data,10000,Encoding.UTF8);
-						if(result1!="")
+						string reloginResult=LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl")+@"login.ashx?_action=relogin&data="+data,10000,Encoding.UTF8);
+						if(reloginResult!="")
 						{
-							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(result1.Split(',')[0]);
+							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(reloginResult.Split(',')[0]);
 							HttpContext.Current.Session["adminserveraccountname"]=adminserveraccount.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[0];
 						}
 						else
 						{
-							HttpCookie c=new HttpCookie("adminserveraccount");
-							c.Path=HttpContext.Current.Request.ApplicationPath;
-							c.Expires=System.DateTime.Now.AddDays(1);
-							c.HttpOnly=true;
-							HttpContext.Current.Response.Cookies.Add(c);
+							HttpCookie cookie=new HttpCookie("adminserveraccount");
+							cookie.Path=HttpContext.Current.Request.ApplicationPath;
+							cookie.Expires=System.DateTime.Now.AddDays(1);
+							cookie.HttpOnly=true;
+							HttpContext.Current.Response.Cookies.Add(cookie);
 							string backUrl=_Url.TrimEnd('?').TrimEnd('&');
 							HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?backurl="+HttpUtility.UrlEncode(CurrentContext.GetApplicationString("htiebaadminurl")+backUrl));
 						}
 					}
 					catch
 					{
-						HttpCookie c=new HttpCookie("adminserveraccount");
-						c.Path=HttpContext.Current.Request.ApplicationPath;
-						c.Expires=System.DateTime.Now.AddDays(1);
-						c.HttpOnly=true;
-						HttpContext.Current.Response.Cookies.Add(c);
+						HttpCookie cookie=new HttpCookie("adminserveraccount");
+						cookie.Path=HttpContext.Current.Request.ApplicationPath;
+						cookie.Expires=System.DateTime.Now.AddDays(1);
+						cookie.HttpOnly=true;
+						HttpContext.Current.Response.Cookies.Add(cookie);
 						string backUrl=_Url.TrimEnd('?').TrimEnd('&');
 						HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?backurl="+HttpUtility.UrlEncode(CurrentContext.GetApplicationString("htiebaadminurl")+backUrl));
 					}
