@@ -657,7 +657,7 @@ _selectPaging1OrderIsAsc = temp.Length == 1 || temp [1] == "asc";
 }
 _selectPaging1Order = SqlString.FormatOrder (connection.Type, _selectPaging1Order);
 bool IsDistinct = (false);
-int ShowColumns = (5);
+int PageSize = (5);
 int PageNo = (1);
 if (QueryStringselectpaging1pageno != null) {
 PageNo = int.Parse (QueryStringselectpaging1pageno);
@@ -665,20 +665,20 @@ PageNo = int.Parse (QueryStringselectpaging1pageno);
 string SelectCountString = SqlString.SelectValue (connection.Type, Table, "count(ID)", WhereClause, "", "");
 int Rows = connection.SelectInt (SelectCountString);
 if (PageNo < 0) {
-	int temp = Rows / ShowColumns;
-	if (Rows % ShowColumns > 0) {
-		temp ++;
+	int PageCount = Rows / PageSize;
+	if (Rows % PageSize > 0) {
+		PageCount ++;
 	}
-	if (temp > 1) {
-		PageNo = Random.Next (1, temp + 1);
+	if (PageCount > 1) {
+		PageNo = Random.Next (1, PageCount + 1);
 	}
 	else {
 		PageNo = 1;
 	}
 }
 string RowIndexColumnName = "ID";
-string SelectPagingString = SqlString.SelectPaging (connection.Type, Table, Columns, WhereClause, _selectPaging1Order, IsDistinct, ShowColumns, PageNo, Rows, RowIndexColumnName);
-_selectPaging1 = connection.SelectPaging (SelectPagingString, Rows, PageNo, ShowColumns);
+string SelectPagingString = SqlString.SelectPaging (connection.Type, Table, Columns, WhereClause, _selectPaging1Order, IsDistinct, PageSize, PageNo, Rows, RowIndexColumnName);
+_selectPaging1 = connection.SelectPaging (SelectPagingString, Rows, PageNo, PageSize);
 return _selectPaging1 != null;
 		}
 		private void SelectPaging1Rows1Row1 (StringBuilder result)
