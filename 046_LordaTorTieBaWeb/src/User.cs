@@ -720,7 +720,7 @@ string getRowSql = SqlString.SelectRow(connection.Type,table,columns,whereClause
 			string whereClause = "UserID="+FieldValue.Int(connection.Type,int.Parse(QueryStringid)) + " and IsPassed="+FieldValue.Bool(connection.Type,true) + " and IsOpened="+FieldValue.Bool(connection.Type,true);
 			this._selectPaging1Order = "ShortCreateDate desc";
 			bool distinct = true;
-			int selectTopNum = 10;
+			int pageSize = 10;
 			int pageNo = 1;
 			if(QueryStringselectpaging1pageno != null)
 			{
@@ -730,8 +730,8 @@ string getRowSql = SqlString.SelectRow(connection.Type,table,columns,whereClause
 			int totalRows = connection.SelectInt(countSql);
 			if(pageNo < 0)
 			{
-				int pagesCount = totalRows / selectTopNum;
-				if(totalRows % selectTopNum > 0)
+				int pagesCount = totalRows / pageSize;
+				if(totalRows % pageSize > 0)
 				{
 					pagesCount++;
 				}
@@ -745,8 +745,8 @@ string getRowSql = SqlString.SelectRow(connection.Type,table,columns,whereClause
 				}
 			}
 string keyColumn = "ID";
-string getValueSql = SqlString.SelectPaging(connection.Type,table,columns,whereClause,this._selectPaging1Order,distinct,selectTopNum,pageNo,totalRows,keyColumn);
-			this._selectPaging1 = connection.SelectPaging(getValueSql,totalRows,pageNo,selectTopNum);
+string getValueSql = SqlString.SelectPaging(connection.Type,table,columns,whereClause,this._selectPaging1Order,distinct,pageSize,pageNo,totalRows,keyColumn);
+			this._selectPaging1 = connection.SelectPaging(getValueSql,totalRows,pageNo,pageSize);
 			return (_selectPaging1 != null);
 		}
 		//+++++
