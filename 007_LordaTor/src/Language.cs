@@ -134,15 +134,15 @@ namespace LordaTor
 		/// <summary>
 		/// 转换语言
 		/// </summary>
-		/// <param name="sourceLangauge">源语种</param>
+		/// <param name="sourceLanguage">源语种</param>
 		/// <param name="destLanguage">目标语种</param>
 		/// <param name="value">值</param>
 		/// <returns>转换结果</returns>
-		static public string GetValue(string sourceLangauge, string destLanguage, string value)
+		static public string GetValue(string sourceLanguage, string destLanguage, string value)
 		{
 			// Any case without a match returns value unchanged. An empty destination uses the
 			// default language, if one was loaded.
-			if (string.IsNullOrEmpty(sourceLangauge))
+			if (string.IsNullOrEmpty(sourceLanguage))
 				return value;
 			if (string.IsNullOrEmpty(destLanguage))
 			{
@@ -152,11 +152,11 @@ namespace LordaTor
 					return value;
 			}
 
-			if (sourceLangauge != destLanguage)
+			if (sourceLanguage != destLanguage)
 			{
 				// Keys are the English text. From English the lookup is direct; otherwise the key
 				// is first found by value, taking the first match in key order.
-				if (sourceLangauge == "english")
+				if (sourceLanguage == "english")
 				{
 					if (_languages.ContainsKey(destLanguage) && _languages[destLanguage].ContainsKey(value))
 					{
@@ -169,17 +169,17 @@ namespace LordaTor
 				}
 				else
 				{
-					if (_languages.ContainsKey(sourceLangauge) && _languages[sourceLangauge].ContainsValue(value))
+					if (_languages.ContainsKey(sourceLanguage) && _languages[sourceLanguage].ContainsValue(value))
 					{
 						if (destLanguage == "english")
 						{
-							return _languages[sourceLangauge].Keys[_languages[sourceLangauge].IndexOfValue(value)];
+							return _languages[sourceLanguage].Keys[_languages[sourceLanguage].IndexOfValue(value)];
 						}
 						else
 						{
 							if (_languages.ContainsKey(destLanguage))
 							{
-								var key = _languages[sourceLangauge].Keys[_languages[sourceLangauge].IndexOfValue(value)];
+								var key = _languages[sourceLanguage].Keys[_languages[sourceLanguage].IndexOfValue(value)];
 								if (_languages[destLanguage].ContainsKey(key))
 								{
 									return _languages[destLanguage][key];
