@@ -6,7 +6,7 @@ namespace LordaTor.UserServer.BLL
 {
 	public class Action
 	{
-		public static bool AddAccount(ref String message, String physicalApplicatonPath, String accountName, String key, String vector, String introduction, Stream photoStream, String qq, String sex)
+		public static bool AddAccount(ref String message, String physicalApplicationPath, String accountName, String key, String vector, String introduction, Stream photoStream, String qq, String sex)
 		{
 			try
 			{
@@ -108,7 +108,7 @@ namespace LordaTor.UserServer.BLL
 
 				if (photoStream != null && photoStream.Length > 0)
 				{
-					String photoPath = physicalApplicatonPath + "upload\\" + createDate.Value.Year + "\\" + createDate.Value.Month + "-" + createDate.Value.Day + "\\";
+					String photoPath = physicalApplicationPath + "upload\\" + createDate.Value.Year + "\\" + createDate.Value.Month + "-" + createDate.Value.Day + "\\";
 					if (!LordaTor.IOUtility.Directory.Exists(photoPath))
 					{
 						LordaTor.IOUtility.Directory.Create(photoPath);
@@ -128,7 +128,7 @@ namespace LordaTor.UserServer.BLL
 			}
 		}
 
-		public static bool RegisterAccount(ref String message, String physicalApplicatonPath, bool isCheck, String accountName, string accountPassword, string accountPassword2, String key, String vector, String introduction, Stream photoStream, string protectCode, String qq, String sex)
+		public static bool RegisterAccount(ref String message, String physicalApplicationPath, bool isCheck, String accountName, string accountPassword, string accountPassword2, String key, String vector, String introduction, Stream photoStream, string protectCode, String qq, String sex)
 		{
 			try
 			{
@@ -279,7 +279,7 @@ namespace LordaTor.UserServer.BLL
 
 				if (photoStream != null && photoStream.Length > 0)
 				{
-					String photoPath = physicalApplicatonPath + "upload\\" + createDate.Value.Year + "\\" + createDate.Value.Month + "-" + createDate.Value.Day + "\\";
+					String photoPath = physicalApplicationPath + "upload\\" + createDate.Value.Year + "\\" + createDate.Value.Month + "-" + createDate.Value.Day + "\\";
 					if (!LordaTor.IOUtility.Directory.Exists(photoPath))
 					{
 						LordaTor.IOUtility.Directory.Create(photoPath);
@@ -306,7 +306,7 @@ namespace LordaTor.UserServer.BLL
 		}
 
 
-		public static bool UpdateAccount(ref String message, String physicalApplicatonPath, int id, String introduction, Stream photoStream, String qq, String sex)
+		public static bool UpdateAccount(ref String message, String physicalApplicationPath, int id, String introduction, Stream photoStream, String qq, String sex)
 		{
 			try
 			{
@@ -370,7 +370,7 @@ namespace LordaTor.UserServer.BLL
 				if (photoStream != null && photoStream.Length > 0)
 				{
 					LordaTor.DateTime createDate = dal.GetCreateDate(id);
-					String photoPath = physicalApplicatonPath + "upload\\" + createDate.Value.Year + "\\" + createDate.Value.Month + "-" + createDate.Value.Day + "\\";
+					String photoPath = physicalApplicationPath + "upload\\" + createDate.Value.Year + "\\" + createDate.Value.Month + "-" + createDate.Value.Day + "\\";
 					if (!LordaTor.IOUtility.Directory.Exists(photoPath))
 					{
 						LordaTor.IOUtility.Directory.Create(photoPath);
@@ -389,7 +389,7 @@ namespace LordaTor.UserServer.BLL
 			}
 		}
 
-		public static bool UpdateAccount(ref String message, String physicalApplicatonPath, bool isCheck, int id, String introduction, Stream photoStream, String qq, String sex)
+		public static bool UpdateAccount(ref String message, String physicalApplicationPath, bool isCheck, int id, String introduction, Stream photoStream, String qq, String sex)
 		{
 			try
 			{
@@ -453,7 +453,7 @@ namespace LordaTor.UserServer.BLL
 				if (photoStream != null && photoStream.Length > 0)
 				{
 					LordaTor.DateTime createDate = dal.GetCreateDate(id);
-					String photoPath = physicalApplicatonPath + "upload\\" + createDate.Value.Year + "\\" + createDate.Value.Month + "-" + createDate.Value.Day + "\\";
+					String photoPath = physicalApplicationPath + "upload\\" + createDate.Value.Year + "\\" + createDate.Value.Month + "-" + createDate.Value.Day + "\\";
 					if (!LordaTor.IOUtility.Directory.Exists(photoPath))
 					{
 						LordaTor.IOUtility.Directory.Create(photoPath);
@@ -688,7 +688,7 @@ namespace LordaTor.UserServer.BLL
 			}
 		}
 
-		public static bool PassAccountUpdate(ref String message, String physicalApplicatonPath, int[] ids)
+		public static bool PassAccountUpdate(ref String message, String physicalApplicationPath, int[] ids)
 		{
 			try
 			{
@@ -699,10 +699,10 @@ namespace LordaTor.UserServer.BLL
 					if (photoPath.EndsWith("_2.gif"))
 					{
 						String path = photoPath.Replace("_2.gif", ".gif");
-						String oldPhoto = physicalApplicatonPath + photoPath.Replace('/', '\\');
+						String oldPhoto = physicalApplicationPath + photoPath.Replace('/', '\\');
 						if (LordaTor.IOUtility.File.Exists(oldPhoto))
 						{
-							String newPhoto = physicalApplicatonPath + path.Replace('/', '\\');
+							String newPhoto = physicalApplicationPath + path.Replace('/', '\\');
 							LordaTor.IOUtility.File.Move(oldPhoto, newPhoto, true);
 						}
 						dal.UpdatePhotoPath(ids[i], path);
@@ -719,7 +719,7 @@ namespace LordaTor.UserServer.BLL
 			}
 		}
 
-		public static bool PassAccountUpdate(ref String message, String physicalApplicatonPath, int id)
+		public static bool PassAccountUpdate(ref String message, String physicalApplicationPath, int id)
 		{
 			try
 			{
@@ -728,10 +728,10 @@ namespace LordaTor.UserServer.BLL
 				if (photoPath.EndsWith("_2.gif"))
 				{
 					String path = photoPath.Replace("_2.gif", ".gif");
-					String oldPhoto = physicalApplicatonPath + photoPath.Replace('/', '\\');
+					String oldPhoto = physicalApplicationPath + photoPath.Replace('/', '\\');
 					if (LordaTor.IOUtility.File.Exists(oldPhoto))
 					{
-						String newPhoto = physicalApplicatonPath + path.Replace('/', '\\');
+						String newPhoto = physicalApplicationPath + path.Replace('/', '\\');
 						LordaTor.IOUtility.File.Move(oldPhoto, newPhoto, true);
 					}
 					dal.UpdatePhotoPath(id, path);
@@ -813,13 +813,13 @@ namespace LordaTor.UserServer.BLL
 			}
 		}
 
-		public static bool DeleteAccount(ref String message, String physicalApplicatonPath, int id)
+		public static bool DeleteAccount(ref String message, String physicalApplicationPath, int id)
 		{
 			try
 			{
 				Account dal = new Account();
 				String photo = dal.GetPhotoPath(id);
-				String photoPath = physicalApplicatonPath + photo.Replace("/", "\\");
+				String photoPath = physicalApplicationPath + photo.Replace("/", "\\");
 				if (LordaTor.IOUtility.File.Exists(photoPath))
 				{
 					LordaTor.IOUtility.File.Delete(photoPath);
@@ -835,20 +835,20 @@ namespace LordaTor.UserServer.BLL
 			}
 		}
 
-		public static bool DeleteAccountPhoto(ref String message, String physicalApplicatonPath, int id)
+		public static bool DeleteAccountPhoto(ref String message, String physicalApplicationPath, int id)
 		{
 			try
 			{
 				Account dal = new Account();
 				String photo = dal.GetPhotoPath(id);
-				String photoPath = physicalApplicatonPath + photo.Replace("/", "\\");
+				String photoPath = physicalApplicationPath + photo.Replace("/", "\\");
 				if (LordaTor.IOUtility.File.Exists(photoPath))
 				{
 					LordaTor.IOUtility.File.Delete(photoPath);
 				}
 				if (photo.EndsWith("_2.gif"))
 				{
-					photoPath = physicalApplicatonPath + photo.Replace("_2.gif", ".gif").Replace("/", "\\");
+					photoPath = physicalApplicationPath + photo.Replace("_2.gif", ".gif").Replace("/", "\\");
 					if (LordaTor.IOUtility.File.Exists(photoPath))
 					{
 						LordaTor.IOUtility.File.Delete(photoPath);

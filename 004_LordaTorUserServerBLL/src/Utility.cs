@@ -8,13 +8,13 @@ namespace LordaTor.UserServer.BLL
 	{
 		private static byte[] _defaultPhoto = null;
 
-		public static byte[] GetAccountPhoto(string physicalApplicatonPath, int id)
+		public static byte[] GetAccountPhoto(string physicalApplicationPath, int id)
 		{
 			LordaTor.UserServer.DAL.Account dal = new LordaTor.UserServer.DAL.Account();
 			if (dal.Exists(id))
 			{
 				LordaTor.DateTime createDate = dal.GetCreateDate(id);
-				String photo = physicalApplicatonPath + "upload\\" + createDate.Value.Year + "\\" + createDate.Value.Month + "-" + createDate.Value.Day + "\\" + id + ".gif";
+				String photo = physicalApplicationPath + "upload\\" + createDate.Value.Year + "\\" + createDate.Value.Month + "-" + createDate.Value.Day + "\\" + id + ".gif";
 				if (File.Exists(photo))
 				{
 					return File.ReadBytes(photo);
@@ -23,7 +23,7 @@ namespace LordaTor.UserServer.BLL
 				{
 					if (_defaultPhoto == null)
 					{
-						_defaultPhoto = File.ReadBytes(physicalApplicatonPath + "images\\photo.gif");
+						_defaultPhoto = File.ReadBytes(physicalApplicationPath + "images\\photo.gif");
 					}
 					return _defaultPhoto;
 				}
@@ -32,7 +32,7 @@ namespace LordaTor.UserServer.BLL
 			{
 				if (_defaultPhoto == null)
 				{
-					_defaultPhoto = File.ReadBytes(physicalApplicatonPath + "images\\photo.gif");
+					_defaultPhoto = File.ReadBytes(physicalApplicationPath + "images\\photo.gif");
 				}
 				return _defaultPhoto;
 			}
