@@ -89,8 +89,7 @@ namespace LordaTor.DBUtility
             {
                 return ConnectionType.Excel;
             }
-            System.Exception ex = new System.Exception("不支持类型名称为 " + type + " 的数据库");
-            throw ex;
+            throw new System.Exception("不支持类型名称为 " + type + " 的数据库");
         }
         /// <summary>
         /// 初始化
@@ -1360,13 +1359,11 @@ namespace LordaTor.DBUtility
                 if (!tableOrView)
                 {
                     // The message names the table as the caller passed it.
-                    System.Exception ex = new System.Exception("数据库中不存在 " + tableName + " 表或视图");
-                    throw ex;
+                    throw new System.Exception("数据库中不存在 " + tableName + " 表或视图");
                 }
                 // The table exists but has no column with this name. The message shows the
                 // lower-cased column name.
-                System.Exception ex2 = new System.Exception("数据库的 " + tableName + " 表中不存在 " + columnName + " 字段");
-                throw ex2;
+                throw new System.Exception("数据库的 " + tableName + " 表中不存在 " + columnName + " 字段");
             }
             return column;
         }
@@ -1759,8 +1756,7 @@ namespace LordaTor.DBUtility
                 }
                 if (!tableOrView)
                 {
-                    System.Exception ex = new System.Exception("数据库中不存在 " + tableName + " 表或视图");
-                    throw ex;
+                    throw new System.Exception("数据库中不存在 " + tableName + " 表或视图");
                 }
             }
             return columns;
@@ -1789,8 +1785,7 @@ namespace LordaTor.DBUtility
             }
             if (!tableOrView)
             {
-                System.Exception ex = new System.Exception("数据库中不存在 " + tableName + " 表或视图");
-                throw ex;
+                throw new System.Exception("数据库中不存在 " + tableName + " 表或视图");
             }
 
             if (this.Type == ConnectionType.MySql)

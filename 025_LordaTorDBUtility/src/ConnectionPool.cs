@@ -221,8 +221,7 @@ namespace LordaTor.DBUtility
                             // starts with no entries and is still recorded as loaded.
                             if (!File.Exists(physicalConfigFilePath))
                             {
-                                Exception exception = new Exception(physicalConfigFilePath + " 文件不存在");
-                                throw exception;
+                                throw new Exception(physicalConfigFilePath + " 文件不存在");
                             }
                             string[] connectionNames = null;
                             int[] connectionMaxPoolSizes = null;
@@ -386,8 +385,7 @@ namespace LordaTor.DBUtility
             {
                 return _connectionDatas[name].Type;
             }
-            Exception exception = new Exception("数据库连接池中不存在名称为 " + name + " 的连接配置");
-            throw exception;
+            throw new Exception("数据库连接池中不存在名称为 " + name + " 的连接配置");
         }
         #endregion
 
@@ -407,8 +405,7 @@ namespace LordaTor.DBUtility
             }
             if (!_connectionDatas.ContainsKey(name))
             {
-                Exception exception = new Exception("数据库连接池中不存在名称为 " + name + " 的连接配置");
-                throw exception;
+                throw new Exception("数据库连接池中不存在名称为 " + name + " 的连接配置");
             }
             ConnectionData connectionData = _connectionDatas[name];
             // Slots fill from index 0 upward and are never set back to null while the service
@@ -454,8 +451,7 @@ namespace LordaTor.DBUtility
                     }
                 }
             }
-            Exception e = new Exception("数据库连接池已满");
-            throw e;
+            throw new Exception("数据库连接池已满");
         }
 
         /// <summary>
@@ -474,8 +470,7 @@ namespace LordaTor.DBUtility
             }
             if (!_connectionDatas.ContainsKey(name))
             {
-                Exception exception = new Exception("数据库连接池中不存在名称为 " + name + " 的连接配置");
-                throw exception;
+                throw new Exception("数据库连接池中不存在名称为 " + name + " 的连接配置");
             }
             ConnectionData connectionData = _connectionDatas[name];
             for (int i = 0; i < connectionData.Connections.Length; i++)
@@ -529,8 +524,7 @@ namespace LordaTor.DBUtility
                     }
                 }
             }
-            Exception e = new Exception("数据库连接池已满");
-            throw e;
+            throw new Exception("数据库连接池已满");
         }
         #endregion
 

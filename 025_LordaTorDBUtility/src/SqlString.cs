@@ -447,12 +447,10 @@ namespace LordaTor.DBUtility {
         /// <returns></returns>
         public static string SelectValue(ConnectionType connectionType, string tableName, string field, string where, string order, string keyColumnName) {
             if (String.IsNullOrEmpty(tableName)) {
-                Exception ex = new Exception("tableName 参数不能为空");
-                throw ex;
+                throw new Exception("tableName 参数不能为空");
             }
             if (String.IsNullOrEmpty(field)) {
-                Exception ex = new Exception("field 参数不能为空");
-                throw ex;
+                throw new Exception("field 参数不能为空");
             }
 
             if (String.IsNullOrEmpty(keyColumnName)) {
@@ -629,16 +627,13 @@ namespace LordaTor.DBUtility {
         /// <returns></returns>
         public static string SelectValue(ConnectionType connectionType, string tableName, string field, string where, string group, string having, string order) {
             if (String.IsNullOrEmpty(tableName)) {
-                Exception ex = new Exception("tableName 参数不能为空");
-                throw ex;
+                throw new Exception("tableName 参数不能为空");
             }
             if (String.IsNullOrEmpty(field)) {
-                Exception ex = new Exception("field 参数不能为空");
-                throw ex;
+                throw new Exception("field 参数不能为空");
             }
             if (String.IsNullOrEmpty(group)) {
-                Exception ex = new Exception("group 参数不能为空");
-                throw ex;
+                throw new Exception("group 参数不能为空");
             }
 
             if (!Text.Contains(field, "(")) {
@@ -742,8 +737,7 @@ namespace LordaTor.DBUtility {
         /// <returns></returns>
         public static string SelectRow(ConnectionType connectionType, string tableName, string fieldList, string where, string order, string keyColumnName) {
             if (String.IsNullOrEmpty(tableName)) {
-                Exception ex = new Exception("tableName 参数不能为空");
-                throw ex;
+                throw new Exception("tableName 参数不能为空");
             }
 
             if (String.IsNullOrEmpty(keyColumnName)) {
@@ -932,12 +926,10 @@ namespace LordaTor.DBUtility {
         /// <returns></returns>
         public static string SelectRow(ConnectionType connectionType, string tableName, string fieldList, string where, string group, string having, string order) {
             if (String.IsNullOrEmpty(tableName)) {
-                Exception ex = new Exception("tableName 参数不能为空");
-                throw ex;
+                throw new Exception("tableName 参数不能为空");
             }
             if (String.IsNullOrEmpty(group)) {
-                Exception ex = new Exception("group 参数不能为空");
-                throw ex;
+                throw new Exception("group 参数不能为空");
             }
 
             if (String.IsNullOrEmpty(fieldList)) {
@@ -1047,8 +1039,7 @@ namespace LordaTor.DBUtility {
         /// <returns></returns>
         public static string SelectTop(ConnectionType connectionType, string tableName, string fieldList, string where, string order, bool distinct, int top, string keyColumnName) {
             if (String.IsNullOrEmpty(tableName)) {
-                Exception ex = new Exception("tableName 参数不能为空");
-                throw ex;
+                throw new Exception("tableName 参数不能为空");
             }
 
             if (String.IsNullOrEmpty(keyColumnName)) {
@@ -1303,12 +1294,10 @@ namespace LordaTor.DBUtility {
         /// <returns></returns>
         public static string SelectTop(ConnectionType connectionType, string tableName, string fieldList, string where, string group, string having, string order, bool distinct, int top) {
             if (String.IsNullOrEmpty(tableName)) {
-                Exception ex = new Exception("tableName 参数不能为空");
-                throw ex;
+                throw new Exception("tableName 参数不能为空");
             }
             if (String.IsNullOrEmpty(group)) {
-                Exception ex = new Exception("group 参数不能为空");
-                throw ex;
+                throw new Exception("group 参数不能为空");
             }
 
             if (String.IsNullOrEmpty(fieldList)) {
@@ -1441,8 +1430,7 @@ namespace LordaTor.DBUtility {
         /// <returns></returns>
         public static string SelectPaging(ConnectionType connectionType, string tableName, string fieldList, string where, string order, bool distinct, int pageSize, int pageNo, int rowsCount, string keyColumnName) {
             if (String.IsNullOrEmpty(tableName)) {
-                Exception ex = new Exception("tableName 参数不能为空");
-                throw ex;
+                throw new Exception("tableName 参数不能为空");
             }
 
             if (String.IsNullOrEmpty(keyColumnName)) {
@@ -1511,13 +1499,11 @@ namespace LordaTor.DBUtility {
         /// <returns></returns>
         public static string SelectPaging(ConnectionType connectionType, string tableName, string fieldList, string where, string group, string having, string order, bool distinct, int pageSize, int pageNo, int rowsCount) {
             if (String.IsNullOrEmpty(tableName)) {
-                Exception ex = new Exception("tableName 参数不能为空");
-                throw ex;
+                throw new Exception("tableName 参数不能为空");
             }
 
             if (String.IsNullOrEmpty(group)) {
-                Exception ex = new Exception("group 参数不能为空");
-                throw ex;
+                throw new Exception("group 参数不能为空");
             }
             group = group.ToLower();
 
