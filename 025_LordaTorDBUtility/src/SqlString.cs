@@ -9,8 +9,7 @@ namespace LordaTor.DBUtility {
         //逆转order by排序规则
         private static string ChangeOrder(string input) {
             string r = "";
-            string s = input;
-            string[] orderArr = s.Split(new String[] { "," }, StringSplitOptions.None);
+            string[] orderArr = input.Split(new String[] { "," }, StringSplitOptions.None);
             for (int i = 0; i < orderArr.Length; i++) {
                 if (Text.Contains(orderArr[i], " desc")) {
                     if (i == 0) {
@@ -36,18 +35,16 @@ namespace LordaTor.DBUtility {
                 return input;
             }
             if (input == null) {
-                string s = distinctFieldList;
-                string[] orderArr = s.Split(new String[] { "," }, StringSplitOptions.None);
+                string[] orderArr = distinctFieldList.Split(new String[] { "," }, StringSplitOptions.None);
                 for (int i = 0; i < orderArr.Length; i++) {
                     if (Text.Contains(orderArr[i], " as ")) {
                         orderArr[i] = orderArr[i].Split(new String[] { " as " }, StringSplitOptions.RemoveEmptyEntries)[0];
                     }
                 }
-                string r = String.Join(",", orderArr);
-                return r;
+                return String.Join(",", orderArr);
             } else {
-                string s2 = input.Replace(" desc", "").Replace(" asc", "").Replace(" ", "");
-                if (s2 != distinctFieldList && !s2.StartsWith(distinctFieldList + ",") && !Text.Contains(s2, "," + distinctFieldList + ",") && !s2.EndsWith("," + distinctFieldList)) {
+                string orderColumns = input.Replace(" desc", "").Replace(" asc", "").Replace(" ", "");
+                if (orderColumns != distinctFieldList && !orderColumns.StartsWith(distinctFieldList + ",") && !Text.Contains(orderColumns, "," + distinctFieldList + ",") && !orderColumns.EndsWith("," + distinctFieldList)) {
                     string result = input;
                     string[] orderArr = result.Split(new String[] { "," }, StringSplitOptions.None);
                     string[] distinctFieldListArr = distinctFieldList.Split(new String[] { "," }, StringSplitOptions.None);
@@ -91,8 +88,7 @@ namespace LordaTor.DBUtility {
 
         private static string TransformOrder(ConnectionType connectionType, string input) {
             string r = "";
-            string s = input;
-            string[] fieldArr = s.Split(new String[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+            string[] fieldArr = input.Split(new String[] { "," }, StringSplitOptions.RemoveEmptyEntries);
             if (connectionType == ConnectionType.MySql) {
                 for (int i = 0; i < fieldArr.Length; i++) {
                     if (i != 0) {
@@ -221,17 +217,16 @@ namespace LordaTor.DBUtility {
                 throw new Exception("sql语句group by部分格式错误");
             }
             string result = "";
-            string s = input.ToLower();
-            string[] Str = s.Split(new String[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+            string[] fieldArr = input.ToLower().Split(new String[] { "," }, StringSplitOptions.RemoveEmptyEntries);
 
-            for (int i = 0; i < Str.Length; i++) {
+            for (int i = 0; i < fieldArr.Length; i++) {
                 if (i > 0) {
                     result += ",";
                 }
-                if (IsKeyName(Str[i])) {
-                    result += FormatKeyName(connectionType, Str[i]);
+                if (IsKeyName(fieldArr[i])) {
+                    result += FormatKeyName(connectionType, fieldArr[i]);
                 } else {
-                    result += Str[i];
+                    result += fieldArr[i];
                 }
             }
             return result;
@@ -247,29 +242,28 @@ namespace LordaTor.DBUtility {
                 return "";
             }
             string result = null;
-            string s = input.ToLower();
-            string[] Str = s.Split(new String[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+            string[] orderArr = input.ToLower().Split(new String[] { "," }, StringSplitOptions.RemoveEmptyEntries);
 
-            for (int i = 0; i < Str.Length; i++) {
+            for (int i = 0; i < orderArr.Length; i++) {
                 if (i > 0) {
                     result += ",";
                 }
-                if (Text.Contains(Str[i], "(")) {
-                    result += Str[i];
-                } else if (Text.Contains(Str[i], " ")) {
-                    string[] info = Str[i].Split(new String[] { " " }, StringSplitOptions.RemoveEmptyEntries);
+                if (Text.Contains(orderArr[i], "(")) {
+                    result += orderArr[i];
+                } else if (Text.Contains(orderArr[i], " ")) {
+                    string[] info = orderArr[i].Split(new String[] { " " }, StringSplitOptions.RemoveEmptyEntries);
                     if (info.Length > 2) {
                         throw new Exception("sql语句order by 部分格式错误");
                     }
                     if (IsKeyName(info[0])) {
                         result += FormatKeyName(connectionType, info[0]) + (info.Length > 1 ? " " + info[1] : "");
                     } else {
-                        result += Str[i];
+                        result += orderArr[i];
                     }
-                } else if (IsKeyName(Str[i])) {
-                    result += FormatKeyName(connectionType, Str[i]);
+                } else if (IsKeyName(orderArr[i])) {
+                    result += FormatKeyName(connectionType, orderArr[i]);
                 } else {
-                    result += Str[i];
+                    result += orderArr[i];
                 }
             }
             return result;
