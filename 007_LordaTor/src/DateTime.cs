@@ -115,17 +115,17 @@ namespace LordaTor
 		/// </summary>
 		public static DateTime GetWeekStartDate()
 		{
-			System.DateTime d;
+			System.DateTime weekStart;
 
 			System.DateTime now = System.DateTime.Now;
-			int i = System.Convert.ToInt32(now.DayOfWeek.ToString("d"));
-			if (i == 0)
+			int dayOfWeek = (int)now.DayOfWeek;
+			if (dayOfWeek == 0)
 			{
-				d = System.DateTime.Now;
-				return new DateTime(d.Year, d.Month, d.Day, 0, 0, 0, 0);
+				weekStart = System.DateTime.Now;
+				return new DateTime(weekStart.Year, weekStart.Month, weekStart.Day, 0, 0, 0, 0);
 			}
-			d = System.DateTime.Now.AddDays(-i);
-			return new DateTime(d.Year, d.Month, d.Day, 0, 0, 0, 0);
+			weekStart = System.DateTime.Now.AddDays(-dayOfWeek);
+			return new DateTime(weekStart.Year, weekStart.Month, weekStart.Day, 0, 0, 0, 0);
 		}
 
 		public static DateTime GetWeekEndDate()
@@ -136,49 +136,45 @@ namespace LordaTor
 		
 		public static DateTime GetMonthEndDate()
 		{
-			System.DateTime d;
-			System.DateTime d1;
+			System.DateTime monthStart;
+			System.DateTime monthEnd;
 
 			System.DateTime now = System.DateTime.Now;
 			// Moves to the first of this month, then one month on and one day back. In February
 			// 2024 this yields 29 February.
-			d = now.AddDays(1 - System.DateTime.Now.Day);
-			d1 = d.AddMonths(1).AddDays(-1);
-			return new DateTime(d1.Year, d1.Month, d1.Day, 0, 0, 0, 0);
+			monthStart = now.AddDays(1 - System.DateTime.Now.Day);
+			monthEnd = monthStart.AddMonths(1).AddDays(-1);
+			return new DateTime(monthEnd.Year, monthEnd.Month, monthEnd.Day, 0, 0, 0, 0);
 		}
 
 		public static DateTime GetMonthStartDate()
 		{
-			System.DateTime d = System.DateTime.Now;
-			return new DateTime(d.Year, System.DateTime.Now.Month, 1, 0, 0, 0, 0);
+			System.DateTime now = System.DateTime.Now;
+			return new DateTime(now.Year, System.DateTime.Now.Month, 1, 0, 0, 0, 0);
 		}
 
 		public static DateTime GetQuarterStartDate()
 		{
-			System.DateTime d1, d;
+			System.DateTime quarterFirstMonth, quarterStart;
 
-			System.DateTime d2 = System.DateTime.Now;
-			System.DateTime d3 = System.DateTime.Now;
 			// (Month - 1) % 3 is how far into its quarter this month is. May gives 1, so the start
 			// is April; January, April, July and October give 0.
-			d1 = d2.AddMonths(-((d3.Month - 1) % 3));
-			d = d1.AddDays(1 - d1.Day);
+			quarterFirstMonth = System.DateTime.Now.AddMonths(-((System.DateTime.Now.Month - 1) % 3));
+			quarterStart = quarterFirstMonth.AddDays(1 - quarterFirstMonth.Day);
 
-			return new DateTime(d.Year, d.Month, d.Day, 0, 0, 0, 0);
+			return new DateTime(quarterStart.Year, quarterStart.Month, quarterStart.Day, 0, 0, 0, 0);
 		}
 
 		public static DateTime GetQuarterEndDate()
 		{
-			System.DateTime d, d2, d1;
+			System.DateTime quarterStart, quarterEnd, quarterFirstMonth;
 
-			System.DateTime d3 = System.DateTime.Now;
-			System.DateTime d4 = System.DateTime.Now;
-			d1 = d3.AddMonths(-((d4.Month - 1) % 3));
-			d = d1.AddDays(1 - d1.Day);
+			quarterFirstMonth = System.DateTime.Now.AddMonths(-((System.DateTime.Now.Month - 1) % 3));
+			quarterStart = quarterFirstMonth.AddDays(1 - quarterFirstMonth.Day);
 			// Three months on from the quarter's first day, less one day: a quarter starting 1
 			// April ends 30 June.
-			d2 = d.AddMonths(3).AddDays(-1);
-			return new DateTime(d2.Year, d2.Month, d2.Day, 0, 0, 0, 0);
+			quarterEnd = quarterStart.AddMonths(3).AddDays(-1);
+			return new DateTime(quarterEnd.Year, quarterEnd.Month, quarterEnd.Day, 0, 0, 0, 0);
 		}
 
 		public static DateTime GetYearStartDate()
