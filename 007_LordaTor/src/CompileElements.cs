@@ -41,8 +41,8 @@ namespace LordaTor
                     int count = beginMatches.Count;
                     // Entry k holds the match indices of the opening and closing tag of the k-th
                     // top-level element. arrayIndex counts those elements.
-                    int[] positiveIndex = new int[count];
-                    int[] negativeIndex = new int[count];
+                    int[] beginTagIndexes = new int[count];
+                    int[] endTagIndexes = new int[count];
                     int arrayIndex = 0;
                     //查找配对标记，即匹配到的第一个开始标记<>配对第一个匹配到结束标记</>
                     //假设有如下四个XML标记对
@@ -76,7 +76,7 @@ namespace LordaTor
                         {
                             // An opening tag before the end of the last paired element is nested
                             // inside it and is skipped, so only top-level elements are paired.
-                            if (beginMatches[i].Index < endMatches[negativeIndex[arrayIndex - 1]].Index) continue;
+                            if (beginMatches[i].Index < endMatches[endTagIndexes[arrayIndex - 1]].Index) continue;
                         }
                         for (int j = 0; j < count; j++)
                         {
@@ -103,20 +103,19 @@ namespace LordaTor
                                 }
                                 if (innerXmlCount == endOutXmlCount)
                                 {
-                                    positiveIndex[arrayIndex] = i;
-                                    negativeIndex[arrayIndex] = j;
+                                    beginTagIndexes[arrayIndex] = i;
+                                    endTagIndexes[arrayIndex] = j;
                                     arrayIndex++;
                                     break;
                                 }
                             }
                         }
                     }
-                    int length2 = value.Length;
                     // Text before the first element starts page 1. If the input opens with a tag,
                     // page 1 starts empty.
                     if (beginMatches[0].Index > 0)
                     {
-                        builderList.Add(new StringBuilder(value.Substring(0, beginMatches[positiveIndex[0]].Index)));
+                        builderList.Add(new StringBuilder(value.Substring(0, beginMatches[beginTagIndexes[0]].Index)));
                     }
                     else
                     {
@@ -124,8 +123,8 @@ namespace LordaTor
                     }
                     for (int i = 0; i < arrayIndex; i++)
                     {
-                        index = beginMatches[positiveIndex[i]].Index;
-                        length = endMatches[negativeIndex[i]].Index + endMatches[negativeIndex[i]].Length - index;
+                        index = beginMatches[beginTagIndexes[i]].Index;
+                        length = endMatches[endTagIndexes[i]].Index + endMatches[endTagIndexes[i]].Length - index;
                         // A new page starts only after the current one has reached pageLength.
                         // Whole elements are appended even if they overshoot, so with pageLength
                         // 100 a page at 90 becomes 140 with a 50-character element.
@@ -141,8 +140,8 @@ namespace LordaTor
                         // element, the rest of the input is the tail.
                         if (i != arrayIndex - 1)
                         {
-                            index = endMatches[negativeIndex[i]].Index + endMatches[negativeIndex[i]].Length;
-                            length = beginMatches[positiveIndex[i + 1]].Index - index;
+                            index = endMatches[endTagIndexes[i]].Index + endMatches[endTagIndexes[i]].Length;
+                            length = beginMatches[beginTagIndexes[i + 1]].Index - index;
                             if (builderList[builderList.Count - 1].Length >= pageLength)
                             {
                                 builderList.Add(new StringBuilder(value.Substring(index, length)));
@@ -154,8 +153,8 @@ namespace LordaTor
                         }
                         else
                         {
-                            index = endMatches[negativeIndex[i]].Index + endMatches[negativeIndex[i]].Length;
-                            length = length2 - index;
+                            index = endMatches[endTagIndexes[i]].Index + endMatches[endTagIndexes[i]].Length;
+                            length = value.Length - index;
                             if (builderList[builderList.Count - 1].Length >= pageLength)
                             {
                                 builderList.Add(new StringBuilder(value.Substring(index, length)));
