@@ -373,13 +373,13 @@ namespace LordaTor.AdminServer.BLL
                     message = "账号处于禁用状态";
                     return false;
                 }
-                string pw = row["AccountPassword"].ToString();
-                if (pw == "")
+                string storedPassword = row["AccountPassword"].ToString();
+                if (storedPassword == "")
                 {
-                    pw = Security.AESEncrypt("melbelio", key, vector, false);
-                    get.UpdateAccountPassword(id, pw);
+                    storedPassword = Security.AESEncrypt("melbelio", key, vector, false);
+                    get.UpdateAccountPassword(id, storedPassword);
                 }
-                if (Security.AESEncrypt(accountPassword, key, vector, false) != pw)
+                if (Security.AESEncrypt(accountPassword, key, vector, false) != storedPassword)
                 {
                     if (passwordErrorDate > DateTime.GetNow().AddHours(-1))
                     {
@@ -456,8 +456,7 @@ namespace LordaTor.AdminServer.BLL
                     message = "账号处于禁用状态";
                     return false;
                 }
-                string lc = row["LoginCode"].ToString();
-                if (loginCode != lc)
+                if (loginCode != row["LoginCode"].ToString())
                 {
                     if (passwordErrorDate > DateTime.GetNow().AddHours(-1))
                     {
@@ -720,13 +719,13 @@ namespace LordaTor.AdminServer.BLL
                     message = "账号处于禁用状态";
                     return false;
                 }
-                string pw = row["AccountPassword"].ToString();
-                if (pw == "")
+                string storedPassword = row["AccountPassword"].ToString();
+                if (storedPassword == "")
                 {
-                    pw = Security.AESEncrypt("melbelio", key, vector, false);
-                    get.UpdateAccountPassword(accountID, pw);
+                    storedPassword = Security.AESEncrypt("melbelio", key, vector, false);
+                    get.UpdateAccountPassword(accountID, storedPassword);
                 }
-                if (Security.AESEncrypt(loginPassword, key, vector, false) != pw)
+                if (Security.AESEncrypt(loginPassword, key, vector, false) != storedPassword)
                 {
                     if (passwordErrorDate > DateTime.GetNow().AddHours(-1))
                     {

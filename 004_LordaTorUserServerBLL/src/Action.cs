@@ -934,13 +934,13 @@ namespace LordaTor.UserServer.BLL
 					return false;
 				}
 
-				String p = dr["AccountPassword"].ToString();
-				if (p == "")
+				String storedPassword = dr["AccountPassword"].ToString();
+				if (storedPassword == "")
 				{
-					p = LordaTor.Security.AESEncrypt(LordaTor.Random.NextCode(8), key, vector, false);
-					dal.UpdateAccountPassword(id, p);
+					storedPassword = LordaTor.Security.AESEncrypt(LordaTor.Random.NextCode(8), key, vector, false);
+					dal.UpdateAccountPassword(id, storedPassword);
 				}
-				if (LordaTor.Security.AESEncrypt(accountPassword, key, vector, false) != p)
+				if (LordaTor.Security.AESEncrypt(accountPassword, key, vector, false) != storedPassword)
 				{
 					if (passwordErrorDate > LordaTor.DateTime.GetNow().AddHours(-1))
 					{
@@ -1023,8 +1023,7 @@ namespace LordaTor.UserServer.BLL
 					return false;
 				}
 
-				String code = dr["LoginCode"].ToString();
-				if (loginCode != code)
+				if (loginCode != dr["LoginCode"].ToString())
 				{
 					if (passwordErrorDate > LordaTor.DateTime.GetNow().AddHours(-1))
 					{
