@@ -252,18 +252,18 @@ if (BLL.Action.Login(ref _message, ref accountid, ref accountfullname, _physical
 HttpContext.Current.Session["adminserveraccountid"] = accountid;
 HttpContext.Current.Session["adminserveraccountfullname"] = accountfullname;
 HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-string[] aryArgs = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
+string[] hosts = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
 HttpCookie cookie = new HttpCookie("adminserveraccount");
-cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.IPv4 || HttpContext.Current.Request.Url.HostNameType == UriHostNameType.IPv6 || aryArgs.Length <= 1 ? "" : "." + aryArgs[aryArgs.Length - 2] + "." + aryArgs[aryArgs.Length - 1];
+cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.IPv4 || HttpContext.Current.Request.Url.HostNameType == UriHostNameType.IPv6 || hosts.Length <= 1 ? "" : "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1];
 cookie.Path = "/";
 cookie.Expires = System.DateTime.Now.AddDays(30);
 cookie.HttpOnly = true;
 cookie["data"] = Security.AESEncrypt(accountid + "," + temporaryoperationpassword, CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
 HttpContext.Current.Response.Cookies.Add(cookie);
-string dataExy = Security.AESEncrypt(accountid + "," + temporaryoperationpassword + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+string encryptedData = Security.AESEncrypt(accountid + "," + temporaryoperationpassword + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
 if (string.IsNullOrEmpty(CurrentContext.GetApplicationString("adminserverfirstclienturl")) == false)
 {
-HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("adminserverfirstclienturl") + "adminclient.ashx?_action=login&data=" + dataExy + "&backurl=" + System.Web.HttpUtility.UrlEncode(QueryStringbackurl == null ? null : new Uri(HttpContext.Current.Request.Url, QueryStringbackurl).AbsoluteUri));
+HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("adminserverfirstclienturl") + "adminclient.ashx?_action=login&data=" + encryptedData + "&backurl=" + System.Web.HttpUtility.UrlEncode(QueryStringbackurl == null ? null : new Uri(HttpContext.Current.Request.Url, QueryStringbackurl).AbsoluteUri));
 }
 else if (string.IsNullOrEmpty(QueryStringbackurl) == false && IsWebUrl(QueryStringbackurl) && CurrentContext.IsLocalUrl(QueryStringbackurl))
 {
@@ -308,9 +308,9 @@ case "exit":
 HttpContext.Current.Session["adminserveraccountid"] = null;
 HttpContext.Current.Session["adminserveraccountfullname"] = null;
 HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-string[] aryArgs = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
+string[] hosts = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
 HttpCookie cookie = new HttpCookie("adminserveraccount");
-cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.IPv4 || HttpContext.Current.Request.Url.HostNameType == UriHostNameType.IPv6 || aryArgs.Length <= 1 ? "" : "." + aryArgs[aryArgs.Length - 2] + "." + aryArgs[aryArgs.Length - 1];
+cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.IPv4 || HttpContext.Current.Request.Url.HostNameType == UriHostNameType.IPv6 || hosts.Length <= 1 ? "" : "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1];
 cookie.Path = "/";
 cookie.Expires = System.DateTime.Now.AddDays(1);
 cookie.HttpOnly = true;

@@ -188,7 +188,7 @@ namespace LordaTor.AdminServer.Web
 			{
 				if(CurrentContext.GetCookie("adminserveraccount", "data") != null)
 				{
-					string accountName = null;
+					string message = null;
 					int accountID = 0;
 
 					// The cookie holds a comma-separated name and password; empty entries are
@@ -218,13 +218,13 @@ namespace LordaTor.AdminServer.Web
 						HttpContext.Current.Response.Redirect("login.ashx?backurl=" + HttpUtility.UrlEncode(CurrentContext.GetApplicationString("adminserverurl") + url));
 					}
 
-					string name = data[0];
-					string pw = data[1];
+					string accountName = data[0];
+					string loginCode = data[1];
 
-					if(LordaTor.AdminServer.BLL.Action.ReLogin(ref accountName, ref accountID, name, pw))
+					if(LordaTor.AdminServer.BLL.Action.ReLogin(ref message, ref accountID, accountName, loginCode))
 					{
 						HttpContext.Current.Session["adminserveraccountid"] = accountID;
-						HttpContext.Current.Session["adminserveraccountname"] = name;
+						HttpContext.Current.Session["adminserveraccountname"] = accountName;
 					}
 					else
 					{

@@ -206,9 +206,9 @@ string[] aryArgs = Security.AESDecrypt(CurrentContext.GetCookie("adminserveracco
 if (aryArgs == null || aryArgs.Length < 2)
 {
 HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-string[] aryArgs2 = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
+string[] hosts = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
 HttpCookie cookie = new HttpCookie("adminserveraccount");
-cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.IPv4 || HttpContext.Current.Request.Url.HostNameType == UriHostNameType.IPv6 || aryArgs2.Length <= 1 ? "" : "." + aryArgs2[aryArgs2.Length - 2] + "." + aryArgs2[aryArgs2.Length - 1];
+cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.IPv4 || HttpContext.Current.Request.Url.HostNameType == UriHostNameType.IPv6 || hosts.Length <= 1 ? "" : "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1];
 cookie.Path = "/";
 cookie.Expires = System.DateTime.Now.AddDays(1);
 cookie.HttpOnly = true;
@@ -227,9 +227,9 @@ HttpContext.Current.Session["adminserveraccountfullname"] = accountfullname;
 else
 {
 HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-string[] aryArgs2 = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
+string[] hosts = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
 HttpCookie cookie = new HttpCookie("adminserveraccount");
-cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.IPv4 || HttpContext.Current.Request.Url.HostNameType == UriHostNameType.IPv6 || aryArgs2.Length <= 1 ? "" : "." + aryArgs2[aryArgs2.Length - 2] + "." + aryArgs2[aryArgs2.Length - 1];
+cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.IPv4 || HttpContext.Current.Request.Url.HostNameType == UriHostNameType.IPv6 || hosts.Length <= 1 ? "" : "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1];
 cookie.Path = "/";
 cookie.Expires = System.DateTime.Now.AddDays(1);
 cookie.HttpOnly = true;

@@ -114,10 +114,10 @@ namespace LordaTor.AdminServer.Web.admin
 		{
 			if (CurrentContext.GetSession("adminserveraccountid") == null)
 			{
-				string[] subPathArray;
+				string[] hosts;
 				if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
 				{
-					string temp = null;
+					string message = null;
 					// The cookie decrypts to a comma list whose first item is the numeric account
 					// id and second the password; empty items are dropped, so "5,,x" yields two
 					// items. A non-numeric first item makes int.Parse throw.
@@ -125,12 +125,12 @@ namespace LordaTor.AdminServer.Web.admin
 					if (cookieArray == null || cookieArray.Length < 2)
 					{
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-						subPathArray = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
+						hosts = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie cookie = new HttpCookie("adminserveraccount");
 						// Scopes the replacement cookie to the last two host labels, e.g.
 						// admin.example.com gives ".example.com"; when the host is an IP address
 						// or a single label, the domain is left empty.
-						cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && subPathArray.Length > 1 ? "." + subPathArray[subPathArray.Length - 2] + "." + subPathArray[subPathArray.Length - 1] : "";
+						cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hosts.Length > 1 ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
 						cookie.Path = "/";
 						// The replacement cookie carries no value, so the next request finds empty
 						// data, fails the two-item check and lands on login again.
@@ -149,7 +149,7 @@ namespace LordaTor.AdminServer.Web.admin
 						ID = int.Parse(cookieArray[0]);
 						password = cookieArray[1];
 						FullName = null;
-						if (LordaTor.AdminServer.BLL.Action.ReLogin(ref temp, ref FullName, ID, password))
+						if (LordaTor.AdminServer.BLL.Action.ReLogin(ref message, ref FullName, ID, password))
 						{
 							HttpContext.Current.Session["adminserveraccountid"] = ID;
 							HttpContext.Current.Session["adminserveraccountfullname"] = FullName;
@@ -157,9 +157,9 @@ namespace LordaTor.AdminServer.Web.admin
 						else
 						{
 							HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-							subPathArray = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
+							hosts = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
 							HttpCookie cookie = new HttpCookie("adminserveraccount");
-							cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && subPathArray.Length > 1 ? "." + subPathArray[subPathArray.Length - 2] + "." + subPathArray[subPathArray.Length - 1] : "";
+							cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hosts.Length > 1 ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
 							cookie.Path = "/";
 							cookie.Expires = System.DateTime.Now.AddDays(1);
 							cookie.HttpOnly = true;

@@ -132,8 +132,8 @@ namespace LordaTor.AdminServer.Web.admin
 
 					string adminserveraccountfullname = null;
 					int adminserveraccountid = int.Parse(adminserveraccounts[0]);
-					string accountpasswordmd5 = adminserveraccounts[1];
-					bool relogin = LordaTor.AdminServer.BLL.Action.ReLogin(ref errormsg, ref adminserveraccountfullname, adminserveraccountid, accountpasswordmd5);
+					string temporaryoperationpassword = adminserveraccounts[1];
+					bool relogin = LordaTor.AdminServer.BLL.Action.ReLogin(ref errormsg, ref adminserveraccountfullname, adminserveraccountid, temporaryoperationpassword);
 					if (relogin)
 					{
 						System.Web.HttpContext.Current.Session["adminserveraccountid"] = adminserveraccountid;

@@ -492,13 +492,13 @@ result.Append(@"
 		}
 		private void Control2(StringBuilder result) {
 						//初始化变量，这个不能放在外面
-			string sessionAccountID=null;
-			string[] cookieDate=null;
+			string reloginMessage=null;
+			string[] cookieData=null;
 			HttpCookie defaultHttpCookie;
 			string cookieDomain;
-			string nAccountID=null;
-			int nAccountID1;
-			string cAccountID;
+			string accountFullName=null;
+			int accountID;
+			string temporaryOperationPassword;
 			HttpCookie defaultHttpCookie1;
 			string cookieDomain1;
 			if(CurrentContext.GetSession("adminserveraccountid")==null){
@@ -506,9 +506,9 @@ result.Append(@"
 				if(CurrentContext.GetCookie("adminserveraccount","data")!=null){
 					//在cookies中取到数据
 					//取出数据然后解密
-					cookieDate=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector")).Split(new Char[]{','},StringSplitOptions.RemoveEmptyEntries);
+					cookieData=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector")).Split(new Char[]{','},StringSplitOptions.RemoveEmptyEntries);
 					//判断cookie数据的解密信息是否通过
-					if(cookieDate==null||cookieDate.Length < 2){
+					if(cookieData==null||cookieData.Length < 2){
 						//解密未通过，清除原cookie
 						System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 						//生成domain
@@ -526,15 +526,15 @@ result.Append(@"
 						System.Web.HttpContext.Current.Response.Redirect(@"../login.ashx?backurl="+HttpUtility.UrlEncode(CurrentContext.GetApplicationString("adminserverurl")+@"admin/"+_Url.TrimEnd(new Char[]{'?'}).TrimEnd(new Char[]{'&'})));
 					}
 					//开始验证
-					nAccountID=null;
+					accountFullName=null;
 					//将字符串转为整型
-					nAccountID1=Int32.Parse(cookieDate[0]);
-					//取得cAccountID
-					cAccountID=cookieDate[1];
+					accountID=Int32.Parse(cookieData[0]);
+					//取得temporaryOperationPassword
+					temporaryOperationPassword=cookieData[1];
 					//解密通过，重新登录验证
-					if(BLL.Action.ReLogin(ref sessionAccountID,ref nAccountID,nAccountID1,cAccountID)){
-						System.Web.HttpContext.Current.Session["adminserveraccountid"]=nAccountID1;
-						System.Web.HttpContext.Current.Session["adminserveraccountfullname"]=nAccountID;
+					if(BLL.Action.ReLogin(ref reloginMessage,ref accountFullName,accountID,temporaryOperationPassword)){
+						System.Web.HttpContext.Current.Session["adminserveraccountid"]=accountID;
+						System.Web.HttpContext.Current.Session["adminserveraccountfullname"]=accountFullName;
 					}
 					else{
 						//重新登录失败向登录页跳转
