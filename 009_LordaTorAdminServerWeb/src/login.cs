@@ -278,8 +278,7 @@ HttpContext.Current.Response.End();
 break;
 case "relogin":
 {
-string data = QueryStringdata;
-string[] aryArgs = Security.AESDecrypt(data, CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector")).Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+string[] aryArgs = Security.AESDecrypt(QueryStringdata, CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector")).Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 if (aryArgs == null || aryArgs.Length < 3)
 {
 HttpContext.Current.Response.End();

@@ -133,8 +133,7 @@ namespace LordaTor.AdminServer.Web.admin
 					string adminserveraccountfullname = null;
 					int adminserveraccountid = int.Parse(adminserveraccounts[0]);
 					string temporaryoperationpassword = adminserveraccounts[1];
-					bool relogin = LordaTor.AdminServer.BLL.Action.ReLogin(ref errormsg, ref adminserveraccountfullname, adminserveraccountid, temporaryoperationpassword);
-					if (relogin)
+					if (LordaTor.AdminServer.BLL.Action.ReLogin(ref errormsg, ref adminserveraccountfullname, adminserveraccountid, temporaryoperationpassword))
 					{
 						System.Web.HttpContext.Current.Session["adminserveraccountid"] = adminserveraccountid;
 						System.Web.HttpContext.Current.Session["adminserveraccountfullname"] = adminserveraccountfullname;

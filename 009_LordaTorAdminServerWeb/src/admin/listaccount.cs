@@ -597,7 +597,7 @@ result.Append(@"
 			//取得排序参数
 			_dataPagingOrder="CreateDate asc";
 			if(QueryStringorder!=null){
-				_dataPagingOrder=QueryStringorder.ToString();
+				_dataPagingOrder=QueryStringorder;
 				_dataPagingOrder=HttpUtility.UrlDecode(_dataPagingOrder);
 			}
 			if(!string.IsNullOrEmpty(_dataPagingOrder)){
