@@ -223,12 +223,12 @@ result.Append(@"
         {
             if (CurrentContext.GetCookie("userserveraccount", "data") != null)
             {
-                string currentLocalAbsoluteUrl;
-                currentLocalAbsoluteUrl=null;
-                int outId;
-                outId=0;
-                string[] strings = (LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data") as string, CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"))).Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries);
-                if (strings == null || strings.Length < 2)
+                string message;
+                message=null;
+                int accountID;
+                accountID=0;
+                string[] accountData = (LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data") as string, CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"))).Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries);
+                if (accountData == null || accountData.Length < 2)
                 {
                     HttpContext.Current.Response.Cookies.Remove("userserveraccount");
                     string[] hosts = HttpContext.Current.Request.Url.Host.Split(new string[]{"."}, StringSplitOptions.RemoveEmptyEntries); ;
@@ -246,11 +246,11 @@ result.Append(@"
 
                     //取用户名和密码直接重新登录
                 }
-                string accountname = strings[0];
-                string passwordMD5Encode = strings[1];
-                if (LordaTor.UserServer.BLL.Action.ReLogin(ref currentLocalAbsoluteUrl, ref outId, accountname, passwordMD5Encode))
+                string accountname = accountData[0];
+                string loginCode = accountData[1];
+                if (LordaTor.UserServer.BLL.Action.ReLogin(ref message, ref accountID, accountname, loginCode))
                 {
-                    HttpContext.Current.Session["userserveraccountid"] = outId;
+                    HttpContext.Current.Session["userserveraccountid"] = accountID;
                     HttpContext.Current.Session["userserveraccountname"] = accountname;
                 }
                 else

@@ -224,13 +224,13 @@ namespace LordaTor.UserServer.Web {
                         HttpContext.Current.Response.Redirect("login.ashx?backurl=" + HttpUtility.UrlEncode(CurrentContext.GetApplicationString("userserverurl") + url));
                     }
                     string accountName = accountData[0];
-                    string accountPassword = accountData[1];
+                    string loginCode = accountData[1];
                     #endregion
                     if(BLL.Action.ReLogin(
                         ref errorText,
                         ref accountID,
                         accountName,
-                        accountPassword)) {
+                        loginCode)) {
                         //将帐号数据存储在会话中
                         HttpContext.Current.Session["userserveraccountid"] = accountID;
                         HttpContext.Current.Session["userserveraccountname"] = accountName;

@@ -147,40 +147,40 @@ namespace LordaTor.UserServer.Web.admin
             {
                 if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
                 {//如果选择了记住帐号，那么Cookie里面应该已经有了帐号信息，那么只要该帐号是属于此域名下的帐号就可以帮助第三方域名登录。
-                    string adminserveraccountname = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+                    string accountData = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
                     // The name is re-encrypted with the current time appended, so each relogin
                     // request carries a different payload.
-                    string data = Security.AESEncrypt(adminserveraccountname + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+                    string reloginData = Security.AESEncrypt(accountData + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
                     try
                     {
                         // The relogin call waits up to 10000 ms; an empty reply means the
                         // remembered account was refused, and a timeout or error falls into the
                         // catch below with the same outcome.
-                        string adminserveraccountid = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, Encoding.UTF8);
-                        if (adminserveraccountid != "")
+                        string reloginReply = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + reloginData, 10000, Encoding.UTF8);
+                        if (reloginReply != "")
                         {
-                            HttpContext.Current.Session["adminserveraccountid"] = int.Parse(adminserveraccountid.Split(',')[0]);
+                            HttpContext.Current.Session["adminserveraccountid"] = int.Parse(reloginReply.Split(',')[0]);
                             // The decrypted cookie value may hold more fields after a comma; only
                             // the first is shown as the account name.
-                            HttpContext.Current.Session["adminserveraccountname"] = adminserveraccountname.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0];
+                            HttpContext.Current.Session["adminserveraccountname"] = accountData.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0];
                         }
                         else
                         {
                             HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-                            string[] domain = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
-                            HttpCookie c = new HttpCookie("adminserveraccount");
+                            string[] hosts = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
+                            HttpCookie cookie = new HttpCookie("adminserveraccount");
                             // The cookie domain is the last two host labels, e.g. "admin.a.com"
                             // gives ".a.com", so the shared cookie is overwritten across
                             // subdomains; for an IP address or a single-label host it stays
                             // host-only.
-                            c.Domain = HttpContext.Current.Request.Url.HostNameType != UriHostNameType.Dns || domain.Length <= 1 ? "" : "." + domain[domain.Length - 2] + "." + domain[domain.Length - 1];
-                            c.Path = "/";
+                            cookie.Domain = HttpContext.Current.Request.Url.HostNameType != UriHostNameType.Dns || hosts.Length <= 1 ? "" : "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1];
+                            cookie.Path = "/";
                             // The replacement cookie carries no "data" value, so on the next
                             // request the remembered-account branch is skipped and the user goes
                             // straight to login.
-                            c.Expires = DateTime.Now.AddDays(1);
-                            c.HttpOnly = true;
-                            HttpContext.Current.Response.Cookies.Add(c);
+                            cookie.Expires = DateTime.Now.AddDays(1);
+                            cookie.HttpOnly = true;
+                            HttpContext.Current.Response.Cookies.Add(cookie);
                             // _Url is "top.ashx?"; trimming leaves "top.ashx", so login returns to
                             // this page under the user server's admin folder.
                             string urlBack = _Url.TrimEnd(new char[] { '?' }).TrimEnd(new char[] { '&' });
@@ -193,13 +193,13 @@ namespace LordaTor.UserServer.Web.admin
                     catch
                     {
                         HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-                        string[] domain = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
-                        HttpCookie c = new HttpCookie("adminserveraccount");
-                        c.Domain = HttpContext.Current.Request.Url.HostNameType != UriHostNameType.Dns || domain.Length <= 1 ? "" : "." + domain[domain.Length - 2] + "." + domain[domain.Length - 1];
-                        c.Path = "/";
-                        c.Expires = DateTime.Now.AddDays(1);
-                        c.HttpOnly = true;
-                        HttpContext.Current.Response.Cookies.Add(c);
+                        string[] hosts = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
+                        HttpCookie cookie = new HttpCookie("adminserveraccount");
+                        cookie.Domain = HttpContext.Current.Request.Url.HostNameType != UriHostNameType.Dns || hosts.Length <= 1 ? "" : "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1];
+                        cookie.Path = "/";
+                        cookie.Expires = DateTime.Now.AddDays(1);
+                        cookie.HttpOnly = true;
+                        HttpContext.Current.Response.Cookies.Add(cookie);
                         string urlBack = _Url.TrimEnd(new char[] { '?' }).TrimEnd(new char[] { '&' });
                         HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?backurl=" + HttpUtility.UrlEncode(CurrentContext.GetApplicationString("userserverurl") + "admin/" + urlBack));
                     }

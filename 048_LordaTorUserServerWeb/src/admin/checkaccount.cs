@@ -376,30 +376,30 @@ namespace LordaTor.UserServer.Web.admin
                 //if
                 if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
                 {
-                    string post = Security.AESDecrypt(
+                    string accountData = Security.AESDecrypt(
                         CurrentContext.GetCookie("adminserveraccount", "data"),
                         CurrentContext.GetApplicationString("adminserverkey"),
                         CurrentContext.GetApplicationString("adminservervector"));
-                    string data = Security.AESEncrypt(
-                        post + "," + System.DateTime.Now.ToString(),
+                    string reloginData = Security.AESEncrypt(
+                        accountData + "," + System.DateTime.Now.ToString(),
                         CurrentContext.GetApplicationString("adminserverkey"),
                         CurrentContext.GetApplicationString("adminservervector"),
                         true
                         );
                     try
                     {
-                        string str = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, Encoding.UTF8);
-                        if (str != "")
+                        string reloginReply = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + reloginData, 10000, Encoding.UTF8);
+                        if (reloginReply != "")
                         {
-                            HttpContext.Current.Session["adminserveraccountid"] = Int32.Parse(str.Split(',')[0]);
-                            HttpContext.Current.Session["adminserveraccountname"] = post.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0];
+                            HttpContext.Current.Session["adminserveraccountid"] = Int32.Parse(reloginReply.Split(',')[0]);
+                            HttpContext.Current.Session["adminserveraccountname"] = accountData.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0];
                         }
                         else
                         {
                             HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-                            string[] hostArray = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
+                            string[] hosts = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
                             HttpCookie cookie = new HttpCookie("adminserveraccount");
-                            cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hostArray.Length > 1 ? "." + hostArray[hostArray.Length - 2] + "." + hostArray[hostArray.Length - 1] : "";
+                            cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hosts.Length > 1 ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
                             cookie.Path = "/";
                             cookie.Expires = System.DateTime.Now.AddDays(1);
                             cookie.HttpOnly = true;
@@ -411,9 +411,9 @@ namespace LordaTor.UserServer.Web.admin
                     catch
                     {
                         HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-                        string[] hostArray = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] hosts = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
                         HttpCookie cookie = new HttpCookie("adminserveraccount");
-                        cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hostArray.Length > 1 ? "." + hostArray[hostArray.Length - 2] + "." + hostArray[hostArray.Length - 1] : "";
+                        cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hosts.Length > 1 ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
                         cookie.Path = "/";
                         cookie.Expires = System.DateTime.Now.AddDays(1);
                         cookie.HttpOnly = true;

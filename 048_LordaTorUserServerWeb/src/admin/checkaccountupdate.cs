@@ -344,22 +344,22 @@ namespace LordaTor.UserServer.Web.admin
             {
                 if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
                 {
-                    string data = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-                    string secureData = Security.AESEncrypt(data + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+                    string accountData = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+                    string reloginData = Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
                     try
                     {
-                        string reaccountid = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + secureData, 10000, Encoding.UTF8);
-                        if (reaccountid != "")
+                        string reloginReply = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + reloginData, 10000, Encoding.UTF8);
+                        if (reloginReply != "")
                         {
-                            HttpContext.Current.Session["adminserveraccountid"] = int.Parse(reaccountid.Split(',')[0]);
-                            HttpContext.Current.Session["adminserveraccountname"] = data.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0];
+                            HttpContext.Current.Session["adminserveraccountid"] = int.Parse(reloginReply.Split(',')[0]);
+                            HttpContext.Current.Session["adminserveraccountname"] = accountData.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0];
                         }
                         else
                         {
                             HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-                            string[] urlSplit = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
+                            string[] hosts = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
                             HttpCookie aspCookie = new HttpCookie("adminserveraccount");
-                            aspCookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && urlSplit.Length > 1 ? "." + urlSplit[urlSplit.Length - 2] + "." + urlSplit[urlSplit.Length - 1] : "";
+                            aspCookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hosts.Length > 1 ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
                             aspCookie.Path = "/";
                             aspCookie.Expires = System.DateTime.Now.AddDays(1.0);
                             aspCookie.HttpOnly = true;
@@ -371,9 +371,9 @@ namespace LordaTor.UserServer.Web.admin
                     catch
                     {
                         HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-                        string[] urlSplit = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] hosts = HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
                         HttpCookie aspCookie = new HttpCookie("adminserveraccount");
-                        aspCookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && urlSplit.Length > 1 ? "." + urlSplit[urlSplit.Length - 2] + "." + urlSplit[urlSplit.Length - 1] : "";
+                        aspCookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hosts.Length > 1 ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
                         aspCookie.Path = "/";
                         aspCookie.Expires = System.DateTime.Now.AddDays(1.0);
                         aspCookie.HttpOnly = true;

@@ -155,35 +155,35 @@ namespace LordaTor.UserServer.Web.admin
                 // a session nor the cookie, the visitor is sent straight to the admin login page.
                 if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
                 {
-                    string adminserveraccountname = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+                    string accountData = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
                     // The current time is appended to the name, so each relogin request carries
                     // different encrypted data.
-                    string timestampdata = Security.AESEncrypt(adminserveraccountname + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+                    string reloginData = Security.AESEncrypt(accountData + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
                     try
                     {
                         // The admin server has 10 seconds to answer. An empty body means the
                         // relogin was refused, and any failure falls to the catch below.
-                        string adminserveraccountid = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx" + "?_action=relogin" + "&data=" + timestampdata, 10000, Encoding.UTF8);
-                        if (adminserveraccountid != "")
+                        string reloginReply = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx" + "?_action=relogin" + "&data=" + reloginData, 10000, Encoding.UTF8);
+                        if (reloginReply != "")
                         {
                             // int.Parse throws on a non-numeric reply, which sends the visitor
                             // through the catch path.
-                            System.Web.HttpContext.Current.Session["adminserveraccountid"] = int.Parse(adminserveraccountid.Split(',')[0]);
+                            System.Web.HttpContext.Current.Session["adminserveraccountid"] = int.Parse(reloginReply.Split(',')[0]);
                             // Only the text before the first comma of the decrypted cookie is kept
                             // as the account name.
-                            System.Web.HttpContext.Current.Session["adminserveraccountname"] = adminserveraccountname.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0];
+                            System.Web.HttpContext.Current.Session["adminserveraccountname"] = accountData.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0];
                         }
                         else
                         {
                             System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
                             // This splits the host into labels so the cookie domain can be set to
                             // the last two of them.
-                            string[] splitHost = System.Web.HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
+                            string[] hosts = System.Web.HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
                             HttpCookie cookie = new HttpCookie("adminserveraccount");
                             // For "a.b.example.com" the domain becomes ".example.com". When the
                             // host is an IP address, or the host has only one label, the
                             // domain is left empty.
-                            cookie.Domain = System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && splitHost.Length > 1 ? "." + splitHost[splitHost.Length - 2] + "." + splitHost[splitHost.Length - 1] : "";
+                            cookie.Domain = System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hosts.Length > 1 ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
                             cookie.Path = "/";
                             // The replacement cookie has no value, so it overwrites the stored
                             // login data under the same name and path.
@@ -201,9 +201,9 @@ namespace LordaTor.UserServer.Web.admin
                     catch
                     {
                         System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-                        string[] splitHost = System.Web.HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] hosts = System.Web.HttpContext.Current.Request.Url.Host.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
                         HttpCookie cookie = new HttpCookie("adminserveraccount");
-                        cookie.Domain = System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && splitHost.Length > 1 ? "." + splitHost[splitHost.Length - 2] + "." + splitHost[splitHost.Length - 1] : "";
+                        cookie.Domain = System.Web.HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hosts.Length > 1 ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
                         cookie.Path = "/";
                         cookie.Expires = DateTime.Now.AddDays(1d);
                         cookie.HttpOnly = true;

@@ -569,32 +569,32 @@ namespace LordaTor.UserServer.Web.admin
 			{
 				if(CurrentContext.GetCookie("adminserveraccount", "data") != null)
 				{
-					string data = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+					string accountData = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
 					// Before the relogin request, the decrypted cookie data has the current time
 					// appended and is encrypted again with the admin server key. The account name
 					// is later read as the first comma-separated field of the cookie data.
-					string data2 = Security.AESEncrypt(data + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+					string reloginData = Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
 					try
 					{
                         // The request times out after 10000 ms. A timeout, a non-numeric reply or
                         // any other exception falls into the catch block, which logs out the same
                         // way an empty reply does.
-                        string resultString = LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + data2, 10000, Encoding.UTF8);
-						if(resultString != "")
+                        string reloginReply = LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + reloginData, 10000, Encoding.UTF8);
+						if(reloginReply != "")
 						{
-							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(resultString.Split(',')[0]);
-							HttpContext.Current.Session["adminserveraccountname"] = data.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries)[0];
+							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(reloginReply.Split(',')[0]);
+							HttpContext.Current.Session["adminserveraccountname"] = accountData.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries)[0];
 						}
 						else
 						{
 							HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-							string[] serverURLArr = HttpContext.Current.Request.Url.Host.Split(new string[]{"."}, StringSplitOptions.RemoveEmptyEntries);
+							string[] hosts = HttpContext.Current.Request.Url.Host.Split(new string[]{"."}, StringSplitOptions.RemoveEmptyEntries);
 							HttpCookie adminserveraccountCookie = new HttpCookie("adminserveraccount");
 							// The replacement cookie is scoped to the last two host labels, so
 							// "a.b.example.com" gives ".example.com". That way a logout also
 							// reaches sibling subdomains. When the site is reached by IP address
 							// or by a single-label host, the Domain is left empty.
-							adminserveraccountCookie.Domain = (HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && serverURLArr.Length > 1) ? "." + serverURLArr[serverURLArr.Length - 2] + "." + serverURLArr[serverURLArr.Length - 1] : "";
+							adminserveraccountCookie.Domain = (HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hosts.Length > 1) ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
 							adminserveraccountCookie.Path = "/";
 							// The replacement cookie is an empty "adminserveraccount" that
 							// overwrites the browser's copy for a day. Removing the entry from
@@ -611,9 +611,9 @@ namespace LordaTor.UserServer.Web.admin
 					catch
 					{
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-						string[] serverURLArr = HttpContext.Current.Request.Url.Host.Split(new string[]{"."}, StringSplitOptions.RemoveEmptyEntries);
+						string[] hosts = HttpContext.Current.Request.Url.Host.Split(new string[]{"."}, StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie adminserveraccountCookie = new HttpCookie("adminserveraccount");
-						adminserveraccountCookie.Domain = (HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && serverURLArr.Length > 1) ? "." + serverURLArr[serverURLArr.Length - 2] + "." + serverURLArr[serverURLArr.Length - 1] : "";
+						adminserveraccountCookie.Domain = (HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hosts.Length > 1) ? "." + hosts[hosts.Length - 2] + "." + hosts[hosts.Length - 1] : "";
 						adminserveraccountCookie.Path = "/";
 						adminserveraccountCookie.Expires = System.DateTime.Now.AddDays(1);
 						adminserveraccountCookie.HttpOnly = true;
