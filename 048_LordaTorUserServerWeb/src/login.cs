@@ -192,8 +192,7 @@ namespace LordaTor.UserServer.Web
 					}
 					break;
 				case "relogin":
-					string oldData=QueryStringdata;
-					string[] values=LordaTor.Security.AESDecrypt(oldData,LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("userservervector")).Split(new string[]{","},StringSplitOptions.RemoveEmptyEntries);
+					string[] values=LordaTor.Security.AESDecrypt(QueryStringdata,LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("userservervector")).Split(new string[]{","},StringSplitOptions.RemoveEmptyEntries);
 					if(values==null||values.Length<3)HttpContext.Current.Response.End();
 					string oldAccountName=values[0];
 					string oldRandCode=values[1];

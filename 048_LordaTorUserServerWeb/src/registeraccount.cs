@@ -240,7 +240,7 @@ result.Append(@"
             }
             else
             {
-                if ((string)CurrentContext.GetSessionString("userserverregisteraccountverificationcode") != Text.Join(Formverificationcode,"," ))
+                if (CurrentContext.GetSessionString("userserverregisteraccountverificationcode") != Text.Join(Formverificationcode,"," ))
                 {
                     _message = "验证码错误";
                 }

@@ -227,7 +227,7 @@ result.Append(@"
                 message=null;
                 int accountID;
                 accountID=0;
-                string[] accountData = (LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data") as string, CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"))).Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries);
+                string[] accountData = (LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data"), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"))).Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries);
                 if (accountData == null || accountData.Length < 2)
                 {
                     HttpContext.Current.Response.Cookies.Remove("userserveraccount");

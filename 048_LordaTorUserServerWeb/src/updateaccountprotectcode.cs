@@ -190,8 +190,7 @@ namespace LordaTor.UserServer.Web {
                         //将HttpCookie的对象添加到Cookies中
                         HttpContext.Current.Response.Cookies.Add(cookie);
                         string url = _Url;
-                        string tmp = url.TrimEnd('?');
-                        url = tmp.TrimEnd('&');
+                        url = url.TrimEnd('?').TrimEnd('&');
                         HttpContext.Current.Response.Redirect("login.ashx?backurl=" + HttpUtility.UrlEncode(CurrentContext.GetApplicationString("userserverurl") + url));
                     }
                     string accountName = accountData[0];
@@ -220,16 +219,14 @@ namespace LordaTor.UserServer.Web {
                         //将HttpCookie的对象添加到Cookies中
                         HttpContext.Current.Response.Cookies.Add(cookie);
                         string url = _Url;
-                        string tmp = url.TrimEnd('?');
-                        url = tmp.TrimEnd('&');
+                        url = url.TrimEnd('?').TrimEnd('&');
                         HttpContext.Current.Response.Redirect("login.ashx?backurl=" + HttpUtility.UrlEncode(CurrentContext.GetApplicationString("userserverurl") + url));
                         return;
                     }
                 }
                 else {
                     string url = _Url;
-                    string tmp = url.TrimEnd('?');
-                    url = tmp.TrimEnd('&');
+                    url = url.TrimEnd('?').TrimEnd('&');
                     HttpContext.Current.Response.Redirect("login.ashx?backurl=" + HttpUtility.UrlEncode(CurrentContext.GetApplicationString("userserverurl") + url));
                 }
             }

@@ -684,7 +684,7 @@ namespace LordaTor.UserServer.Web.admin
             _selectPaging1Order = @"ID asc";
             if (QueryStringselectpaging1order != null)
             {
-                _selectPaging1Order = QueryStringselectpaging1order.ToString();
+                _selectPaging1Order = QueryStringselectpaging1order;
                 _selectPaging1Order = HttpUtility.UrlDecode(_selectPaging1Order);
                 if (!IsAllowedSelectPaging1Order(_selectPaging1Order)) { _selectPaging1Order = @"ID asc"; }
             }
@@ -700,7 +700,7 @@ namespace LordaTor.UserServer.Web.admin
             int selectPaging1PageNo = 1;
             if (QueryStringselectpaging1pageno != null)
             {
-                selectPaging1PageNo = Int32.Parse(QueryStringselectpaging1pageno.ToString());
+                selectPaging1PageNo = Int32.Parse(QueryStringselectpaging1pageno);
             }
             string selectPaging1CountSql = Data.SqlString.SelectValue(connectionhailiuserserver.Type, selectPaging1FromTable, @"count(ID)", selectPaging1Criteria, @"", @"");
             int selectPaging1CountValue = connectionhailiuserserver.SelectInt(selectPaging1CountSql);

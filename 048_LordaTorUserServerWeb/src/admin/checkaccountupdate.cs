@@ -569,7 +569,7 @@ namespace LordaTor.UserServer.Web.admin
             _selectPaging1Order = "ID asc";
             if (QueryStringselectpaging1order != null)
             {
-                _selectPaging1Order = QueryStringselectpaging1order.ToString();
+                _selectPaging1Order = QueryStringselectpaging1order;
                 _selectPaging1Order = HttpUtility.UrlDecode(_selectPaging1Order);
                 if (!Regex.IsMatch(_selectPaging1Order, "^(AccountName|Sex|QQ|ID)( (asc|desc))?$", RegexOptions.IgnoreCase))
                 {
@@ -589,7 +589,7 @@ namespace LordaTor.UserServer.Web.admin
             int pageNo = 1;
             if (QueryStringselectpaging1pageno != null)
             {
-                pageNo = int.Parse(QueryStringselectpaging1pageno.ToString());
+                pageNo = int.Parse(QueryStringselectpaging1pageno);
             }
             string sqlSelectRowsCount = SqlString.SelectValue(conn.Type, sqlContext_Table, "count(ID)", sqlContext_Where, "", "");
             int rowsCount = conn.SelectInt(sqlSelectRowsCount);

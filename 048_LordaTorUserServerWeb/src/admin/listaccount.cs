@@ -935,7 +935,7 @@ private bool BeginSelectPaging1()
 	{
 		if(QueryStringorder != null)
 		{
-			_selectPaging1Order = QueryStringorder.ToString();
+			_selectPaging1Order = QueryStringorder;
 			_selectPaging1Order = HttpUtility.UrlDecode(_selectPaging1Order);
 			if(!String.IsNullOrEmpty(_selectPaging1Order) && !IsValidOrder(_selectPaging1Order))
 			{
@@ -958,7 +958,7 @@ private bool BeginSelectPaging1()
 	int pageno = 1;
 	if(QueryStringpageno != null)
 	{
-		pageno = int.Parse(QueryStringpageno.ToString());
+		pageno = int.Parse(QueryStringpageno);
 	}
 	// The total is counted with the same filter as the page query. DataPaging needs it for the
 	// page count, and the random-page branch below needs it too.
