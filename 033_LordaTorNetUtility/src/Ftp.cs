@@ -857,8 +857,8 @@ namespace LordaTor.NetUtility
                 }
                 string[] arr = null;
                 string[] arrTime = null;
-                string name2 = null;
-                string extension2 = null;
+                string entryName = null;
+                string entryExtension = null;
                 int length        = 0;
                 System.DateTime time;
                 DataRow row;
@@ -892,7 +892,7 @@ namespace LordaTor.NetUtility
                         arr[1] = arr[1].Trim();
                         // The name is everything after the first space of the trimmed remainder,
                         // so a name that itself contains spaces is kept whole.
-                        name2  = arr[1].Substring(arr[1].IndexOf(' ')).Trim();
+                        entryName  = arr[1].Substring(arr[1].IndexOf(' ')).Trim();
                         // A bound left at default(DateTime) is ignored, so either end of the
                         // write-time range can be left open. Creation and access times never reach
                         // the listing, so their bounds are not applied.
@@ -907,17 +907,17 @@ namespace LordaTor.NetUtility
                         // The name filter is matched against the lowercased name, and the caller
                         // has already trimmed and lowercased it. A null filter matches every
                         // entry.
-                        if (name == null || Text.Contains(name2.ToLower(), name))
+                        if (name == null || Text.Contains(entryName.ToLower(), name))
                         {
                             row = data.NewRow();
 
                             row["IsFile"] = false;
                             row["LastWriteTime"] = time;
-                            row["Name"] = name2;
+                            row["Name"] = entryName;
                             // Folder paths end with '/' and file paths do not, so callers can tell
                             // them apart and append to them.
-                            row["Path"] = path + name2 + '/';
-                            row["PhysicalPath"] = _ftpURI + ftpRootPath + path + name2 + '/';
+                            row["Path"] = path + entryName + '/';
+                            row["PhysicalPath"] = _ftpURI + ftpRootPath + path + entryName + '/';
 
                             data.Rows.Add(row);
                             // The method returns as soon as the limit is reached, so later entries
@@ -947,10 +947,10 @@ namespace LordaTor.NetUtility
                             time = new System.DateTime(2000 + int.Parse(arrTime[2]), int.Parse(arrTime[0]), int.Parse(arrTime[1]), int.Parse(arrTime[3]) % 12 + 12, int.Parse(arrTime[4]), 0);
                         }
                         arr[1] = arr[1].Trim();
-                        name2       = arr[1].Substring(arr[1].IndexOf(' ')).Trim();
+                        entryName       = arr[1].Substring(arr[1].IndexOf(' ')).Trim();
                         // The extension keeps its leading dot and is lowercased, for example
                         // "Report.PDF" gives ".pdf". A name with no dot gets an empty string.
-                        extension2  = name2.LastIndexOf('.') > -1 ? name2.Substring(name2.LastIndexOf('.')).ToLower() : "";
+                        entryExtension  = entryName.LastIndexOf('.') > -1 ? entryName.Substring(entryName.LastIndexOf('.')).ToLower() : "";
                         // For a file, the text before the first space is the size in bytes. It is
                         // parsed as an int to match the Int32 "Length" column, so a size above
                         // int.MaxValue throws.
@@ -975,7 +975,7 @@ namespace LordaTor.NetUtility
                         }
                         if (name != null)
                         {
-                            if (!Text.Contains(name2.ToLower(), name))
+                            if (!Text.Contains(entryName.ToLower(), name))
                             {
                                 continue;
                             }
@@ -985,7 +985,7 @@ namespace LordaTor.NetUtility
                             // The extension filter arrives wrapped in commas by the public entry
                             // point. The file's lowercased extension is then looked up inside that
                             // comma-delimited list.
-                            if (!Text.Contains(extension, extension2.ToLower()))
+                            if (!Text.Contains(extension, entryExtension.ToLower()))
                             {
                                 continue;
                             }
@@ -1000,13 +1000,13 @@ namespace LordaTor.NetUtility
                         }
                         row = data.NewRow();
 
-                        row["Extension"]    = extension2;
+                        row["Extension"]    = entryExtension;
                         row["IsFile"]       = true;
                         row["LastWriteTime"]= time;
                         row["Length"]       = length;
-                        row["Name"]         = name2;
-                        row["Path"]         = path + name2;
-                        row["PhysicalPath"] = _ftpURI + ftpRootPath + path + name2;
+                        row["Name"]         = entryName;
+                        row["Path"]         = path + entryName;
+                        row["PhysicalPath"] = _ftpURI + ftpRootPath + path + entryName;
 
                         data.Rows.Add(row);
                         if (data.Rows.Count == top)
@@ -1142,8 +1142,8 @@ namespace LordaTor.NetUtility
                 }
                 string[] arr     = null;
                 string[] arrTime = null;
-                string name2 = null;
-                string extension2 = null;
+                string entryName = null;
+                string entryExtension = null;
                 System.DateTime time;
                 int length = 0;
                 DataRow row;
@@ -1164,7 +1164,7 @@ namespace LordaTor.NetUtility
                             time    = new System.DateTime(2000 + int.Parse(arrTime[2]), int.Parse(arrTime[0]), int.Parse(arrTime[1]), int.Parse(arrTime[3]) % 12 + 12, int.Parse(arrTime[4]), 0);
                         }
                         arr[1] = arr[1].Trim();
-                        name2  = arr[1].Substring(arr[1].IndexOf(' ')).Trim();
+                        entryName  = arr[1].Substring(arr[1].IndexOf(' ')).Trim();
                         if (minLastWriteTime != default(DateTime) || maxLastWriteTime != default(DateTime))
                         {
                             DateTime queryTime = new DateTime(time);
@@ -1173,15 +1173,15 @@ namespace LordaTor.NetUtility
                                 continue;
                             }
                         }
-                        if (name == null || Text.Contains(name2.ToLower(), name))
+                        if (name == null || Text.Contains(entryName.ToLower(), name))
                         {
                             row = data.NewRow();
 
                             row["IsFile"] = false;
                             row["LastWriteTime"] = time;
-                            row["Name"] = name2;
-                            row["Path"] = path + name2 + '/';
-                            row["PhysicalPath"] = _ftpURI + ftpRootPath + path + name2 + '/';
+                            row["Name"] = entryName;
+                            row["Path"] = path + entryName + '/';
+                            row["PhysicalPath"] = _ftpURI + ftpRootPath + path + entryName + '/';
 
                             data.Rows.Add(row);
                         }
@@ -1204,8 +1204,8 @@ namespace LordaTor.NetUtility
                             time   = new System.DateTime(2000 + int.Parse(arrTime[2]), int.Parse(arrTime[0]), int.Parse(arrTime[1]), int.Parse(arrTime[3]) % 12 + 12, int.Parse(arrTime[4]), 0);
                         }
                         arr[1] = arr[1].Trim();
-                        name2       = arr[1].Substring(arr[1].IndexOf(' ')).Trim();
-                        extension2  = name2.LastIndexOf('.') > -1 ? name2.Substring(name2.LastIndexOf('.')).ToLower() : "";
+                        entryName       = arr[1].Substring(arr[1].IndexOf(' ')).Trim();
+                        entryExtension  = entryName.LastIndexOf('.') > -1 ? entryName.Substring(entryName.LastIndexOf('.')).ToLower() : "";
                         length      = int.Parse(arr[1].Substring(0, arr[1].IndexOf(' ')));
                         if (length < minLength)
                         {
@@ -1225,14 +1225,14 @@ namespace LordaTor.NetUtility
                         }
                         if (name != null)
                         {
-                            if (!Text.Contains(name2.ToLower(), name))
+                            if (!Text.Contains(entryName.ToLower(), name))
                             {
                                 continue;
                             }
                         }
                         if (extension != null)
                         {
-                            if (!Text.Contains(extension, extension2.ToLower()))
+                            if (!Text.Contains(extension, entryExtension.ToLower()))
                             {
                                 continue;
                             }
@@ -1247,13 +1247,13 @@ namespace LordaTor.NetUtility
                         }
                         row = data.NewRow();
 
-                        row["Extension"]    = extension2;
+                        row["Extension"]    = entryExtension;
                         row["IsFile"]       = true;
                         row["LastWriteTime"]= time;
                         row["Length"]       = length;
-                        row["Name"]         = name2;
-                        row["Path"]         = path + name2;
-                        row["PhysicalPath"] = _ftpURI + ftpRootPath + path + name2;
+                        row["Name"]         = entryName;
+                        row["Path"]         = path + entryName;
+                        row["PhysicalPath"] = _ftpURI + ftpRootPath + path + entryName;
 
                         data.Rows.Add(row);
                     }
@@ -1482,8 +1482,8 @@ namespace LordaTor.NetUtility
                 }
                 string[] arr = null;
                 string[] arrTime = null;
-                string name2 = null;
-                string extension2 = null;
+                string entryName = null;
+                string entryExtension = null;
                 int length = 0;
                 System.DateTime time;
                 DataRow row;
@@ -1504,7 +1504,7 @@ namespace LordaTor.NetUtility
                             time = new System.DateTime(2000 + int.Parse(arrTime[2]), int.Parse(arrTime[0]), int.Parse(arrTime[1]), int.Parse(arrTime[3]) % 12 + 12, int.Parse(arrTime[4]), 0);
                         }
                         arr[1] = arr[1].Trim();
-                        name2 = arr[1].Substring(arr[1].IndexOf(' ')).Trim();
+                        entryName = arr[1].Substring(arr[1].IndexOf(' ')).Trim();
                         if (minLastWriteTime != default(DateTime) || maxLastWriteTime != default(DateTime))
                         {
                             DateTime queryTime = new DateTime(time);
@@ -1513,7 +1513,7 @@ namespace LordaTor.NetUtility
                                 continue;
                             }
                         }
-                        if (name == null || Text.Contains(name2.ToLower(), name))
+                        if (name == null || Text.Contains(entryName.ToLower(), name))
                         {
                             // The running match counter counts every match, even those outside the
                             // page, so RowsCount ends up as the total number of matches. Only
@@ -1527,9 +1527,9 @@ namespace LordaTor.NetUtility
 
                             row["IsFile"] = false;
                             row["LastWriteTime"] = time;
-                            row["Name"] = name2;
-                            row["Path"] = path + name2 + '/';
-                            row["PhysicalPath"] = _ftpURI + ftpRootPath + path + name2 + '/';
+                            row["Name"] = entryName;
+                            row["Path"] = path + entryName + '/';
+                            row["PhysicalPath"] = _ftpURI + ftpRootPath + path + entryName + '/';
 
                             data.Value.Rows.Add(row);
                         }
@@ -1552,8 +1552,8 @@ namespace LordaTor.NetUtility
                             time = new System.DateTime(2000 + int.Parse(arrTime[2]), int.Parse(arrTime[0]), int.Parse(arrTime[1]), int.Parse(arrTime[3]) % 12 + 12, int.Parse(arrTime[4]), 0);
                         }
                         arr[1] = arr[1].Trim();
-                        name2       = arr[1].Substring(arr[1].IndexOf(' ')).Trim();
-                        extension2  = name2.LastIndexOf('.') > -1 ? name2.Substring(name2.LastIndexOf('.')).ToLower() : "";
+                        entryName       = arr[1].Substring(arr[1].IndexOf(' ')).Trim();
+                        entryExtension  = entryName.LastIndexOf('.') > -1 ? entryName.Substring(entryName.LastIndexOf('.')).ToLower() : "";
                         length      = int.Parse(arr[1].Substring(0, arr[1].IndexOf(' ')));
                         if (length < minLength)
                         {
@@ -1573,14 +1573,14 @@ namespace LordaTor.NetUtility
                         }
                         if (name != null)
                         {
-                            if (!Text.Contains(name2.ToLower(), name))
+                            if (!Text.Contains(entryName.ToLower(), name))
                             {
                                 continue;
                             }
                         }
                         if (extension != null)
                         {
-                            if (!Text.Contains(extension, extension2.ToLower()))
+                            if (!Text.Contains(extension, entryExtension.ToLower()))
                             {
                                 continue;
                             }
@@ -1600,13 +1600,13 @@ namespace LordaTor.NetUtility
                         }
                         row = data.Value.NewRow();
 
-                        row["Extension"] = extension2;
+                        row["Extension"] = entryExtension;
                         row["IsFile"] = true;
                         row["LastWriteTime"] = time;
                         row["Length"] = length;
-                        row["Name"] = name2;
-                        row["Path"] = path + name2;
-                        row["PhysicalPath"] = _ftpURI + ftpRootPath + path + name2;
+                        row["Name"] = entryName;
+                        row["Path"] = path + entryName;
+                        row["PhysicalPath"] = _ftpURI + ftpRootPath + path + entryName;
 
                         data.Value.Rows.Add(row);
                     }
@@ -1721,8 +1721,8 @@ namespace LordaTor.NetUtility
                 }
                 string[] arr = null;
                 string[] arrTime = null;
-                string name2 = null;
-                string extension2 = null;
+                string entryName = null;
+                string entryExtension = null;
                 int length = 0;
                 System.DateTime time;
                 DataRow row;
@@ -1743,7 +1743,7 @@ namespace LordaTor.NetUtility
                             time = new System.DateTime(2000 + int.Parse(arrTime[2]), int.Parse(arrTime[0]), int.Parse(arrTime[1]), int.Parse(arrTime[3]) % 12 + 12, int.Parse(arrTime[4]), 0);
                         }
                         arr[1] = arr[1].Trim();
-                        name2 = arr[1].Substring(arr[1].IndexOf(' ')).Trim();
+                        entryName = arr[1].Substring(arr[1].IndexOf(' ')).Trim();
                         if (minLastWriteTime != default(DateTime) || maxLastWriteTime != default(DateTime))
                         {
                             DateTime queryTime = new DateTime(time);
@@ -1752,15 +1752,15 @@ namespace LordaTor.NetUtility
                                 continue;
                             }
                         }
-                        if (name == null || Text.Contains(name2.ToLower(), name))
+                        if (name == null || Text.Contains(entryName.ToLower(), name))
                         {
                             row = data.NewRow();
 
                             row["IsFile"] = false;
                             row["LastWriteTime"] = time;
-                            row["Name"] = name2;
-                            row["Path"] = path + name2 + '/';
-                            row["PhysicalPath"] = _ftpURI + ftpRootPath + path + name2 + '/';
+                            row["Name"] = entryName;
+                            row["Path"] = path + entryName + '/';
+                            row["PhysicalPath"] = _ftpURI + ftpRootPath + path + entryName + '/';
 
                             data.Rows.Add(row);
                         }
@@ -1783,8 +1783,8 @@ namespace LordaTor.NetUtility
                             time = new System.DateTime(2000 + int.Parse(arrTime[2]), int.Parse(arrTime[0]), int.Parse(arrTime[1]), int.Parse(arrTime[3]) % 12 + 12, int.Parse(arrTime[4]), 0);
                         }
                         arr[1]      = arr[1].Trim();
-                        name2       = arr[1].Substring(arr[1].IndexOf(' ')).Trim();
-                        extension2  = name2.LastIndexOf('.') > -1 ? name2.Substring(name2.LastIndexOf('.')).ToLower() : "";
+                        entryName       = arr[1].Substring(arr[1].IndexOf(' ')).Trim();
+                        entryExtension  = entryName.LastIndexOf('.') > -1 ? entryName.Substring(entryName.LastIndexOf('.')).ToLower() : "";
                         length      = int.Parse(arr[1].Substring(0, arr[1].IndexOf(' ')));
                         if (length < minLength)
                         {
@@ -1804,14 +1804,14 @@ namespace LordaTor.NetUtility
                         }
                         if (name != null)
                         {
-                            if (!Text.Contains(name2.ToLower(), name))
+                            if (!Text.Contains(entryName.ToLower(), name))
                             {
                                 continue;
                             }
                         }
                         if (extension != null)
                         {
-                            if (!Text.Contains(extension, extension2.ToLower()))
+                            if (!Text.Contains(extension, entryExtension.ToLower()))
                             {
                                 continue;
                             }
@@ -1826,13 +1826,13 @@ namespace LordaTor.NetUtility
                         }
                         row = data.NewRow();
 
-                        row["Extension"]    = extension2;
+                        row["Extension"]    = entryExtension;
                         row["IsFile"]       = true;
                         row["LastWriteTime"]= time;
                         row["Length"]       = length;
-                        row["Name"]         = name2;
-                        row["Path"]         = path + name2;
-                        row["PhysicalPath"] = _ftpURI + ftpRootPath + path + name2;
+                        row["Name"]         = entryName;
+                        row["Path"]         = path + entryName;
+                        row["PhysicalPath"] = _ftpURI + ftpRootPath + path + entryName;
 
                         data.Rows.Add(row);
                     }
