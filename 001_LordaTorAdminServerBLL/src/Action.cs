@@ -45,16 +45,16 @@ namespace LordaTor.AdminServer.BLL
                     message = "账号含有非法字符(只能用英文字母、数字、汉字、下划线)";
                     return false;
                 }
-                LordaTor.AdminServer.DAL.Account get = new LordaTor.AdminServer.DAL.Account();
+                LordaTor.AdminServer.DAL.Account dal = new LordaTor.AdminServer.DAL.Account();
                 //如果账号已存在
-                if (get.Exists(accountName))
+                if (dal.Exists(accountName))
                 {
                     message = "账号 " + accountName + " 已存在";
                     return false;
                 }
                 //添加账号
                 string newPassword = Random.NextCode(8);
-                get.Add(accountName, Security.AESEncrypt(newPassword, key, vector, false), DateTime.GetNow(), true, null, null, Random.NextCode(10), 0, 0, null);
+                dal.Add(accountName, Security.AESEncrypt(newPassword, key, vector, false), DateTime.GetNow(), true, null, null, Random.NextCode(10), 0, 0, null);
                 //返回消息
                 message = "创建成功,密码是:" + newPassword;
                 return true;
@@ -102,15 +102,15 @@ namespace LordaTor.AdminServer.BLL
                     message = "账号含有非法字符(只能用英文字母、数字、汉字、下划线)";
                     return false;
                 }
-                LordaTor.AdminServer.DAL.Account get = new LordaTor.AdminServer.DAL.Account();
+                LordaTor.AdminServer.DAL.Account dal = new LordaTor.AdminServer.DAL.Account();
                 //如果账号已存在
-                if (get.Exists(accountName) && get.GetID(accountName) != id)
+                if (dal.Exists(accountName) && dal.GetID(accountName) != id)
                 {
                     message = "账号 " + accountName + " 已存在";
                     return false;
                 }
                 //更新账号
-                get.Update(id, accountName);
+                dal.Update(id, accountName);
                 //返回消息
                 message = "修改成功";
                 return true;
@@ -139,8 +139,8 @@ namespace LordaTor.AdminServer.BLL
             try
             {
                 string newPassword = Random.NextCode(8);
-                LordaTor.AdminServer.DAL.Account get = new LordaTor.AdminServer.DAL.Account();
-                get.UpdateAccountPassword(id, Security.AESEncrypt(newPassword, key, vector, false));
+                LordaTor.AdminServer.DAL.Account dal = new LordaTor.AdminServer.DAL.Account();
+                dal.UpdateAccountPassword(id, Security.AESEncrypt(newPassword, key, vector, false));
                 //返回消息
                 message = "重置密码成功,新密码是:" + newPassword;
                 return true;
@@ -206,14 +206,14 @@ namespace LordaTor.AdminServer.BLL
                     message = "新密码和确认新密码不一致";
                     return false;
                 }
-                LordaTor.AdminServer.DAL.Account get = new LordaTor.AdminServer.DAL.Account();
-                if (get.GetAccountPassword(id) != Security.AESEncrypt(oldAccountPassword, key, vector, false))
+                LordaTor.AdminServer.DAL.Account dal = new LordaTor.AdminServer.DAL.Account();
+                if (dal.GetAccountPassword(id) != Security.AESEncrypt(oldAccountPassword, key, vector, false))
                 {
                     message = "密码错误";
                     return false;
                 }
                 //更新密码
-                get.UpdateAccountPassword(id, Security.AESEncrypt(newAccountPassword, key, vector, false));
+                dal.UpdateAccountPassword(id, Security.AESEncrypt(newAccountPassword, key, vector, false));
                 //返回消息
                 message = "修改密码成功";
                 return true;
@@ -239,8 +239,8 @@ namespace LordaTor.AdminServer.BLL
         {
             try
             {
-                LordaTor.AdminServer.DAL.Account get = new LordaTor.AdminServer.DAL.Account();
-                get.UpdateIsOpened(id, true);
+                LordaTor.AdminServer.DAL.Account dal = new LordaTor.AdminServer.DAL.Account();
+                dal.UpdateIsOpened(id, true);
                 //返回消息
                 message = "操作成功";
                 return true;
@@ -266,8 +266,8 @@ namespace LordaTor.AdminServer.BLL
         {
             try
             {
-                LordaTor.AdminServer.DAL.Account get = new LordaTor.AdminServer.DAL.Account();
-                get.UpdateIsOpened(id, false);
+                LordaTor.AdminServer.DAL.Account dal = new LordaTor.AdminServer.DAL.Account();
+                dal.UpdateIsOpened(id, false);
                 //返回消息
                 message = "操作成功";
                 return true;
@@ -293,9 +293,9 @@ namespace LordaTor.AdminServer.BLL
         {
             try
             {
-                LordaTor.AdminServer.DAL.Account get = new LordaTor.AdminServer.DAL.Account();
+                LordaTor.AdminServer.DAL.Account dal = new LordaTor.AdminServer.DAL.Account();
                 //删除账户
-                get.Delete(id);
+                dal.Delete(id);
                 //返回消息
                 message = "删除成功";
                 return true;
@@ -353,8 +353,8 @@ namespace LordaTor.AdminServer.BLL
                     message = "密码长度要在6～14位之间";
                     return false;
                 }
-                LordaTor.AdminServer.DAL.Account get = new LordaTor.AdminServer.DAL.Account();
-                System.Data.DataRow row = get.GetRow(accountName);
+                LordaTor.AdminServer.DAL.Account dal = new LordaTor.AdminServer.DAL.Account();
+                System.Data.DataRow row = dal.GetRow(accountName);
                 if (row == null)
                 {
                     message = "账号不存在";
@@ -377,22 +377,22 @@ namespace LordaTor.AdminServer.BLL
                 if (storedPassword == "")
                 {
                     storedPassword = Security.AESEncrypt("melbelio", key, vector, false);
-                    get.UpdateAccountPassword(id, storedPassword);
+                    dal.UpdateAccountPassword(id, storedPassword);
                 }
                 if (Security.AESEncrypt(accountPassword, key, vector, false) != storedPassword)
                 {
                     if (passwordErrorDate > DateTime.GetNow().AddHours(-1))
                     {
-                        get.UpdatePasswordErrorCount(id, passwordErrorCount + 1);
+                        dal.UpdatePasswordErrorCount(id, passwordErrorCount + 1);
                     }
                     else
                     {
-                        get.UpdatePasswordError(id, 1, DateTime.GetNow());
+                        dal.UpdatePasswordError(id, 1, DateTime.GetNow());
                     }
                     message = "密码不正确";
                     return false;
                 }
-                get.UpdateLastLogin(id, DateTime.GetNow(), ip, loginCode);
+                dal.UpdateLastLogin(id, DateTime.GetNow(), ip, loginCode);
                 message = "登录成功";
                 return true;
             }
@@ -436,8 +436,8 @@ namespace LordaTor.AdminServer.BLL
                     message = "登陆码不能为空";
                     return false;
                 }
-                LordaTor.AdminServer.DAL.Account get = new LordaTor.AdminServer.DAL.Account();
-                System.Data.DataRow row = get.GetRow(accountName);
+                LordaTor.AdminServer.DAL.Account dal = new LordaTor.AdminServer.DAL.Account();
+                System.Data.DataRow row = dal.GetRow(accountName);
                 if (row == null)
                 {
                     message = "账号不存在";
@@ -460,11 +460,11 @@ namespace LordaTor.AdminServer.BLL
                 {
                     if (passwordErrorDate > DateTime.GetNow().AddHours(-1))
                     {
-                        get.UpdatePasswordErrorCount(id, passwordErrorCount + 1);
+                        dal.UpdatePasswordErrorCount(id, passwordErrorCount + 1);
                     }
                     else
                     {
-                        get.UpdatePasswordError(id, 1, DateTime.GetNow());
+                        dal.UpdatePasswordError(id, 1, DateTime.GetNow());
                     }
                     message = "登陆码不正确";
                     return false;
@@ -550,9 +550,9 @@ namespace LordaTor.AdminServer.BLL
                 {
                     return false;
                 }
-                LordaTor.AdminServer.DAL.Account get = new LordaTor.AdminServer.DAL.Account();
+                LordaTor.AdminServer.DAL.Account dal = new LordaTor.AdminServer.DAL.Account();
                 //如果邮箱已存在
-                if (get.Exists(email))
+                if (dal.Exists(email))
                 {
                     message = "邮箱 " + email + " 已存在";
                     return false;
@@ -561,7 +561,7 @@ namespace LordaTor.AdminServer.BLL
                 GetAccountKey(physicalApplicationPath, out key, out vector);
                 //添加账号
                 string newPassword = Random.NextCode(8);
-                get.Add(fullName, email, Security.AESEncrypt(newPassword, key, vector, false), DateTime.GetNow(), true, null, null, Random.NextCode(10), 0, 0, null);
+                dal.Add(fullName, email, Security.AESEncrypt(newPassword, key, vector, false), DateTime.GetNow(), true, null, null, Random.NextCode(10), 0, 0, null);
                 //返回消息
                 message = "创建成功,密码是:" + newPassword;
                 return true;
@@ -589,15 +589,15 @@ namespace LordaTor.AdminServer.BLL
                 {
                     return false;
                 }
-                LordaTor.AdminServer.DAL.Account get = new LordaTor.AdminServer.DAL.Account();
+                LordaTor.AdminServer.DAL.Account dal = new LordaTor.AdminServer.DAL.Account();
                 //如果邮箱已被其他账号使用
-                if (get.Exists(email) && get.GetID(email) != id)
+                if (dal.Exists(email) && dal.GetID(email) != id)
                 {
                     message = "邮箱 " + email + " 已存在";
                     return false;
                 }
                 //更新账号
-                get.Update(id, fullName, email);
+                dal.Update(id, fullName, email);
                 //返回消息
                 message = "修改成功";
                 return true;
@@ -688,18 +688,18 @@ namespace LordaTor.AdminServer.BLL
                     message = "密码长度要在6～14位之间";
                     return false;
                 }
-                LordaTor.AdminServer.DAL.Account get = new LordaTor.AdminServer.DAL.Account();
+                LordaTor.AdminServer.DAL.Account dal = new LordaTor.AdminServer.DAL.Account();
                 int accountID;
                 if (!int.TryParse(accountName, out accountID))
                 {
-                    if (!get.Exists(accountName))
+                    if (!dal.Exists(accountName))
                     {
                         message = "账号不存在";
                         return false;
                     }
-                    accountID = get.GetID(accountName);
+                    accountID = dal.GetID(accountName);
                 }
-                System.Data.DataRow row = get.GetRow(accountID);
+                System.Data.DataRow row = dal.GetRow(accountID);
                 if (row == null)
                 {
                     message = "账号不存在";
@@ -723,22 +723,22 @@ namespace LordaTor.AdminServer.BLL
                 if (storedPassword == "")
                 {
                     storedPassword = Security.AESEncrypt("melbelio", key, vector, false);
-                    get.UpdateAccountPassword(accountID, storedPassword);
+                    dal.UpdateAccountPassword(accountID, storedPassword);
                 }
                 if (Security.AESEncrypt(loginPassword, key, vector, false) != storedPassword)
                 {
                     if (passwordErrorDate > DateTime.GetNow().AddHours(-1))
                     {
-                        get.UpdatePasswordErrorCount(accountID, passwordErrorCount + 1);
+                        dal.UpdatePasswordErrorCount(accountID, passwordErrorCount + 1);
                     }
                     else
                     {
-                        get.UpdatePasswordError(accountID, 1, DateTime.GetNow());
+                        dal.UpdatePasswordError(accountID, 1, DateTime.GetNow());
                     }
                     message = "密码不正确";
                     return false;
                 }
-                get.UpdateLastLogin(accountID, DateTime.GetNow(), ip, temporaryOperationPassword);
+                dal.UpdateLastLogin(accountID, DateTime.GetNow(), ip, temporaryOperationPassword);
                 id = accountID;
                 fullName = row["FullName"].ToString();
                 message = "登录成功";
@@ -768,8 +768,8 @@ namespace LordaTor.AdminServer.BLL
                     message = "登陆码不能为空";
                     return false;
                 }
-                LordaTor.AdminServer.DAL.Account get = new LordaTor.AdminServer.DAL.Account();
-                System.Data.DataRow row = get.GetRow(id);
+                LordaTor.AdminServer.DAL.Account dal = new LordaTor.AdminServer.DAL.Account();
+                System.Data.DataRow row = dal.GetRow(id);
                 if (row == null)
                 {
                     message = "账号不存在";
@@ -791,11 +791,11 @@ namespace LordaTor.AdminServer.BLL
                 {
                     if (passwordErrorDate > DateTime.GetNow().AddHours(-1))
                     {
-                        get.UpdatePasswordErrorCount(id, passwordErrorCount + 1);
+                        dal.UpdatePasswordErrorCount(id, passwordErrorCount + 1);
                     }
                     else
                     {
-                        get.UpdatePasswordError(id, 1, DateTime.GetNow());
+                        dal.UpdatePasswordError(id, 1, DateTime.GetNow());
                     }
                     message = "登陆码不正确";
                     return false;

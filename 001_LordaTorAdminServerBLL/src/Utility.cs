@@ -19,8 +19,8 @@ namespace LordaTor.AdminServer.BLL
 		/// </summary>
 		public static DataRow GetAccount(int id)
 		{
-			DAL.Account a = new DAL.Account();
-			return a.GetRow(id);
+			DAL.Account dal = new DAL.Account();
+			return dal.GetRow(id);
 		}
 		/// <summary>
 		/// Every overload only forwards its filters unchanged to the matching DAL.Account.GetPaging
@@ -28,46 +28,46 @@ namespace LordaTor.AdminServer.BLL
 		/// </summary>
 		public static DataPaging GetAccountPaging(string order,int pageSize,int pageNo)
 		{
-			DAL.Account a = new DAL.Account();
-			return a.GetPaging(order,pageSize,pageNo);
+			DAL.Account dal = new DAL.Account();
+			return dal.GetPaging(order,pageSize,pageNo);
 		}
 		public static DataPaging GetAccountPaging(string keyword,string order,int pageSize,int pageNo)
 		{
-			DAL.Account a = new DAL.Account();
-			return a.GetPaging(keyword,order,pageSize,pageNo);
+			DAL.Account dal = new DAL.Account();
+			return dal.GetPaging(keyword,order,pageSize,pageNo);
 		}
 		public static DataPaging GetAccountPaging(bool isOpened,string order,int pageSize,int pageNo)
 		{
-			DAL.Account a = new DAL.Account();
-			return a.GetPaging(isOpened,order,pageSize,pageNo);
+			DAL.Account dal = new DAL.Account();
+			return dal.GetPaging(isOpened,order,pageSize,pageNo);
 		}
 		public static DataPaging GetAccountPaging(bool isOpened,string keyword,string order,int pageSize,int pageNo)
 		{
-			DAL.Account a = new DAL.Account();
-			return a.GetPaging(isOpened,keyword,order,pageSize,pageNo);
+			DAL.Account dal = new DAL.Account();
+			return dal.GetPaging(isOpened,keyword,order,pageSize,pageNo);
 		}
 		/// <summary>
 		/// Filters by the given account ids; an empty or null array is passed on as is.
 		/// </summary>
 		public static DataPaging GetAccountPaging(int[] ids,string order,int pageSize,int pageNo)
 		{
-			DAL.Account a = new DAL.Account();
-			return a.GetPaging(ids,order,pageSize,pageNo);
+			DAL.Account dal = new DAL.Account();
+			return dal.GetPaging(ids,order,pageSize,pageNo);
 		}
 		public static DataPaging GetAccountPaging(int[] ids,string keyword,string order,int pageSize,int pageNo)
 		{
-			DAL.Account a = new DAL.Account();
-			return a.GetPaging(ids,keyword,order,pageSize,pageNo);
+			DAL.Account dal = new DAL.Account();
+			return dal.GetPaging(ids,keyword,order,pageSize,pageNo);
 		}
 		public static DataPaging GetAccountPaging(int[] ids,bool isOpened,string order,int pageSize,int pageNo)
 		{
-			DAL.Account a = new DAL.Account();
-			return a.GetPaging(ids,isOpened,order,pageSize,pageNo);
+			DAL.Account dal = new DAL.Account();
+			return dal.GetPaging(ids,isOpened,order,pageSize,pageNo);
 		}
 		public static DataPaging GetAccountPaging(int[] ids,bool isOpened,string keyword,string order,int pageSize,int pageNo)
 		{
-			DAL.Account a = new DAL.Account();
-			return a.GetPaging(ids,isOpened,keyword,order,pageSize,pageNo);
+			DAL.Account dal = new DAL.Account();
+			return dal.GetPaging(ids,isOpened,keyword,order,pageSize,pageNo);
 		}
 
 		#endregion 账户相关
