@@ -690,9 +690,9 @@ namespace LordaTor.UserServer.Web.admin
             }
             if (!String.IsNullOrEmpty(_selectPaging1Order))
             {
-                string[] tmpSplit = _selectPaging1Order.Split(new char[] { ',' })[0].Split(new char[] { ' ' });
-                _selectPaging1OrderColumnName = tmpSplit[0].ToLower();
-                _selectPaging1OrderIsAsc = tmpSplit.Length == 1 || tmpSplit[1] == "asc";
+                string[] order = _selectPaging1Order.Split(new char[] { ',' })[0].Split(new char[] { ' ' });
+                _selectPaging1OrderColumnName = order[0].ToLower();
+                _selectPaging1OrderIsAsc = order.Length == 1 || order[1] == "asc";
             }
             _selectPaging1Order = Data.SqlString.FormatOrder(connectionhailiuserserver.Type, _selectPaging1Order);
             bool selectPaging1Distinct = false;
@@ -706,11 +706,11 @@ namespace LordaTor.UserServer.Web.admin
             int selectPaging1CountValue = connectionhailiuserserver.SelectInt(selectPaging1CountSql);
             if (selectPaging1PageNo < 0)
             {
-                int pc = selectPaging1CountValue / selectPaging1PageSize;
-                if (selectPaging1CountValue % selectPaging1PageSize > 0) { pc++; }
-                if (pc > 1)
+                int pageCount = selectPaging1CountValue / selectPaging1PageSize;
+                if (selectPaging1CountValue % selectPaging1PageSize > 0) { pageCount++; }
+                if (pageCount > 1)
                 {
-                    selectPaging1PageNo = Random.Next(1, pc + 1);
+                    selectPaging1PageNo = Random.Next(1, pageCount + 1);
                 }
                 else
                 {

@@ -578,9 +578,9 @@ namespace LordaTor.UserServer.Web.admin
             }
             if (!string.IsNullOrEmpty(_selectPaging1Order))
             {
-                string[] arry1 = _selectPaging1Order.Split(new char[] { ',' }, StringSplitOptions.None)[0].Split(new char[] { ' ' }, StringSplitOptions.None);
-                _selectPaging1OrderColumnName = arry1[0].ToLower();
-                _selectPaging1OrderIsAsc = arry1.Length == 1 || arry1[1] == "asc";
+                string[] order = _selectPaging1Order.Split(new char[] { ',' }, StringSplitOptions.None)[0].Split(new char[] { ' ' }, StringSplitOptions.None);
+                _selectPaging1OrderColumnName = order[0].ToLower();
+                _selectPaging1OrderIsAsc = order.Length == 1 || order[1] == "asc";
             }
             _selectPaging1Order = SqlString.FormatOrder(conn.Type, _selectPaging1Order);
             //Else
@@ -595,14 +595,14 @@ namespace LordaTor.UserServer.Web.admin
             int rowsCount = conn.SelectInt(sqlSelectRowsCount);
             if (pageNo < 0)
             {
-                int pageCountTemp = rowsCount / pageSize;
+                int pageCount = rowsCount / pageSize;
                 if (rowsCount % pageSize > 0)
                 {
-                    pageCountTemp++;
+                    pageCount++;
                 }
-                if (pageCountTemp > 1)
+                if (pageCount > 1)
                 {
-                    pageNo = Random.Next(1, pageCountTemp + 1);
+                    pageNo = Random.Next(1, pageCount + 1);
                 }
                 else
                 {
