@@ -88,19 +88,19 @@ namespace LordaTor.EQMLCompiler
      {
       column = owner.GetColumn(input, connectionName, tableName, fieldName.Substring(fieldName.LastIndexOf("(")+1).Replace(")","") );
       DBUtility.ColumnType type = column.Type;
-      if( type == DBUtility.ColumnType.Bool) 
+      if( type == DBUtility.ColumnType.CBool) 
       {
        conditionStr =BuildBoolCondition(owner, fieldName, condition , parent.Parent,out isLeftOver);
       }
-      else if( type == DBUtility.ColumnType.DateTime) 
+      else if( type == DBUtility.ColumnType.CDateTime) 
       {
        conditionStr =BuildDateTimeCondition(owner, fieldName, condition , parent.Parent,out isLeftOver);
       }
-      else if( type == DBUtility.ColumnType.Int) 
+      else if( type == DBUtility.ColumnType.CInt) 
       {
        conditionStr =BuildIntCondition(owner, fieldName, condition , parent.Parent,out isLeftOver);
       }
-      else if( type == DBUtility.ColumnType.Double) 
+      else if( type == DBUtility.ColumnType.CDouble) 
       {
        conditionStr =BuildDoubleCondition(owner, fieldName, condition , parent.Parent,out isLeftOver);
       }
@@ -114,19 +114,19 @@ namespace LordaTor.EQMLCompiler
      {
       column = owner.GetColumn(input, connectionName, tableName, fieldName.Substring(fieldName.LastIndexOf("(")+1).Replace(")","") );
       DBUtility.ColumnType type = column.Type;
-      if( type == DBUtility.ColumnType.Bool) 
+      if( type == DBUtility.ColumnType.CBool) 
       {
        conditionStr =BuildIntCondition(owner, fieldName, condition , parent.Parent,out isLeftOver);
       }
-      else if( type == DBUtility.ColumnType.DateTime) 
+      else if( type == DBUtility.ColumnType.CDateTime) 
       {
        conditionStr =BuildDoubleCondition(owner, fieldName, condition , parent.Parent,out isLeftOver);
       }
-      else if( type == DBUtility.ColumnType.Int) 
+      else if( type == DBUtility.ColumnType.CInt) 
       {
        conditionStr =BuildDoubleCondition(owner, fieldName, condition , parent.Parent,out isLeftOver);
       }
-      else if( type == DBUtility.ColumnType.Double) 
+      else if( type == DBUtility.ColumnType.CDouble) 
       {
        conditionStr =BuildDoubleCondition(owner, fieldName, condition , parent.Parent,out isLeftOver);
       }
@@ -140,19 +140,19 @@ namespace LordaTor.EQMLCompiler
      {
       column = owner.GetColumn(input, connectionName, tableName, fieldName.Substring(fieldName.LastIndexOf("(")+1).Replace(")","") );
       DBUtility.ColumnType type = column.Type;
-      if( type == DBUtility.ColumnType.Bool) 
+      if( type == DBUtility.ColumnType.CBool) 
       {
        conditionStr =BuildIntCondition(owner, fieldName, condition , parent.Parent,out isLeftOver);
       }
-      else if( type == DBUtility.ColumnType.DateTime) 
+      else if( type == DBUtility.ColumnType.CDateTime) 
       {
        conditionStr =BuildDoubleCondition(owner, fieldName, condition , parent.Parent,out isLeftOver);
       }
-      else if( type == DBUtility.ColumnType.Int) 
+      else if( type == DBUtility.ColumnType.CInt) 
       {
        conditionStr =BuildIntCondition(owner, fieldName, condition , parent.Parent,out isLeftOver);
       }
-      else if( type == DBUtility.ColumnType.Double) 
+      else if( type == DBUtility.ColumnType.CDouble) 
       {
        conditionStr =BuildDoubleCondition(owner, fieldName, condition , parent.Parent,out isLeftOver);
       }
@@ -166,19 +166,19 @@ namespace LordaTor.EQMLCompiler
      {
       column = owner.GetColumn(input, connectionName, tableName, fieldName.Substring(fieldName.LastIndexOf("(")+1).Replace(")","") );
       DBUtility.ColumnType type = column.Type;
-      if( type == DBUtility.ColumnType.Bool) 
+      if( type == DBUtility.ColumnType.CBool) 
       {
        conditionStr =BuildIntCondition(owner, fieldName, condition , parent.Parent,out isLeftOver);
       }
-      else if( type == DBUtility.ColumnType.DateTime) 
+      else if( type == DBUtility.ColumnType.CDateTime) 
       {
        conditionStr =BuildIntCondition(owner, fieldName, condition , parent.Parent,out isLeftOver);
       }
-      else if( type == DBUtility.ColumnType.Int) 
+      else if( type == DBUtility.ColumnType.CInt) 
       {
        conditionStr =BuildIntCondition(owner, fieldName, condition , parent.Parent,out isLeftOver);
       }
-      else if( type == DBUtility.ColumnType.Double) 
+      else if( type == DBUtility.ColumnType.CDouble) 
       {
        conditionStr =BuildIntCondition(owner, fieldName, condition , parent.Parent,out isLeftOver);
       }
@@ -191,19 +191,19 @@ namespace LordaTor.EQMLCompiler
      {
       column = owner.GetColumn(input , connectionName, tableName, fieldName);
       DBUtility.ColumnType type = column.Type;
-      if( type == DBUtility.ColumnType.Bool) 
+      if( type == DBUtility.ColumnType.CBool) 
       {
        conditionStr =BuildBoolCondition(owner, fieldName, condition , parent.Parent,out isLeftOver);
       }
-      else if( type == DBUtility.ColumnType.DateTime) 
+      else if( type == DBUtility.ColumnType.CDateTime) 
       {
        conditionStr =BuildDateTimeCondition(owner, fieldName, condition , parent.Parent,out isLeftOver);
       }
-      else if( type == DBUtility.ColumnType.Int) 
+      else if( type == DBUtility.ColumnType.CInt) 
       {
        conditionStr =BuildIntCondition(owner, fieldName, condition , parent.Parent,out isLeftOver);
       }
-      else if( type == DBUtility.ColumnType.Double) 
+      else if( type == DBUtility.ColumnType.CDouble) 
       {
        conditionStr =BuildDoubleCondition(owner, fieldName, condition , parent.Parent,out isLeftOver);
       }

@@ -981,7 +981,7 @@ namespace LordaTor.EQMLCompiler
                         if (column != null)
                         {
                             ColumnType type = column.Type;
-                            if (type == ColumnType.Int || type == ColumnType.Double || type == ColumnType.DateTime)
+                            if (type == ColumnType.CInt || type == ColumnType.CDouble || type == ColumnType.CDateTime)
                             {
                                 // The alias is read with IN.TagContent, but it is built below from
                                 // column.Name. Both must name the same column for the aliased
@@ -1019,7 +1019,7 @@ namespace LordaTor.EQMLCompiler
                                 if (column != null)
                                 {
                                     ColumnType type = column.Type;
-                                    if (type == ColumnType.Int || type == ColumnType.Double || type == ColumnType.DateTime)
+                                    if (type == ColumnType.CInt || type == ColumnType.CDouble || type == ColumnType.CDateTime)
                                     {
                                         // The aggregate is read from the row at the rows element's
                                         // cursor, under the same alias that is added to the
@@ -1047,7 +1047,7 @@ namespace LordaTor.EQMLCompiler
                                 if (column != null)
                                 {
                                     ColumnType type = column.Type;
-                                    if (type == ColumnType.Int || type == ColumnType.Double || type == ColumnType.DateTime)
+                                    if (type == ColumnType.CInt || type == ColumnType.CDouble || type == ColumnType.CDateTime)
                                     {
                                         // The paging form reads the alias from the current page's
                                         // table.
@@ -1109,7 +1109,7 @@ namespace LordaTor.EQMLCompiler
                         if (column != null)
                         {
                             ColumnType type = column.Type;
-                            if (type == ColumnType.Int || type == ColumnType.Double || type == ColumnType.DateTime)
+                            if (type == ColumnType.CInt || type == ColumnType.CDouble || type == ColumnType.CDateTime)
                             {
                                 // This reads the avg____ alias that the next statement adds to the
                                 // query.
@@ -1143,7 +1143,7 @@ namespace LordaTor.EQMLCompiler
                                 if (column != null)
                                 {
                                     ColumnType type = column.Type;
-                                    if (type == ColumnType.Int || type == ColumnType.Double || type == ColumnType.DateTime)
+                                    if (type == ColumnType.CInt || type == ColumnType.CDouble || type == ColumnType.CDateTime)
                                     {
                                         OUT.Replacement = "this._" + par.ID + ".Rows[" + rowIndex + "][\"avg____" + IN.TagContent + "\"].ToString()";
 
@@ -1168,7 +1168,7 @@ namespace LordaTor.EQMLCompiler
                                 if (column != null)
                                 {
                                     ColumnType type = column.Type;
-                                    if (type == ColumnType.Int || type == ColumnType.Double || type == ColumnType.DateTime)
+                                    if (type == ColumnType.CInt || type == ColumnType.CDouble || type == ColumnType.CDateTime)
                                     {
                                         OUT.Replacement = "this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"avg____" + IN.TagContent + "\"].ToString()";
 
@@ -1227,7 +1227,7 @@ namespace LordaTor.EQMLCompiler
                         if (column != null)
                         {
                             ColumnType type = column.Type;
-                            if (type == ColumnType.Int || type == ColumnType.Double || type == ColumnType.DateTime)
+                            if (type == ColumnType.CInt || type == ColumnType.CDouble || type == ColumnType.CDateTime)
                             {
                                 OUT.Replacement = "this._" + parent.ID + "[\"min____" + IN.TagContent + "\"].ToString()";
 
@@ -1259,7 +1259,7 @@ namespace LordaTor.EQMLCompiler
                                 if (column != null)
                                 {
                                     ColumnType type = column.Type;
-                                    if (type == ColumnType.Int || type == ColumnType.Double || type == ColumnType.DateTime)
+                                    if (type == ColumnType.CInt || type == ColumnType.CDouble || type == ColumnType.CDateTime)
                                     {
                                         OUT.Replacement = "this._" + par.ID + ".Rows[" + rowIndex + "][\"min____" + IN.TagContent + "\"].ToString()";
 
@@ -1284,7 +1284,7 @@ namespace LordaTor.EQMLCompiler
                                 if (column != null)
                                 {
                                     ColumnType type = column.Type;
-                                    if (type == ColumnType.Int || type == ColumnType.Double || type == ColumnType.DateTime)
+                                    if (type == ColumnType.CInt || type == ColumnType.CDouble || type == ColumnType.CDateTime)
                                     {
                                         OUT.Replacement = "this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"min____" + IN.TagContent + "\"].ToString()";
 
@@ -1343,7 +1343,7 @@ namespace LordaTor.EQMLCompiler
                         if (column != null)
                         {
                             ColumnType type = column.Type;
-                            if (type == ColumnType.Int || type == ColumnType.Double || type == ColumnType.DateTime)
+                            if (type == ColumnType.CInt || type == ColumnType.CDouble || type == ColumnType.CDateTime)
                             {
                                 OUT.Replacement = "this._" + parent.ID + "[\"max____" + IN.TagContent + "\"].ToString()";
 
@@ -1375,7 +1375,7 @@ namespace LordaTor.EQMLCompiler
                                 if (column != null)
                                 {
                                     ColumnType type = column.Type;
-                                    if (type == ColumnType.Int || type == ColumnType.Double || type == ColumnType.DateTime)
+                                    if (type == ColumnType.CInt || type == ColumnType.CDouble || type == ColumnType.CDateTime)
                                     {
                                         OUT.Replacement = "this._" + par.ID + ".Rows[" + rowIndex + "][\"max____" + IN.TagContent + "\"].ToString()";
 
@@ -1400,7 +1400,7 @@ namespace LordaTor.EQMLCompiler
                                 if (column != null)
                                 {
                                     ColumnType type = column.Type;
-                                    if (type == ColumnType.Int || type == ColumnType.Double || type == ColumnType.DateTime)
+                                    if (type == ColumnType.CInt || type == ColumnType.CDouble || type == ColumnType.CDateTime)
                                     {
                                         OUT.Replacement = "this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"max____" + IN.TagContent + "\"].ToString()";
 
@@ -1719,25 +1719,25 @@ namespace LordaTor.EQMLCompiler
                         if (column != null)
                         {
                             ColumnType type = column.Type;
-                            if (type == ColumnType.String)
+                            if (type == ColumnType.CString)
                             {
                                 OUT.Replacement = "this._" + parent.ID + "[\"" + IN.TagContent + "\"].ToString()";
                             }
-                            else if (type == ColumnType.Int)
+                            else if (type == ColumnType.CInt)
                             {
                                 // Convert.ToInt32 on a DBNull cell throws InvalidCastException, so
                                 // a NULL in an Int column fails when the page runs.
                                 OUT.Replacement = "System.Convert.ToInt32(this._" + parent.ID + "[\"" + IN.TagContent + "\"])";
                             }
-                            else if (type == ColumnType.Double)
+                            else if (type == ColumnType.CDouble)
                             {
                                 OUT.Replacement = "System.Convert.ToDouble(this._" + parent.ID + "[\"" + IN.TagContent + "\"])";
                             }
-                            else if (type == ColumnType.DateTime)
+                            else if (type == ColumnType.CDateTime)
                             {
                                 OUT.Replacement = "LordaTor.Convert.ToDateTime(this._" + parent.ID + "[\"" + IN.TagContent + "\"])";
                             }
-                            else if (type == ColumnType.Bool)
+                            else if (type == ColumnType.CBool)
                             {
                                 OUT.Replacement = "LordaTor.Convert.ToBool(this._" + parent.ID + "[\"" + IN.TagContent + "\"])";
                             }
@@ -1775,23 +1775,23 @@ namespace LordaTor.EQMLCompiler
                                 if (column != null)
                                 {
                                     ColumnType type = column.Type;
-                                    if (type == ColumnType.String)
+                                    if (type == ColumnType.CString)
                                     {
                                         OUT.Replacement = "this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"].ToString()";
                                     }
-                                    else if (type == ColumnType.Int)
+                                    else if (type == ColumnType.CInt)
                                     {
                                         OUT.Replacement = "System.Convert.ToInt32(this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
-                                    else if (type == ColumnType.Double)
+                                    else if (type == ColumnType.CDouble)
                                     {
                                         OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
-                                    else if (type == ColumnType.DateTime)
+                                    else if (type == ColumnType.CDateTime)
                                     {
                                         OUT.Replacement = "LordaTor.Convert.ToDateTime(this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
-                                    else if (type == ColumnType.Bool)
+                                    else if (type == ColumnType.CBool)
                                     {
                                         OUT.Replacement = "LordaTor.Convert.ToBool(this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
@@ -1820,23 +1820,23 @@ namespace LordaTor.EQMLCompiler
                                 if (column != null)
                                 {
                                     ColumnType type = column.Type;
-                                    if (type == ColumnType.String)
+                                    if (type == ColumnType.CString)
                                     {
                                         OUT.Replacement = "this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"].ToString()";
                                     }
-                                    else if (type == ColumnType.Int)
+                                    else if (type == ColumnType.CInt)
                                     {
                                         OUT.Replacement = "System.Convert.ToInt32(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
-                                    else if (type == ColumnType.Double)
+                                    else if (type == ColumnType.CDouble)
                                     {
                                         OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
-                                    else if (type == ColumnType.DateTime)
+                                    else if (type == ColumnType.CDateTime)
                                     {
                                         OUT.Replacement = "LordaTor.Convert.ToDateTime(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
-                                    else if (type == ColumnType.Bool)
+                                    else if (type == ColumnType.CBool)
                                     {
                                         OUT.Replacement = "LordaTor.Convert.ToBool(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
@@ -2026,11 +2026,11 @@ namespace LordaTor.EQMLCompiler
                         if (column != null)
                         {
                             ColumnType type = column.Type;
-                            if (type == ColumnType.Int)
+                            if (type == ColumnType.CInt)
                             {
                                 OUT.Replacement = "System.Convert.ToInt32(this._" + parent.ID + "[\"" + IN.TagContent + "\"])";
                             }
-                            else if (type == ColumnType.Double)
+                            else if (type == ColumnType.CDouble)
                             {
                                 // Convert.ToInt32 on a double rounds to the nearest integer, with
                                 // halves going to the even number. Example: 2.5 gives 2, 3.5 gives
@@ -2072,11 +2072,11 @@ namespace LordaTor.EQMLCompiler
                                 if (column != null)
                                 {
                                     ColumnType type = column.Type;
-                                    if (type == ColumnType.Int)
+                                    if (type == ColumnType.CInt)
                                     {
                                         OUT.Replacement = "System.Convert.ToInt32(this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
-                                    else if (type == ColumnType.Double)
+                                    else if (type == ColumnType.CDouble)
                                     {
                                         OUT.Replacement = "System.Convert.ToInt32(this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
@@ -2105,11 +2105,11 @@ namespace LordaTor.EQMLCompiler
                                 if (column != null)
                                 {
                                     ColumnType type = column.Type;
-                                    if (type == ColumnType.Int)
+                                    if (type == ColumnType.CInt)
                                     {
                                         OUT.Replacement = "System.Convert.ToInt32(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
-                                    else if (type == ColumnType.Double)
+                                    else if (type == ColumnType.CDouble)
                                     {
                                         OUT.Replacement = "System.Convert.ToInt32(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
@@ -2248,11 +2248,11 @@ namespace LordaTor.EQMLCompiler
                         if (column != null)
                         {
                             ColumnType type = column.Type;
-                            if (type == ColumnType.Int)
+                            if (type == ColumnType.CInt)
                             {
                                 OUT.Replacement = "System.Convert.ToDouble(this._" + parent.ID + "[\"" + IN.TagContent + "\"])";
                             }
-                            else if (type == ColumnType.Double)
+                            else if (type == ColumnType.CDouble)
                             {
                                 OUT.Replacement = "System.Convert.ToDouble(this._" + parent.ID + "[\"" + IN.TagContent + "\"])";
                             }
@@ -2291,11 +2291,11 @@ namespace LordaTor.EQMLCompiler
                                 if (column != null)
                                 {
                                     ColumnType type = column.Type;
-                                    if (type == ColumnType.Int)
+                                    if (type == ColumnType.CInt)
                                     {
                                         OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
-                                    else if (type == ColumnType.Double)
+                                    else if (type == ColumnType.CDouble)
                                     {
                                         OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
@@ -2324,11 +2324,11 @@ namespace LordaTor.EQMLCompiler
                                 if (column != null)
                                 {
                                     ColumnType type = column.Type;
-                                    if (type == ColumnType.Int)
+                                    if (type == ColumnType.CInt)
                                     {
                                         OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
-                                    else if (type == ColumnType.Double)
+                                    else if (type == ColumnType.CDouble)
                                     {
                                         OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
@@ -2441,7 +2441,7 @@ namespace LordaTor.EQMLCompiler
                         if (column != null)
                         {
                             ColumnType type = column.Type;
-                            if (type == ColumnType.Int || type == ColumnType.Double || type == ColumnType.DateTime)
+                            if (type == ColumnType.CInt || type == ColumnType.CDouble || type == ColumnType.CDateTime)
                             {
                                 // This is a numeric conversion of the aliased cell.
                                 OUT.Replacement = "System.Convert.ToDouble(this._" + parent.ID + "[\"sum____" + IN.TagContent + "\"])";
@@ -2474,7 +2474,7 @@ namespace LordaTor.EQMLCompiler
                                 if (column != null)
                                 {
                                     ColumnType type = column.Type;
-                                    if (type == ColumnType.Int || type == ColumnType.Double || type == ColumnType.DateTime)
+                                    if (type == ColumnType.CInt || type == ColumnType.CDouble || type == ColumnType.CDateTime)
                                     {
                                         OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Rows[" + rowIndex + "][\"sum____" + IN.TagContent + "\"])";
 
@@ -2499,7 +2499,7 @@ namespace LordaTor.EQMLCompiler
                                 if (column != null)
                                 {
                                     ColumnType type = column.Type;
-                                    if (type == ColumnType.Int || type == ColumnType.Double || type == ColumnType.DateTime)
+                                    if (type == ColumnType.CInt || type == ColumnType.CDouble || type == ColumnType.CDateTime)
                                     {
                                         OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"sum____" + IN.TagContent + "\"])";
 
@@ -2558,7 +2558,7 @@ namespace LordaTor.EQMLCompiler
                         if (column != null)
                         {
                             ColumnType type = column.Type;
-                            if (type == ColumnType.Int || type == ColumnType.Double || type == ColumnType.DateTime)
+                            if (type == ColumnType.CInt || type == ColumnType.CDouble || type == ColumnType.CDateTime)
                             {
                                 OUT.Replacement = "System.Convert.ToDouble(this._" + parent.ID + "[\"avg____" + IN.TagContent + "\"])";
 
@@ -2590,7 +2590,7 @@ namespace LordaTor.EQMLCompiler
                                 if (column != null)
                                 {
                                     ColumnType type = column.Type;
-                                    if (type == ColumnType.Int || type == ColumnType.Double || type == ColumnType.DateTime)
+                                    if (type == ColumnType.CInt || type == ColumnType.CDouble || type == ColumnType.CDateTime)
                                     {
                                         OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Rows[" + rowIndex + "][\"avg____" + IN.TagContent + "\"])";
 
@@ -2615,7 +2615,7 @@ namespace LordaTor.EQMLCompiler
                                 if (column != null)
                                 {
                                     ColumnType type = column.Type;
-                                    if (type == ColumnType.Int || type == ColumnType.Double || type == ColumnType.DateTime)
+                                    if (type == ColumnType.CInt || type == ColumnType.CDouble || type == ColumnType.CDateTime)
                                     {
                                         OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"avg____" + IN.TagContent + "\"])";
 
@@ -2675,7 +2675,7 @@ namespace LordaTor.EQMLCompiler
                         if (column != null)
                         {
                             ColumnType type = column.Type;
-                            if (type == ColumnType.Int)
+                            if (type == ColumnType.CInt)
                             {
                                 // The alias is min____ plus column.Name, read here with
                                 // IN.TagContent. Convert.ToInt32 throws on the DBNull that a
@@ -2688,7 +2688,7 @@ namespace LordaTor.EQMLCompiler
                                 OUT.StopProcessing = true;
                                 return;
                             }
-                            else if (type == ColumnType.Double)
+                            else if (type == ColumnType.CDouble)
                             {
                                 OUT.Replacement = "System.Convert.ToDouble(this._" + parent.ID + "[\"min____" + IN.TagContent + "\"])";
 
@@ -2698,7 +2698,7 @@ namespace LordaTor.EQMLCompiler
                                 OUT.StopProcessing = true;
                                 return;
                             }
-                            else if (type == ColumnType.DateTime)
+                            else if (type == ColumnType.CDateTime)
                             {
                                 OUT.Replacement = "LordaTor.Convert.ToDateTime(this._" + parent.ID + "[\"min____" + IN.TagContent + "\"])";
 
@@ -2730,7 +2730,7 @@ namespace LordaTor.EQMLCompiler
                                 if (column != null)
                                 {
                                     ColumnType type = column.Type;
-                                    if (type == ColumnType.Int)
+                                    if (type == ColumnType.CInt)
                                     {
                                         OUT.Replacement = "System.Convert.ToInt32(this._" + par.ID + ".Rows[" + rowIndex + "][\"min____" + IN.TagContent + "\"])";
 
@@ -2740,7 +2740,7 @@ namespace LordaTor.EQMLCompiler
                                         OUT.StopProcessing = true;
                                         return;
                                     }
-                                    else if (type == ColumnType.Double)
+                                    else if (type == ColumnType.CDouble)
                                     {
                                         OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Rows[" + rowIndex + "][\"min____" + IN.TagContent + "\"])";
 
@@ -2750,7 +2750,7 @@ namespace LordaTor.EQMLCompiler
                                         OUT.StopProcessing = true;
                                         return;
                                     }
-                                    else if (type == ColumnType.DateTime)
+                                    else if (type == ColumnType.CDateTime)
                                     {
                                         OUT.Replacement = "LordaTor.Convert.ToDateTime(this._" + par.ID + ".Rows[" + rowIndex + "][\"min____" + IN.TagContent + "\"])";
 
@@ -2775,7 +2775,7 @@ namespace LordaTor.EQMLCompiler
                                 if (column != null)
                                 {
                                     ColumnType type = column.Type;
-                                    if (type == ColumnType.Int)
+                                    if (type == ColumnType.CInt)
                                     {
                                         OUT.Replacement = "System.Convert.ToInt32(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"min____" + IN.TagContent + "\"])";
 
@@ -2785,7 +2785,7 @@ namespace LordaTor.EQMLCompiler
                                         OUT.StopProcessing = true;
                                         return;
                                     }
-                                    else if (type == ColumnType.Double)
+                                    else if (type == ColumnType.CDouble)
                                     {
                                         OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"min____" + IN.TagContent + "\"])";
 
@@ -2795,7 +2795,7 @@ namespace LordaTor.EQMLCompiler
                                         OUT.StopProcessing = true;
                                         return;
                                     }
-                                    else if (type == ColumnType.DateTime)
+                                    else if (type == ColumnType.CDateTime)
                                     {
                                         OUT.Replacement = "LordaTor.Convert.ToDateTime(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"min____" + IN.TagContent + "\"])";
 
@@ -2854,7 +2854,7 @@ namespace LordaTor.EQMLCompiler
                         if (column != null)
                         {
                             ColumnType type = column.Type;
-                            if (type == ColumnType.Int)
+                            if (type == ColumnType.CInt)
                             {
                                 OUT.Replacement = "System.Convert.ToInt32(this._" + parent.ID + "[\"max____" + IN.TagContent + "\"])";
 
@@ -2864,7 +2864,7 @@ namespace LordaTor.EQMLCompiler
                                 OUT.StopProcessing = true;
                                 return;
                             }
-                            else if (type == ColumnType.Double)
+                            else if (type == ColumnType.CDouble)
                             {
                                 OUT.Replacement = "System.Convert.ToDouble(this._" + parent.ID + "[\"max____" + IN.TagContent + "\"])";
 
@@ -2874,7 +2874,7 @@ namespace LordaTor.EQMLCompiler
                                 OUT.StopProcessing = true;
                                 return;
                             }
-                            else if (type == ColumnType.DateTime)
+                            else if (type == ColumnType.CDateTime)
                             {
                                 OUT.Replacement = "LordaTor.Convert.ToDateTime(this._" + parent.ID + "[\"max____" + IN.TagContent + "\"])";
 
@@ -2906,7 +2906,7 @@ namespace LordaTor.EQMLCompiler
                                 if (column != null)
                                 {
                                     ColumnType type = column.Type;
-                                    if (type == ColumnType.Int)
+                                    if (type == ColumnType.CInt)
                                     {
                                         OUT.Replacement = "System.Convert.ToInt32(this._" + par.ID + ".Rows[" + rowIndex + "][\"max____" + IN.TagContent + "\"])";
 
@@ -2916,7 +2916,7 @@ namespace LordaTor.EQMLCompiler
                                         OUT.StopProcessing = true;
                                         return;
                                     }
-                                    else if (type == ColumnType.Double)
+                                    else if (type == ColumnType.CDouble)
                                     {
                                         OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Rows[" + rowIndex + "][\"max____" + IN.TagContent + "\"])";
 
@@ -2926,7 +2926,7 @@ namespace LordaTor.EQMLCompiler
                                         OUT.StopProcessing = true;
                                         return;
                                     }
-                                    else if (type == ColumnType.DateTime)
+                                    else if (type == ColumnType.CDateTime)
                                     {
                                         OUT.Replacement = "LordaTor.Convert.ToDateTime(this._" + par.ID + ".Rows[" + rowIndex + "][\"max____" + IN.TagContent + "\"])";
 
@@ -2951,7 +2951,7 @@ namespace LordaTor.EQMLCompiler
                                 if (column != null)
                                 {
                                     ColumnType type = column.Type;
-                                    if (type == ColumnType.Int)
+                                    if (type == ColumnType.CInt)
                                     {
                                         OUT.Replacement = "System.Convert.ToInt32(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"max____" + IN.TagContent + "\"])";
 
@@ -2961,7 +2961,7 @@ namespace LordaTor.EQMLCompiler
                                         OUT.StopProcessing = true;
                                         return;
                                     }
-                                    else if (type == ColumnType.Double)
+                                    else if (type == ColumnType.CDouble)
                                     {
                                         OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"max____" + IN.TagContent + "\"])";
 
@@ -2971,7 +2971,7 @@ namespace LordaTor.EQMLCompiler
                                         OUT.StopProcessing = true;
                                         return;
                                     }
-                                    else if (type == ColumnType.DateTime)
+                                    else if (type == ColumnType.CDateTime)
                                     {
                                         OUT.Replacement = "LordaTor.Convert.ToDateTime(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"max____" + IN.TagContent + "\"])";
 
@@ -3203,23 +3203,23 @@ namespace LordaTor.EQMLCompiler
                         if (column != null)
                         {
                             ColumnType type = column.Type;
-                            if (type == ColumnType.String)
+                            if (type == ColumnType.CString)
                             {
                                 OUT.Replacement = "this._" + parent.ID + "[\"" + IN.TagContent + "\"].ToString()";
                             }
-                            else if (type == ColumnType.Int)
+                            else if (type == ColumnType.CInt)
                             {
                                 OUT.Replacement = "System.Convert.ToInt32(this._" + parent.ID + "[\"" + IN.TagContent + "\"])";
                             }
-                            else if (type == ColumnType.Double)
+                            else if (type == ColumnType.CDouble)
                             {
                                 OUT.Replacement = "System.Convert.ToDouble(this._" + parent.ID + "[\"" + IN.TagContent + "\"])";
                             }
-                            else if (type == ColumnType.DateTime)
+                            else if (type == ColumnType.CDateTime)
                             {
                                 OUT.Replacement = "LordaTor.Convert.ToDateTime(this._" + parent.ID + "[\"" + IN.TagContent + "\"])";
                             }
-                            else if (type == ColumnType.Bool)
+                            else if (type == ColumnType.CBool)
                             {
                                 OUT.Replacement = "LordaTor.Convert.ToBool(this._" + parent.ID + "[\"" + IN.TagContent + "\"])";
                             }
@@ -3255,23 +3255,23 @@ namespace LordaTor.EQMLCompiler
                                 if (column != null)
                                 {
                                     ColumnType type = column.Type;
-                                    if (type == ColumnType.String)
+                                    if (type == ColumnType.CString)
                                     {
                                         OUT.Replacement = "this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"].ToString()";
                                     }
-                                    else if (type == ColumnType.Int)
+                                    else if (type == ColumnType.CInt)
                                     {
                                         OUT.Replacement = "System.Convert.ToInt32(this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
-                                    else if (type == ColumnType.Double)
+                                    else if (type == ColumnType.CDouble)
                                     {
                                         OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
-                                    else if (type == ColumnType.DateTime)
+                                    else if (type == ColumnType.CDateTime)
                                     {
                                         OUT.Replacement = "LordaTor.Convert.ToDateTime(this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
-                                    else if (type == ColumnType.Bool)
+                                    else if (type == ColumnType.CBool)
                                     {
                                         OUT.Replacement = "LordaTor.Convert.ToBool(this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
@@ -3300,23 +3300,23 @@ namespace LordaTor.EQMLCompiler
                                 if (column != null)
                                 {
                                     ColumnType type = column.Type;
-                                    if (type == ColumnType.String)
+                                    if (type == ColumnType.CString)
                                     {
                                         OUT.Replacement = "this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"].ToString()";
                                     }
-                                    else if (type == ColumnType.Int)
+                                    else if (type == ColumnType.CInt)
                                     {
                                         OUT.Replacement = "System.Convert.ToInt32(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
-                                    else if (type == ColumnType.Double)
+                                    else if (type == ColumnType.CDouble)
                                     {
                                         OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
-                                    else if (type == ColumnType.DateTime)
+                                    else if (type == ColumnType.CDateTime)
                                     {
                                         OUT.Replacement = "LordaTor.Convert.ToDateTime(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
-                                    else if (type == ColumnType.Bool)
+                                    else if (type == ColumnType.CBool)
                                     {
                                         OUT.Replacement = "LordaTor.Convert.ToBool(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
@@ -3701,23 +3701,23 @@ namespace LordaTor.EQMLCompiler
                         if (column != null)
                         {
                             ColumnType type = column.Type;
-                            if (type == ColumnType.String)
+                            if (type == ColumnType.CString)
                             {
                                 OUT.Replacement = "this._" + parent.ID + "[\"" + IN.TagContent + "\"].ToString()";
                             }
-                            else if (type == ColumnType.Int)
+                            else if (type == ColumnType.CInt)
                             {
                                 OUT.Replacement = "System.Convert.ToInt32(this._" + parent.ID + "[\"" + IN.TagContent + "\"])";
                             }
-                            else if (type == ColumnType.Double)
+                            else if (type == ColumnType.CDouble)
                             {
                                 OUT.Replacement = "System.Convert.ToDouble(this._" + parent.ID + "[\"" + IN.TagContent + "\"])";
                             }
-                            else if (type == ColumnType.DateTime)
+                            else if (type == ColumnType.CDateTime)
                             {
                                 OUT.Replacement = "LordaTor.Convert.ToDateTime(this._" + parent.ID + "[\"" + IN.TagContent + "\"])";
                             }
-                            else if (type == ColumnType.Bool)
+                            else if (type == ColumnType.CBool)
                             {
                                 OUT.Replacement = "LordaTor.Convert.ToBool(this._" + parent.ID + "[\"" + IN.TagContent + "\"])";
                             }
@@ -3753,23 +3753,23 @@ namespace LordaTor.EQMLCompiler
                                 if (column != null)
                                 {
                                     ColumnType type = column.Type;
-                                    if (type == ColumnType.String)
+                                    if (type == ColumnType.CString)
                                     {
                                         OUT.Replacement = "this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"].ToString()";
                                     }
-                                    else if (type == ColumnType.Int)
+                                    else if (type == ColumnType.CInt)
                                     {
                                         OUT.Replacement = "System.Convert.ToInt32(this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
-                                    else if (type == ColumnType.Double)
+                                    else if (type == ColumnType.CDouble)
                                     {
                                         OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
-                                    else if (type == ColumnType.DateTime)
+                                    else if (type == ColumnType.CDateTime)
                                     {
                                         OUT.Replacement = "LordaTor.Convert.ToDateTime(this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
-                                    else if (type == ColumnType.Bool)
+                                    else if (type == ColumnType.CBool)
                                     {
                                         OUT.Replacement = "LordaTor.Convert.ToBool(this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
@@ -3798,23 +3798,23 @@ namespace LordaTor.EQMLCompiler
                                 if (column != null)
                                 {
                                     ColumnType type = column.Type;
-                                    if (type == ColumnType.String)
+                                    if (type == ColumnType.CString)
                                     {
                                         OUT.Replacement = "this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"].ToString()";
                                     }
-                                    else if (type == ColumnType.Int)
+                                    else if (type == ColumnType.CInt)
                                     {
                                         OUT.Replacement = "System.Convert.ToInt32(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
-                                    else if (type == ColumnType.Double)
+                                    else if (type == ColumnType.CDouble)
                                     {
                                         OUT.Replacement = "System.Convert.ToDouble(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
-                                    else if (type == ColumnType.DateTime)
+                                    else if (type == ColumnType.CDateTime)
                                     {
                                         OUT.Replacement = "LordaTor.Convert.ToDateTime(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
-                                    else if (type == ColumnType.Bool)
+                                    else if (type == ColumnType.CBool)
                                     {
                                         OUT.Replacement = "LordaTor.Convert.ToBool(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
                                     }
