@@ -975,7 +975,7 @@ namespace LordaTor.TieBa.DAL
                 {
                     if (paging.PageCount > 1)
                     {
-                        pageNo = LordaTor.WebUtility.Random.Next(1, paging.PageCount + 1);
+                        pageNo = LordaTor.Random.Next(1, paging.PageCount + 1);
                     }
                     else
                     {
@@ -1050,7 +1050,7 @@ namespace LordaTor.TieBa.DAL
                 {
                     if (paging.PageCount > 1)
                     {
-                        pageNo = LordaTor.WebUtility.Random.Next(1, paging.PageCount + 1);
+                        pageNo = LordaTor.Random.Next(1, paging.PageCount + 1);
                     }
                     else
                     {
