@@ -247,16 +247,16 @@ result.Append(@"
 
         private bool BeginSelectRow1()
         {
-            Connection con1 = _connectionhailiadvertisementserver;
+            Connection connection = _connectionhailiadvertisementserver;
             string table = "Advertisement";
             string columns = "title,imageurl,mediaurl,mediawidth,mediaheight,content";
             // QueryStringid must be set before either Generate method runs. It is parsed as an
             // int, so a null, empty or non-numeric value throws here before any query is sent.
-            string where = "ID=" + FieldValue.Int(con1.Type, int.Parse(this.QueryStringid));
-            string having = "";
-            string orderBy = "ID";
-            string cmdText = SqlString.SelectRow(con1.Type, table, columns, where, having, orderBy);
-            this._selectRow1 = con1.SelectRow(cmdText);
+            string where = "ID=" + FieldValue.Int(connection.Type, int.Parse(this.QueryStringid));
+            string order = "";
+            string keyColumnName = "ID";
+            string cmdText = SqlString.SelectRow(connection.Type, table, columns, where, order, keyColumnName);
+            this._selectRow1 = connection.SelectRow(cmdText);
             // This returns false when SelectRow finds no advertisement with this id.
             return (this._selectRow1 != null);
         }
