@@ -934,7 +934,7 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
 			_selectPaging1Order = "ID asc";
 			if (QueryStringorder != null)
 			{
-				_selectPaging1Order = QueryStringorder.ToString() ;
+				_selectPaging1Order = QueryStringorder ;
 				_selectPaging1Order = HttpUtility.UrlDecode(_selectPaging1Order);
 				if (!string.IsNullOrEmpty(_selectPaging1Order) && !IsOrderAllowed(_selectPaging1Order, columnNames))
 					_selectPaging1Order = "ID asc";
@@ -952,7 +952,7 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
 			int selectPaging1PageNo = 1;
 			if (QueryStringpageno != null)
 			{
-				selectPaging1PageNo = int.Parse(QueryStringpageno.ToString());
+				selectPaging1PageNo = int.Parse(QueryStringpageno);
 			}
 			string selectPaging1SQLCount = SqlString.SelectValue(db.Type, tableName, "count(ID)", where, "", "");
 			int selectPaging1RowCount = db.SelectInt(selectPaging1SQLCount);
@@ -1056,7 +1056,7 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
 					{
 						_choose1IsBreak = true;
 						_dateFormat1 = Convert.ToDateTime(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["CreateDate"]);
-						if (_dateFormat1 != ((DateTime)null))
+						if (_dateFormat1 != null)
 						{
 							result.Append(_dateFormat1.GetHour(2));
 							result.Append(@":");
@@ -1070,7 +1070,7 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
 					{
 						_choose1IsBreak = true;
 						_dateFormat2 = Convert.ToDateTime(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["CreateDate"]);
-						if (_dateFormat2 != ((DateTime)null))
+						if (_dateFormat2 != null)
 						{
 							result.Append(_dateFormat2.Value.Month.ToString());
 
@@ -1086,7 +1086,7 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
 					if (!_choose1IsBreak)
 					{
 						_dateFormat3 = Convert.ToDateTime(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["CreateDate"]);
-						if (_dateFormat3 != ((DateTime)null))
+						if (_dateFormat3 != null)
 						{
 							result.Append(_dateFormat3.Value.Year.ToString());
 
@@ -1221,7 +1221,7 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
 					{
 						_choose2IsBreak = true;
 						_dateFormat4 = Convert.ToDateTime(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["CreateDate"]);
-						if (_dateFormat4 != ((DateTime)null))
+						if (_dateFormat4 != null)
 						{
 							result.Append(_dateFormat4.GetHour(2));
 							result.Append(@":");
@@ -1235,7 +1235,7 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
 					{
 						_choose2IsBreak = true;
 						_dateFormat5 = Convert.ToDateTime(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["CreateDate"]);
-						if (_dateFormat5 != ((DateTime)null))
+						if (_dateFormat5 != null)
 						{
 							result.Append(_dateFormat5.Value.Month.ToString());
 
@@ -1251,7 +1251,7 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
 					if (!_choose2IsBreak)
 					{
 						_dateFormat6 = Convert.ToDateTime(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["CreateDate"]);
-						if (_dateFormat6 != ((DateTime)null))
+						if (_dateFormat6 != null)
 						{
 							result.Append(_dateFormat6.Value.Year.ToString());
 
