@@ -536,25 +536,25 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
 
 					try
 					{
-						string result1 = Http.Request(WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + newData, 10000, Encoding.UTF8);
-						if (result1 != string.Empty)
+						string reply = Http.Request(WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + newData, 10000, Encoding.UTF8);
+						if (reply != string.Empty)
 						{
-							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(result1.Split(',')[0]);
-							HttpContext.Current.Session["adminserveraccountname"] = result1.Substring(result1.IndexOf(',') + 1);
+							HttpContext.Current.Session["adminserveraccountid"] = int.Parse(reply.Split(',')[0]);
+							HttpContext.Current.Session["adminserveraccountname"] = reply.Substring(reply.IndexOf(',') + 1);
 						}
 						else
 						{
 							HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 
-							string[] Domains = HttpContext.Current.Request.Url.Host.Split(new char[] {'.'}, StringSplitOptions.RemoveEmptyEntries);
-							HttpCookie newcookie1 = new HttpCookie("adminserveraccount");
-							newcookie1.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && Domains.Length > 1 ?
-								"." + Domains[Domains.Length - 2] + "." + Domains[Domains.Length - 1] : 
+							string[] hostLabels = HttpContext.Current.Request.Url.Host.Split(new char[] {'.'}, StringSplitOptions.RemoveEmptyEntries);
+							HttpCookie cookie = new HttpCookie("adminserveraccount");
+							cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hostLabels.Length > 1 ?
+								"." + hostLabels[hostLabels.Length - 2] + "." + hostLabels[hostLabels.Length - 1] : 
 								"";
-							newcookie1.Path = "/";
-							newcookie1.Expires = System.DateTime.Now.AddDays(1);
-							newcookie1.HttpOnly = true;
-							HttpContext.Current.Response.Cookies.Add(newcookie1);
+							cookie.Path = "/";
+							cookie.Expires = System.DateTime.Now.AddDays(1);
+							cookie.HttpOnly = true;
+							HttpContext.Current.Response.Cookies.Add(cookie);
 
 							HttpContext.Current.Response.Redirect(WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?backurl=" + HttpUtility.UrlEncode(WebUtility.CurrentContext.GetApplicationString("advertisementserverurl") + "admin/" + _Url.TrimEnd(new char[]{'?'}).TrimEnd(new char[]{'&'})));
 						}
@@ -563,15 +563,15 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
                     {
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 
-						string[] Domains = HttpContext.Current.Request.Url.Host.Split(new char[] {'.'}, StringSplitOptions.RemoveEmptyEntries);
-						HttpCookie newcookie1 = new HttpCookie("adminserveraccount");
-						newcookie1.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && Domains.Length > 1 ?
-							"." + Domains[Domains.Length - 2] + "." + Domains[Domains.Length - 1] : 
+						string[] hostLabels = HttpContext.Current.Request.Url.Host.Split(new char[] {'.'}, StringSplitOptions.RemoveEmptyEntries);
+						HttpCookie cookie = new HttpCookie("adminserveraccount");
+						cookie.Domain = HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hostLabels.Length > 1 ?
+							"." + hostLabels[hostLabels.Length - 2] + "." + hostLabels[hostLabels.Length - 1] : 
 							"";
-						newcookie1.Path = "/";
-						newcookie1.Expires = System.DateTime.Now.AddDays(1);
-						newcookie1.HttpOnly = true;
-						HttpContext.Current.Response.Cookies.Add(newcookie1);
+						cookie.Path = "/";
+						cookie.Expires = System.DateTime.Now.AddDays(1);
+						cookie.HttpOnly = true;
+						HttpContext.Current.Response.Cookies.Add(cookie);
 
 						HttpContext.Current.Response.Redirect(WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?backurl=" + HttpUtility.UrlEncode(WebUtility.CurrentContext.GetApplicationString("advertisementserverurl") + "admin/" + _Url.TrimEnd(new char[]{'?'}).TrimEnd(new char[]{'&'})));
                     }
@@ -947,7 +947,7 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
 				_selectPaging1OrderIsAsc = _selectPaging1Orders.Length == 1 || _selectPaging1Orders[1] == "asc";
 			}
 			_selectPaging1Order = SqlString.FormatOrder(db.Type, _selectPaging1Order);
-			bool selectPaging1IsTotal = false;
+			bool selectPaging1Distinct = false;
 			int selectPaging1PageSize = 5;
 			int selectPaging1PageNo = 1;
 			if (QueryStringpageno != null)
@@ -968,7 +968,7 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
 			}
 			string selectPaging1AbsoluteIdentityColumnName = "ID";
 
-			string selectPaging1SQL = SqlString.SelectPaging(db.Type, tableName, columnNames, where, _selectPaging1Order, selectPaging1IsTotal, selectPaging1PageSize, selectPaging1PageNo, selectPaging1RowCount, selectPaging1AbsoluteIdentityColumnName);
+			string selectPaging1SQL = SqlString.SelectPaging(db.Type, tableName, columnNames, where, _selectPaging1Order, selectPaging1Distinct, selectPaging1PageSize, selectPaging1PageNo, selectPaging1RowCount, selectPaging1AbsoluteIdentityColumnName);
 
 			_selectPaging1 = db.SelectPaging(selectPaging1SQL, selectPaging1RowCount, selectPaging1PageNo, selectPaging1PageSize);
 			return _selectPaging1 != null;
