@@ -83,17 +83,17 @@ namespace LordaTor.AdvertisementServer.Web.admin
 				{
 					if (CurrentContext.GetApplication("adminserverurl") == null)
 					{
-						string url2 = doc.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
-						if (url2 == "")
-							url2 = url + "../";
-						else if (url2[0] == '/')
+						string serverUrl = doc.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
+						if (serverUrl == "")
+							serverUrl = url + "../";
+						else if (serverUrl[0] == '/')
 						{
 							string host = url.Substring(url.IndexOf("://") + 3);
-							url2 = url.Substring(0, url.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + url2;
+							serverUrl = url.Substring(0, url.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + serverUrl;
 						}
-						else if (url2.IndexOf("://") < 0)
-							url2 = url + "../" + url2;
-						HttpContext.Current.Application["adminserverurl"] = url2;
+						else if (serverUrl.IndexOf("://") < 0)
+							serverUrl = url + "../" + serverUrl;
+						HttpContext.Current.Application["adminserverurl"] = serverUrl;
 						HttpContext.Current.Application["adminserverkey"] = doc.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
 						HttpContext.Current.Application["adminservervector"] = doc.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
 					}
@@ -103,17 +103,17 @@ namespace LordaTor.AdvertisementServer.Web.admin
 				{
 					if (CurrentContext.GetApplication("userserverurl") == null)
 					{
-						string url2 = doc.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
-						if (url2 == "")
-							url2 = url + "../";
-						else if (url2[0] == '/')
+						string serverUrl = doc.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
+						if (serverUrl == "")
+							serverUrl = url + "../";
+						else if (serverUrl[0] == '/')
 						{
 							string host = url.Substring(url.IndexOf("://") + 3);
-							url2 = url.Substring(0, url.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + url2;
+							serverUrl = url.Substring(0, url.IndexOf("://") + 3) + host.Substring(0, host.IndexOf('/')) + serverUrl;
 						}
-						else if (url2.IndexOf("://") < 0)
-							url2 = url + "../" + url2;
-						HttpContext.Current.Application["userserverurl"] = url2;
+						else if (serverUrl.IndexOf("://") < 0)
+							serverUrl = url + "../" + serverUrl;
+						HttpContext.Current.Application["userserverurl"] = serverUrl;
 						HttpContext.Current.Application["userserverkey"] = doc.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
 						HttpContext.Current.Application["userservervector"] = doc.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
 					}
@@ -142,9 +142,9 @@ namespace LordaTor.AdvertisementServer.Web.admin
 						else
 						{
 							HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-							string[] topdomain = HttpContext.Current.Request.Url.Host.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
+							string[] hostLabels = HttpContext.Current.Request.Url.Host.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
 							HttpCookie accountcookie = new HttpCookie("adminserveraccount");
-							accountcookie.Domain = (HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && topdomain.Length > 1) ? "." + topdomain[topdomain.Length - 2] + "." + topdomain[topdomain.Length - 1] : "";
+							accountcookie.Domain = (HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hostLabels.Length > 1) ? "." + hostLabels[hostLabels.Length - 2] + "." + hostLabels[hostLabels.Length - 1] : "";
 							accountcookie.Path = "/";
 							accountcookie.Expires = DateTime.Now.AddDays(1);
 							accountcookie.HttpOnly = true;
@@ -156,9 +156,9 @@ namespace LordaTor.AdvertisementServer.Web.admin
 					catch
 					{
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-						string[] topdomain = HttpContext.Current.Request.Url.Host.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
+						string[] hostLabels = HttpContext.Current.Request.Url.Host.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie accountcookie = new HttpCookie("adminserveraccount");
-						accountcookie.Domain = (HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && topdomain.Length > 1) ? "." + topdomain[topdomain.Length - 2] + "." + topdomain[topdomain.Length - 1] : "";
+						accountcookie.Domain = (HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns && hostLabels.Length > 1) ? "." + hostLabels[hostLabels.Length - 2] + "." + hostLabels[hostLabels.Length - 1] : "";
 						accountcookie.Path = "/";
 						accountcookie.Expires = DateTime.Now.AddDays(1);
 						accountcookie.HttpOnly = true;

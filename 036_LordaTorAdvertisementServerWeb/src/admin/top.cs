@@ -114,26 +114,26 @@ namespace LordaTor.AdvertisementServer.Web.admin
 				{
 					if(CurrentContext.GetApplication("adminserverurl")==null)
 					{
-						string ServerUrlStatic;
+						string serverUrl;
 						// Throws if application.config has no adminserver element or serverurl
 						// attribute.
-						ServerUrlStatic=xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
-						if(ServerUrlStatic=="")
+						serverUrl=xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
+						if(serverUrl=="")
 						{
-							ServerUrlStatic=url+"../";
+							serverUrl=url+"../";
 						}
-						else if(ServerUrlStatic[0]=='/')
+						else if(serverUrl[0]=='/')
 						{
-							string _server=url.Substring(url.IndexOf("://")+3);						
-							ServerUrlStatic=url.Substring(0,url.IndexOf("://")+3)+_server.Substring(0,_server.IndexOf('/'))+ServerUrlStatic;
+							string hostPart=url.Substring(url.IndexOf("://")+3);						
+							serverUrl=url.Substring(0,url.IndexOf("://")+3)+hostPart.Substring(0,hostPart.IndexOf('/'))+serverUrl;
 						}
-						else if(ServerUrlStatic.IndexOf("://")<0)
+						else if(serverUrl.IndexOf("://")<0)
 						{
 							// Any other value without a scheme is relative to the parent of
 							// admin/.
-							ServerUrlStatic=url+"../"+ServerUrlStatic;
+							serverUrl=url+"../"+serverUrl;
 						}
-						HttpContext.Current.Application["adminserverurl"]=ServerUrlStatic;
+						HttpContext.Current.Application["adminserverurl"]=serverUrl;
 						HttpContext.Current.Application["adminserverkey"]=xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
 						HttpContext.Current.Application["adminservervector"]=xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
 					}
@@ -143,22 +143,22 @@ namespace LordaTor.AdvertisementServer.Web.admin
 				{
 					if(CurrentContext.GetApplication("userserverurl")==null)
 					{
-						string ServerUrlStatic;
-						ServerUrlStatic=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
-						if(ServerUrlStatic=="")
+						string serverUrl;
+						serverUrl=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
+						if(serverUrl=="")
 						{
-							ServerUrlStatic=url+"../";
+							serverUrl=url+"../";
 						}
-						else if(ServerUrlStatic[0]=='/')
+						else if(serverUrl[0]=='/')
 						{
-							string _server=url.Substring(url.IndexOf("://")+3);						
-							ServerUrlStatic=url.Substring(0,url.IndexOf("://")+3)+_server.Substring(0,_server.IndexOf('/'))+ServerUrlStatic;
+							string hostPart=url.Substring(url.IndexOf("://")+3);						
+							serverUrl=url.Substring(0,url.IndexOf("://")+3)+hostPart.Substring(0,hostPart.IndexOf('/'))+serverUrl;
 						}
-						else if(ServerUrlStatic.IndexOf("://")<0)
+						else if(serverUrl.IndexOf("://")<0)
 						{
-							ServerUrlStatic=url+"../"+ServerUrlStatic;
+							serverUrl=url+"../"+serverUrl;
 						}
-						HttpContext.Current.Application["userserverurl"]=ServerUrlStatic;
+						HttpContext.Current.Application["userserverurl"]=serverUrl;
 						HttpContext.Current.Application["userserverkey"]=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
 						HttpContext.Current.Application["userservervector"]=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
 					}
@@ -176,7 +176,7 @@ namespace LordaTor.AdvertisementServer.Web.admin
 				{
 					string data;
 					string relogin;
-					string adminserveraccountid;
+					string reply;
 					// Cookie holds an encrypted comma-separated payload whose first field is taken
 					// as the account name.
 					data=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
@@ -187,29 +187,29 @@ namespace LordaTor.AdvertisementServer.Web.admin
 					{
 						// Login server answers with the account id, or an empty string when
 						// relogin is refused; times out after 10000 ms.
-						adminserveraccountid=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+relogin,10000,Encoding.UTF8);
-						if(adminserveraccountid!="")
+						reply=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+relogin,10000,Encoding.UTF8);
+						if(reply!="")
 						{
 							// A non-numeric reply throws here and falls into the catch, clearing
 							// the cookie like a refusal.
-							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(adminserveraccountid.Split(',')[0]);
-							HttpContext.Current.Session["adminserveraccountname"]=adminserveraccountid.Substring(adminserveraccountid.IndexOf(',') + 1);
+							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(reply.Split(',')[0]);
+							HttpContext.Current.Session["adminserveraccountname"]=reply.Substring(reply.IndexOf(',') + 1);
 						}
 						else
 						{
 							{
 								HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-								string[] sub=HttpContext.Current.Request.Url.Host.Split(new string[]{"."},StringSplitOptions.RemoveEmptyEntries);
-								HttpCookie c=new HttpCookie("adminserveraccount");
+								string[] hostLabels=HttpContext.Current.Request.Url.Host.Split(new string[]{"."},StringSplitOptions.RemoveEmptyEntries);
+								HttpCookie cookie=new HttpCookie("adminserveraccount");
 								// Cookie domain is the last two host labels, e.g.
 								// admin.example.com gives .example.com, so the cleared cookie
 								// matches one shared across subdomains; left empty when the host
 								// is an IP address or a single label.
-								c.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&sub.Length>1?"."+sub[sub.Length-2]+"."+sub[sub.Length-1]:"";
-								c.Path="/";
-								c.Expires=DateTime.Now.AddDays(1);
-								c.HttpOnly=true;
-								HttpContext.Current.Response.Cookies.Add(c);
+								cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&hostLabels.Length>1?"."+hostLabels[hostLabels.Length-2]+"."+hostLabels[hostLabels.Length-1]:"";
+								cookie.Path="/";
+								cookie.Expires=DateTime.Now.AddDays(1);
+								cookie.HttpOnly=true;
+								HttpContext.Current.Response.Cookies.Add(cookie);
 								// Strips the trailing ? or & so the back url is the bare page
 								// name, e.g. top.ashx.
 								string redirectUrl=_Url.TrimEnd(new char[]{'?'}).TrimEnd(new char[]{'&'});
@@ -223,13 +223,13 @@ namespace LordaTor.AdvertisementServer.Web.admin
 					{
 						{
 							HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-							string[] sub=HttpContext.Current.Request.Url.Host.Split(new string[]{"."},StringSplitOptions.RemoveEmptyEntries);
-							HttpCookie c=new HttpCookie("adminserveraccount");
-							c.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&sub.Length>1?"."+sub[sub.Length-2]+"."+sub[sub.Length-1]:"";
-							c.Path="/";
-							c.Expires=DateTime.Now.AddDays(1);
-							c.HttpOnly=true;
-							HttpContext.Current.Response.Cookies.Add(c);
+							string[] hostLabels=HttpContext.Current.Request.Url.Host.Split(new string[]{"."},StringSplitOptions.RemoveEmptyEntries);
+							HttpCookie cookie=new HttpCookie("adminserveraccount");
+							cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&hostLabels.Length>1?"."+hostLabels[hostLabels.Length-2]+"."+hostLabels[hostLabels.Length-1]:"";
+							cookie.Path="/";
+							cookie.Expires=DateTime.Now.AddDays(1);
+							cookie.HttpOnly=true;
+							HttpContext.Current.Response.Cookies.Add(cookie);
 							string redirectUrl=_Url.TrimEnd(new char[]{'?'}).TrimEnd(new char[]{'&'});
 							HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?backurl="+HttpUtility.UrlEncode(CurrentContext.GetApplicationString("advertisementserverurl")+"admin/"+redirectUrl));
 						}

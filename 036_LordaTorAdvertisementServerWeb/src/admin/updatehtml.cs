@@ -130,24 +130,24 @@ namespace LordaTor.AdvertisementServer.Web.admin
 				{
 					if(CurrentContext.GetApplication("adminserverurl")==null)
 					{
-						string ServerUrlStatic;
-						ServerUrlStatic=xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
-						if(ServerUrlStatic=="")
+						string serverUrl;
+						serverUrl=xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
+						if(serverUrl=="")
 						{
-							ServerUrlStatic=url+"../";
+							serverUrl=url+"../";
 						}
-						else if(ServerUrlStatic[0]=='/')
+						else if(serverUrl[0]=='/')
 						{
-							string _server=url.Substring(url.IndexOf("://")+3);						
-							ServerUrlStatic=url.Substring(0,url.IndexOf("://")+3)+_server.Substring(0,_server.IndexOf('/'))+ServerUrlStatic;
+							string hostPart=url.Substring(url.IndexOf("://")+3);						
+							serverUrl=url.Substring(0,url.IndexOf("://")+3)+hostPart.Substring(0,hostPart.IndexOf('/'))+serverUrl;
 						}
-						else if(ServerUrlStatic.IndexOf("://")<0)
+						else if(serverUrl.IndexOf("://")<0)
 						{
 							// Scheme-less relative serverurl is resolved against the parent of
 							// admin/.
-							ServerUrlStatic=url+"../"+ServerUrlStatic;
+							serverUrl=url+"../"+serverUrl;
 						}
-						HttpContext.Current.Application["adminserverurl"]=ServerUrlStatic;
+						HttpContext.Current.Application["adminserverurl"]=serverUrl;
 						HttpContext.Current.Application["adminserverkey"]=xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
 						HttpContext.Current.Application["adminservervector"]=xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
 					}
@@ -157,22 +157,22 @@ namespace LordaTor.AdvertisementServer.Web.admin
 				{
 					if(CurrentContext.GetApplication("userserverurl")==null)
 					{
-						string ServerUrlStatic;
-						ServerUrlStatic=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
-						if(ServerUrlStatic=="")
+						string serverUrl;
+						serverUrl=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
+						if(serverUrl=="")
 						{
-							ServerUrlStatic=url+"../";
+							serverUrl=url+"../";
 						}
-						else if(ServerUrlStatic[0]=='/')
+						else if(serverUrl[0]=='/')
 						{
-							string _server=url.Substring(url.IndexOf("://")+3);						
-							ServerUrlStatic=url.Substring(0,url.IndexOf("://")+3)+_server.Substring(0,_server.IndexOf('/'))+ServerUrlStatic;
+							string hostPart=url.Substring(url.IndexOf("://")+3);						
+							serverUrl=url.Substring(0,url.IndexOf("://")+3)+hostPart.Substring(0,hostPart.IndexOf('/'))+serverUrl;
 						}
-						else if(ServerUrlStatic.IndexOf("://")<0)
+						else if(serverUrl.IndexOf("://")<0)
 						{
-							ServerUrlStatic=url+"../"+ServerUrlStatic;
+							serverUrl=url+"../"+serverUrl;
 						}
-						HttpContext.Current.Application["userserverurl"]=ServerUrlStatic;
+						HttpContext.Current.Application["userserverurl"]=serverUrl;
 						HttpContext.Current.Application["userserverkey"]=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
 						HttpContext.Current.Application["userservervector"]=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
 					}
@@ -189,7 +189,7 @@ namespace LordaTor.AdvertisementServer.Web.admin
 				{
 					string data;
 					string relogin;
-					string adminserveraccountid;
+					string reply;
 					// Decrypts the shared admin cookie with the admin server key and vector cached
 					// by Match1.
 					data=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
@@ -198,26 +198,26 @@ namespace LordaTor.AdvertisementServer.Web.admin
 					{
 						// Empty reply means relogin was refused; a network failure or timeout
 						// lands in the catch.
-						adminserveraccountid=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+relogin,10000,Encoding.UTF8);
-						if(adminserveraccountid!="")
+						reply=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+relogin,10000,Encoding.UTF8);
+						if(reply!="")
 						{
 							// Stored as int because pages unbox this session value as int.
-							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(adminserveraccountid.Split(',')[0]);
-							HttpContext.Current.Session["adminserveraccountname"]=adminserveraccountid.Substring(adminserveraccountid.IndexOf(',') + 1);
+							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(reply.Split(',')[0]);
+							HttpContext.Current.Session["adminserveraccountname"]=reply.Substring(reply.IndexOf(',') + 1);
 						}
 						else
 						{
 							{
 								HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-								string[] sub=HttpContext.Current.Request.Url.Host.Split(new string[]{"."},StringSplitOptions.RemoveEmptyEntries);
-								HttpCookie c=new HttpCookie("adminserveraccount");
+								string[] hostLabels=HttpContext.Current.Request.Url.Host.Split(new string[]{"."},StringSplitOptions.RemoveEmptyEntries);
+								HttpCookie cookie=new HttpCookie("adminserveraccount");
 								// Shares the cookie across the last two host labels so the cleared
 								// value replaces the shared cookie; empty for IP hosts.
-								c.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&sub.Length>1?"."+sub[sub.Length-2]+"."+sub[sub.Length-1]:"";
-								c.Path="/";
-								c.Expires=DateTime.Now.AddDays(1);
-								c.HttpOnly=true;
-								HttpContext.Current.Response.Cookies.Add(c);
+								cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&hostLabels.Length>1?"."+hostLabels[hostLabels.Length-2]+"."+hostLabels[hostLabels.Length-1]:"";
+								cookie.Path="/";
+								cookie.Expires=DateTime.Now.AddDays(1);
+								cookie.HttpOnly=true;
+								HttpContext.Current.Response.Cookies.Add(cookie);
 								// Back url after login is updatehtml.ashx without its trailing ?.
 								string redirectUrl=_Url.TrimEnd(new char[]{'?'}).TrimEnd(new char[]{'&'});
 								HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?backurl="+HttpUtility.UrlEncode(CurrentContext.GetApplicationString("advertisementserverurl")+"admin/"+redirectUrl));
@@ -228,13 +228,13 @@ namespace LordaTor.AdvertisementServer.Web.admin
 					{
 						{
 							HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-							string[] sub=HttpContext.Current.Request.Url.Host.Split(new string[]{"."},StringSplitOptions.RemoveEmptyEntries);
-							HttpCookie c=new HttpCookie("adminserveraccount");
-							c.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&sub.Length>1?"."+sub[sub.Length-2]+"."+sub[sub.Length-1]:"";
-							c.Path="/";
-							c.Expires=DateTime.Now.AddDays(1);
-							c.HttpOnly=true;
-							HttpContext.Current.Response.Cookies.Add(c);
+							string[] hostLabels=HttpContext.Current.Request.Url.Host.Split(new string[]{"."},StringSplitOptions.RemoveEmptyEntries);
+							HttpCookie cookie=new HttpCookie("adminserveraccount");
+							cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns&&hostLabels.Length>1?"."+hostLabels[hostLabels.Length-2]+"."+hostLabels[hostLabels.Length-1]:"";
+							cookie.Path="/";
+							cookie.Expires=DateTime.Now.AddDays(1);
+							cookie.HttpOnly=true;
+							HttpContext.Current.Response.Cookies.Add(cookie);
 							string redirectUrl=_Url.TrimEnd(new char[]{'?'}).TrimEnd(new char[]{'&'});
 							HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?backurl="+HttpUtility.UrlEncode(CurrentContext.GetApplicationString("advertisementserverurl")+"admin/"+redirectUrl));
 						}
