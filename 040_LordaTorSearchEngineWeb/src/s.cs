@@ -385,32 +385,32 @@ private void Control3(StringBuilder result)
 	{
 		string data = CurrentContext.GetCookie("userserveraccount", "data");
 		data = Security.AESDecrypt(data, CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"));
-		string tempData = Security.AESEncrypt(data + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
-		string tempText;
+		string reloginData = Security.AESEncrypt(data + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
+		string reply;
 		try
 		{
-			tempText = Http.Request(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + tempData, 10000, Encoding.UTF8);
-			if (tempText != "")
+			reply = Http.Request(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + reloginData, 10000, Encoding.UTF8);
+			if (reply != "")
 			{
-				HttpContext.Current.Session["userserveraccountid"] = int.Parse(tempText);
+				HttpContext.Current.Session["userserveraccountid"] = int.Parse(reply);
 				HttpContext.Current.Session["userserveraccountname"] = data.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)[0];
 			}
 			else
 			{
-				HttpCookie clientCookie = new HttpCookie("userserveraccount");
-				clientCookie.Path = HttpContext.Current.Request.ApplicationPath;
-				clientCookie.Expires = System.DateTime.Now.AddDays(1);
-				clientCookie.HttpOnly = true;
-				HttpContext.Current.Response.Cookies.Add(clientCookie);
+				HttpCookie cookie = new HttpCookie("userserveraccount");
+				cookie.Path = HttpContext.Current.Request.ApplicationPath;
+				cookie.Expires = System.DateTime.Now.AddDays(1);
+				cookie.HttpOnly = true;
+				HttpContext.Current.Response.Cookies.Add(cookie);
 			}
 		}
 		catch
 		{
-			HttpCookie serverCookie = new HttpCookie("userserveraccount");
-			serverCookie.Path = HttpContext.Current.Request.ApplicationPath;
-			serverCookie.Expires = System.DateTime.Now.AddDays(1);
-			serverCookie.HttpOnly = true;
-			HttpContext.Current.Response.Cookies.Add(serverCookie);
+			HttpCookie cookie = new HttpCookie("userserveraccount");
+			cookie.Path = HttpContext.Current.Request.ApplicationPath;
+			cookie.Expires = System.DateTime.Now.AddDays(1);
+			cookie.HttpOnly = true;
+			HttpContext.Current.Response.Cookies.Add(cookie);
 		}
 	}
 }
@@ -765,12 +765,12 @@ private void Control5(StringBuilder result)
 	try
 	{
 		result.Append("\r\n");
-		string res = Http.Request(CurrentContext.GetApplicationString("advertisementserverurl") + "listadvertisement.ashx?count=" + _control5Count + "&keyword=" + HttpUtility.UrlEncode(_control5Keyword), 1000, Encoding.UTF8);
-		if (res.Length > 30)
+		string advertisementList = Http.Request(CurrentContext.GetApplicationString("advertisementserverurl") + "listadvertisement.ashx?count=" + _control5Count + "&keyword=" + HttpUtility.UrlEncode(_control5Keyword), 1000, Encoding.UTF8);
+		if (advertisementList.Length > 30)
 		{
 			result.Append("<div id=\"advertisementlist\">");
 			result.Append("<span style=\"line-height:24px;margin:0px 0px 4px;\"><a href=\"#about\" target=\"_self\"><font color=\"#666666\">推广链接</font></a></span>");
-			result.Append(res);
+			result.Append(advertisementList);
 			result.Append("</div>");
 		}
 		result.Append("\r\n");
