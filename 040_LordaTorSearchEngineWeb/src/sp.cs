@@ -427,17 +427,17 @@ namespace LordaTor.SearchEngine.Web
 		{
 			if (CurrentContext.GetSession("userserveraccountid") == null && CurrentContext.GetCookie("userserveraccount", "data") != null)
 			{
-				string accountName = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data"), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"));
-				string accountInfo = Security.AESEncrypt(accountName + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
-				string result1;
+				string accountData = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data"), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"));
+				string reloginData = Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
+				string reply;
 				HttpCookie accountCookie;
 				try
 				{
-					result1 = Http.Request(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + accountInfo, 10000, Encoding.UTF8);
-					if (result1 != "")
+					reply = Http.Request(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + reloginData, 10000, Encoding.UTF8);
+					if (reply != "")
 					{
-						HttpContext.Current.Session["userserveraccountid"] = int.Parse(result1);
-						HttpContext.Current.Session["userserveraccountname"] = accountName.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries)[0];
+						HttpContext.Current.Session["userserveraccountid"] = int.Parse(reply);
+						HttpContext.Current.Session["userserveraccountname"] = accountData.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries)[0];
 					}
 					else
 					{
@@ -773,12 +773,12 @@ namespace LordaTor.SearchEngine.Web
 				while (this._dataTable1.Rows.Count > this._dataTable1Rows1RowIndex)
 				{
 					result.Append("\r\n<tr>\r\n");
-					int rows21f = this._dataTable1Rows1RowIndex + 7;
-					if (rows21f > this._dataTable1.Rows.Count)
+					int endIndex = this._dataTable1Rows1RowIndex + 7;
+					if (endIndex > this._dataTable1.Rows.Count)
 					{
-						rows21f = this._dataTable1.Rows.Count;
+						endIndex = this._dataTable1.Rows.Count;
 					}
-					for (; this._dataTable1Rows1RowIndex < rows21f; this._dataTable1Rows1RowIndex++)
+					for (; this._dataTable1Rows1RowIndex < endIndex; this._dataTable1Rows1RowIndex++)
 					{
 						this.DataTable1Rows1Row1(result);
 					}
@@ -899,12 +899,12 @@ namespace LordaTor.SearchEngine.Web
 			try
 			{
 				result.Append("\r\n");
-				string s = Http.Request(CurrentContext.GetApplicationString("advertisementserverurl") + "listadvertisement.ashx?count=" + this._control5Count + "&keyword=" + System.Web.HttpUtility.UrlEncode(this._control5Keyword), 1000, Encoding.UTF8);
-				if (s.Length > 30)
+				string advertisementList = Http.Request(CurrentContext.GetApplicationString("advertisementserverurl") + "listadvertisement.ashx?count=" + this._control5Count + "&keyword=" + System.Web.HttpUtility.UrlEncode(this._control5Keyword), 1000, Encoding.UTF8);
+				if (advertisementList.Length > 30)
 				{
 					result.Append("<div id=\"advertisementlist\">");
 					result.Append("<span style=\"line-height:24px;margin:0px 0px 4px;\"><a href=\"#about\" target=\"_self\"><font color=\"#666666\">推广链接</font></a></span>");
-					result.Append(s);
+					result.Append(advertisementList);
 					result.Append("</div>");
 				}
 				result.Append("\r\n");
@@ -1095,12 +1095,12 @@ namespace LordaTor.SearchEngine.Web
 				while (this._dataTable2.Rows.Count > this._dataTable2Rows1RowIndex)
 				{
 					result.Append("\r\n<tr>");
-					int rows21f = this._dataTable2Rows1RowIndex + 5;
-					if (rows21f > this._dataTable2.Rows.Count)
+					int endIndex = this._dataTable2Rows1RowIndex + 5;
+					if (endIndex > this._dataTable2.Rows.Count)
 					{
-						rows21f = this._dataTable2.Rows.Count;
+						endIndex = this._dataTable2.Rows.Count;
 					}
-					for (; this._dataTable2Rows1RowIndex < rows21f; this._dataTable2Rows1RowIndex++)
+					for (; this._dataTable2Rows1RowIndex < endIndex; this._dataTable2Rows1RowIndex++)
 					{
 						this.DataTable2Rows1Row1(result);
 					}
