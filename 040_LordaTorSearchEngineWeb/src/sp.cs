@@ -962,7 +962,7 @@ namespace LordaTor.SearchEngine.Web
 			this._dateFormat1 = Convert.ToDateTime(this._dataPaging1.Value.Rows[this._dataPaging1Rows1RowIndex]["CreateDate"]);
 			if (this._dateFormat1 != null)
 			{
-				result.Append(((DateTime)this._dateFormat1).GetYear(4));
+				result.Append(this._dateFormat1.GetYear(4));
 				result.Append("-");
 				result.Append(this._dateFormat1.Value.Month.ToString());
 				result.Append("-");
