@@ -114,43 +114,43 @@ namespace LordaTor.SearchEngine.Web
 		/// </summary>
 		private string GetBaseUrl(string key)
 		{
-			string result = _directoryPath + "sc.ashx?";
-			bool flag = true;
+			string baseUrl = _directoryPath + "sc.ashx?";
+			bool isFirst = true;
 			if (key != "cid" && !string.IsNullOrEmpty(QueryStringcid))
 			{
-				flag = false;
-				result += "cid=" + QueryStringcid;
+				isFirst = false;
+				baseUrl += "cid=" + QueryStringcid;
 			}
 			if (key != "pageno" && !string.IsNullOrEmpty(QueryStringpageno))
 			{
-				if (flag)
+				if (isFirst)
 				{
-					flag = false;
-					result += "pageno=" + QueryStringpageno;
+					isFirst = false;
+					baseUrl += "pageno=" + QueryStringpageno;
 				}
 				else
 				{
-					result += "&pageno=" + QueryStringpageno;
+					baseUrl += "&pageno=" + QueryStringpageno;
 				}
 			}
 			if (key != "keyword" && !string.IsNullOrEmpty(_requestkeyword))
 			{
 				
-				if (flag)
+				if (isFirst)
 				{
-					flag = false;
-					result += "keyword=" + System.Web.HttpUtility.UrlEncode(_requestkeyword);
+					isFirst = false;
+					baseUrl += "keyword=" + System.Web.HttpUtility.UrlEncode(_requestkeyword);
 				}
 				else
 				{
-					result += "&keyword=" + System.Web.HttpUtility.UrlEncode(_requestkeyword);
+					baseUrl += "&keyword=" + System.Web.HttpUtility.UrlEncode(_requestkeyword);
 				}
 			}
-			if (!flag)
+			if (!isFirst)
 			{
-				result += "&";
+				baseUrl += "&";
 			}
-			return result;
+			return baseUrl;
 		}
 		
 		/// <summary>
@@ -160,98 +160,98 @@ namespace LordaTor.SearchEngine.Web
 		/// </summary>
 		private string GetUrl(string key, string value)
 		{
-			string result;
+			string url;
 			if (_isStaticMode)
 			{
-				result = "sc";
+				url = "sc";
 				if (key == "cid")
 				{
-					result += "cid" + value;
+					url += "cid" + value;
 				}
 				else if (!string.IsNullOrEmpty(QueryStringcid))
 				{
-					result += "cid" + QueryStringcid;
+					url += "cid" + QueryStringcid;
 				}
 				if (key == "pageno")
 				{
-					result += "pageno" + value;
+					url += "pageno" + value;
 				}
 				else if (!string.IsNullOrEmpty(QueryStringpageno))
 				{
-					result += "pageno" + QueryStringpageno;
+					url += "pageno" + QueryStringpageno;
 				}
 				if (key == "keyword")
 				{
-					result += "keyword" + System.Web.HttpUtility.UrlEncode(value);
+					url += "keyword" + System.Web.HttpUtility.UrlEncode(value);
 				}
 				else if (!string.IsNullOrEmpty(_requestkeyword))
 				{
-					result += "keyword" + System.Web.HttpUtility.UrlEncode(_requestkeyword);
+					url += "keyword" + System.Web.HttpUtility.UrlEncode(_requestkeyword);
 				}
-				result += _generateFileExtension;
-				return result;
+				url += _generateFileExtension;
+				return url;
 			}
-			result = "sc.ashx?";
-			bool flag = true;
+			url = "sc.ashx?";
+			bool isFirst = true;
 			if (key == "cid")
 			{
-				flag = false;
-				result += "cid=" + value;
+				isFirst = false;
+				url += "cid=" + value;
 			}
 			else if (!string.IsNullOrEmpty(QueryStringcid))
 			{
-				flag = false;
-				result += "cid=" + QueryStringcid;
+				isFirst = false;
+				url += "cid=" + QueryStringcid;
 			}
 			if (key == "pageno")
 			{
-				if (flag)
+				if (isFirst)
 				{
-					flag = false;
-					result += "pageno=" + value;
+					isFirst = false;
+					url += "pageno=" + value;
 				}
 				else
 				{
-					result += "&pageno=" + value;
+					url += "&pageno=" + value;
 				}
 			}
 			else if (!string.IsNullOrEmpty(QueryStringpageno))
 			{
-				if (flag)
+				if (isFirst)
 				{
-					flag = false;
-					result += "pageno=" + QueryStringpageno;
+					isFirst = false;
+					url += "pageno=" + QueryStringpageno;
 				}
 				else
 				{
-					result += "&pageno=" + QueryStringpageno;
+					url += "&pageno=" + QueryStringpageno;
 				}
 			}
 			if (key == "keyword")
 			{
-				if (flag)
+				if (isFirst)
 				{
-					flag = false;
-					result += "keyword=" + System.Web.HttpUtility.UrlEncode(value);
+					isFirst = false;
+					url += "keyword=" + System.Web.HttpUtility.UrlEncode(value);
 				}
 				else
 				{
-					result += "&keyword=" + System.Web.HttpUtility.UrlEncode(value);
+					url += "&keyword=" + System.Web.HttpUtility.UrlEncode(value);
 				}
 			}
 			else if (!string.IsNullOrEmpty(_requestkeyword))
 			{
-				if (flag)
+				if (isFirst)
 				{
-					flag = false;
-					result += "keyword=" + System.Web.HttpUtility.UrlEncode(_requestkeyword);
+					isFirst = false;
+					url += "keyword=" + System.Web.HttpUtility.UrlEncode(_requestkeyword);
 				}
 				else
 				{
-					result += "&keyword=" + System.Web.HttpUtility.UrlEncode(_requestkeyword);
+					url += "&keyword=" + System.Web.HttpUtility.UrlEncode(_requestkeyword);
 				}
 			}
-			return result;
+			return url;
 		}
 		
 		private void Control1(StringBuilder result)
@@ -292,12 +292,12 @@ namespace LordaTor.SearchEngine.Web
 			// block as done and later requests skip the config read.
 			if (LordaTor.WebUtility.CurrentContext.GetApplication("htiebaurl") == null)
 			{
-				string text = System.Web.HttpContext.Current.Request.Url.AbsoluteUri;
-				if (text.IndexOf('?') > -1)
+				string url = System.Web.HttpContext.Current.Request.Url.AbsoluteUri;
+				if (url.IndexOf('?') > -1)
 				{
-					text = text.Substring(0, text.IndexOf('?'));
+					url = url.Substring(0, url.IndexOf('?'));
 				}
-				text = text.Substring(0, text.LastIndexOf('/') + 1);
+				url = url.Substring(0, url.LastIndexOf('/') + 1);
 				XmlDocument xmlDocument = LordaTor.IOUtility.ConfigFile.Read(_physicalApplicationPath + "application.config");
 				// The nextclienturl check guards the serverurl block, so a cached serverurl with a
 				// missing nextclienturl re-reads only nextclienturl.
@@ -305,25 +305,25 @@ namespace LordaTor.SearchEngine.Web
 				{
 					if (LordaTor.WebUtility.CurrentContext.GetApplication("adminserverurl") == null)
 					{
-						string text2 = xmlDocument.GetElementsByTagName("adminserver")[0].Attributes["serverurl"].Value;
+						string serverUrl = xmlDocument.GetElementsByTagName("adminserver")[0].Attributes["serverurl"].Value;
 						// An empty serverurl means the server lives beside this page, so the
 						// page's own directory is used.
-						if (text2 == "")
+						if (serverUrl == "")
 						{
-							text2 = text;
+							serverUrl = url;
 						}
-						else if (text2[0] == '/')
+						else if (serverUrl[0] == '/')
 						{
-							string hostPart = text.Substring(text.IndexOf("://") + 3);
+							string hostPart = url.Substring(url.IndexOf("://") + 3);
 							// A leading '/' means a server-relative path: the scheme and host of
 							// this page come before it.
-							text2 = text.Substring(0, text.IndexOf("://") + 3) + hostPart.Substring(0, hostPart.IndexOf('/')) + text2;
+							serverUrl = url.Substring(0, url.IndexOf("://") + 3) + hostPart.Substring(0, hostPart.IndexOf('/')) + serverUrl;
 						}
-						else if (text2.IndexOf("://") < 0)
+						else if (serverUrl.IndexOf("://") < 0)
 						{
-							text2 = text + text2;
+							serverUrl = url + serverUrl;
 						}
-						System.Web.HttpContext.Current.Application["adminserverurl"] = text2;
+						System.Web.HttpContext.Current.Application["adminserverurl"] = serverUrl;
 						System.Web.HttpContext.Current.Application["adminserverkey"] = xmlDocument.GetElementsByTagName("adminserver")[0].Attributes["key"].Value;
 						System.Web.HttpContext.Current.Application["adminservervector"] = xmlDocument.GetElementsByTagName("adminserver")[0].Attributes["vector"].Value;
 					}
@@ -333,21 +333,21 @@ namespace LordaTor.SearchEngine.Web
 				{
 					if (LordaTor.WebUtility.CurrentContext.GetApplication("userserverurl") == null)
 					{
-						string text3 = xmlDocument.GetElementsByTagName("userserver")[0].Attributes["serverurl"].Value;
-						if (text3 == "")
+						string serverUrl = xmlDocument.GetElementsByTagName("userserver")[0].Attributes["serverurl"].Value;
+						if (serverUrl == "")
 						{
-							text3 = text;
+							serverUrl = url;
 						}
-						else if (text3[0] == '/')
+						else if (serverUrl[0] == '/')
 						{
-							string hostPart = text.Substring(text.IndexOf("://") + 3);
-							text3 = text.Substring(0, text.IndexOf("://") + 3) + hostPart.Substring(0, hostPart.IndexOf('/')) + text3;
+							string hostPart = url.Substring(url.IndexOf("://") + 3);
+							serverUrl = url.Substring(0, url.IndexOf("://") + 3) + hostPart.Substring(0, hostPart.IndexOf('/')) + serverUrl;
 						}
-						else if (text3.IndexOf("://") < 0)
+						else if (serverUrl.IndexOf("://") < 0)
 						{
-							text3 = text + text3;
+							serverUrl = url + serverUrl;
 						}
-						System.Web.HttpContext.Current.Application["userserverurl"] = text3;
+						System.Web.HttpContext.Current.Application["userserverurl"] = serverUrl;
 						System.Web.HttpContext.Current.Application["userserverkey"] = xmlDocument.GetElementsByTagName("userserver")[0].Attributes["key"].Value;
 						System.Web.HttpContext.Current.Application["userservervector"] = xmlDocument.GetElementsByTagName("userserver")[0].Attributes["vector"].Value;
 					}
@@ -355,23 +355,23 @@ namespace LordaTor.SearchEngine.Web
 				}
 				if (LordaTor.WebUtility.CurrentContext.GetApplication("advertisementserverurl") == null)
 				{
-					string text4 = xmlDocument.GetElementsByTagName("advertisementserver")[0].Attributes["serverurl"].Value;
-					if (text4 == "")
+					string serverUrl = xmlDocument.GetElementsByTagName("advertisementserver")[0].Attributes["serverurl"].Value;
+					if (serverUrl == "")
 					{
-						text4 = text;
+						serverUrl = url;
 					}
-					else if (text4[0] == '/')
+					else if (serverUrl[0] == '/')
 					{
-						string hostPart = text.Substring(text.IndexOf("://") + 3);
-						text4 = text.Substring(0, text.IndexOf("://") + 3) + hostPart.Substring(0, hostPart.IndexOf('/')) + text4;
+						string hostPart = url.Substring(url.IndexOf("://") + 3);
+						serverUrl = url.Substring(0, url.IndexOf("://") + 3) + hostPart.Substring(0, hostPart.IndexOf('/')) + serverUrl;
 					}
-					else if (text4.IndexOf("://") < 0)
+					else if (serverUrl.IndexOf("://") < 0)
 					{
-						text4 = text + text4;
+						serverUrl = url + serverUrl;
 					}
-					System.Web.HttpContext.Current.Application["advertisementserverurl"] = text4;
+					System.Web.HttpContext.Current.Application["advertisementserverurl"] = serverUrl;
 				}
-				System.Web.HttpContext.Current.Application["htiebaurl"] = text;
+				System.Web.HttpContext.Current.Application["htiebaurl"] = url;
 			}
 		}
 		
@@ -401,21 +401,21 @@ namespace LordaTor.SearchEngine.Web
 			// the user server to log in again from the cookie contents.
 			if (LordaTor.WebUtility.CurrentContext.GetSession("userserveraccountid") == null && LordaTor.WebUtility.CurrentContext.GetCookie("userserveraccount", "data") != null)
 			{
-				string text = Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("userserveraccount", "data"), LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("userservervector"));
+				string accountData = Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("userserveraccount", "data"), LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("userservervector"));
 				// The decrypted cookie text is re-encrypted with the current time appended, so
 				// each relogin request carries a fresh timestamp.
-				string data = Security.AESEncrypt(text + "," + System.DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("userservervector"), true);
+				string reloginData = Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("userservervector"), true);
 				try
 				{
 					// Waits up to 10000 ms; an empty reply or any failure, including a non-numeric
 					// reply in int.Parse, falls to the cookie reset below.
-					string text2 = LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, System.Text.Encoding.UTF8);
-					if (text2 != "")
+					string reply = LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + reloginData, 10000, System.Text.Encoding.UTF8);
+					if (reply != "")
 					{
-						System.Web.HttpContext.Current.Session["userserveraccountid"] = int.Parse(text2);
+						System.Web.HttpContext.Current.Session["userserveraccountid"] = int.Parse(reply);
 						// The account name is the first comma-separated field of the decrypted
 						// cookie; empty fields are dropped before picking it.
-						System.Web.HttpContext.Current.Session["userserveraccountname"] = text.Split(new char[]
+						System.Web.HttpContext.Current.Session["userserveraccountname"] = accountData.Split(new char[]
 						{
 							','
 						}, StringSplitOptions.RemoveEmptyEntries)[0];
@@ -523,19 +523,19 @@ namespace LordaTor.SearchEngine.Web
 					result.Append("\" target=\"_self\">浏览所有</a>");
 				}
 				result.Append("\r\n</form>\r\n</td>\r\n</tr>\r\n</table>\r\n<div class=\"region\">\r\n<table cellpadding=\"0\">\r\n<tr><th>");
-				bool flag3 = true;
+				bool isFirst = true;
 				_pageUrl1 = _directoryPath;
 				_pageUrl1 += "s.ashx";
 				// UrlEncode of a null keyword returns null, so the keyword parameter is added only
 				// when there is a real search term.
 				if (!string.IsNullOrEmpty(System.Web.HttpUtility.UrlEncode(_keyword)))
 				{
-					flag3 = false;
+					isFirst = false;
 					_pageUrl1 += "?keyword=" + System.Web.HttpUtility.UrlEncode(_keyword);
 				}
-				if (flag3)
+				if (isFirst)
 				{
-					flag3 = false;
+					isFirst = false;
 					_pageUrl1 += "?pageno=1";
 				}
 				else
@@ -789,19 +789,19 @@ namespace LordaTor.SearchEngine.Web
 			_dataRow11 = LordaTor.SearchEngine.BLL.Utility.GetProvince((byte)System.Convert.ToInt32(_dataRow2["ProvinceID"]));
 			if (_dataRow11 != null)
 			{
-				bool flag = true;
+				bool isFirst = true;
 				_pageUrl2 = _directoryPath;
 				_pageUrl2 += "sp.ashx";
 				if (!string.IsNullOrEmpty(_dataRow11["ID"].ToString()))
 				{
-					flag = false;
+					isFirst = false;
 					_pageUrl2 += "?pid=" + _dataRow11["ID"].ToString();
 				}
 				if (!string.IsNullOrEmpty(System.Web.HttpUtility.UrlEncode(_keyword)))
 				{
-					if (flag)
+					if (isFirst)
 					{
-						flag = false;
+						isFirst = false;
 						_pageUrl2 += "?keyword=" + System.Web.HttpUtility.UrlEncode(_keyword);
 					}
 					else
@@ -809,9 +809,9 @@ namespace LordaTor.SearchEngine.Web
 						_pageUrl2 += "&keyword=" + System.Web.HttpUtility.UrlEncode(_keyword);
 					}
 				}
-				if (flag)
+				if (isFirst)
 				{
-					flag = false;
+					isFirst = false;
 					_pageUrl2 += "?pageno=1";
 				}
 				else
@@ -912,14 +912,14 @@ namespace LordaTor.SearchEngine.Web
 				result.Append("\r\n");
 				// The ad server gets 1000 ms; any failure, including a timeout, is swallowed so
 				// ads never block the results page.
-				string text = LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("advertisementserverurl") + "listadvertisement.ashx?count=" + _control5Count + "&keyword=" + System.Web.HttpUtility.UrlEncode(_control5Keyword), 1000, System.Text.Encoding.UTF8);
+				string advertisementList = LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("advertisementserverurl") + "listadvertisement.ashx?count=" + _control5Count + "&keyword=" + System.Web.HttpUtility.UrlEncode(_control5Keyword), 1000, System.Text.Encoding.UTF8);
 				// Replies of 30 characters or fewer are taken as carrying no ads and are not
 				// shown.
-				if (text.Length > 30)
+				if (advertisementList.Length > 30)
 				{
 					result.Append("<div id=\"advertisementlist\">");
 					result.Append("<span style=\"line-height:24px;margin:0px 0px 4px;\"><a href=\"#about\" target=\"_self\"><font color=\"#666666\">推广链接</font></a></span>");
-					result.Append(text);
+					result.Append(advertisementList);
 					result.Append("</div>");
 				}
 				result.Append("\r\n");
@@ -1089,12 +1089,12 @@ namespace LordaTor.SearchEngine.Web
 					result.Append("\r\n<tr>");
 					// Popular keywords are laid out five per row; the last row takes whatever
 					// remains.
-					int num = _dataTable1Rows1RowIndex + 5;
-					if (num > _dataTable1.Rows.Count)
+					int endIndex = _dataTable1Rows1RowIndex + 5;
+					if (endIndex > _dataTable1.Rows.Count)
 					{
-						num = _dataTable1.Rows.Count;
+						endIndex = _dataTable1.Rows.Count;
 					}
-					while (_dataTable1Rows1RowIndex < num)
+					while (_dataTable1Rows1RowIndex < endIndex)
 					{
 						this.DataTable1Rows1Row1(result);
 						_dataTable1Rows1RowIndex++;
