@@ -3,12 +3,8 @@ using System.Data;
 using System.Web;
 using System.Text;
 using System.Security.Cryptography;
-using NetSql = LordaTor.NetUtility;
-using IOSql = LordaTor.IOUtility;
-using DbSql = LordaTor.DBUtility;
-using WebSql = LordaTor.WebUtility;
-using BllSql = LordaTor.SearchEngine.BLL;
-using BllSql2 = LordaTor.SearchEngineRobot.BLL;
+using SearchEngineBLL = LordaTor.SearchEngine.BLL;
+using SearchEngineRobotBLL = LordaTor.SearchEngineRobot.BLL;
 namespace LordaTor.SearchEngine.Web.admin
 {
 	using DateTime = System.DateTime;
@@ -44,7 +40,7 @@ private System.String _generateFileExtension;
 private System.String _idUrl;
 private System.String __actionUrl;
 private System.String _Url;
-private DbSql.Connection _connectionhailisearchenginerobot;
+private DBUtility.Connection _connectionhailisearchenginerobot;
 private System.Data.DataTable _dataTable1;
 private System.String _dataTable1Order;
 private System.Boolean _choose1IsBreak;
@@ -72,7 +68,7 @@ public listinfosource(System.String physicalApplicationPath,System.String direct
 {
 	_physicalApplicationPath=physicalApplicationPath;
 	_directoryPath=directoryPath;
-	_connectionhailisearchenginerobot=DbSql.ConnectionPool.GetConnection("hailisearchenginerobot");
+	_connectionhailisearchenginerobot=DBUtility.ConnectionPool.GetConnection("hailisearchenginerobot");
 }
 ~listinfosource()
 {
@@ -173,7 +169,7 @@ private void Load()
 		result.Append(HttpUtility.UrlEncode(QueryStringcityid));
 		result.Append(@""" target=""_self"">采集数据</a></li>
 ");
-		if((Int32)WebSql.CurrentContext.GetSession("adminserveraccountid")==10001)
+		if((Int32)WebUtility.CurrentContext.GetSession("adminserveraccountid")==10001)
 		{
 			result.Append(@"
 <li class=""divide"">|</li>
@@ -207,7 +203,7 @@ private void Load()
 		result.Append(HttpUtility.UrlEncode(QueryStringprovinceid));
 		result.Append(@""" target=""_self"">采集数据</a></li>
 ");
-		if((Int32)WebSql.CurrentContext.GetSession("adminserveraccountid")==10001)
+		if((Int32)WebUtility.CurrentContext.GetSession("adminserveraccountid")==10001)
 		{
 			result.Append(@"
 <li class=""divide"">|</li>
@@ -232,7 +228,7 @@ private void Load()
 <li class=""divide"">|</li>
 <li><a href=""collectinfos.ashx"" target=""_self"">采集数据</a></li>
 ");
-		if((Int32)WebSql.CurrentContext.GetSession("adminserveraccountid")==10001)
+		if((Int32)WebUtility.CurrentContext.GetSession("adminserveraccountid")==10001)
 		{
 			result.Append(@"
 <li class=""divide"">|</li>
@@ -560,7 +556,7 @@ private String GetUrl(System.String key,System.String value)
 }
 private void Control1(System.Text.StringBuilder result)
 {
-	if(WebSql.CurrentContext.GetApplication("htiebaadminurl")==null)
+	if(WebUtility.CurrentContext.GetApplication("htiebaadminurl")==null)
 	{
 		String url1=HttpContext.Current.Request.Url.AbsoluteUri;
 		if(url1.IndexOf('?')>-1)
@@ -568,10 +564,10 @@ private void Control1(System.Text.StringBuilder result)
 			url1=url1.Substring(0,url1.IndexOf('?'));
 		}
 		url1=url1.Substring(0,url1.LastIndexOf('/')+1);
-		System.Xml.XmlDocument xmlDocument=IOSql.ConfigFile.Read(_physicalApplicationPath+"application.config");
-		if(WebSql.CurrentContext.GetApplication("adminservernextclienturl")==null)
+		System.Xml.XmlDocument xmlDocument=IOUtility.ConfigFile.Read(_physicalApplicationPath+"application.config");
+		if(WebUtility.CurrentContext.GetApplication("adminservernextclienturl")==null)
 		{
-			if(WebSql.CurrentContext.GetApplication("adminserverurl")==null)
+			if(WebUtility.CurrentContext.GetApplication("adminserverurl")==null)
 			{
 				String url2=xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
 				if(url2=="")
@@ -593,9 +589,9 @@ private void Control1(System.Text.StringBuilder result)
 			}
 			HttpContext.Current.Application["adminservernextclienturl"]=xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["nextclienturl"].Value;
 		}
-		if(WebSql.CurrentContext.GetApplication("userservernextclienturl")==null)
+		if(WebUtility.CurrentContext.GetApplication("userservernextclienturl")==null)
 		{
-			if(WebSql.CurrentContext.GetApplication("userserverurl")==null)
+			if(WebUtility.CurrentContext.GetApplication("userserverurl")==null)
 			{
 				String url2=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
 				if(url2=="")
@@ -617,7 +613,7 @@ private void Control1(System.Text.StringBuilder result)
 			}
 			HttpContext.Current.Application["userservernextclienturl"]=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["nextclienturl"].Value;
 		}
-		if(WebSql.CurrentContext.GetApplication("advertisementserverurl")==null)
+		if(WebUtility.CurrentContext.GetApplication("advertisementserverurl")==null)
 		{
 			String url2=xmlDocument.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
 			if(url2=="")
@@ -635,7 +631,7 @@ private void Control1(System.Text.StringBuilder result)
 			}
 			HttpContext.Current.Application["advertisementserverurl"]=url2;
 		}
-		if(WebSql.CurrentContext.GetApplication("searchengineurl")==null)
+		if(WebUtility.CurrentContext.GetApplication("searchengineurl")==null)
 		{
 			HttpContext.Current.Application["searchengineurl"]=url1+"../";
 		}
@@ -644,15 +640,15 @@ private void Control1(System.Text.StringBuilder result)
 }
 private void Control2(System.Text.StringBuilder result)
 {
-	if(WebSql.CurrentContext.GetSession("adminserveraccountid")==null)
+	if(WebUtility.CurrentContext.GetSession("adminserveraccountid")==null)
 	{
-		if(WebSql.CurrentContext.GetCookie("adminserveraccount","data")!=null)
+		if(WebUtility.CurrentContext.GetCookie("adminserveraccount","data")!=null)
 		{
-			String cookie=Security.AESDecrypt(WebSql.CurrentContext.GetCookie("adminserveraccount","data"),WebSql.CurrentContext.GetApplicationString("adminserverkey"),WebSql.CurrentContext.GetApplicationString("adminservervector"));
-			String data=Security.AESEncrypt(cookie+","+DateTime.Now.ToString(),WebSql.CurrentContext.GetApplicationString("adminserverkey"),WebSql.CurrentContext.GetApplicationString("adminservervector"),true);
+			String cookie=Security.AESDecrypt(WebUtility.CurrentContext.GetCookie("adminserveraccount","data"),WebUtility.CurrentContext.GetApplicationString("adminserverkey"),WebUtility.CurrentContext.GetApplicationString("adminservervector"));
+			String data=Security.AESEncrypt(cookie+","+DateTime.Now.ToString(),WebUtility.CurrentContext.GetApplicationString("adminserverkey"),WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
 			try
 			{
-				String accountID=NetSql.Http.Request(WebSql.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+data,10000,Encoding.UTF8);
+				String accountID=NetUtility.Http.Request(WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+data,10000,Encoding.UTF8);
 				if(accountID!="")
 				{
 					HttpContext.Current.Session["adminserveraccountid"]=Int32.Parse(accountID.Split(',')[0]);
@@ -669,7 +665,7 @@ private void Control2(System.Text.StringBuilder result)
 					cookie1.HttpOnly=true;
 					HttpContext.Current.Response.Cookies.Add(cookie1);
 					String url=_Url.TrimEnd('?').TrimEnd('&');
-					HttpContext.Current.Response.Redirect(WebSql.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?backurl="+HttpUtility.UrlEncode(WebSql.CurrentContext.GetApplicationString("searchengineadminurl")+url));
+					HttpContext.Current.Response.Redirect(WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?backurl="+HttpUtility.UrlEncode(WebUtility.CurrentContext.GetApplicationString("searchengineadminurl")+url));
 				}
 			}
 			catch
@@ -683,13 +679,13 @@ private void Control2(System.Text.StringBuilder result)
 				cookie1.HttpOnly=true;
 				HttpContext.Current.Response.Cookies.Add(cookie1);
 				String url=_Url.TrimEnd('?').TrimEnd('&');
-				HttpContext.Current.Response.Redirect(WebSql.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?backurl="+HttpUtility.UrlEncode(WebSql.CurrentContext.GetApplicationString("searchengineadminurl")+url));
+				HttpContext.Current.Response.Redirect(WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?backurl="+HttpUtility.UrlEncode(WebUtility.CurrentContext.GetApplicationString("searchengineadminurl")+url));
 			}
 		}
 		else
 		{
 			String url=_Url.TrimEnd('?').TrimEnd('&');
-			HttpContext.Current.Response.Redirect(WebSql.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?backurl="+HttpUtility.UrlEncode(WebSql.CurrentContext.GetApplicationString("searchengineadminurl")+url));
+			HttpContext.Current.Response.Redirect(WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?backurl="+HttpUtility.UrlEncode(WebUtility.CurrentContext.GetApplicationString("searchengineadminurl")+url));
 		}
 	}
 }
@@ -701,10 +697,10 @@ private void Control3(System.Text.StringBuilder result)
 	{
 		switch(QueryString_action)
 		{
-			case "addinfosource":_actionResult=BllSql2.Action.AddInfoSource(ref _message,Text.Join(Formauthor,","),Text.Join(Formcityid,",")==null?(Int16)0:(Int16)Int32.Parse(Formcityid[0]),Text.Join(Formcontentregex,","),Text.Join(Formcreatedateregex,","),Text.Join(Formimageurlregex,","),Convert.ToBool(Formisopened[0]),Text.Join(Formlinkurl,","),Text.Join(Formlinkurlregex,","),Int32.Parse(Formmaxsearchpagecount[0]),Int32.Parse(Formminsearchpagecount[0]),Text.Join(Formpagecountregex,","),Formprovinceid==null?(Byte)0:(Byte)Int32.Parse(Formprovinceid[0]),Int32.Parse(Formtimeout[0]),Text.Join(Formtitleregex,","),Int32.Parse(Formvaliditydays[0]));break;
-			case "updateinfosource":_actionResult=BllSql2.Action.UpdateInfoSource(ref _message,Int32.Parse(QueryStringid),Text.Join(Formauthor,","),Text.Join(Formcityid,",")==null?(Int16)0:(Int16)Int32.Parse(Formcityid[0]),Text.Join(Formcontentregex,","),Text.Join(Formcreatedateregex,","),Text.Join(Formimageurlregex,","),Convert.ToBool(Formisopened[0]),Text.Join(Formlinkurl,","),Text.Join(Formlinkurlregex,","),Int32.Parse(Formmaxsearchpagecount[0]),Int32.Parse(Formminsearchpagecount[0]),Text.Join(Formpagecountregex,","),Formprovinceid==null?(Byte)0:(Byte)Int32.Parse(Formprovinceid[0]),Int32.Parse(Formtimeout[0]),Text.Join(Formtitleregex,","),Int32.Parse(Formvaliditydays[0]));break;
-			case "deleteinfosource":_actionResult=BllSql2.Action.DeleteInfoSource(ref _message,Int32.Parse(QueryString_id));break;
-			case "deleteinfo":_actionResult=BllSql.Action.DeleteInfo(ref _message,QueryString_author);break;
+			case "addinfosource":_actionResult=SearchEngineRobotBLL.Action.AddInfoSource(ref _message,Text.Join(Formauthor,","),Text.Join(Formcityid,",")==null?(Int16)0:(Int16)Int32.Parse(Formcityid[0]),Text.Join(Formcontentregex,","),Text.Join(Formcreatedateregex,","),Text.Join(Formimageurlregex,","),Convert.ToBool(Formisopened[0]),Text.Join(Formlinkurl,","),Text.Join(Formlinkurlregex,","),Int32.Parse(Formmaxsearchpagecount[0]),Int32.Parse(Formminsearchpagecount[0]),Text.Join(Formpagecountregex,","),Formprovinceid==null?(Byte)0:(Byte)Int32.Parse(Formprovinceid[0]),Int32.Parse(Formtimeout[0]),Text.Join(Formtitleregex,","),Int32.Parse(Formvaliditydays[0]));break;
+			case "updateinfosource":_actionResult=SearchEngineRobotBLL.Action.UpdateInfoSource(ref _message,Int32.Parse(QueryStringid),Text.Join(Formauthor,","),Text.Join(Formcityid,",")==null?(Int16)0:(Int16)Int32.Parse(Formcityid[0]),Text.Join(Formcontentregex,","),Text.Join(Formcreatedateregex,","),Text.Join(Formimageurlregex,","),Convert.ToBool(Formisopened[0]),Text.Join(Formlinkurl,","),Text.Join(Formlinkurlregex,","),Int32.Parse(Formmaxsearchpagecount[0]),Int32.Parse(Formminsearchpagecount[0]),Text.Join(Formpagecountregex,","),Formprovinceid==null?(Byte)0:(Byte)Int32.Parse(Formprovinceid[0]),Int32.Parse(Formtimeout[0]),Text.Join(Formtitleregex,","),Int32.Parse(Formvaliditydays[0]));break;
+			case "deleteinfosource":_actionResult=SearchEngineRobotBLL.Action.DeleteInfoSource(ref _message,Int32.Parse(QueryString_id));break;
+			case "deleteinfo":_actionResult=SearchEngineBLL.Action.DeleteInfo(ref _message,QueryString_author);break;
 		}
 	}
 }
@@ -712,24 +708,24 @@ private void Control4(System.Text.StringBuilder result)
 {
 	result.Append(@"<div id=""accountbar"">
 <b>");
-	result.Append(WebSql.CurrentContext.GetSessionString("adminserveraccountname"));
+	result.Append(WebUtility.CurrentContext.GetSessionString("adminserveraccountname"));
 	result.Append(@"</b>|<a href=""../s.ashx"" target=""_blank"">网站首页</a>|<a href=""#"" onclick=""ShowUrlDialog('广告','");
-	result.Append(WebSql.CurrentContext.GetApplicationString("advertisementserverurl"));
+	result.Append(WebUtility.CurrentContext.GetApplicationString("advertisementserverurl"));
 	result.Append(@"admin/listadvertisement.ashx');"">广告</a>");
-	if((Int32)WebSql.CurrentContext.GetSession("adminserveraccountid")==10001)
+	if((Int32)WebUtility.CurrentContext.GetSession("adminserveraccountid")==10001)
 	{
 		result.Append(@"|<a href=""#"" onclick=""ShowUrlDialog('管理员','");
-		result.Append(WebSql.CurrentContext.GetApplicationString("adminserverurl"));
+		result.Append(WebUtility.CurrentContext.GetApplicationString("adminserverurl"));
 		result.Append(@"admin/listaccount.ashx');"">管理员</a>");
 	}
 	result.Append(@"|<a href=""#"" onclick=""ShowUrlDialog('用户','");
-	result.Append(WebSql.CurrentContext.GetApplicationString("userserverurl"));
+	result.Append(WebUtility.CurrentContext.GetApplicationString("userserverurl"));
 	result.Append(@"admin/listaccount.ashx');"">用户</a>|<a href=""");
-	result.Append(WebSql.CurrentContext.GetApplicationString("adminserverurl"));
+	result.Append(WebUtility.CurrentContext.GetApplicationString("adminserverurl"));
 	result.Append(@"updateaccountpassword.ashx?backurl=");
 	result.Append(UrlEncode1());
 	result.Append(@""" target=""_top"">修改密码</a>|<a href=""");
-	result.Append(WebSql.CurrentContext.GetApplicationString("adminserverurl"));
+	result.Append(WebUtility.CurrentContext.GetApplicationString("adminserverurl"));
 	result.Append(@"login.ashx?_action=exit&backurl=");
 	result.Append(UrlEncode2());
 	result.Append(@""" target=""_top"">退出</a>
@@ -739,21 +735,21 @@ private void Control4(System.Text.StringBuilder result)
 private String UrlEncode1()
 {
 	StringBuilder s=new StringBuilder();
-	s.Append(WebSql.CurrentContext.GetApplicationString("searchengineadminurl"));
+	s.Append(WebUtility.CurrentContext.GetApplicationString("searchengineadminurl"));
 	s.Append(_Url.TrimEnd('?').TrimEnd('&'));
 	return HttpUtility.UrlEncode(s.ToString());
 }
 private String UrlEncode2()
 {
 	StringBuilder s=new StringBuilder();
-	s.Append(WebSql.CurrentContext.GetApplicationString("searchengineadminurl"));
+	s.Append(WebUtility.CurrentContext.GetApplicationString("searchengineadminurl"));
 	s.Append(_Url.TrimEnd('?').TrimEnd('&'));
 	return HttpUtility.UrlEncode(s.ToString());
 }
 private void DataTable1(System.Text.StringBuilder result)
 {
 	_dataTable1Order="";
-	_dataTable1=BllSql.Utility.GetProvinceTop();
+	_dataTable1=SearchEngineBLL.Utility.GetProvinceTop();
 	if(_dataTable1!=null && _dataTable1.Rows.Count>0)
 	{
 		result.Append(@"
@@ -907,7 +903,7 @@ private void SelectPaging1(System.Text.StringBuilder result)
 }
 private Boolean BeginSelectPaging1()
 {
-	DbSql.Connection connection=_connectionhailisearchenginerobot;
+	DBUtility.Connection connection=_connectionhailisearchenginerobot;
 	String sqlTable="InfoSource";
 	String sqlCol="Author,id";
 	String sqlWhere=GetWhere();
@@ -927,7 +923,7 @@ private Boolean BeginSelectPaging1()
 		_selectPaging1OrderColumnName=order[0].ToLower();
 		_selectPaging1OrderIsAsc=(order.Length==1 || order[1]=="asc");
 	}
-	_selectPaging1Order=DbSql.SqlString.FormatOrder(connection.Type,_selectPaging1Order);
+	_selectPaging1Order=DBUtility.SqlString.FormatOrder(connection.Type,_selectPaging1Order);
 	Boolean isDistinct=false;
 	Int32 rowCount=5;
 	Int32 pageNo=1;
@@ -935,7 +931,7 @@ private Boolean BeginSelectPaging1()
 	{
 		pageNo=Int32.Parse(QueryStringselectpaging1pageno.ToString());
 	}
-	String cmdCountText=DbSql.SqlString.SelectValue(connection.Type,sqlTable,"count(ID)",sqlWhere,"","");
+	String cmdCountText=DBUtility.SqlString.SelectValue(connection.Type,sqlTable,"count(ID)",sqlWhere,"","");
 	Int32 rowSum=connection.SelectInt(cmdCountText);
 	if(pageNo<0)
 	{
@@ -954,7 +950,7 @@ private Boolean BeginSelectPaging1()
 		}
 	}
 	String comparisonCol="ID";
-	String cmdText=DbSql.SqlString.SelectPaging(connection.Type,sqlTable,sqlCol,sqlWhere,_selectPaging1Order,isDistinct,rowCount,pageNo,rowSum,comparisonCol);
+	String cmdText=DBUtility.SqlString.SelectPaging(connection.Type,sqlTable,sqlCol,sqlWhere,_selectPaging1Order,isDistinct,rowCount,pageNo,rowSum,comparisonCol);
 	_selectPaging1=connection.SelectPaging(cmdText,rowSum,pageNo,rowCount);
 	return (_selectPaging1!=null);
 }
@@ -1140,7 +1136,7 @@ private void SelectPaging1PagingNo1(System.Text.StringBuilder result)
 private void DataTable2(System.Text.StringBuilder result)
 {
 	_dataTable2Order="";
-	_dataTable2=BllSql.Utility.GetProvinceTop();
+	_dataTable2=SearchEngineBLL.Utility.GetProvinceTop();
 	if(_dataTable2!=null && _dataTable2.Rows.Count>0)
 	{
 		result.Append(@"
@@ -1326,20 +1322,20 @@ private void SelectRow1(System.Text.StringBuilder result)
 }
 private Boolean BeginSelectRow1()
 {
-	DbSql.Connection connection=_connectionhailisearchenginerobot;
+	DBUtility.Connection connection=_connectionhailisearchenginerobot;
 	String sqlTable="InfoSource";
 	String sqlCol="linkurl,timeout,minsearchpagecount,maxsearchpagecount,validitydays,provinceid,cityid,author,pagecountregex,linkurlregex,titleregex,imageurlregex,contentregex,createdateregex,isopened";
-	String sqlWhere="id="+DbSql.FieldValue.Int(connection.Type,Int32.Parse(QueryStringid));
+	String sqlWhere="id="+DBUtility.FieldValue.Int(connection.Type,Int32.Parse(QueryStringid));
 	String sqlOrder="";
 	String comparisonCol="ID";
-	String cmdText=DbSql.SqlString.SelectRow(connection.Type,sqlTable,sqlCol,sqlWhere,sqlOrder,comparisonCol);
+	String cmdText=DBUtility.SqlString.SelectRow(connection.Type,sqlTable,sqlCol,sqlWhere,sqlOrder,comparisonCol);
 	_selectRow1=connection.SelectRow(cmdText);
 	return (_selectRow1!=null);
 }
 private void DataTable3(System.Text.StringBuilder result)
 {
 	_dataTable3Order="";
-	_dataTable3=BllSql.Utility.GetProvinceTop();
+	_dataTable3=SearchEngineBLL.Utility.GetProvinceTop();
 	if(_dataTable3!=null && _dataTable3.Rows.Count>0)
 	{
 		result.Append(@"
@@ -1409,7 +1405,7 @@ private String HtmlEncode13()
 private void DataTable4(System.Text.StringBuilder result)
 {
 	_dataTable4Order="";
-	_dataTable4=BllSql.Utility.GetProvinceTop();
+	_dataTable4=SearchEngineBLL.Utility.GetProvinceTop();
 	if(_dataTable4!=null && _dataTable4.Rows.Count>0)
 	{
 		result.Append(@"
@@ -1458,7 +1454,7 @@ private String GetWhere()
 	if(QueryStringprovinceid!=null)
 	{
 		sqlWhere="CityID in(";
-		Int16[] cityIDs=BllSql.Utility.GetCityIDs((Byte)Int32.Parse(QueryStringprovinceid));
+		Int16[] cityIDs=SearchEngineBLL.Utility.GetCityIDs((Byte)Int32.Parse(QueryStringprovinceid));
 		for(Int32 i=0;i<cityIDs.Length;i++)
 		{
 			if(i==0)
