@@ -558,32 +558,32 @@ private void Control1(System.Text.StringBuilder result)
 {
 	if(WebUtility.CurrentContext.GetApplication("htiebaadminurl")==null)
 	{
-		String url1=HttpContext.Current.Request.Url.AbsoluteUri;
-		if(url1.IndexOf('?')>-1)
+		String url=HttpContext.Current.Request.Url.AbsoluteUri;
+		if(url.IndexOf('?')>-1)
 		{
-			url1=url1.Substring(0,url1.IndexOf('?'));
+			url=url.Substring(0,url.IndexOf('?'));
 		}
-		url1=url1.Substring(0,url1.LastIndexOf('/')+1);
+		url=url.Substring(0,url.LastIndexOf('/')+1);
 		System.Xml.XmlDocument xmlDocument=IOUtility.ConfigFile.Read(_physicalApplicationPath+"application.config");
 		if(WebUtility.CurrentContext.GetApplication("adminservernextclienturl")==null)
 		{
 			if(WebUtility.CurrentContext.GetApplication("adminserverurl")==null)
 			{
-				String url2=xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
-				if(url2=="")
+				String serverUrl=xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
+				if(serverUrl=="")
 				{
-					url2=url1+"../";
+					serverUrl=url+"../";
 				}
-				else if(url2[0]=='/')
+				else if(serverUrl[0]=='/')
 				{
-					String host=url1.Substring(url1.IndexOf("://")+3);
-					url2=url1.Substring(0,url1.IndexOf("://")+3)+host.Substring(0,host.IndexOf('/'))+url2;
+					String host=url.Substring(url.IndexOf("://")+3);
+					serverUrl=url.Substring(0,url.IndexOf("://")+3)+host.Substring(0,host.IndexOf('/'))+serverUrl;
 				}
-				else if(url2.IndexOf("://")<0)
+				else if(serverUrl.IndexOf("://")<0)
 				{
-					url2=url1+"../"+url2;
+					serverUrl=url+"../"+serverUrl;
 				}
-				HttpContext.Current.Application["adminserverurl"]=url2;
+				HttpContext.Current.Application["adminserverurl"]=serverUrl;
 				HttpContext.Current.Application["adminserverkey"]=xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
 				HttpContext.Current.Application["adminservervector"]=xmlDocument.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
 			}
@@ -593,21 +593,21 @@ private void Control1(System.Text.StringBuilder result)
 		{
 			if(WebUtility.CurrentContext.GetApplication("userserverurl")==null)
 			{
-				String url2=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
-				if(url2=="")
+				String serverUrl=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
+				if(serverUrl=="")
 				{
-					url2=url1+"../";
+					serverUrl=url+"../";
 				}
-				else if(url2[0]=='/')
+				else if(serverUrl[0]=='/')
 				{
-					String host=url1.Substring(url1.IndexOf("://")+3);
-					url2=url1.Substring(0,url1.IndexOf("://")+3)+host.Substring(0,host.IndexOf('/'))+url2;
+					String host=url.Substring(url.IndexOf("://")+3);
+					serverUrl=url.Substring(0,url.IndexOf("://")+3)+host.Substring(0,host.IndexOf('/'))+serverUrl;
 				}
-				else if(url2.IndexOf("://")<0)
+				else if(serverUrl.IndexOf("://")<0)
 				{
-					url2=url1+"../"+url2;
+					serverUrl=url+"../"+serverUrl;
 				}
-				HttpContext.Current.Application["userserverurl"]=url2;
+				HttpContext.Current.Application["userserverurl"]=serverUrl;
 				HttpContext.Current.Application["userserverkey"]=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
 				HttpContext.Current.Application["userservervector"]=xmlDocument.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
 			}
@@ -615,27 +615,27 @@ private void Control1(System.Text.StringBuilder result)
 		}
 		if(WebUtility.CurrentContext.GetApplication("advertisementserverurl")==null)
 		{
-			String url2=xmlDocument.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
-			if(url2=="")
+			String serverUrl=xmlDocument.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
+			if(serverUrl=="")
 			{
-				url2=url1+"../";
+				serverUrl=url+"../";
 			}
-			else if(url2[0]=='/')
+			else if(serverUrl[0]=='/')
 			{
-				String host=url1.Substring(url1.IndexOf("://")+3);
-				url2=url1.Substring(0,url1.IndexOf("://")+3)+host.Substring(0,host.IndexOf('/'))+url2;
+				String host=url.Substring(url.IndexOf("://")+3);
+				serverUrl=url.Substring(0,url.IndexOf("://")+3)+host.Substring(0,host.IndexOf('/'))+serverUrl;
 			}
-			else if(url2.IndexOf("://")<0)
+			else if(serverUrl.IndexOf("://")<0)
 			{
-				url2=url1+"../"+url2;
+				serverUrl=url+"../"+serverUrl;
 			}
-			HttpContext.Current.Application["advertisementserverurl"]=url2;
+			HttpContext.Current.Application["advertisementserverurl"]=serverUrl;
 		}
 		if(WebUtility.CurrentContext.GetApplication("searchengineurl")==null)
 		{
-			HttpContext.Current.Application["searchengineurl"]=url1+"../";
+			HttpContext.Current.Application["searchengineurl"]=url+"../";
 		}
-		HttpContext.Current.Application["searchengineadminurl"]=url1;
+		HttpContext.Current.Application["searchengineadminurl"]=url;
 	}
 }
 private void Control2(System.Text.StringBuilder result)
@@ -644,26 +644,26 @@ private void Control2(System.Text.StringBuilder result)
 	{
 		if(WebUtility.CurrentContext.GetCookie("adminserveraccount","data")!=null)
 		{
-			String cookie=Security.AESDecrypt(WebUtility.CurrentContext.GetCookie("adminserveraccount","data"),WebUtility.CurrentContext.GetApplicationString("adminserverkey"),WebUtility.CurrentContext.GetApplicationString("adminservervector"));
-			String data=Security.AESEncrypt(cookie+","+DateTime.Now.ToString(),WebUtility.CurrentContext.GetApplicationString("adminserverkey"),WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
+			String accountData=Security.AESDecrypt(WebUtility.CurrentContext.GetCookie("adminserveraccount","data"),WebUtility.CurrentContext.GetApplicationString("adminserverkey"),WebUtility.CurrentContext.GetApplicationString("adminservervector"));
+			String reloginData=Security.AESEncrypt(accountData+","+DateTime.Now.ToString(),WebUtility.CurrentContext.GetApplicationString("adminserverkey"),WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
 			try
 			{
-				String accountID=NetUtility.Http.Request(WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+data,10000,Encoding.UTF8);
-				if(accountID!="")
+				String reply=NetUtility.Http.Request(WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+reloginData,10000,Encoding.UTF8);
+				if(reply!="")
 				{
-					HttpContext.Current.Session["adminserveraccountid"]=Int32.Parse(accountID.Split(',')[0]);
-					HttpContext.Current.Session["adminserveraccountname"]=accountID.Substring(accountID.IndexOf(',') + 1);
+					HttpContext.Current.Session["adminserveraccountid"]=Int32.Parse(reply.Split(',')[0]);
+					HttpContext.Current.Session["adminserveraccountname"]=reply.Substring(reply.IndexOf(',') + 1);
 				}
 				else
 				{
 					HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 					String[] hosts=HttpContext.Current.Request.Url.Host.Split(new String[]{"."},StringSplitOptions.RemoveEmptyEntries);
-					HttpCookie cookie1=new HttpCookie("adminserveraccount");
-					cookie1.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && hosts.Length>1 ? "."+hosts[hosts.Length-2]+"."+hosts[hosts.Length-1] : "");
-					cookie1.Path="/";
-					cookie1.Expires=DateTime.Now.AddDays(1);
-					cookie1.HttpOnly=true;
-					HttpContext.Current.Response.Cookies.Add(cookie1);
+					HttpCookie cookie=new HttpCookie("adminserveraccount");
+					cookie.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && hosts.Length>1 ? "."+hosts[hosts.Length-2]+"."+hosts[hosts.Length-1] : "");
+					cookie.Path="/";
+					cookie.Expires=DateTime.Now.AddDays(1);
+					cookie.HttpOnly=true;
+					HttpContext.Current.Response.Cookies.Add(cookie);
 					String url=_Url.TrimEnd('?').TrimEnd('&');
 					HttpContext.Current.Response.Redirect(WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?backurl="+HttpUtility.UrlEncode(WebUtility.CurrentContext.GetApplicationString("searchengineadminurl")+url));
 				}
@@ -672,12 +672,12 @@ private void Control2(System.Text.StringBuilder result)
 			{
 				HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
 				String[] hosts=HttpContext.Current.Request.Url.Host.Split(new String[]{"."},StringSplitOptions.RemoveEmptyEntries);
-				HttpCookie cookie1=new HttpCookie("adminserveraccount");
-				cookie1.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && hosts.Length>1 ? "."+hosts[hosts.Length-2]+"."+hosts[hosts.Length-1] : "");
-				cookie1.Path="/";
-				cookie1.Expires=DateTime.Now.AddDays(1);
-				cookie1.HttpOnly=true;
-				HttpContext.Current.Response.Cookies.Add(cookie1);
+				HttpCookie cookie=new HttpCookie("adminserveraccount");
+				cookie.Domain=(HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns && hosts.Length>1 ? "."+hosts[hosts.Length-2]+"."+hosts[hosts.Length-1] : "");
+				cookie.Path="/";
+				cookie.Expires=DateTime.Now.AddDays(1);
+				cookie.HttpOnly=true;
+				HttpContext.Current.Response.Cookies.Add(cookie);
 				String url=_Url.TrimEnd('?').TrimEnd('&');
 				HttpContext.Current.Response.Redirect(WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?backurl="+HttpUtility.UrlEncode(WebUtility.CurrentContext.GetApplicationString("searchengineadminurl")+url));
 			}
