@@ -925,18 +925,18 @@ private Boolean BeginSelectPaging1()
 	}
 	_selectPaging1Order=DBUtility.SqlString.FormatOrder(connection.Type,_selectPaging1Order);
 	Boolean isDistinct=false;
-	Int32 rowCount=5;
+	Int32 pageSize=5;
 	Int32 pageNo=1;
 	if(QueryStringselectpaging1pageno!=null)
 	{
 		pageNo=Int32.Parse(QueryStringselectpaging1pageno.ToString());
 	}
 	String cmdCountText=DBUtility.SqlString.SelectValue(connection.Type,sqlTable,"count(ID)",sqlWhere,"","");
-	Int32 rowSum=connection.SelectInt(cmdCountText);
+	Int32 rowsCount=connection.SelectInt(cmdCountText);
 	if(pageNo<0)
 	{
-		Int32 pageCount=rowSum/rowCount;
-		if(rowSum%rowCount>0)
+		Int32 pageCount=rowsCount/pageSize;
+		if(rowsCount%pageSize>0)
 		{
 			pageCount++;
 		}
@@ -949,9 +949,9 @@ private Boolean BeginSelectPaging1()
 			pageNo=1;
 		}
 	}
-	String comparisonCol="ID";
-	String cmdText=DBUtility.SqlString.SelectPaging(connection.Type,sqlTable,sqlCol,sqlWhere,_selectPaging1Order,isDistinct,rowCount,pageNo,rowSum,comparisonCol);
-	_selectPaging1=connection.SelectPaging(cmdText,rowSum,pageNo,rowCount);
+	String keyColumnName="ID";
+	String cmdText=DBUtility.SqlString.SelectPaging(connection.Type,sqlTable,sqlCol,sqlWhere,_selectPaging1Order,isDistinct,pageSize,pageNo,rowsCount,keyColumnName);
+	_selectPaging1=connection.SelectPaging(cmdText,rowsCount,pageNo,pageSize);
 	return (_selectPaging1!=null);
 }
 private void SelectPaging1Rows1Row1(System.Text.StringBuilder result)
@@ -1327,8 +1327,8 @@ private Boolean BeginSelectRow1()
 	String sqlCol="linkurl,timeout,minsearchpagecount,maxsearchpagecount,validitydays,provinceid,cityid,author,pagecountregex,linkurlregex,titleregex,imageurlregex,contentregex,createdateregex,isopened";
 	String sqlWhere="id="+DBUtility.FieldValue.Int(connection.Type,Int32.Parse(QueryStringid));
 	String sqlOrder="";
-	String comparisonCol="ID";
-	String cmdText=DBUtility.SqlString.SelectRow(connection.Type,sqlTable,sqlCol,sqlWhere,sqlOrder,comparisonCol);
+	String keyColumnName="ID";
+	String cmdText=DBUtility.SqlString.SelectRow(connection.Type,sqlTable,sqlCol,sqlWhere,sqlOrder,keyColumnName);
 	_selectRow1=connection.SelectRow(cmdText);
 	return (_selectRow1!=null);
 }
