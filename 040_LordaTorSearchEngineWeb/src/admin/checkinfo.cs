@@ -660,10 +660,10 @@ namespace LordaTor.SearchEngine.Web.admin
 				switch(QueryString_action)
 				{
 				case "addinfo":
-					_actionResult=LordaTor.SearchEngine.BLL.Action.AddInfo(ref _message,(string)Text.Join(Formadditional,","),(string)Text.Join(Formauthor,","),(short)(Text.Join(Formcityid,",")!=null?int.Parse(Formcityid[0]):0),(string)Text.Join(Formcontent,","),(DateTime)DateTime.Parse(Formcreatedate[0]),(string)Text.Join(Formimageurl,","),(string)Text.Join(Formlinkurl,","),(byte)(Formprovinceid!=null?int.Parse(Formprovinceid[0]):0),(string)Text.Join(Formtitle,","));
+					_actionResult=LordaTor.SearchEngine.BLL.Action.AddInfo(ref _message,Text.Join(Formadditional,","),Text.Join(Formauthor,","),(short)(Text.Join(Formcityid,",")!=null?int.Parse(Formcityid[0]):0),Text.Join(Formcontent,","),DateTime.Parse(Formcreatedate[0]),Text.Join(Formimageurl,","),Text.Join(Formlinkurl,","),(byte)(Formprovinceid!=null?int.Parse(Formprovinceid[0]):0),Text.Join(Formtitle,","));
 					break;
 				case "updateinfo":
-					_actionResult=LordaTor.SearchEngine.BLL.Action.UpdateInfo(ref _message,int.Parse(QueryStringid),(string)Text.Join(Formadditional,","),(string)Text.Join(Formauthor,","),(short)(Text.Join(Formcityid,",")!=null?int.Parse(Formcityid[0]):0),(string)Text.Join(Formcontent,","),(DateTime)DateTime.Parse(Formcreatedate[0]),(string)Text.Join(Formimageurl,","),(string)Text.Join(Formlinkurl,","),(byte)(Formprovinceid!=null?int.Parse(Formprovinceid[0]):0),(string)Text.Join(Formtitle,","));
+					_actionResult=LordaTor.SearchEngine.BLL.Action.UpdateInfo(ref _message,int.Parse(QueryStringid),Text.Join(Formadditional,","),Text.Join(Formauthor,","),(short)(Text.Join(Formcityid,",")!=null?int.Parse(Formcityid[0]):0),Text.Join(Formcontent,","),DateTime.Parse(Formcreatedate[0]),Text.Join(Formimageurl,","),Text.Join(Formlinkurl,","),(byte)(Formprovinceid!=null?int.Parse(Formprovinceid[0]):0),Text.Join(Formtitle,","));
 					break;
 				case "setinfotopnumber":
 					_actionResult=LordaTor.SearchEngine.BLL.Action.SetInfoTopNumber(ref _message,int.Parse(QueryString_id));
@@ -886,7 +886,7 @@ namespace LordaTor.SearchEngine.Web.admin
 			_selectPaging1Order="CreateDate asc";
 			if(QueryStringselectpaging1order!=null)
 			{
-				_selectPaging1Order=(string)QueryStringselectpaging1order;
+				_selectPaging1Order=QueryStringselectpaging1order;
 				_selectPaging1Order=HttpUtility.UrlDecode(_selectPaging1Order);
 			}
 			if(!string.IsNullOrEmpty(_selectPaging1Order))
@@ -907,7 +907,7 @@ namespace LordaTor.SearchEngine.Web.admin
 			int pageNo=1;
 			if(QueryStringselectpaging1pageno!=null)
 			{
-				pageNo=int.Parse((string)QueryStringselectpaging1pageno);
+				pageNo=int.Parse(QueryStringselectpaging1pageno);
 			}
 			string sql=SqlString.SelectValue(connection.Type,tableName,"count(ID)",where,"","");
 			int foundRows=connection.SelectInt(sql);

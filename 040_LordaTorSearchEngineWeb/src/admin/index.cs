@@ -1098,7 +1098,7 @@ return;
 
 			if(QueryStringselectpaging1order!=null)
 			{
-				string requestOrder=HttpUtility.UrlDecode((string)QueryStringselectpaging1order);
+				string requestOrder=HttpUtility.UrlDecode(QueryStringselectpaging1order);
 				if(requestOrder.Length==0||IsOrderValid(requestOrder,fieldsList))
 				{
 					_selectPaging1Order=requestOrder;
@@ -1117,7 +1117,7 @@ return;
 			int pageNo=1;
 			if(QueryStringselectpaging1pageno!=null)
 			{
-				pageNo=int.Parse((string)QueryStringselectpaging1pageno);
+				pageNo=int.Parse(QueryStringselectpaging1pageno);
 			}
 			string selectSql1=SqlString.SelectValue(connectionType,table,"count(ID)",where,"","");
 			int recordCount=_connectionhailisearchengine.SelectInt(selectSql1);

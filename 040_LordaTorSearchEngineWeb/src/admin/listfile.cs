@@ -791,7 +791,7 @@ break;
             _readTop1Order = "";
             if (QueryStringreadtop1order!=null)
             {
-            _readTop1Order = QueryStringreadtop1order.ToString();
+            _readTop1Order = QueryStringreadtop1order;
             _readTop1Order = HttpUtility.UrlDecode(_readTop1Order);
             }
             if(!string.IsNullOrEmpty(_readTop1Order))

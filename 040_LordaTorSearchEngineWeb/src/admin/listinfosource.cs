@@ -929,7 +929,7 @@ private Boolean BeginSelectPaging1()
 	Int32 pageNo=1;
 	if(QueryStringselectpaging1pageno!=null)
 	{
-		pageNo=Int32.Parse(QueryStringselectpaging1pageno.ToString());
+		pageNo=Int32.Parse(QueryStringselectpaging1pageno);
 	}
 	String cmdCountText=DBUtility.SqlString.SelectValue(connection.Type,sqlTable,"count(ID)",sqlWhere,"","");
 	Int32 rowsCount=connection.SelectInt(cmdCountText);
