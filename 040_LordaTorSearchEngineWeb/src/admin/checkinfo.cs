@@ -613,11 +613,11 @@ namespace LordaTor.SearchEngine.Web.admin
 					string adminserveraccountEncryptedString=Security.AESEncrypt(adminserveraccountString+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 					try
 					{
-						string adminserveraccountid=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin"+"&data="+adminserveraccountEncryptedString,10000,System.Text.Encoding.UTF8);
-						if(adminserveraccountid!="")
+						string reply=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin"+"&data="+adminserveraccountEncryptedString,10000,System.Text.Encoding.UTF8);
+						if(reply!="")
 						{
-							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(adminserveraccountid.Split(',')[0]);
-							HttpContext.Current.Session["adminserveraccountname"]=adminserveraccountid.Substring(adminserveraccountid.IndexOf(',') + 1);
+							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(reply.Split(',')[0]);
+							HttpContext.Current.Session["adminserveraccountname"]=reply.Substring(reply.IndexOf(',') + 1);
 						}
 						else
 						{
