@@ -902,7 +902,7 @@ namespace LordaTor.SearchEngine.Web.admin
 				_selectPaging1Order=(_selectPaging1OrderColumnName=="title"?"Title":"CreateDate")+(_selectPaging1OrderIsAsc?" asc":" desc");
 			}
 			_selectPaging1Order=SqlString.FormatOrder(connection.Type,_selectPaging1Order);
-			bool calculateFoundRows=false;
+			bool distinct=false;
 			int pageSize=5;
 			int pageNo=1;
 			if(QueryStringselectpaging1pageno!=null)
@@ -927,8 +927,8 @@ namespace LordaTor.SearchEngine.Web.admin
 					pageNo=1;
 				}
 			}
-			string rowIndexColumnName="ID";
-			sql=SqlString.SelectPaging(connection.Type,tableName,selectColumnNames,where,_selectPaging1Order,calculateFoundRows,pageSize,pageNo,foundRows,rowIndexColumnName);
+			string keyColumnName="ID";
+			sql=SqlString.SelectPaging(connection.Type,tableName,selectColumnNames,where,_selectPaging1Order,distinct,pageSize,pageNo,foundRows,keyColumnName);
 			_selectPaging1=connection.SelectPaging(sql,foundRows,pageNo,pageSize);
 			return _selectPaging1!=null;
 		}
@@ -1218,9 +1218,9 @@ namespace LordaTor.SearchEngine.Web.admin
 			string tableName="Info";
 			string selectColumnNames="createdate,provinceid,cityid,title,content";
 			string where="id="+FieldValue.Int(connection.Type,int.Parse(QueryStringid));
-			string group="";
-			string orderBy="ID";
-			string sql=SqlString.SelectRow(connection.Type,tableName,selectColumnNames,where,group,orderBy);
+			string order="";
+			string keyColumnName="ID";
+			string sql=SqlString.SelectRow(connection.Type,tableName,selectColumnNames,where,order,keyColumnName);
 			_selectRow1=connection.SelectRow(sql);
 			return _selectRow1!=null;
 		}
