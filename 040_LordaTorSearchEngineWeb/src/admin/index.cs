@@ -1112,15 +1112,15 @@ return;
 			}
 			_selectPaging1Order=SqlString.FormatOrder(connectionType,_selectPaging1Order);
 
-			bool isChange=false;
+			bool distinct=false;
 			int pageSize=5;
 			int pageNo=1;
 			if(QueryStringselectpaging1pageno!=null)
 			{
 				pageNo=int.Parse(QueryStringselectpaging1pageno);
 			}
-			string selectSql1=SqlString.SelectValue(connectionType,table,"count(ID)",where,"","");
-			int recordCount=_connectionhailisearchengine.SelectInt(selectSql1);
+			string countSql=SqlString.SelectValue(connectionType,table,"count(ID)",where,"","");
+			int recordCount=_connectionhailisearchengine.SelectInt(countSql);
 			if(pageNo<0)
 			{
 				int pageCount=recordCount/pageSize;
@@ -1131,9 +1131,9 @@ return;
 				pageNo=pageCount>1?Random.Next(1,pageCount+1):1;
 			}
 			string identityColumnName="ID";
-			string selectSql2=SqlString.SelectPaging(connectionType,table,fieldsList,where
-			,_selectPaging1Order,isChange,pageSize,pageNo,recordCount,identityColumnName);
-			_selectPaging1=_connectionhailisearchengine.SelectPaging(selectSql2,recordCount,pageNo,pageSize);
+			string pagingSql=SqlString.SelectPaging(connectionType,table,fieldsList,where
+			,_selectPaging1Order,distinct,pageSize,pageNo,recordCount,identityColumnName);
+			_selectPaging1=_connectionhailisearchengine.SelectPaging(pagingSql,recordCount,pageNo,pageSize);
 			return _selectPaging1!=null;
 
 #line default
