@@ -368,24 +368,24 @@ namespace LordaTor.SearchEngine.Web.admin
 					string sendData=Security.AESEncrypt(data+","+DateTime.Now.ToString(),
 						CurrentContext.GetApplicationString("adminserverkey"),
 						CurrentContext.GetApplicationString("adminservervector"),true);
-					string accountID;
+					string reply;
 					try
 					{
-						accountID=Http.Request(CurrentContext.GetApplicationString("adminserverurl")
+						reply=Http.Request(CurrentContext.GetApplicationString("adminserverurl")
 							+"login.ashx?_action=relogin&data="+sendData,10000,Encoding.UTF8);
-						if(accountID!="")
+						if(reply!="")
 						{
-							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(accountID.Split(',')[0]);
-							HttpContext.Current.Session["adminserveraccountname"]=accountID.Substring(accountID.IndexOf(',') + 1);
+							HttpContext.Current.Session["adminserveraccountid"]=int.Parse(reply.Split(',')[0]);
+							HttpContext.Current.Session["adminserveraccountname"]=reply.Substring(reply.IndexOf(',') + 1);
 						}
 						else
 						{
 							HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-							string[] domains
+							string[] hostLabels
 								=HttpContext.Current.Request.Url.Host.Split(new char[] {'.'},StringSplitOptions.RemoveEmptyEntries);
 							HttpCookie cookie=new HttpCookie("adminserveraccount");
 							cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns
-								&&domains.Length>1?"."+domains[domains.Length-2]+"."+domains[domains.Length-1]:"";
+								&&hostLabels.Length>1?"."+hostLabels[hostLabels.Length-2]+"."+hostLabels[hostLabels.Length-1]:"";
 							cookie.Path="/";
 							cookie.Expires=DateTime.Now.AddDays(1);
 							cookie.HttpOnly=true;
@@ -399,11 +399,11 @@ namespace LordaTor.SearchEngine.Web.admin
 					catch
 					{
 						HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-						string[] domains
+						string[] hostLabels
 							=HttpContext.Current.Request.Url.Host.Split(new char[] {'.'},StringSplitOptions.RemoveEmptyEntries);
 						HttpCookie cookie=new HttpCookie("adminserveraccount");
 						cookie.Domain=HttpContext.Current.Request.Url.HostNameType==UriHostNameType.Dns
-							&&domains.Length>1?"."+domains[domains.Length-2]+"."+domains[domains.Length-1]:"";
+							&&hostLabels.Length>1?"."+hostLabels[hostLabels.Length-2]+"."+hostLabels[hostLabels.Length-1]:"";
 						cookie.Path="/";
 						cookie.Expires=DateTime.Now.AddDays(1);
 						cookie.HttpOnly=true;
