@@ -524,15 +524,15 @@ namespace LordaTor.SearchEngine.Web.admin
 		}
 		private bool BeginSelectRow1()
 		{
-			Connection _connection=_connectionhailisearchengine;
+			Connection connection=_connectionhailisearchengine;
 			string tblname="Setting";
-			string fields="sitename,title,keywords,"+SqlString.FormatKeyName(_connection.Type,"description")
+			string fields="sitename,title,keywords,"+SqlString.FormatKeyName(connection.Type,"description")
 				+",menu,hotkeywords,icp,copyright,trackingcodes,filterkeywords,isopened,closereason,about";
 			string where="";
-			string group="";
-			string sort="ID";
-			string sql=SqlString.SelectRow(_connection.Type,tblname,fields,where,group,sort);
-			_selectRow1=_connection.SelectRow(sql);
+			string order="";
+			string keyColumnName="ID";
+			string sql=SqlString.SelectRow(connection.Type,tblname,fields,where,order,keyColumnName);
+			_selectRow1=connection.SelectRow(sql);
 			return _selectRow1!=null;
 		}
 		private string HtmlEncode1()
