@@ -348,31 +348,31 @@ namespace LordaTor.SearchEngine.Web.admin
         {
             if (CurrentContext.GetApplication("htiebaadminurl") == null)
             {
-                string tempUrl = HttpContext.Current.Request.Url.AbsoluteUri;
-                if (tempUrl.IndexOf('?') > -1) { tempUrl = tempUrl.Substring(0, tempUrl.IndexOf('?')); }
-                tempUrl = tempUrl.Substring(0, tempUrl.LastIndexOf('/') + 1);
+                string url = HttpContext.Current.Request.Url.AbsoluteUri;
+                if (url.IndexOf('?') > -1) { url = url.Substring(0, url.IndexOf('?')); }
+                url = url.Substring(0, url.LastIndexOf('/') + 1);
 
                 XmlDocument configInfo = LordaTor.IOUtility.ConfigFile.Read(_physicalApplicationPath + "application.config");
                 if (CurrentContext.GetApplication("adminservernextclienturl") == null)
                 {
                     if (CurrentContext.GetApplication("adminserverurl") == null)
                     {
-                        string tempLocalUrl = configInfo.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
-                        if (tempLocalUrl == "")
+                        string serverUrl = configInfo.GetElementsByTagName("adminserver").Item(0).Attributes["serverurl"].Value;
+                        if (serverUrl == "")
                         {
-                            tempLocalUrl = tempUrl + "../";
+                            serverUrl = url + "../";
                         }
-                        else if (tempLocalUrl[0] == '/')
+                        else if (serverUrl[0] == '/')
                         {
-                            string hostPart = tempUrl.Substring(tempUrl.IndexOf("://") + 3);
-                            tempLocalUrl = tempUrl.Substring(0, tempUrl.IndexOf("://") + 3) + hostPart.Substring(0, hostPart.IndexOf('/')) + tempLocalUrl;
+                            string hostPart = url.Substring(url.IndexOf("://") + 3);
+                            serverUrl = url.Substring(0, url.IndexOf("://") + 3) + hostPart.Substring(0, hostPart.IndexOf('/')) + serverUrl;
                         }
-                        else if (tempLocalUrl.IndexOf("://") < 0)
+                        else if (serverUrl.IndexOf("://") < 0)
                         {
-                            tempLocalUrl = tempUrl + "../" + tempLocalUrl;
+                            serverUrl = url + "../" + serverUrl;
                         }
 
-                        System.Web.HttpContext.Current.Application["adminserverurl"] = tempLocalUrl;
+                        System.Web.HttpContext.Current.Application["adminserverurl"] = serverUrl;
                         System.Web.HttpContext.Current.Application["adminserverkey"] = configInfo.GetElementsByTagName("adminserver").Item(0).Attributes["key"].Value;
                         System.Web.HttpContext.Current.Application["adminservervector"] = configInfo.GetElementsByTagName("adminserver").Item(0).Attributes["vector"].Value;
                     }
@@ -383,22 +383,22 @@ namespace LordaTor.SearchEngine.Web.admin
                 {
                     if (CurrentContext.GetApplication("userserverurl") == null)
                     {
-                        string tempLocalUrl = configInfo.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
-                        if (tempLocalUrl == "")
+                        string serverUrl = configInfo.GetElementsByTagName("userserver").Item(0).Attributes["serverurl"].Value;
+                        if (serverUrl == "")
                         {
-                            tempLocalUrl = tempUrl + "../";
+                            serverUrl = url + "../";
                         }
-                        else if (tempLocalUrl[0] == '/')
+                        else if (serverUrl[0] == '/')
                         {
-                            string hostPart = tempUrl.Substring(tempUrl.IndexOf("://") + 3);
-                            tempLocalUrl = tempUrl.Substring(0, tempUrl.IndexOf("://") + 3) + hostPart.Substring(0, hostPart.IndexOf('/')) + tempLocalUrl;
+                            string hostPart = url.Substring(url.IndexOf("://") + 3);
+                            serverUrl = url.Substring(0, url.IndexOf("://") + 3) + hostPart.Substring(0, hostPart.IndexOf('/')) + serverUrl;
                         }
-                        else if (tempLocalUrl.IndexOf("://") < 0)
+                        else if (serverUrl.IndexOf("://") < 0)
                         {
-                            tempLocalUrl = tempUrl + "../" + tempLocalUrl;
+                            serverUrl = url + "../" + serverUrl;
                         }
                          
-                        System.Web.HttpContext.Current.Application["userserverurl"] = tempLocalUrl;
+                        System.Web.HttpContext.Current.Application["userserverurl"] = serverUrl;
                         System.Web.HttpContext.Current.Application["userserverkey"] = configInfo.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
                         System.Web.HttpContext.Current.Application["userservervector"] = configInfo.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
                     }
@@ -406,29 +406,29 @@ namespace LordaTor.SearchEngine.Web.admin
                 }
                 if (CurrentContext.GetApplication("advertisementserverurl") == null)
                 {
-                    string tempLocalUrl = configInfo.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
-                    if (tempLocalUrl == "")
+                    string serverUrl = configInfo.GetElementsByTagName("advertisementserver").Item(0).Attributes["serverurl"].Value;
+                    if (serverUrl == "")
                     {
-                        tempLocalUrl = tempUrl + "../";
+                        serverUrl = url + "../";
                     }
-                    else if (tempLocalUrl[0] == '/')
+                    else if (serverUrl[0] == '/')
                     {
-                        string hostPart = tempUrl.Substring(tempUrl.IndexOf("://") + 3);
-                        tempLocalUrl = tempUrl.Substring(0, tempUrl.IndexOf("://") + 3) + hostPart.Substring(0, hostPart.IndexOf('/')) + tempLocalUrl;
+                        string hostPart = url.Substring(url.IndexOf("://") + 3);
+                        serverUrl = url.Substring(0, url.IndexOf("://") + 3) + hostPart.Substring(0, hostPart.IndexOf('/')) + serverUrl;
                     }
-                    else if (tempLocalUrl.IndexOf("://") < 0)
+                    else if (serverUrl.IndexOf("://") < 0)
                     {
-                        tempLocalUrl = tempUrl + "../" + tempLocalUrl;
+                        serverUrl = url + "../" + serverUrl;
                     }
                      
-                    System.Web.HttpContext.Current.Application["advertisementserverurl"] = tempLocalUrl;
+                    System.Web.HttpContext.Current.Application["advertisementserverurl"] = serverUrl;
                 }
 
                 if (CurrentContext.GetApplication("searchengineurl") == null)
                 {
-                    System.Web.HttpContext.Current.Application["searchengineurl"] = tempUrl + "../";
+                    System.Web.HttpContext.Current.Application["searchengineurl"] = url + "../";
                 }
-                System.Web.HttpContext.Current.Application["searchengineadminurl"] = tempUrl;
+                System.Web.HttpContext.Current.Application["searchengineadminurl"] = url;
             }
         }
          
@@ -442,48 +442,48 @@ namespace LordaTor.SearchEngine.Web.admin
                     string data = Security.AESEncrypt(account + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
                     try
                     {
-                        string result1 = LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + @"login.ashx?_action=relogin&data=" + data, 10000, System.Text.Encoding.UTF8);
-                        if (result1 != "")
+                        string reply = LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + @"login.ashx?_action=relogin&data=" + data, 10000, System.Text.Encoding.UTF8);
+                        if (reply != "")
                         {
-                            System.Web.HttpContext.Current.Session["adminserveraccountid"] = int.Parse(result1.Split(',')[0]);
-                            System.Web.HttpContext.Current.Session["adminserveraccountname"] = result1.Substring(result1.IndexOf(',') + 1);
+                            System.Web.HttpContext.Current.Session["adminserveraccountid"] = int.Parse(reply.Split(',')[0]);
+                            System.Web.HttpContext.Current.Session["adminserveraccountname"] = reply.Substring(reply.IndexOf(',') + 1);
                         }
                         else
                         {
                             System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-                            string[] temp1 = HttpContext.Current.Request.Url.Host.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
+                            string[] hostLabels = HttpContext.Current.Request.Url.Host.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
 
                             HttpCookie cookie = new HttpCookie("adminserveraccount");
-                            cookie.Domain = (HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) && (temp1.Length > 1) ? "." + temp1[temp1.Length - 2] + "." + temp1[temp1.Length - 1] : "";
+                            cookie.Domain = (HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) && (hostLabels.Length > 1) ? "." + hostLabels[hostLabels.Length - 2] + "." + hostLabels[hostLabels.Length - 1] : "";
                             cookie.Path = "/";
                             cookie.Expires = DateTime.Now.AddDays(1);
                             cookie.HttpOnly = true;
                             System.Web.HttpContext.Current.Response.Cookies.Add(cookie);
 
-                            string rootUrl = _Url.TrimEnd(new char[] { '?' }).TrimEnd(new char[] { '&' });
-                            System.Web.HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("adminserverurl") + @"login.ashx?backurl=" + HttpUtility.UrlEncode(CurrentContext.GetApplicationString("searchengineadminurl") + rootUrl));
+                            string pageUrl = _Url.TrimEnd(new char[] { '?' }).TrimEnd(new char[] { '&' });
+                            System.Web.HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("adminserverurl") + @"login.ashx?backurl=" + HttpUtility.UrlEncode(CurrentContext.GetApplicationString("searchengineadminurl") + pageUrl));
                         }
                     }
                     catch
                     {
                         System.Web.HttpContext.Current.Response.Cookies.Remove("adminserveraccount");
-                        string[] temp1 = HttpContext.Current.Request.Url.Host.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] hostLabels = HttpContext.Current.Request.Url.Host.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
 
                         HttpCookie cookie = new HttpCookie("adminserveraccount");
-                        cookie.Domain = (HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) && (temp1.Length > 1) ? "." + temp1[temp1.Length - 2] + "." + temp1[temp1.Length - 1] : "";
+                        cookie.Domain = (HttpContext.Current.Request.Url.HostNameType == UriHostNameType.Dns) && (hostLabels.Length > 1) ? "." + hostLabels[hostLabels.Length - 2] + "." + hostLabels[hostLabels.Length - 1] : "";
                         cookie.Path = "/";
                         cookie.Expires = DateTime.Now.AddDays(1);
                         cookie.HttpOnly = true;
                         System.Web.HttpContext.Current.Response.Cookies.Add(cookie);
 
-                        string rootUrl = _Url.TrimEnd(new char[] { '?' }).TrimEnd(new char[] { '&' });
-                        System.Web.HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("adminserverurl") + @"login.ashx?backurl=" + HttpUtility.UrlEncode(CurrentContext.GetApplicationString("searchengineadminurl") + rootUrl));
+                        string pageUrl = _Url.TrimEnd(new char[] { '?' }).TrimEnd(new char[] { '&' });
+                        System.Web.HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("adminserverurl") + @"login.ashx?backurl=" + HttpUtility.UrlEncode(CurrentContext.GetApplicationString("searchengineadminurl") + pageUrl));
                     }
                 }
                 else
                 { 
-                    string rootUrl = _Url.TrimEnd(new char[] { '?' }).TrimEnd(new char[] { '&' });
-                    System.Web.HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("adminserverurl") + @"login.ashx?backurl=" + HttpUtility.UrlEncode(CurrentContext.GetApplicationString("searchengineadminurl") + rootUrl));
+                    string pageUrl = _Url.TrimEnd(new char[] { '?' }).TrimEnd(new char[] { '&' });
+                    System.Web.HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("adminserverurl") + @"login.ashx?backurl=" + HttpUtility.UrlEncode(CurrentContext.GetApplicationString("searchengineadminurl") + pageUrl));
                 }
             }
         }
@@ -494,8 +494,8 @@ namespace LordaTor.SearchEngine.Web.admin
 ");
             if (QueryString_action == "collectinfos")
             {
-                string test = null;
-                LordaTor.SearchEngine.BLL.Action.ImportInfo(ref test, _physicalApplicationPath);
+                string importMessage = null;
+                LordaTor.SearchEngine.BLL.Action.ImportInfo(ref importMessage, _physicalApplicationPath);
                 _actionResult = LordaTor.SearchEngineRobot.BLL.Action.CollectInfos(ref _message, QueryStringcityid == null ? (short)0 : (short)int.Parse(QueryStringcityid), QueryStringprovinceid == null ? (byte)0 : (byte)int.Parse(QueryStringprovinceid));
             }
             else if (QueryString_action == "importinfo")
