@@ -191,28 +191,28 @@ namespace LordaTor.SearchEngine.Web.admin
                 return url;
             }
 
-            string url2 = "listfile.ashx?";
+            string activeUrl = "listfile.ashx?";
             bool isFirst = true;
             if (key == "path")
             {
                 isFirst = false;
-                url2 += "path=" + HttpUtility.UrlEncode(value);
+                activeUrl += "path=" + HttpUtility.UrlEncode(value);
             }
             else if (!string.IsNullOrEmpty(QueryStringpath))
             {
                 isFirst = false;
-                url2 += "path=" + HttpUtility.UrlEncode(QueryStringpath);
+                activeUrl += "path=" + HttpUtility.UrlEncode(QueryStringpath);
             }
             if (key == "extensions")
             {
                 if (isFirst)
                 {
                     isFirst = false;
-                    url2 += "extensions=" + HttpUtility.UrlEncode(value);
+                    activeUrl += "extensions=" + HttpUtility.UrlEncode(value);
                 }
                 else
                 {
-                    url2 += "&extensions=" + HttpUtility.UrlEncode(value);
+                    activeUrl += "&extensions=" + HttpUtility.UrlEncode(value);
                 }
             }
             else if (!string.IsNullOrEmpty(QueryStringextensions))
@@ -220,11 +220,11 @@ namespace LordaTor.SearchEngine.Web.admin
                 if (isFirst)
                 {
                     isFirst = false;
-                    url2 += "extensions=" + HttpUtility.UrlEncode(QueryStringextensions);
+                    activeUrl += "extensions=" + HttpUtility.UrlEncode(QueryStringextensions);
                 }
                 else
                 {
-                    url2 += "&extensions=" + HttpUtility.UrlEncode(QueryStringextensions);
+                    activeUrl += "&extensions=" + HttpUtility.UrlEncode(QueryStringextensions);
                 }
             }
             if (key == "readtop1order")
@@ -232,11 +232,11 @@ namespace LordaTor.SearchEngine.Web.admin
                 if (isFirst)
                 {
                     isFirst = false;
-                    url2 += "readtop1order=" + HttpUtility.UrlEncode(value);
+                    activeUrl += "readtop1order=" + HttpUtility.UrlEncode(value);
                 }
                 else
                 {
-                    url2 += "&readtop1order=" + HttpUtility.UrlEncode(value);
+                    activeUrl += "&readtop1order=" + HttpUtility.UrlEncode(value);
                 }
             }
             else if (!string.IsNullOrEmpty(QueryStringreadtop1order))
@@ -244,14 +244,14 @@ namespace LordaTor.SearchEngine.Web.admin
                 if (isFirst)
                 {
                     isFirst = false;
-                    url2 += "readtop1order=" + HttpUtility.UrlEncode(QueryStringreadtop1order);
+                    activeUrl += "readtop1order=" + HttpUtility.UrlEncode(QueryStringreadtop1order);
                 }
                 else
                 {
-                    url2 += "&readtop1order=" + HttpUtility.UrlEncode(QueryStringreadtop1order);
+                    activeUrl += "&readtop1order=" + HttpUtility.UrlEncode(QueryStringreadtop1order);
                 }
             }
-            return url2;
+            return activeUrl;
         }
         private void Control1(StringBuilder result)
         {
@@ -361,12 +361,12 @@ String data=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","d
 String sendData=Security.AESEncrypt(data+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 try
 {
-String Result=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+sendData, 10000, Encoding.UTF8);
+String reply=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+sendData, 10000, Encoding.UTF8);
 
-if(Result!="")
+if(reply!="")
 {
-System.Web.HttpContext.Current.Session["adminserveraccountid"]=int.Parse(Result.Split(',')[0]);
-System.Web.HttpContext.Current.Session["adminserveraccountname"]=Result.Substring(Result.IndexOf(',') + 1);
+System.Web.HttpContext.Current.Session["adminserveraccountid"]=int.Parse(reply.Split(',')[0]);
+System.Web.HttpContext.Current.Session["adminserveraccountname"]=reply.Substring(reply.IndexOf(',') + 1);
 }
 else
 {
