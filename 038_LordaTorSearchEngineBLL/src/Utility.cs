@@ -166,9 +166,8 @@ namespace LordaTor.SearchEngine.BLL
         public static DataTable GetHotKeywordTop(string keyword)
         {
             Setting setting = new Setting();
-            DataTable dataTable = setting.GetHotKeywordTop(1);
 
-            return dataTable;
+            return setting.GetHotKeywordTop(1);
         }
 
         #endregion
