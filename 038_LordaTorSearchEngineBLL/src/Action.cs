@@ -379,13 +379,13 @@ namespace LordaTor.SearchEngine.BLL
                     {
                         if(info.ExistsTopNumber(2000000000))
                         {
-                            int maxTopNumer=info.GetMaxTopNumber(2000000000);
-                            if (maxTopNumer == 2000000000)
+                            int maxTopNumber=info.GetMaxTopNumber(2000000000);
+                            if (maxTopNumber == 2000000000)
                             {
                                 message = "贴吧看点序号已满,不能再添加看点";
                                 return false;
                             }
-                            info.UpdateTopNumber(id, maxTopNumer + 1);
+                            info.UpdateTopNumber(id, maxTopNumber + 1);
                         }
                         else
                         {
@@ -463,8 +463,8 @@ namespace LordaTor.SearchEngine.BLL
 
                     if (numTop <= 2000000000&&info.ExistsTopNumber(2000000000))
                     {
-                        int maxTopNumer = info.GetMaxTopNumber(2000000000);
-                        if (numTop==maxTopNumer)
+                        int maxTopNumber = info.GetMaxTopNumber(2000000000);
+                        if (numTop==maxTopNumber)
                         {
                             message = "已经到达最后面";
                             return false;
