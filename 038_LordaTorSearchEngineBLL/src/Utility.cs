@@ -15,7 +15,7 @@ namespace LordaTor.SearchEngine.BLL
     {
         private static SortedList<long, string> _keywords = new SortedList<long, string>();
         private static DataTable _keywordsStruct = new DataTable("datatable");
-        private static object _lockKeywrods = new object();
+        private static object _keywordsLock = new object();
         
         static Utility()
         {
