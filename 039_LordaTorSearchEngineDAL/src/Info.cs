@@ -777,8 +777,8 @@ namespace LordaTor.SearchEngine.DAL
 
             // The province index is the ID minus one, computed in byte arithmetic. A province with
             // no approved rows has a null array, and the method then returns null.
-            byte p = (byte)(provinceID - 1);
-            if (_passedProvinceData != null && _passedProvinceData[p] != null)
+            byte provinceIndex = (byte)(provinceID - 1);
+            if (_passedProvinceData != null && _passedProvinceData[provinceIndex] != null)
             {
                 DataPaging d = new DataPaging();
                 d.PageSize = pageSize;
@@ -792,7 +792,7 @@ namespace LordaTor.SearchEngine.DAL
                     d.PageSize = 10;
                 }
 
-                d.RowsCount = _passedProvinceData[p].Length;
+                d.RowsCount = _passedProvinceData[provinceIndex].Length;
                 d.PageCount = d.RowsCount / d.PageSize;
                 if (d.RowsCount % d.PageSize > 0)
                 {
@@ -831,11 +831,11 @@ namespace LordaTor.SearchEngine.DAL
                 {
                     if (ids == null)
                     {
-                        ids = _passedProvinceData[p][i].ID.ToString();
+                        ids = _passedProvinceData[provinceIndex][i].ID.ToString();
                     }
                     else
                     {
-                        ids = ids + "," + _passedProvinceData[p][i].ID.ToString();
+                        ids = ids + "," + _passedProvinceData[provinceIndex][i].ID.ToString();
                     }
                 }
                 d.Value = GetTop(ids);
@@ -866,8 +866,8 @@ namespace LordaTor.SearchEngine.DAL
 
             // The city index is the ID minus one. A city with no approved rows has a null array,
             // and the method then returns null.
-            short c = (short)(cityID - 1);
-            if (_passedCityData != null && _passedCityData[c] != null)
+            short cityIndex = (short)(cityID - 1);
+            if (_passedCityData != null && _passedCityData[cityIndex] != null)
             {
                 DataPaging d = new DataPaging();
                 d.PageSize = pageSize;
@@ -881,7 +881,7 @@ namespace LordaTor.SearchEngine.DAL
                     d.PageSize = 10;
                 }
 
-                d.RowsCount = _passedCityData[c].Length;
+                d.RowsCount = _passedCityData[cityIndex].Length;
                 d.PageCount = d.RowsCount / d.PageSize;
                 if (d.RowsCount % d.PageSize > 0)
                 {
@@ -920,11 +920,11 @@ namespace LordaTor.SearchEngine.DAL
                 {
                     if (ids == null)
                     {
-                        ids = _passedCityData[c][i].ID.ToString();
+                        ids = _passedCityData[cityIndex][i].ID.ToString();
                     }
                     else
                     {
-                        ids = ids + "," + _passedCityData[c][i].ID.ToString();
+                        ids = ids + "," + _passedCityData[cityIndex][i].ID.ToString();
                     }
                 }
                 d.Value = GetTop(ids);
@@ -1214,8 +1214,8 @@ namespace LordaTor.SearchEngine.DAL
             }
 
             Load();
-            byte p = (byte)(provinceID - 1);
-            if (_passedProvinceData != null && _passedProvinceData[p] != null)
+            byte provinceIndex = (byte)(provinceID - 1);
+            if (_passedProvinceData != null && _passedProvinceData[provinceIndex] != null)
             {
                 if (pageNo <= 0)
                 {
@@ -1231,7 +1231,7 @@ namespace LordaTor.SearchEngine.DAL
                 int rowsCount = 0;
 
                 keyword = keyword.ToLower();
-                SearchKeyword searchKeyword = GetSearchCache(p, keyword);
+                SearchKeyword searchKeyword = GetSearchCache(provinceIndex, keyword);
                 // Province version of the keyword search. Positions are indexes into this
                 // province's array, not into _passedData.
                 if (searchKeyword.Keyword == null)
@@ -1242,10 +1242,10 @@ namespace LordaTor.SearchEngine.DAL
                     int stopIndex = index + pageSize;
                     int canStopIndex = stopIndex + 1;
                     int endIndex = 0;
-                    int maxIndex = _passedProvinceData[p].Length;
+                    int maxIndex = _passedProvinceData[provinceIndex].Length;
                     for (int i = 0; i < maxIndex; i++)
                     {
-                        if (Text.Contains(_passedProvinceData[p][i].Title, keyword) || Text.Contains(_passedProvinceData[p][i].Content, keyword))
+                        if (Text.Contains(_passedProvinceData[provinceIndex][i].Title, keyword) || Text.Contains(_passedProvinceData[provinceIndex][i].Content, keyword))
                         {
                             rowsCount++;
                             if (rowsCount == 1)
@@ -1259,16 +1259,16 @@ namespace LordaTor.SearchEngine.DAL
                             {
                                 if (ids == null)
                                 {
-                                    ids = _passedProvinceData[p][i].ID.ToString();
+                                    ids = _passedProvinceData[provinceIndex][i].ID.ToString();
                                 }
                                 else
                                 {
-                                    ids = ids + "," + _passedProvinceData[p][i].ID.ToString();
+                                    ids = ids + "," + _passedProvinceData[provinceIndex][i].ID.ToString();
                                 }
 
                                 if (rowsCount == stopIndex)
                                 {
-                                    GetPaging(ref rowsCount, ref endIndex, p, keyword, i + 1, maxIndex);
+                                    GetPaging(ref rowsCount, ref endIndex, provinceIndex, keyword, i + 1, maxIndex);
                                     break;
                                 }
                             }
@@ -1313,7 +1313,7 @@ namespace LordaTor.SearchEngine.DAL
 
                         for (int i = searchKeyword.BeginIndex; i < maxIndex; i++)
                         {
-                            if (Text.Contains(_passedProvinceData[p][i].Title, keyword) || Text.Contains(_passedProvinceData[p][i].Content, keyword))
+                            if (Text.Contains(_passedProvinceData[provinceIndex][i].Title, keyword) || Text.Contains(_passedProvinceData[provinceIndex][i].Content, keyword))
                             {
                                 rowsCount++;
 
@@ -1321,11 +1321,11 @@ namespace LordaTor.SearchEngine.DAL
                                 {
                                     if (ids == null)
                                     {
-                                        ids = _passedProvinceData[p][i].ID.ToString();
+                                        ids = _passedProvinceData[provinceIndex][i].ID.ToString();
                                     }
                                     else
                                     {
-                                        ids = ids + "," + _passedProvinceData[p][i].ID.ToString();
+                                        ids = ids + "," + _passedProvinceData[provinceIndex][i].ID.ToString();
                                     }
 
                                     if (rowsCount == stopIndex)
@@ -1355,7 +1355,7 @@ namespace LordaTor.SearchEngine.DAL
 
                         for (int i = searchKeyword.EndIndex; i > maxIndex; i--)
                         {
-                            if (Text.Contains(_passedProvinceData[p][i].Title, keyword) || Text.Contains(_passedProvinceData[p][i].Content, keyword))
+                            if (Text.Contains(_passedProvinceData[provinceIndex][i].Title, keyword) || Text.Contains(_passedProvinceData[provinceIndex][i].Content, keyword))
                             {
                                 rowsCount++;
 
@@ -1363,11 +1363,11 @@ namespace LordaTor.SearchEngine.DAL
                                 {
                                     if (ids == null)
                                     {
-                                        ids = _passedProvinceData[p][i].ID.ToString();
+                                        ids = _passedProvinceData[provinceIndex][i].ID.ToString();
                                     }
                                     else
                                     {
-                                        ids = ids + "," + _passedProvinceData[p][i].ID.ToString();
+                                        ids = ids + "," + _passedProvinceData[provinceIndex][i].ID.ToString();
                                     }
 
                                     if (rowsCount == stopIndex)
@@ -1439,8 +1439,8 @@ namespace LordaTor.SearchEngine.DAL
             }
 
             Load();
-            short c = (short)(cityID - 1);
-            if (_passedCityData != null && _passedCityData[c] != null)
+            short cityIndex = (short)(cityID - 1);
+            if (_passedCityData != null && _passedCityData[cityIndex] != null)
             {
                 if (pageNo <= 0)
                 {
@@ -1456,7 +1456,7 @@ namespace LordaTor.SearchEngine.DAL
                 int rowsCount = 0;
                 
                 keyword = keyword.ToLower();
-                SearchKeyword searchKeyword = GetSearchCache(c, keyword);
+                SearchKeyword searchKeyword = GetSearchCache(cityIndex, keyword);
                 // City version of the keyword search. Positions are indexes into this city's
                 // array.
                 if (searchKeyword.Keyword == null)
@@ -1467,10 +1467,10 @@ namespace LordaTor.SearchEngine.DAL
                     int stopIndex = index + pageSize;
                     int canStopIndex = stopIndex + 1;
                     int endIndex = 0;
-                    int maxIndex = _passedCityData[c].Length;
+                    int maxIndex = _passedCityData[cityIndex].Length;
                     for (int i = 0; i < maxIndex; i++)
                     {
-                        if (Text.Contains(_passedCityData[c][i].Title, keyword) || Text.Contains(_passedCityData[c][i].Content, keyword))
+                        if (Text.Contains(_passedCityData[cityIndex][i].Title, keyword) || Text.Contains(_passedCityData[cityIndex][i].Content, keyword))
                         {
                             rowsCount++;
                             if (rowsCount == 1)
@@ -1484,16 +1484,16 @@ namespace LordaTor.SearchEngine.DAL
                             {
                                 if (ids == null)
                                 {
-                                    ids = _passedCityData[c][i].ID.ToString();
+                                    ids = _passedCityData[cityIndex][i].ID.ToString();
                                 }
                                 else
                                 {
-                                    ids = ids + "," + _passedCityData[c][i].ID.ToString();
+                                    ids = ids + "," + _passedCityData[cityIndex][i].ID.ToString();
                                 }
 
                                 if (rowsCount == stopIndex)
                                 {
-                                    GetPaging(ref rowsCount, ref endIndex, c, keyword, i + 1, maxIndex);
+                                    GetPaging(ref rowsCount, ref endIndex, cityIndex, keyword, i + 1, maxIndex);
                                     break;
                                 }
                             }
@@ -1538,7 +1538,7 @@ namespace LordaTor.SearchEngine.DAL
                         
                         for (int i = searchKeyword.BeginIndex; i < maxIndex; i++)
                         {
-                            if (Text.Contains(_passedCityData[c][i].Title, keyword) || Text.Contains(_passedCityData[c][i].Content, keyword))
+                            if (Text.Contains(_passedCityData[cityIndex][i].Title, keyword) || Text.Contains(_passedCityData[cityIndex][i].Content, keyword))
                             {
                                 rowsCount++;
 
@@ -1546,11 +1546,11 @@ namespace LordaTor.SearchEngine.DAL
                                 {
                                     if (ids == null)
                                     {
-                                        ids = _passedCityData[c][i].ID.ToString();
+                                        ids = _passedCityData[cityIndex][i].ID.ToString();
                                     }
                                     else
                                     {
-                                        ids = ids + "," + _passedCityData[c][i].ID.ToString();
+                                        ids = ids + "," + _passedCityData[cityIndex][i].ID.ToString();
                                     }
 
                                     if (rowsCount == stopIndex)
@@ -1580,7 +1580,7 @@ namespace LordaTor.SearchEngine.DAL
 
                         for (int i = searchKeyword.EndIndex; i > maxIndex; i--)
                         {
-                            if (Text.Contains(_passedCityData[c][i].Title, keyword) || Text.Contains(_passedCityData[c][i].Content, keyword))
+                            if (Text.Contains(_passedCityData[cityIndex][i].Title, keyword) || Text.Contains(_passedCityData[cityIndex][i].Content, keyword))
                             {
                                 rowsCount++;
 
@@ -1588,11 +1588,11 @@ namespace LordaTor.SearchEngine.DAL
                                 {
                                     if (ids == null)
                                     {
-                                        ids = _passedCityData[c][i].ID.ToString();
+                                        ids = _passedCityData[cityIndex][i].ID.ToString();
                                     }
                                     else
                                     {
-                                        ids = ids + "," + _passedCityData[c][i].ID.ToString();
+                                        ids = ids + "," + _passedCityData[cityIndex][i].ID.ToString();
                                     }
 
                                     if (rowsCount == stopIndex)
@@ -1668,13 +1668,13 @@ namespace LordaTor.SearchEngine.DAL
         }
 
         /// <summary>
-        /// Province version of the counting helper. It scans the province array selected by p.
+        /// Province version of the counting helper. It scans the province array selected by provinceIndex.
         /// </summary>
-        private void GetPaging(ref int rowsCount, ref int endIndex, byte p, string keyword, int i, int stopIndex)
+        private void GetPaging(ref int rowsCount, ref int endIndex, byte provinceIndex, string keyword, int i, int stopIndex)
         {
             while (i < stopIndex)
             {
-                if (Text.Contains(_passedProvinceData[p][i].Title, keyword) || Text.Contains(_passedProvinceData[p][i].Content, keyword))
+                if (Text.Contains(_passedProvinceData[provinceIndex][i].Title, keyword) || Text.Contains(_passedProvinceData[provinceIndex][i].Content, keyword))
                 {
                     rowsCount++;
                     endIndex = i;
@@ -1685,13 +1685,13 @@ namespace LordaTor.SearchEngine.DAL
         }
 
         /// <summary>
-        /// City version of the counting helper. It scans the city array selected by c.
+        /// City version of the counting helper. It scans the city array selected by cityIndex.
         /// </summary>
-        private void GetPaging(ref int rowsCount, ref int endIndex, short c, string keyword, int i, int stopIndex)
+        private void GetPaging(ref int rowsCount, ref int endIndex, short cityIndex, string keyword, int i, int stopIndex)
         {
             while (i < stopIndex)
             {
-                if (Text.Contains(_passedCityData[c][i].Title, keyword) || Text.Contains(_passedCityData[c][i].Content, keyword))
+                if (Text.Contains(_passedCityData[cityIndex][i].Title, keyword) || Text.Contains(_passedCityData[cityIndex][i].Content, keyword))
                 {
                     rowsCount++;
                     endIndex = i;
@@ -1765,109 +1765,109 @@ namespace LordaTor.SearchEngine.DAL
 
         /// <summary>
         /// Same ring scheme as the global cache, but with 500 slots per province. A province's
-        /// array is created on its first search. p is the province ID minus one.
+        /// array is created on its first search. provinceIndex is the province ID minus one.
         /// </summary>
-        private SearchKeyword GetSearchCache(byte p, string keyword)
+        private SearchKeyword GetSearchCache(byte provinceIndex, string keyword)
         {
             lock (_dataLock)
             {
-                if (_provinceSearchCache[p] == null)
+                if (_provinceSearchCache[provinceIndex] == null)
                 {
-                    _provinceSearchCache[p] = new SearchKeyword[500];
+                    _provinceSearchCache[provinceIndex] = new SearchKeyword[500];
                 }
 
                 for (int i = 0; i < 500; i++)
                 {
-                    if (_provinceSearchCache[p][i] == null)
+                    if (_provinceSearchCache[provinceIndex][i] == null)
                     {
-                        _provinceSearchCache[p][i] = new SearchKeyword();
-                        return _provinceSearchCache[p][i];
+                        _provinceSearchCache[provinceIndex][i] = new SearchKeyword();
+                        return _provinceSearchCache[provinceIndex][i];
                     }
-                    if (_provinceSearchCache[p][i].Keyword == keyword && !_provinceSearchCache[p][i].IsBusy)
+                    if (_provinceSearchCache[provinceIndex][i].Keyword == keyword && !_provinceSearchCache[provinceIndex][i].IsBusy)
                     {
-                        return _provinceSearchCache[p][i];
+                        return _provinceSearchCache[provinceIndex][i];
                     }
                 }
 
                 for (int i = 0; i < 500; i++)
                 {
-                    if (_provinceSearchCache[p][i].Keyword == null && !_provinceSearchCache[p][i].IsBusy)
+                    if (_provinceSearchCache[provinceIndex][i].Keyword == null && !_provinceSearchCache[provinceIndex][i].IsBusy)
                     {
                         if (i == 499)
                         {
-                            _provinceSearchCache[p][0].Keyword = null;
-                            _provinceSearchCache[p][0].IsBusy = false;
+                            _provinceSearchCache[provinceIndex][0].Keyword = null;
+                            _provinceSearchCache[provinceIndex][0].IsBusy = false;
                         }
                         else
                         {
-                            _provinceSearchCache[p][i + 1].Keyword = null;
-                            _provinceSearchCache[p][i + 1].IsBusy = false;
+                            _provinceSearchCache[provinceIndex][i + 1].Keyword = null;
+                            _provinceSearchCache[provinceIndex][i + 1].IsBusy = false;
                         }
 
-                        _provinceSearchCache[p][i].IsBusy = true;
-                        return _provinceSearchCache[p][i];
+                        _provinceSearchCache[provinceIndex][i].IsBusy = true;
+                        return _provinceSearchCache[provinceIndex][i];
                     }
                 }
 
-                _provinceSearchCache[p][0].Keyword = null;
-                _provinceSearchCache[p][0].IsBusy = true;
-                _provinceSearchCache[p][1].Keyword = null;
-                _provinceSearchCache[p][1].IsBusy = false;
-                return _provinceSearchCache[p][0];
+                _provinceSearchCache[provinceIndex][0].Keyword = null;
+                _provinceSearchCache[provinceIndex][0].IsBusy = true;
+                _provinceSearchCache[provinceIndex][1].Keyword = null;
+                _provinceSearchCache[provinceIndex][1].IsBusy = false;
+                return _provinceSearchCache[provinceIndex][0];
             }
         }
         
         /// <summary>
         /// Same ring scheme as the global cache, but with 500 slots per city. A city's array is
-        /// created on its first search. c is the city ID minus one.
+        /// created on its first search. cityIndex is the city ID minus one.
         /// </summary>
-        private SearchKeyword GetSearchCache(short c, string keyword)
+        private SearchKeyword GetSearchCache(short cityIndex, string keyword)
         {
             lock (_dataLock)
             {
-                if (_citySearchCache[c] == null)
+                if (_citySearchCache[cityIndex] == null)
                 {
-                    _citySearchCache[c] = new SearchKeyword[500];
+                    _citySearchCache[cityIndex] = new SearchKeyword[500];
                 }
 
                 for (int i = 0; i < 500; i++)
                 {
-                    if (_citySearchCache[c][i] == null)
+                    if (_citySearchCache[cityIndex][i] == null)
                     {
-                        _citySearchCache[c][i] = new SearchKeyword();
-                        return _citySearchCache[c][i];
+                        _citySearchCache[cityIndex][i] = new SearchKeyword();
+                        return _citySearchCache[cityIndex][i];
                     }
-                    if (_citySearchCache[c][i].Keyword == keyword && !_citySearchCache[c][i].IsBusy)
+                    if (_citySearchCache[cityIndex][i].Keyword == keyword && !_citySearchCache[cityIndex][i].IsBusy)
                     {
-                        return _citySearchCache[c][i];
+                        return _citySearchCache[cityIndex][i];
                     }
                 }
 
                 for (int i = 0; i < 500; i++)
                 {
-                    if (_citySearchCache[c][i].Keyword == null && !_citySearchCache[c][i].IsBusy)
+                    if (_citySearchCache[cityIndex][i].Keyword == null && !_citySearchCache[cityIndex][i].IsBusy)
                     {
                         if (i == 499)
                         {
-                            _citySearchCache[c][0].Keyword = null;
-                            _citySearchCache[c][0].IsBusy = false;
+                            _citySearchCache[cityIndex][0].Keyword = null;
+                            _citySearchCache[cityIndex][0].IsBusy = false;
                         }
                         else
                         {
-                            _citySearchCache[c][i + 1].Keyword = null;
-                            _citySearchCache[c][i + 1].IsBusy = false;
+                            _citySearchCache[cityIndex][i + 1].Keyword = null;
+                            _citySearchCache[cityIndex][i + 1].IsBusy = false;
                         }
 
-                        _citySearchCache[c][i].IsBusy = true;
-                        return _citySearchCache[c][i];
+                        _citySearchCache[cityIndex][i].IsBusy = true;
+                        return _citySearchCache[cityIndex][i];
                     }
                 }
 
-                _citySearchCache[c][0].Keyword = null;
-                _citySearchCache[c][0].IsBusy = true;
-                _citySearchCache[c][1].Keyword = null;
-                _citySearchCache[c][1].IsBusy = false;
-                return _citySearchCache[c][0];
+                _citySearchCache[cityIndex][0].Keyword = null;
+                _citySearchCache[cityIndex][0].IsBusy = true;
+                _citySearchCache[cityIndex][1].Keyword = null;
+                _citySearchCache[cityIndex][1].IsBusy = false;
+                return _citySearchCache[cityIndex][0];
             }
         }
         #endregion
