@@ -1023,7 +1023,7 @@ namespace LordaTor.SearchEngine.DAL
                                 // the true last-hit index for the cache.
                                 if (rowsCount == stopIndex)
                                 {
-                                    GetPaging(ref rowsCount, ref endIndex, keyword, i + 1, maxIndex);
+                                    CountRemainingMatches(ref rowsCount, ref endIndex, keyword, i + 1, maxIndex);
                                     break;
                                 }
                             }
@@ -1268,7 +1268,7 @@ namespace LordaTor.SearchEngine.DAL
 
                                 if (rowsCount == stopIndex)
                                 {
-                                    GetPaging(ref rowsCount, ref endIndex, provinceIndex, keyword, i + 1, maxIndex);
+                                    CountRemainingMatches(ref rowsCount, ref endIndex, provinceIndex, keyword, i + 1, maxIndex);
                                     break;
                                 }
                             }
@@ -1493,7 +1493,7 @@ namespace LordaTor.SearchEngine.DAL
 
                                 if (rowsCount == stopIndex)
                                 {
-                                    GetPaging(ref rowsCount, ref endIndex, cityIndex, keyword, i + 1, maxIndex);
+                                    CountRemainingMatches(ref rowsCount, ref endIndex, cityIndex, keyword, i + 1, maxIndex);
                                     break;
                                 }
                             }
@@ -1653,7 +1653,7 @@ namespace LordaTor.SearchEngine.DAL
         /// rowsCount and moves endIndex to each further hit, so the caller gets the full hit count
         /// and the index of the last hit.
         /// </summary>
-        private void GetPaging(ref int rowsCount, ref int endIndex, string keyword, int i, int stopIndex)
+        private void CountRemainingMatches(ref int rowsCount, ref int endIndex, string keyword, int i, int stopIndex)
         {
             while (i < stopIndex)
             {
@@ -1670,7 +1670,7 @@ namespace LordaTor.SearchEngine.DAL
         /// <summary>
         /// Province version of the counting helper. It scans the province array selected by provinceIndex.
         /// </summary>
-        private void GetPaging(ref int rowsCount, ref int endIndex, byte provinceIndex, string keyword, int i, int stopIndex)
+        private void CountRemainingMatches(ref int rowsCount, ref int endIndex, byte provinceIndex, string keyword, int i, int stopIndex)
         {
             while (i < stopIndex)
             {
@@ -1687,7 +1687,7 @@ namespace LordaTor.SearchEngine.DAL
         /// <summary>
         /// City version of the counting helper. It scans the city array selected by cityIndex.
         /// </summary>
-        private void GetPaging(ref int rowsCount, ref int endIndex, short cityIndex, string keyword, int i, int stopIndex)
+        private void CountRemainingMatches(ref int rowsCount, ref int endIndex, short cityIndex, string keyword, int i, int stopIndex)
         {
             while (i < stopIndex)
             {
