@@ -371,9 +371,7 @@ namespace LordaTor.SearchEngine.DAL
             Connection conn = GetConnection();
             string[] fieldNames = { "IsPassed" };
             string[] fieldValues = { FieldValue.Bool(conn.Type, isPassed) };
-            // Builds the ID list with _connection, which is only set once GetConnection has run.
-            // The call on the previous line makes sure it has.
-            string sql = SqlString.Update(conn.Type, "Info", fieldNames, fieldValues, "ID in(" + FieldValue.Ints(_connection.Type, ids) + ")");
+            string sql = SqlString.Update(conn.Type, "Info", fieldNames, fieldValues, "ID in(" + FieldValue.Ints(conn.Type, ids) + ")");
 
             return conn.Update(sql);
         }
