@@ -138,7 +138,7 @@ namespace LordaTor.SearchEngine.DAL
 
 			#endregion SqlString
 			
-			int obj = connection.Update(sqlString);
+			int updatedRows = connection.Update(sqlString);
 			// Dropping _data after the write makes the next read reload settings and both keyword
 			// lists.
 			lock (_syncRoot)
@@ -149,7 +149,7 @@ namespace LordaTor.SearchEngine.DAL
 					_data = null;
 				}
 			}
-			return obj;
+			return updatedRows;
 	    }
 
 		#endregion
