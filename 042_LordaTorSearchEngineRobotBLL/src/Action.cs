@@ -11,7 +11,7 @@ namespace LordaTor.SearchEngineRobot.BLL
     /// </summary>
     public class Action
     {
-        private static System.Random _transactionID = new System.Random();
+        private static System.Random _transactionIDRandom = new System.Random();
 
         private static object _collectInfosLock = new object();
 
@@ -350,13 +350,13 @@ namespace LordaTor.SearchEngineRobot.BLL
             {
                 // The stored name is read first because existing listings are matched by the old
                 // name; renaming them must happen before the source row itself changes.
-                string author2 = infoSource.GetAuthor(id);
+                string oldAuthor = infoSource.GetAuthor(id);
 
                 // Comparison is case-sensitive ordinal, so a change only in letter case still
                 // triggers the rename.
-                if (author2 != author)
+                if (oldAuthor != author)
                 {
-                    info.UpdateAuthor(author2, author, cityID);
+                    info.UpdateAuthor(oldAuthor, author, cityID);
                 }
 
                 infoSource.Update(id, author, cityID, contentRegex, createDateRegex, imageUrlRegex, isOpened, linkUrl, linkUrlRegex, maxSearchPageCount, minSearchPageCount, pageCountRegex, provinceID, timeout, titleRegex, validityDays);
@@ -419,7 +419,7 @@ namespace LordaTor.SearchEngineRobot.BLL
             // Drawn only after the flag is set, so a rejected caller never overwrites the running
             // harvest's transaction ID. Next(1, int.MaxValue) yields 1 to int.MaxValue - 1, never
             // zero or negative.
-            Utility.TransactionID = _transactionID.Next(1, int.MaxValue);
+            Utility.TransactionID = _transactionIDRandom.Next(1, int.MaxValue);
 
             // The Info instance is bound to this run's transaction ID before the delete below, so
             // the delete runs under the new ID.
