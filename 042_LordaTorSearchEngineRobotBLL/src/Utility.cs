@@ -57,27 +57,27 @@ namespace LordaTor.SearchEngineRobot.BLL
                 mc = r.Matches(html);
                 if (mc.Count >= 1)
                 {
-                    string s = mc[0].Value;
+                    string dateText = mc[0].Value;
                     // Normalises date separators, including Chinese year/month/day characters, to
                     // "yyyy-M-d h:m". For "3月5日 10:20" this gives "3-5 10:20", and the missing
                     // year is then prefixed.
-                    s = s.Replace("/","-").Replace(".","-");
-                    s = s.Replace("年","-").Replace("月","-").Replace("日 ","日").Replace("日"," ");
-                    s = s.Replace("&nbsp;", " ");
-                    s = s.Replace(",", " ");
+                    dateText = dateText.Replace("/","-").Replace(".","-");
+                    dateText = dateText.Replace("年","-").Replace("月","-").Replace("日 ","日").Replace("日"," ");
+                    dateText = dateText.Replace("&nbsp;", " ");
+                    dateText = dateText.Replace(",", " ");
 
                     // Two '-' parts means month and day only, so the current year is added.
-                    if (s.Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries).Length == 2)
-                        s = DateTime.Now.Year + "-" + s;
+                    if (dateText.Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries).Length == 2)
+                        dateText = DateTime.Now.Year + "-" + dateText;
 
                     // An unparsable date throws. The exception is swallowed by AddInfo, which then
                     // counts the item as accepted.
-                    createDate = DateTime.Parse(s);
-                    DateTime? dt = new DateTime?(DateTime.Now);
+                    createDate = DateTime.Parse(dateText);
+                    DateTime? now = new DateTime?(DateTime.Now);
                     // A date in the future is assumed to belong to last year, e.g. a year-less
                     // "12-30" read in January. Feb 29 moved to a non-leap year throws.
-                    if (createDate > dt)
-                        createDate = new DateTime(dt.Value.Year - 1, createDate.Value.Month, createDate.Value.Day, createDate.Value.Hour, createDate.Value.Minute, createDate.Value.Second);
+                    if (createDate > now)
+                        createDate = new DateTime(now.Value.Year - 1, createDate.Value.Month, createDate.Value.Day, createDate.Value.Hour, createDate.Value.Minute, createDate.Value.Second);
                 }
                 else
                 {
@@ -261,14 +261,14 @@ namespace LordaTor.SearchEngineRobot.BLL
                     html = Http.Request(htmlBaseUrl, timeout, encoding);
                 }
                 else if (Text.Contains(linkUrl, "{$no")) {//新闻分页有间隔
-                    Regex r2 = new Regex(@"\{\$no(\d+?)\}", RegexOptions.IgnoreCase | RegexOptions.Singleline);
-                    MatchCollection mc2 = r2.Matches(linkUrl);
-                    if (mc2.Count > 0) {//新闻分页间隔正确
+                    Regex rGap = new Regex(@"\{\$no(\d+?)\}", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                    MatchCollection mcGap = rGap.Matches(linkUrl);
+                    if (mcGap.Count > 0) {//新闻分页间隔正确
                         pageGap = 0;
                         // "{$no20}" means page j is addressed as 20*j, e.g. 0, 20, 40, with j
                         // starting at 0.
-                        linkUrlGap = int.Parse(mc2[0].Groups[1].Value);
-                        linkUrl = linkUrl.Replace(mc2[0].Value, "{$no}");
+                        linkUrlGap = int.Parse(mcGap[0].Groups[1].Value);
+                        linkUrl = linkUrl.Replace(mcGap[0].Value, "{$no}");
                         html = Http.Request(htmlBaseUrl, timeout, encoding);
                     }
                     else {
@@ -293,12 +293,12 @@ namespace LordaTor.SearchEngineRobot.BLL
                 html = Http.Request(htmlBaseUrl, timeout, encoding);
             }
             else if (Text.Contains(linkUrl, "{$no")) {//新闻分页有间隔
-                Regex r2 = new Regex(@"\{\$no(\d+?)\}", RegexOptions.IgnoreCase | RegexOptions.Singleline);
-                MatchCollection mc2 = r2.Matches(linkUrl);
-                if (mc2.Count > 0) {//新闻分页间隔正确
+                Regex rGap = new Regex(@"\{\$no(\d+?)\}", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                MatchCollection mcGap = rGap.Matches(linkUrl);
+                if (mcGap.Count > 0) {//新闻分页间隔正确
                     pageGap = 0;
-                    linkUrlGap = int.Parse(mc2[0].Groups[1].Value);
-                    linkUrl = linkUrl.Replace(mc2[0].Value, "{$no}");
+                    linkUrlGap = int.Parse(mcGap[0].Groups[1].Value);
+                    linkUrl = linkUrl.Replace(mcGap[0].Value, "{$no}");
                     htmlBaseUrl = linkUrl.Replace("{$no}", "0");
                     html = Http.Request(htmlBaseUrl, timeout, encoding);
                 }
@@ -344,11 +344,11 @@ namespace LordaTor.SearchEngineRobot.BLL
                 mcImageUrl = r.Matches(html);
             }
 
-            Regex r4 = new Regex(titleRegex, RegexOptions.IgnoreCase | RegexOptions.Singleline);
-            MatchCollection mcTitle = r4.Matches(html);
+            Regex rTitle = new Regex(titleRegex, RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            MatchCollection mcTitle = rTitle.Matches(html);
 
-            Regex r5 = new Regex(contentRegex, RegexOptions.IgnoreCase | RegexOptions.Singleline);
-            MatchCollection mcContent = r5.Matches(html);
+            Regex rContent = new Regex(contentRegex, RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            MatchCollection mcContent = rContent.Matches(html);
 
             if (mc.Count > 0)
             {
@@ -361,7 +361,7 @@ namespace LordaTor.SearchEngineRobot.BLL
 
                 // The first link decides the relative-link form for every link on every page of
                 // this source.
-                string uc = mc[0].Value.ToLower();
+                string firstLink = mc[0].Value.ToLower();
                 // A non-positive maximum means up to 1000 pages unless the page-count pattern
                 // gives fewer.
                 if (maxSearchPageCount < 1)
@@ -387,30 +387,30 @@ namespace LordaTor.SearchEngineRobot.BLL
                 if (pageGap == 0)
                     maxTestPageCount = maxTestPageCount - 1;
 
-                int upMheadIndex = 0;
+                int parentLevelCount = 0;
                 // baseUrl is the prefix for each extracted link. Absolute links need none,
                 // root-relative ones get scheme and host, and "../" links climb one directory per
                 // "../".
-                if (uc.StartsWith("http://") || uc.StartsWith("https://")) {
+                if (firstLink.StartsWith("http://") || firstLink.StartsWith("https://")) {
                     baseUrl = "";
                 } 
-                else if (uc.StartsWith("/")) {
+                else if (firstLink.StartsWith("/")) {
                     baseUrl = linkUrl.Remove(0, linkUrl.IndexOf("://") + 3);
                     baseUrl = linkUrl.Substring(0, linkUrl.IndexOf("://") + 3) + baseUrl.Substring(0, baseUrl.IndexOf('/'));
                 }
-                else if (uc.StartsWith("../")) {
+                else if (firstLink.StartsWith("../")) {
                     // Counts "../" segments. For "../../n.html", splitting on ".." gives 3 parts,
-                    // so upMheadIndex is 2, and 6 characters are removed from each link later.
-                    upMheadIndex = uc.Split(new string[] { ".." }, StringSplitOptions.None).Length - 1;
+                    // so parentLevelCount is 2, and 6 characters are removed from each link later.
+                    parentLevelCount = firstLink.Split(new string[] { ".." }, StringSplitOptions.None).Length - 1;
                     if (linkUrl[linkUrl.Length - 1] == '/') {
                         baseUrl = linkUrl;
-                        for (int i = 0; i < upMheadIndex; i++) {
+                        for (int i = 0; i < parentLevelCount; i++) {
                             baseUrl = baseUrl.Substring(0, (baseUrl.TrimEnd('/')).LastIndexOf('/') + 1);
                         }
                     }
                     else {
                         baseUrl = linkUrl.Substring(0, linkUrl.LastIndexOf('/') + 1);
-                        for (int i = 0; i < upMheadIndex; i++) {
+                        for (int i = 0; i < parentLevelCount; i++) {
                             baseUrl = baseUrl.Substring(0, (baseUrl.TrimEnd('/')).LastIndexOf('/') + 1);
                         }
                     }
@@ -451,8 +451,8 @@ namespace LordaTor.SearchEngineRobot.BLL
                             r = new Regex(linkUrlRegex, RegexOptions.IgnoreCase | RegexOptions.Singleline);
                             mc = r.Matches(html);
                             //列表页上的内容、日期、图片、标题按本页匹配
-                            mcContent = r5.Matches(html);
-                            mcTitle = r4.Matches(html);
+                            mcContent = rContent.Matches(html);
+                            mcTitle = rTitle.Matches(html);
                             if (mcDate != null)
                                 mcDate = Regex.Matches(html, createDateRegex, RegexOptions.IgnoreCase | RegexOptions.Singleline);
                             if (mcImageUrl != null)
@@ -464,11 +464,11 @@ namespace LordaTor.SearchEngineRobot.BLL
                                     baseLinkUrl = mc[i].Value;
                                     if (!string.IsNullOrEmpty(baseLinkUrl))
                                     {                                        
-                                        if (upMheadIndex == 0) {
+                                        if (parentLevelCount == 0) {
                                             baseLinkUrl = baseUrlEach + baseLinkUrl.Replace("&amp;", "&");
                                         }
                                         else {
-                                            baseLinkUrl = baseUrlEach + baseLinkUrl.Remove(0,upMheadIndex*3).Replace("&amp;", "&");
+                                            baseLinkUrl = baseUrlEach + baseLinkUrl.Remove(0,parentLevelCount*3).Replace("&amp;", "&");
                                         }
 
                                         // Per-item content, date, image and title are taken from
@@ -482,9 +482,9 @@ namespace LordaTor.SearchEngineRobot.BLL
                                         if (mcDate != null && mcDate.Count == mc.Count)
                                         {
                                             createDate = DateTime.Parse(mcDate[i].Value);
-                                            DateTime? dt = new DateTime?(DateTime.Now);
-                                            if (createDate > dt)
-                                                createDate = new DateTime(dt.Value.Year - 1, createDate.Value.Month, createDate.Value.Day, createDate.Value.Hour, createDate.Value.Minute, createDate.Value.Second);
+                                            DateTime? now = new DateTime?(DateTime.Now);
+                                            if (createDate > now)
+                                                createDate = new DateTime(now.Value.Year - 1, createDate.Value.Month, createDate.Value.Day, createDate.Value.Hour, createDate.Value.Minute, createDate.Value.Second);
                                         }
 
                                         if (mcImageUrl != null && mcImageUrl.Count == mc.Count)
