@@ -242,9 +242,8 @@ namespace LordaTor.AdvertisementServer.DAL
              // it.
              Load();
             Connection connection = this.GetConnection();
-            ConnectionType connectionType = connection.Type;
             //广告主数据
-            string sqlString = SqlString.Insert(connectionType, "Advertisement", new string[] { "Content", "ContentAbstract", "CreateDate", "ExpirationDate", "ImageUrl", "IsCustom", "Keywords", "LinkUrl", "MediaHeight", "MediaUrl", "MediaWidth", "Title" }, new string[] { FieldValue.String(connection.Type, content), FieldValue.String(connection.Type, contentAbstract), FieldValue.DateTime(connection.Type, createDate), FieldValue.DateTime(connection.Type, expirationDate), FieldValue.String(connection.Type, imageUrl), FieldValue.Bool(connection.Type, isCustom), FieldValue.String(connection.Type, keywords), FieldValue.String(connection.Type, linkUrl), FieldValue.Int(connection.Type, mediaHeight), FieldValue.String(connection.Type, mediaUrl), FieldValue.Int(connection.Type, mediaWidth), FieldValue.String(connection.Type, title) });
+            string sqlString = SqlString.Insert(connection.Type, "Advertisement", new string[] { "Content", "ContentAbstract", "CreateDate", "ExpirationDate", "ImageUrl", "IsCustom", "Keywords", "LinkUrl", "MediaHeight", "MediaUrl", "MediaWidth", "Title" }, new string[] { FieldValue.String(connection.Type, content), FieldValue.String(connection.Type, contentAbstract), FieldValue.DateTime(connection.Type, createDate), FieldValue.DateTime(connection.Type, expirationDate), FieldValue.String(connection.Type, imageUrl), FieldValue.Bool(connection.Type, isCustom), FieldValue.String(connection.Type, keywords), FieldValue.String(connection.Type, linkUrl), FieldValue.Int(connection.Type, mediaHeight), FieldValue.String(connection.Type, mediaUrl), FieldValue.Int(connection.Type, mediaWidth), FieldValue.String(connection.Type, title) });
 
             //执行添加
             connection.Insert(sqlString);
@@ -318,9 +317,8 @@ namespace LordaTor.AdvertisementServer.DAL
             #region SQL
              Load();
             Connection connection = this.GetConnection();
-            ConnectionType connectionType = connection.Type;
             //广告主数据
-            string sqlString = SqlString.Update(connectionType, "Advertisement", new string[] { "Content", "ContentAbstract", "ExpirationDate", "ImageUrl", "Keywords", "LinkUrl", "MediaHeight", "MediaUrl", "MediaWidth", "Title" }, new string[] { FieldValue.String(connection.Type, content), FieldValue.String(connection.Type, contentAbstract), FieldValue.DateTime(connection.Type, expirationDate), FieldValue.String(connection.Type, imageUrl), FieldValue.String(connection.Type, keywords), FieldValue.String(connection.Type, linkUrl), FieldValue.Int(connection.Type, mediaHeight), FieldValue.String(connection.Type, mediaUrl), FieldValue.Int(connection.Type, mediaWidth), FieldValue.String(connection.Type, title) }, "ID="+FieldValue.Int(connection.Type,id));
+            string sqlString = SqlString.Update(connection.Type, "Advertisement", new string[] { "Content", "ContentAbstract", "ExpirationDate", "ImageUrl", "Keywords", "LinkUrl", "MediaHeight", "MediaUrl", "MediaWidth", "Title" }, new string[] { FieldValue.String(connection.Type, content), FieldValue.String(connection.Type, contentAbstract), FieldValue.DateTime(connection.Type, expirationDate), FieldValue.String(connection.Type, imageUrl), FieldValue.String(connection.Type, keywords), FieldValue.String(connection.Type, linkUrl), FieldValue.Int(connection.Type, mediaHeight), FieldValue.String(connection.Type, mediaUrl), FieldValue.Int(connection.Type, mediaWidth), FieldValue.String(connection.Type, title) }, "ID="+FieldValue.Int(connection.Type,id));
 
             //执行更新
             
@@ -471,9 +469,8 @@ namespace LordaTor.AdvertisementServer.DAL
             #region SQL
              Load();
             Connection connection = this.GetConnection();
-            ConnectionType connectionType = connection.Type;
             //广告主数据
-            string sqlString = SqlString.Update(connectionType, "Advertisement", new string[] { "Content", "ExpirationDate", "Title" }, new string[] { FieldValue.String(connection.Type, content), FieldValue.DateTime(connection.Type, expirationDate), FieldValue.String(connection.Type, title) }, "ID=" + FieldValue.Int(connection.Type, id));
+            string sqlString = SqlString.Update(connection.Type, "Advertisement", new string[] { "Content", "ExpirationDate", "Title" }, new string[] { FieldValue.String(connection.Type, content), FieldValue.DateTime(connection.Type, expirationDate), FieldValue.String(connection.Type, title) }, "ID=" + FieldValue.Int(connection.Type, id));
 
             //执行更新
             int ret = connection.Update(sqlString);
