@@ -70,18 +70,18 @@ namespace LordaTor.Region.DAL
 							cityCount[i]=0;
 						}
 
-						byte tempIndex;
+						byte provinceID;
 						// Second pass fills IDs and list rows in ID order, so each province's
 						// cities keep ascending ID order.
 						for(short i=0;i<_data.Rows.Count;i++)
 						{
-							tempIndex=byte.Parse(_data.Rows[i]["ProvinceID"].ToString());
-							_cityIDs[tempIndex-1][cityCount[tempIndex-1]]=short.Parse(_data.Rows[i]["ID"].ToString());
-							DataRow row=_citys[tempIndex-1].NewRow();
+							provinceID=byte.Parse(_data.Rows[i]["ProvinceID"].ToString());
+							_cityIDs[provinceID-1][cityCount[provinceID-1]]=short.Parse(_data.Rows[i]["ID"].ToString());
+							DataRow row=_citys[provinceID-1].NewRow();
 							row["ID"]=_data.Rows[i]["ID"];
 							row["Name"]=_data.Rows[i]["Name"];
-							_citys[tempIndex-1].Rows.Add(row);
-							cityCount[tempIndex-1]++;
+							_citys[provinceID-1].Rows.Add(row);
+							cityCount[provinceID-1]++;
 						}
 
 						_isDataLoaded=true;
