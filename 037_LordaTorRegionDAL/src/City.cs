@@ -45,8 +45,8 @@ namespace LordaTor.Region.DAL
 					if(!_isDataLoaded)
 					{
 						LordaTor.DBUtility.Connection conn=GetConnection();
-						string SQLString= LordaTor.DBUtility.SqlString.SelectTop(conn.Type,"City","*","","",false,0,"ID");
-						_data=conn.SelectTop(SQLString);
+						string sqlString= LordaTor.DBUtility.SqlString.SelectTop(conn.Type,"City","*","","",false,0,"ID");
+						_data=conn.SelectTop(sqlString);
 
 						// The count of 30 provinces is fixed; ProvinceID must fall in
 						// 1..30; every row of the table is read.

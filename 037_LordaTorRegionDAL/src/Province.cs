@@ -46,8 +46,8 @@ namespace LordaTor.Region.DAL
 					if(!_isDataLoaded)
 					{
 						LordaTor.DBUtility.Connection conn=GetConnection();
-						string SQLString= LordaTor.DBUtility.SqlString.SelectTop(conn.Type,"Province","*","","",false,0,"ID");
-						_data=conn.SelectTop(SQLString);
+						string sqlString= LordaTor.DBUtility.SqlString.SelectTop(conn.Type,"Province","*","","",false,0,"ID");
+						_data=conn.SelectTop(sqlString);
 						_isDataLoaded=true;
 					}
 				}
