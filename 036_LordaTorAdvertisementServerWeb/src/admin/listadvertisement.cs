@@ -287,49 +287,49 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
 		{
             string currentUrl = _directoryPath + "listadvertisement.ashx?";
 
-            bool hasQueryString = true;
+            bool isFirst = true;
             if (key != "id" && !string.IsNullOrEmpty(QueryStringid))
             {
-                hasQueryString = false;
+                isFirst = false;
                 currentUrl += "id=" + QueryStringid;
             }
             if (key != "order" && !string.IsNullOrEmpty(QueryStringorder))
             {
-                if (hasQueryString)
+                if (isFirst)
                 {
-                    hasQueryString = false;
+                    isFirst = false;
                     currentUrl += "order=" + HttpUtility.UrlEncode(QueryStringorder);
                 }
                 else currentUrl += "&order=" + HttpUtility.UrlEncode(QueryStringorder);
             }
             if (key != "pageno" && !string.IsNullOrEmpty(QueryStringpageno))
             {
-                if (hasQueryString)
+                if (isFirst)
                 {
-                    hasQueryString = false;
+                    isFirst = false;
                     currentUrl += "pageno=" + QueryStringpageno;
                 }
                 else currentUrl += "&pageno=" + QueryStringpageno;
             }
             if (key != "iscustom" && !string.IsNullOrEmpty(QueryStringiscustom))
             {
-                if (hasQueryString)
+                if (isFirst)
                 {
-                    hasQueryString = false;
+                    isFirst = false;
                     currentUrl += "iscustom=" + HttpUtility.UrlEncode(QueryStringiscustom).Replace("'", "%27");
                 }
                 else currentUrl += "&iscustom=" + HttpUtility.UrlEncode(QueryStringiscustom).Replace("'", "%27");
             }
             if (key != "keyword" && !string.IsNullOrEmpty(_requestkeyword))
             {
-                if (hasQueryString)
+                if (isFirst)
                 {
-                    hasQueryString = false;
+                    isFirst = false;
                     currentUrl += "keyword=" + HttpUtility.UrlEncode(_requestkeyword);
                 }
                 else currentUrl += "&keyword=" + HttpUtility.UrlEncode(_requestkeyword);
             }
-            if (!hasQueryString) currentUrl += "&";
+            if (!isFirst) currentUrl += "&";
 
             return currentUrl;
 		}
@@ -373,32 +373,32 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
             {
                 string currentUrl = "listadvertisement.ashx?";
 
-                bool hasQueryString = true;
+                bool isFirst = true;
                 if (key == "id")
                 {
-                    hasQueryString = false;
+                    isFirst = false;
                     currentUrl += "id=" + value;
                 }
                 else if (!string.IsNullOrEmpty(QueryStringid))
                 {
-                    hasQueryString = false;
+                    isFirst = false;
                     currentUrl += "id=" + QueryStringid;
                 }
 
                 if (key == "order")
                 {
-                    if (hasQueryString)
+                    if (isFirst)
                     {
-                        hasQueryString = false;
+                        isFirst = false;
                         currentUrl += "order=" + HttpUtility.UrlEncode(value);
                     }
                     else currentUrl += "&order=" + HttpUtility.UrlEncode(value);
                 }
                 else if (!string.IsNullOrEmpty(QueryStringorder))
                 {
-                    if (hasQueryString)
+                    if (isFirst)
                     {
-                        hasQueryString = false;
+                        isFirst = false;
                         currentUrl += "order=" + HttpUtility.UrlEncode(QueryStringorder);
                     }
                     else currentUrl += "&order=" + HttpUtility.UrlEncode(QueryStringorder);
@@ -406,18 +406,18 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
 
                 if (key == "pageno")
                 {
-                    if (hasQueryString)
+                    if (isFirst)
                     {
-                        hasQueryString = false;
+                        isFirst = false;
                         currentUrl += "pageno=" + value;
                     }
                     else currentUrl += "&pageno=" + value;
                 }
                 else if (!string.IsNullOrEmpty(QueryStringpageno))
                 {
-                    if (hasQueryString)
+                    if (isFirst)
                     {
-                        hasQueryString = false;
+                        isFirst = false;
                         currentUrl += "pageno=" + QueryStringpageno;
                     }
                     else currentUrl += "&pageno=" + QueryStringpageno;
@@ -425,18 +425,18 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
 
                 if (key == "iscustom")
                 {
-                    if (hasQueryString)
+                    if (isFirst)
                     {
-                        hasQueryString = false;
+                        isFirst = false;
                         currentUrl += "iscustom=" + value;
                     }
                     else currentUrl += "&iscustom=" + value;
                 }
                 else if (!string.IsNullOrEmpty(QueryStringiscustom))
                 {
-                    if (hasQueryString)
+                    if (isFirst)
                     {
-                        hasQueryString = false;
+                        isFirst = false;
                         currentUrl += "iscustom=" + HttpUtility.UrlEncode(QueryStringiscustom).Replace("'", "%27");
                     }
                     else currentUrl += "&iscustom=" + HttpUtility.UrlEncode(QueryStringiscustom).Replace("'", "%27");
@@ -444,18 +444,18 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
 
                 if (key == "keyword")
                 {
-                    if (hasQueryString)
+                    if (isFirst)
                     {
-                        hasQueryString = false;
+                        isFirst = false;
                         currentUrl += "keyword=" + HttpUtility.UrlEncode(value);
                     }
                     else currentUrl += "&keyword=" + HttpUtility.UrlEncode(value);
                 }
                 else if (!string.IsNullOrEmpty(_requestkeyword))
                 {
-                    if (hasQueryString)
+                    if (isFirst)
                     {
-                        hasQueryString = false;
+                        isFirst = false;
                         currentUrl += "keyword=" + HttpUtility.UrlEncode(_requestkeyword);
                     }
                     else currentUrl += "&keyword=" + HttpUtility.UrlEncode(_requestkeyword);
