@@ -333,17 +333,17 @@ private void Load()
 private System.String GetBaseUrl(System.String key)
 {
 	String url=_directoryPath+"listinfosource.ashx?";
-	Boolean isNextUrl=true;
+	Boolean isFirst=true;
 	if(key!="id" && !String.IsNullOrEmpty(QueryStringid))
 	{
-		isNextUrl=false;
+		isFirst=false;
 		url+="id="+HttpUtility.UrlEncode(QueryStringid);
 	}
 	if(key!="provinceid" && !String.IsNullOrEmpty(QueryStringprovinceid))
 	{
-		if(isNextUrl)
+		if(isFirst)
 		{
-			isNextUrl=false;
+			isFirst=false;
 			url+="provinceid="+HttpUtility.UrlEncode(QueryStringprovinceid);
 		}
 		else
@@ -353,9 +353,9 @@ private System.String GetBaseUrl(System.String key)
 	}
 	if(key!="cityid" && !String.IsNullOrEmpty(QueryStringcityid))
 	{
-		if(isNextUrl)
+		if(isFirst)
 		{
-			isNextUrl=false;
+			isFirst=false;
 			url+="cityid="+HttpUtility.UrlEncode(QueryStringcityid);
 		}
 		else
@@ -365,9 +365,9 @@ private System.String GetBaseUrl(System.String key)
 	}
 	if(key!="selectpaging1order" && !String.IsNullOrEmpty(QueryStringselectpaging1order))
 	{
-		if(isNextUrl)
+		if(isFirst)
 		{
-			isNextUrl=false;
+			isFirst=false;
 			url+="selectpaging1order="+HttpUtility.UrlEncode(QueryStringselectpaging1order);
 		}
 		else
@@ -377,9 +377,9 @@ private System.String GetBaseUrl(System.String key)
 	}
 	if(key!="selectpaging1pageno" && !String.IsNullOrEmpty(QueryStringselectpaging1pageno))
 	{
-		if(isNextUrl)
+		if(isFirst)
 		{
-			isNextUrl=false;
+			isFirst=false;
 			url+="selectpaging1pageno="+HttpUtility.UrlEncode(QueryStringselectpaging1pageno);
 		}
 		else
@@ -387,7 +387,7 @@ private System.String GetBaseUrl(System.String key)
 			url+="&selectpaging1pageno="+HttpUtility.UrlEncode(QueryStringselectpaging1pageno);
 		}
 	}
-	if(!isNextUrl)
+	if(!isFirst)
 	{
 		url+="&";
 	}
@@ -444,22 +444,22 @@ private String GetUrl(System.String key,System.String value)
 	else
 	{
 		String url="listinfosource.ashx?";
-		Boolean isNextUrl=true;
+		Boolean isFirst=true;
 		if(key=="id")
 		{
-			isNextUrl=false;
+			isFirst=false;
 			url+="id="+value;
 		}
 		else if(!String.IsNullOrEmpty(QueryStringid))
 		{
-			isNextUrl=false;
+			isFirst=false;
 			url+="id="+HttpUtility.UrlEncode(QueryStringid);
 		}
 		if(key=="provinceid")
 		{
-			if(isNextUrl)
+			if(isFirst)
 			{
-				isNextUrl=false;
+				isFirst=false;
 				url+="provinceid="+value;
 			}
 			else
@@ -469,9 +469,9 @@ private String GetUrl(System.String key,System.String value)
 		}
 		else if(!String.IsNullOrEmpty(QueryStringprovinceid))
 		{
-			if(isNextUrl)
+			if(isFirst)
 			{
-				isNextUrl=false;
+				isFirst=false;
 				url+="provinceid="+HttpUtility.UrlEncode(QueryStringprovinceid);
 			}
 			else
@@ -481,9 +481,9 @@ private String GetUrl(System.String key,System.String value)
 		}
 		if(key=="cityid")
 		{
-			if(isNextUrl)
+			if(isFirst)
 			{
-				isNextUrl=false;
+				isFirst=false;
 				url+="cityid="+value;
 			}
 			else
@@ -493,9 +493,9 @@ private String GetUrl(System.String key,System.String value)
 		}
 		else if(!String.IsNullOrEmpty(QueryStringcityid))
 		{
-			if(isNextUrl)
+			if(isFirst)
 			{
-				isNextUrl=false;
+				isFirst=false;
 				url+="cityid="+HttpUtility.UrlEncode(QueryStringcityid);
 			}
 			else
@@ -505,9 +505,9 @@ private String GetUrl(System.String key,System.String value)
 		}
 		if(key=="selectpaging1order")
 		{
-			if(isNextUrl)
+			if(isFirst)
 			{
-				isNextUrl=false;
+				isFirst=false;
 				url+="selectpaging1order="+HttpUtility.UrlEncode(value);
 			}
 			else
@@ -517,9 +517,9 @@ private String GetUrl(System.String key,System.String value)
 		}
 		else if(!String.IsNullOrEmpty(QueryStringselectpaging1order))
 		{
-			if(isNextUrl)
+			if(isFirst)
 			{
-				isNextUrl=false;
+				isFirst=false;
 				url+="selectpaging1order="+HttpUtility.UrlEncode(QueryStringselectpaging1order);
 			}
 			else
@@ -529,9 +529,9 @@ private String GetUrl(System.String key,System.String value)
 		}
 		if(key=="selectpaging1pageno")
 		{
-			if(isNextUrl)
+			if(isFirst)
 			{
-				isNextUrl=false;
+				isFirst=false;
 				url+="selectpaging1pageno="+value;
 			}
 			else
@@ -541,9 +541,9 @@ private String GetUrl(System.String key,System.String value)
 		}
 		else if(!String.IsNullOrEmpty(QueryStringselectpaging1pageno))
 		{
-			if(isNextUrl)
+			if(isFirst)
 			{
-				isNextUrl=false;
+				isFirst=false;
 				url+="selectpaging1pageno="+HttpUtility.UrlEncode(QueryStringselectpaging1pageno);
 			}
 			else
