@@ -210,8 +210,8 @@ namespace LordaTor.AdvertisementServer.BLL
 					}
 					_page.QueryStringid = _id.ToString();
 					string _fileName = null;
-					StringBuilder _putStream = _page.GenerateStaticPage(ref _fileName, ".html");
-					File.WriteString(_physicalDirectory + _fileName, false, _putStream.ToString());
+					StringBuilder _pageHtml = _page.GenerateStaticPage(ref _fileName, ".html");
+					File.WriteString(_physicalDirectory + _fileName, false, _pageHtml.ToString());
 				}
 				message = "创建成功";
 				return true;
@@ -500,8 +500,8 @@ namespace LordaTor.AdvertisementServer.BLL
 					}
 					_page.QueryStringid = id.ToString();
 					string _fileName = null;
-					StringBuilder _putStream = _page.GenerateStaticPage(ref _fileName, ".html");
-					File.WriteString(_physicalDirectory + _fileName, false, _putStream.ToString());
+					StringBuilder _pageHtml = _page.GenerateStaticPage(ref _fileName, ".html");
+					File.WriteString(_physicalDirectory + _fileName, false, _pageHtml.ToString());
 				}
 				else
 				{
@@ -862,7 +862,7 @@ namespace LordaTor.AdvertisementServer.BLL
 					DateTime _createDate = null;
 					string _physicalDirectory = null;
 					string _fileName = null;
-					StringBuilder _putStream = null;
+					StringBuilder _pageHtml = null;
 					for(int i = 0; i < _newDataTable.Rows.Count; i ++)
 					{
 						_createDate = new DateTime((System.DateTime)_newDataTable.Rows[i]["CreateDate"]);
@@ -872,8 +872,8 @@ namespace LordaTor.AdvertisementServer.BLL
 							Directory.Create(_physicalDirectory);
 						}
 						_page.QueryStringid = _newDataTable.Rows[i]["ID"].ToString();
-						_putStream = _page.GenerateStaticPage(ref _fileName, ".html");
-						File.WriteString(_physicalDirectory + _fileName, false, _putStream.ToString());
+						_pageHtml = _page.GenerateStaticPage(ref _fileName, ".html");
+						File.WriteString(_physicalDirectory + _fileName, false, _pageHtml.ToString());
 					}
 				}
 				message = "重新部署广告成功";
