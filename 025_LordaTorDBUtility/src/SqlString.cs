@@ -155,7 +155,7 @@ namespace LordaTor.DBUtility {
         /// </summary>
         /// <param name="input"></param>
         /// <returns></returns>
-        private static bool IsKeyName(string input) {
+        public static bool IsKeyName(string input) {
             switch (input) {
                 case "cluster":
                 case "count":

@@ -103,21 +103,11 @@ namespace LordaTor.EQMLCompiler
         }
 
         /// <summary>
-        /// 表名或列名是否须用 SqlString.FormatKeyName 转义（与 SqlString 的关键字表相同）。
+        /// 表名或列名是否须用 SqlString.FormatKeyName 转义（用 SqlString 的关键字表，不分大小写）。
         /// </summary>
         internal static bool IsKeyName(string name)
         {
-            switch ((name ?? "").ToLower())
-            {
-                case "cluster": case "count": case "date": case "datetime": case "description": case "error":
-                case "from": case "index": case "key": case "keys": case "level": case "mod": case "mode":
-                case "module": case "money": case "name": case "no": case "number": case "option":
-                case "password": case "section": case "session": case "size": case "text": case "time":
-                case "to": case "type": case "uid": case "user": case "value": case "view":
-                    return true;
-                default:
-                    return (name ?? "").Contains("$");
-            }
+            return SqlString.IsKeyName((name ?? "").ToLower());
         }
 
         /// <summary>
