@@ -115,7 +115,7 @@ namespace LordaTor.TieBa.Web.user
 				_requesttype=string.Join(",",(string[])Formtype);
 			}
 			_Url=GetBaseUrl(null);
-			__actionUrl=GetBaseUrl("_action")+"_action";
+			__actionUrl=GetBaseUrl("_action")+"token="+LordaTor.WebUtility.CurrentContext.GetSessionToken("userlisttopicactiontoken")+"&_action";
 			StringBuilder result=Result;
 			if(result.Length>0)result.Remove(0,result.Length);
             Control1(result);result.Append("\r\n");
@@ -467,7 +467,7 @@ namespace LordaTor.TieBa.Web.user
 		}
 		private void Control4(StringBuilder result)
 		{result.Append("\r\n");
-			if(QueryString_action!=null)
+			if(QueryString_action!=null&&System.Web.HttpContext.Current.Request.QueryString["token"]==LordaTor.WebUtility.CurrentContext.GetSessionToken("userlisttopicactiontoken"))
 			{
 				switch(QueryString_action)
 				{
