@@ -122,7 +122,7 @@ namespace LordaTor.TieBa.Web.admin
 			}
 
 			_Url = this.GetBaseUrl(null);
-			__actionUrl = GetBaseUrl("_action") + "_action";
+			__actionUrl = GetBaseUrl("_action") + "token=" + CurrentContext.GetSessionToken("adminlistboardactiontoken") + "&_action";
 			StringBuilder result = Result;
 			if(result.Length > 0)
 			{
@@ -510,6 +510,10 @@ namespace LordaTor.TieBa.Web.admin
 		private void Control3(StringBuilder result)
 		{
 			result.Append("\r\n");
+			if (HttpContext.Current.Request.QueryString["token"] != CurrentContext.GetSessionToken("adminlistboardactiontoken"))
+			{
+				return;
+			}
 			switch (QueryString_action)
 			{
 				case "addboard":
