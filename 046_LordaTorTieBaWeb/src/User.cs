@@ -531,7 +531,7 @@ if (CurrentContext.GetSession("userserveraccountid") != null)
 				result.Append("" + "<br/>" + "\r\n" + "<span>简介:</span>");
 				if(Convert.ToBool(_selectRow1["IsUpdatePassed"]))
 				{
-				result.Append(_selectRow1["Introduction"].ToString());
+				result.Append(HttpUtility.HtmlEncode(_selectRow1["Introduction"].ToString()));
 				}
 				result.Append("" + "" + "\r\n" + "</div>" + "\r\n" + "</div>" + "\r\n" + "</div>" + "\r\n" + "</div>" + "\r\n" + "<div class=\"rc_bottom\"><b></b><i></i></div>" + "\r\n" + "</div>" + "\r\n" + "" + "\r\n" + "<div class=\"mod\">" + "\r\n" + "<div class=\"rc_top\"><b></b><i></i></div>" + "\r\n" + "<div class=\"rc_content\">" + "\r\n" + "<div class=\"cnt\">" + "\r\n" + "<div class=\"searchform\">" + "\r\n"
 				);
