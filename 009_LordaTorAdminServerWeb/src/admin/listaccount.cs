@@ -577,16 +577,24 @@ result.Append(@"
 						_actionResult=BLL.Action.UpdateAccount(ref _message,Int32.Parse(QueryStringid),String.Join(",",Formfullname),String.Join(",",Formemail));
 						break;
 					case "openaccount":
-						_actionResult=BLL.Action.OpenAccount(ref _message,Int32.Parse(QueryStringid));
+						if(HttpContext.Current.Request.QueryString["token"]==CurrentContext.GetSessionToken("listaccountactiontoken")){
+							_actionResult=BLL.Action.OpenAccount(ref _message,Int32.Parse(QueryStringid));
+						}
 						break;
 					case "closeaccount":
-						_actionResult=BLL.Action.CloseAccount(ref _message,Int32.Parse(QueryStringid));
+						if(HttpContext.Current.Request.QueryString["token"]==CurrentContext.GetSessionToken("listaccountactiontoken")){
+							_actionResult=BLL.Action.CloseAccount(ref _message,Int32.Parse(QueryStringid));
+						}
 						break;
 					case "resetloginpassword":
-						_actionResult=BLL.Action.ResetLoginPassword(ref _message,_physicalApplicationPath,Int32.Parse(QueryStringid));
+						if(HttpContext.Current.Request.QueryString["token"]==CurrentContext.GetSessionToken("listaccountactiontoken")){
+							_actionResult=BLL.Action.ResetLoginPassword(ref _message,_physicalApplicationPath,Int32.Parse(QueryStringid));
+						}
 						break;
 					case "deleteaccount":
-						_actionResult=BLL.Action.DeleteAccount(ref _message,Int32.Parse(QueryStringid));
+						if(HttpContext.Current.Request.QueryString["token"]==CurrentContext.GetSessionToken("listaccountactiontoken")){
+							_actionResult=BLL.Action.DeleteAccount(ref _message,Int32.Parse(QueryStringid));
+						}
 						break;
 				}
 			}
@@ -888,21 +896,21 @@ result.Append(@"&nbsp;</td>
 result.Append(@"<td class=""yes"">√");if(System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"])!=10001){
 result.Append(@"&nbsp;<a href=""");result.Append(_idUrl);
 result.Append("=");result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString());
-result.Append(@"&_action=closeaccount"">修改</a>");}
+result.Append(@"&_action=closeaccount&token=");result.Append(CurrentContext.GetSessionToken("listaccountactiontoken"));result.Append(@""">修改</a>");}
 result.Append("</td>");}
 result.Append(@"
 ");if(!Convert.ToBool(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["IsOpened"])){
 result.Append(@"<td class=""no"">×&nbsp;<a href=""");result.Append(_idUrl);
 result.Append("=");result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString());
-result.Append(@"&_action=openaccount"">修改</a></td>");}
+result.Append(@"&_action=openaccount&token=");result.Append(CurrentContext.GetSessionToken("listaccountactiontoken"));result.Append(@""">修改</a></td>");}
 result.Append(@"
 <td><a href=""#"" onclick=""UrlActionConfirm('重置密码','");result.Append(_idUrl);
 result.Append("=");result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString());
-result.Append(@"&_action=resetloginpassword')"">重置密码</a></td>
+result.Append(@"&_action=resetloginpassword&token=");result.Append(CurrentContext.GetSessionToken("listaccountactiontoken"));result.Append(@"')"">重置密码</a></td>
 <td>");if(System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"])!=10001){
 result.Append(@"<a href=""#"" onclick=""UrlActionConfirm('删除','");result.Append(_idUrl);
 result.Append("=");result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString());
-result.Append(@"&_action=deleteaccount')"">删除</a>");}
+result.Append(@"&_action=deleteaccount&token=");result.Append(CurrentContext.GetSessionToken("listaccountactiontoken"));result.Append(@"')"">删除</a>");}
 result.Append(@"</td>
 </tr>
 ");
@@ -1022,21 +1030,21 @@ result.Append(@"&nbsp;</td>
 result.Append(@"<td class=""yes"">√");if(System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"])!=10001){
 result.Append(@"&nbsp;<a href=""");result.Append(_idUrl);
 result.Append("=");result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString());
-result.Append(@"&_action=closeaccount"">修改</a>");}
+result.Append(@"&_action=closeaccount&token=");result.Append(CurrentContext.GetSessionToken("listaccountactiontoken"));result.Append(@""">修改</a>");}
 result.Append("</td>");}
 result.Append(@"
 ");if(!Convert.ToBool(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["IsOpened"])){
 result.Append(@"<td class=""no"">×&nbsp;<a href=""");result.Append(_idUrl);
 result.Append("=");result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString());
-result.Append(@"&_action=openaccount"">修改</a></td>");}
+result.Append(@"&_action=openaccount&token=");result.Append(CurrentContext.GetSessionToken("listaccountactiontoken"));result.Append(@""">修改</a></td>");}
 result.Append(@"
 <td><a href=""#"" onclick=""UrlActionConfirm('重置密码','");result.Append(_idUrl);
 result.Append("=");result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString());
-result.Append(@"&_action=resetloginpassword')"">重置密码</a></td>
+result.Append(@"&_action=resetloginpassword&token=");result.Append(CurrentContext.GetSessionToken("listaccountactiontoken"));result.Append(@"')"">重置密码</a></td>
 <td>");if(System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"])!=10001){
 result.Append(@"<a href=""#"" onclick=""UrlActionConfirm('删除','");result.Append(_idUrl);
 result.Append("=");result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString());
-result.Append(@"&_action=deleteaccount')"">删除</a>");}
+result.Append(@"&_action=deleteaccount&token=");result.Append(CurrentContext.GetSessionToken("listaccountactiontoken"));result.Append(@"')"">删除</a>");}
 result.Append(@"</td>
 </tr>
 ");
