@@ -741,17 +741,41 @@ _actionResult=BLL.Action.AddInfo(ref _message,string.Join(",",Formadditional),st
 case "updateinfo":
 _actionResult=BLL.Action.UpdateInfo(ref _message,int.Parse(QueryStringid),string.Join(",",Formadditional),string.Join(",",Formauthor),Formcityid!=null?(short)int.Parse(Formcityid[0]):(short)0,string.Join(",",Formcontent),DateTime.Parse(Formcreatedate[0]),string.Join(",",Formimageurl),string.Join(",",Formlinkurl),Formprovinceid!=null?(byte)int.Parse(Formprovinceid[0]):(byte)0,string.Join(",",Formtitle));break;
 case "setinfotopnumber":
-_actionResult=BLL.Action.SetInfoTopNumber(ref _message,int.Parse(QueryString_id));break;
+if(HttpContext.Current.Request.QueryString["token"]==CurrentContext.GetSessionToken("indexactiontoken"))
+{
+_actionResult=BLL.Action.SetInfoTopNumber(ref _message,int.Parse(QueryString_id));
+}
+break;
 case "cancelinfotopnumber":
-_actionResult=BLL.Action.CancelInfoTopNumber(ref _message,int.Parse(QueryString_id));break;
+if(HttpContext.Current.Request.QueryString["token"]==CurrentContext.GetSessionToken("indexactiontoken"))
+{
+_actionResult=BLL.Action.CancelInfoTopNumber(ref _message,int.Parse(QueryString_id));
+}
+break;
 case "incinfotopnumber":
-_actionResult=BLL.Action.IncInfoTopNumber(ref _message,int.Parse(QueryString_id));break;
+if(HttpContext.Current.Request.QueryString["token"]==CurrentContext.GetSessionToken("indexactiontoken"))
+{
+_actionResult=BLL.Action.IncInfoTopNumber(ref _message,int.Parse(QueryString_id));
+}
+break;
 case "decinfotopnumber":
-_actionResult=BLL.Action.DecInfoTopNumber(ref _message,int.Parse(QueryString_id));break;
+if(HttpContext.Current.Request.QueryString["token"]==CurrentContext.GetSessionToken("indexactiontoken"))
+{
+_actionResult=BLL.Action.DecInfoTopNumber(ref _message,int.Parse(QueryString_id));
+}
+break;
 case "deleteinfo":
-_actionResult=BLL.Action.DeleteInfo(ref _message,int.Parse(QueryString_id));break;
+if(HttpContext.Current.Request.QueryString["token"]==CurrentContext.GetSessionToken("indexactiontoken"))
+{
+_actionResult=BLL.Action.DeleteInfo(ref _message,int.Parse(QueryString_id));
+}
+break;
 case "toblacklistinfo":
-_actionResult=BLL.Action.ToBlackList(ref _message,int.Parse(QueryString_id));break;
+if(HttpContext.Current.Request.QueryString["token"]==CurrentContext.GetSessionToken("indexactiontoken"))
+{
+_actionResult=BLL.Action.ToBlackList(ref _message,int.Parse(QueryString_id));
+}
+break;
 }
 }
 
@@ -1267,7 +1291,7 @@ if(System.Convert.ToInt32(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]
 #line default
 			result.Append("\r\n<td class=\"yes\">√&nbsp;<a href=\"");
 			result.Append(__actionUrl);
-			result.Append("=cancelinfotopnumber&_id=");
+			result.Append("=cancelinfotopnumber&token=");result.Append(CurrentContext.GetSessionToken("indexactiontoken"));result.Append("&_id=");
 #line 365 "index.ashx"
 result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 #line default
@@ -1277,13 +1301,13 @@ result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["TopNumber"
 #line default
 			result.Append("&nbsp;<a href=\"");
 			result.Append(__actionUrl);
-			result.Append("=decinfotopnumber&_id=");
+			result.Append("=decinfotopnumber&token=");result.Append(CurrentContext.GetSessionToken("indexactiontoken"));result.Append("&_id=");
 #line 367 "index.ashx"
 result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 #line default
 			result.Append("\">上移</a>/<a href=\"");
 			result.Append(__actionUrl);
-			result.Append("=incinfotopnumber&_id=");
+			result.Append("=incinfotopnumber&token=");result.Append(CurrentContext.GetSessionToken("indexactiontoken"));result.Append("&_id=");
 #line 367 "index.ashx"
 result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 #line default
@@ -1300,7 +1324,7 @@ if(System.Convert.ToInt32(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]
 #line default
 			result.Append("\r\n<td class=\"no\">×&nbsp;<a href=\"");
 			result.Append(__actionUrl);
-			result.Append("=setinfotopnumber&_id=");
+			result.Append("=setinfotopnumber&token=");result.Append(CurrentContext.GetSessionToken("indexactiontoken"));result.Append("&_id=");
 #line 370 "index.ashx"
 result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 #line default
@@ -1311,13 +1335,13 @@ result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToStr
 #line default
 			result.Append("\r\n<td><a href=\"#\" onclick=\"UrlActionConfirm('加入黑名单','");
 			result.Append(__actionUrl);
-			result.Append("=toblacklistinfo&_id=");
+			result.Append("=toblacklistinfo&token=");result.Append(CurrentContext.GetSessionToken("indexactiontoken"));result.Append("&_id=");
 #line 372 "index.ashx"
 result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 #line default
 			result.Append("')\">加入黑名单</a></td>\r\n<td><a href=\"#\" onclick=\"UrlActionConfirm('删除','");
 			result.Append(__actionUrl);
-			result.Append("=deleteinfo&_id=");
+			result.Append("=deleteinfo&token=");result.Append(CurrentContext.GetSessionToken("indexactiontoken"));result.Append("&_id=");
 #line 373 "index.ashx"
 result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 #line default
@@ -1451,7 +1475,7 @@ if(System.Convert.ToInt32(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]
 #line default
 			result.Append("\r\n<td class=\"yes\">√&nbsp;<a href=\"");
 			result.Append(__actionUrl);
-			result.Append("=cancelinfotopnumber&_id=");
+			result.Append("=cancelinfotopnumber&token=");result.Append(CurrentContext.GetSessionToken("indexactiontoken"));result.Append("&_id=");
 #line 365 "index.ashx"
 result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 #line default
@@ -1461,13 +1485,13 @@ result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["TopNumber"
 #line default
 			result.Append("&nbsp;<a href=\"");
 			result.Append(__actionUrl);
-			result.Append("=decinfotopnumber&_id=");
+			result.Append("=decinfotopnumber&token=");result.Append(CurrentContext.GetSessionToken("indexactiontoken"));result.Append("&_id=");
 #line 367 "index.ashx"
 result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 #line default
 			result.Append("\">上移</a>/<a href=\"");
 			result.Append(__actionUrl);
-			result.Append("=incinfotopnumber&_id=");
+			result.Append("=incinfotopnumber&token=");result.Append(CurrentContext.GetSessionToken("indexactiontoken"));result.Append("&_id=");
 #line 367 "index.ashx"
 result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 #line default
@@ -1484,7 +1508,7 @@ if(System.Convert.ToInt32(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]
 #line default
 			result.Append("\r\n<td class=\"no\">×&nbsp;<a href=\"");
 			result.Append(__actionUrl);
-			result.Append("=setinfotopnumber&_id=");
+			result.Append("=setinfotopnumber&token=");result.Append(CurrentContext.GetSessionToken("indexactiontoken"));result.Append("&_id=");
 #line 370 "index.ashx"
 result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 #line default
@@ -1495,13 +1519,13 @@ result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToStr
 #line default
 			result.Append("\r\n<td><a href=\"#\" onclick=\"UrlActionConfirm('加入黑名单','");
 			result.Append(__actionUrl);
-			result.Append("=toblacklistinfo&_id=");
+			result.Append("=toblacklistinfo&token=");result.Append(CurrentContext.GetSessionToken("indexactiontoken"));result.Append("&_id=");
 #line 372 "index.ashx"
 result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 #line default
 			result.Append("')\">加入黑名单</a></td>\r\n<td><a href=\"#\" onclick=\"UrlActionConfirm('删除','");
 			result.Append(__actionUrl);
-			result.Append("=deleteinfo&_id=");
+			result.Append("=deleteinfo&token=");result.Append(CurrentContext.GetSessionToken("indexactiontoken"));result.Append("&_id=");
 #line 373 "index.ashx"
 result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 #line default
