@@ -47,8 +47,9 @@ namespace LordaTor.Tests
             Assert.Equal(date.Value, LordaTor.Convert.ToDateTime(row["CreateDate"]).Value);
             Assert.True(LordaTor.Convert.ToBool(row["IsOpened"]));
             Assert.Equal(1, _connection.SelectInt(SqlString.SelectValue(My, "foundationtest", "count(ID)", "Name is null and CreateDate is null and IsOpened=0", "", "")));
-            // LIKE：% 和 _ 按字面匹配
+            // LIKE：'、\、% 和 _ 按字面匹配
             Assert.Equal(1, _connection.SelectInt(SqlString.SelectValue(My, "foundationtest", "count(ID)", "Name like " + FieldValue.String(My, "%" + FieldValue.Format(My, "'Br") + "%"), "", "")));
+            Assert.Equal(1, _connection.SelectInt(SqlString.SelectValue(My, "foundationtest", "count(ID)", "Name like " + FieldValue.String(My, "%" + FieldValue.Format(My, "n\\x") + "%"), "", "")));
             Assert.Equal(0, _connection.SelectInt(SqlString.SelectValue(My, "foundationtest", "count(ID)", "Name like " + FieldValue.String(My, "%" + FieldValue.Format(My, "_") + "%"), "", "")));
             // 不给列名时按表的列顺序插入全部值
             _connection.Insert(SqlString.Insert(My, "foundationtest", null, new string[] { "null", FieldValue.String(My, "all"), "null", "0" }));

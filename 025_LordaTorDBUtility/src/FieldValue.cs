@@ -709,17 +709,18 @@ namespace LordaTor.DBUtility
         public static string Format(ConnectionType connectionType, string value)
         {
             // Null or empty input gives an empty string rather than null. The result is meant to
-            // be inserted inside an already quoted LIKE pattern.
+            // be part of a LIKE pattern that String then quotes, doubling its quotes (and, for
+            // MySQL, its backslashes once more).
             if (string.IsNullOrEmpty(value))
             {
                 return "";
             }
             // The backslash is escaped before % and _ are. If the order were reversed, the
             // backslashes added in front of % and _ would be escaped again. Example: 5%_a\b
-            // becomes 5\%\_a\\\\b.
+            // becomes 5\%\_a\\b for MySQL.
             if (connectionType == ConnectionType.MySql)
             {
-                return value.Replace("\\", "\\\\\\\\").Replace("%", "\\%").Replace("_", "\\_");
+                return value.Replace("\\", "\\\\").Replace("%", "\\%").Replace("_", "\\_");
             }
             else if (connectionType == ConnectionType.Oracle)
             {
