@@ -237,11 +237,11 @@ namespace LordaTor.CMS.Web.admin
                 if (isFirst)
                 {
                     isFirst = false;
-                    baseUrl = baseUrl + "id=" + QueryStringid;
+                    baseUrl = baseUrl + "id=" + System.Web.HttpUtility.UrlEncode(QueryStringid);
                 }
                 else
                 {
-                    baseUrl = baseUrl + "&id=" + QueryStringid;
+                    baseUrl = baseUrl + "&id=" + System.Web.HttpUtility.UrlEncode(QueryStringid);
                 }
             }
             if (!isFirst)
