@@ -634,16 +634,24 @@ namespace LordaTor.CMS.Web.admin {
             _actionResult = AdminServer.BLL.Action.UpdateAccount(ref _message, int.Parse(QueryStringid), LordaTor.Text.Join(Formfullname, ","), LordaTor.Text.Join(Formemail, ","));
             break;
           case "openaccount":
-            _actionResult = AdminServer.BLL.Action.OpenAccount(ref _message, int.Parse(QueryStringid));
+            if (System.Web.HttpContext.Current.Request.QueryString["token"] == CurrentContext.GetSessionToken("listeditortoken")) {
+              _actionResult = AdminServer.BLL.Action.OpenAccount(ref _message, int.Parse(QueryStringid));
+            }
             break;
           case "closeaccount":
-            _actionResult = AdminServer.BLL.Action.CloseAccount(ref _message, int.Parse(QueryStringid));
+            if (System.Web.HttpContext.Current.Request.QueryString["token"] == CurrentContext.GetSessionToken("listeditortoken")) {
+              _actionResult = AdminServer.BLL.Action.CloseAccount(ref _message, int.Parse(QueryStringid));
+            }
             break;
           case "resetloginpassword":
-            _actionResult = AdminServer.BLL.Action.ResetLoginPassword(ref _message, _physicalApplicationPath, int.Parse(QueryStringid));
+            if (System.Web.HttpContext.Current.Request.QueryString["token"] == CurrentContext.GetSessionToken("listeditortoken")) {
+              _actionResult = AdminServer.BLL.Action.ResetLoginPassword(ref _message, _physicalApplicationPath, int.Parse(QueryStringid));
+            }
             break;
           case "deleteeditor":
-            _actionResult = CMS.BLL.Action.DeleteEditor(ref _message, int.Parse(QueryStringsiteid), int.Parse(QueryStringid));
+            if (System.Web.HttpContext.Current.Request.QueryString["token"] == CurrentContext.GetSessionToken("listeditortoken")) {
+              _actionResult = CMS.BLL.Action.DeleteEditor(ref _message, int.Parse(QueryStringsiteid), int.Parse(QueryStringid));
+            }
             break;
         }
       }
@@ -997,7 +1005,7 @@ namespace LordaTor.CMS.Web.admin {
           result.Append(_idUrl);
           result.Append("=");
           result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString());
-          result.Append("&_action=closeaccount\">修改</a>");
+          result.Append("&_action=closeaccount&token=" + CurrentContext.GetSessionToken("listeditortoken") + "\">修改</a>");
         }
         result.Append("</td>");
       }
@@ -1007,19 +1015,19 @@ namespace LordaTor.CMS.Web.admin {
         result.Append(_idUrl);
         result.Append("=");
         result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString());
-        result.Append("&_action=openaccount\">修改</a></td>");
+        result.Append("&_action=openaccount&token=" + CurrentContext.GetSessionToken("listeditortoken") + "\">修改</a></td>");
       }
       result.Append("\r\n<td><a href=\"#\" onclick=\"UrlActionConfirm('重置密码','");
       result.Append(_idUrl);
       result.Append("=");
       result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString());
-      result.Append("&_action=resetloginpassword')\">重置密码</a></td>\r\n<td>");
+      result.Append("&_action=resetloginpassword&token=" + CurrentContext.GetSessionToken("listeditortoken") + "')\">重置密码</a></td>\r\n<td>");
       if (Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"]) != 10001) {
         result.Append("<a href=\"#\" onclick=\"UrlActionConfirm('删除','");
         result.Append(_idUrl);
         result.Append("=");
         result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString());
-        result.Append("&_action=deleteeditor')\">删除</a>");
+        result.Append("&_action=deleteeditor&token=" + CurrentContext.GetSessionToken("listeditortoken") + "')\">删除</a>");
       }
       result.Append("</td>\r\n</tr>\r\n");
     }
@@ -1127,7 +1135,7 @@ namespace LordaTor.CMS.Web.admin {
           result.Append(_idUrl);
           result.Append("=");
           result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString());
-          result.Append("&_action=closeaccount\">修改</a>");
+          result.Append("&_action=closeaccount&token=" + CurrentContext.GetSessionToken("listeditortoken") + "\">修改</a>");
         }
         result.Append("</td>");
       }
@@ -1137,19 +1145,19 @@ namespace LordaTor.CMS.Web.admin {
         result.Append(_idUrl);
         result.Append("=");
         result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString());
-        result.Append("&_action=openaccount\">修改</a></td>");
+        result.Append("&_action=openaccount&token=" + CurrentContext.GetSessionToken("listeditortoken") + "\">修改</a></td>");
       }
       result.Append("\r\n<td><a href=\"#\" onclick=\"UrlActionConfirm('重置密码','");
       result.Append(_idUrl);
       result.Append("=");
       result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString());
-      result.Append("&_action=resetloginpassword')\">重置密码</a></td>\r\n<td>");
+      result.Append("&_action=resetloginpassword&token=" + CurrentContext.GetSessionToken("listeditortoken") + "')\">重置密码</a></td>\r\n<td>");
       if (Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"]) != 10001) {
         result.Append("<a href=\"#\" onclick=\"UrlActionConfirm('删除','");
         result.Append(_idUrl);
         result.Append("=");
         result.Append(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString());
-        result.Append("&_action=deleteeditor')\">删除</a>");
+        result.Append("&_action=deleteeditor&token=" + CurrentContext.GetSessionToken("listeditortoken") + "')\">删除</a>");
       }
       result.Append("</td>\r\n</tr>\r\n");
     }
