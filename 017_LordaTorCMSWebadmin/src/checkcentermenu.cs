@@ -451,13 +451,13 @@ menu.getChildren(0);
 		{
 			if(CurrentContext.GetCookie("adminserveraccount", "data") != null)
 			{
-				string accountData = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-				// The decrypted cookie data is re-encrypted with the current time appended before
-				// being sent on the relogin request.
-				string reloginData = Security.AESEncrypt(accountData + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
-				string reloginResult;
 				try
 				{
+					string accountData = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+					// The decrypted cookie data is re-encrypted with the current time appended before
+					// being sent on the relogin request.
+					string reloginData = Security.AESEncrypt(accountData + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+					string reloginResult;
 					reloginResult = NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + reloginData, 10000, Encoding.UTF8);
 					if(reloginResult != "")
 					{

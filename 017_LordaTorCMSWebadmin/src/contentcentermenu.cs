@@ -387,11 +387,11 @@ if (CurrentContext.GetSession("adminserveraccountid") == null){
 	// Without a session account, only the account cookie can restore one. Without the cookie, the
 	// top window is sent to the admin server's login.
 	if (CurrentContext.GetCookie("adminserveraccount", "data") != null) {
-string aesDataString=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-// The decrypted data is re-encrypted with the current time appended before it is sent for relogin.
-string aesReDataString=Security.AESEncrypt(aesDataString + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
-string resultString;
 try {
+	string aesDataString=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+	// The decrypted data is re-encrypted with the current time appended before it is sent for relogin.
+	string aesReDataString=Security.AESEncrypt(aesDataString + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+	string resultString;
 	resultString=NetUtility.Http.Request(
 		CurrentContext.GetApplicationString("adminserverurl")
 		+ "login.ashx?_action=relogin&data=" + aesReDataString, 10000, Encoding.UTF8);

@@ -336,10 +336,10 @@ namespace LordaTor.CMS.Web.admin
 			{
 				if(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data")!=null)
 				{
-					string accountData=LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
-					string data=LordaTor.Security.AESEncrypt(accountData+","+DateTime.Now.ToString(),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
 					try
 					{
+						string accountData=LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
+						string data=LordaTor.Security.AESEncrypt(accountData+","+DateTime.Now.ToString(),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
 						string reloginResult=Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+data,10000,System.Text.Encoding.UTF8);
 						if(reloginResult!="")
 						{

@@ -451,13 +451,13 @@ namespace LordaTor.CMS.Web.admin
 			{
 				if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
 				{
-					string accountData = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-					// The current time is appended before re-encrypting, so each relogin request
-					// carries different data.
-					string reloginData = LordaTor.Security.AESEncrypt(accountData + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
-					string reloginResult = string.Empty;
 					try
 					{
+						string accountData = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+						// The current time is appended before re-encrypting, so each relogin request
+						// carries different data.
+						string reloginData = LordaTor.Security.AESEncrypt(accountData + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+						string reloginResult = string.Empty;
 						// 10000 is the timeout in milliseconds. A reply is expected as
 						// "id,fullname".
 						reloginResult = LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + reloginData, 10000, System.Text.Encoding.UTF8);

@@ -439,13 +439,13 @@ menu.getChildren(0);
 				// server's login page, with index.html as the return address.
 				if (CurrentContext.GetCookie("adminserveraccount","data")!=null)
 				{
-					string data=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
-					// The decrypted login data is re-encrypted with the current time appended, so
-					// each relogin request carries a fresh value.
-					string encryptedData=Security.AESEncrypt(data+","+DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
-					string accountData;
 					try
 					{
+						string data=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
+						// The decrypted login data is re-encrypted with the current time appended, so
+						// each relogin request carries a fresh value.
+						string encryptedData=Security.AESEncrypt(data+","+DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
+						string accountData;
 						// The admin server has 10 seconds to answer. A reply of "id,fullname"
 						// restores the session. An empty reply, a timeout or a malformed reply
 						// clears the cookie and sends the top window to login.

@@ -521,15 +521,15 @@ namespace LordaTor.CMS.Web.admin
                 if ((WebUtility.CurrentContext.GetCookie("adminserveraccount", "data") != null))
                 {
                     string[] hostLabels = null;
-                    string plainText = LordaTor.Security.AESDecrypt(WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"), WebUtility.CurrentContext.GetApplicationString("adminserverkey"), WebUtility.CurrentContext.GetApplicationString("adminservervector"));
-                    // The decrypted login data gets the current time appended and is encrypted
-                    // again with the same key and vector before being sent to the relogin call. A
-                    // non-empty reply is read as "id,fullname". An empty reply means the relogin
-                    // was refused.
-                    string cipherText = LordaTor.Security.AESEncrypt((plainText + ("," + DateTime.Now.ToString())), WebUtility.CurrentContext.GetApplicationString("adminserverkey"), WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
-                    string data;
                     try
                     {
+                        string plainText = LordaTor.Security.AESDecrypt(WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"), WebUtility.CurrentContext.GetApplicationString("adminserverkey"), WebUtility.CurrentContext.GetApplicationString("adminservervector"));
+                        // The decrypted login data gets the current time appended and is encrypted
+                        // again with the same key and vector before being sent to the relogin call. A
+                        // non-empty reply is read as "id,fullname". An empty reply means the relogin
+                        // was refused.
+                        string cipherText = LordaTor.Security.AESEncrypt((plainText + ("," + DateTime.Now.ToString())), WebUtility.CurrentContext.GetApplicationString("adminserverkey"), WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
+                        string data;
                         data = Http.Request((WebUtility.CurrentContext.GetApplicationString("adminserverurl") + ("login.ashx?_action=relogin&data=" + cipherText)), 10000, System.Text.Encoding.UTF8);
                         if ((data != ""))
                         {

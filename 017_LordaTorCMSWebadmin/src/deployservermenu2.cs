@@ -431,12 +431,12 @@ namespace LordaTor.CMS.Web.admin
 					// Restores an expired session from the cookie. The decrypted account is
 					// re-encrypted with the current time appended and sent to the login service. A
 					// non-empty reply is read as "id,fullname".
-					string account = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-					string data = Security.AESEncrypt(account + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
-
-					string reloginResult;
 					try
 					{
+						string account = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+						string data = Security.AESEncrypt(account + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+
+						string reloginResult;
 						reloginResult = NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, Encoding.UTF8);
 						if (reloginResult != "")
 						{

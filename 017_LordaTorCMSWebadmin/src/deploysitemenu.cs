@@ -509,12 +509,12 @@ if (WebUtility.CurrentContext.GetSession("adminserveraccountid") == null)
 {
 if (WebUtility.CurrentContext.GetCookie("adminserveraccount", "data") != null)
 {
+	try
+	{
 	string cookieData = Security.AESDecrypt(WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"),WebUtility.CurrentContext.GetApplicationString("adminserverkey"),WebUtility.CurrentContext.GetApplicationString("adminservervector"));
 	// The decrypted cookie data is encrypted again with the current time appended before being
 	// sent to the relogin call.
 	string data = Security.AESEncrypt(cookieData + "," + DateTime.Now.ToString(),WebUtility.CurrentContext.GetApplicationString("adminserverkey"),WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
-	try
-	{
 	// The relogin call waits up to 10000 ms. A reply is "id,fullname"; an empty reply, a failed
 	// call or a bad reply all lead to clearing the cookie and going to login.
 	string reloginResult = NetUtility.Http.Request(WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, Encoding.UTF8);

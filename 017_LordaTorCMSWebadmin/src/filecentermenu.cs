@@ -421,10 +421,10 @@ if(this.QueryStringsiteid!=null)
  {
   // The cookie data is re-encrypted with the current time appended. The admin server replies with
   // "accountid,fullname", and an empty reply means the relogin was refused.
-  string serverLoginText=LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
-  string clientLoginData=LordaTor.Security.AESEncrypt(serverLoginText+","+DateTime.Now,CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
   try
   {
+   string serverLoginText=LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
+   string clientLoginData=LordaTor.Security.AESEncrypt(serverLoginText+","+DateTime.Now,CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
    // The request times out after 10000 ms. Any failure, including a reply that does not split into
    // two parts or an id that is not a number, lands in the catch and sends the user to the login.
    string responseText=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin"+"&data="+clientLoginData,10000,System.Text.Encoding.UTF8);

@@ -476,10 +476,10 @@ _requestwatermarkmode = String.Join(",", Formwatermarkmode);
 			{
 				if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
 				{
-					string data = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-					string reloginData = LordaTor.Security.AESEncrypt(data + "," + DateTime.Now, CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
 					try
 					{
+						string data = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+						string reloginData = LordaTor.Security.AESEncrypt(data + "," + DateTime.Now, CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
 						string reloginResult = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?" + "_action=relogin&data=" + reloginData, 10000, Encoding.UTF8);
 						if (reloginResult != "")
 						{

@@ -331,13 +331,13 @@ namespace LordaTor.CMS.Web.admin
             {
                 if (LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount", "data") != null)
                 {
-                    string data = LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
-                    // The cookie data is re-encrypted with the current time appended before it is
-                    // sent to the admin server.
-                    string parameter = LordaTor.Security.AESEncrypt(data + "," + System.DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
-                    string reloginResult = "";
                     try
                     {
+                        string data = LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
+                        // The cookie data is re-encrypted with the current time appended before it is
+                        // sent to the admin server.
+                        string parameter = LordaTor.Security.AESEncrypt(data + "," + System.DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
+                        string reloginResult = "";
                         reloginResult = LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + parameter, 10000, System.Text.Encoding.UTF8);
                         // A non-empty reply is read as "accountid,fullname". If the first field is
                         // not an integer, the catch below handles it like a failed login.

@@ -482,12 +482,12 @@ menu.getChildren(0);
                 {
                     // The cookie payload is decrypted, the current time is appended after a comma,
                     // and it is encrypted again, so each relogin request carries a fresh value.
-                    string data = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-                    string newdata = LordaTor.Security.AESEncrypt(data + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
-
-                    string strReturn;
                     try
                     {
+                        string data = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+                        string newdata = LordaTor.Security.AESEncrypt(data + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+
+                        string strReturn;
                         strReturn = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + newdata, 10000, Encoding.UTF8);
 
                         if (strReturn != "")

@@ -398,13 +398,13 @@ if ((QueryStringsiteid != LordaTor.WebUtility.CurrentContext.GetCookie("site","i
 	{
 if (LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == null){
 if (LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data") != null){
-		String accountData = LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
-		// The relogin payload is the decrypted account data, a comma, then the current time,
-		// encrypted again with the same key and vector.
-		String loginData = LordaTor.Security.AESEncrypt(accountData + ',' + DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
-		String response;
 		try
 		{
+			String accountData = LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
+			// The relogin payload is the decrypted account data, a comma, then the current time,
+			// encrypted again with the same key and vector.
+			String loginData = LordaTor.Security.AESEncrypt(accountData + ',' + DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
+			String response;
 			response = Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + loginData, 10000, System.Text.Encoding.UTF8);
 			if (response != "")
 			{
