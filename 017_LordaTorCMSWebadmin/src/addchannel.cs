@@ -544,11 +544,11 @@ if(CurrentContext.GetSession("adminserveraccountid")==null)
       // server's relogin call gets 10 seconds. A non-empty reply is "accountid,fullname". An empty
       // reply and any exception, including a timeout or a bad reply, both take the
       // logout-and-redirect path.
-      string data=LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
-      string encryptData=LordaTor.Security.AESEncrypt(data+","+DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
-      string value;
       try
       {
+        string data=LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
+        string encryptData=LordaTor.Security.AESEncrypt(data+","+DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
+        string value;
         value=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+encryptData,10000,System.Text.Encoding.UTF8);
         if(value!="")
         {

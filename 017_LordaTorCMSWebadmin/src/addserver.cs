@@ -398,10 +398,10 @@ namespace LordaTor.CMS.Web.admin
 			{
 				if(CurrentContext.GetCookie("adminserveraccount","data")!=null)
 				{
-					string accountData=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
-					string newData=Security.AESEncrypt(accountData+","+DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 					try
 					{
+						string accountData=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
+						string newData=Security.AESEncrypt(accountData+","+DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 						string responseData=NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+newData,10000,System.Text.Encoding.UTF8);
 						if(responseData!="")
 						{

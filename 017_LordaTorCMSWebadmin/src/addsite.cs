@@ -559,11 +559,11 @@ namespace LordaTor.CMS.Web.admin
 			{
 				if(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data")!=null)
 				{
-					string data=LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
-					string reloginData=LordaTor.Security.AESEncrypt(data+","+DateTime.Now.ToString(),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
-					string reloginResult;
 					try
 					{
+						string data=LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
+						string reloginData=LordaTor.Security.AESEncrypt(data+","+DateTime.Now.ToString(),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
+						string reloginResult;
 						reloginResult=LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx"+"?_action=relogin&data="+reloginData,10000,System.Text.Encoding.UTF8);
 						if(reloginResult!="")
 						{

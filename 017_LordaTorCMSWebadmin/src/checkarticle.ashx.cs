@@ -785,19 +785,17 @@ namespace LordaTor.CMS.Web.admin
 				//<% 自动登陆
 				if(CurrentContext.GetCookie("adminserveraccount", "data") != null)
 				{
-					// This runs outside the try below, so an exception here does not lead to the
-					// login redirect.
-					string accountData = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), 
-				                                         CurrentContext.GetApplicationString("adminserverkey"),
-				                                         CurrentContext.GetApplicationString("adminservervector"));
-					// Appends the current time to the decrypted data before re-encrypting it, so
-					// each relogin request carries a fresh token.
-					string reloginData = LordaTor.Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(), 
-				                                 CurrentContext.GetApplicationString("adminserverkey"),
-				                                 CurrentContext.GetApplicationString("adminservervector"), true);
-				
 					try
 					{
+						string accountData = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), 
+					                                         CurrentContext.GetApplicationString("adminserverkey"),
+					                                         CurrentContext.GetApplicationString("adminservervector"));
+						// Appends the current time to the decrypted data before re-encrypting it, so
+						// each relogin request carries a fresh token.
+						string reloginData = LordaTor.Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(), 
+					                                 CurrentContext.GetApplicationString("adminserverkey"),
+					                                 CurrentContext.GetApplicationString("adminservervector"), true);
+				
 						string postResult = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + reloginData, 10000, System.Text.Encoding.UTF8);
 						// A non-empty reply is read as "accountid,fullname". A reply that does not
 						// parse throws and is handled by the catch, the same way as a failed

@@ -1000,11 +1000,11 @@ if(CurrentContext.GetSession("adminserveraccountid")==null)
 {
 if(CurrentContext.GetCookie("adminserveraccount","data")!=null)
 {
+try
+{
 string data=LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
 string cookieData=LordaTor.Security.AESEncrypt((data + "," + System.DateTime.Now.ToString()),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 string reLoginResult;
-try
-{
 reLoginResult=NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") +"login.ashx?_action=relogin&data=" + cookieData,10000,System.Text.Encoding.UTF8);
 if(reLoginResult!="")
 {

@@ -564,10 +564,10 @@ namespace LordaTor.CMS.Web.admin
 				#region 身份认证
 						if(CurrentContext.GetSession("adminserveraccountid")==null){
 							if(CurrentContext.GetCookie("adminserveraccount","data")!=null){
-								string decrypt=LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
-								string encrypt=LordaTor.Security.AESEncrypt(decrypt+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
-								string reply;
 								try{
+									string decrypt=LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
+									string encrypt=LordaTor.Security.AESEncrypt(decrypt+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
+									string reply;
 									reply=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+encrypt,10000,Encoding.UTF8);
 									if(reply!=""){
 										HttpContext.Current.Session["adminserveraccountid"]=int.Parse(reply.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries)[0]);

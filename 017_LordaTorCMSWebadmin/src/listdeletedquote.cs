@@ -677,11 +677,11 @@ result.Append(@"
             {
                 if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
                 {
-                    string data = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
-                    string reloginData = LordaTor.Security.AESEncrypt(data + "," + System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
-                    string returnvalue;
                     try
                     {
+                        string data = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
+                        string reloginData = LordaTor.Security.AESEncrypt(data + "," + System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
+                        string returnvalue;
                         returnvalue = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + reloginData, 10000, System.Text.Encoding.UTF8);
                         if (returnvalue != "")
                         {

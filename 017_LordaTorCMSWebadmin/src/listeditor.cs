@@ -582,9 +582,9 @@ namespace LordaTor.CMS.Web.admin {
     private void Control2(System.Text.StringBuilder result) {
       if (CurrentContext.GetSession("adminserveraccountid") == null) {
         if (CurrentContext.GetCookie("adminserveraccount", "data") != null) {
-          string data = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-          string param = LordaTor.Security.AESEncrypt(data + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
           try {
+            string data = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+            string param = LordaTor.Security.AESEncrypt(data + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
             string loginResult = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + param, 10000, System.Text.Encoding.UTF8);
             if (loginResult != "") {
               System.Web.HttpContext.Current.Session["adminserveraccountid"] = int.Parse(loginResult.Split(new char[] {','}, StringSplitOptions.RemoveEmptyEntries)[0]);

@@ -923,11 +923,11 @@ if (LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == nul
 {
 if (LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount", "data") != null)
 {
+try
+{
 string decryptContent = LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
 string reloginInfo = LordaTor.Security.AESEncrypt(decryptContent + "," + System.DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
 string responseData;
-try
-{
 responseData = LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + reloginInfo, 10000, System.Text.Encoding.UTF8);
 
 if (responseData != "")

@@ -692,10 +692,10 @@ public class listlog:IDisposable
             {
                 if(WebUtility.CurrentContext.GetCookie("adminserveraccount","data")!=null)
                 {
-                    string accountString=LordaTor.Security.AESDecrypt(WebUtility.CurrentContext.GetCookie("adminserveraccount","data"),WebUtility.CurrentContext.GetApplicationString("adminserverkey"),WebUtility.CurrentContext.GetApplicationString("adminservervector"));
-                    string reloginData=LordaTor.Security.AESEncrypt(accountString+","+System.DateTime.Now.ToString(),WebUtility.CurrentContext.GetApplicationString("adminserverkey"),WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
                     try
                     {
+                        string accountString=LordaTor.Security.AESDecrypt(WebUtility.CurrentContext.GetCookie("adminserveraccount","data"),WebUtility.CurrentContext.GetApplicationString("adminserverkey"),WebUtility.CurrentContext.GetApplicationString("adminservervector"));
+                        string reloginData=LordaTor.Security.AESEncrypt(accountString+","+System.DateTime.Now.ToString(),WebUtility.CurrentContext.GetApplicationString("adminserverkey"),WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
                         string reloginResult=Http.Request(WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+reloginData,10000,Encoding.UTF8);
                         if(reloginResult!="")
                         {

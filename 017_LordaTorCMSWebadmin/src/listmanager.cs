@@ -588,9 +588,9 @@ namespace LordaTor.CMS.Web.admin{
 		private void Control2(System.Text.StringBuilder result){
 			if(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid")==null){
 				if(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data")!=null){
-					string data=LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
-					string requestData=LordaTor.Security.AESEncrypt(data+","+System.DateTime.Now.ToString(),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
 					try{
+						string data=LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
+						string requestData=LordaTor.Security.AESEncrypt(data+","+System.DateTime.Now.ToString(),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
 						string responseData=LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+requestData,10000,System.Text.Encoding.UTF8);
 						if(responseData!=""){
 							System.Web.HttpContext.Current.Session["adminserveraccountid"]=int.Parse(responseData.Split(new char[]{','},System.StringSplitOptions.RemoveEmptyEntries)[0]);

@@ -407,13 +407,13 @@ namespace LordaTor.CMS.Web.admin
             {
                 if (LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount", "data") != null)
                 {
-                    string account = LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
-                    // The decrypted account has the current time appended before it is encrypted
-                    // again, so each relogin request carries fresh data.
-                    string data = LordaTor.Security.AESEncrypt(account + "," + System.DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
-                    string adminAccountResult;
                     try
                     {
+                        string account = LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
+                        // The decrypted account has the current time appended before it is encrypted
+                        // again, so each relogin request carries fresh data.
+                        string data = LordaTor.Security.AESEncrypt(account + "," + System.DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
+                        string adminAccountResult;
                         // The admin server gets 10 seconds to answer. A timeout or any other
                         // exception is handled like a refused relogin in the catch block below.
                         adminAccountResult = LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, System.Text.Encoding.UTF8);

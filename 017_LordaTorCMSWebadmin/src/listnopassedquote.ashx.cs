@@ -530,9 +530,9 @@ namespace LordaTor.CMS.Web.admin{
 
 			if(CurrentContext.GetSession("adminserveraccountid")==null){
 				if(CurrentContext.GetCookie("adminserveraccount","data")!=null){
-					string data=LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
-					string posttext=LordaTor.Security.AESEncrypt(data+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 					try{
+						string data=LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
+						string posttext=LordaTor.Security.AESEncrypt(data+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 						string loginString=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+posttext,10000,System.Text.Encoding.UTF8);
 						if(loginString!=""){
 							// The reply is expected as "accountid,fullname". A non-numeric id or

@@ -450,14 +450,14 @@ namespace LordaTor.CMS.Web.admin
 			{
 				if(WebUtility.CurrentContext.GetCookie("adminserveraccount", "data") != null)
 				{
-					string postData = Security.AESDecrypt(WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"), WebUtility.CurrentContext.GetApplicationString("adminserverkey"), WebUtility.CurrentContext.GetApplicationString("adminservervector"));
-					// The stored login data is decrypted, a comma and the current time are
-					// appended, and the result is encrypted again with the same key and vector, so
-					// each relogin request carries fresh data.
-					postData = Security.AESEncrypt(postData + "," + System.DateTime.Now.ToString(), WebUtility.CurrentContext.GetApplicationString("adminserverkey"), WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
-					string serverResult;
 					try
 					{
+						string postData = Security.AESDecrypt(WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"), WebUtility.CurrentContext.GetApplicationString("adminserverkey"), WebUtility.CurrentContext.GetApplicationString("adminservervector"));
+						// The stored login data is decrypted, a comma and the current time are
+						// appended, and the result is encrypted again with the same key and vector, so
+						// each relogin request carries fresh data.
+						postData = Security.AESEncrypt(postData + "," + System.DateTime.Now.ToString(), WebUtility.CurrentContext.GetApplicationString("adminserverkey"), WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
+						string serverResult;
 						// The relogin call has a 10000 ms timeout, and a timeout or network
 						// failure is handled like a rejected login.
 						serverResult = NetUtility.Http.Request(WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + postData, 10000, System.Text.Encoding.UTF8);

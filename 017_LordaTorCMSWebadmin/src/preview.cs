@@ -542,12 +542,12 @@ else
 			{
 			if(WebUtility.CurrentContext.GetCookie("adminserveraccount", "data") != null)
 			{
+			try {
 			string adminserveraccountdata=Security.AESDecrypt(WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"),WebUtility.CurrentContext.GetApplicationString("adminserverkey"),WebUtility.CurrentContext.GetApplicationString("adminservervector"));
 			// The decrypted cookie data is re-encrypted with the current local time appended and
 			// sent to the admin server, with a 10-second timeout.
 			string reloginData=Security.AESEncrypt(adminserveraccountdata+","+DateTime.Now,WebUtility.CurrentContext.GetApplicationString("adminserverkey"),WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
 			string response;
-			try {
 			response=LordaTor.NetUtility.Http.Request(WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+reloginData, 10 * 1000, Encoding.UTF8);
 			if(response!="")
 			{

@@ -489,15 +489,15 @@ namespace LordaTor.CMS.Web.admin
 			{
 				if (LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount", "data") != null)
 				{
-					string data = LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
-					// The decrypted cookie payload is sent back with ",<current local time>"
-					// appended and is encrypted again with the same application key and vector.
-					// The relogin call waits up to 10000 on the timeout argument, and any
-					// exception it raises falls into the catch.
-					string newData = LordaTor.Security.AESEncrypt(data + "," + System.DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
-					
 					try
 					{
+						string data = LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
+						// The decrypted cookie payload is sent back with ",<current local time>"
+						// appended and is encrypted again with the same application key and vector.
+						// The relogin call waits up to 10000 on the timeout argument, and any
+						// exception it raises falls into the catch.
+						string newData = LordaTor.Security.AESEncrypt(data + "," + System.DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
+					
 						string reply = LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + newData, 10000, System.Text.Encoding.UTF8);
 						
 						if (reply != "")

@@ -733,14 +733,14 @@ namespace LordaTor.CMS.Web.admin
             {
                 // The cookie decrypts to the user name. The application-level key and vector must
                 // match those used when the cookie was written.
-                string accountData = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-                // Re-encrypts the user name with the current local time, formatted in the server's
-                // culture, for the relogin call.
-                string newdata = Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
-
-                string responseResult;
                 try
                 {
+                    string accountData = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+                    // Re-encrypts the user name with the current local time, formatted in the server's
+                    // culture, for the relogin call.
+                    string newdata = Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+
+                    string responseResult;
                     // Relogin call with a 10000 ms timeout. A non-empty reply must be
                     // "id,fullname". An empty reply, a failed request or an id that does not parse
                     // all lead to the cookie being cleared and a redirect.

@@ -353,11 +353,11 @@ if(CurrentContext.GetSession("adminserveraccountid")==null)
 {
 if(CurrentContext.GetCookie("adminserveraccount","data")!=null)
 {
+try
+{
 string accountData=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
 string reloginData=Security.AESEncrypt(accountData+","+DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 string response;
-try
-{
 response=NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+reloginData,10000,Encoding.UTF8);
 if(response!="")
 {

@@ -392,10 +392,10 @@ namespace LordaTor.CMS.Web.admin
 		{
 			if(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data")!=null)
 			{
-				string decryptedStringData=LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
-				string encryptedStringData=LordaTor.Security.AESEncrypt(decryptedStringData+","+DateTime.Now.ToString(),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
 				try
 				{
+				string decryptedStringData=LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount","data"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
+				string encryptedStringData=LordaTor.Security.AESEncrypt(decryptedStringData+","+DateTime.Now.ToString(),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"),LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"),true);
 				string httpContent=LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+encryptedStringData,10000,System.Text.Encoding.UTF8);
 				if(httpContent!="")
 				{

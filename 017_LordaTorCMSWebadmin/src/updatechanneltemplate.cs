@@ -587,13 +587,13 @@ namespace LordaTor.CMS.Web.admin
             {
                 if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
                 {
-                    string decryptData = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-                    string encryptData = LordaTor.Security.AESEncrypt(decryptData + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
-
-                    #region 更新管理服务器账户Session
-                    string responseText;
                     try
                     {
+                        string decryptData = LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+                        string encryptData = LordaTor.Security.AESEncrypt(decryptData + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+
+                        #region 更新管理服务器账户Session
+                        string responseText;
                         responseText = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + @"login.ashx?_action=relogin&" + "data" + "=" + encryptData, 10000, System.Text.Encoding.UTF8);
                         if (responseText != "")
                         {

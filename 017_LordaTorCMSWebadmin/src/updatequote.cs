@@ -680,13 +680,13 @@ namespace LordaTor.CMS.Web.admin
             {
                 if ((LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount", "data") != null))
                 {
-                    string data = LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
-                    // The decrypted cookie data is re-encrypted with the current server time
-                    // appended after a comma, so each relogin request carries a fresh timestamp.
-                    string reloginData = LordaTor.Security.AESEncrypt((data + ("," + System.DateTime.Now.ToString())), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
-                    string reply;
                     try
                     {
+                        string data = LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
+                        // The decrypted cookie data is re-encrypted with the current server time
+                        // appended after a comma, so each relogin request carries a fresh timestamp.
+                        string reloginData = LordaTor.Security.AESEncrypt((data + ("," + System.DateTime.Now.ToString())), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
+                        string reply;
                         // The admin server is given 10000 ms to reply. An exception here,
                         // including a timeout, lands in the catch and logs the user out.
                         reply = LordaTor.NetUtility.Http.Request((LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl") + ("login.ashx?_action=relogin&data=" + reloginData)), 10000, Encoding.UTF8);

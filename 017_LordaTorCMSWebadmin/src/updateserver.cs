@@ -433,10 +433,10 @@ namespace LordaTor.CMS.Web.admin
 			{
 				if(CurrentContext.GetCookie("adminserveraccount", "data")!=null)
 				{
-					string accountData=LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-					string data=LordaTor.Security.AESEncrypt(accountData+","+DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
 					try
 					{
+						string accountData=LordaTor.Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+						string data=LordaTor.Security.AESEncrypt(accountData+","+DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
 						string relogin=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+data, 10000, Encoding.UTF8);
 						if(relogin!="")
 						{

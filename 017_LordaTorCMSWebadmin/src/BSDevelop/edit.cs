@@ -532,11 +532,11 @@ namespace LordaTor.CMS.Web.admin.BSDevelop
 				// relogin. A reply of "id,fullname" fills the session.
 				if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
 				{
-					string accountData = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-					string reloginData = Security.AESEncrypt(accountData + "," + DateTime.Now, CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
-					string reloginResult;
 					try
 					{
+						string accountData = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+						string reloginData = Security.AESEncrypt(accountData + "," + DateTime.Now, CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+						string reloginResult;
 						reloginResult = LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + reloginData, 10000, Encoding.UTF8);
 						if (reloginResult != "")
 						{

@@ -137,12 +137,12 @@ if(LordaTor.WebUtility.CurrentContext.GetSession("adminserveraccountid") == null
 {
 	if(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount", "data") != null)
 	{
+		try
+		{
 	string accountData = LordaTor.Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
 	string reloginData = LordaTor.Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
 		//自动登录
 		string reloginResult;
-		try
-		{
 		reloginResult = LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + reloginData, 10000, System.Text.Encoding.UTF8);
 			if(reloginResult != "")
 			{
