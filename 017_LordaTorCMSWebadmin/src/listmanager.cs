@@ -639,16 +639,24 @@ namespace LordaTor.CMS.Web.admin{
 						_actionResult=LordaTor.AdminServer.BLL.Action.UpdateAccount(ref _message,int.Parse(QueryStringid),LordaTor.Text.Join(Formfullname,","),LordaTor.Text.Join(Formemail,","));
 						break;
 					case "openaccount":
-						_actionResult=LordaTor.AdminServer.BLL.Action.OpenAccount(ref _message,int.Parse(QueryStringid));
+						if(System.Web.HttpContext.Current.Request.QueryString["token"]==LordaTor.WebUtility.CurrentContext.GetSessionToken("listmanagertoken")){
+							_actionResult=LordaTor.AdminServer.BLL.Action.OpenAccount(ref _message,int.Parse(QueryStringid));
+						}
 						break;
 					case "closeaccount":
-						_actionResult=LordaTor.AdminServer.BLL.Action.CloseAccount(ref _message,int.Parse(QueryStringid));
+						if(System.Web.HttpContext.Current.Request.QueryString["token"]==LordaTor.WebUtility.CurrentContext.GetSessionToken("listmanagertoken")){
+							_actionResult=LordaTor.AdminServer.BLL.Action.CloseAccount(ref _message,int.Parse(QueryStringid));
+						}
 						break;
 					case "resetloginpassword":
-						_actionResult=LordaTor.AdminServer.BLL.Action.ResetLoginPassword(ref _message,_physicalApplicationPath,int.Parse(QueryStringid));
+						if(System.Web.HttpContext.Current.Request.QueryString["token"]==LordaTor.WebUtility.CurrentContext.GetSessionToken("listmanagertoken")){
+							_actionResult=LordaTor.AdminServer.BLL.Action.ResetLoginPassword(ref _message,_physicalApplicationPath,int.Parse(QueryStringid));
+						}
 						break;
 					case "deletemanager":
-						_actionResult=LordaTor.CMS.BLL.Action.DeleteManager(ref _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
+						if(System.Web.HttpContext.Current.Request.QueryString["token"]==LordaTor.WebUtility.CurrentContext.GetSessionToken("listmanagertoken")){
+							_actionResult=LordaTor.CMS.BLL.Action.DeleteManager(ref _message,int.Parse(QueryStringsiteid),int.Parse(QueryStringid));
+						}
 						break;
 				}
 			}
@@ -895,17 +903,17 @@ namespace LordaTor.CMS.Web.admin{
 			if(LordaTor.Convert.ToBool(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["IsOpened"])){
 				result.Append("<td class=\"yes\">"+"√");
 				if(System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"])!=10001){
-					result.Append("&nbsp;<a href=\""+_idUrl+"="+_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString()+"&_action=closeaccount\">修改</a>");
+					result.Append("&nbsp;<a href=\""+_idUrl+"="+_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString()+"&_action=closeaccount&token="+LordaTor.WebUtility.CurrentContext.GetSessionToken("listmanagertoken")+"\">修改</a>");
 				}
 				result.Append("</td>");
 			}
 			result.Append("\r\n");
 			if(!LordaTor.Convert.ToBool(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["IsOpened"])){
-				result.Append("<td class=\"no\">"+"×"+"&nbsp;<a href=\""+_idUrl+"="+_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString()+"&_action=openaccount\">修改</a></td>");
+				result.Append("<td class=\"no\">"+"×"+"&nbsp;<a href=\""+_idUrl+"="+_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString()+"&_action=openaccount&token="+LordaTor.WebUtility.CurrentContext.GetSessionToken("listmanagertoken")+"\">修改</a></td>");
 			}
-			result.Append("\r\n"+"<td><a href=\"#\" onclick=\"UrlActionConfirm('重置密码','"+_idUrl+"="+_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString()+"&_action=resetloginpassword')\">重置密码</a></td>"+"\r\n"+"<td>");
+			result.Append("\r\n"+"<td><a href=\"#\" onclick=\"UrlActionConfirm('重置密码','"+_idUrl+"="+_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString()+"&_action=resetloginpassword&token="+LordaTor.WebUtility.CurrentContext.GetSessionToken("listmanagertoken")+"')\">重置密码</a></td>"+"\r\n"+"<td>");
 			if(System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"])!=10001){
-				result.Append("<a href=\"#\" onclick=\"UrlActionConfirm('删除','"+_idUrl+"="+_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString()+"&_action=deletemanager')\">删除</a>");
+				result.Append("<a href=\"#\" onclick=\"UrlActionConfirm('删除','"+_idUrl+"="+_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString()+"&_action=deletemanager&token="+LordaTor.WebUtility.CurrentContext.GetSessionToken("listmanagertoken")+"')\">删除</a>");
 			}
 			result.Append("</td>"+"\r\n"+"</tr>"+"\r\n");
 		}
@@ -975,17 +983,17 @@ namespace LordaTor.CMS.Web.admin{
 			if(LordaTor.Convert.ToBool(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["IsOpened"])){
 				result.Append("<td class=\"yes\">"+"√");
 				if(System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"])!=10001){
-					result.Append("&nbsp;<a href=\""+_idUrl+"="+_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString()+"&_action=closeaccount\">修改</a>");
+					result.Append("&nbsp;<a href=\""+_idUrl+"="+_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString()+"&_action=closeaccount&token="+LordaTor.WebUtility.CurrentContext.GetSessionToken("listmanagertoken")+"\">修改</a>");
 				}
 				result.Append("</td>");
 			}
 			result.Append("\r\n");
 			if(!LordaTor.Convert.ToBool(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["IsOpened"])){
-				result.Append("<td class=\"no\">"+"×"+"&nbsp;<a href=\""+_idUrl+"="+_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString()+"&_action=openaccount\">修改</a></td>");
+				result.Append("<td class=\"no\">"+"×"+"&nbsp;<a href=\""+_idUrl+"="+_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString()+"&_action=openaccount&token="+LordaTor.WebUtility.CurrentContext.GetSessionToken("listmanagertoken")+"\">修改</a></td>");
 			}
-			result.Append("\r\n"+"<td><a href=\"#\" onclick=\"UrlActionConfirm('重置密码','"+_idUrl+"="+_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString()+"&_action=resetloginpassword')\">重置密码</a></td>"+"\r\n"+"<td>");
+			result.Append("\r\n"+"<td><a href=\"#\" onclick=\"UrlActionConfirm('重置密码','"+_idUrl+"="+_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString()+"&_action=resetloginpassword&token="+LordaTor.WebUtility.CurrentContext.GetSessionToken("listmanagertoken")+"')\">重置密码</a></td>"+"\r\n"+"<td>");
 			if(System.Convert.ToInt32(_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"])!=10001){
-				result.Append("<a href=\"#\" onclick=\"UrlActionConfirm('删除','"+_idUrl+"="+_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString()+"&_action=deletemanager')\">删除</a>");
+				result.Append("<a href=\"#\" onclick=\"UrlActionConfirm('删除','"+_idUrl+"="+_dataPaging.Value.Rows[_dataPagingRows1RowIndex]["ID"].ToString()+"&_action=deletemanager&token="+LordaTor.WebUtility.CurrentContext.GetSessionToken("listmanagertoken")+"')\">删除</a>");
 			}
 			result.Append("</td>"+"\r\n"+"</tr>"+"\r\n");
 		}
