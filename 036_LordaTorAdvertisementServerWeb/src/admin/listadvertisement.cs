@@ -531,11 +531,11 @@ Result.Append(@""" maxlength=""20"" class=""textbox""/></td></tr>
             {
                 if (WebUtility.CurrentContext.GetCookie("adminserveraccount", "data") != null)
                 {
-                    string data = Security.AESDecrypt(WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"), WebUtility.CurrentContext.GetApplicationString("adminserverkey"), WebUtility.CurrentContext.GetApplicationString("adminservervector"));
-                    string newData = Security.AESEncrypt(data + "," + System.DateTime.Now.ToString(), WebUtility.CurrentContext.GetApplicationString("adminserverkey"), WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
-
 					try
 					{
+                        string data = Security.AESDecrypt(WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"), WebUtility.CurrentContext.GetApplicationString("adminserverkey"), WebUtility.CurrentContext.GetApplicationString("adminservervector"));
+                        string newData = Security.AESEncrypt(data + "," + System.DateTime.Now.ToString(), WebUtility.CurrentContext.GetApplicationString("adminserverkey"), WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
+
 						string reply = Http.Request(WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + newData, 10000, Encoding.UTF8);
 						if (reply != string.Empty)
 						{

@@ -177,14 +177,14 @@ namespace LordaTor.AdvertisementServer.Web.admin
 					string data;
 					string relogin;
 					string reply;
-					// Cookie holds an encrypted comma-separated payload whose first field is taken
-					// as the account name.
-					data=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
-					// Appends the current time before re-encrypting so each relogin request
-					// carries a fresh value.
-					relogin=Security.AESEncrypt(data+","+DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 					try
 					{
+						// Cookie holds an encrypted comma-separated payload whose first field is taken
+						// as the account name.
+						data=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
+						// Appends the current time before re-encrypting so each relogin request
+						// carries a fresh value.
+						relogin=Security.AESEncrypt(data+","+DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 						// Login server answers with the account id, or an empty string when
 						// relogin is refused; times out after 10000 ms.
 						reply=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+relogin,10000,Encoding.UTF8);

@@ -190,12 +190,12 @@ namespace LordaTor.AdvertisementServer.Web.admin
 					string data;
 					string relogin;
 					string reply;
-					// Decrypts the shared admin cookie with the admin server key and vector cached
-					// by Match1.
-					data=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
-					relogin=Security.AESEncrypt(data+","+DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 					try
 					{
+						// Decrypts the shared admin cookie with the admin server key and vector cached
+						// by Match1.
+						data=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
+						relogin=Security.AESEncrypt(data+","+DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 						// Empty reply means relogin was refused; a network failure or timeout
 						// lands in the catch.
 						reply=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+relogin,10000,Encoding.UTF8);
