@@ -384,11 +384,11 @@ private void Control3(StringBuilder result)
 	if (CurrentContext.GetSession("userserveraccountid") == null && CurrentContext.GetCookie("userserveraccount", "data") != null)
 	{
 		string data = CurrentContext.GetCookie("userserveraccount", "data");
-		data = Security.AESDecrypt(data, CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"));
-		string reloginData = Security.AESEncrypt(data + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
-		string reply;
 		try
 		{
+			data = Security.AESDecrypt(data, CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"));
+			string reloginData = Security.AESEncrypt(data + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
+			string reply;
 			reply = Http.Request(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + reloginData, 10000, Encoding.UTF8);
 			if (reply != "")
 			{

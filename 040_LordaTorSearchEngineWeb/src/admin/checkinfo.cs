@@ -609,10 +609,10 @@ namespace LordaTor.SearchEngine.Web.admin
 			{
 				if(CurrentContext.GetCookie("adminserveraccount","data")!=null)
 				{
-					string adminserveraccountString=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
-					string adminserveraccountEncryptedString=Security.AESEncrypt(adminserveraccountString+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 					try
 					{
+						string adminserveraccountString=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
+						string adminserveraccountEncryptedString=Security.AESEncrypt(adminserveraccountString+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 						string reply=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin"+"&data="+adminserveraccountEncryptedString,10000,System.Text.Encoding.UTF8);
 						if(reply!="")
 						{

@@ -356,11 +356,11 @@ System.Web.HttpContext.Current.Application["advertisementserverurl"]=serverurl;
                 {
                 if(CurrentContext.GetCookie("adminserveraccount","data")!=null)
                 {
+try
+{
 String data=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
 
 String sendData=Security.AESEncrypt(data+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
-try
-{
 String reply=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+sendData, 10000, Encoding.UTF8);
 
 if(reply!="")

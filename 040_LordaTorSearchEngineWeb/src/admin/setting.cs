@@ -362,15 +362,15 @@ namespace LordaTor.SearchEngine.Web.admin
 			{
 				if(CurrentContext.GetCookie("adminserveraccount","data")!=null)
 				{
-					string data=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),
-						CurrentContext.GetApplicationString("adminserverkey"),
-						CurrentContext.GetApplicationString("adminservervector"));
-					string sendData=Security.AESEncrypt(data+","+DateTime.Now.ToString(),
-						CurrentContext.GetApplicationString("adminserverkey"),
-						CurrentContext.GetApplicationString("adminservervector"),true);
-					string reply;
 					try
 					{
+						string data=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),
+							CurrentContext.GetApplicationString("adminserverkey"),
+							CurrentContext.GetApplicationString("adminservervector"));
+						string sendData=Security.AESEncrypt(data+","+DateTime.Now.ToString(),
+							CurrentContext.GetApplicationString("adminserverkey"),
+							CurrentContext.GetApplicationString("adminservervector"),true);
+						string reply;
 						reply=Http.Request(CurrentContext.GetApplicationString("adminserverurl")
 							+"login.ashx?_action=relogin&data="+sendData,10000,Encoding.UTF8);
 						if(reply!="")
