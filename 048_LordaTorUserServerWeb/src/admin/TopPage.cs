@@ -147,12 +147,12 @@ namespace LordaTor.UserServer.Web.admin
             {
                 if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
                 {//如果选择了记住帐号，那么Cookie里面应该已经有了帐号信息，那么只要该帐号是属于此域名下的帐号就可以帮助第三方域名登录。
-                    string accountData = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-                    // The name is re-encrypted with the current time appended, so each relogin
-                    // request carries a different payload.
-                    string reloginData = Security.AESEncrypt(accountData + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
                     try
                     {
+                        string accountData = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+                        // The name is re-encrypted with the current time appended, so each relogin
+                        // request carries a different payload.
+                        string reloginData = Security.AESEncrypt(accountData + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
                         // The relogin call waits up to 10000 ms; an empty reply means the
                         // remembered account was refused, and a timeout or error falls into the
                         // catch below with the same outcome.

@@ -155,12 +155,12 @@ namespace LordaTor.UserServer.Web.admin
                 // a session nor the cookie, the visitor is sent straight to the admin login page.
                 if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
                 {
-                    string accountData = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-                    // The current time is appended to the name, so each relogin request carries
-                    // different encrypted data.
-                    string reloginData = Security.AESEncrypt(accountData + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
                     try
                     {
+                        string accountData = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+                        // The current time is appended to the name, so each relogin request carries
+                        // different encrypted data.
+                        string reloginData = Security.AESEncrypt(accountData + "," + DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
                         // The admin server has 10 seconds to answer. An empty body means the
                         // relogin was refused, and any failure falls to the catch below.
                         string reloginReply = Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx" + "?_action=relogin" + "&data=" + reloginData, 10000, Encoding.UTF8);

@@ -569,13 +569,13 @@ namespace LordaTor.UserServer.Web.admin
 			{
 				if(CurrentContext.GetCookie("adminserveraccount", "data") != null)
 				{
-					string accountData = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-					// Before the relogin request, the decrypted cookie data has the current time
-					// appended and is encrypted again with the admin server key. The account name
-					// is later read as the first comma-separated field of the cookie data.
-					string reloginData = Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
 					try
 					{
+						string accountData = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+						// Before the relogin request, the decrypted cookie data has the current time
+						// appended and is encrypted again with the admin server key. The account name
+						// is later read as the first comma-separated field of the cookie data.
+						string reloginData = Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
                         // The request times out after 10000 ms. A timeout, a non-numeric reply or
                         // any other exception falls into the catch block, which logs out the same
                         // way an empty reply does.
