@@ -350,12 +350,12 @@ public class addboard
   // never replaced.
   if(CurrentContext.GetSession("userserveraccountid")==null&&CurrentContext.GetCookie("userserveraccount","data")!=null)
   {
+  try
+  {
   string decryptData=Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount","data"),CurrentContext.GetApplicationString("userserverkey"),CurrentContext.GetApplicationString("userservervector"));
   // The current time is appended before re-encrypting, so every relogin request carries a
   // different payload.
   string encryptData=Security.AESEncrypt(decryptData+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("userserverkey"),CurrentContext.GetApplicationString("userservervector"),true);
-  try
-  {
   string returnData=LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("userserverurl")+"login.ashx?_action=relogin&data="+encryptData,10000,Encoding.UTF8);
   // A non-empty reply is the account id. If it is not an integer, int.Parse throws and the catch
   // clears the cookie. The account name is the first comma-separated field of the cookie data.

@@ -294,12 +294,12 @@ namespace LordaTor.TieBa.Web
             // entry is kept as the account name.
             if (CurrentContext.GetSession("userserveraccountid") == null && CurrentContext.GetCookie("userserveraccount", "data") != null)
             {
-                string accountData = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data"), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"));
-                // A timestamp is appended before the cookie data is re-encrypted and sent to the
-                // user server.
-                string reloginData = Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
                 try
                 {
+                    string accountData = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data"), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"));
+                    // A timestamp is appended before the cookie data is re-encrypted and sent to the
+                    // user server.
+                    string reloginData = Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
                     // The user server is given 10000 ms. An empty reply means the relogin was
                     // refused. A non-numeric reply makes int.Parse throw, and that case lands in
                     // the catch below like a timeout.

@@ -454,14 +454,14 @@ _dataRow1=null;
 if(LordaTor.WebUtility.CurrentContext.GetSession("userserveraccountid")==null
 &&LordaTor.WebUtility.CurrentContext.GetCookie("userserveraccount","data")!=null)
 {
+try
+{
 string data=Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("userserveraccount","data"),
 LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverkey"),
 LordaTor.WebUtility.CurrentContext.GetApplicationString("userservervector"));
 string senddata=Security.AESEncrypt(data+","+System.DateTime.Now.ToString(),
 LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverkey"),
 LordaTor.WebUtility.CurrentContext.GetApplicationString("userservervector"),true);
-try
-{
 string reloginResult=NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverurl")+"login.ashx?_action=relogin&data="+senddata,10000,Encoding.UTF8);
 if(reloginResult!="")
 {

@@ -454,11 +454,11 @@ namespace LordaTor.TieBa.Web
             if (((CurrentContext.GetSession("userserveraccountid") == null) 
                         && (CurrentContext.GetCookie("userserveraccount", "data") != null)))
             {
-                string accountData = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data"), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"));
-                string reloginData = Security.AESEncrypt(((accountData + ",") 
-                                + System.DateTime.Now.ToString()), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
                 try
                 {
+                    string accountData = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data"), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"));
+                    string reloginData = Security.AESEncrypt(((accountData + ",") 
+                                    + System.DateTime.Now.ToString()), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
                     string response = Http.Request((CurrentContext.GetApplicationString("userserverurl") 
                                     + ("login.ashx?_action=relogin&data=" 
                                     + reloginData)), 10000, Encoding.UTF8);

@@ -373,11 +373,11 @@ namespace LordaTor.TieBa.Web{
 		private void Control3(StringBuilder result){
 			//存在重新登录信息
 			if(CurrentContext.GetSession("userserveraccountid")==null && CurrentContext.GetCookie("userserveraccount","data")!=null){
-				//从客户端获取并解密
-				string accountData=Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount","data"),CurrentContext.GetApplicationString("userserverkey"),CurrentContext.GetApplicationString("userservervector"));
-				//加密并附加当前时间
-				string reloginData=Security.AESEncrypt(accountData+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("userserverkey"),CurrentContext.GetApplicationString("userservervector"),true);
 				try{
+					//从客户端获取并解密
+					string accountData=Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount","data"),CurrentContext.GetApplicationString("userserverkey"),CurrentContext.GetApplicationString("userservervector"));
+					//加密并附加当前时间
+					string reloginData=Security.AESEncrypt(accountData+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("userserverkey"),CurrentContext.GetApplicationString("userservervector"),true);
 					//远程应用程序: 账户身份验证 action=relogin 重登录
 					string reloginResult=Http.Request(CurrentContext.GetApplicationString("userserverurl")+"login.ashx?_action=relogin&data="+reloginData,10000,Encoding.UTF8);
 					if(reloginResult!=""){

@@ -308,9 +308,9 @@ public class searchboard:IDisposable{
         // cookie is decrypted, re-encrypted with the current time appended, and sent to the user
         // server's relogin action with a 10 second timeout.
         if(CurrentContext.GetSession("userserveraccountid")==null&&CurrentContext.GetCookie("userserveraccount","data")!=null){
-            string accountData=Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount","data"),CurrentContext.GetApplicationString("userserverkey"),CurrentContext.GetApplicationString("userservervector"));
-            string data=Security.AESEncrypt(accountData+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("userserverkey"),CurrentContext.GetApplicationString("userservervector"),true);
             try{
+                string accountData=Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount","data"),CurrentContext.GetApplicationString("userserverkey"),CurrentContext.GetApplicationString("userservervector"));
+                string data=Security.AESEncrypt(accountData+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("userserverkey"),CurrentContext.GetApplicationString("userservervector"),true);
                 string reloginResult=LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("userserverurl")+"login.ashx?_action=relogin&data="+data,10000,Encoding.UTF8);
                 if(reloginResult!=""){
                     // A non-empty reply is taken as the account id. The name is the first

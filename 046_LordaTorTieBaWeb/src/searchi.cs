@@ -313,11 +313,11 @@ this._dataRow1 = null;
 // server with the current time appended.
 if (CurrentContext.GetSession("userserveraccountid") == null && CurrentContext.GetCookie("userserveraccount", "data") != null)
 {
-				string userName = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data"), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"));
-				string reloginData = Security.AESEncrypt(userName + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
-	string id;
 	try
 	{
+				string userName = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data"), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"));
+				string reloginData = Security.AESEncrypt(userName + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
+		string id;
 				// The user server replies with the account id, or an empty string if it refuses.
 				// The call times out after 10000 ms, and a timeout or error goes to the catch
 				// below.

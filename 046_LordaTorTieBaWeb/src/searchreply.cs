@@ -503,12 +503,12 @@ namespace LordaTor.TieBa.Web
             // server, with a 10 s timeout.
             if (CurrentContext.GetSession("userserveraccountid") == null && CurrentContext.GetCookie("userserveraccount", "data") != null)
             {
-                string userserveraccountname;
-                userserveraccountname = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data"), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"));
-                string data;
-                data = Security.AESEncrypt(userserveraccountname + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
                 try
                 {
+                    string userserveraccountname;
+                    userserveraccountname = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data"), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"));
+                    string data;
+                    data = Security.AESEncrypt(userserveraccountname + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("userserverkey"), CurrentContext.GetApplicationString("userservervector"), true);
                     string loginAccountResult;
                     loginAccountResult = Http.Request(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, Encoding.UTF8);
                     if (loginAccountResult != "")

@@ -409,19 +409,19 @@ namespace LordaTor.TieBa.Web
 
             if (LordaTor.WebUtility.CurrentContext.GetSession("userserveraccountid") == null && LordaTor.WebUtility.CurrentContext.GetCookie("userserveraccount", "data") != null)
             {
-                string accountName = Security.AESDecrypt(
-                    LordaTor.WebUtility.CurrentContext.GetCookie("userserveraccount", "data"),
-                    LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverkey"),
-                    LordaTor.WebUtility.CurrentContext.GetApplicationString("userservervector")
-                    );
-                string data = Security.AESEncrypt(accountName + "," + System.DateTime.Now.ToString(),
-                    LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverkey"),
-                    LordaTor.WebUtility.CurrentContext.GetApplicationString("userservervector"),
-                    true
-                    );
-
                 try
                 {
+                    string accountName = Security.AESDecrypt(
+                        LordaTor.WebUtility.CurrentContext.GetCookie("userserveraccount", "data"),
+                        LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverkey"),
+                        LordaTor.WebUtility.CurrentContext.GetApplicationString("userservervector")
+                        );
+                    string data = Security.AESEncrypt(accountName + "," + System.DateTime.Now.ToString(),
+                        LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverkey"),
+                        LordaTor.WebUtility.CurrentContext.GetApplicationString("userservervector"),
+                        true
+                        );
+
                     string reloginResult = LordaTor.NetUtility.Http.Request(
                         LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + data,
                         10000,

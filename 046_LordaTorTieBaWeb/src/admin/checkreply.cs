@@ -387,10 +387,10 @@ namespace LordaTor.TieBa.Web.admin
             {
                 if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
                 {
-                    string accountInfo = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-                    string data = Security.AESEncrypt(accountInfo + "," + System.DateTime.Now, CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
                     try
                     {
+                        string accountInfo = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+                        string data = Security.AESEncrypt(accountInfo + "," + System.DateTime.Now, CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
                         string reloginResult = LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data=" + data, 10000, Encoding.UTF8);
                         if (reloginResult != "")
                         {

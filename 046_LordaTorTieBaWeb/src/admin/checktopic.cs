@@ -502,12 +502,12 @@ SelectRow1(result);
 			{
 				if(CurrentContext.GetCookie("adminserveraccount","data")!=null)
 				{
-					string data=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
-					// A timestamp is appended to the decrypted cookie data before it is encrypted
-					// again and sent.
-					string send=Security.AESEncrypt(data+@","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 					try
 					{
+						string data=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
+						// A timestamp is appended to the decrypted cookie data before it is encrypted
+						// again and sent.
+						string send=Security.AESEncrypt(data+@","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 						// The wait is bounded at 10000 ms. A non-empty reply must parse as the
 						// integer account id, and a parse failure falls into the catch branch.
 						string response=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+@"login.ashx?_action=relogin&data="+send,10000,Encoding.UTF8);

@@ -385,10 +385,10 @@ namespace LordaTor.TieBa.Web.admin
             {
                 if(!object.ReferenceEquals(CurrentContext.GetCookie("adminserveraccount","data"),null))
                 {
-                    string data=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
-                    string cryptData=Security.AESEncrypt(data+","+System.DateTime.Now,CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
                     try
                     {
+                        string data=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
+                        string cryptData=Security.AESEncrypt(data+","+System.DateTime.Now,CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
                         string ack=Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+cryptData,10000,Encoding.UTF8);
                         if(ack!="")
                         {

@@ -392,10 +392,10 @@ namespace LordaTor.TieBa.Web.admin
             {
                 if (CurrentContext.GetCookie("adminserveraccount","data")!=null)
                 {
-                    string account = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
-                    string data = Security.AESEncrypt(account + "," + System.DateTime.Now,CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
                     try
                     {
+                        string account = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
+                        string data = Security.AESEncrypt(account + "," + System.DateTime.Now,CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
                         string requestString = LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl")+"login.ashx?_action=relogin&data="+data,10000,Encoding.UTF8);
                         if (requestString != "")
                         {

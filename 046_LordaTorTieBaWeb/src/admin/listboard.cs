@@ -465,10 +465,10 @@ namespace LordaTor.TieBa.Web.admin
 			{
 				if(CurrentContext.GetCookie("adminserveraccount","data") != null)
 				{
-					string accountData = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
-					string reloginData = Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 					try
 					{
+						string accountData = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
+						string reloginData = Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 						string reloginResult =LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin&data="+reloginData,10000,Encoding.UTF8);
 						if(reloginResult != "")
 						{

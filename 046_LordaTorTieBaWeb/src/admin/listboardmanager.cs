@@ -496,10 +496,10 @@ namespace LordaTor.TieBa.Web.admin
 			{
 				if(CurrentContext.GetCookie("adminserveraccount","data")!=null)
 				{
-					string adminserveraccount=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
-					string data=Security.AESEncrypt(adminserveraccount+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 					try
 					{
+						string adminserveraccount=Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount","data"),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"));
+						string data=Security.AESEncrypt(adminserveraccount+","+System.DateTime.Now.ToString(),CurrentContext.GetApplicationString("adminserverkey"),CurrentContext.GetApplicationString("adminservervector"),true);
 						string reloginResult=LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("adminserverurl")+@"login.ashx?_action=relogin&data="+data,10000,Encoding.UTF8);
 						if(reloginResult!="")
 						{

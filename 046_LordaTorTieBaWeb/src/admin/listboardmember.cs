@@ -420,10 +420,10 @@ namespace LordaTor.TieBa.Web.admin
 				// 获得本地cookie
 				if (LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount", "data") != null)
 				{
-					string adminServerAccountData = Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
-					string adminServerAccountDataEn = Security.AESEncrypt(adminServerAccountData + "," + System.DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
 					try
 					{
+						string adminServerAccountData = Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("adminserveraccount", "data"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"));
+						string adminServerAccountDataEn = Security.AESEncrypt(adminServerAccountData + "," + System.DateTime.Now.ToString(), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverkey"), LordaTor.WebUtility.CurrentContext.GetApplicationString("adminservervector"), true);
 						string str = LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("adminserverurl") + "login.ashx?_action=relogin" + "&data=" + adminServerAccountDataEn, 10000, Encoding.UTF8);
 						if (str != "")
 						{

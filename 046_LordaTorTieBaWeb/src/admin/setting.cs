@@ -308,13 +308,13 @@ namespace LordaTor.TieBa.Web.admin
 			{
 				if (CurrentContext.GetCookie("adminserveraccount", "data") != null)
 				{
-					string str = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
-					// The decrypted cookie text is re-encrypted with the current time appended
-					// before it is sent to the login server's relogin action.
-					string data = Security.AESEncrypt(str + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
-
 					try
 					{
+						string str = Security.AESDecrypt(CurrentContext.GetCookie("adminserveraccount", "data"), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"));
+						// The decrypted cookie text is re-encrypted with the current time appended
+						// before it is sent to the login server's relogin action.
+						string data = Security.AESEncrypt(str + "," + System.DateTime.Now.ToString(), CurrentContext.GetApplicationString("adminserverkey"), CurrentContext.GetApplicationString("adminservervector"), true);
+
 						// Waits up to 10000 ms. An empty reply means the relogin was refused. A
 						// non-empty reply must parse as an int, otherwise the catch below handles
 						// it.

@@ -517,10 +517,10 @@ namespace LordaTor.TieBa.Web.user
                     XmlDocument xml = ConfigFile.Read(_physicalApplicationPath + "application.config");
                     string userserverkey = xml.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
                     string userservervector = xml.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
-                    string userserveraccount = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data"), userserverkey, userservervector);
-                    string userserverdata = Security.AESEncrypt(userserveraccount + "," + System.DateTime.Now.ToString(), userserverkey, userservervector, true);
                     try
                     {
+                        string userserveraccount = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount", "data"), userserverkey, userservervector);
+                        string userserverdata = Security.AESEncrypt(userserveraccount + "," + System.DateTime.Now.ToString(), userserverkey, userservervector, true);
                         string reloginResult = LordaTor.NetUtility.Http.Request(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + userserverdata, 10000, Encoding.UTF8);
                         if (reloginResult != "")
                         {

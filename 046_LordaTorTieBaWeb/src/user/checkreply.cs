@@ -303,10 +303,10 @@ namespace LordaTor.TieBa.Web.user {
 					string userserverkey	= xmlConfig.GetElementsByTagName( "userserver" ).Item(0).Attributes["key"].Value;
 					string userservervector	= xmlConfig.GetElementsByTagName( "userserver" ).Item(0).Attributes["vector"].Value;
 
-					string data		= Security.AESDecrypt( CurrentContext.GetCookie( "userserveraccount", "data" ), userserverkey, userservervector );
-					string reloginData	= Security.AESEncrypt( data + "," + System.DateTime.Now.ToString(), userserverkey, userservervector, true );
-
 					try {
+						string data		= Security.AESDecrypt( CurrentContext.GetCookie( "userserveraccount", "data" ), userserverkey, userservervector );
+						string reloginData	= Security.AESEncrypt( data + "," + System.DateTime.Now.ToString(), userserverkey, userservervector, true );
+
 						string	userid	= LordaTor.NetUtility.Http.Request( CurrentContext.GetApplicationString( "userserverurl" ) + "login.ashx?_action=relogin&data=" + reloginData, 10000, Encoding.UTF8 );
 
 						if( userid != "" ) {

@@ -161,9 +161,9 @@ if (CurrentContext.GetSession ("userserveraccountid") == null) {
 			XmlDocument document = ConfigFile.Read (_physicalApplicationPath + "application.config");
 			string key = document.GetElementsByTagName ("userserver").Item (0).Attributes ["key"].Value;
 			string vector = document.GetElementsByTagName ("userserver").Item (0).Attributes ["vector"].Value;
-			string value = Security.AESDecrypt (CurrentContext.GetCookie ("userserveraccount", "data"), key, vector);
-			string temp = Security.AESEncrypt (value + "," + System.DateTime.Now.ToString (), key, vector, true);
 			try {
+				string value = Security.AESDecrypt (CurrentContext.GetCookie ("userserveraccount", "data"), key, vector);
+				string temp = Security.AESEncrypt (value + "," + System.DateTime.Now.ToString (), key, vector, true);
 				string text = Http.Request (CurrentContext.GetApplicationString ("userserverurl") + "login.ashx?_action=relogin&data=" + temp, 10000, Encoding.UTF8);
 				if (text != "") {
 					HttpContext.Current.Session ["userserveraccountid"] = int.Parse (text);

@@ -430,12 +430,12 @@ namespace LordaTor.TieBa.Web.user
 					XmlDocument configDocument = ConfigFile.Read(_physicalApplicationPath + "application.config");
 					string serverkey = configDocument.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
 					string servervector = configDocument.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
-					//最后次登录时间
-					string userserveraccount = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount","data"), serverkey, servervector);
-					//更新最后次登录时间
-					string data = Security.AESEncrypt(userserveraccount + "," + System.DateTime.Now.ToString(), serverkey, servervector, true);
 					try
 					{
+						//最后次登录时间
+						string userserveraccount = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount","data"), serverkey, servervector);
+						//更新最后次登录时间
+						string data = Security.AESEncrypt(userserveraccount + "," + System.DateTime.Now.ToString(), serverkey, servervector, true);
 						//登录用户服务器
 						string serverMsg = Http.Request(CurrentContext.GetApplicationString("userserverurl")+ "login.ashx?_action=relogin&data=" + data, 10000, Encoding.UTF8);
 						if (serverMsg != "")

@@ -504,10 +504,10 @@ namespace LordaTor.TieBa.Web.user
 					XmlDocument configFile = ConfigFile.Read(_physicalApplicationPath + "application.config");
 					string key = configFile.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
 					string vector = configFile.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
-					string accountData = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount","data"),key,vector);
-					string requestString = Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(),key,vector,true);
 					try
 					{
+						string accountData = Security.AESDecrypt(CurrentContext.GetCookie("userserveraccount","data"),key,vector);
+						string requestString = Security.AESEncrypt(accountData + "," + System.DateTime.Now.ToString(),key,vector,true);
 						string response = Http.Request(CurrentContext.GetApplicationString("userserverurl") + "login.ashx?_action=relogin&data=" + requestString,10000,System.Text.Encoding.UTF8);
 						if (response != "")
 						{

@@ -395,10 +395,10 @@ namespace LordaTor.TieBa.Web.user
 					System.Xml.XmlDocument data=LordaTor.IOUtility.ConfigFile.Read(_physicalApplicationPath+"application.config");
 					string key=data.GetElementsByTagName("userserver").Item(0).Attributes["key"].Value;
 					string vector=data.GetElementsByTagName("userserver").Item(0).Attributes["vector"].Value;
-					string originalContent=Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("userserveraccount","data"),key,vector);
-					string content=Security.AESEncrypt(originalContent+","+System.DateTime.Now.ToString(),key,vector,true);
 					try
 					{
+						string originalContent=Security.AESDecrypt(LordaTor.WebUtility.CurrentContext.GetCookie("userserveraccount","data"),key,vector);
+						string content=Security.AESEncrypt(originalContent+","+System.DateTime.Now.ToString(),key,vector,true);
 						string responseText=LordaTor.NetUtility.Http.Request(LordaTor.WebUtility.CurrentContext.GetApplicationString("userserverurl")+"login.ashx?_action=relogin&data="+content,10000,System.Text.Encoding.UTF8);
 						if(responseText!="")
 						{
