@@ -147,7 +147,7 @@ QueryStringcityid=cityId.ToString();
 }
 
 _Url=GetBaseUrl(null);
-__actionUrl=GetBaseUrl("_action")+"_action";
+__actionUrl=GetBaseUrl("_action")+"token="+CurrentContext.GetSessionToken("indexactiontoken")+"&_action";
 _idUrl=GetBaseUrl("id")+"id";
 
 #line default
@@ -732,7 +732,7 @@ HttpContext.Current.Response.Redirect(CurrentContext.GetApplicationString("admin
 			result.Append("\r\n");
 
 #line 279 "index.ashx"
-if(QueryString_action!=null)
+if(QueryString_action!=null&&HttpContext.Current.Request.QueryString["token"]==CurrentContext.GetSessionToken("indexactiontoken"))
 {
 switch(QueryString_action)
 {
@@ -741,41 +741,17 @@ _actionResult=BLL.Action.AddInfo(ref _message,string.Join(",",Formadditional),st
 case "updateinfo":
 _actionResult=BLL.Action.UpdateInfo(ref _message,int.Parse(QueryStringid),string.Join(",",Formadditional),string.Join(",",Formauthor),Formcityid!=null?(short)int.Parse(Formcityid[0]):(short)0,string.Join(",",Formcontent),DateTime.Parse(Formcreatedate[0]),string.Join(",",Formimageurl),string.Join(",",Formlinkurl),Formprovinceid!=null?(byte)int.Parse(Formprovinceid[0]):(byte)0,string.Join(",",Formtitle));break;
 case "setinfotopnumber":
-if(HttpContext.Current.Request.QueryString["token"]==CurrentContext.GetSessionToken("indexactiontoken"))
-{
-_actionResult=BLL.Action.SetInfoTopNumber(ref _message,int.Parse(QueryString_id));
-}
-break;
+_actionResult=BLL.Action.SetInfoTopNumber(ref _message,int.Parse(QueryString_id));break;
 case "cancelinfotopnumber":
-if(HttpContext.Current.Request.QueryString["token"]==CurrentContext.GetSessionToken("indexactiontoken"))
-{
-_actionResult=BLL.Action.CancelInfoTopNumber(ref _message,int.Parse(QueryString_id));
-}
-break;
+_actionResult=BLL.Action.CancelInfoTopNumber(ref _message,int.Parse(QueryString_id));break;
 case "incinfotopnumber":
-if(HttpContext.Current.Request.QueryString["token"]==CurrentContext.GetSessionToken("indexactiontoken"))
-{
-_actionResult=BLL.Action.IncInfoTopNumber(ref _message,int.Parse(QueryString_id));
-}
-break;
+_actionResult=BLL.Action.IncInfoTopNumber(ref _message,int.Parse(QueryString_id));break;
 case "decinfotopnumber":
-if(HttpContext.Current.Request.QueryString["token"]==CurrentContext.GetSessionToken("indexactiontoken"))
-{
-_actionResult=BLL.Action.DecInfoTopNumber(ref _message,int.Parse(QueryString_id));
-}
-break;
+_actionResult=BLL.Action.DecInfoTopNumber(ref _message,int.Parse(QueryString_id));break;
 case "deleteinfo":
-if(HttpContext.Current.Request.QueryString["token"]==CurrentContext.GetSessionToken("indexactiontoken"))
-{
-_actionResult=BLL.Action.DeleteInfo(ref _message,int.Parse(QueryString_id));
-}
-break;
+_actionResult=BLL.Action.DeleteInfo(ref _message,int.Parse(QueryString_id));break;
 case "toblacklistinfo":
-if(HttpContext.Current.Request.QueryString["token"]==CurrentContext.GetSessionToken("indexactiontoken"))
-{
-_actionResult=BLL.Action.ToBlackList(ref _message,int.Parse(QueryString_id));
-}
-break;
+_actionResult=BLL.Action.ToBlackList(ref _message,int.Parse(QueryString_id));break;
 }
 }
 
@@ -1291,7 +1267,7 @@ if(System.Convert.ToInt32(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]
 #line default
 			result.Append("\r\n<td class=\"yes\">√&nbsp;<a href=\"");
 			result.Append(__actionUrl);
-			result.Append("=cancelinfotopnumber&token=");result.Append(CurrentContext.GetSessionToken("indexactiontoken"));result.Append("&_id=");
+			result.Append("=cancelinfotopnumber&_id=");
 #line 365 "index.ashx"
 result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 #line default
@@ -1301,13 +1277,13 @@ result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["TopNumber"
 #line default
 			result.Append("&nbsp;<a href=\"");
 			result.Append(__actionUrl);
-			result.Append("=decinfotopnumber&token=");result.Append(CurrentContext.GetSessionToken("indexactiontoken"));result.Append("&_id=");
+			result.Append("=decinfotopnumber&_id=");
 #line 367 "index.ashx"
 result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 #line default
 			result.Append("\">上移</a>/<a href=\"");
 			result.Append(__actionUrl);
-			result.Append("=incinfotopnumber&token=");result.Append(CurrentContext.GetSessionToken("indexactiontoken"));result.Append("&_id=");
+			result.Append("=incinfotopnumber&_id=");
 #line 367 "index.ashx"
 result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 #line default
@@ -1324,7 +1300,7 @@ if(System.Convert.ToInt32(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]
 #line default
 			result.Append("\r\n<td class=\"no\">×&nbsp;<a href=\"");
 			result.Append(__actionUrl);
-			result.Append("=setinfotopnumber&token=");result.Append(CurrentContext.GetSessionToken("indexactiontoken"));result.Append("&_id=");
+			result.Append("=setinfotopnumber&_id=");
 #line 370 "index.ashx"
 result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 #line default
@@ -1335,13 +1311,13 @@ result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToStr
 #line default
 			result.Append("\r\n<td><a href=\"#\" onclick=\"UrlActionConfirm('加入黑名单','");
 			result.Append(__actionUrl);
-			result.Append("=toblacklistinfo&token=");result.Append(CurrentContext.GetSessionToken("indexactiontoken"));result.Append("&_id=");
+			result.Append("=toblacklistinfo&_id=");
 #line 372 "index.ashx"
 result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 #line default
 			result.Append("')\">加入黑名单</a></td>\r\n<td><a href=\"#\" onclick=\"UrlActionConfirm('删除','");
 			result.Append(__actionUrl);
-			result.Append("=deleteinfo&token=");result.Append(CurrentContext.GetSessionToken("indexactiontoken"));result.Append("&_id=");
+			result.Append("=deleteinfo&_id=");
 #line 373 "index.ashx"
 result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 #line default
@@ -1475,7 +1451,7 @@ if(System.Convert.ToInt32(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]
 #line default
 			result.Append("\r\n<td class=\"yes\">√&nbsp;<a href=\"");
 			result.Append(__actionUrl);
-			result.Append("=cancelinfotopnumber&token=");result.Append(CurrentContext.GetSessionToken("indexactiontoken"));result.Append("&_id=");
+			result.Append("=cancelinfotopnumber&_id=");
 #line 365 "index.ashx"
 result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 #line default
@@ -1485,13 +1461,13 @@ result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["TopNumber"
 #line default
 			result.Append("&nbsp;<a href=\"");
 			result.Append(__actionUrl);
-			result.Append("=decinfotopnumber&token=");result.Append(CurrentContext.GetSessionToken("indexactiontoken"));result.Append("&_id=");
+			result.Append("=decinfotopnumber&_id=");
 #line 367 "index.ashx"
 result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 #line default
 			result.Append("\">上移</a>/<a href=\"");
 			result.Append(__actionUrl);
-			result.Append("=incinfotopnumber&token=");result.Append(CurrentContext.GetSessionToken("indexactiontoken"));result.Append("&_id=");
+			result.Append("=incinfotopnumber&_id=");
 #line 367 "index.ashx"
 result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 #line default
@@ -1508,7 +1484,7 @@ if(System.Convert.ToInt32(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]
 #line default
 			result.Append("\r\n<td class=\"no\">×&nbsp;<a href=\"");
 			result.Append(__actionUrl);
-			result.Append("=setinfotopnumber&token=");result.Append(CurrentContext.GetSessionToken("indexactiontoken"));result.Append("&_id=");
+			result.Append("=setinfotopnumber&_id=");
 #line 370 "index.ashx"
 result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 #line default
@@ -1519,13 +1495,13 @@ result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToStr
 #line default
 			result.Append("\r\n<td><a href=\"#\" onclick=\"UrlActionConfirm('加入黑名单','");
 			result.Append(__actionUrl);
-			result.Append("=toblacklistinfo&token=");result.Append(CurrentContext.GetSessionToken("indexactiontoken"));result.Append("&_id=");
+			result.Append("=toblacklistinfo&_id=");
 #line 372 "index.ashx"
 result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 #line default
 			result.Append("')\">加入黑名单</a></td>\r\n<td><a href=\"#\" onclick=\"UrlActionConfirm('删除','");
 			result.Append(__actionUrl);
-			result.Append("=deleteinfo&token=");result.Append(CurrentContext.GetSessionToken("indexactiontoken"));result.Append("&_id=");
+			result.Append("=deleteinfo&_id=");
 #line 373 "index.ashx"
 result.Append(_selectPaging1.Value.Rows[_selectPaging1Rows1RowIndex]["ID"].ToString());
 #line default
