@@ -167,6 +167,12 @@ namespace LordaTor.Tests
             Assert.True(BSAction.GetFields(ref message, ref data));
             Assert.Contains("['easydemo',[", data);
             Assert.Contains("['Title','CString']", data);
+            // 基表已删的视图读不出列：略去该连接，脚本仍完整
+            Connection easydemo = ConnectionPool.GetConnection("easydemo");
+            easydemo.ExecuteNonQuery("create table if not exists brokenbase(ID int); create or replace view brokenview as select ID from brokenbase; drop table brokenbase");
+            BSAction.GetFields(ref message, ref data);
+            easydemo.ExecuteNonQuery("drop view brokenview");
+            Assert.Equal("[]", data);
             Write("news/show.esp", "<p>{$qus.id}</p>");
             string[] keys = null;
             Assert.True(BSAction.GetPageUrlKeys(ref message, ref keys, _root, "news/", "show.esp"), message);

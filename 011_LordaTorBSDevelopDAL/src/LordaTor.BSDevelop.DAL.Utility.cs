@@ -80,6 +80,7 @@ namespace LordaTor.BSDevelop.DAL
 				{
 					// Any failure for one connection is swallowed, so that connection is left out
 					// and the rest still appear in the result.
+					int resultLength = result.Length;
 					try
 					{
 						// 每个循环处理一个连接，返回连接所有内容
@@ -216,6 +217,7 @@ namespace LordaTor.BSDevelop.DAL
 					}
 					catch
 					{
+						result = result.Substring(0, resultLength);
 					}
 				}
 			}
