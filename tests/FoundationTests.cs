@@ -54,6 +54,11 @@ namespace LordaTor.Tests
             // 不给列名时按表的列顺序插入全部值
             _connection.Insert(SqlString.Insert(My, "foundationtest", null, new string[] { "null", FieldValue.String(My, "all"), "null", "0" }));
             Assert.Equal(1, _connection.SelectInt(SqlString.SelectValue(My, "foundationtest", "count(ID)", "Name='all'", "", "")));
+            // Oracle 的日期文本合 to_date 的格式，与线程的区域设置无关
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+            Assert.Equal("to_date('2026-12-13 10:05:06','yyyy-mm-dd hh24:mi:ss')", FieldValue.DateTime(ConnectionType.Oracle, date));
+            Assert.Equal("to_date('2026-12-13 10:05:06','yyyy-mm-dd hh24:mi:ss')", FieldValue.DateTime(ConnectionType.Oracle, date.Value));
+            TestDb.Start();
         }
 
         [Fact]

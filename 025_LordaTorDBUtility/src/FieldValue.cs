@@ -116,7 +116,7 @@ namespace LordaTor.DBUtility
         {
             // Access and Excel take date literals between # signs, Oracle gets a to_date call, and
             // every other kind gets a quoted string. The date text comes from DateTime.ToString()
-            // in the current culture.
+            // in the current culture, except Oracle's, which is written in the form its mask reads.
             if (connectionType == ConnectionType.Access ||
                 connectionType == ConnectionType.Excel)
             {
@@ -124,7 +124,7 @@ namespace LordaTor.DBUtility
             }
             else if (connectionType == ConnectionType.Oracle)
             {
-                return "to_date('" + value.ToString() + "','yyyy-mm-dd hh24:mi:ss')";
+                return "to_date('" + value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "','yyyy-mm-dd hh24:mi:ss')";
             }
             else
             {
@@ -153,7 +153,7 @@ namespace LordaTor.DBUtility
             }
             else if (connectionType == ConnectionType.Oracle)
             {
-                return "to_date('" + value.Value.ToString() + "','yyyy-mm-dd hh24:mi:ss')";
+                return "to_date('" + value.Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "','yyyy-mm-dd hh24:mi:ss')";
             }
             else
             {
@@ -389,7 +389,8 @@ namespace LordaTor.DBUtility
                     {
                         // A piece is kept only if DateTime.TryParse accepts it in the current
                         // culture. The original text is then wrapped for the connection kind, not
-                        // the parsed value.
+                        // the parsed value, except for Oracle, which gets the parsed value in the form
+                        // its mask reads.
                         if (System.DateTime.TryParse(dateTimeValueArray[index], out dateTimeValue))
                         {
                             if (dateTimeValues == null)
@@ -401,7 +402,7 @@ namespace LordaTor.DBUtility
                                 }
                                 else if (connectionType == ConnectionType.Oracle)
                                 {
-                                    dateTimeValues = "to_date('" + dateTimeValueArray[index] + "','yyyy-mm-dd hh24:mi:ss')";
+                                    dateTimeValues = "to_date('" + dateTimeValue.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "','yyyy-mm-dd hh24:mi:ss')";
                                 }
                                 else
                                 {
@@ -417,7 +418,7 @@ namespace LordaTor.DBUtility
                                 }
                                 else if (connectionType == ConnectionType.Oracle)
                                 {
-                                    dateTimeValues = dateTimeValues + ",to_date('" + dateTimeValueArray[index] + "','yyyy-mm-dd hh24:mi:ss')";
+                                    dateTimeValues = dateTimeValues + ",to_date('" + dateTimeValue.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "','yyyy-mm-dd hh24:mi:ss')";
                                 }
                                 else
                                 {
@@ -449,7 +450,7 @@ namespace LordaTor.DBUtility
                         }
                         else if (connectionType == ConnectionType.Oracle)
                         {
-                            return "to_date('" + value + "','yyyy-mm-dd hh24:mi:ss')";
+                            return "to_date('" + dateTimeValue.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "','yyyy-mm-dd hh24:mi:ss')";
                         }
                         else
                         {
@@ -616,7 +617,7 @@ namespace LordaTor.DBUtility
                         }
                         else if (connectionType == ConnectionType.Oracle)
                         {
-                            dateTimeValues = "to_date('" + value[index].ToString() + "','yyyy-mm-dd hh24:mi:ss')";
+                            dateTimeValues = "to_date('" + value[index].ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "','yyyy-mm-dd hh24:mi:ss')";
                         }
                         else
                         {
@@ -632,7 +633,7 @@ namespace LordaTor.DBUtility
                         }
                         else if (connectionType == ConnectionType.Oracle)
                         {
-                            dateTimeValues = dateTimeValues + ",to_date('" + value[index].ToString() + "','yyyy-mm-dd hh24:mi:ss')";
+                            dateTimeValues = dateTimeValues + ",to_date('" + value[index].ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "','yyyy-mm-dd hh24:mi:ss')";
                         }
                         else
                         {
@@ -659,8 +660,7 @@ namespace LordaTor.DBUtility
             else
             {
                 string dateTimeValues = null;
-                // Elements are read through .Value in most branches, so each element is expected
-                // to hold a date.
+                // Elements are read through .Value, so each element is expected to hold a date.
                 for (int index = 0; index < value.Length; index++)
                 {
                     if (dateTimeValues == null)
@@ -672,7 +672,7 @@ namespace LordaTor.DBUtility
                         }
                         else if (connectionType == ConnectionType.Oracle)
                         {
-                            dateTimeValues = "to_date('" + value[index].ToString() + "','yyyy-mm-dd hh24:mi:ss')";
+                            dateTimeValues = "to_date('" + value[index].Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "','yyyy-mm-dd hh24:mi:ss')";
                         }
                         else
                         {
@@ -688,7 +688,7 @@ namespace LordaTor.DBUtility
                         }
                         else if (connectionType == ConnectionType.Oracle)
                         {
-                            dateTimeValues = dateTimeValues + ",to_date('" + value[index].ToString() + "','yyyy-mm-dd hh24:mi:ss')";
+                            dateTimeValues = dateTimeValues + ",to_date('" + value[index].Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "','yyyy-mm-dd hh24:mi:ss')";
                         }
                         else
                         {
