@@ -96,6 +96,9 @@ namespace LordaTor.Tests
             // 排序里逗号后带空格、无方向的关键字列名
             string order = SqlString.FormatOrder(My, "ID desc, Name");
             Assert.Equal(85, (int)_connection.SelectPaging(SqlString.SelectPaging(My, "foundationtest", "ID,Name", "", order, false, 10, 2, rowsCount, "ID"), rowsCount, 2, 10).Value.Rows[0]["ID"]);
+            // SQL Server 不给键列名时只按排序分页
+            Assert.Equal("select * from (select top 10 * from (select top 20 id,name from foundationtest order by name) temp order by name desc) temp order by name",
+                SqlString.SelectPaging(ConnectionType.SqlServer, "foundationtest", "ID,Name", "", "Name", false, 10, 2, rowsCount, null));
         }
 
         [Fact]

@@ -1467,7 +1467,7 @@ namespace LordaTor.DBUtility {
                 if (distinct) {
                     return SelectPagingMSSqlDistinct(connectionType, tableName, fieldList, where, order, pageSize, pageNo, rowsCount);
                 } else {
-                    if (Text.Contains(keyColumnName, ",")) {
+                    if (keyColumnName == null || Text.Contains(keyColumnName, ",")) {
                         return SelectPagingMSSql2(connectionType, tableName, fieldList, where, order, pageSize, pageNo, rowsCount, keyColumnName);
                     } else {
                         return SelectPagingMSSql(connectionType, tableName, fieldList, where, order, pageSize, pageNo, rowsCount, keyColumnName);
