@@ -334,6 +334,10 @@ namespace LordaTor.Tests
             }
             // 已存在的文件不覆盖
             Assert.False(FAction.UploadFile(ref _message, _app, siteID, 3, "photos/", "big.png", true, false, new MemoryStream(bytes), 400, 300, 1));
+            // 无扩展名的文件(原名或改名)照常上传
+            Assert.True(FAction.UploadFile(ref _message, _app, siteID, 3, "photos/", "README", true, false, new MemoryStream(new byte[] { 1 }), 0, 0, 1), _message);
+            Assert.True(File.Exists(_app + "site/" + siteID + "/upload/image/photos/README"));
+            Assert.True(FAction.UploadFile(ref _message, _app, siteID, 3, "photos/", "notes", false, false, new MemoryStream(new byte[] { 1 }), 0, 0, 1), _message);
 
             Assert.True(FAction.DeleteFile(ref _message, _app, siteID, 3, "photos/", new[] { "big.png" }), _message);
             Assert.False(File.Exists(file));

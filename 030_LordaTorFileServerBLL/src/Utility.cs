@@ -133,7 +133,7 @@ namespace LordaTor.FileServer.BLL
 
         public static string UploadFile(string physicalApplicationPath,int siteID,int serverID,string path,string fileName,bool isKeepOriginalName,bool enableRewrite,System.IO.Stream stream,int maxImageWidth,int maxImageHeight,int watermarkMode)
         {
-            string extName=fileName.Substring(fileName.LastIndexOf('.')).ToLower();
+            string extName=fileName.LastIndexOf('.')>-1?fileName.Substring(fileName.LastIndexOf('.')).ToLower():"";
             string disableExtNameList=",ade,adp,app,asa,asp,ashx,asmx,aspx,bas,bat,cdx,cer,cgi,cmd,com,cpl,crt,dll,exe,fxp,hlp,hta,htr,ins,isp,jse,jsp,lnk,mda,mdb,mde,mdt,mdw,mdz,msc,msi,msp,mst,ops,pcd,pif,prf,prg,reg,scf,scr,sct,shb,shs,sys,url,vb,vbe,vbs,wsc,wsf,wsh,";
             if(LordaTor.Text.Contains(disableExtNameList,","+extName.TrimStart('.')+","))
             {
@@ -192,7 +192,7 @@ namespace LordaTor.FileServer.BLL
             {
                 LordaTor.DateTime t=LordaTor.DateTime.GetNow();
 
-                fileName=t.GetYear(4)+t.GetMonth(2)+t.GetDay(2)+t.GetHour(2)+t.GetMinute(2)+t.GetSecond(2)+t.GetMillisecond(3)+"_"+Random.Next(1,int.MaxValue)+fileName.Substring(fileName.LastIndexOf("."));
+                fileName=t.GetYear(4)+t.GetMonth(2)+t.GetDay(2)+t.GetHour(2)+t.GetMinute(2)+t.GetSecond(2)+t.GetMillisecond(3)+"_"+Random.Next(1,int.MaxValue)+fileName.Substring(fileName.Length-extName.Length);
             }
             
             //保存图片
