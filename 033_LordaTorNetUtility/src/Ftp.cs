@@ -107,10 +107,10 @@ namespace LordaTor.NetUtility
                         {
                             if (file.IndexOf('<') > -1)
                             {
-                                // Splitting on AM or PM, piece 1 is the text after the time.
+                                // Splitting at the first AM or PM, piece 1 is the text after the time.
                                 // Skipping past its first space drops the size or "<DIR>" column
                                 // and leaves the name.
-                                value = file.Split(new string[]{"AM","PM"},StringSplitOptions.RemoveEmptyEntries)[1].Trim();
+                                value = file.Split(new string[]{"AM","PM"},2,StringSplitOptions.RemoveEmptyEntries)[1].Trim();
                                 value = value.Substring(value.IndexOf(' ')).Trim();
                                 listString.Add(value);
                             }
@@ -123,7 +123,7 @@ namespace LordaTor.NetUtility
                         {
                             if (file.IndexOf('<') == -1)
                             {
-                                value = file.Split(new string[] { "AM", "PM" }, StringSplitOptions.RemoveEmptyEntries)[1].Trim();
+                                value = file.Split(new string[] { "AM", "PM" }, 2, StringSplitOptions.RemoveEmptyEntries)[1].Trim();
                                 value = value.Substring(value.IndexOf(' ')).Trim();
                                 listString.Add(value);
                             }
@@ -168,7 +168,7 @@ namespace LordaTor.NetUtility
                 {
                     // Every line is classified by the '<' marker into the directory list or the
                     // file list. Both lists are owned by the caller and only added to here.
-                    value = file.Split(new string[] { "AM", "PM" }, StringSplitOptions.RemoveEmptyEntries)[1].Trim();
+                    value = file.Split(new string[] { "AM", "PM" }, 2, StringSplitOptions.RemoveEmptyEntries)[1].Trim();
                     value = value.Substring(value.IndexOf(' ')).Trim();
                     if (file.IndexOf('<') > -1)
                     {
@@ -846,7 +846,7 @@ namespace LordaTor.NetUtility
                     if (file.IndexOf('<') > -1)
                     {
                         directorys.Add(file);
-                        string directoryName = file.Split(new string[] { "AM", "PM" }, StringSplitOptions.RemoveEmptyEntries)[1].Trim();
+                        string directoryName = file.Split(new string[] { "AM", "PM" }, 2, StringSplitOptions.RemoveEmptyEntries)[1].Trim();
                         allPaths.Add(directoryName.Substring(directoryName.IndexOf(' ')).Trim());
                     }
                     else
@@ -866,11 +866,12 @@ namespace LordaTor.NetUtility
                 {
                     for (int i = 0; i < directorys.Count; i++)
                     {
-                        // When the line holds no "AM", the split leaves a single piece, so the PM
-                        // branch parses the line again. After either branch, arr[1] is the text
-                        // after the time, such as "<DIR>  name" or "1234 name".
-                        arr  = directorys[i].Split(new string[] { "AM" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (arr.Length == 2)
+                        // When the line holds no "AM" before a "PM", the time is PM, so the PM
+                        // branch parses the line again. Each split stops at the time's marker, so
+                        // after either branch arr[1] is the text after the time, such as
+                        // "<DIR>  name" or "1234 name", even when the name holds AM or PM.
+                        arr  = directorys[i].Split(new string[] { "AM" }, 2, StringSplitOptions.RemoveEmptyEntries);
+                        if (arr.Length == 2 && arr[0].IndexOf("PM") == -1)
                         {
                             arrTime = arr[0].Split(new string[] { "-", "  ", ":" }, StringSplitOptions.RemoveEmptyEntries);
                             // The listing line starts with a date and time such as "03-15-21
@@ -882,7 +883,7 @@ namespace LordaTor.NetUtility
                         }
                         else
                         {
-                            arr = directorys[i].Split(new string[] { "PM" }, StringSplitOptions.RemoveEmptyEntries);
+                            arr = directorys[i].Split(new string[] { "PM" }, 2, StringSplitOptions.RemoveEmptyEntries);
                             arrTime = arr[0].Split(new string[] { "-", "  ", ":" }, StringSplitOptions.RemoveEmptyEntries);
                             // In the PM branch the hour is taken modulo 12 and then 12 is added.
                             // For example 02:30PM becomes 14:30 and 12:05PM becomes 12:05. Seconds
@@ -934,15 +935,15 @@ namespace LordaTor.NetUtility
                 {
                     for (int i = 0; i < files.Count; i++)
                     {
-                        arr = files[i].Split(new string[] { "AM" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (arr.Length == 2)
+                        arr = files[i].Split(new string[] { "AM" }, 2, StringSplitOptions.RemoveEmptyEntries);
+                        if (arr.Length == 2 && arr[0].IndexOf("PM") == -1)
                         {
                             arrTime = arr[0].Split(new string[] { "-", "  ", ":" }, StringSplitOptions.RemoveEmptyEntries);
                             time    = new System.DateTime(2000 + int.Parse(arrTime[2]), int.Parse(arrTime[0]), int.Parse(arrTime[1]), int.Parse(arrTime[3]) % 12, int.Parse(arrTime[4]), 0);
                         }
                         else
                         {
-                            arr = files[i].Split(new string[] { "PM" }, StringSplitOptions.RemoveEmptyEntries);
+                            arr = files[i].Split(new string[] { "PM" }, 2, StringSplitOptions.RemoveEmptyEntries);
                             arrTime =arr[0].Split(new string[] { "-", "  ", ":" }, StringSplitOptions.RemoveEmptyEntries);
                             time = new System.DateTime(2000 + int.Parse(arrTime[2]), int.Parse(arrTime[0]), int.Parse(arrTime[1]), int.Parse(arrTime[3]) % 12 + 12, int.Parse(arrTime[4]), 0);
                         }
@@ -1131,7 +1132,7 @@ namespace LordaTor.NetUtility
                     if (file.IndexOf('<') > -1)
                     {
                         directorys.Add(file);
-                        string directoryName = file.Split(new string[] { "AM", "PM" }, StringSplitOptions.RemoveEmptyEntries)[1].Trim();
+                        string directoryName = file.Split(new string[] { "AM", "PM" }, 2, StringSplitOptions.RemoveEmptyEntries)[1].Trim();
                         allPaths.Add(directoryName.Substring(directoryName.IndexOf(' ')).Trim());
                     }
                     else
@@ -1151,15 +1152,15 @@ namespace LordaTor.NetUtility
                 {
                     for (int i = 0; i < directorys.Count; i++)
                     {
-                        arr = directorys[i].Split(new string[] { "AM" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (arr.Length == 2)
+                        arr = directorys[i].Split(new string[] { "AM" }, 2, StringSplitOptions.RemoveEmptyEntries);
+                        if (arr.Length == 2 && arr[0].IndexOf("PM") == -1)
                         {
                             arrTime = arr[0].Split(new string[] { "-", "  ", ":" }, StringSplitOptions.RemoveEmptyEntries);
                             time    = new System.DateTime(2000 + int.Parse(arrTime[2]), int.Parse(arrTime[0]), int.Parse(arrTime[1]), int.Parse(arrTime[3]) % 12, int.Parse(arrTime[4]), 0);
                         }
                         else
                         {
-                            arr     = directorys[i].Split(new string[] { "PM" }, StringSplitOptions.RemoveEmptyEntries);
+                            arr     = directorys[i].Split(new string[] { "PM" }, 2, StringSplitOptions.RemoveEmptyEntries);
                             arrTime = arr[0].Split(new string[] { "-", "  ", ":" }, StringSplitOptions.RemoveEmptyEntries);
                             time    = new System.DateTime(2000 + int.Parse(arrTime[2]), int.Parse(arrTime[0]), int.Parse(arrTime[1]), int.Parse(arrTime[3]) % 12 + 12, int.Parse(arrTime[4]), 0);
                         }
@@ -1191,15 +1192,15 @@ namespace LordaTor.NetUtility
                 {
                     for (int i = 0; i < files.Count; i++)
                     {
-                        arr = files[i].Split(new string[] { "AM"}, StringSplitOptions.RemoveEmptyEntries);
-                        if (arr.Length == 2)
+                        arr = files[i].Split(new string[] { "AM"}, 2, StringSplitOptions.RemoveEmptyEntries);
+                        if (arr.Length == 2 && arr[0].IndexOf("PM") == -1)
                         {
                             arrTime = arr[0].Split(new string[] { "-", "  ", ":" }, StringSplitOptions.RemoveEmptyEntries);
                             time   =new System.DateTime(2000 + int.Parse(arrTime[2]), int.Parse(arrTime[0]), int.Parse(arrTime[1]), int.Parse(arrTime[3]) % 12, int.Parse(arrTime[4]), 0);
                         }
                         else
                         {
-                            arr = files[i].Split(new string[] { "PM" }, StringSplitOptions.RemoveEmptyEntries);
+                            arr = files[i].Split(new string[] { "PM" }, 2, StringSplitOptions.RemoveEmptyEntries);
                             arrTime = arr[0].Split(new string[] { "-", "  ", ":" }, StringSplitOptions.RemoveEmptyEntries);
                             time   = new System.DateTime(2000 + int.Parse(arrTime[2]), int.Parse(arrTime[0]), int.Parse(arrTime[1]), int.Parse(arrTime[3]) % 12 + 12, int.Parse(arrTime[4]), 0);
                         }
@@ -1471,7 +1472,7 @@ namespace LordaTor.NetUtility
                     if (file.IndexOf('<') > -1)
                     {
                         directorys.Add(file);
-                        string directoryName = file.Split(new string[] { "AM", "PM" }, StringSplitOptions.RemoveEmptyEntries)[1].Trim();
+                        string directoryName = file.Split(new string[] { "AM", "PM" }, 2, StringSplitOptions.RemoveEmptyEntries)[1].Trim();
                         allPaths.Add(directoryName.Substring(directoryName.IndexOf(' ')).Trim());
                     }
                     else
@@ -1491,15 +1492,15 @@ namespace LordaTor.NetUtility
                 {
                     for (int i = 0; i < directorys.Count; i++)
                     {
-                        arr = directorys[i].Split(new string[] { "AM" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (arr.Length == 2)
+                        arr = directorys[i].Split(new string[] { "AM" }, 2, StringSplitOptions.RemoveEmptyEntries);
+                        if (arr.Length == 2 && arr[0].IndexOf("PM") == -1)
                         {
                             arrTime = arr[0].Split(new string[] { "-", "  ", ":" }, StringSplitOptions.RemoveEmptyEntries);
                             time = new System.DateTime(2000 + int.Parse(arrTime[2]), int.Parse(arrTime[0]), int.Parse(arrTime[1]), int.Parse(arrTime[3]) % 12, int.Parse(arrTime[4]), 0);
                         }
                         else
                         {
-                            arr = directorys[i].Split(new string[] { "PM" }, StringSplitOptions.RemoveEmptyEntries);
+                            arr = directorys[i].Split(new string[] { "PM" }, 2, StringSplitOptions.RemoveEmptyEntries);
                             arrTime = arr[0].Split(new string[] { "-", "  ", ":" }, StringSplitOptions.RemoveEmptyEntries);
                             time = new System.DateTime(2000 + int.Parse(arrTime[2]), int.Parse(arrTime[0]), int.Parse(arrTime[1]), int.Parse(arrTime[3]) % 12 + 12, int.Parse(arrTime[4]), 0);
                         }
@@ -1539,15 +1540,15 @@ namespace LordaTor.NetUtility
                 {
                     for (int i = 0; i < files.Count; i++)
                     {
-                        arr = files[i].Split(new string[] { "AM" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (arr.Length == 2)
+                        arr = files[i].Split(new string[] { "AM" }, 2, StringSplitOptions.RemoveEmptyEntries);
+                        if (arr.Length == 2 && arr[0].IndexOf("PM") == -1)
                         {
                             arrTime = arr[0].Split(new string[] { "-", "  ", ":" }, StringSplitOptions.RemoveEmptyEntries);
                             time = new System.DateTime(2000 + int.Parse(arrTime[2]), int.Parse(arrTime[0]), int.Parse(arrTime[1]), int.Parse(arrTime[3]) % 12, int.Parse(arrTime[4]), 0);
                         }
                         else
                         {
-                            arr = files[i].Split(new string[] { "PM" }, StringSplitOptions.RemoveEmptyEntries);
+                            arr = files[i].Split(new string[] { "PM" }, 2, StringSplitOptions.RemoveEmptyEntries);
                             arrTime = arr[0].Split(new string[] { "-", "  ", ":" }, StringSplitOptions.RemoveEmptyEntries);
                             time = new System.DateTime(2000 + int.Parse(arrTime[2]), int.Parse(arrTime[0]), int.Parse(arrTime[1]), int.Parse(arrTime[3]) % 12 + 12, int.Parse(arrTime[4]), 0);
                         }
@@ -1710,7 +1711,7 @@ namespace LordaTor.NetUtility
                     if (file.IndexOf('<') > -1)
                     {
                         directorys.Add(file);
-                        string directoryName = file.Split(new string[] { "AM", "PM" }, StringSplitOptions.RemoveEmptyEntries)[1].Trim();
+                        string directoryName = file.Split(new string[] { "AM", "PM" }, 2, StringSplitOptions.RemoveEmptyEntries)[1].Trim();
                         allPaths.Add(directoryName.Substring(directoryName.IndexOf(' ')).Trim());
                     }
                     else
@@ -1730,15 +1731,15 @@ namespace LordaTor.NetUtility
                 {
                     for (int i = 0; i < directorys.Count; i++)
                     {
-                        arr = directorys[i].Split(new string[] { "AM" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (arr.Length == 2)
+                        arr = directorys[i].Split(new string[] { "AM" }, 2, StringSplitOptions.RemoveEmptyEntries);
+                        if (arr.Length == 2 && arr[0].IndexOf("PM") == -1)
                         {
                             arrTime = arr[0].Split(new string[] { "-", "  ", ":" }, StringSplitOptions.RemoveEmptyEntries);
                             time =new System.DateTime(2000 + int.Parse(arrTime[2]), int.Parse(arrTime[0]), int.Parse(arrTime[1]), int.Parse(arrTime[3]) % 12, int.Parse(arrTime[4]), 0);
                         }
                         else
                         {
-                            arr = directorys[i].Split(new string[] { "PM" }, StringSplitOptions.RemoveEmptyEntries);
+                            arr = directorys[i].Split(new string[] { "PM" }, 2, StringSplitOptions.RemoveEmptyEntries);
                             arrTime = arr[0].Split(new string[] { "-", "  ", ":" }, StringSplitOptions.RemoveEmptyEntries);
                             time = new System.DateTime(2000 + int.Parse(arrTime[2]), int.Parse(arrTime[0]), int.Parse(arrTime[1]), int.Parse(arrTime[3]) % 12 + 12, int.Parse(arrTime[4]), 0);
                         }
@@ -1770,15 +1771,15 @@ namespace LordaTor.NetUtility
                 {
                     for (int i = 0; i < files.Count; i++)
                     {
-                        arr = files[i].Split(new string[] { "AM" }, StringSplitOptions.RemoveEmptyEntries);
-                        if (arr.Length == 2)
+                        arr = files[i].Split(new string[] { "AM" }, 2, StringSplitOptions.RemoveEmptyEntries);
+                        if (arr.Length == 2 && arr[0].IndexOf("PM") == -1)
                         {
                             arrTime = arr[0].Split(new string[] { "-", "  ", ":" }, StringSplitOptions.RemoveEmptyEntries);
                             time = new System.DateTime(2000 + int.Parse(arrTime[2]), int.Parse(arrTime[0]), int.Parse(arrTime[1]), int.Parse(arrTime[3]) % 12, int.Parse(arrTime[4]), 0);
                         }
                         else
                         {
-                            arr = files[i].Split(new string[] { "PM" }, StringSplitOptions.RemoveEmptyEntries);
+                            arr = files[i].Split(new string[] { "PM" }, 2, StringSplitOptions.RemoveEmptyEntries);
                             arrTime = arr[0].Split(new string[] { "-", "  ", ":" }, StringSplitOptions.RemoveEmptyEntries);
                             time = new System.DateTime(2000 + int.Parse(arrTime[2]), int.Parse(arrTime[0]), int.Parse(arrTime[1]), int.Parse(arrTime[3]) % 12 + 12, int.Parse(arrTime[4]), 0);
                         }
