@@ -984,9 +984,9 @@ namespace LordaTor.NetUtility
                         if (extension != null)
                         {
                             // The extension filter arrives wrapped in commas by the public entry
-                            // point. The file's lowercased extension is then looked up inside that
-                            // comma-delimited list.
-                            if (!Text.Contains(extension, entryExtension.ToLower()))
+                            // point. The file's lowercased extension, wrapped in commas too, is then
+                            // looked up as a whole item of that comma-delimited list.
+                            if (!Text.Contains(extension, "," + entryExtension.ToLower() + ","))
                             {
                                 continue;
                             }
@@ -1233,7 +1233,7 @@ namespace LordaTor.NetUtility
                         }
                         if (extension != null)
                         {
-                            if (!Text.Contains(extension, entryExtension.ToLower()))
+                            if (!Text.Contains(extension, "," + entryExtension.ToLower() + ","))
                             {
                                 continue;
                             }
@@ -1581,7 +1581,7 @@ namespace LordaTor.NetUtility
                         }
                         if (extension != null)
                         {
-                            if (!Text.Contains(extension, entryExtension.ToLower()))
+                            if (!Text.Contains(extension, "," + entryExtension.ToLower() + ","))
                             {
                                 continue;
                             }
@@ -1812,7 +1812,7 @@ namespace LordaTor.NetUtility
                         }
                         if (extension != null)
                         {
-                            if (!Text.Contains(extension, entryExtension.ToLower()))
+                            if (!Text.Contains(extension, "," + entryExtension.ToLower() + ","))
                             {
                                 continue;
                             }
