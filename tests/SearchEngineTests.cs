@@ -77,7 +77,11 @@ namespace LordaTor.Tests
             string guangzhou = "广州" + keyword, shenzhen = "深圳" + keyword;
             AddInfo(guangzhou, 3, 3);
             AddInfo(shenzhen, 3, 4);
+            // 未审核的信息不进搜索，也不让搜索与分页出错
+            new LordaTor.SearchEngine.DAL.Info().UpdateIsPassed(AddInfo("待审" + keyword, 3, 3), false);
             ReLoad();
+            Assert.False(Contains(SUtility.GetInfoPaging(keyword, 10, 1), "待审" + keyword));
+            Assert.NotNull(SUtility.GetInfoPaging((byte)3, 10, int.MaxValue));
 
             Assert.True(Contains(SUtility.GetInfoPaging(keyword, 10, 1), guangzhou));
             Assert.True(Contains(SUtility.GetInfoPaging(keyword, 10, 1), shenzhen));

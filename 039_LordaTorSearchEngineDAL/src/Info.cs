@@ -111,14 +111,14 @@ namespace LordaTor.SearchEngine.DAL
                                 }
                                 if (isProvince)
                                 {
-                                    // The first pass only counts rows per province and city, so
-                                    // each group's array can be allocated at its exact size. A
-                                    // city is counted only when its row also has a province above
-                                    // 0.
+                                    // The first pass only counts approved rows per province and
+                                    // city, so each group's array can be allocated at its exact
+                                    // size. A city is counted only when its row also has a
+                                    // province above 0.
                                     for (int i = 0; i < dt.Rows.Count; i++)
                                     {
                                         provinceID = System.Convert.ToByte(dt.Rows[i]["ProvinceID"]);
-                                        if (provinceID > 0)
+                                        if (provinceID > 0 && Convert.ToBool(dt.Rows[i]["IsPassed"]))
                                         {
                                             provinceCount[provinceID - 1] += 1;
                                             cityID = System.Convert.ToInt16(dt.Rows[i]["CityID"]);
@@ -188,6 +188,13 @@ namespace LordaTor.SearchEngine.DAL
                                     {
                                         _data.Add(info.ID, info);
                                     }
+                                }
+                                // The approved list keeps only the approved rows, and is null
+                                // when none is approved, as for an empty table.
+                                Array.Resize(ref _passedData, passedCount);
+                                if (passedCount == 0)
+                                {
+                                    _passedData = null;
                                 }
 
                                 dt.Dispose();
