@@ -101,6 +101,8 @@ namespace LordaTor.Tests
             string title = "信息" + NewKey();
             int id = AddInfo(title, 1, 1);
             Assert.False(SAction.AddInfo(ref _message, null, null, 1, null, LordaTor.DateTime.GetNow(), null, "含 非法 字符", 1, title));
+            // 简介可不填
+            Assert.True(SAction.AddInfo(ref _message, null, "测试", 1, null, LordaTor.DateTime.GetNow(), null, "http://127.0.0.1/info/" + NewKey() + ".html", 1, "无简介" + NewKey()), _message);
 
             string newTitle = "修改" + NewKey();
             Assert.True(SAction.UpdateInfo(ref _message, id, null, "测试", 1, "新内容", LordaTor.DateTime.GetNow(), null, "http://127.0.0.1/info/" + NewKey() + ".html", 1, newTitle), _message);

@@ -482,7 +482,7 @@ namespace LordaTor.SearchEngine.DAL
             int count = _data.Count;
             if (count > 0)
             {
-                content = content.ToLower();
+                content = content?.ToLower();
                 title = title.ToLower();
 
                 for (int i = 0; i < count; i++)
