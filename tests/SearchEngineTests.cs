@@ -100,6 +100,11 @@ namespace LordaTor.Tests
         {
             string title = "信息" + NewKey();
             int id = AddInfo(title, 1, 1);
+            // 缓存里只有已审核的信息时，内容重复的信息同样不能添加
+            Connection db = ConnectionPool.GetConnection("hailisearchengine");
+            db.Update(SqlString.Update(db.Type, "Info", new[] { "IsPassed" }, new[] { FieldValue.Bool(db.Type, true) }, "IsPassed=" + FieldValue.Bool(db.Type, false)));
+            ReLoad();
+            Assert.False(SAction.AddInfo(ref _message, null, "测试", 1, "内容" + title, LordaTor.DateTime.GetNow(), null, "http://127.0.0.1/info/" + NewKey() + ".html", 1, title));
             Assert.False(SAction.AddInfo(ref _message, null, null, 1, null, LordaTor.DateTime.GetNow(), null, "含 非法 字符", 1, title));
             // 简介可不填
             Assert.True(SAction.AddInfo(ref _message, null, "测试", 1, null, LordaTor.DateTime.GetNow(), null, "http://127.0.0.1/info/" + NewKey() + ".html", 1, "无简介" + NewKey()), _message);

@@ -480,7 +480,7 @@ namespace LordaTor.SearchEngine.DAL
             Load();
 
             int count = _data.Count;
-            if (count > 0)
+            if (count > 0 || _passedData != null)
             {
                 content = content?.ToLower();
                 title = title.ToLower();
