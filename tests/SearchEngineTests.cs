@@ -106,8 +106,10 @@ namespace LordaTor.Tests
             ReLoad();
             Assert.False(SAction.AddInfo(ref _message, null, "测试", 1, "内容" + title, LordaTor.DateTime.GetNow(), null, "http://127.0.0.1/info/" + NewKey() + ".html", 1, title));
             Assert.False(SAction.AddInfo(ref _message, null, null, 1, null, LordaTor.DateTime.GetNow(), null, "含 非法 字符", 1, title));
-            // 简介可不填
-            Assert.True(SAction.AddInfo(ref _message, null, "测试", 1, null, LordaTor.DateTime.GetNow(), null, "http://127.0.0.1/info/" + NewKey() + ".html", 1, "无简介" + NewKey()), _message);
+            // 简介可不填；同一标题无简介的信息不能再添加
+            string bare = "无简介" + NewKey();
+            Assert.True(SAction.AddInfo(ref _message, null, "测试", 1, null, LordaTor.DateTime.GetNow(), null, "http://127.0.0.1/info/" + NewKey() + ".html", 1, bare), _message);
+            Assert.False(SAction.AddInfo(ref _message, null, "测试", 1, null, LordaTor.DateTime.GetNow(), null, "http://127.0.0.1/info/" + NewKey() + ".html", 1, bare));
 
             string newTitle = "修改" + NewKey();
             Assert.True(SAction.UpdateInfo(ref _message, id, null, "测试", 1, "新内容", LordaTor.DateTime.GetNow(), null, "http://127.0.0.1/info/" + NewKey() + ".html", 1, newTitle), _message);

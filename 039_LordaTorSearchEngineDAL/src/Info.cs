@@ -491,7 +491,7 @@ namespace LordaTor.SearchEngine.DAL
                     {
                         if (string.IsNullOrEmpty(content))
                         {
-                            if (_data.Values[i].Content == "")
+                            if (string.IsNullOrEmpty(_data.Values[i].Content))
                             {
                                 return true;
                             }
