@@ -453,6 +453,7 @@ namespace LordaTor.TieBa.DAL
             // Load is called after the write so that the cache is filled before being patched. If
             // this is the very first load, it already reads the new value.
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].IsCheckReply = isCheck;
@@ -472,6 +473,7 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Update(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].IsCheckTopic = isCheck;
@@ -668,6 +670,7 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Update(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].EnableApplyManager = enable;
@@ -687,6 +690,7 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Update(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].EnableGuestAddTopic = enable;
@@ -706,6 +710,7 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Update(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].EnableGuestAddReply = enable;
@@ -725,6 +730,7 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Update(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].EnableGuestUploadFile = enable;
@@ -744,6 +750,7 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Update(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].EnableGuestViewMember = enable;
@@ -804,6 +811,7 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Update(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].EnableGuestViewReply = enable;
@@ -823,6 +831,7 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Update(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].EnableMemberAddTopic = enable;
@@ -842,6 +851,7 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Update(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].EnableMemberAddReply = enable;
@@ -861,6 +871,7 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Update(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].EnableMemberUploadFile = enable;
@@ -880,6 +891,7 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Update(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].EnableMemberViewMember = enable;
@@ -899,6 +911,7 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Update(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].EnableMemberViewTopic = enable;
@@ -918,6 +931,7 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Update(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].EnableMemberViewReply = enable;
@@ -937,6 +951,7 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Update(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].EnableUserAddTopic = enable;
@@ -956,6 +971,7 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Update(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].EnableUserAddReply = enable;
@@ -975,6 +991,7 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Update(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].EnableUserUploadFile = enable;
@@ -994,6 +1011,7 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Update(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].EnableUserViewMember = enable;
@@ -1013,6 +1031,7 @@ namespace LordaTor.TieBa.DAL
             int rowsAffected = connection.Update(sqlCmd);
 
             Load();
+            lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 _dataIndex[id].EnableUserViewReply = enable;
