@@ -169,6 +169,15 @@ namespace LordaTor.Tests
         }
 
         [Fact]
+        public void Directory_ReadTop_keeps_files_of_the_listed_extensions_only()
+        {
+            string folder = TestDb.NewFolder();
+            foreach (string name in new[] { "a.esp", "README", "b.es" }) System.IO.File.WriteAllText(folder + name, "x");
+            System.Data.DataTable files = LordaTor.IOUtility.Directory.ReadTop(folder, "", false, false, true, null, null, ".esp", null, null, null, null, null, null, 0, 0, null, 0);
+            Assert.Equal(1, files.Rows.Count);
+        }
+
+        [Fact]
         public void Http_Request_goes_out_after_two_timeouts()
         {
             // 本机的小服务：前两个连接不应答（请求超时），之后的应答 "ok"

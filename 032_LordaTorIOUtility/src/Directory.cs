@@ -341,7 +341,7 @@ namespace LordaTor.IOUtility {
 								name == null || Text.Contains( files[i].Name.ToLower(), name)
 							) {
 								// 判断扩展名包含
-								if( extension == null || Text.Contains( extension, files[i].Extension.ToLower() ) ) {
+								if( extension == null || Text.Contains( extension, "," + files[i].Extension.ToLower() + "," ) ) {
 									// 判断文本包含
 									if( content != null ) {
 										// The whole file is read only after every cheaper filter
@@ -530,7 +530,7 @@ namespace LordaTor.IOUtility {
 								name == null || Text.Contains( files[i].Name.ToLower(), name)
 							) {
 								// 判断扩展名包含
-								if( extension == null || Text.Contains( extension, files[i].Extension.ToLower() ) ) {
+								if( extension == null || Text.Contains( extension, "," + files[i].Extension.ToLower() + "," ) ) {
 									// 判断文本包含
 									if( content != null ) {
 										string	f = File.ReadString( files[i].FullName ).ToLower();
@@ -829,7 +829,7 @@ namespace LordaTor.IOUtility {
 								name == null || Text.Contains( files[i].Name.ToLower(), name)
 							) {
 								// 判断扩展名包含
-								if( extension == null || Text.Contains( extension, files[i].Extension.ToLower() ) ) {
+								if( extension == null || Text.Contains( extension, "," + files[i].Extension.ToLower() + "," ) ) {
 									// 判断文本包含
 									if( content != null ) {
 										string	f = File.ReadString( files[i].FullName ).ToLower();
@@ -1006,7 +1006,7 @@ namespace LordaTor.IOUtility {
 								name == null || Text.Contains( files[i].Name.ToLower(), name)
 							) {
 								// 判断扩展名包含
-								if( extension == null || Text.Contains( extension, files[i].Extension.ToLower() ) ) {
+								if( extension == null || Text.Contains( extension, "," + files[i].Extension.ToLower() + "," ) ) {
 									// 判断文本包含
 									if( content != null ) {
 										string	f = File.ReadString( files[i].FullName ).ToLower();
