@@ -1026,7 +1026,7 @@ if(!string.IsNullOrEmpty(System.Web.HttpContext.Current.Request.Files[0].FileNam
 {
 string replacedFilePath=QueryStringfilepath;
 string filepath=System.Web.HttpUtility.UrlDecode(System.Web.HttpContext.Current.Request.Files[0].FileName);
-if(replacedFilePath!=null && filepath.Substring(filepath.LastIndexOf(".")).ToLower()==replacedFilePath.Substring(replacedFilePath.LastIndexOf(".")).ToLower())
+if(replacedFilePath!=null && System.IO.Path.GetExtension(filepath).ToLower()==System.IO.Path.GetExtension(replacedFilePath).ToLower())
 {
 string filename=replacedFilePath.Substring(replacedFilePath.LastIndexOf("/") + 1);
 _actionResult=LordaTor.FileServer.BLL.Action.UploadFile(ref _message,_physicalApplicationPath,int.Parse(QueryStringsiteid),int.Parse(QueryStringserverid),_path,filename
