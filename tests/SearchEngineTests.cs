@@ -105,7 +105,7 @@ namespace LordaTor.Tests
             db.Update(SqlString.Update(db.Type, "Info", new[] { "IsPassed" }, new[] { FieldValue.Bool(db.Type, true) }, "IsPassed=" + FieldValue.Bool(db.Type, false)));
             ReLoad();
             Assert.False(SAction.AddInfo(ref _message, null, "测试", 1, "内容" + title, LordaTor.DateTime.GetNow(), null, "http://127.0.0.1/info/" + NewKey() + ".html", 1, title));
-            Assert.False(SAction.AddInfo(ref _message, null, null, 1, null, LordaTor.DateTime.GetNow(), null, "含 非法 字符", 1, title));
+            Assert.False(SAction.AddInfo(ref _message, null, null, 1, null, LordaTor.DateTime.GetNow(), null, "含<非法>字符", 1, title));
             // 简介可不填；同一标题无简介的信息不能再添加
             string bare = "无简介" + NewKey();
             Assert.True(SAction.AddInfo(ref _message, null, "测试", 1, null, LordaTor.DateTime.GetNow(), null, "http://127.0.0.1/info/" + NewKey() + ".html", 1, bare), _message);
