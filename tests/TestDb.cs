@@ -12,7 +12,7 @@ namespace LordaTor.Tests
     /// </summary>
     public static class TestDb
     {
-        public static readonly string Root = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\') + "/";
+        public static readonly string Root = Path.GetDirectoryName(new Uri(typeof(TestDb).Assembly.CodeBase).LocalPath) + "/";
 
         public static void Start()
         {
