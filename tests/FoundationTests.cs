@@ -169,6 +169,19 @@ namespace LordaTor.Tests
         }
 
         [Fact]
+        public void Language_is_loaded_again_after_ClearCache()
+        {
+            string folder = TestDb.NewFolder();
+            System.IO.File.WriteAllText(folder + "language.config", "<configuration><language name=\"chinese\"><item name=\"Save\" value=\"保存\"/></language></configuration>");
+            Language.Load(folder);
+            Assert.Equal("保存", Language.GetValue("english", "chinese", "Save"));
+            System.IO.File.WriteAllText(folder + "language.config", "<configuration><language name=\"chinese\"><item name=\"Save\" value=\"存盘\"/></language></configuration>");
+            Language.ClearCache();
+            Language.Load(folder);
+            Assert.Equal("存盘", Language.GetValue("english", "chinese", "Save"));
+        }
+
+        [Fact]
         public void Directory_ReadTop_keeps_files_of_the_listed_extensions_only()
         {
             string folder = TestDb.NewFolder();

@@ -121,8 +121,8 @@ namespace LordaTor
 		/// </summary>
 		static public void ClearCache()
 		{
-			// Loaded paths stay recorded, so after this, Load on a path already loaded does not
-			// refill the cache.
+			// The loaded paths are forgotten too, so the next Load of a path reads its files again.
+			_physicalPaths.Clear();
 			_languages.Clear();
 			_defaultLanguage = null;
 		}
