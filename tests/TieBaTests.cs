@@ -332,5 +332,32 @@ namespace LordaTor.Tests
             Assert.True(LordaTor.Convert.ToBool(Row("Topic", "IsPassed", "ID=" + topicID)["IsPassed"]));
             Assert.True(Contains(TUtility.GetEliteTopicPaging(boardID, true, 50, 1), topicID));
         }
+
+        [Fact]
+        public void UnPassedTopicLeavesBoardAndUserLists()
+        {
+            int boardID = NewBoard();
+            Assert.True(TAction.OpenBoardCheckTopic(ref _message, boardID), _message);
+            int userID = 500000 + new System.Random().Next(1, 99999);
+            int topicID = NewTopic(boardID, NewName("撤"), "http://127.0.0.1/a.jpg", userID);
+            int pinnedID = NewTopic(boardID, NewName("撤"), null, userID);
+            Assert.True(TAction.PassTopic(ref _message, new[] { topicID, pinnedID }), _message);
+            Assert.True(TAction.EliteTopic(ref _message, topicID), _message);
+            Assert.True(TAction.SetTopicBoardTopNumber(ref _message, pinnedID), _message);
+            Assert.True(Contains(TUtility.GetTopicPaging(boardID, true, 50, 1), pinnedID));
+            LordaTor.TieBa.DAL.Topic topic = new LordaTor.TieBa.DAL.Topic();
+            Assert.Equal(1, topic.UpdateIsPassed(topicID, false));
+            Assert.Equal(1, topic.UpdateIsPassed(new[] { pinnedID }, false));
+            foreach (int id in new[] { topicID, pinnedID })
+            {
+                Assert.False(Contains(TUtility.GetTopicPaging(boardID, true, 50, 1), id));
+                Assert.False(Contains(TUtility.GetUserTopicPaging(userID, true, 50, 1), id));
+            }
+            Assert.False(Contains(TUtility.GetEliteTopicPaging(boardID, true, 50, 1), topicID));
+            Assert.False(Contains(TUtility.GetImageTopicPaging(boardID, true, 50, 1), topicID));
+            Assert.True(TAction.PassTopic(ref _message, new[] { topicID, pinnedID }), _message);
+            Assert.True(Contains(TUtility.GetTopicPaging(boardID, true, 50, 1), topicID));
+            Assert.True(Contains(TUtility.GetUserTopicPaging(userID, true, 50, 1), pinnedID));
+        }
     }
 }
