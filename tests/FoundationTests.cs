@@ -58,6 +58,10 @@ namespace LordaTor.Tests
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
             Assert.Equal("to_date('2026-12-13 10:05:06','yyyy-mm-dd hh24:mi:ss')", FieldValue.DateTime(ConnectionType.Oracle, date));
             Assert.Equal("to_date('2026-12-13 10:05:06','yyyy-mm-dd hh24:mi:ss')", FieldValue.DateTime(ConnectionType.Oracle, date.Value));
+            // 浮点数的文本以点为小数点，与线程的区域设置无关（de-DE 的小数点是逗号）
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            Assert.Equal("1.5", FieldValue.Double(My, 1.5));
+            Assert.Equal("1.5,2", FieldValue.Doubles(My, new double[] { 1.5, 2 }));
             TestDb.Start();
         }
 

@@ -101,9 +101,9 @@ namespace LordaTor.DBUtility
         /// <returns></returns>
         public static string Double(ConnectionType connectionType, double value)
         {
-            // The text comes from double.ToString() in the current culture, so the decimal
-            // separator follows the thread culture.
-            return value.ToString();
+            // The text comes from double.ToString() in the invariant culture, so the decimal
+            // separator is a dot whatever the thread culture.
+            return value.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -578,11 +578,11 @@ namespace LordaTor.DBUtility
                 {
                     if (doubleValues == null)
                     {
-                        doubleValues = value[index].ToString();
+                        doubleValues = value[index].ToString(System.Globalization.CultureInfo.InvariantCulture);
                     }
                     else
                     {
-                        doubleValues = doubleValues + "," + value[index].ToString();
+                        doubleValues = doubleValues + "," + value[index].ToString(System.Globalization.CultureInfo.InvariantCulture);
                     }
                 }
                 return doubleValues;
