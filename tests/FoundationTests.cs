@@ -243,5 +243,77 @@ namespace LordaTor.Tests
                 silent.ForEach(client => client.Close());
             }
         }
+
+        [Fact]
+        public void Ftp_Write_sends_a_stream_that_cannot_seek()
+        {
+            // 本机的小 FTP 服务：应答登录与被动模式，收下 STOR 的数据
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            TcpListener dataListener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            dataListener.Start();
+            int dataPort = ((IPEndPoint)dataListener.LocalEndpoint).Port;
+            MemoryStream received = new MemoryStream();
+            System.Threading.Thread server = new System.Threading.Thread(() =>
+            {
+                try
+                {
+                    using (TcpClient client = listener.AcceptTcpClient())
+                    {
+                        StreamReader reader = new StreamReader(client.GetStream(), Encoding.ASCII);
+                        StreamWriter writer = new StreamWriter(client.GetStream(), Encoding.ASCII) { AutoFlush = true, NewLine = "\r\n" };
+                        writer.WriteLine("220 ready");
+                        string line;
+                        while ((line = reader.ReadLine()) != null)
+                        {
+                            string verb = line.Split(' ')[0].ToUpper();
+                            if (verb == "USER") writer.WriteLine("331 password");
+                            else if (verb == "PASS") writer.WriteLine("230 logged in");
+                            else if (verb == "PWD") writer.WriteLine("257 \"/\"");
+                            else if (verb == "PASV") writer.WriteLine("227 Entering Passive Mode (127,0,0,1," + dataPort / 256 + "," + dataPort % 256 + ")");
+                            else if (verb == "STOR")
+                            {
+                                writer.WriteLine("150 opening");
+                                using (TcpClient data = dataListener.AcceptTcpClient()) data.GetStream().CopyTo(received);
+                                writer.WriteLine("226 done");
+                            }
+                            else if (verb == "QUIT")
+                            {
+                                writer.WriteLine("221 bye");
+                                break;
+                            }
+                            else writer.WriteLine("200 ok");
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                    // listener.Stop()
+                }
+            });
+            server.IsBackground = true;
+            server.Start();
+            try
+            {
+                // 解压流不能定位，没有长度
+                MemoryStream packed = new MemoryStream();
+                using (System.IO.Compression.GZipStream zip = new System.IO.Compression.GZipStream(packed, System.IO.Compression.CompressionMode.Compress, true))
+                {
+                    zip.Write(Encoding.ASCII.GetBytes("hello"), 0, 5);
+                }
+                packed.Position = 0;
+                using (System.IO.Compression.GZipStream unzip = new System.IO.Compression.GZipStream(packed, System.IO.Compression.CompressionMode.Decompress))
+                {
+                    new NetUtility.Ftp("127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port, "user", "password").Write("a.txt", false, unzip);
+                }
+                Assert.True(server.Join(5000));
+                Assert.Equal("hello", Encoding.ASCII.GetString(received.ToArray()));
+            }
+            finally
+            {
+                listener.Stop();
+                dataListener.Stop();
+            }
+        }
     }
 }

@@ -493,8 +493,9 @@ namespace LordaTor.NetUtility
                 }
                 request.UseBinary     = true;
                 // The whole stream length is declared even though reading starts from position 0.
-                // A stream that cannot seek must therefore already be at its start.
-                request.ContentLength = stream.Length;
+                // A stream that cannot seek has no length to declare and is read from where it
+                // stands, so it must already be at its start.
+                request.ContentLength = stream.CanSeek ? stream.Length : 0;
                 requestStream         = request.GetRequestStream();
                 if (stream.CanSeek)
                 {
