@@ -195,6 +195,23 @@ namespace LordaTor.Tests
         }
 
         [Fact]
+        public void Directory_ReadTop_lists_a_file_over_2_GB_with_its_length()
+        {
+            string folder = TestDb.NewFolder();
+            try
+            {
+                // 稀疏文件：3 GB 的长度，不占磁盘
+                using (FileStream stream = new FileStream(folder + "big.bin", FileMode.Create)) stream.SetLength(3L * 1024 * 1024 * 1024);
+                System.Data.DataTable files = LordaTor.IOUtility.Directory.ReadTop(folder, "", false, false, true, null, null, null, null, null, null, null, null, null, 0, 0, null, 0);
+                Assert.Equal(3L * 1024 * 1024 * 1024, (long)files.Rows[0]["length"]);
+            }
+            finally
+            {
+                System.IO.Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void Http_Request_goes_out_after_two_timeouts()
         {
             // 本机的小服务：前两个连接不应答（请求超时），之后的应答 "ok"

@@ -1569,7 +1569,7 @@ result.Append(System.Web.HttpUtility.HtmlAttributeEncode(row["name"].ToString())
 result.Append("&#13;修改时间:");
 result.Append(row["lastwritetime"].ToString());
 result.Append("&#13;大小:");
-result.Append(GetLength((int) row["length"]));
+result.Append(GetLength((long) row["length"]));
 }
 private void AppendFileLink(System.Text.StringBuilder result, System.Data.DataRow row, string iconPath)
 {
@@ -1600,7 +1600,7 @@ System.Text.StringBuilder value = new System.Text.StringBuilder();
 value.Append(_readTop1ParentPath);
 return System.Web.HttpUtility.UrlEncode(value.ToString());
 }
-private string GetLength(int length)
+private string GetLength(long length)
 {
 if (length > 1024)
 {

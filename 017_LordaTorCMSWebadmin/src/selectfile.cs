@@ -652,7 +652,7 @@ if(IsInsideFolder(_readTop1PhysicalRootPath,_readTop1PhysicalPath)) {
  result.Append ( "\r\n<label><a href=\"" ); result.Append ( _pathUrl ); result.Append ( "=" ); result.Append ( UrlEncode2() ); result.Append ( "\" target=\"_self\" title=\"" ); result.Append ( HttpUtility.HtmlAttributeEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()) ); result.Append ( "&#13;创建时间:" ); result.Append ( _readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString() ); result.Append ( "&#13;\">" ); result.Append ( HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()) ); result.Append ( "</a></label>\r\n" ); 
  }  result.Append ( "\r\n" ); 
  if((bool)(_readTop1.Rows[_readTop1Rows1RowIndex]["isfile"])) { 
- result.Append ( "\r\n<label><a href=\"" ); result.Append ( HttpUtility.HtmlAttributeEncode(_readTop1RootPath) ); result.Append ( HttpUtility.HtmlAttributeEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString()) ); result.Append ( "\" target=\"_blank\" title=\"" ); result.Append ( HttpUtility.HtmlAttributeEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()) ); result.Append ( "&#13;修改时间:" ); result.Append ( _readTop1.Rows[_readTop1Rows1RowIndex]["lastwritetime"].ToString() ); result.Append ( "&#13;大小:" ); result.Append ( GetLength((int)(_readTop1.Rows[_readTop1Rows1RowIndex]["length"])) ); result.Append ( "\" onclick=\"return F('" ); result.Append ( HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString())) ); result.Append ( "');\">" ); result.Append ( HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()) ); result.Append ( "</a></label>\r\n" ); 
+ result.Append ( "\r\n<label><a href=\"" ); result.Append ( HttpUtility.HtmlAttributeEncode(_readTop1RootPath) ); result.Append ( HttpUtility.HtmlAttributeEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString()) ); result.Append ( "\" target=\"_blank\" title=\"" ); result.Append ( HttpUtility.HtmlAttributeEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()) ); result.Append ( "&#13;修改时间:" ); result.Append ( _readTop1.Rows[_readTop1Rows1RowIndex]["lastwritetime"].ToString() ); result.Append ( "&#13;大小:" ); result.Append ( GetLength((long)(_readTop1.Rows[_readTop1Rows1RowIndex]["length"])) ); result.Append ( "\" onclick=\"return F('" ); result.Append ( HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString())) ); result.Append ( "');\">" ); result.Append ( HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()) ); result.Append ( "</a></label>\r\n" ); 
  }  result.Append ( "\r\n" ); 
 		}
 		private string UrlEncode2() {
@@ -673,7 +673,7 @@ if(IsInsideFolder(_readTop1PhysicalRootPath,_readTop1PhysicalPath)) {
 			if(!full.EndsWith(separator))full=full + separator;
 			return full.StartsWith(baseFull, StringComparison.OrdinalIgnoreCase);
 		}
-		private string GetLength(int length) {
+		private string GetLength(long length) {
 			if(length>1024)return Math.Round(length / 1024d,3) + "KB";
 			return length + "字节";
 		}

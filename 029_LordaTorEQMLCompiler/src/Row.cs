@@ -1872,9 +1872,9 @@ namespace LordaTor.EQMLCompiler
                                 {
                                     string rowIndex = "this._" + parent.ID + "RowIndex";
 
-                                    // This unboxing cast needs the cell to hold an Int32. A long
-                                    // value would throw InvalidCastException.
-                                    OUT.Replacement = "((int)this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
+                                    // This unboxing cast needs the cell to hold an Int64, the
+                                    // type of the Length column.
+                                    OUT.Replacement = "((long)this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -1922,7 +1922,7 @@ namespace LordaTor.EQMLCompiler
                                 {
                                     string rowIndex = "this._" + parent.ID + "RowIndex";
 
-                                    OUT.Replacement = "((int)this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
+                                    OUT.Replacement = "((long)this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -2131,8 +2131,9 @@ namespace LordaTor.EQMLCompiler
                                 {
                                     string rowIndex = "this._" + parent.ID + "RowIndex";
 
-                                    // This unboxing cast needs the readtop cell to hold an Int32.
-                                    OUT.Replacement = "((int)this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
+                                    // The readtop cell holds an Int64, so it is converted, and a
+                                    // length above int.MaxValue throws OverflowException.
+                                    OUT.Replacement = "System.Convert.ToInt32(this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -2145,7 +2146,7 @@ namespace LordaTor.EQMLCompiler
                                 {
                                     string rowIndex = "this._" + parent.ID + "RowIndex";
 
-                                    OUT.Replacement = "((int)this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
+                                    OUT.Replacement = "System.Convert.ToInt32(this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -2350,10 +2351,10 @@ namespace LordaTor.EQMLCompiler
                                 {
                                     string rowIndex = "this._" + parent.ID + "RowIndex";
 
-                                    // The boxed value has to be unboxed as int before it can be
-                                    // widened to double. A direct (double) cast on a boxed int
+                                    // The boxed value has to be unboxed as long before it can be
+                                    // widened to double. A direct (double) cast on a boxed long
                                     // throws InvalidCastException.
-                                    OUT.Replacement = "((double)(int)this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
+                                    OUT.Replacement = "((double)(long)this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -2366,7 +2367,7 @@ namespace LordaTor.EQMLCompiler
                                 {
                                     string rowIndex = "this._" + parent.ID + "RowIndex";
 
-                                    OUT.Replacement = "((double)(int)this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
+                                    OUT.Replacement = "((double)(long)this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -3351,7 +3352,7 @@ namespace LordaTor.EQMLCompiler
                                 {
                                     string rowIndex = "this._" + parent.ID + "RowIndex";
 
-                                    OUT.Replacement = "((int)this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
+                                    OUT.Replacement = "((long)this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -3394,7 +3395,7 @@ namespace LordaTor.EQMLCompiler
                                 {
                                     string rowIndex = "this._" + parent.ID + "RowIndex";
 
-                                    OUT.Replacement = "((int)this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
+                                    OUT.Replacement = "((long)this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -3848,7 +3849,7 @@ namespace LordaTor.EQMLCompiler
                                 {
                                     string rowIndex = "this._" + parent.ID + "RowIndex";
 
-                                    OUT.Replacement = "((int)this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
+                                    OUT.Replacement = "((long)this._" + par.ID + ".Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;
@@ -3891,7 +3892,7 @@ namespace LordaTor.EQMLCompiler
                                 {
                                     string rowIndex = "this._" + parent.ID + "RowIndex";
 
-                                    OUT.Replacement = "((int)this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
+                                    OUT.Replacement = "((long)this._" + par.ID + ".Value.Rows[" + rowIndex + "][\"" + IN.TagContent + "\"])";
 
                                     OUT.IsReplaced = true;
                                     OUT.StopProcessing = true;

@@ -36,9 +36,8 @@ namespace LordaTor.IOUtility {
 			_info.Columns["IsFile"].DataType			= Type.GetType("System.Boolean");
 			_info.Columns["LastWriteTime"].DataType		= Type.GetType("System.DateTime");
 			_info.Columns["LastAccessTime"].DataType	= Type.GetType("System.DateTime");
-			// Length is Int32 while FileInfo.Length is a long, so the stored value has to fit in
-			// an Int32.
-			_info.Columns["Length"].DataType			= Type.GetType("System.Int32");
+			// Length is Int64 like FileInfo.Length, so a file above 2 GB keeps its size.
+			_info.Columns["Length"].DataType			= Type.GetType("System.Int64");
 		}
 
 

@@ -19,8 +19,8 @@ namespace LordaTor.NetUtility
         /// </summary>
         static Ftp()
         {
-            // This shared schema is only ever cloned and never filled. Length is typed as Int32,
-            // which caps the file sizes it can hold.
+            // This shared schema is only ever cloned and never filled. Length is typed as Int64,
+            // so it holds any file size.
             _info = new DataTable("datatable");
 
             _info.Columns.Add("CreationTime");
@@ -37,7 +37,7 @@ namespace LordaTor.NetUtility
             _info.Columns["IsFile"].DataType         = Type.GetType("System.Boolean");
             _info.Columns["LastWriteTime"].DataType  = Type.GetType("System.DateTime");
             _info.Columns["LastAccessTime"].DataType = Type.GetType("System.DateTime");
-            _info.Columns["Length"].DataType         = Type.GetType("System.Int32");
+            _info.Columns["Length"].DataType         = Type.GetType("System.Int64");
         }
 
         #region 构造函数
@@ -954,8 +954,7 @@ namespace LordaTor.NetUtility
                         // "Report.PDF" gives ".pdf". A name with no dot gets an empty string.
                         entryExtension  = entryName.LastIndexOf('.') > -1 ? entryName.Substring(entryName.LastIndexOf('.')).ToLower() : "";
                         // For a file, the text before the first space is the size in bytes. It is
-                        // parsed as an int to match the Int32 "Length" column, so a size above
-                        // int.MaxValue throws.
+                        // parsed as an int, so a size above int.MaxValue throws.
                         length      = int.Parse(arr[1].Substring(0, arr[1].IndexOf(' ')));
                         // A minLength of 0 or below lets every size through. A maxLength of 0 or
                         // below means no upper bound.

@@ -1146,7 +1146,7 @@ _choose2IsBreak=true;
 				result.Append("&#13;创建时间:");
 				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 				result.Append("&#13;大小:");
-				result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
+				result.Append(GetLength((long)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
 				result.Append("\"><img src=\"");
 				result.Append(_readTop1RootPath);
 				result.Append(HttpUtility.HtmlEncode(_readTop1Path));
@@ -1174,7 +1174,7 @@ _choose2IsBreak=true;
 				result.Append("&#13;创建时间:");
 				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 				result.Append("&#13;大小:");
-				result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
+				result.Append(GetLength((long)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
 				result.Append("\"><img src=\"images/media.gif\"/></a>\r\n");
 					}
 				}
@@ -1193,7 +1193,7 @@ _choose2IsBreak=true;
 				result.Append("&#13;创建时间:");
 				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 				result.Append("&#13;大小:");
-				result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
+				result.Append(GetLength((long)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
 				result.Append("\"><img src=\"images/zip.gif\"/></a>\r\n");
 					}
 				}
@@ -1213,7 +1213,7 @@ _choose2IsBreak=true;
 				result.Append("&#13;创建时间:");
 				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 				result.Append("&#13;大小:");
-				result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
+				result.Append(GetLength((long)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
 				result.Append("\"><img src=\"images/html.gif\"/></a>\r\n");
 					}
 				}
@@ -1229,7 +1229,7 @@ _choose2IsBreak=true;
 				result.Append("&#13;创建时间:");
 				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 				result.Append("&#13;大小:");
-				result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
+				result.Append(GetLength((long)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
 				result.Append("\"><img src=\"images/txt.gif\"/></a>\r\n");
 				}
 				result.Append("\r\n");
@@ -1243,7 +1243,7 @@ _choose2IsBreak=true;
 				result.Append("&#13;创建时间:");
 				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 				result.Append("&#13;大小:");
-				result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
+				result.Append(GetLength((long)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
 				result.Append("\"><img src=\"images/file.gif\"/></a>\r\n");
 				}
 				result.Append("\r\n");
@@ -1252,7 +1252,7 @@ result.Append("\r\n</div>\r\n<span><a href=\"#\" title=\"");
 				result.Append("&#13;创建时间:");
 				result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 				result.Append("&#13;大小:");
-				result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
+				result.Append(GetLength((long)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
 				result.Append("\" onclick=\"F('");
 				result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString().Replace("\\","\\\\").Replace("'","\\'")));
 				result.Append("');return false;\">");
@@ -1302,7 +1302,7 @@ result.Append("总容量");
 		{
 			return Math.Round(allSize-LordaTor.IOUtility.Directory.GetSize(path,false)/1048576.0,3);
 		}
-		private string GetLength(int length)
+		private string GetLength(long length)
 		{
 			if(length>1024)
 			{

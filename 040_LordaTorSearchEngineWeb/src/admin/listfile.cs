@@ -856,7 +856,7 @@ break;
             result.Append("&#13;创建时间:");
             result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
             result.Append("&#13;大小:");
-            result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
+            result.Append(GetLength((long)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
             result.Append("\"><img src=\"");
             result.Append(_readTop1RootPath);
             result.Append(HttpUtility.HtmlAttributeEncode(_readTop1Path));
@@ -877,7 +877,7 @@ break;
             result.Append("&#13;创建时间:");
             result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
             result.Append("&#13;大小:");
-            result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
+            result.Append(GetLength((long)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
             result.Append("\"><img src=\"images/media.gif\"/></a>\r\n");
             }
             result.Append("\r\n");
@@ -894,7 +894,7 @@ break;
             result.Append("&#13;创建时间:");
             result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
             result.Append("&#13;大小:");
-            result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
+            result.Append(GetLength((long)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
             result.Append("\"><img src=\"images/zip.gif\"/></a>\r\n");
             }
             }
@@ -912,7 +912,7 @@ break;
             result.Append("&#13;创建时间:");
             result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
             result.Append("&#13;大小:");
-            result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
+            result.Append(GetLength((long)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
             result.Append("\"><img src=\"images/html.gif\"/></a>\r\n");
             }
             }
@@ -928,7 +928,7 @@ break;
             result.Append("&#13;创建时间:");
             result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
             result.Append("&#13;大小:");
-            result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
+            result.Append(GetLength((long)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
             result.Append("\"><img src=\"images/txt.gif\"/></a>\r\n");
             }
             result.Append("\r\n");
@@ -942,7 +942,7 @@ break;
             result.Append("&#13;创建时间:");
             result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
             result.Append("&#13;大小:");
-            result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
+            result.Append(GetLength((long)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
             result.Append("\"><img src=\"images/file.gif\"/></a>\r\n");
             }
             result.Append("\r\n");
@@ -953,7 +953,7 @@ break;
             result.Append("&#13;创建时间:");
             result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
             result.Append("&#13;大小:");
-            result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
+            result.Append(GetLength((long)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
             result.Append("\" onclick=\"F('");
             result.Append(HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["path"].ToString())));
             result.Append("');return false;\">");
@@ -980,7 +980,7 @@ break;
             builder.Append(_readTop1ParentPath);
             return(HttpUtility.UrlEncode(builder.ToString()));
         }
-        private string GetLength(int length)
+        private string GetLength(long length)
         {
         if (length > 1024)
 {

@@ -1027,7 +1027,7 @@ namespace LordaTor.TieBa.Web.user
 			result.Append("&#13;创建时间:");
 			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 			result.Append("&#13;大小:");
-			result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
+			result.Append(GetLength((long)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
 			result.Append("\"><img src=\"");
 			result.Append(_readTop1RootPath);
 			result.Append(HttpUtility.HtmlEncode(_readTop1Path));
@@ -1050,7 +1050,7 @@ namespace LordaTor.TieBa.Web.user
 			result.Append("&#13;创建时间:");
 			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 			result.Append("&#13;大小:");
-			result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
+			result.Append(GetLength((long)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
 			result.Append("\"><img src=\"../images/media.gif\"/></a>\r\n");
 			}
 			}
@@ -1068,7 +1068,7 @@ namespace LordaTor.TieBa.Web.user
 			result.Append("&#13;创建时间:");
 			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 			result.Append("&#13;大小:");
-			result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
+			result.Append(GetLength((long)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
 			result.Append("\"><img src=\"../images/zip.gif\"/></a>\r\n");
 			}
 			}
@@ -1086,7 +1086,7 @@ namespace LordaTor.TieBa.Web.user
 			result.Append("&#13;创建时间:");
 			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 			result.Append("&#13;大小:");
-			result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
+			result.Append(GetLength((long)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
 			result.Append("\"><img src=\"../images/html.gif\"/></a>\r\n");
 			}
 			}
@@ -1102,7 +1102,7 @@ namespace LordaTor.TieBa.Web.user
 			result.Append("&#13;创建时间:");
 			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 			result.Append("&#13;大小:");
-			result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
+			result.Append(GetLength((long)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
 			result.Append("\"><img src=\"../images/txt.gif\"/></a>\r\n");
 			}
 			result.Append("\r\n");
@@ -1116,7 +1116,7 @@ namespace LordaTor.TieBa.Web.user
 			result.Append("&#13;创建时间:");
 			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 			result.Append("&#13;大小:");
-			result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
+			result.Append(GetLength((long)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
 			result.Append("\"><img src=\"../images/file.gif\"/></a>\r\n");
 			}
 			result.Append("\r\n");
@@ -1130,7 +1130,7 @@ namespace LordaTor.TieBa.Web.user
 			result.Append("&#13;创建时间:");
 			result.Append(_readTop1.Rows[_readTop1Rows1RowIndex]["creationtime"].ToString());
 			result.Append("&#13;大小:");
-			result.Append(GetLength((int)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
+			result.Append(GetLength((long)_readTop1.Rows[_readTop1Rows1RowIndex]["length"]));
 			result.Append("\">");
 			result.Append(HttpUtility.HtmlEncode(_readTop1.Rows[_readTop1Rows1RowIndex]["name"].ToString()));
 			result.Append("</a></span>\r\n</div>\r\n");
@@ -1195,7 +1195,7 @@ namespace LordaTor.TieBa.Web.user
 		}
 
 		//返回文件大小
-		private string GetLength(int length)
+		private string GetLength(long length)
 		{
 			if (length > 1024)
 			{
