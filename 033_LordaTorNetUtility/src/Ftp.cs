@@ -860,7 +860,7 @@ namespace LordaTor.NetUtility
                 string[] arrTime = null;
                 string entryName = null;
                 string entryExtension = null;
-                int length        = 0;
+                long length       = 0;
                 System.DateTime time;
                 DataRow row;
                 if (isGetDirectoryInfo)
@@ -954,8 +954,8 @@ namespace LordaTor.NetUtility
                         // "Report.PDF" gives ".pdf". A name with no dot gets an empty string.
                         entryExtension  = entryName.LastIndexOf('.') > -1 ? entryName.Substring(entryName.LastIndexOf('.')).ToLower() : "";
                         // For a file, the text before the first space is the size in bytes. It is
-                        // parsed as an int, so a size above int.MaxValue throws.
-                        length      = int.Parse(arr[1].Substring(0, arr[1].IndexOf(' ')));
+                        // parsed as a long, like the Int64 "Length" column.
+                        length      = long.Parse(arr[1].Substring(0, arr[1].IndexOf(' ')));
                         // A minLength of 0 or below lets every size through. A maxLength of 0 or
                         // below means no upper bound.
                         if (length < minLength)
@@ -1146,7 +1146,7 @@ namespace LordaTor.NetUtility
                 string entryName = null;
                 string entryExtension = null;
                 System.DateTime time;
-                int length = 0;
+                long length = 0;
                 DataRow row;
                 if (isGetDirectoryInfo)
                 {
@@ -1207,7 +1207,7 @@ namespace LordaTor.NetUtility
                         arr[1] = arr[1].Trim();
                         entryName       = arr[1].Substring(arr[1].IndexOf(' ')).Trim();
                         entryExtension  = entryName.LastIndexOf('.') > -1 ? entryName.Substring(entryName.LastIndexOf('.')).ToLower() : "";
-                        length      = int.Parse(arr[1].Substring(0, arr[1].IndexOf(' ')));
+                        length      = long.Parse(arr[1].Substring(0, arr[1].IndexOf(' ')));
                         if (length < minLength)
                         {
                             continue;
@@ -1485,7 +1485,7 @@ namespace LordaTor.NetUtility
                 string[] arrTime = null;
                 string entryName = null;
                 string entryExtension = null;
-                int length = 0;
+                long length = 0;
                 System.DateTime time;
                 DataRow row;
                 if (isGetDirectoryInfo)
@@ -1555,7 +1555,7 @@ namespace LordaTor.NetUtility
                         arr[1] = arr[1].Trim();
                         entryName       = arr[1].Substring(arr[1].IndexOf(' ')).Trim();
                         entryExtension  = entryName.LastIndexOf('.') > -1 ? entryName.Substring(entryName.LastIndexOf('.')).ToLower() : "";
-                        length      = int.Parse(arr[1].Substring(0, arr[1].IndexOf(' ')));
+                        length      = long.Parse(arr[1].Substring(0, arr[1].IndexOf(' ')));
                         if (length < minLength)
                         {
                             continue;
@@ -1724,7 +1724,7 @@ namespace LordaTor.NetUtility
                 string[] arrTime = null;
                 string entryName = null;
                 string entryExtension = null;
-                int length = 0;
+                long length = 0;
                 System.DateTime time;
                 DataRow row;
                 if (isGetDirectoryInfo)
@@ -1786,7 +1786,7 @@ namespace LordaTor.NetUtility
                         arr[1]      = arr[1].Trim();
                         entryName       = arr[1].Substring(arr[1].IndexOf(' ')).Trim();
                         entryExtension  = entryName.LastIndexOf('.') > -1 ? entryName.Substring(entryName.LastIndexOf('.')).ToLower() : "";
-                        length      = int.Parse(arr[1].Substring(0, arr[1].IndexOf(' ')));
+                        length      = long.Parse(arr[1].Substring(0, arr[1].IndexOf(' ')));
                         if (length < minLength)
                         {
                             continue;
