@@ -1001,52 +1001,7 @@ namespace LordaTor.TieBa.DAL
                     {
                         // Un-approving takes the topic out of the same lists as Delete does; it
                         // stays in _dataIndex with IsPassed false.
-                        if (item.UserID > 0)
-                        {
-                            _userDataIndex[item.UserID].Remove(id);
-                        }
-
-                        if (_boardMediaDataIndex.ContainsKey(item.BoardID))
-                        {
-                            _boardMediaDataIndex[item.BoardID].Remove(id);
-                        }
-
-                        if (_boardImageDataIndex.ContainsKey(item.BoardID))
-                        {
-                            _boardImageDataIndex[item.BoardID].Remove(id);
-                        }
-
-                        if (_boardLinkDataIndex.ContainsKey(item.BoardID))
-                        {
-                            _boardLinkDataIndex[item.BoardID].Remove(id);
-                        }
-
-                        if (_boardEliteDataIndex.ContainsKey(item.BoardID))
-                        {
-                            _boardEliteDataIndex[item.BoardID].Remove(id);
-                        }
-
-                        if (_boardRecommendedDataIndex.ContainsKey(item.BoardID))
-                        {
-                            _boardRecommendedDataIndex[item.BoardID].Remove(id);
-                        }
-
-                        if (_boardTopDataIndex.ContainsKey(item.BoardID) && _boardTopDataIndex[item.BoardID].ContainsValue(item))
-                        {
-                            int index = _boardTopDataIndex[item.BoardID].IndexOfValue(item);
-                            _boardTopDataIndex[item.BoardID].RemoveAt(index);
-                        }
-
-                        if (_boardDataIndex.ContainsKey(item.BoardID))
-                        {
-                            _boardDataIndex[item.BoardID].Remove(id);
-                        }
-
-                        if (_topDataIndex.ContainsValue(item))
-                        {
-                            int index = _topDataIndex.IndexOfValue(item);
-                            _topDataIndex.RemoveAt(index);
-                        }
+                        RemovePassed(item);
                     }
                 }
             }
@@ -1163,65 +1118,71 @@ namespace LordaTor.TieBa.DAL
             {
                 // Un-approving takes each passed topic out of the same lists as Delete does; it
                 // stays in _dataIndex with IsPassed false.
-                Model.Topic item = null;
-                int index = 0;
                 foreach (int id in ids)
                 {
                     if (_dataIndex.ContainsKey(id) && _dataIndex[id].IsPassed)
                     {
-                        item = _dataIndex[id];
-                        item.IsPassed = false;
-                        if (item.UserID > 0)
-                        {
-                            _userDataIndex[item.UserID].Remove(id);
-                        }
-
-                        if (_boardMediaDataIndex.ContainsKey(item.BoardID))
-                        {
-                            _boardMediaDataIndex[item.BoardID].Remove(id);
-                        }
-
-                        if (_boardImageDataIndex.ContainsKey(item.BoardID))
-                        {
-                            _boardImageDataIndex[item.BoardID].Remove(id);
-                        }
-
-                        if (_boardLinkDataIndex.ContainsKey(item.BoardID))
-                        {
-                            _boardLinkDataIndex[item.BoardID].Remove(id);
-                        }
-
-                        if (_boardEliteDataIndex.ContainsKey(item.BoardID))
-                        {
-                            _boardEliteDataIndex[item.BoardID].Remove(id);
-                        }
-
-                        if (_boardRecommendedDataIndex.ContainsKey(item.BoardID))
-                        {
-                            _boardRecommendedDataIndex[item.BoardID].Remove(id);
-                        }
-
-                        if (_boardTopDataIndex.ContainsKey(item.BoardID) && _boardTopDataIndex[item.BoardID].ContainsValue(item))
-                        {
-                            index = _boardTopDataIndex[item.BoardID].IndexOfValue(item);
-                            _boardTopDataIndex[item.BoardID].RemoveAt(index);
-                        }
-
-                        if (_boardDataIndex.ContainsKey(item.BoardID))
-                        {
-                            _boardDataIndex[item.BoardID].Remove(id);
-                        }
-
-                        if (_topDataIndex.ContainsValue(item))
-                        {
-                            index = _topDataIndex.IndexOfValue(item);
-                            _topDataIndex.RemoveAt(index);
-                        }
+                        _dataIndex[id].IsPassed = false;
+                        RemovePassed(_dataIndex[id]);
                     }
                 }
             }
 
             return num;
+        }
+
+        /// <summary>
+        /// Takes an un-approved topic out of the lists that hold passed topics, as Delete does.
+        /// The caller holds _dataLock.
+        /// </summary>
+        private void RemovePassed(Model.Topic item)
+        {
+            if (item.UserID > 0)
+            {
+                _userDataIndex[item.UserID].Remove(item.ID);
+            }
+
+            if (_boardMediaDataIndex.ContainsKey(item.BoardID))
+            {
+                _boardMediaDataIndex[item.BoardID].Remove(item.ID);
+            }
+
+            if (_boardImageDataIndex.ContainsKey(item.BoardID))
+            {
+                _boardImageDataIndex[item.BoardID].Remove(item.ID);
+            }
+
+            if (_boardLinkDataIndex.ContainsKey(item.BoardID))
+            {
+                _boardLinkDataIndex[item.BoardID].Remove(item.ID);
+            }
+
+            if (_boardEliteDataIndex.ContainsKey(item.BoardID))
+            {
+                _boardEliteDataIndex[item.BoardID].Remove(item.ID);
+            }
+
+            if (_boardRecommendedDataIndex.ContainsKey(item.BoardID))
+            {
+                _boardRecommendedDataIndex[item.BoardID].Remove(item.ID);
+            }
+
+            if (_boardTopDataIndex.ContainsKey(item.BoardID) && _boardTopDataIndex[item.BoardID].ContainsValue(item))
+            {
+                int index = _boardTopDataIndex[item.BoardID].IndexOfValue(item);
+                _boardTopDataIndex[item.BoardID].RemoveAt(index);
+            }
+
+            if (_boardDataIndex.ContainsKey(item.BoardID))
+            {
+                _boardDataIndex[item.BoardID].Remove(item.ID);
+            }
+
+            if (_topDataIndex.ContainsValue(item))
+            {
+                int index = _topDataIndex.IndexOfValue(item);
+                _topDataIndex.RemoveAt(index);
+            }
         }
 
         /// <summary>
