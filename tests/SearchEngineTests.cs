@@ -146,6 +146,7 @@ namespace LordaTor.Tests
             public readonly string Url;
             public readonly Dictionary<string, byte[]> Pages = new Dictionary<string, byte[]>();
             private readonly HttpListener _listener = new HttpListener();
+            private readonly Thread _server;
 
             public LocalSite()
             {
@@ -156,7 +157,8 @@ namespace LordaTor.Tests
                 Url = "http://127.0.0.1:" + port + "/";
                 _listener.Prefixes.Add(Url);
                 _listener.Start();
-                new Thread(Serve) { IsBackground = true }.Start();
+                _server = new Thread(Serve) { IsBackground = true };
+                _server.Start();
             }
 
             private void Serve()
@@ -183,7 +185,10 @@ namespace LordaTor.Tests
 
             public void Dispose()
             {
+                // Mono 的 Close 不清 IsListening：先 Stop，服务线程才会退出，不留到进程结束时被中止
+                _listener.Stop();
                 _listener.Close();
+                _server.Join();
             }
         }
 
