@@ -76,6 +76,24 @@ namespace LordaTor.Tests
         }
 
         [Fact]
+        public void QuotePaging_ReadChildChannel_MediaAndOtherTakeTheChildChannels()
+        {
+            int siteID = NewSite();
+            int parentID = NewChannel(siteID, "链接", 2);
+            Assert.True(CAction.AddChannel(ref _message, siteID, parentID, "子链接", 2, null, null, null, null, null, null, null, null, null, true, false, false, "", "", "", "", "", "", "", "", "", ""), _message);
+            int childID = new LordaTor.CMS.DAL.Channel().GetIDByFullName(siteID, parentID, "子链接");
+            Assert.True(QAction.AddQuote(ref _message, siteID, childID, "子引用", null, false, true, true, "http://example.com/c", "http://example.com/wap/c", LordaTor.DateTime.GetNow(), LordaTor.DateTime.GetNow(), null, null, null, null, null, 1, "编辑"), _message);
+            // 父频道读取子频道：音视频、附件列表(有无发布状态、有无关键字)都列出子频道里的引用
+            foreach (string keyword in new[] { "", "子" })
+            {
+                Assert.Equal(1, QUtility.GetMediaQuotePaging(siteID, parentID, true, false, true, true, keyword, null, null, "", 20, 1).Value.Rows.Count);
+                Assert.Equal(1, QUtility.GetMediaQuotePaging(siteID, parentID, true, false, true, true, false, keyword, null, null, "", 20, 1).Value.Rows.Count);
+                Assert.Equal(1, QUtility.GetOtherQuotePaging(siteID, parentID, true, false, true, true, keyword, null, null, "", 20, 1).Value.Rows.Count);
+                Assert.Equal(1, QUtility.GetOtherQuotePaging(siteID, parentID, true, false, true, true, false, keyword, null, null, "", 20, 1).Value.Rows.Count);
+            }
+        }
+
+        [Fact]
         public void ChannelAndSiteTree_EveryMode()
         {
             int siteID = NewSite();

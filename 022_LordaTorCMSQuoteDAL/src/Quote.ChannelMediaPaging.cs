@@ -12,8 +12,9 @@ namespace LordaTor.CMSQuote.DAL
         #region 获取新闻分页列表
 
         /// <summary>
-        /// Pages media entries of one channel, optionally narrowed by comma-separated keywords and
-        /// a creation-date range. The publish state is not part of this filter.
+        /// Pages media entries of one channel (with isReadChildChannel, of its child channels too),
+        /// optionally narrowed by comma-separated keywords and a creation-date range. The publish
+        /// state is not part of this filter.
         /// </summary>
         public DataPaging GetMediaPaging(int siteID, int channelID, bool isReadChildChannel, bool isDeleted, bool isChecked, bool isPassed, string keyword, DateTime minCreateDate, DateTime maxCreateDate, string order, int pageSize, int pageNo)
         {
@@ -38,10 +39,10 @@ namespace LordaTor.CMSQuote.DAL
 
             Connection conn = GetConnection(siteID);
 
-            // Only media entries are listed. The channel and the deleted, checked and passed flags
-            // must all match exactly, and each value is rendered by FieldValue for the
-            // connection's database type.
-            string sqlWhere = "IsMedia=" + FieldValue.Bool(conn.Type, true) + " and ChannelID=" + FieldValue.Int(conn.Type, channelID) +
+            // Only media entries are listed. The channel (with isReadChildChannel, any channel from
+            // _channel.GetChildIDs) and the deleted, checked and passed flags must all match
+            // exactly, and each value is rendered by FieldValue for the connection's database type.
+            string sqlWhere = "IsMedia=" + FieldValue.Bool(conn.Type, true) + " and ChannelID" + (isReadChildChannel ? " in(" + FieldValue.Ints(conn.Type, _channel.GetChildIDs(siteID, channelID)) + ")" : "=" + FieldValue.Int(conn.Type, channelID)) +
                 " and IsDeleted=" + FieldValue.Bool(conn.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(conn.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(conn.Type, isPassed);
 
             if (!string.IsNullOrEmpty(keyword))
@@ -177,8 +178,9 @@ namespace LordaTor.CMSQuote.DAL
         }
 
         /// <summary>
-        /// Pages media entries of one channel, filtered only by the state flags, including the
-        /// publish state. No keyword or date filter is applied.
+        /// Pages media entries of one channel (with isReadChildChannel, of its child channels too),
+        /// filtered only by the state flags, including the publish state. No keyword or date filter
+        /// is applied.
         /// </summary>
         public DataPaging GetMediaPaging(int siteID, int channelID, bool isReadChildChannel, bool isDeleted, bool isChecked, bool isPassed, bool isPublished, string order, int pageSize, int pageNo)
         {
@@ -192,7 +194,7 @@ namespace LordaTor.CMSQuote.DAL
             Connection conn = GetConnection(siteID);
 
             // Unlike the first keyword overload, this filter also requires IsPublished to match.
-            string sqlWhere = "IsMedia=" + FieldValue.Bool(conn.Type, true) + " and ChannelID=" + FieldValue.Int(conn.Type, channelID) +
+            string sqlWhere = "IsMedia=" + FieldValue.Bool(conn.Type, true) + " and ChannelID" + (isReadChildChannel ? " in(" + FieldValue.Ints(conn.Type, _channel.GetChildIDs(siteID, channelID)) + ")" : "=" + FieldValue.Int(conn.Type, channelID)) +
                 " and IsDeleted=" + FieldValue.Bool(conn.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(conn.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(conn.Type, isPassed) +
                 " and IsPublished=" + FieldValue.Bool(conn.Type, isPublished);
 
@@ -255,7 +257,7 @@ namespace LordaTor.CMSQuote.DAL
 
             // The base filter here includes IsPublished. The keyword and date clauses appended
             // below are the same as in the first overload.
-            string sqlWhere = "IsMedia=" + FieldValue.Bool(conn.Type, true) + " and ChannelID=" + FieldValue.Int(conn.Type, channelID) +
+            string sqlWhere = "IsMedia=" + FieldValue.Bool(conn.Type, true) + " and ChannelID" + (isReadChildChannel ? " in(" + FieldValue.Ints(conn.Type, _channel.GetChildIDs(siteID, channelID)) + ")" : "=" + FieldValue.Int(conn.Type, channelID)) +
                 " and IsDeleted=" + FieldValue.Bool(conn.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(conn.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(conn.Type, isPassed) +
                 " and IsPublished=" + FieldValue.Bool(conn.Type, isPublished);
 

@@ -34,8 +34,8 @@ namespace LordaTor.CMSQuote.DAL
 			Connection conn = GetConnection(siteID);
 			// Only rows flagged IsOther are ever returned, and every state flag is matched
 			// exactly, so passing false means "only rows where the flag is false", not "any".
-			// isReadChildChannel takes no part in the filter.
-			string where = "IsOther=" + FieldValue.Bool(conn.Type, true) + " and ChannelID=" + FieldValue.Int(conn.Type, channelID) + " and IsDeleted=" + FieldValue.Bool(conn.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(conn.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(conn.Type, isPassed) + " and IsPublished=" + FieldValue.Bool(conn.Type, isPublished);
+			// With isReadChildChannel the channel's child channels (_channel.GetChildIDs) match too.
+			string where = "IsOther=" + FieldValue.Bool(conn.Type, true) + " and ChannelID" + (isReadChildChannel ? " in(" + FieldValue.Ints(conn.Type, _channel.GetChildIDs(siteID, channelID)) + ")" : "=" + FieldValue.Int(conn.Type, channelID)) + " and IsDeleted=" + FieldValue.Bool(conn.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(conn.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(conn.Type, isPassed) + " and IsPublished=" + FieldValue.Bool(conn.Type, isPublished);
 			// The table name is built per site as "Quote" plus the site ID, so each site has its
 			// own table. The total is counted first because SelectPaging needs it to work out the
 			// page bounds.
@@ -115,7 +115,7 @@ namespace LordaTor.CMSQuote.DAL
 			Load(siteID);
 			if (string.IsNullOrEmpty(order)) order = "TopNumber asc,CreateDate desc,ID desc";
 			Connection conn = GetConnection(siteID);
-			string where = "IsOther=" + FieldValue.Bool(conn.Type, true) + " and ChannelID=" + FieldValue.Int(conn.Type, channelID) + " and IsDeleted=" + FieldValue.Bool(conn.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(conn.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(conn.Type, isPassed) + " and IsPublished=" + FieldValue.Bool(conn.Type, isPublished);
+			string where = "IsOther=" + FieldValue.Bool(conn.Type, true) + " and ChannelID" + (isReadChildChannel ? " in(" + FieldValue.Ints(conn.Type, _channel.GetChildIDs(siteID, channelID)) + ")" : "=" + FieldValue.Int(conn.Type, channelID)) + " and IsDeleted=" + FieldValue.Bool(conn.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(conn.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(conn.Type, isPassed) + " and IsPublished=" + FieldValue.Bool(conn.Type, isPublished);
 			if (!string.IsNullOrEmpty(keyword))
 			{
 				// A comma switches to multi-keyword mode: the text is split on commas, empty

@@ -410,7 +410,7 @@ namespace LordaTor.CMSQuote.DAL
             Connection conn = GetConnection(siteID);
             //
             string sqlWhere = "IsMedia=" + FieldValue.Bool(conn.Type, true)
-                            + " and ChannelID=" + FieldValue.Int(conn.Type, channelID)
+                            + " and ChannelID" + (isReadChildChannel ? " in(" + FieldValue.Ints(conn.Type, _channel.GetChildIDs(siteID, channelID)) + ")" : "=" + FieldValue.Int(conn.Type, channelID))
                             + " and IsDeleted=" + FieldValue.Bool(conn.Type, isDeleted)
                             + " and IsChecked=" + FieldValue.Bool(conn.Type, isChecked)
                             + " and IsPassed=" + FieldValue.Bool(conn.Type, isPassed);

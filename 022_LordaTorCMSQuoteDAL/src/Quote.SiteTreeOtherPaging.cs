@@ -234,7 +234,7 @@ namespace LordaTor.CMSQuote.DAL
             if (string.IsNullOrEmpty(order))
                 order = "TopNumber asc,CreateDate desc,ID desc";
             Connection _f_connection = this.GetConnection(siteID);
-            string sqlIf = "IsOther=" + FieldValue.Bool(_f_connection.Type, true) + " and ChannelID=" + FieldValue.Int(_f_connection.Type, channelID) + " and IsDeleted=" + FieldValue.Bool(_f_connection.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(_f_connection.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(_f_connection.Type, isPassed);
+            string sqlIf = "IsOther=" + FieldValue.Bool(_f_connection.Type, true) + " and ChannelID" + (isReadChildChannel ? " in(" + FieldValue.Ints(_f_connection.Type, _channel.GetChildIDs(siteID, channelID)) + ")" : "=" + FieldValue.Int(_f_connection.Type, channelID)) + " and IsDeleted=" + FieldValue.Bool(_f_connection.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(_f_connection.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(_f_connection.Type, isPassed);
             string sql = SqlString.SelectValue(_f_connection.Type, "Quote" + siteID, "count(ID)", sqlIf, "", "ID");
             int _f_top = _f_connection.SelectInt(sql);
             sql = SqlString.SelectPaging(_f_connection.Type, "Quote" + siteID, "ID,ChannelID,Title,TitleStyle,IsImage,IsMedia,IsOther,Url,WapUrl,CreateDate,UpdateDate,Source,Author,Summary,ImageUrl,Tags,TopNumber,IsDeleted,IsChecked,IsPassed,IsPublished,NoPassedReason,CreateAccountID,CreateAccountName,UpdateAccountID,UpdateAccountName", sqlIf, order, false, pageSize, pageNo, _f_top, "ID");
@@ -280,7 +280,7 @@ namespace LordaTor.CMSQuote.DAL
             if (string.IsNullOrEmpty(order))
                 order = "TopNumber asc,CreateDate desc,ID desc";
             Connection _f_connection = this.GetConnection(siteID);
-            string sqlIf = "IsOther=" + FieldValue.Bool(_f_connection.Type, true) + " and ChannelID=" + FieldValue.Int(_f_connection.Type, channelID) + " and IsDeleted=" + FieldValue.Bool(_f_connection.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(_f_connection.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(_f_connection.Type, isPassed);
+            string sqlIf = "IsOther=" + FieldValue.Bool(_f_connection.Type, true) + " and ChannelID" + (isReadChildChannel ? " in(" + FieldValue.Ints(_f_connection.Type, _channel.GetChildIDs(siteID, channelID)) + ")" : "=" + FieldValue.Int(_f_connection.Type, channelID)) + " and IsDeleted=" + FieldValue.Bool(_f_connection.Type, isDeleted) + " and IsChecked=" + FieldValue.Bool(_f_connection.Type, isChecked) + " and IsPassed=" + FieldValue.Bool(_f_connection.Type, isPassed);
             if (!string.IsNullOrEmpty(keyword))
             {
                 if (keyword.IndexOf(',') > -1)
