@@ -66,6 +66,18 @@ namespace LordaTor.Tests
         }
 
         [Fact]
+        public void ConnectionPool_finds_a_connection_by_the_name_written_with_capitals_in_its_config()
+        {
+            string folder = TestDb.NewFolder();
+            System.IO.File.WriteAllText(folder + "application.config", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><configuration><connection name=\"FoundationCase\" maxpoolsize=\"2\" type=\"mysql\" string=\"Server=127.0.0.1;Port=3316;Database=hailiuserserver;Uid=lordator;Pwd=lordator;SslMode=Disabled\"/></configuration>");
+            ConnectionPool.StartService(folder, folder + "application.config");
+            Assert.Equal(ConnectionType.MySql, ConnectionPool.GetConnectionType("FoundationCase"));
+            Connection connection = ConnectionPool.GetConnection("FoundationCase");
+            Assert.Equal(1, connection.SelectInt("select 1"));
+            ConnectionPool.RecycleConnection(connection);
+        }
+
+        [Fact]
         public void Transaction_ends_with_Close_and_the_next_one_starts_anew()
         {
             _connection.BeginTransaction();

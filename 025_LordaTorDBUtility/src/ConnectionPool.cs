@@ -62,7 +62,7 @@ namespace LordaTor.DBUtility
                 reader.XmlResolver = null;
                 XmlDocument document = new XmlDocument();
                 document.Load(reader);
-                // Names are lower-cased on read, so lookups by name must use lower case.
+                // Names are lower-cased on read, and lookups lower-case the name asked for.
                 // maxpoolsize must be an integer, or int.Parse throws. A missing attribute throws
                 // a NullReferenceException.
                 int length = document.GetElementsByTagName("connection").Count;
@@ -375,6 +375,7 @@ namespace LordaTor.DBUtility
         /// <returns>连接类型</returns>
         public static ConnectionType GetConnectionType(string name)
         {
+            name = name.ToLower();
             if (_physicalConfigFilePaths.Count == 0)
             {
                 lock (_physicalConfigFilePaths)
@@ -397,6 +398,7 @@ namespace LordaTor.DBUtility
         /// <returns>数据连接</returns>
         public static Connection GetConnection(string name)
         {
+            name = name.ToLower();
             if (_physicalConfigFilePaths.Count == 0)
             {
                 lock (_physicalConfigFilePaths)
@@ -462,6 +464,7 @@ namespace LordaTor.DBUtility
         /// <returns>数据连接</returns>
         public static Connection GetConnection(string name, int transactionID)
         {
+            name = name.ToLower();
             if (_physicalConfigFilePaths.Count == 0)
             {
                 lock (_physicalConfigFilePaths)
@@ -635,6 +638,7 @@ namespace LordaTor.DBUtility
         /// <param name="name">连接名称</param>
         public static void CloseConnections(string name)
         {
+            name = name.ToLower();
             lock (_physicalConfigFilePaths)
             {
                 if (_connectionDatas.ContainsKey(name))
