@@ -62,6 +62,8 @@ namespace LordaTor.Tests
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
             Assert.Equal("1.5", FieldValue.Double(My, 1.5));
             Assert.Equal("1.5,2", FieldValue.Doubles(My, new double[] { 1.5, 2 }));
+            // 空数组与 null 一样得到关键字 null，IN 列表不会是空的 in()
+            Assert.Equal(0, _connection.SelectInt(SqlString.SelectValue(My, "foundationtest", "count(ID)", "ID in(" + FieldValue.Ints(My, new int[0]) + ")", "", "")));
             TestDb.Start();
         }
 

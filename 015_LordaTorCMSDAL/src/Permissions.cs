@@ -276,8 +276,7 @@ namespace LordaTor.CMS.DAL
             return rows;
         }
         /// <summary>
-        /// An empty channelIDs array yields "ChannelID in()", so the result depends on how the
-        /// database handles that.
+        /// An empty channelIDs array yields "ChannelID in(null)", which deletes no row.
         /// </summary>
         public int DeleteByChannelID(int siteID, int[] channelIDs)
         {

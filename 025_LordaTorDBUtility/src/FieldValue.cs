@@ -228,7 +228,8 @@ namespace LordaTor.DBUtility
                             stringValues = stringValues + "," + QuoteString(connectionType, stringValueArray[index]);
                         }
                     }
-                    return stringValues;
+                    // A value of only commas leaves no piece, and gives the keyword null.
+                    return stringValues ?? "null";
                 }
                 else
                 {
@@ -473,9 +474,9 @@ namespace LordaTor.DBUtility
         /// <returns></returns>
         public static string Strings(ConnectionType connectionType, string[] value)
         {
-            // Only a null array maps to the keyword null. Elements are quoted and escaped one by
-            // one, and the results are joined with commas.
-            if (value == null)
+            // A null or empty array maps to the keyword null. Elements are quoted and escaped one
+            // by one, and the results are joined with commas.
+            if (value == null || value.Length == 0)
             {
                 return "null";
             }
@@ -505,7 +506,7 @@ namespace LordaTor.DBUtility
         /// <returns></returns>
         public static string Ints(ConnectionType connectionType, int[] value)
         {
-            if (value == null)
+            if (value == null || value.Length == 0)
             {
                 return "null";
             }
@@ -537,7 +538,7 @@ namespace LordaTor.DBUtility
         /// <returns></returns>
         public static string Longs(ConnectionType connectionType, long[] value)
         {
-            if (value == null)
+            if (value == null || value.Length == 0)
             {
                 return "null";
             }
@@ -567,7 +568,7 @@ namespace LordaTor.DBUtility
         /// <returns></returns>
         public static string Doubles(ConnectionType connectionType, double[] value)
         {
-            if (value == null)
+            if (value == null || value.Length == 0)
             {
                 return "null";
             }
@@ -597,7 +598,7 @@ namespace LordaTor.DBUtility
         /// <returns></returns>
         public static string DateTimes(ConnectionType connectionType, System.DateTime[] value)
         {
-            if (value == null)
+            if (value == null || value.Length == 0)
             {
                 return "null";
             }
@@ -653,7 +654,7 @@ namespace LordaTor.DBUtility
         /// <returns></returns>
         public static string DateTimes(ConnectionType connectionType, DateTime?[] value)
         {
-            if (value == null)
+            if (value == null || value.Length == 0)
             {
                 return "null";
             }
