@@ -273,6 +273,7 @@ namespace LordaTor.SearchEngine.DAL
             }
             // Content may be null and is then left unset, but title must not be null.
             info.Title = title.ToLower();
+            lock (_dataLock)
             _data.Add(info.ID, info);
         }
         #endregion
@@ -479,6 +480,8 @@ namespace LordaTor.SearchEngine.DAL
         {
             Load();
 
+            lock (_dataLock)
+            {
             int count = _data.Count;
             if (count > 0 || _passedData != null)
             {
@@ -571,6 +574,7 @@ namespace LordaTor.SearchEngine.DAL
                     }
                 }
                 
+            }
             }
 
             return false;
