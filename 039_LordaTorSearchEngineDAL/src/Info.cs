@@ -688,6 +688,7 @@ namespace LordaTor.SearchEngine.DAL
         public DataPaging GetPaging(int pageSize, int pageNo)
         {
             Load();
+            lock (_dataLock)
             if (_passedData != null)
             {
                 DataPaging p = new DataPaging();
@@ -787,6 +788,7 @@ namespace LordaTor.SearchEngine.DAL
             // The province index is the ID minus one, computed in byte arithmetic. A province with
             // no approved rows has a null array, and the method then returns null.
             byte provinceIndex = (byte)(provinceID - 1);
+            lock (_dataLock)
             if (_passedProvinceData != null && _passedProvinceData[provinceIndex] != null)
             {
                 DataPaging d = new DataPaging();
@@ -876,6 +878,7 @@ namespace LordaTor.SearchEngine.DAL
             // The city index is the ID minus one. A city with no approved rows has a null array,
             // and the method then returns null.
             short cityIndex = (short)(cityID - 1);
+            lock (_dataLock)
             if (_passedCityData != null && _passedCityData[cityIndex] != null)
             {
                 DataPaging d = new DataPaging();
@@ -972,6 +975,7 @@ namespace LordaTor.SearchEngine.DAL
             }
 
             Load();
+            lock (_dataLock)
             if (_passedData != null)
             {
                 if (pageNo <= 0)
@@ -1224,6 +1228,7 @@ namespace LordaTor.SearchEngine.DAL
 
             Load();
             byte provinceIndex = (byte)(provinceID - 1);
+            lock (_dataLock)
             if (_passedProvinceData != null && _passedProvinceData[provinceIndex] != null)
             {
                 if (pageNo <= 0)
@@ -1449,6 +1454,7 @@ namespace LordaTor.SearchEngine.DAL
 
             Load();
             short cityIndex = (short)(cityID - 1);
+            lock (_dataLock)
             if (_passedCityData != null && _passedCityData[cityIndex] != null)
             {
                 if (pageNo <= 0)
