@@ -359,5 +359,21 @@ namespace LordaTor.Tests
             Assert.True(Contains(TUtility.GetTopicPaging(boardID, true, 50, 1), topicID));
             Assert.True(Contains(TUtility.GetUserTopicPaging(userID, true, 50, 1), pinnedID));
         }
+
+        [Fact]
+        public void LinkFlagOnTopicAwaitingReviewIsListedOnlyOncePassed()
+        {
+            int boardID = NewBoard();
+            Assert.True(TAction.OpenBoardCheckTopic(ref _message, boardID), _message);
+            int topicID = NewTopic(boardID, NewName("链"), null, 0);
+            LordaTor.TieBa.DAL.Topic topic = new LordaTor.TieBa.DAL.Topic();
+            topic.UpdateContainLinkUrl(topicID, true);
+            topic.UpdateImageUrl(topicID, "http://127.0.0.1/a.jpg");
+            Assert.False(Contains(TUtility.GetLinkTopicPaging(boardID, true, 50, 1), topicID));
+            Assert.False(Contains(TUtility.GetImageTopicPaging(boardID, true, 50, 1), topicID));
+            Assert.True(TAction.PassTopic(ref _message, topicID), _message);
+            Assert.True(Contains(TUtility.GetLinkTopicPaging(boardID, true, 50, 1), topicID));
+            Assert.True(Contains(TUtility.GetImageTopicPaging(boardID, true, 50, 1), topicID));
+        }
     }
 }

@@ -725,13 +725,12 @@ namespace LordaTor.TieBa.DAL
 
             Load();
 
-            // Unpassed topics are also added to the link list here, unlike in Load and Add, which
-            // index only passed topics.
+            // Only passed topics enter the link list, as in Load and Add; approval adds the others.
             lock (_dataLock)
             if (_dataIndex.ContainsKey(id))
             {
                 int boardID = _dataIndex[id].BoardID;
-                if (containLinkUrl)
+                if (containLinkUrl && _dataIndex[id].IsPassed)
                 {
                     if (!_boardLinkDataIndex.ContainsKey(boardID))
                     {
@@ -771,7 +770,7 @@ namespace LordaTor.TieBa.DAL
             if (_dataIndex.ContainsKey(id))
             {
                 int boardID = _dataIndex[id].BoardID;
-                if (containMediaUrl)
+                if (containMediaUrl && _dataIndex[id].IsPassed)
                 {
                     if (!_boardMediaDataIndex.ContainsKey(boardID))
                     {
@@ -813,7 +812,7 @@ namespace LordaTor.TieBa.DAL
             if (_dataIndex.ContainsKey(id))
             {
                 int boardID = _dataIndex[id].BoardID;
-                if (!String.IsNullOrEmpty(imageUrl))
+                if (!String.IsNullOrEmpty(imageUrl) && _dataIndex[id].IsPassed)
                 {
                     if (!_boardImageDataIndex.ContainsKey(boardID))
                     {
