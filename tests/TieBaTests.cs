@@ -361,7 +361,7 @@ namespace LordaTor.Tests
         }
 
         [Fact]
-        public void LinkFlagOnTopicAwaitingReviewIsListedOnlyOncePassed()
+        public void FlagsSetWhileAwaitingReviewShowOnlyOncePassed()
         {
             int boardID = NewBoard();
             Assert.True(TAction.OpenBoardCheckTopic(ref _message, boardID), _message);
@@ -371,9 +371,14 @@ namespace LordaTor.Tests
             topic.UpdateImageUrl(topicID, "http://127.0.0.1/a.jpg");
             Assert.False(Contains(TUtility.GetLinkTopicPaging(boardID, true, 50, 1), topicID));
             Assert.False(Contains(TUtility.GetImageTopicPaging(boardID, true, 50, 1), topicID));
-            Assert.True(TAction.PassTopic(ref _message, topicID), _message);
+            int plainID = NewTopic(boardID, NewName("链"), null, 0);
+            Assert.True(TAction.SetTopicBoardTopNumber(ref _message, topicID), _message);
+            Assert.True(TAction.SetTopicTopNumber(ref _message, topicID), _message);
+            Assert.True(TAction.PassTopic(ref _message, new[] { plainID, topicID }), _message);
             Assert.True(Contains(TUtility.GetLinkTopicPaging(boardID, true, 50, 1), topicID));
             Assert.True(Contains(TUtility.GetImageTopicPaging(boardID, true, 50, 1), topicID));
+            Assert.Equal(topicID, (int)TUtility.GetTopicPaging(boardID, true, 50, 1).Value.Rows[0]["ID"]);
+            Assert.Contains(TUtility.GetIndexTopicTop(0, 0).Rows.Cast<DataRow>(), r => (int)r["ID"] == topicID);
         }
     }
 }

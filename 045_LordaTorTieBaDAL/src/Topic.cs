@@ -922,20 +922,33 @@ namespace LordaTor.TieBa.DAL
                     item.IsPassed = isPassed;
                     if (isPassed)
                     {
-                        // The flags not cached on Model.Topic (recommended, elite, link, image,
-                        // media) are read fresh from the database to decide which lists get the
-                        // topic.
+                        // The flags not cached on Model.Topic (pin numbers, recommended, elite,
+                        // link, image, media) are read fresh from the database to decide which
+                        // lists get the topic, so flags set while it awaited review take effect.
                         DataRow row = GetRow(id);
                         if (row != null)
                         {
-                            if (!_boardDataIndex.ContainsKey(item.BoardID))
+                            if ((int)row["TopNumber"] < Int32.MaxValue)
                             {
-                                _boardDataIndex.Add(item.BoardID, new SortedList<int, Model.Topic>());
+                                _topDataIndex.Add((int)row["TopNumber"] + id / Math.Pow(10, 10), item);
                             }
-                            // An approved topic is added to the plain board list whatever its
-                            // BoardTopNumber is, so pinned topics approved here show up unpinned.
-                            // It is not added to _topDataIndex either.
-                            _boardDataIndex[item.BoardID].Add(id, item);
+
+                            if ((int)row["BoardTopNumber"] == Int32.MaxValue)
+                            {
+                                if (!_boardDataIndex.ContainsKey(item.BoardID))
+                                {
+                                    _boardDataIndex.Add(item.BoardID, new SortedList<int, Model.Topic>());
+                                }
+                                _boardDataIndex[item.BoardID].Add(id, item);
+                            }
+                            else
+                            {
+                                if (!_boardTopDataIndex.ContainsKey(item.BoardID))
+                                {
+                                    _boardTopDataIndex.Add(item.BoardID, new SortedList<double, Model.Topic>());
+                                }
+                                _boardTopDataIndex[item.BoardID].Add((int)row["BoardTopNumber"] + id / Math.Pow(10, 10), item);
+                            }
 
                             if (Convert.ToBool(row["IsRecommended"]))
                             {
@@ -1047,11 +1060,27 @@ namespace LordaTor.TieBa.DAL
                         if (!item.IsPassed)
                         {
                             item.IsPassed = true;
-                            if (!_boardDataIndex.ContainsKey(item.BoardID))
+                            if ((int)row["TopNumber"] < Int32.MaxValue)
                             {
-                                _boardDataIndex.Add(item.BoardID, new SortedList<int, Model.Topic>());
+                                _topDataIndex.Add((int)row["TopNumber"] + item.ID / Math.Pow(10, 10), item);
                             }
-                            _boardDataIndex[item.BoardID].Add(item.ID, item);
+
+                            if ((int)row["BoardTopNumber"] == Int32.MaxValue)
+                            {
+                                if (!_boardDataIndex.ContainsKey(item.BoardID))
+                                {
+                                    _boardDataIndex.Add(item.BoardID, new SortedList<int, Model.Topic>());
+                                }
+                                _boardDataIndex[item.BoardID].Add(item.ID, item);
+                            }
+                            else
+                            {
+                                if (!_boardTopDataIndex.ContainsKey(item.BoardID))
+                                {
+                                    _boardTopDataIndex.Add(item.BoardID, new SortedList<double, Model.Topic>());
+                                }
+                                _boardTopDataIndex[item.BoardID].Add((int)row["BoardTopNumber"] + item.ID / Math.Pow(10, 10), item);
+                            }
 
                             if (Convert.ToBool(row["IsRecommended"]))
                             {
