@@ -928,27 +928,7 @@ namespace LordaTor.TieBa.DAL
                         DataRow row = GetRow(id);
                         if (row != null)
                         {
-                            if ((int)row["TopNumber"] < Int32.MaxValue)
-                            {
-                                _topDataIndex.Add((int)row["TopNumber"] + id / Math.Pow(10, 10), item);
-                            }
-
-                            if ((int)row["BoardTopNumber"] == Int32.MaxValue)
-                            {
-                                if (!_boardDataIndex.ContainsKey(item.BoardID))
-                                {
-                                    _boardDataIndex.Add(item.BoardID, new SortedList<int, Model.Topic>());
-                                }
-                                _boardDataIndex[item.BoardID].Add(id, item);
-                            }
-                            else
-                            {
-                                if (!_boardTopDataIndex.ContainsKey(item.BoardID))
-                                {
-                                    _boardTopDataIndex.Add(item.BoardID, new SortedList<double, Model.Topic>());
-                                }
-                                _boardTopDataIndex[item.BoardID].Add((int)row["BoardTopNumber"] + id / Math.Pow(10, 10), item);
-                            }
+                            AddPassedByPin(item, row);
 
                             if (Convert.ToBool(row["IsRecommended"]))
                             {
@@ -1060,27 +1040,7 @@ namespace LordaTor.TieBa.DAL
                         if (!item.IsPassed)
                         {
                             item.IsPassed = true;
-                            if ((int)row["TopNumber"] < Int32.MaxValue)
-                            {
-                                _topDataIndex.Add((int)row["TopNumber"] + item.ID / Math.Pow(10, 10), item);
-                            }
-
-                            if ((int)row["BoardTopNumber"] == Int32.MaxValue)
-                            {
-                                if (!_boardDataIndex.ContainsKey(item.BoardID))
-                                {
-                                    _boardDataIndex.Add(item.BoardID, new SortedList<int, Model.Topic>());
-                                }
-                                _boardDataIndex[item.BoardID].Add(item.ID, item);
-                            }
-                            else
-                            {
-                                if (!_boardTopDataIndex.ContainsKey(item.BoardID))
-                                {
-                                    _boardTopDataIndex.Add(item.BoardID, new SortedList<double, Model.Topic>());
-                                }
-                                _boardTopDataIndex[item.BoardID].Add((int)row["BoardTopNumber"] + item.ID / Math.Pow(10, 10), item);
-                            }
+                            AddPassedByPin(item, row);
 
                             if (Convert.ToBool(row["IsRecommended"]))
                             {
@@ -1157,6 +1117,36 @@ namespace LordaTor.TieBa.DAL
             }
 
             return num;
+        }
+
+        /// <summary>
+        /// Puts an approved topic into the site pin list when its row's TopNumber is set, and into
+        /// its board's pinned list or plain list by the row's BoardTopNumber, as Load does.
+        /// The caller holds _dataLock.
+        /// </summary>
+        private void AddPassedByPin(Model.Topic item, DataRow row)
+        {
+            if ((int)row["TopNumber"] < Int32.MaxValue)
+            {
+                _topDataIndex.Add((int)row["TopNumber"] + item.ID / Math.Pow(10, 10), item);
+            }
+
+            if ((int)row["BoardTopNumber"] == Int32.MaxValue)
+            {
+                if (!_boardDataIndex.ContainsKey(item.BoardID))
+                {
+                    _boardDataIndex.Add(item.BoardID, new SortedList<int, Model.Topic>());
+                }
+                _boardDataIndex[item.BoardID].Add(item.ID, item);
+            }
+            else
+            {
+                if (!_boardTopDataIndex.ContainsKey(item.BoardID))
+                {
+                    _boardTopDataIndex.Add(item.BoardID, new SortedList<double, Model.Topic>());
+                }
+                _boardTopDataIndex[item.BoardID].Add((int)row["BoardTopNumber"] + item.ID / Math.Pow(10, 10), item);
+            }
         }
 
         /// <summary>
